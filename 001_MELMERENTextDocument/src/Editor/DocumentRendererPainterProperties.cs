@@ -1,0 +1,14 @@
+namespace MELMEREN.TextDocument.Editor {
+	using System;
+
+	/// <summary>
+	/// Combinable flags. None is 0.
+	/// </summary>
+	[Flags]
+	public enum DocumentRendererPainterProperties
+	{
+		None = 0x00,
+		
+		ScrollOptimizationDeprecated = 0x01
+	}
+}

@@ -1,0 +1,10 @@
+namespace MELMEREN.TextDocument {
+	/// <summary>
+	/// SingleLevel is value 0 and therefore the default mode.
+	/// </summary>
+	public enum FoldingMode {
+		SingleLevel,
+		DeepestLevels,
+		Recursively
+	}
+}

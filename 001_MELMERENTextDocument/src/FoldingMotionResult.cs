@@ -1,0 +1,10 @@
+namespace MELMEREN.TextDocument {
+	/// <summary>
+	/// None is the zero default. GetFoldingMotion returns it when no motion applies.
+	/// </summary>
+	public enum FoldingMotionResult {
+		None,
+		Folded,
+		Unfolded
+	}
+}

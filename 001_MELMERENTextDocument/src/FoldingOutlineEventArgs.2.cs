@@ -1,0 +1,3 @@
+namespace MELMEREN.TextDocument {
+	using MELMEREN.SourceCode;
+}

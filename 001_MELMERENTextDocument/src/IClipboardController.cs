@@ -1,0 +1,9 @@
+namespace MELMEREN.TextDocument {
+	public interface IClipboardController
+	{
+		/// <summary>
+		/// Makes a separate clipboard instance bound to the given controller.
+		/// </summary>
+		IClipboardControllerInstance CreateInstance(DocumentController controller);
+	}
+}

@@ -1,0 +1,18 @@
+namespace MELMEREN
+{
+  internal sealed class CompanyInfo
+  {
+    public const string Company = "MELMEREN Systems";
+    public const string Copyright = "Copyright (C) MELMEREN Systems 2003-2010. All rights reserved.";
+    public const string Trademark = "";
+    public const string RuntimeAssemblyProduct = "MELMEREN Runtime Library";
+    public const string Configuration = "MELMEREN Library build environment is Retail.";
+
+    /// <summary>
+    /// The private constructor means this class is never instantiated; only its constants are read.
+    /// </summary>
+    private CompanyInfo()
+    {
+    }
+  }
+}

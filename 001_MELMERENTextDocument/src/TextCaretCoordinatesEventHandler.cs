@@ -1,0 +1,6 @@
+namespace MELMEREN.TextDocument {
+    /// <summary>
+    /// Handler for caret coordinate events.
+    /// </summary>
+    public delegate void TextCaretCoordinatesEventHandler(object sender, TextCaretCoordinatesEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace MELMEREN.TextDocument {
+	using MELMEREN.SourceCode;
+
+}

@@ -1,0 +1,18 @@
+namespace MELMEREN.Parser 
+{
+	/// <summary>
+	/// Represents an enumeration of special token values.
+	/// </summary>
+	public enum SpecialSymbol
+	{
+		/// <summary>
+		/// Represents the unique end-of-file token marker.
+		/// </summary>
+		EOF = 0,
+
+		/// <summary>
+		/// Represents a parse error.
+		/// </summary>
+		Error = 1
+	}
+}

@@ -1,0 +1,21 @@
+namespace MELMEREN.SourceCode
+{
+	/// <summary>
+	/// Describes the modifiers of a field.
+	/// </summary>
+	public enum FieldModifier
+	{
+		/// <summary>
+		/// No modifier.
+		/// </summary>
+		None,
+		/// <summary>
+		/// Specifies that this field can be only assigned on initialization or constructors.
+		/// </summary>
+		ReadOnly,
+		/// <summary>
+		/// Specifies that the value of the field cannot be changed.
+		/// </summary>
+		Constant
+	}
+}

@@ -1,0 +1,8 @@
+namespace MELMEREN.SourceCode {
+	/// <summary>
+	/// An object that carries a field modifier value.
+	/// </summary>
+	public interface IHasFieldModifier {
+		IFieldModifierValue Modifier { get; }
+	}
+}

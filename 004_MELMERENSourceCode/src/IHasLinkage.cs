@@ -1,0 +1,8 @@
+namespace MELMEREN.SourceCode {
+	/// <summary>
+	/// An object that carries a linkage value.
+	/// </summary>
+	public interface IHasLinkage {
+		ICodeLinkageValue Linkage { get; }
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+
+namespace MELMEREN.SourceCode {
+	/// <summary>
+	/// Each access level includes the bits of every narrower level, so a wider level contains the
+	/// narrower ones. Public is 15 and Internal is 5.
+	/// </summary>
+	[Flags]
+	public enum MemberAccess {
+		Private = ClassAccessFlag,
+		Protected = FamilyAccessFlag | ClassAccessFlag,
+		Internal = AssemblyAccessFlag | ClassAccessFlag,
+		ProtectedInternal = FamilyAccessFlag | AssemblyAccessFlag | ClassAccessFlag,
+		Public = PublicAccessFlag | AssemblyAccessFlag | FamilyAccessFlag | ClassAccessFlag,
+
+		/// <summary>
+		/// The single flag bits are hidden from property browsers so that only the combined levels
+		/// can be chosen.
+		/// </summary>
+		[System.ComponentModel.Browsable(false)]
+		ClassAccessFlag = 1,
+		[System.ComponentModel.Browsable(false)]
+		FamilyAccessFlag = 2,
+		[System.ComponentModel.Browsable(false)]
+		AssemblyAccessFlag = 4,
+		[System.ComponentModel.Browsable(false)]
+		PublicAccessFlag = 8,
+	}
+
+	/// <summary>
+	/// Access modifier value, held as a combination of MemberAccess flags.
+	/// </summary>
+	public interface IMemberAccessValue : IGeneralValue, IChangeNotifier, IHasReadOnly {
+		MemberAccess Value {
+			get;
+			set;
+		}
+	}
+}

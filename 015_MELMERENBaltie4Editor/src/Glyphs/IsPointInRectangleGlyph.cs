@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Forms;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.IconCode;
+
+namespace MELMEREN.Baltie4.Editor.Glyphs
+{
+    public class IsPointInRectangleGlyph : StandartImageGlyph
+    {
+        
+        /// <summary>
+        /// Selecting an IsPointInRectangle also runs the round bracket check on the glyph that
+        /// follows it.
+        /// </summary>
+        protected internal override void ValidateSelection(ValidateSelectionArgs e){
+            base.ValidateSelection(e);
+            // The check runs only when a next glyph exists, so an IsPointInRectangle at the end of
+            // the row is just checked by the base.
+            if (Index + 1 < GlyphCollection.Count)
+            {
+                ParenthesisSelectionValidator.Instance.ValidateSelection(GlyphCollection[Index + 1], e, "RoundBracket");
+            }
+        }        
+
+        protected IsPointInRectangleGlyph() : this(new IsPointInRectangleCommand()){}
+        protected IsPointInRectangleGlyph(IsPointInRectangleCommand command) : base(command){}
+        public override int ImageIndex{get { return 852; }}
+    }
+}

@@ -1,0 +1,1267 @@
+namespace MELMEREN.Baltie4.IconCode {
+	using System;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Text;
+
+	using SourceCode = MELMEREN.SourceCode;
+	using CSharpParser = MELMEREN.CSharpParser;
+	using MELMEREN.Parser;
+
+	/// <summary>
+	/// Reads an icon program as a stream of grammar symbols. Every symbol's region counts icons as
+	/// columns and EndOfLineCommand icons as line breaks. Only icons from the start position up to
+	/// maxLength are read.
+	/// </summary>
+	public class BaltieTokenizer : Tokenizer {
+		Grammar grammar;
+		IconCollection input;
+		int currentPosition;
+		int maxLength;
+		IconCommand currentCommand;
+		Template template;
+
+		ParseLocation currentLocation = new ParseLocation(0, 0);
+		InlineCSharpParser csharpParser = new InlineCSharpParser();
+
+		ParseSymbol prePrepared;
+
+		/// <summary>
+		/// Searches the whole collection. The returned coordinates are zero-based lines and columns
+		/// of the icon cmd.
+		/// </summary>
+		public static bool GetCoordinatesOf(IconCollection input, IconCommand cmd, out SourceCode.TextCoordinates result) {
+			if (input == null)
+				throw new ArgumentNullException("input");
+			return GetCoordinatesOf(input, cmd, 0, input.Count, out result);
+		}
+
+		/// <summary>
+		/// Skips currentPosition icons, then looks at up to maxLength icons for cmd. Lines and
+		/// columns are counted from the skip point, not from the first icon. Returns false, with
+		/// result holding the last counted place, if the chain ends or the budget runs out first.
+		/// </summary>
+		public static bool GetCoordinatesOf(IconCollection input, IconCommand cmd, int currentPosition, int maxLength, out SourceCode.TextCoordinates result) {
+			if (input == null)
+				throw new ArgumentNullException("input");
+
+			IconCommand cinput = input.FirstCommand;
+			result = SourceCode.TextCoordinates.Zero;
+
+			// The bound on input.Count stops the skip even when currentPosition is larger than the
+			// collection. In that case cinput is left pointing past the last skipped icon.
+			for (int i = input.Count, j = 0; j < i; j++) {
+				if (j == currentPosition)
+					break;
+				if (cinput == null)
+					return false;
+				cinput = cinput.FollowingCommand;
+			}
+
+			while (maxLength-- > 0) {
+				if (cinput == null)
+					return false;
+				if (cinput == cmd)
+					return true;
+				// An end-of-line icon takes its own column, and the icon after it starts the next
+				// line at column 0. For example, icons A B EOL C give C the coordinates (1, 0).
+				if (cinput is EndOfLineCommand) {
+					result = new SourceCode.TextCoordinates(result.Line + 1, 0);
+				} else {
+					result.Character++;
+				}
+				cinput = cinput.FollowingCommand;
+			}
+			return false;
+		}
+
+		public BaltieTokenizer(Grammar grammar, IconCollection input, Template template) :
+			this(grammar, input, template, 0, input.Count) {
+		}
+
+		/// <summary>
+		/// The start icon is found by walking the linked commands, so a start that lies past the
+		/// end of the chain leaves currentCommand null. Get then only returns EndOfText.
+		/// </summary>
+		public BaltieTokenizer(Grammar grammar, IconCollection input, Template template, int currentPosition, int maxLength) {
+			if (grammar == null)
+				new ArgumentNullException("grammar");
+			if (input == null)
+				new ArgumentNullException("input");
+			this.grammar = grammar;
+			this.input = input;
+			this.template = template;
+			this.currentPosition = 0;
+			this.maxLength = maxLength;
+			this.currentCommand = null;
+			if (maxLength > 0) {
+				IconCommand cinput = input.FirstCommand;
+
+				for (int i = 0; i < input.Count; i++) {
+					if (i == currentPosition) {
+						currentCommand = cinput;
+						break;
+					}
+					if (cinput == null)
+						break;
+					cinput = cinput.FollowingCommand;
+				}
+			}
+		}
+
+		public override ParseLocation CurrentLocation {
+			get {
+				return currentLocation;
+			}
+		}
+
+		public override int CurrentPosition {
+			get {
+				return currentPosition;
+			}
+		}
+
+		/// <summary>
+		/// Each call returns one symbol. Comment, indent and end-of-line icons are consumed without
+		/// producing a symbol. Once the input is used up, every call returns a zero-width
+		/// EndOfText.
+		/// </summary>
+		public override ParseSymbol Get() {
+			// An OBJECTPROPERTY symbol is handed out in two calls: the zero-width head first, then
+			// the property itself, which is queued here.
+			if (prePrepared != null) {
+				ParseSymbol ps = prePrepared;
+				prePrepared = null;
+				return ps;
+			}
+			object token;
+			while (currentCommand != null) {
+				ParseLocation begin = currentLocation;
+				int begini = currentPosition;
+				IconCommand cmd = currentCommand;
+				token = cmd;
+				bool moveNext = true;
+
+				SymbolConstants skoInSI;
+
+				// The template check comes before every other test. An icon the template does not
+				// allow, even a comment or an end-of-line icon, becomes an ERROR symbol instead of
+				// being skipped.
+				if (template != null && !cmd.IsCommandSupported(template)) {
+					skoInSI = SymbolConstants.ERROR;
+				} else if (cmd is VariableCallCommand && ((VariableCallCommand)cmd).ConstantPrototype.Value != null && ((VariableCallCommand)cmd).ConstantPrototype.Value.PrototypeName == "True") {
+						skoInSI = SymbolConstants.TRUE;
+				} else if (cmd is VariableCallCommand && ((VariableCallCommand)cmd).ConstantPrototype.Value != null && ((VariableCallCommand)cmd).ConstantPrototype.Value.PrototypeName == "False") {
+						skoInSI = SymbolConstants.FALSE;
+				}
+				else if (cmd is IFunctionalCommand) {
+					IFunctionalCommand fc = (IFunctionalCommand)cmd;
+					switch (fc.PrototypeType) {
+						case PrototypeType.StaticMethod:
+							// A static method with an inverse call gets its own symbol, so the
+							// grammar can accept it after an inverse icon.
+							skoInSI = fc.GetInverseMethodCall(-1) != null ? SymbolConstants.STATICMETHODINV : SymbolConstants.STATICMETHOD;
+							break;
+						case PrototypeType.StringToken:
+							skoInSI = SymbolConstants.XMLATTRIBUTENAME;
+							break;
+						case PrototypeType.ObjectMethod:
+						case PrototypeType.ObjectProperty:
+							skoInSI = SymbolConstants.OBJECTPROPERTY;
+							break;
+						case PrototypeType.StaticProperty:
+							skoInSI = SymbolConstants.STATICPROPERTY;
+							break;
+						case PrototypeType.Transformation:
+							skoInSI = SymbolConstants.FUNCTIONTRANSFORMATION;
+							break;
+						default:
+							throw new ArgumentOutOfRangeException("IFunctionalCommand.PrototypeType");
+					}
+				} else if (cmd is BlockCommentCommand) {
+					MoveToNextCommand();
+					continue;
+				} else if (cmd is TextCommentCommand) {
+					MoveToNextCommand();
+					continue;
+				} else if (cmd is LineCommentCommand) {
+					while (currentCommand != null && !(currentCommand is EndOfLineCommand))
+						MoveToNextCommand();
+					MoveToNextCommand();
+					continue;
+				} else if (cmd is IndentCommand) {
+					MoveToNextCommand();
+					continue;
+				} else if (cmd is EndOfLineCommand) {
+					MoveToNextCommand();
+					continue;
+				} else if (cmd is DateTimeCommand) {
+					skoInSI = SymbolConstants.TKNDATETIME;
+				} else if (cmd is ConvertToDateTimeCommand) {
+					skoInSI = SymbolConstants.TKNCONVERTTODATETIME;
+				} else if (cmd is Xml.AbstractClosingXmlTagCommand) {
+					skoInSI = SymbolConstants.CLOSINGXMLTAG;
+
+				} else if (cmd is Xml.AbstractEmptyXmlTagCommand) {
+					skoInSI = ((Xml.AbstractEmptyXmlTagCommand)cmd).IsExtended.Value ? SymbolConstants.EMPTYEXTENDEDXMLTAG : SymbolConstants.EMPTYNORMALXMLTAG;
+
+				} else if (cmd is Xml.AbstractOpeningXmlTagCommand) {
+					skoInSI = ((Xml.AbstractOpeningXmlTagCommand)cmd).IsExtended.Value ? SymbolConstants.OPENINGEXTENDEDXMLTAG : SymbolConstants.OPENINGNORMALXMLTAG;
+
+				} else if (cmd is Xml.CloseOpeningXmlTagCommand) {
+					skoInSI = ((Xml.CloseOpeningXmlTagCommand)cmd).IsClosing.Value ? SymbolConstants.CLOSINGOPENINGXMLTAG : SymbolConstants.NORMALOPENINGXMLTAG;
+
+				} else if (cmd is DrawTextFormatCommand) {
+					skoInSI = SymbolConstants.TKNDRAWTEXTFORMAT;
+
+				} else if (cmd is MacroCommand) {
+					if (cmd is BaltieDirectionCommand)
+						skoInSI = SymbolConstants.BALTIEDIRECTION;
+					else if (cmd is LittleBaltieCommand)
+						skoInSI = SymbolConstants.LITTLEBALTIE;
+					else if (cmd is SetCharacterCommand)
+						skoInSI = ((SetCharacterCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESETCHARACTEREXT : SymbolConstants.BALTIESETCHARACTER;
+					else if (cmd is BaltieSpriteCommand)
+						skoInSI = SymbolConstants.BALTIESPRITE;
+					else if (cmd is BaltieConjureCommand)
+						skoInSI = ((BaltieConjureCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIECONJUREEXT : SymbolConstants.BALTIECONJURE;
+					else if (cmd is BaltieRecognizeCommandCommand)
+						skoInSI = SymbolConstants.TKNRECOGNIZECMD;
+					else if (cmd is BaltieDownCommand)
+						skoInSI = ((BaltieDownCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEDOWNEXT : SymbolConstants.BALTIEDOWN;
+					else if (cmd is PointCommand)
+						skoInSI = SymbolConstants.TKNPOINTEXT;
+					else if (cmd is Vector3Command)
+						skoInSI = SymbolConstants.TKNVECTORTHREEEXT;
+					else if (cmd is RectangleCommand)
+						skoInSI = SymbolConstants.TKNRECTANGLEEXT;
+					else if (cmd is BoxCommand)
+						skoInSI = SymbolConstants.TKNBOXEXT;
+					else if (cmd is IsVectorInBoxCommand)
+						skoInSI = SymbolConstants.TKNISVECTORINBOX;
+					else if (cmd is IsPointInRectangleCommand)
+						skoInSI = SymbolConstants.TKNISPOINTINRECTANGLE;
+					else if (cmd is TransparencyCommand)
+						skoInSI = SymbolConstants.TKNTRANSPARENCY;
+					else if (cmd is Baltie2DAreaClearBackgroundCommand)
+						skoInSI = SymbolConstants.TKNBALTIETWODAREACLEARBACKGROUNDEXT;
+					else if (cmd is BaltieGoCommand)
+						skoInSI = ((BaltieGoCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEGOEXT : SymbolConstants.BALTIEGO;
+					else if (cmd is BaltieTurnLeftCommand)
+						skoInSI = ((BaltieTurnLeftCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETURNLEFTEXT : SymbolConstants.BALTIETURNLEFT;
+					else if (cmd is BaltieTurnRightCommand)
+						skoInSI = ((BaltieTurnRightCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETURNRIGHTEXT : SymbolConstants.BALTIETURNRIGHT;
+					else if (cmd is BaltieWithCloudletCommand)
+						skoInSI = ((BaltieWithCloudletCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWITHCLOUDLETEXT : SymbolConstants.BALTIEWITHCLOUDLET;
+					else if (cmd is BaltieModelInFrontOfCommand)
+						skoInSI = ((BaltieModelInFrontOfCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETHEREIS : SymbolConstants.BALTIETHEREISNOT;
+					else if (cmd is BaltieFrontPositionCommand)
+						skoInSI = SymbolConstants.TKNFRONTPOSITION;
+					else if (cmd is BaltieGetModelInFrontOfCommand)
+						skoInSI = ((BaltieGetModelInFrontOfCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEGETMODELINFRONTOFEXT : SymbolConstants.BALTIEGETMODELINFRONTOF;
+					else if (cmd is BaltieNearestTileDistanceCommand)
+						skoInSI = ((BaltieNearestTileDistanceCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIENEARESTTILEDISTANCEEXT : SymbolConstants.BALTIENEARESTTILEDISTANCE;
+					else if (cmd is BaltieWithoutCloudletCommand)
+						skoInSI = ((BaltieWithoutCloudletCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWITHOUTCLOUDLETEXT : SymbolConstants.BALTIEWITHOUTCLOUDLET;
+					else if (cmd is BaltieSayCommand)
+						skoInSI = ((BaltieSayCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAYEXT : SymbolConstants.BALTIESAY;
+					else if (cmd is RENSANIAWrite3DCommand)
+						skoInSI = ((RENSANIAWrite3DCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWRITEUPEXTSTRONCLOUDLET : SymbolConstants.BALTIEWRITEUPEXT;
+					else if (cmd is BaltieUpCommand)
+						skoInSI = ((BaltieUpCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEUPEXT : SymbolConstants.BALTIEUP;
+					else if (cmd is WaitCommand)
+						skoInSI = ((WaitCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWAITEXT : SymbolConstants.BALTIEWAIT;
+					else if (cmd is NumberCommand)
+						skoInSI = SymbolConstants.TKNNUMBER;
+
+					else if (cmd is BaltieRecedeCommand)
+						skoInSI = ((BaltieRecedeCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIERECEDEEXT : SymbolConstants.BALTIERECEDE;
+					else if (cmd is BaltieSpeedCommand)
+						skoInSI = ((BaltieSpeedCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESPEEDEXT : SymbolConstants.BALTIESPEED;
+					else if (cmd is BaltieSendTextCommand)
+						skoInSI = ((BaltieSendTextCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESENDTEXTEXT : SymbolConstants.BALTIESENDTEXT;
+					else if (cmd is BaltieWaitForTextCommand)
+						skoInSI = ((BaltieWaitForTextCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWAITFORTEXTEXT : SymbolConstants.BALTIEWAITFORTEXT;
+					else if (cmd is LoadImageCommand)
+						skoInSI = ((LoadImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADIMAGEEXT : SymbolConstants.BALTIELOADIMAGE;
+					else if (cmd is RENSANIASaveImageCommand)
+						skoInSI = ((RENSANIASaveImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVEIMAGEEXT : SymbolConstants.BALTIESAVEIMAGE;
+					else if (cmd is RENSANIADrawImageCommand)
+						skoInSI = ((RENSANIADrawImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEDRAWIMAGEEXT : SymbolConstants.BALTIEDRAWIMAGE;
+					else if (cmd is ReadAllLinesCommand)
+						skoInSI = ((ReadAllLinesCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEREADLINESEXT : SymbolConstants.BALTIEREADLINES;
+					else if (cmd is PlaySoundCommand)
+						skoInSI = ((PlaySoundCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEPLAYSOUNDEXT : SymbolConstants.BALTIEPLAYSOUND;
+					else if (cmd is LoadSceneCommand)
+						skoInSI = ((LoadSceneCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADSCENEEXT : SymbolConstants.BALTIELOADSCENE;
+					else if (cmd is LoadBankCommand)
+						skoInSI = ((LoadBankCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADBANKEXT : SymbolConstants.BALTIELOADBANK;
+					else if (cmd is SaveSceneCommand)
+						skoInSI = ((SaveSceneCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVESCENEEXT : SymbolConstants.BALTIESAVESCENE;
+					else if (cmd is SaveBankCommand)
+						skoInSI = ((SaveBankCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVEBANKEXT : SymbolConstants.BALTIESAVEBANK;
+					else if (cmd is BaltieHideCommand)
+						skoInSI = ((BaltieHideCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEHIDEEXT : SymbolConstants.BALTIEHIDE;
+					else if (cmd is BaltieSetColorsCommand)
+						skoInSI = ((BaltieSetColorsCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESETCOLORSEXT : SymbolConstants.BALTIESETCOLORS;
+					else if (cmd is BaltieShowCommand)
+						skoInSI = ((BaltieShowCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESHOWEXT : SymbolConstants.BALTIESHOW;
+					else if (cmd is SetCameraPositionCommand)
+						skoInSI = ((SetCameraPositionCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIECAMERAMOVEMENTEXT : SymbolConstants.BALTIECAMERAMOVEMENT;
+					else if (cmd is BaltieUnconjureCubeCommand)
+						skoInSI = SymbolConstants.TKNUNCONJURECUBE;
+					else if (cmd is BaltieUnconjureLastModelCommand)
+						skoInSI = SymbolConstants.TKNUNCONJURE;
+					else if (cmd is ClearSpaceCommand)
+						skoInSI = SymbolConstants.TKNCLEARSPACE;
+					else if (cmd is SkyBoxCommand)
+						skoInSI = ((SkyBoxCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESKYEXT : SymbolConstants.BALTIESKY;
+					else if (cmd is ApplicationExitCommand)
+						skoInSI = SymbolConstants.TKNAPPEXIT;
+					else if (cmd is BreakKeywordCommand)
+						skoInSI = SymbolConstants.TKNBREAK;
+					else if (cmd is MouseButtonsCommand)
+						skoInSI = SymbolConstants.TKNMOUSEBUTTONS;
+					else if (cmd is ContinueKeywordCommand)
+						skoInSI = SymbolConstants.TKNCONTINUE;
+					else if (cmd is ReturnKeywordCommand)
+						skoInSI = SymbolConstants.TKNRETURN;
+					else if (cmd is MousePositionCommand)
+						skoInSI = SymbolConstants.TKNMOUSEPOSITION;
+					else if (cmd is TimerCommand)
+						skoInSI = SymbolConstants.TKNTIMER;
+					else if (cmd is PressTimerCommand)
+						skoInSI = SymbolConstants.TKNPRESSTIMER;
+					else if (cmd is StopAndResetTimerCommand)
+						skoInSI = SymbolConstants.TKNSTOPANDRESETTIMER;
+					else if (cmd is StopResetAndStartTimerCommand)
+						skoInSI = SymbolConstants.TKNSTOPRESETANDSTARTTIMER;
+					else if (cmd is IsKeyPressedCommand)
+						skoInSI = SymbolConstants.TKNISKEYPRESSED;
+					else if (cmd is ThrowKeywordCommand) {
+						// Throw followed directly by a literal becomes one TKNTHROWLITERAL symbol.
+						// Its data holds both icons, and the literal is consumed here, so the
+						// shared advance below steps past it.
+						if (PeekNextCommand() is LiteralCommand) {
+							token = new IconCommand[] { cmd, PeekNextCommand() };
+							MoveToNextCommand();
+							cmd = currentCommand;
+							skoInSI = SymbolConstants.TKNTHROWLITERAL;
+						} else
+							skoInSI = SymbolConstants.TKNTHROW;
+					}
+
+					else if (cmd is SwitchKeywordCommand)
+						skoInSI = SymbolConstants.SWITCH;
+					else if (cmd is SwitchCaseKeywordCommand)
+						skoInSI = SymbolConstants.CASE;
+					else if (cmd is SwitchDefaultKeywordCommand)
+						skoInSI = SymbolConstants.DEFAULT;
+					else if (cmd is RandomNumberCommand)
+						skoInSI = SymbolConstants.RANDOM;
+					else if (cmd is InverseFunctionCommand)
+						skoInSI = SymbolConstants.INV;
+					else if (cmd is TernaryCondCommand)
+						skoInSI = SymbolConstants.TERNARYCOND;
+					else if (cmd is TernarySepCommand)
+						skoInSI = SymbolConstants.TERNARYSEP;
+					else if (cmd is BaltieDeclarationCommand)
+						skoInSI = SymbolConstants.BALTIEDECL;
+
+					else
+						skoInSI = SymbolConstants.ERROR;
+				} else {
+
+					#region Other rects
+					// Dot, infinity and mantissa icons reach this point only when no digit came
+					// before them. A leading mantissa is an error, while a leading dot or infinity
+					// is a symbol of its own.
+					if (cmd is NumeralCommand) {
+						if (((NumeralCommand)cmd).Number.Value == Number.Dot)
+							skoInSI = SymbolConstants.DOT;
+						else if (((NumeralCommand)cmd).Number.Value == Number.Infinity)
+							skoInSI = SymbolConstants.INFINITY;
+						else if (((NumeralCommand)cmd).Number.Value == Number.Mantissa)
+							skoInSI = SymbolConstants.ERROR; // "Number not allowed there";
+						else {
+							// Builds C# number text from digit icons. The digits go into text, and
+							// gt is a chain of GenerationText nodes whose innermost node,
+							// gtBottom, is the first digit and receives the finished text. For
+							// example, icons 1 2 . 5 give "12.5f", and 3 e - 2 gives "3e-2".
+							StringBuilder text = new StringBuilder();
+							bool endsWith0 = false;
+							SourceCode.GenerationText gt = null, gtBottom = null;
+							ParseDecimal(ref gt, ref gtBottom, text);
+							NumeralCommand p = currentCommand as NumeralCommand;
+							// The dot is taken into the number only when a digit follows it.
+							// Otherwise the number ends before the dot, and the dot is read as the
+							// next symbol.
+							if (p != null && p.Number.Value == Number.Dot) {
+								NumeralCommand num0 = p;
+								p = PeekNextCommand() as NumeralCommand;
+								if (p != null && p.Number.Value != Number.Dot) {
+									MoveToNextCommand();
+									text.Append(".");
+									// A fractional part makes the literal a float by adding an "f"
+									// suffix. Integers and numbers with only an exponent get no
+									// suffix.
+									endsWith0 = true;
+									gt = new SourceCode.GenerationText(num0, gt);
+									ParseDecimal(ref gt, ref gtBottom, text);
+									p = currentCommand as NumeralCommand;
+								}
+							}
+							if (p != null && p.Number.Value == Number.Mantissa) {
+								NumeralCommand ememnum = p;
+								p = PeekNextCommand() as NumeralCommand;
+								// The mantissa icon starts an exponent only when a sign or a digit
+								// follows it. Otherwise it is left in place and ends the number.
+								if ((PeekNextCommand() is OperatorSymbolCommand || p != null && p.Number.Value != Number.Mantissa && p.Number.Value != Number.Dot)) {
+									MoveToNextCommand();
+									p = currentCommand as NumeralCommand;
+									text.Append("e");
+									bool exponentValid = true;
+									// Only plus or minus is accepted as the exponent sign, and a
+									// digit must follow it. Any other operator, or a sign with no
+									// digit after it, makes the exponent invalid.
+									if (currentCommand is OperatorSymbolCommand) {
+										switch (((OperatorSymbolCommand)currentCommand).OperatorSymbol.Value) {
+											case SourceCode.OperatorSymbol.Plus:
+												text.Append("+");
+												break;
+											case SourceCode.OperatorSymbol.Minus:
+												text.Append("-");
+												break;
+											default:
+												exponentValid = false;
+												break;
+										}
+										if (exponentValid) {
+											p = PeekNextCommand() as NumeralCommand;
+											if (p == null || p.Number.Value == Number.Mantissa || p.Number.Value == Number.Dot)
+												exponentValid = false;
+											else
+												MoveToNextCommand();
+										}
+									}
+									if (exponentValid) {
+										gt = new SourceCode.GenerationText(ememnum, gt);
+										ParseDecimal(ref gt, ref gtBottom, text);
+										p = currentCommand as NumeralCommand;
+									} else {
+										// Clearing gtBottom turns the whole number into an ERROR.
+										// By this point the mantissa, and possibly the sign, have
+										// already been consumed.
+										gtBottom = null;
+									}
+								}
+							}
+							// ParseDecimal has already moved past the last digit, so the shared
+							// advance must not skip the icon after the number.
+							moveNext = false;
+							if (gtBottom == null || gt == null) {
+								skoInSI = SymbolConstants.ERROR;
+							} else {
+								if (endsWith0)
+									text.Append("f");
+								gtBottom.Add(text.ToString());
+								skoInSI = SymbolConstants.NUMBER;
+								token = gt;
+							}
+						}
+					} else if (cmd is LiteralCommand) {
+						skoInSI = SymbolConstants.LITERAL;
+					} else if (cmd is OperatorSymbolCommand) {
+						switch (((OperatorSymbolCommand)cmd).OperatorSymbol.Value) {
+							case SourceCode.OperatorSymbol.BitwiseAnd:
+								skoInSI = SymbolConstants.AMP;
+								break;
+							case SourceCode.OperatorSymbol.BitwiseOr:
+								skoInSI = SymbolConstants.PIPE;
+								break;
+							case SourceCode.OperatorSymbol.Division:
+								skoInSI = SymbolConstants.DIV;
+								break;
+							case SourceCode.OperatorSymbol.Equality:
+								skoInSI = SymbolConstants.EQEQ;
+								break;
+							case SourceCode.OperatorSymbol.Exclusive:
+								skoInSI = SymbolConstants.CARET;
+								break;
+							case SourceCode.OperatorSymbol.GreaterThan:
+								skoInSI = SymbolConstants.GT;
+								break;
+							case SourceCode.OperatorSymbol.GreaterThanEqual:
+								skoInSI = SymbolConstants.GTEQ;
+								break;
+							case SourceCode.OperatorSymbol.Inequality:
+								skoInSI = SymbolConstants.EXCLAMEQ;
+								break;
+							case SourceCode.OperatorSymbol.LeftShift:
+								skoInSI = SymbolConstants.LTLT;
+								break;
+							case SourceCode.OperatorSymbol.LessThan:
+								skoInSI = SymbolConstants.LT;
+								break;
+							case SourceCode.OperatorSymbol.LessThanEqual:
+								skoInSI = SymbolConstants.LTEQ;
+								break;
+							case SourceCode.OperatorSymbol.Modulo:
+								skoInSI = SymbolConstants.PERCENT;
+								break;
+							case SourceCode.OperatorSymbol.Multiplication:
+								skoInSI = SymbolConstants.TIMES;
+								break;
+							case SourceCode.OperatorSymbol.RightShift:
+								skoInSI = SymbolConstants.GTGT;
+								break;
+							case SourceCode.OperatorSymbol.Subtraction:
+								skoInSI = SymbolConstants.MINUSMINUS;
+								break;
+							case SourceCode.OperatorSymbol.Addition:
+								skoInSI = SymbolConstants.PLUSPLUS;
+								break;
+							case SourceCode.OperatorSymbol.LogicalNot:
+								skoInSI = SymbolConstants.EXCLAM;
+								break;
+							case SourceCode.OperatorSymbol.BitwiseNot:
+								skoInSI = SymbolConstants.TILDE;
+								break;
+							case SourceCode.OperatorSymbol.Minus:
+								skoInSI = SymbolConstants.MINUS;
+								break;
+							case SourceCode.OperatorSymbol.Plus:
+								skoInSI = SymbolConstants.PLUS;
+								break;
+							case SourceCode.OperatorSymbol.True:
+								skoInSI = SymbolConstants.TRUE;
+								break;
+							case SourceCode.OperatorSymbol.False:
+								skoInSI = SymbolConstants.FALSE;
+								break;
+							default:
+								throw new InvalidOperationException();
+						}
+						// An operator followed by an equals icon becomes a compound assignment
+						// symbol, with both icons as data, such as PLUS followed by EQ giving
+						// PLUSEQ. For operators with no compound form, the equals icon is left to
+						// be read as a separate EQ.
+						if (PeekNextCommand() is EqualsCommand) {
+							SymbolConstants withEquals;
+							switch (skoInSI) {
+								case SymbolConstants.MINUS: withEquals = SymbolConstants.MINUSEQ; break;
+								case SymbolConstants.TIMES: withEquals = SymbolConstants.TIMESEQ; break;
+								case SymbolConstants.DIV: withEquals = SymbolConstants.DIVEQ; break;
+								case SymbolConstants.PLUS: withEquals = SymbolConstants.PLUSEQ; break;
+								case SymbolConstants.PERCENT: withEquals = SymbolConstants.PERCENTEQ; break;
+								case SymbolConstants.AMP: withEquals = SymbolConstants.AMPEQ; break;
+								case SymbolConstants.PIPE: withEquals = SymbolConstants.PIPEEQ; break;
+								case SymbolConstants.CARET: withEquals = SymbolConstants.CARETEQ; break;
+								case SymbolConstants.LTLT: withEquals = SymbolConstants.LTLTEQ; break;
+								case SymbolConstants.GTGT: withEquals = SymbolConstants.GTGTEQ; break;
+								default: withEquals = skoInSI; break;
+							}
+							if (withEquals != skoInSI) {
+								skoInSI = withEquals;
+								MoveToNextCommand();
+								token = new IconCommand[] { cmd, currentCommand };
+							}
+						}
+					} else if (cmd is LogicalOperatorCommand) {
+						switch (((LogicalOperatorCommand)cmd).LogicalOperator.Value) {
+							case LogicalOperator.LogicalAnd:
+								skoInSI = SymbolConstants.AMPAMP;
+								break;
+							case LogicalOperator.LogicalOr:
+								skoInSI = SymbolConstants.PIPEPIPE;
+								break;
+							default:
+								throw new InvalidOperationException();
+						}
+					} else if (cmd is FakeUnionCommand) {
+						skoInSI = SymbolConstants.ERROR;
+					} else if (cmd is BraceCommand) {
+						skoInSI = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LBRACE : SymbolConstants.RBRACE;
+					} else if (cmd is SquareBracketCommand) {
+						skoInSI = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LSQBRACKET : SymbolConstants.RSQBRACKET;
+					} else if (cmd is RoundBracketCommand) {
+						skoInSI = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LPAREN : SymbolConstants.RPAREN;
+					} else if (cmd is TypeCastKeywordCommand) {
+						skoInSI = SymbolConstants.TYPECAST;
+					} else if (cmd is ObjectCreateCommand) {
+						skoInSI = SymbolConstants.OBJECTCREATE;
+					} else if (cmd is SafeTypeCastKeywordCommand) {
+						skoInSI = SymbolConstants.SAFETYPECAST;
+					} else if (cmd is TypeIsSubclassOfKeywordCommand) {
+						skoInSI = SymbolConstants.TYPEISSUBCLASSOF;
+					} else if (cmd is InlineCodeCommand) {
+						// The snippet text is parsed by a nested C# parser, which is reused and
+						// reset for each inline code icon. The symbol depends on what the parser
+						// found at the top level, and the parse results become the symbol data.
+						InlineCodeCommand icc = (InlineCodeCommand)cmd;
+						csharpParser.Reset(icc);
+						bool p = CSharpParser.CSharpParser.Launcher.Default.ParseBaltieDirectCode(csharpParser,
+							new MELMEREN.CSharpParser.CSharpTokenizer(
+								new MELMEREN.Parser.ScannerReader(
+									new StringReader(icc.Text.Value))));
+						if (p) {
+							InlineCodeParseResults icpr = csharpParser.GetInlineCodeParseResults();
+							token = icpr;
+							switch (icpr.Classification) {
+								case InlineCodeParseClassification.ExpressionGeneral:
+								case InlineCodeParseClassification.ExpressionAssignment:
+								case InlineCodeParseClassification.ExpressionInvocation:
+								case InlineCodeParseClassification.ExpressionIncrementDecrement:
+								case InlineCodeParseClassification.ExpressionNewObject:
+									skoInSI = icpr.MemberAccessSyntaxValid ? SymbolConstants.INLINEEXPRESSIONMEMBERACCESSVALID : SymbolConstants.INLINEEXPRESSIONMEMBERACCESSINVALID;
+									break;
+								case InlineCodeParseClassification.Empty:
+									skoInSI = SymbolConstants.INLINEEMPTY;
+									break;
+								case InlineCodeParseClassification.SingleStatement:
+									skoInSI = icpr.MemberAccessSyntaxValid ? SymbolConstants.INLINESINGLESTATEMENTMEMBERACCESSVALID : SymbolConstants.INLINEERROR;
+									break;
+								case InlineCodeParseClassification.MultipleStatements:
+									skoInSI = SymbolConstants.INLINESTATEMENTS;
+									break;
+								case InlineCodeParseClassification.Comment:
+									skoInSI = SymbolConstants.INLINECOMMENT;
+									break;
+								case InlineCodeParseClassification.PartialWhile:
+									skoInSI = SymbolConstants.INLINEPARTIALWHILE;
+									break;
+								case InlineCodeParseClassification.PartialDo:
+									// A partial do or else is passed to the grammar as a plain DO
+									// or ELSE keyword. Its data is then the icon itself, not the
+									// parse results.
+									skoInSI = SymbolConstants.DO;
+									token = icc;
+									break;
+								case InlineCodeParseClassification.PartialIf:
+									skoInSI = SymbolConstants.INLINEPARTIALIF;
+									break;
+								case InlineCodeParseClassification.PartialElse:
+									skoInSI = SymbolConstants.ELSE;
+									token = icc;
+									break;
+								case InlineCodeParseClassification.PartialFor:
+									skoInSI = SymbolConstants.INLINEPARTIALFOR;
+									break;
+								case InlineCodeParseClassification.PartialForeach:
+									skoInSI = SymbolConstants.INLINEPARTIALFOREACH;
+									break;
+								case InlineCodeParseClassification.PartialLock:
+									skoInSI = SymbolConstants.INLINEPARTIALLOCK;
+									break;
+								case InlineCodeParseClassification.PartialUsing:
+									skoInSI = SymbolConstants.INLINEPARTIALUSING;
+									break;
+								case InlineCodeParseClassification.PartialNewObject:
+									skoInSI = SymbolConstants.INLINEPARTIALNEWOBJECT;
+									break;
+								default:
+									skoInSI = SymbolConstants.INLINEERROR;
+									break;
+							}
+						} else {
+							// A parse that the nested parser rejects as a whole gives ERROR, not
+							// INLINEERROR.
+							skoInSI = SymbolConstants.ERROR;
+						}
+					} else if (cmd is IfKeywordCommand) {
+						skoInSI = SymbolConstants.IF;
+					} else if (cmd is ElseKeywordCommand) {
+						skoInSI = SymbolConstants.ELSE;
+					} else if (cmd is UsingKeywordCommand) {
+						skoInSI = SymbolConstants.USING;
+					} else if (cmd is VariableCallCommand) {
+						skoInSI = SymbolConstants.VARIABLE;
+					} else if (cmd is VariableHeaderCommand) {
+						skoInSI = SymbolConstants.VARIABLEDECL;
+					} else if (cmd is DoKeywordCommand) {
+						skoInSI = SymbolConstants.DO;
+					} else if (cmd is WhileKeywordCommand) {
+						skoInSI = SymbolConstants.WHILE;
+					} else if (cmd is CountedCycleFinalValueCommand) {
+						skoInSI = SymbolConstants.COUNTEDCYCLECOUNTER;
+						// A run of adjacent counter icons becomes one COUNTEDCYCLECOUNTER symbol,
+						// with all the icons of the run as its data.
+						List<IconCommand> cmds = new List<IconCommand>();
+						cmds.Add(cmd);
+						// Each loop step adds the next icon before moving onto it, so cmd always
+						// ends on the last icon of the run.
+						while (cmd.FollowingCommand is CountedCycleFinalValueCommand) {
+							MoveToNextCommand();
+							cmds.Add(cmd.FollowingCommand);
+							cmd = currentCommand;
+						}
+						token = cmds.ToArray();
+						cmds.Clear();
+					} else if (cmd is CountedCycleCounterCommand) {
+						skoInSI = SymbolConstants.COUNTEDCYCLECOUNTER;
+						List<IconCommand> cmds = new List<IconCommand>();
+						cmds.Add(cmd);
+						while (cmd.FollowingCommand is CountedCycleCounterCommand) {
+							MoveToNextCommand();
+							cmds.Add(cmd.FollowingCommand);
+							cmd = currentCommand;
+						}
+						token = cmds.ToArray();
+						cmds.Clear();
+					} else if (cmd is CountedCycleCommand) {
+						skoInSI = SymbolConstants.COUNTEDCYCLE;
+					} else if (cmd is ForKeywordCommand) {
+						skoInSI = SymbolConstants.FOR;
+					} else if (cmd is ForeachKeywordCommand) {
+						skoInSI = SymbolConstants.FOREACH;
+					} else if (cmd is TryKeywordCommand) {
+						skoInSI = SymbolConstants.TRY;
+					} else if (cmd is CatchKeywordCommand) {
+						skoInSI = SymbolConstants.CATCH;
+					} else if (cmd is FinallyKeywordCommand) {
+						skoInSI = SymbolConstants.FINALLY;
+					} else if (cmd is CheckedKeywordCommand) {
+						skoInSI = SymbolConstants.CHECKED;
+					} else if (cmd is UncheckedKeywordCommand) {
+						skoInSI = SymbolConstants.UNCHECKED;
+					} else if (cmd is LockKeywordCommand) {
+						skoInSI = SymbolConstants.LOCK;
+
+					} else if (cmd is SourceCodeMethodCallCommand) {
+						skoInSI = SymbolConstants.METHODCALL;
+					} else if (cmd is CommaCommand) {
+						skoInSI = SymbolConstants.COMMA;
+					} else if (cmd is SemiCommaCommand) {
+						skoInSI = SymbolConstants.SEMI;
+					} else if (cmd is EqualsCommand) {
+						skoInSI = SymbolConstants.EQ;
+					} else if (cmd is ThisReferenceCommand) {
+						skoInSI = SymbolConstants.THISREFERENCE;
+					} else if (cmd is OutKeywordCommand) {
+						skoInSI = SymbolConstants.OUT;
+					} else if (cmd is InOutKeywordCommand) {
+						skoInSI = SymbolConstants.REF;
+					} else if (cmd is ThreadInitializationCommand) {
+						skoInSI = SymbolConstants.THREAD;
+					} else if (cmd is PenCommand) {
+						skoInSI = ((PenCommand)cmd).IsExtended.Value ? SymbolConstants.TKNPENEXT : SymbolConstants.TKNPEN;
+					} else if (cmd is SolidBrushCommand) {
+						skoInSI = ((SolidBrushCommand)cmd).IsExtended.Value ? SymbolConstants.TKNSOLIDBRUSHEXT : SymbolConstants.TKNSOLIDBRUSH;
+					} else if (cmd is ColorCommand) {
+						skoInSI = ((ColorCommand)cmd).IsExtended.Value ? SymbolConstants.TKNCOLOR2CMDEXT : SymbolConstants.TKNCOLOR2CMD;
+					} else if (cmd is FontCommand) {
+						skoInSI = ((FontCommand)cmd).IsExtended.Value ? SymbolConstants.TKNFONT5CMDEXT : SymbolConstants.TKNFONT5CMD;
+					} else
+						skoInSI = SymbolConstants.ERROR;
+				}
+				#endregion
+				// Branches that already consumed their icons set moveNext to false. The branches
+				// that merged a following icon advanced only up to it, so this advance steps past
+				// the last icon of the symbol.
+				if (moveNext)
+					MoveToNextCommand();
+
+				// The region runs from the first icon to the place after the last consumed icon,
+				// and the positions are icon indexes in the same range.
+				ParseSymbol pr = new ParseSymbol(IconCodeParserBase.GetSymbol(skoInSI), new ParseRegion(begin, currentLocation), begini, currentPosition);
+				pr.Data = token;
+				if (skoInSI == SymbolConstants.OBJECTPROPERTY) { // create prepare for OBJECTPROPERTYHEAD
+					prePrepared = pr;
+					// The head symbol is zero-width at the property's start and carries the same
+					// data. It is returned now, and the property itself is returned on the next
+					// call.
+					pr = new ParseSymbol(IconCodeParserBase.GetSymbol(SymbolConstants.OBJECTPROPERTYHEAD), new ParseRegion(prePrepared.Region.Start, prePrepared.Region.Start), prePrepared.RegionStart, prePrepared.RegionStart);
+					pr.Data = token;
+				}
+				return pr;
+			}
+
+			// This is a no-op here, because the loop above ends only when currentCommand is null.
+			MoveToNextCommand();
+
+			ParseSymbol r = new ParseSymbol(grammar.GetSymbol(SpecialSymbol.EndOfText), new ParseRegion(currentLocation), currentPosition, currentPosition);
+			return r;
+		}
+
+		/// <summary>
+		/// Returns null at the end of the chain or once the position budget is reached, so
+		/// lookahead never reads past maxLength.
+		/// </summary>
+		IconCommand PeekNextCommand() {
+			if (currentCommand == null || currentPosition >= this.maxLength)
+				return null;
+			return currentCommand.FollowingCommand;
+		}
+
+		/// <summary>
+		/// Advances one icon and keeps the column and line in step with it. After an end-of-line
+		/// icon, the column goes back to 0 and the line goes up by one. Once the position reaches
+		/// maxLength, currentCommand becomes null, and further calls do nothing.
+		/// </summary>
+		void MoveToNextCommand() {
+			if (currentCommand != null) {
+				currentPosition++;
+				currentLocation.Character++;
+				if (currentCommand is EndOfLineCommand) {
+					currentLocation.Character = 0;
+					currentLocation.Line++;
+				}
+				currentCommand = currentPosition < maxLength ? currentCommand.FollowingCommand : null;
+			}
+		}
+
+		#region Parsing methods
+		/// <summary>
+		/// Reads digits from the current icon onward, appending them to sb and chaining a
+		/// GenerationText node for each one. The first digit sets bottomGt. The method stops,
+		/// without consuming it, at the first dot, infinity, mantissa or non-numeral icon.
+		/// </summary>
+		void ParseDecimal(ref SourceCode.GenerationText gt, ref SourceCode.GenerationText bottomGt, StringBuilder sb) {
+			NumeralCommand nc;
+			while ((nc = currentCommand as NumeralCommand) != null) {
+				switch (nc.Number.Value) {
+					case Number.Zero:
+						sb.Append('0');
+						break;
+					case Number.One:
+						sb.Append('1');
+						break;
+					case Number.Two:
+						sb.Append('2');
+						break;
+					case Number.Three:
+						sb.Append('3');
+						break;
+					case Number.Four:
+						sb.Append('4');
+						break;
+					case Number.Five:
+						sb.Append('5');
+						break;
+					case Number.Six:
+						sb.Append('6');
+						break;
+					case Number.Seven:
+						sb.Append('7');
+						break;
+					case Number.Eight:
+						sb.Append('8');
+						break;
+					case Number.Nine:
+						sb.Append('9');
+						break;
+					case Number.Dot:
+					case Number.Infinity:
+					case Number.Mantissa:
+						return;
+
+					default:
+						throw new InvalidOperationException();
+				}
+				// Each new node wraps the previous chain, so gt is always the newest digit and
+				// bottomGt stays the first one.
+				gt = gt == null ? (bottomGt = new SourceCode.GenerationText(nc)) : new SourceCode.GenerationText(nc, gt);
+				MoveToNextCommand();
+			}
+		}
+		#endregion
+
+		// Internal class
+		class InlineCSharpParser : MELMEREN.CSharpParser.CSharpParser {
+			InlineCodeCommand command;
+			InlineCodeParseClassification inlineCodeClassification;
+			bool memberAccessSyntaxValid;
+			bool errorOccurred;
+
+			[Flags]
+			enum ExpressionClassification {
+				ClassificationMask = 0xf,
+				None = 0,
+				Assignment = 1,
+				Invocation = 2,
+				IncrementDecrement = 3,
+				NewObject = 4,
+				MemberAccessSyntaxValid = 16
+			}
+
+			static ExpressionClassification ToExpressionClassification(object data) {
+				// Symbols that carry no classification, or carry some other data, count as None.
+				return data as ExpressionClassification? ?? ExpressionClassification.None;
+			}
+
+			List<ParserError> errors = new List<ParserError>();
+			List<ParseLocation> originLocations = new List<ParseLocation>();
+			List<int> originPositions = new List<int>();
+			List<bool> valids = new List<bool>();
+			bool topLevelStatements = true;
+			bool overallValid = true;
+			string objectCreationType = string.Empty;
+
+			public InlineCSharpParser() {
+				this.CatchComments = true;
+			}
+
+			/// <summary>
+			/// The parser saves and restores this flag as its context, which keeps the top-level
+			/// flag correct around nested blocks.
+			/// </summary>
+			protected override object CurrentContext {
+				get {
+					return topLevelStatements;
+				}
+				set {
+					topLevelStatements = (bool)value;
+				}
+			}
+
+			/// <summary>
+			/// Must be called before each parse, because the parser instance is shared across
+			/// inline code icons.
+			/// </summary>
+			public void Reset(InlineCodeCommand command) {
+				this.command = command;
+				inlineCodeClassification = InlineCodeParseClassification.Empty;
+				errors.Clear();
+				originLocations.Clear();
+				originPositions.Clear();
+				valids.Clear();
+				topLevelStatements = true;
+				overallValid = true;
+				objectCreationType = string.Empty;
+			}
+
+			public InlineCodeParseResults GetInlineCodeParseResults() {
+				return new InlineCodeParseResults(
+					command, inlineCodeClassification, memberAccessSyntaxValid, errors.ToArray(),
+					originLocations.ToArray(), originPositions.ToArray(), valids.ToArray(), overallValid,
+					objectCreationType);
+			}
+
+			/// <summary>
+			/// Records only top-level statements. For each one, it stores the start location, the
+			/// start position and whether an error occurred since the last record, then clears the
+			/// error mark so the next error is charged to the next statement. It also passes
+			/// expression classification data up the reduction tree.
+			/// </summary>
+			protected override void ReduceAction(MELMEREN.Parser.Parser.ParseRun run, Rule rule, ParseSymbol lhsSymbol) {
+				base.ReduceAction(run, rule, lhsSymbol);
+
+				switch ((MELMEREN.CSharpParser.RuleConstants)rule.RuleIndex) {
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementExpression:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps = run.Stack[rule, 0];
+						ExpressionClassification r = ToExpressionClassification(ps.Data);
+						memberAccessSyntaxValid = (r & ExpressionClassification.MemberAccessSyntaxValid) != 0;
+						switch (r & ExpressionClassification.ClassificationMask) {
+							case ExpressionClassification.Assignment:
+								inlineCodeClassification = InlineCodeParseClassification.ExpressionAssignment;
+								break;
+							case ExpressionClassification.Invocation:
+								inlineCodeClassification = InlineCodeParseClassification.ExpressionInvocation;
+								break;
+							case ExpressionClassification.IncrementDecrement:
+								inlineCodeClassification = InlineCodeParseClassification.ExpressionIncrementDecrement;
+								break;
+							case ExpressionClassification.NewObject:
+								inlineCodeClassification = InlineCodeParseClassification.ExpressionNewObject;
+								break;
+							default:
+								inlineCodeClassification = InlineCodeParseClassification.ExpressionGeneral;
+								break;
+						}
+						originLocations.Add(ps.Region.Start);
+						originPositions.Add(ps.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementExpression3:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps2 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialNewObject;
+						originLocations.Add(ps2.Region.Start);
+						originPositions.Add(ps2.RegionStart);
+						valids.Add(!errorOccurred);
+						// The type text comes from TypeRef data, which the OnTypeReference
+						// overrides below always produce as a string.
+						objectCreationType = (string)run.Stack[rule, 1].Data;
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementExpression6:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps2a = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.Error;
+						originLocations.Add(ps2a.Region.Start);
+						originPositions.Add(ps2a.RegionStart);
+						valids.Add(false);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.Phrase: // single
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps3 = run.Stack[rule, 0];
+						memberAccessSyntaxValid = (ToExpressionClassification(ps3.Data) & ExpressionClassification.MemberAccessSyntaxValid) != 0;
+						inlineCodeClassification = InlineCodeParseClassification.SingleStatement;
+						originLocations.Add(ps3.Region.Start);
+						originPositions.Add(ps3.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.Phrase6: // multiple
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps4 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.MultipleStatements;
+						// The whole statement list is put at index 0, ahead of the per-statement
+						// entries the list rules added, and is always marked valid.
+						originLocations.Insert(0, ps4.Region.Start);
+						originPositions.Insert(0, ps4.RegionStart);
+						valids.Insert(0, true);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementExpression11:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps5 = run.Stack[rule, 0];
+						// An empty statement that carries a comment counts as a comment, and one
+						// without a comment counts as empty code.
+						inlineCodeClassification = ps5.Comment != null ? InlineCodeParseClassification.Comment : InlineCodeParseClassification.Empty;
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.WhileStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps6 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialWhile;
+						originLocations.Add(ps6.Region.Start);
+						originPositions.Add(ps6.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.DoStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps7 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialDo;
+						originLocations.Add(ps7.Region.Start);
+						originPositions.Add(ps7.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.IfStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps8 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialIf;
+						originLocations.Add(ps8.Region.Start);
+						originPositions.Add(ps8.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.ElseStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps9 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialElse;
+						originLocations.Add(ps9.Region.Start);
+						originPositions.Add(ps9.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.ForStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps0 = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialFor;
+						originLocations.Add(ps0.Region.Start);
+						originPositions.Add(ps0.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+					case MELMEREN.CSharpParser.RuleConstants.ForeachStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps0b = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialForeach;
+						originLocations.Add(ps0b.Region.Start);
+						originPositions.Add(ps0b.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+					case MELMEREN.CSharpParser.RuleConstants.LockStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps0c = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialLock;
+						originLocations.Add(ps0c.Region.Start);
+						originPositions.Add(ps0c.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+					case MELMEREN.CSharpParser.RuleConstants.UsingStatement:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol ps0d = run.Stack[rule, 0];
+						inlineCodeClassification = InlineCodeParseClassification.PartialUsing;
+						originLocations.Add(ps0d.Region.Start);
+						originPositions.Add(ps0d.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.BlockStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BlockStatement2:
+						// Everything inside a braced block is nested. From here on, reductions do
+						// not record top-level statements until the context is restored.
+						topLevelStatements = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementList:
+					case MELMEREN.CSharpParser.RuleConstants.StatementList3:
+						if (!topLevelStatements)
+							return;
+						ParseSymbol psl = run.Stack[rule, 0];
+						originLocations.Add(psl.Region.Start);
+						originPositions.Add(psl.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementList2:
+					case MELMEREN.CSharpParser.RuleConstants.StatementList4:
+						if (!topLevelStatements)
+							return;
+						// For these rules the new statement is the second stack symbol, after the
+						// list that came before it.
+						ParseSymbol psl2 = run.Stack[rule, 1];
+						originLocations.Add(psl2.Region.Start);
+						originPositions.Add(psl2.RegionStart);
+						valids.Add(!errorOccurred);
+						errorOccurred = false;
+						break;
+
+					// Data classification votes
+					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionExpression: // data
+					case MELMEREN.CSharpParser.RuleConstants.NameExpression:
+					case MELMEREN.CSharpParser.RuleConstants.NameExpression2:
+						lhsSymbol.Data = ExpressionClassification.MemberAccessSyntaxValid;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionSuffix: // data
+					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionSuffix2:
+					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionSuffix3:
+						// Suffixes keep only the member-access bit of their base expression and
+						// drop its kind.
+						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.AssignmentExpression: // data
+						// An assignment drops the member-access bit, so it is never counted as
+						// valid member access.
+						lhsSymbol.Data = ExpressionClassification.Assignment; // not fair
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.InvocationExpression: // data
+						lhsSymbol.Data = ExpressionClassification.Invocation | ExpressionClassification.MemberAccessSyntaxValid;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.InvocationExpression4: // data
+						// The member-access bit of the invoked expression is combined with the
+						// Invocation kind.
+						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid | ExpressionClassification.Invocation;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.StatementExpression4: // data
+					case MELMEREN.CSharpParser.RuleConstants.StatementExpression5:
+						// Setting both kinds gives bit pattern 3, which the mask reads as
+						// IncrementDecrement.
+						lhsSymbol.Data = ExpressionClassification.Assignment | ExpressionClassification.Invocation | ExpressionClassification.MemberAccessSyntaxValid;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.IncrementExpression: // data
+					case MELMEREN.CSharpParser.RuleConstants.IncrementExpression3:
+						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid | ExpressionClassification.IncrementDecrement;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.IncrementExpression2: // data
+					case MELMEREN.CSharpParser.RuleConstants.IncrementStatement:
+						lhsSymbol.Data = ExpressionClassification.IncrementDecrement;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.ObjectCreationExpression2: // data
+						lhsSymbol.Data = ExpressionClassification.NewObject;
+						break;
+
+					case MELMEREN.CSharpParser.RuleConstants.TypeRef:
+						lhsSymbol.Data = run.Stack[rule, 0].Data;
+						break;
+				}
+			}
+
+			protected override void OnErrorOccurred(MELMEREN.Parser.Parser.ParseRun run, MELMEREN.Parser.ParserErrorArgs e) {
+				base.OnErrorOccurred(run, e);
+				errors.Add(e.Error);
+				errorOccurred = true;
+			}
+
+			protected override void OnFinished(MELMEREN.Parser.Parser.ParseRun run, object data, bool accept) {
+				base.OnFinished(run, data, accept);
+				// overallValid holds whether the whole parse was accepted, separately from the
+				// per-statement valid flags.
+				overallValid = accept;
+			}
+
+			#region Virtual build-into-data methods
+			/// <summary>
+			/// Type references are reduced to plain strings that hold only the type name needed for
+			/// objectCreationType. Primitive types keep their C# name, arrays keep their element
+			/// type, and every other form becomes an empty string.
+			/// </summary>
+			protected override object OnTypeReference() {
+				return "void";
+			}
+
+			protected override object OnTypeReference(MELMEREN.CSharpParser.CSharpParser.PrimitiveType type) {
+				return MELMEREN.CSharpParser.CSharpParser.ToString(type);
+			}
+
+			protected override object OnTypeReference(object elementType, int dim) {
+				return elementType;
+			}
+
+			protected override object OnTypeReferenceTypeName(object typeName) {
+				return string.Empty;
+			}
+
+			protected override object OnTypeReference(object expression) {
+				return string.Empty;
+			}
+
+			protected override object OnTypeReferencePointer(object referentType) {
+				return string.Empty;
+			}
+
+			protected override object OnTypeReferenceNullable(object underlyingType) {
+				return string.Empty;
+			}
+
+			protected override object OnTypeReferenceError() {
+				return string.Empty;
+			}
+			#endregion
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using MELMEREN.Localization;
+using MELMEREN.SourceCode.UserData;
+using MELMEREN.CSharpParser;
+using MELMEREN.CodeCompletion;
+using MELMEREN.SourceCode.ProjectManagement;
+
+namespace MELMEREN.Baltie4.IconCode {
+	/// <summary>
+	/// Available only in programming-category templates. Help links to PressTimer.
+	/// </summary>
+	[Serializable]
+	public class PressTimerCommand : MacroCommand {
+		protected PressTimerCommand(XmlLoaderInfo info) : base(info) { }
+
+		#region Constructor
+		public PressTimerCommand() { }
+		#endregion Constructor
+
+		#region Properties
+		public override HelpResolverStrategy[] DynamicHelp {
+			get {
+				// Produce help.
+				HelpResolverStrategy[] helpResolverStrategyStaticMethods = new HelpResolverStrategy[1];
+				// The cast-null expression gives the help resolver the XTimerTable type.
+				helpResolverStrategyStaticMethods[0] = new HelpResolverStrategyStaticMethod("((MELMEREN.XUtility.XTimerTable)null).PressTimer");
+				return helpResolverStrategyStaticMethods;
+			}
+		}
+		#endregion Properties
+		#region Methods
+		public override bool IsCommandSupported(Template template) {
+			if (template == null)
+				throw new ArgumentNullException("template");
+			return template.IsProgrammingCategory;
+		}
+		#endregion
+	}
+}

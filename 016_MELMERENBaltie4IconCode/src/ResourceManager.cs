@@ -1,0 +1,10 @@
+namespace MELMEREN.Baltie4.IconCode {
+    /// <summary>
+    /// Holds no state or behaviour in the code here.
+    /// </summary>
+    public class ResourceManager {
+        public ResourceManager() {
+
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using MELMEREN.Localization;
+using MELMEREN.SourceCode.UserData;
+using MELMEREN.CSharpParser;
+using MELMEREN.CodeCompletion;
+using MELMEREN.SourceCode.ProjectManagement;
+
+namespace MELMEREN.Baltie4.IconCode
+{
+	/// <summary>
+	/// Available only in programming-category templates. Help links to StopResetAndStartTimer.
+	/// </summary>
+	[Serializable]
+	public class StopResetAndStartTimerCommand : MacroCommand
+	{
+		protected StopResetAndStartTimerCommand(XmlLoaderInfo info) : base(info) { }
+
+		#region Methods
+		public override bool IsCommandSupported(Template template)
+		{
+			if (template == null)
+				throw new ArgumentNullException("template");
+			return template.IsProgrammingCategory;
+		}
+		#endregion
+
+		#region Constructor
+		public StopResetAndStartTimerCommand() { }
+		#endregion Constructor
+		#region Properties
+		public override HelpResolverStrategy[] DynamicHelp
+		{
+			get
+			{
+				// Produce help.
+				HelpResolverStrategy[] helpResolverStrategyStaticMethods = new HelpResolverStrategy[1];
+				// The cast-null expression gives the help resolver the XTimerTable type.
+				helpResolverStrategyStaticMethods[0] = new HelpResolverStrategyStaticMethod("((MELMEREN.XUtility.XTimerTable)null).StopResetAndStartTimer");
+				return helpResolverStrategyStaticMethods;
+			}
+		}
+		#endregion Properties
+	}
+}

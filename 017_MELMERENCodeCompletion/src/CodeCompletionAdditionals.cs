@@ -1,0 +1,47 @@
+using System;
+
+namespace MELMEREN.CodeCompletion
+{
+	/// <summary>
+	/// Flags: members combine by bitwise OR; test groups through the masks.
+	/// </summary>
+	[Flags]
+	public enum CodeCompletionAdditionals
+	{
+		None				= 0,
+		
+		InstanceMember		= 1 << 0,
+		Constant			= 1 << 1,
+		ReadOnly			= 1 << 2,
+		HasGetter			= 1 << 3,
+		HasSetter			= 1 << 4,
+		
+		/// <summary>
+		/// Covers bits 5 to 7, exactly ParameterIn, ParameterOut and ParameterArray.
+		/// </summary>
+		ParameterMask		= 7 << 5,	
+		ParameterIn			= 1 << 5,
+		ParameterOut		= 1 << 6,
+		ParameterArray		= 1 << 7,
+		
+		/// <summary>
+		/// Covers bits 8 to 10; VisibilityPublic | VisibilityFamily is 768.
+		/// </summary>
+		VisibilityMask		= 7 << 8,	
+		VisibilityPublic	= 1 << 8,
+		VisibilityFamily	= 1 << 9,
+		VisibilityAssembly	= 1 << 10,
+		
+		Unsafe				= 1 << 11,
+		New					= 1 << 12,
+		
+		Sealed				= 1 << 16,
+		Abstract			= 1 << 17,
+		Virtual				= 1 << 18,
+		Overridden			= 1 << 19,
+		
+		External			= 1 << 20,
+		
+		Obfuscated			= 1 << 24
+	}
+}

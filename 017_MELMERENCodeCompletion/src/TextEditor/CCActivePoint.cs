@@ -1,0 +1,27 @@
+namespace MELMEREN.CodeCompletion.TextEditor
+{
+	/// <summary>
+	/// The syntactic spot at the caret that decides which completion list to show.
+	/// </summary>
+	public enum CCActivePoint
+	{
+		/// <summary>
+		/// None is value zero: nothing to offer.
+		/// </summary>
+		None,
+		SimpleNameNamespace,
+		SimpleNameNamespaceUsingDirectiveMode,
+		MemberAccessNamespace,
+		SimpleNameType,
+		SimpleNameTypeUsingDirectiveMode,
+		MemberAccessType,
+		SimpleNameGeneral,
+		MemberAccessGeneral,
+		MemberAccessInstance,
+		MemberAccessPointer,
+		ParameterListMethod,
+		ParameterListIndexer,
+		ParameterListConstructor,
+		ParameterListGenerics
+	}
+}

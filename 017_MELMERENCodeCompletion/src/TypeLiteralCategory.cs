@@ -1,0 +1,15 @@
+namespace MELMEREN.CodeCompletion
+{
+	/// <summary>
+	/// Error is value zero, so an unset category reads as Error.
+	/// </summary>
+	public enum TypeLiteralCategory
+	{
+		Error,
+		Builtin,
+		Name,
+		Array,
+		Pointer,
+		Nullable
+	}
+}

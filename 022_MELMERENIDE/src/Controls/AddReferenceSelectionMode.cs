@@ -1,0 +1,14 @@
+using System.Windows.Forms;
+
+namespace MELMEREN.IDE.Controls
+{
+	/// <summary>
+	/// Whether the add dialog picks references from a list or loads an assembly file.
+	/// </summary>
+	public enum AddReferenceSelectionMode
+	{
+		SelectAssemblyReference,
+		LoadAssembly
+	}
+	
+}

@@ -1,0 +1,5 @@
+using Db = MELMEREN.IDE.DocumentManagement;
+
+namespace MELMEREN.IDE.Controls
+{
+}

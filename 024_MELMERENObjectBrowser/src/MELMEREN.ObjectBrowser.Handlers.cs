@@ -1,0 +1,9 @@
+using System;
+
+namespace MELMEREN.ObjectBrowser {
+	/// <summary>
+	/// Callback for showing an exception that was caught.
+	/// </summary>
+	public delegate void ShowHandledExceptionDelegate(Exception exc);
+	public delegate void NavigateEventHandler(object sender, NavigateEventArgs e);
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Resources;
+using MELMEREN;
+
+//
+// General Information about an assembly is controlled through the following 
+// set of attributes. Change these attribute values to modify the information
+// associated with an assembly.
+//
+// Review the values of the assembly attributes
+
+[assembly: AssemblyTitle(AssemblyInfo.Title)]
+[assembly: AssemblyDescription(AssemblyInfo.Description)]
+[assembly: AssemblyDefaultAlias(AssemblyInfo.DefaultAlias)]
+[assembly: AssemblyCompany("Contoso Tools corporation")]
+[assembly: AssemblyProduct(AssemblyInfo.ProductName)]
+[assembly: AssemblyCopyright("Copyright (c) 2002-2008 Contoso Tools")]
+[assembly: AssemblyTrademark("www.contoso-tools.example")]
+[assembly: AssemblyCulture("")]
+[assembly: AssemblyVersion(AssemblyInfo.ProductVersion)]
+
+//
+// In order to sign your assembly you must specify a key to use. Refer to the 
+// Microsoft .NET Framework documentation for more information on assembly signing.
+//
+// Use the attributes below to control which key is used for signing. 
+//
+// Notes: 
+//   (*) If no key is specified, the assembly is not signed.
+//   (*) KeyName refers to a key that has been installed in the Crypto Service
+//       Provider (CSP) on your machine. KeyFile refers to a file which contains
+//       a key.
+//   (*) If the KeyFile and the KeyName values are both specified, the 
+//       following processing occurs:
+//       (1) If the KeyName can be found in the CSP, that key is used.
+//       (2) If the KeyName does not exist and the KeyFile does exist, the key 
+//           in the KeyFile is installed into the CSP and used.
+//   (*) In order to create a KeyFile, you can use the sn.exe (Strong Name) utility.
+//       When specifying the KeyFile, the location of the KeyFile should be
+//       relative to the project output directory. If your KeyFile is
+//       located in the project directory, you would specify the AssemblyKeyFile 
+//       attribute as [assembly: AssemblyKeyFile("mykey.snk")]
+//   (*) Delay Signing is an advanced option - see the Microsoft .NET Framework
+//       documentation for more information on this.
+//
+[assembly: AssemblyDelaySign(false)]
+[assembly: AssemblyKeyFile("")]
+[assembly: AssemblyKeyName("")]
+
+namespace MELMEREN
+{
+ /// <summary>
+ /// Set the version of the assembly as a whole.
+ /// </summary>
+ internal class AssemblyInfo
+ {
+  public const string Title = "MELMEREN.ObjectBrowser.dll";
+  public const string Description = "MELMEREN.ObjectBrowser.dll";
+  public const string DefaultAlias = "MELMEREN.ObjectBrowser.dll";
+  public const string ProductName = "MELMEREN Object Browser";
+  public const string ProductVersion = "1.0.*";
+  public const bool ComVisible = false;
+  public const bool CLSCompliant = false;
+ }
+}

@@ -1,0 +1,21 @@
+namespace MELMEREN
+{
+  sealed internal class CompanyInfo
+  {
+    #region File Properties Constants
+    public const string Company	      = "MELMEREN Systems";
+    public const string Copyright     = "Copyright (C) MELMEREN Systems 2003-2010. All rights reserved.";
+		public const string Trademark     = "";
+
+    public const string RuntimeAssemblyProduct  = "MELMEREN Runtime Library";
+ 		public const string Configuration           = "MELMEREN Library build environment is Retail.";
+   #endregion File Properties Constants
+
+ 		/// <summary>
+ 		/// Private constructor so the class serves only as a holder of constants.
+ 		/// </summary>
+ 		private CompanyInfo()
+		{
+		}
+	}
+}

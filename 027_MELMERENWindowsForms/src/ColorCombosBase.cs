@@ -1,0 +1,5 @@
+using System.Windows.Forms;
+using MELMEREN.XUtility;
+
+namespace MELMEREN.Windows.Forms {
+}

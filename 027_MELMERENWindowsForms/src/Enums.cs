@@ -1,0 +1,4 @@
+namespace MELMEREN.Windows.Forms {
+	#region ActionPriority ==================================================
+	#endregion ActionPriority ===============================================
+}

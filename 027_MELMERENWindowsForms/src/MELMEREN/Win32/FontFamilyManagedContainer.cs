@@ -1,0 +1,2 @@
+namespace MELMEREN.Win32 {
+} // END namespace

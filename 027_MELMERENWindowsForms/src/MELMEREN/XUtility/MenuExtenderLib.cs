@@ -1,0 +1,6 @@
+using System.Windows.Forms;
+using MELMEREN.Drawing;
+using MELMEREN.Win32;
+
+namespace MELMEREN.XUtility {
+}

@@ -1,0 +1,15 @@
+namespace MELMEREN.Windows.Forms
+{
+	/// <summary>
+	/// ContextMenu is zero, so it is the default value of an unset field of this type.
+	/// </summary>
+	public enum SpecialDragDropEffects
+	{
+		ContextMenu = 0,
+		Remove,
+		Cancel,
+		SelectObject,
+		Move,
+		Copy
+	}
+}

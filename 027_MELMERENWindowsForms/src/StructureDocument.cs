@@ -1,0 +1,5 @@
+using MELMEREN.Threading;
+using MELMEREN.XUtility.Events;
+
+namespace MELMEREN.Windows.Forms {
+}

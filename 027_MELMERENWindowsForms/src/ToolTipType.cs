@@ -1,0 +1,12 @@
+namespace MELMEREN.Windows.Forms
+{
+	/// <summary>
+	/// Standart is zero and so it is the default value of this type.
+	/// </summary>
+	public enum ToolTipType
+	{
+		Standart,
+		Ballon,
+		Image
+	}
+}

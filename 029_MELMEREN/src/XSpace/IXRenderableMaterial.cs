@@ -1,0 +1,7 @@
+namespace MELMEREN.XSpace
+{
+	public interface IXRenderableMaterial
+	{
+		XMaterial GetMaterial();
+	}
+}

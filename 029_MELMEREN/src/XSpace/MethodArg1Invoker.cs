@@ -1,0 +1,9 @@
+using System;
+
+namespace MELMEREN.XSpace
+{
+	/// <summary>
+	/// Callback taking one object argument.
+	/// </summary>
+	internal delegate void MethodArg1Invoker(Object obj);
+}

@@ -1,0 +1,4 @@
+namespace MELMEREN.XSpace
+{
+	public delegate void XSpriteLocalTransformationChangedHandler(XSprite sender);
+}
