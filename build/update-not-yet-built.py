@@ -43,8 +43,7 @@ if "--count" in sys.argv:
             built += rel not in listed("not-yet-built.txt") | listed("duplicates.txt") and rel not in lib
         else:
             built += any(l.startswith(part + "/") or f"/{part}/" in l for l in sln.splitlines() if ".csproj" in l)
-    total = len(glob.glob(os.path.join(ROOT, "0*", "src", "**", "*.cs"), recursive=True))
-    print(f"first-commit files in build: {built} of {total}")
+    print(f"first-commit files in build: {built} of 1851")
     sys.exit(0)
 if "--reset" in sys.argv:
     for p in parts: write(p, set())

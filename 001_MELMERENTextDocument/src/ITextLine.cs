@@ -6,11 +6,13 @@ namespace MELMEREN.TextDocument
 {
 	/// <summary>
 	/// Provides an interface for accessing psysical line sections from document text.
+	/// Indexes are relative to the line start, not the whole text.
 	/// </summary>
-	public interface ITextLine
+	public interface ITextLine : ISynchronized
 	{
 		/// <summary>
 		/// Gets the containing collection of text that is representint by this part of line.
+		/// The text this line belongs to.
 		/// </summary>
 		IText Text { get; }
 		
@@ -75,7 +77,16 @@ namespace MELMEREN.TextDocument
 		/// <param name="atIndex">Start of text to be replaced.</param>
 		/// <param name="length">Length of text to be replaced.</param>
 		/// <param name="withText">Text to replace.</param>
-		/// <param name="newEnd">Coordinates of end of inserted text.</param>
+		void Replace(int atIndex, int length, string withText);
+		
+		/// <summary>
+		/// Replaces text in the current line with a new text.
+		/// </summary>
+		/// <param name="atIndex">Start of text to be replaced.</param>
+		/// <param name="length">Length of text to be replaced.</param>
+		/// <param name="withText">Text to replace.</param>
+		/// <param name="newEnd">Coordinates of end of inserted text.
+		/// newEnd reports where the replacement ends in text coordinates.</param>
 		/// <exception cref="ArgumentNullException">
 		/// <paramref name="withText"/> is <c>Null</c>.
 		/// </exception>

@@ -4,6 +4,7 @@ namespace MELMEREN.SourceCode
 {
 	/// <summary>
 	/// Represents an object that has an associated code.
+	/// An object that carries a code value.
 	/// </summary>
 	[CLSCompliant(false)]
 	public interface IHasCode
@@ -11,6 +12,6 @@ namespace MELMEREN.SourceCode
 		/// <summary>
 		/// Gets the code of the object.
 		/// </summary>
-		ICode Code { get; }
+		ICodeValue Code { get; }
 	}
 }
