@@ -1,6 +1,6 @@
 using System;
 
-namespace MELMEREN.IDE
+namespace MELMEREN
 {
 	public abstract class DisposableObject : IDisposable
 	{
@@ -31,11 +31,15 @@ namespace MELMEREN.IDE
 		/// </summary>
 		public void Dispose()
 		{
+			bool wasDisposed;
 			lock (this)
 			{
+				wasDisposed = disposed;
 				Dispose (true);
 				GC.SuppressFinalize (this);
 			}
+			if (!wasDisposed)
+				OnDisposed (EventArgs.Empty);
 		}
 
 		#endregion
@@ -43,6 +47,14 @@ namespace MELMEREN.IDE
 		protected virtual void Dispose (bool disposing)
 		{
 			disposed = true;
+		}
+
+		/// <summary>
+		/// Called once, after the first explicit Dispose has released the object (not from the
+		/// finalizer).
+		/// </summary>
+		protected virtual void OnDisposed (EventArgs e)
+		{
 		}
 
 		#region IDisposableObject Members

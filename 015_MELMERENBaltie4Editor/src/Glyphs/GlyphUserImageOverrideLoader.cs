@@ -6,7 +6,7 @@ using MELMEREN.Baltie4.Editor.Glyphs;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs
 {
-	internal partial class GlyphUserImageOverrideLoader : IDE.DisposableObject
+	internal partial class GlyphUserImageOverrideLoader : DisposableObject
 	{
 		private TextGlyph glyph;
 		private BaltieEditorControl editor;

@@ -725,7 +725,7 @@ namespace MELMEREN.IDE.TextEditor
 			}
 		}
 
-		private class MemberListKeyboardController : WinForms.DisposableObject, WinForms.Editor.IKeyboardController {
+		private class MemberListKeyboardController : DisposableObject, WinForms.Editor.IKeyboardController {
 			public static readonly int DefaultPriority=-9;
 			private readonly ParameterListKeyboardController parameterKbController;
 			private readonly Timer delayTimer;
@@ -1266,7 +1266,7 @@ namespace MELMEREN.IDE.TextEditor
 			}
 		}
 
-		private class ParameterListKeyboardController : WinForms.DisposableObject, WinForms.Editor.IKeyboardController {
+		private class ParameterListKeyboardController : DisposableObject, WinForms.Editor.IKeyboardController {
 			public static readonly int DefaultPriority=-10;
 			private readonly Timer delayTimer;
 			private readonly TextEditorBase editor;

@@ -6,7 +6,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 	/// Named designer settings in a Hashtable; every effective change through the indexer raises
 	/// DesignerVariableChanged with the old and new value.
 	/// </summary>
-	public class DesignerVariableCollection : XUtility.DisposableObject, IEnumerable {
+	public class DesignerVariableCollection : DisposableObject, IEnumerable {
 		public DesignerVariableCollection() {
 			coll = new Hashtable();
 		}
