@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using MELMEREN.Parsing;
 using MELMEREN.SourceCode;
 using MELMEREN.Threading;
 

@@ -1,5 +1,6 @@
 using MELMEREN.CSharpParser;
 using MELMEREN.Parser;
+using MELMEREN.SourceCode;
 
 namespace MELMEREN.Baltie4.IconCode
 {
