@@ -1,16 +1,19 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
 namespace MELMEREN.XUtility
 {
 	/// <summary>
-	/// Image helpers that return new 32-bit ARGB bitmaps, leaving the source as it is.
+	/// Image helpers that return new 32-bit ARGB bitmaps, leaving the source as it is. The
+	/// filtering is done here rather than by GDI+, so that pixels beyond the edges count as
+	/// copies of the edge pixels on every platform instead of as transparent.
 	/// </summary>
 	public static class XImageUtility
 	{
+		#region Resizing
+
 		/// <summary>
 		/// Returns a copy of <paramref name="image"/> scaled to the given size with bilinear
 		/// filtering.
@@ -22,8 +25,9 @@ namespace MELMEREN.XUtility
 
 		/// <summary>
 		/// Returns a copy of <paramref name="image"/> scaled to the given size; with
-		/// <paramref name="highQuality"/> it is filtered bicubically, as height maps need it.
-		/// The edges are not blended with transparent pixels outside the image.
+		/// <paramref name="highQuality"/> it is filtered bicubically, as height maps need it,
+		/// otherwise bilinearly. When shrinking, the filter widens so that every source pixel
+		/// counts.
 		/// </summary>
 		public static Bitmap ResizeImage(Bitmap image, int width, int height, bool highQuality)
 		{
@@ -34,24 +38,88 @@ namespace MELMEREN.XUtility
 			if (height <= 0)
 				throw new ArgumentOutOfRangeException("height", height, string.Empty);
 
-			Bitmap result = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-			using (Graphics g = Graphics.FromImage(result))
-			using (ImageAttributes attributes = new ImageAttributes())
-			{
-				g.InterpolationMode = highQuality ? InterpolationMode.HighQualityBicubic : InterpolationMode.Bilinear;
-				g.PixelOffsetMode = PixelOffsetMode.Half;
-				g.CompositingMode = CompositingMode.SourceCopy;
-				// Tiling the source makes the filter read edge pixels instead of nothing.
-				attributes.SetWrapMode(WrapMode.TileFlipXY);
-				g.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
-			}
-			return result;
+			int sourceWidth = image.Width;
+			int sourceHeight = image.Height;
+			int[] pixels = ReadPixels(image);
+			Kernel kernel = highQuality ? new Kernel(CatmullRom) : new Kernel(Triangle);
+			double support = highQuality ? 2.0 : 1.0;
+			int[] rows = Resample(pixels, sourceWidth, sourceHeight, width, true, kernel, support);
+			int[] result = Resample(rows, width, sourceHeight, height, false, kernel, support);
+			return WritePixels(result, width, height);
+		}
+
+		private delegate double Kernel(double x);
+
+		private static double Triangle(double x)
+		{
+			x = Math.Abs(x);
+			return x < 1.0 ? 1.0 - x : 0.0;
+		}
+
+		private static double CatmullRom(double x)
+		{
+			x = Math.Abs(x);
+			if (x < 1.0)
+				return (1.5 * x - 2.5) * x * x + 1.0;
+			if (x < 2.0)
+				return ((-0.5 * x + 2.5) * x - 4.0) * x + 2.0;
+			return 0.0;
 		}
 
 		/// <summary>
+		/// Resamples the rows (<paramref name="horizontal"/>) or the columns of an image of
+		/// <paramref name="width"/> x <paramref name="height"/> pixels to
+		/// <paramref name="newLength"/> pixels.
+		/// </summary>
+		private static int[] Resample(int[] source, int width, int height, int newLength, bool horizontal, Kernel kernel, double support)
+		{
+			int length = horizontal ? width : height;
+			int lines = horizontal ? height : width;
+			int newWidth = horizontal ? newLength : width;
+			int[] target = new int[newWidth * (horizontal ? height : newLength)];
+			double scale = (double)length / newLength;
+			double filterScale = Math.Max(1.0, scale);
+			double radius = support * filterScale;
+
+			for (int o = 0; o < newLength; o++)
+			{
+				double center = (o + 0.5) * scale - 0.5;
+				int first = (int)Math.Ceiling(center - radius);
+				int last = (int)Math.Floor(center + radius);
+				double[] weights = new double[last - first + 1];
+				double sum = 0.0;
+				for (int i = first; i <= last; i++)
+				{
+					weights[i - first] = kernel((i - center) / filterScale);
+					sum += weights[i - first];
+				}
+				for (int line = 0; line < lines; line++)
+				{
+					double a = 0, r = 0, g = 0, b = 0;
+					for (int i = first; i <= last; i++)
+					{
+						int s = Math.Min(length - 1, Math.Max(0, i));
+						int argb = horizontal ? source[line * width + s] : source[s * width + line];
+						double w = weights[i - first];
+						a += w * ((argb >> 24) & 0xFF);
+						r += w * ((argb >> 16) & 0xFF);
+						g += w * ((argb >> 8) & 0xFF);
+						b += w * (argb & 0xFF);
+					}
+					int index = horizontal ? line * newWidth + o : o * newWidth + line;
+					target[index] = ToArgb(a / sum, r / sum, g / sum, b / sum);
+				}
+			}
+			return target;
+		}
+
+		#endregion
+
+		#region Blurring
+
+		/// <summary>
 		/// Returns a copy of <paramref name="image"/> blurred with a Gaussian kernel reaching
-		/// <paramref name="radius"/> pixels to each side (standard deviation radius / 2). Pixels
-		/// beyond the edges count as copies of the edge pixels.
+		/// <paramref name="radius"/> pixels to each side (standard deviation radius / 2).
 		/// </summary>
 		public static Bitmap GaussianBlur(Bitmap image, int radius)
 		{
@@ -62,39 +130,47 @@ namespace MELMEREN.XUtility
 
 			int width = image.Width;
 			int height = image.Height;
-			Bitmap result = new Bitmap(width, height, PixelFormat.Format32bppArgb);
-			using (Graphics g = Graphics.FromImage(result))
+			int[] pixels = ReadPixels(image);
+			if (radius > 0)
 			{
-				g.CompositingMode = CompositingMode.SourceCopy;
-				g.DrawImage(image, new Rectangle(0, 0, width, height), 0, 0, width, height, GraphicsUnit.Pixel);
+				double sigma = radius / 2.0;
+				Kernel gauss = delegate(double x) { return Math.Exp(-(x * x) / (2.0 * sigma * sigma)); };
+				// Resampling to the same size with the kernel is a convolution; it is separable,
+				// so rows and columns are done one after the other.
+				pixels = Resample(pixels, width, height, width, true, gauss, radius);
+				pixels = Resample(pixels, width, height, height, false, gauss, radius);
 			}
-			if (radius == 0)
-				return result;
+			return WritePixels(pixels, width, height);
+		}
 
-			double[] kernel = new double[2 * radius + 1];
-			double sigma = radius / 2.0;
-			double sum = 0.0;
-			for (int i = -radius; i <= radius; i++)
-			{
-				kernel[i + radius] = Math.Exp(-(i * i) / (2.0 * sigma * sigma));
-				sum += kernel[i + radius];
-			}
-			for (int i = 0; i < kernel.Length; i++)
-				kernel[i] /= sum;
+		#endregion
 
-			Rectangle bounds = new Rectangle(0, 0, width, height);
-			BitmapData data = result.LockBits(bounds, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+		#region Pixels
+
+		private static int[] ReadPixels(Bitmap image)
+		{
+			int width = image.Width;
+			int height = image.Height;
+			int[] pixels = new int[width * height];
+			BitmapData data = image.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 			try
 			{
-				int[] pixels = new int[width * height];
 				for (int y = 0; y < height; y++)
 					Marshal.Copy(new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), pixels, y * width, width);
+			}
+			finally
+			{
+				image.UnlockBits(data);
+			}
+			return pixels;
+		}
 
-				// The kernel is separable: a horizontal pass, then a vertical one.
-				int[] temp = new int[pixels.Length];
-				Convolve(pixels, temp, width, height, kernel, true);
-				Convolve(temp, pixels, width, height, kernel, false);
-
+		private static Bitmap WritePixels(int[] pixels, int width, int height)
+		{
+			Bitmap result = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+			BitmapData data = result.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+			try
+			{
 				for (int y = 0; y < height; y++)
 					Marshal.Copy(pixels, y * width, new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), width);
 			}
@@ -105,28 +181,9 @@ namespace MELMEREN.XUtility
 			return result;
 		}
 
-		private static void Convolve(int[] source, int[] target, int width, int height, double[] kernel, bool horizontal)
+		private static int ToArgb(double a, double r, double g, double b)
 		{
-			int radius = kernel.Length / 2;
-			for (int y = 0; y < height; y++)
-			{
-				for (int x = 0; x < width; x++)
-				{
-					double a = 0, r = 0, g = 0, b = 0;
-					for (int k = -radius; k <= radius; k++)
-					{
-						int sx = horizontal ? Math.Min(width - 1, Math.Max(0, x + k)) : x;
-						int sy = horizontal ? y : Math.Min(height - 1, Math.Max(0, y + k));
-						int argb = source[sy * width + sx];
-						double w = kernel[k + radius];
-						a += w * ((argb >> 24) & 0xFF);
-						r += w * ((argb >> 16) & 0xFF);
-						g += w * ((argb >> 8) & 0xFF);
-						b += w * (argb & 0xFF);
-					}
-					target[y * width + x] = (ToByte(a) << 24) | (ToByte(r) << 16) | (ToByte(g) << 8) | ToByte(b);
-				}
-			}
+			return (ToByte(a) << 24) | (ToByte(r) << 16) | (ToByte(g) << 8) | ToByte(b);
 		}
 
 		private static int ToByte(double value)
@@ -134,5 +191,7 @@ namespace MELMEREN.XUtility
 			int result = (int)Math.Round(value);
 			return result < 0 ? 0 : (result > 255 ? 255 : result);
 		}
+
+		#endregion
 	}
 }
