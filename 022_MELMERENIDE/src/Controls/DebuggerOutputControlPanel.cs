@@ -8,7 +8,7 @@ using MELMEREN.IDE.Services;
 using MELMEREN.Localization;
 using MELMEREN.TextDocument;
 using MELMEREN.XUtility;
-using MELMEREN.XUtility.XUserSettings;
+using static MELMEREN.XUtility.XUserSettings;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.Windows.Forms.MenuManagement;

@@ -58,7 +58,7 @@ namespace MELMEREN.SourceCode.Project
 				string returnValue = (string)this["AssemblyName"].Value;
 				if (returnValue == null || returnValue.Length == 0)
 				{
-					this["AssemblyName"].Value = returnValue = XVars.GetVar("MELMEREN:ProjectName");
+					this["AssemblyName"].Value = returnValue = XVars.Default.GetVar("MELMEREN:ProjectName");
 				}
 				return returnValue;
 			}

@@ -1,5 +1,5 @@
 using MELMEREN.IDE.Services;
-using MELMEREN.XUtility.XUserSettings;
+using static MELMEREN.XUtility.XUserSettings;
 using MELMEREN.XUtility;
 using System;
 using System.Threading;
