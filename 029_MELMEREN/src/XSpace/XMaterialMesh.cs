@@ -1079,7 +1079,7 @@ namespace MELMEREN.XSpace
 		/// <summary>Creates a new texture-mapping for the default layer.</summary>
         /// <param name="texels">texel array to create the texture coordinates from.</param>
         /// <remarks>Creates a new texture-mapping using <see cref="XTextureMappingCustomAlgorithm">XTextureMappingCustomAlgorithm</see> algorithm with the given parameter.</remarks>
-		[DefaultMethod]
+		[DefaultMethodAttribute]
 		public void CreateTextureMapping(params float[] texels)
         {
             this.CreateTextureMapping(0, new XTextureMappingCustomAlgorithm(texels));
