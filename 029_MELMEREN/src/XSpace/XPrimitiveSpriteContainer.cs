@@ -1,6 +1,7 @@
 using System;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using Font = System.Drawing.Font;
 using System.Collections;
 using System.ComponentModel;
 using MELMEREN.XUtility;

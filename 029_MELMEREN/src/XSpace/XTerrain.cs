@@ -10,6 +10,7 @@ using System.IO;
 
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using FillMode = System.Drawing.Drawing2D.FillMode;
 
 using MELMEREN.XUtility;
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Globalization;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using Font = System.Drawing.Font;
 
 using MELMEREN;
 using MELMEREN.XUtility;

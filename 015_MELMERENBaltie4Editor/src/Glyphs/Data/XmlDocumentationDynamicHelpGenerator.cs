@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Xml.Schema;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
+using Font = System.Drawing.Font;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.CodeCompletion;
 using MELMEREN.IDE;
