@@ -24,7 +24,7 @@ namespace Microsoft.DirectX.Direct3D
 		public Device(int adapter, DeviceType deviceType, IntPtr renderWindowHandle, CreateFlags behaviorFlags, params PresentParameters[] presentationParameters)
 		{
 			this.creationParameters = new DeviceCreationParameters(adapter, deviceType, renderWindowHandle, behaviorFlags);
-			this.presentationParameters = presentationParameters.Length > 0 ? presentationParameters[0] : new PresentParameters();
+			this.presentationParameters = Resolve(presentationParameters);
 			SoftwareVertexProcessing = (behaviorFlags & CreateFlags.SoftwareVertexProcessing) != 0;
 			Viewport = DefaultViewport();
 		}
@@ -122,10 +122,28 @@ namespace Microsoft.DirectX.Direct3D
 			if (DeviceLost != null)
 				DeviceLost(this, EventArgs.Empty);
 			if (presentationParameters.Length > 0)
-				this.presentationParameters = presentationParameters[0];
+				this.presentationParameters = Resolve(presentationParameters);
 			Viewport = DefaultViewport();
 			if (DeviceReset != null)
 				DeviceReset(this, EventArgs.Empty);
+		}
+
+		/// <summary>A copy of the parameters in which a back buffer size of 0 takes the client size of the device window, as Direct3D does in windowed mode.</summary>
+		PresentParameters Resolve(PresentParameters[] presentationParameters)
+		{
+			PresentParameters p = presentationParameters.Length > 0 ? (PresentParameters)presentationParameters[0].Clone() : new PresentParameters();
+			IntPtr window = p.DeviceWindowHandle != IntPtr.Zero ? p.DeviceWindowHandle : creationParameters.FocusWindow;
+			System.Windows.Forms.Control control = window != IntPtr.Zero ? System.Windows.Forms.Control.FromHandle(window) : null;
+			if (control != null)
+			{
+				if (p.BackBufferWidth == 0)
+					p.BackBufferWidth = control.ClientSize.Width;
+				if (p.BackBufferHeight == 0)
+					p.BackBufferHeight = control.ClientSize.Height;
+			}
+			p.BackBufferWidth = Math.Max(p.BackBufferWidth, 1);
+			p.BackBufferHeight = Math.Max(p.BackBufferHeight, 1);
+			return p;
 		}
 
 		Viewport DefaultViewport()
@@ -163,7 +181,7 @@ namespace Microsoft.DirectX.Direct3D
 		/// <summary>The back buffer as a surface of the presentation size.</summary>
 		public Surface GetRenderTarget(int renderTargetIndex)
 		{
-			return new Surface(Math.Max(1, presentationParameters.BackBufferWidth), Math.Max(1, presentationParameters.BackBufferHeight),
+			return new Surface(presentationParameters.BackBufferWidth, presentationParameters.BackBufferHeight,
 				presentationParameters.BackBufferFormat == Format.Unknown ? Format.X8R8G8B8 : presentationParameters.BackBufferFormat);
 		}
 
@@ -229,6 +247,11 @@ namespace Microsoft.DirectX.Direct3D
 		public DeviceType DeviceType
 		{
 			get { return deviceType; }
+		}
+
+		public IntPtr FocusWindow
+		{
+			get { return focusWindow; }
 		}
 
 		public BehaviorFlags Behavior

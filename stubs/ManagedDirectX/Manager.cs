@@ -244,6 +244,89 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			get { return new DriverCaps(); }
 		}
+
+		public RasterCaps RasterCaps
+		{
+			get { return new RasterCaps(); }
+		}
+
+		public TextureCaps TextureCaps
+		{
+			get { return new TextureCaps(); }
+		}
+
+		public TextureOperationCaps TextureOperationCaps
+		{
+			get { return new TextureOperationCaps(); }
+		}
+
+		/// <summary>Texture stages: 8, as the stand-in's device keeps.</summary>
+		public int MaxSimultaneousTextures
+		{
+			get { return 8; }
+		}
+
+		public int MaxTextureWidth
+		{
+			get { return 4096; }
+		}
+
+		public int MaxTextureHeight
+		{
+			get { return 4096; }
+		}
+	}
+
+	/// <summary>Rasterizer capabilities: the stand-in takes every render state, so it reports them supported.</summary>
+	public struct RasterCaps
+	{
+		public bool SupportsDither
+		{
+			get { return true; }
+		}
+
+		public bool SupportsDepthBias
+		{
+			get { return true; }
+		}
+	}
+
+	/// <summary>Texture capabilities: the stand-in's textures have any size and an alpha channel.</summary>
+	public struct TextureCaps
+	{
+		public bool SupportsPower2
+		{
+			get { return false; }
+		}
+
+		public bool SupportsSquareOnly
+		{
+			get { return false; }
+		}
+
+		public bool SupportsAlpha
+		{
+			get { return true; }
+		}
+	}
+
+	/// <summary>Texture stage operations: the stand-in takes every operation, so it reports them supported.</summary>
+	public struct TextureOperationCaps
+	{
+		public bool SupportsDotProduct3
+		{
+			get { return true; }
+		}
+
+		public bool SupportsBumpEnvironmentMap
+		{
+			get { return true; }
+		}
+
+		public bool SupportsBumpEnvironmentMapLuminance
+		{
+			get { return true; }
+		}
 	}
 
 	/// <summary>Device capability flags.</summary>

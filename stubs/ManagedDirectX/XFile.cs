@@ -108,17 +108,19 @@ namespace Microsoft.DirectX.Direct3D
 						position++;
 					continue;
 				}
-				if (IsData(token))
+				// An object starts with its template name, an optional name of its own and a brace;
+				// any other token is data.
+				bool named = position + 1 < tokens.Count && tokens[position] != "{" && tokens[position + 1] == "{";
+				if (IsData(token) || !(named || (position < tokens.Count && tokens[position] == "{")))
 				{
 					node.Data.Add(token[0] == '"' ? token.Substring(1) : token);
 					continue;
 				}
 				XFileNode child = new XFileNode();
 				child.Template = token;
-				if (position < tokens.Count && tokens[position] != "{")
+				if (named)
 					child.Name = tokens[position++];
-				if (position < tokens.Count && tokens[position] == "{")
-					position++;
+				position++;
 				ReadBody(tokens, ref position, child);
 				if (child.Template != "template")
 					node.Children.Add(child);
@@ -472,6 +474,7 @@ namespace Microsoft.DirectX.Direct3D
 			int faceCount = mesh.Int(position++);
 			int[] faceMaterial = new int[faceCount];
 			int baseMaterial = materials.Count;
+			bool listed = false;
 			foreach (XFileNode list in mesh.ChildrenOf("MeshMaterialList"))
 			{
 				int indexCount = list.Int(1);
@@ -485,6 +488,15 @@ namespace Microsoft.DirectX.Direct3D
 					if (named.TryGetValue(reference, out material))
 						materials.Add(Material(material));
 				}
+				listed = materials.Count > baseMaterial;
+			}
+			if (!listed)
+			{
+				// A mesh without materials is drawn in white.
+				ExtendedMaterial white = new ExtendedMaterial();
+				white.Material3D.DiffuseColor = new ColorValue(1, 1, 1, 1);
+				materials.Add(white);
+				faceMaterial = new int[faceCount];
 			}
 			for (int f = 0; f < faceCount; f++)
 			{
@@ -537,12 +549,6 @@ namespace Microsoft.DirectX.Direct3D
 				mesh.indexBuffer[i] = indices[i];
 			attributes.CopyTo(mesh.attributes);
 			mesh.ComputeNormals();
-			if (materials.Count == 0)
-			{
-				ExtendedMaterial white = new ExtendedMaterial();
-				white.Material3D.DiffuseColor = new ColorValue(1, 1, 1, 1);
-				materials.Add(white);
-			}
 			meshMaterials = materials.ToArray();
 			return mesh;
 		}

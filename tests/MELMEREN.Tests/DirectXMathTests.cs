@@ -214,6 +214,45 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		[Fact]
+		public void TextXFilesLoadAsOneMeshPlacedByTheirFrames()
+		{
+			// The runtime's models are X files: a textured quad in a frame moved 10 along x, and a
+			// triangle in a child frame without materials (drawn white).
+			string x = "xof 0303txt 0032\n"
+				+ "Material Red { 1.0;0.0;0.0;1.0;; 5.0; 1.0;1.0;1.0;; 0.0;0.0;0.0;; TextureFilename { \"red.png\"; } }\n"
+				+ "Frame Root {\n FrameTransformMatrix { 1,0,0,0, 0,1,0,0, 0,0,1,0, 10,0,0,1;; }\n"
+				+ " Mesh Quad { 4; -1;-1;0;, 1;-1;0;, 1;1;0;, -1;1;0;; 1; 4;0,1,2,3;;\n"
+				+ "  MeshTextureCoords { 4; 0;1;, 1;1;, 1;0;, 0;0;; }\n  MeshMaterialList { 1; 1; 0;; {Red} } }\n"
+				+ " Frame Child { Mesh { 3; 0;0;5;, 1;0;5;, 0;1;5;; 1; 3;0,1,2;; } }\n}\n";
+			GraphicsStream adjacency;
+			ExtendedMaterial[] materials;
+			using (Mesh mesh = Mesh.FromStream(new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(x)), MeshFlags.Managed, null, out adjacency, out materials))
+			{
+				Assert.Equal(3, mesh.NumberFaces);
+				Assert.Equal(VertexFormats.Position | VertexFormats.Normal | VertexFormats.Texture1, mesh.VertexFormat);
+				Assert.Equal(2, materials.Length);
+				Assert.Equal("red.png", materials[0].TextureFilename);
+				Assert.Equal(0f, materials[0].Material3D.DiffuseColor.Green);
+				Assert.Equal(1f, materials[1].Material3D.DiffuseColor.Green);
+				AttributeRange[] table = mesh.GetAttributeTable();
+				Assert.Equal(2, table.Length);
+				Assert.Equal(2, table[0].FaceCount);
+				Assert.Equal(1, table[1].AttributeId);
+
+				IntersectInformation hit;
+				Assert.True(mesh.Intersect(new Vector3(10.5f, 0.5f, -3), new Vector3(0, 0, 1), out hit));
+				Near(3, hit.Dist);
+				Assert.True(mesh.Intersect(new Vector3(10.2f, 0.2f, 8), new Vector3(0, 0, -1), out hit));
+				Assert.Equal(2, hit.FaceIndex);
+				// The two triangles of the quad share their diagonal.
+				Assert.Equal(12 * 3, adjacency.Length);
+				byte[] data = new byte[adjacency.Length];
+				adjacency.Read(data, 0, data.Length);
+				Assert.Contains(1, new[] { BitConverter.ToInt32(data, 0), BitConverter.ToInt32(data, 4), BitConverter.ToInt32(data, 8) });
+			}
+		}
+
 		static Vector3 Corner(int c)
 		{
 			return new Vector3(c == 1 || c == 2 ? 1 : -1, c >= 2 ? 1 : -1, 5);
