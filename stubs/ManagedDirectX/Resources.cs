@@ -30,9 +30,16 @@ namespace Microsoft.DirectX.Direct3D
 			Free();
 		}
 
+		/// <summary>The address of the memory.</summary>
+		/// <exception cref="ObjectDisposedException">The resource was disposed.</exception>
 		public IntPtr Data
 		{
-			get { return data; }
+			get
+			{
+				if (data == IntPtr.Zero)
+					throw new ObjectDisposedException("resource");
+				return data;
+			}
 		}
 
 		public int Size
@@ -42,13 +49,11 @@ namespace Microsoft.DirectX.Direct3D
 
 		public GraphicsStream Lock(int offset, int length, LockFlags flags)
 		{
-			if (data == IntPtr.Zero)
-				throw new ObjectDisposedException("resource");
 			if (offset < 0 || offset > size)
 				throw new ArgumentOutOfRangeException("offset");
 			if (length <= 0 || offset + length > size)
 				length = size - offset;
-			return new GraphicsStream(new IntPtr((long)data + offset), length, true, (flags & LockFlags.ReadOnly) == 0, this);
+			return new GraphicsStream(new IntPtr((long)Data + offset), length, true, (flags & LockFlags.ReadOnly) == 0, this);
 		}
 
 		public void Free()
