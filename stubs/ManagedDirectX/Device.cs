@@ -270,11 +270,6 @@ namespace Microsoft.DirectX.Direct3D
 			this.value = value;
 		}
 
-		public CreateFlags Value
-		{
-			get { return value; }
-		}
-
 		public override string ToString()
 		{
 			return value.ToString();
@@ -349,12 +344,6 @@ namespace Microsoft.DirectX.Direct3D
 				return matrices.TryGetValue(type, out m) ? m : Matrix.Identity;
 			}
 			set { matrices[type] = value; }
-		}
-
-		public Matrix World
-		{
-			get { return this[TransformType.World]; }
-			set { this[TransformType.World] = value; }
 		}
 
 		public Matrix View

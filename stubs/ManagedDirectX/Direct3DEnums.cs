@@ -14,7 +14,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	public enum DepthFormat
 	{
-		Unknown = 0, D16Lockable = 70, D32 = 71, D15S1 = 73, D24S8 = 75, D24X8 = 77, D24X4S4 = 79, D16 = 80,
+		D16Lockable = 70, D32 = 71, D15S1 = 73, D24S8 = 75, D24X8 = 77, D24X4S4 = 79, D16 = 80,
 		D32SingleLockable = 82, D24SingleS8 = 83,
 	}
 
@@ -66,7 +66,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	public enum Pool
 	{
-		Default = 0, Managed = 1,
+		Managed = 1,
 	}
 
 	[Flags]
@@ -79,7 +79,7 @@ namespace Microsoft.DirectX.Direct3D
 	[Flags]
 	public enum VertexFormats
 	{
-		None = 0, Position = 0x2, Transformed = 0x4, Normal = 0x10, PositionNormal = 0x12, Diffuse = 0x40,
+		Position = 0x2, Transformed = 0x4, Normal = 0x10, PositionNormal = 0x12, Diffuse = 0x40,
 		Texture1 = 0x100,
 	}
 

@@ -85,11 +85,6 @@ namespace Microsoft.DirectX.DirectInput
 	{
 		ArrayList devices = new ArrayList();
 
-		public int Count
-		{
-			get { return devices.Count; }
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return devices.GetEnumerator();

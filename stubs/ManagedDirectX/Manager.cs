@@ -83,11 +83,6 @@ namespace Microsoft.DirectX.Direct3D
 			get { return adapters[index]; }
 		}
 
-		public AdapterInformation Default
-		{
-			get { return adapters[0]; }
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return adapters.GetEnumerator();
@@ -144,11 +139,6 @@ namespace Microsoft.DirectX.Direct3D
 		internal DisplayModeCollection(DisplayMode[] modes)
 		{
 			this.modes = modes;
-		}
-
-		public int Count
-		{
-			get { return modes.Length; }
 		}
 
 		public IEnumerator GetEnumerator()

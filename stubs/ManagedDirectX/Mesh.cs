@@ -25,11 +25,6 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			get { return (value & MeshFlags.Managed) == MeshFlags.Managed; }
 		}
-
-		public bool Use32Bit
-		{
-			get { return (value & MeshFlags.Use32Bit) != 0; }
-		}
 	}
 
 	/// <summary>A hit of a ray on a mesh face: the hit point is v0 + U (v1 - v0) + V (v2 - v0), at Dist times the ray direction from its origin.</summary>

@@ -9,7 +9,6 @@ namespace Microsoft.DirectX.Direct3D
 	public struct FontDescription
 	{
 		public int Height;
-		public string FaceName;
 	}
 
 	/// <summary>A font of a device. It measures text like GDI+ and draws nothing.</summary>
@@ -43,14 +42,13 @@ namespace Microsoft.DirectX.Direct3D
 			get { return disposed ? IntPtr.Zero : pointer; }
 		}
 
-		/// <summary>The font's face name and its height in pixels.</summary>
+		/// <summary>The font's height in pixels.</summary>
 		public FontDescription Description
 		{
 			get
 			{
 				FontDescription d = new FontDescription();
 				d.Height = font.Height;
-				d.FaceName = font.Name;
 				return d;
 			}
 		}
