@@ -692,8 +692,185 @@ namespace MELMEREN.Baltie4.IconCode {
         XML_STATEMENTS_CONTENT_OPT = 317,
         
         /// <summary>
-        /// This is the highest value, 318. Any table sized from this enum needs 319 entries.
+        /// This is the last nonterminal, 318. The terminals BaltieTokenizer produces under their
+        /// newer names follow it, from 319 on.
         /// </summary>
         XML_STATEMENTS_OPT = 318,
+        
+        BALTIECAMERAMOVEMENT = 319,
+        
+        BALTIECAMERAMOVEMENTEXT = 320,
+        
+        BALTIECONJURE = 321,
+        
+        BALTIECONJUREEXT = 322,
+        
+        BALTIEDOWN = 323,
+        
+        BALTIEDOWNEXT = 324,
+        
+        BALTIEDRAWIMAGE = 325,
+        
+        BALTIEDRAWIMAGEEXT = 326,
+        
+        BALTIEGETMODELINFRONTOF = 327,
+        
+        BALTIEGETMODELINFRONTOFEXT = 328,
+        
+        BALTIEGO = 329,
+        
+        BALTIEGOEXT = 330,
+        
+        BALTIEHIDE = 331,
+        
+        BALTIEHIDEEXT = 332,
+        
+        BALTIELOADBANK = 333,
+        
+        BALTIELOADBANKEXT = 334,
+        
+        BALTIELOADIMAGE = 335,
+        
+        BALTIELOADIMAGEEXT = 336,
+        
+        BALTIELOADSCENE = 337,
+        
+        BALTIELOADSCENEEXT = 338,
+        
+        BALTIENEARESTTILEDISTANCE = 339,
+        
+        BALTIENEARESTTILEDISTANCEEXT = 340,
+        
+        BALTIEPLAYSOUND = 341,
+        
+        BALTIEPLAYSOUNDEXT = 342,
+        
+        BALTIEREADLINES = 343,
+        
+        BALTIEREADLINESEXT = 344,
+        
+        BALTIERECEDE = 345,
+        
+        BALTIERECEDEEXT = 346,
+        
+        BALTIESAVEBANK = 347,
+        
+        BALTIESAVEBANKEXT = 348,
+        
+        BALTIESAVEIMAGE = 349,
+        
+        BALTIESAVEIMAGEEXT = 350,
+        
+        BALTIESAVESCENE = 351,
+        
+        BALTIESAVESCENEEXT = 352,
+        
+        BALTIESAY = 353,
+        
+        BALTIESAYEXT = 354,
+        
+        BALTIESENDTEXT = 355,
+        
+        BALTIESENDTEXTEXT = 356,
+        
+        BALTIESETCHARACTER = 357,
+        
+        BALTIESETCHARACTEREXT = 358,
+        
+        BALTIESETCOLORS = 359,
+        
+        BALTIESETCOLORSEXT = 360,
+        
+        BALTIESHOW = 361,
+        
+        BALTIESHOWEXT = 362,
+        
+        BALTIESKY = 363,
+        
+        BALTIESKYEXT = 364,
+        
+        BALTIESPEED = 365,
+        
+        BALTIESPEEDEXT = 366,
+        
+        BALTIETHEREIS = 367,
+        
+        BALTIETHEREISNOT = 368,
+        
+        BALTIETURNLEFT = 369,
+        
+        BALTIETURNLEFTEXT = 370,
+        
+        BALTIETURNRIGHT = 371,
+        
+        BALTIETURNRIGHTEXT = 372,
+        
+        BALTIEUP = 373,
+        
+        BALTIEUPEXT = 374,
+        
+        BALTIEWAIT = 375,
+        
+        BALTIEWAITEXT = 376,
+        
+        BALTIEWAITFORTEXT = 377,
+        
+        BALTIEWAITFORTEXTEXT = 378,
+        
+        BALTIEWITHCLOUDLET = 379,
+        
+        BALTIEWITHCLOUDLETEXT = 380,
+        
+        BALTIEWITHOUTCLOUDLET = 381,
+        
+        BALTIEWITHOUTCLOUDLETEXT = 382,
+        
+        BALTIEWRITEUPEXT = 383,
+        
+        BALTIEWRITEUPEXTSTRONCLOUDLET = 384,
+        
+        CLOSINGOPENINGXMLTAG = 385,
+        
+        EMPTYEXTENDEDXMLTAG = 386,
+        
+        EMPTYNORMALXMLTAG = 387,
+        
+        INLINEEXPRESSIONMEMBERACCESSINVALID = 388,
+        
+        INLINEEXPRESSIONMEMBERACCESSVALID = 389,
+        
+        INLINESINGLESTATEMENTMEMBERACCESSVALID = 390,
+        
+        LPAREN = 391,
+        
+        LSQBRACKET = 392,
+        
+        NORMALOPENINGXMLTAG = 393,
+        
+        OPENINGEXTENDEDXMLTAG = 394,
+        
+        OPENINGNORMALXMLTAG = 395,
+        
+        RPAREN = 396,
+        
+        RSQBRACKET = 397,
+        
+        STATICMETHODINV = 398,
+        
+        TKNCOLOR2CMD = 399,
+        
+        TKNCOLOR2CMDEXT = 400,
+        
+        TKNFONT5CMD = 401,
+        
+        TKNFONT5CMDEXT = 402,
+        
+        TKNPEN = 403,
+        
+        TKNPENEXT = 404,
+        
+        TKNSOLIDBRUSH = 405,
+        
+        TKNSOLIDBRUSHEXT = 406,
     }
 }

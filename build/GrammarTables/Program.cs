@@ -9,6 +9,10 @@
 //   dotnet run --project build/GrammarTables -- 019_MELMERENCSharpParser/grammar/csharp.grm \
 //       019_MELMERENCSharpParser/src/so.cs 019_MELMERENCSharpParser/src/RuleConstants.cs \
 //       019_MELMERENCSharpParser/grammar/csharp.compact
+//   dotnet run --project build/GrammarTables -- 016_MELMERENBaltie4IconCode/grammar/iconcode.grm \
+//       016_MELMERENBaltie4IconCode/src/SymbolConstants.cs 016_MELMERENBaltie4IconCode/src/RuleConstants.cs \
+//       016_MELMERENBaltie4IconCode/grammar/IconCodeParser.compact.cgt
+// Both tables are embedded by build/Library/MELMEREN.csproj.
 //
 // Usage: GrammarTables <grammar.grm> <SymbolConstants.cs> <RuleConstants.cs> <output>
 //
