@@ -19,6 +19,9 @@
 // Grammar source format (one item a line, '!' starts a comment line):
 //   %start SYMBOL              start symbol of the table (LR state 0 accepts it followed by EOF)
 //   %select KEY SYMBOL         selected LR state KEY = the state reached from state 0 over SYMBOL
+//   %mark MARK RULE DOT        LR state mark MARK on every state whose items include RULE with the
+//                              dot before position DOT (0: where RULE can start); a later %mark
+//                              of the same state wins
 //   %type SYMBOL Kind          symbol kind (NonTerminal, Terminal, Whitespace, End, CommentStart,
 //                              CommentEnd, CommentLine, Error); otherwise taken from the enum
 //                              comment ("<x>" nonterminal, "(EOF)", "(Error)", ...) or Terminal
@@ -98,6 +101,7 @@ static class Program
 		readonly Dictionary<string, HashSet<char>> sets = new Dictionary<string, HashSet<char>>();
 		readonly List<(int Symbol, string Regex)> terminalDefs = new List<(int, string)>();
 		readonly List<(int Key, int Symbol)> selects = new List<(int, int)>();
+		readonly List<(int Mark, int Rule, int Dot)> marks = new List<(int, int, int)>();
 		int start = -1;
 
 		public Compiler(List<(string Name, int Value, string Comment)> symbols, List<(string Name, int Value, string Comment)> rules)
@@ -148,6 +152,7 @@ static class Program
 			string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			if (w[0] == "%start") { start = Sym(w[1]); return; }
 			if (w[0] == "%select") { selects.Add((int.Parse(w[1]), Sym(w[2]))); return; }
+			if (w[0] == "%mark") { marks.Add((int.Parse(w[1]), ruleIndex.TryGetValue(w[2], out int mr) ? mr : throw new Exception("unknown rule " + w[2]), int.Parse(w[3]))); return; }
 			if (w[0] == "%type") { kind[Sym(w[1])] = Array.IndexOf(Kinds, w[2]); if (kind[Sym(w[1])] < 0) throw new Exception("bad kind " + w[2]); return; }
 			if (w.Length >= 4 && w[1] == ":" && w[3] == "::=")
 			{
@@ -564,7 +569,16 @@ static class Program
 				if (!gotos[0].TryGetValue(s.Symbol, out int st)) throw new Exception("%select: state 0 has no move over " + symName[s.Symbol]);
 				w.Write((ushort)s.Key); w.Write((ushort)st);
 			}
-			w.Write((ushort)0); // LR state marks
+			var stateMarks = new SortedDictionary<int, int>();
+			foreach (var m in marks)
+			{
+				int p = prods.FindIndex(x => x.RuleIndex == m.Rule);
+				if (p < 0) throw new Exception("%mark: rule not in the grammar");
+				for (int st = 0; st < kernels.Count; st++)
+					if (Closure0(kernels[st]).Contains(p * 256 + m.Dot)) stateMarks[st] = m.Mark;
+			}
+			w.Write((ushort)stateMarks.Count);
+			foreach (var sm in stateMarks) { w.Write((ushort)sm.Key); w.Write((ushort)sm.Value); }
 			w.Write((ushort)0); // error message codes
 			w.Flush();
 			if (kernels.Count > ushort.MaxValue || actionList.Count > ushort.MaxValue) throw new Exception("table too large");
