@@ -420,7 +420,7 @@ static class Program
 			// Lookaheads by spontaneous generation and propagation (dragon book 4.7.5).
 			var la = kernels.Select(k => k.ToDictionary(i => i, i => new HashSet<int>())).ToList();
 			var propagate = new Dictionary<(int, int), List<(int, int)>>();
-			la[0][k0[0]].Add(0); // EOF
+			la[0][k0[0]].Add(Array.IndexOf(kind, 3)); // the End symbol (EOF)
 			for (int st = 0; st < kernels.Count; st++)
 				foreach (int kItem in kernels[st])
 					foreach (var kv in Closure1(new Dictionary<int, HashSet<int>> { { kItem, new HashSet<int> { Dummy } } }))
