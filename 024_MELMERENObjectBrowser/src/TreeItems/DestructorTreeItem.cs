@@ -4,7 +4,7 @@ using MELMEREN.SourceCode.Navigator;
 
 using System;
 
-using DotNetMagic.Controls.TreeX;
+using Crownwood.DotNetMagic.Controls;
 using WFC = System.Windows.Forms;
 
 

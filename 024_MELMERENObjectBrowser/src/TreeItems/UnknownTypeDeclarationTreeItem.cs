@@ -9,7 +9,7 @@ using MELMEREN.SourceCode.Data.CodeCompletion;
 
 using System;
 
-using DotNetMagic.Controls;
+using Crownwood.DotNetMagic.Controls;
 using WFC = System.Windows.Forms;
 
 

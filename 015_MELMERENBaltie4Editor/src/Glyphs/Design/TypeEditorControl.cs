@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DotNetMagic.Common;
+using Crownwood.DotNetMagic.Common;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Baltie4;
