@@ -17,6 +17,7 @@ namespace Crownwood.DotNetMagic.Docking
 		private string uniqueName;
 		private readonly ImageList imageList;
 		private readonly int imageIndex;
+		private bool visible;
 
 		public Content(DockingManager manager, Control control, string title) : this(manager, control, title, null, -1)
 		{
@@ -61,11 +62,17 @@ namespace Crownwood.DotNetMagic.Docking
 		}
 
 		/// <summary>
-		/// Whether the content is shown in the manager's container.
+		/// Whether the manager shows the content (also before its window is on screen).
 		/// </summary>
 		public bool Visible
 		{
-			get { return control.Parent == manager.Container && control.Visible; }
+			get { return visible; }
+		}
+
+		internal void SetVisible(bool value)
+		{
+			visible = value;
+			control.Visible = value;
 		}
 
 		/// <summary>

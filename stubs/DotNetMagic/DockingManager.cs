@@ -59,7 +59,7 @@ namespace Crownwood.DotNetMagic.Docking
 				// Added last, so it docks before the container's own (Fill) controls take the rest.
 				container.Controls.Add(control);
 			}
-			control.Visible = true;
+			content.SetVisible(true);
 		}
 
 		/// <summary>
@@ -68,13 +68,14 @@ namespace Crownwood.DotNetMagic.Docking
 		public void HideContent(Content content)
 		{
 			if (content == null) throw new ArgumentNullException("content");
-			content.Control.Visible = false;
+			content.SetVisible(false);
 		}
 
 		internal void Detach(Content content)
 		{
 			if (content.Control.Parent == container)
 				container.Controls.Remove(content.Control);
+			content.SetVisible(false);
 		}
 
 		/// <summary>
