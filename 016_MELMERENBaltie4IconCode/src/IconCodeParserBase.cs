@@ -333,7 +333,7 @@ namespace MELMEREN.Baltie4.IconCode
             /// Remembers the parser's current context when the SAVE_CONTEXT mark is pushed, so
             /// anything set while parsing the enclosed part can be undone when the mark is popped.
             /// </summary>
-            protected override void OnPushed(ParseRun run)
+            protected internal override void OnPushed(ParseRun run)
             {
                 base.OnPushed(run);
                 // The cast assumes this mark is only created by an IconCodeParserBase; another
@@ -346,7 +346,7 @@ namespace MELMEREN.Baltie4.IconCode
             /// Puts back the context saved on push and hands the replaced one to OnContextRestored,
             /// so a subclass can read what the enclosed part built up before it is discarded.
             /// </summary>
-            protected override void OnPopped(ParseRun run)
+            protected internal override void OnPopped(ParseRun run)
             {
                 base.OnPopped(run);
                 IconCodeParserBase parser = (IconCodeParserBase)run.Parser;

@@ -68,7 +68,7 @@ namespace MELMEREN.CSharpParser
 		/// Runs after the base reduce handling, so the stack and lookahead symbol already reflect
 		/// the reduced rule when the resolvers inspect them.
 		/// </summary>
-		protected override void ReduceAction( Rule rule, ParseSymbol lhsSymbol, ParseStack stack, ref ParseSymbol laSymbol )
+		protected internal override void ReduceAction( Rule rule, ParseSymbol lhsSymbol, ParseStack stack, ref ParseSymbol laSymbol )
 		{
 			base.ReduceAction( rule, lhsSymbol, stack, ref laSymbol );
 			switch ( ( RuleConstants )rule.RuleIndex )

@@ -1275,7 +1275,7 @@ namespace MELMEREN.CSharpParser
 				: base(symbol, region, regionStart, regionEnd, comment, empty)
 			{ }
 
-			protected override void OnPushed(ParseRun run)
+			protected internal override void OnPushed(ParseRun run)
 			{
 				base.OnPushed(run);
 
@@ -1287,7 +1287,7 @@ namespace MELMEREN.CSharpParser
 				parser.OnContextSaved(run);
 			}
 
-			protected override void OnPopped(ParseRun run)
+			protected internal override void OnPopped(ParseRun run)
 			{
 				base.OnPopped(run);
 

@@ -56,7 +56,7 @@ namespace MELMEREN.CSharpParser
       /// of the expected reductions, so any end not yet found is taken as the current input
       /// location.
       /// </summary>
-      protected override void OnStackPop(Parser.Parser.ParseRun run, int count)
+      protected internal override void OnStackPop(Parser.Parser.ParseRun run, int count)
       {
         if (this.finder.phase == CallFinderCSharpParser.InternalPhase.EndTracing && run.Stack.Count - count < this.leftParenthesisIndex)
         {

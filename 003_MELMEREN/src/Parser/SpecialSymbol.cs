@@ -13,6 +13,11 @@ namespace MELMEREN.Parser
 		/// <summary>
 		/// Represents a parse error.
 		/// </summary>
-		Error = 1
+		Error = 1,
+
+		/// <summary>
+		/// The end-of-file marker under the name the icon code tokenizer uses.
+		/// </summary>
+		EndOfText = EOF
 	}
 }

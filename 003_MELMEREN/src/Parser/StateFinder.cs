@@ -21,6 +21,19 @@ namespace MELMEREN.Parser
             ///  Stop parsing.
             /// </summary>
             Terminate,
+            /// <summary>
+            ///  Make the symbol the end of the input and let the parser finish on it, so the
+            ///  reductions and pops that close the open constructs still take place.
+            /// </summary>
+            EndOnTop,
+            /// <summary>
+            ///  Stop parsing (the name the finders of the language parsers use).
+            /// </summary>
+            Stop = Terminate,
+            /// <summary>
+            ///  Skip the symbol and go on parsing (the name the finders of the language parsers use).
+            /// </summary>
+            Backtract = Continue,
         }
 
         /// <summary>
@@ -215,6 +228,10 @@ namespace MELMEREN.Parser
                     if (symbol.Symbol.Type != SymbolType.End)
                         symbol.Symbol = new TypeOverridingSymbol(symbol.Symbol, SymbolType.End);
                     run.Parser.Terminate = true;
+                    break;
+                case HandleStateAction.EndOnTop:
+                    if (symbol.Symbol.Type != SymbolType.End)
+                        symbol.Symbol = new TypeOverridingSymbol(symbol.Symbol, SymbolType.End);
                     break;
                 default:
                     break;
