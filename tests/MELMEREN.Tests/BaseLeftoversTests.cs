@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -178,6 +179,15 @@ namespace MELMEREN.Tests
 			Assert.Equal("keyed", pool[new ColorKey("wall.png", Color.Magenta)]);
 			Assert.Equal("plain", pool[new ColorKey("wall.png", Color.Empty)]);
 			Assert.Null(pool[new ColorKey("floor.png", Color.Magenta)]);
+		}
+
+		[Fact]
+		public void RuntimeMessagesAreFoundUnderTheirBaseName()
+		{
+			// The runtime library (029) reads its messages through RENSANIA.AssemblyResources.
+			XManifestResourceManager manager = new XManifestResourceManager("RENSANIA.l10n.strings", typeof(XUserSettings).Assembly);
+			Assert.Equal("Sound file not found", manager.GetString("Baltie.SoundFileNotFound", CultureInfo.InvariantCulture));
+			Assert.Equal("Sound file not found", manager.GetString("Baltie.SoundFileNotFound", new CultureInfo("cs-CZ")));
 		}
 
 		private class ColorKey : XKeyDecorator
