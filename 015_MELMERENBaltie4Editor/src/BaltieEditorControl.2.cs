@@ -3826,7 +3826,7 @@ namespace MELMEREN.Baltie4.Editor {
 		/// <summary>
 		/// Gets the client rectangle of autoscroll area. Takes in mind AutoScrollMargin.
 		/// </summary>
-		protected override Rectangle AutoScrollClientRectangle {
+		protected internal override Rectangle AutoScrollClientRectangle {
 			get {
 				Rectangle rect = base.AutoScrollClientRectangle;
 				Size size = AutoScrollMargin;

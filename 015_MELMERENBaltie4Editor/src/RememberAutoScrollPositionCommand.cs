@@ -14,14 +14,14 @@ namespace MELMEREN.Baltie4.Editor {
         private Point position;
         private Point oldPosition;
 
-        protected override void Perform() {
+        protected internal override void Perform() {
             // AutoScrollPosition reads back as negative offsets but is set with positive ones, so
             // the stored point is negated before assigning.
             this.baltieEditorControl.AutoScrollPosition = new Point(-this.position.X,
                 -this.position.Y);
         }
 
-        protected override void Reverse() {
+        protected internal override void Reverse() {
             this.baltieEditorControl.AutoScrollPosition = new Point(-this.oldPosition.X,
                 -this.oldPosition.Y);
         }

@@ -149,12 +149,12 @@ namespace MELMEREN.Baltie4.IconCode
 				}
 			}
 
-			protected override void Perform()
+			protected internal override void Perform()
 			{
 				cmd.Colors= newColors;
 			}
 
-			protected override void Reverse()
+			protected internal override void Reverse()
 			{
 				cmd.Colors= oldColors;
 			}

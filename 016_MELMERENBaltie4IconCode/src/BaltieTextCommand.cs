@@ -189,12 +189,12 @@ namespace MELMEREN.Baltie4.IconCode
                 }
             }
 
-            protected override void Reverse()
+            protected internal override void Reverse()
             {
                 command.ForCharacter = oldCharacter;
             }
 
-            protected override void Perform()
+            protected internal override void Perform()
             {
                 command.ForCharacter = newCharacter;
             }

@@ -267,12 +267,12 @@ namespace MELMEREN.Baltie4.IconCode
 				get { return string.Empty; }
 			}
 
-			protected override void Reverse()
+			protected internal override void Reverse()
 			{
 				command.Character = oldCharacter;
 			}
 
-			protected override void Perform()
+			protected internal override void Perform()
 			{
 				command.Character = newCharacter;
 			}

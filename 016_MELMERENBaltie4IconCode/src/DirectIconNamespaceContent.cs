@@ -36,7 +36,7 @@ namespace MELMEREN.Baltie4.IconCode
 			code= new CodeValue(this, null);
 		}
 		
-		protected override void Initialize(XmlLoaderInfo info)
+		protected internal override void Initialize(XmlLoaderInfo info)
 		{
 		}
 

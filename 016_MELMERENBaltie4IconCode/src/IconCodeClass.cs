@@ -140,7 +140,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// Loaded instances skip the normal constructor, so this re-subscribes to template changes
 		/// and ensures iconContent exists.
 		/// </summary>
-		protected override void Initialize(XmlLoaderInfo info)
+		protected internal override void Initialize(XmlLoaderInfo info)
 		{
 			if (iconContent == null)
 				iconContent = new IconCodeClassContent(this);

@@ -203,7 +203,7 @@ namespace MELMEREN.Baltie4.IconCode
 		}
 		
 		/// <seealso cref="MethodBase.Initialize"/>
-		protected override void Initialize(XmlLoaderInfo info)
+		protected internal override void Initialize(XmlLoaderInfo info)
 		{
 			base.Initialize(info);
 

@@ -113,7 +113,7 @@ namespace MELMEREN.Baltie4.IconCode
                 throw new InvalidOperationException();
         }
 
-        protected override void Initialize(XmlLoaderInfo info)
+        protected internal override void Initialize(XmlLoaderInfo info)
         {
             base.Initialize(info);
 

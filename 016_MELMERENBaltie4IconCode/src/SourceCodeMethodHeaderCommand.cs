@@ -121,7 +121,7 @@ namespace MELMEREN.Baltie4.IconCode {
 		/// The XML-loading path still needs userImage to exist, matching the parameterless
 		/// constructor.
 		/// </summary>
-		protected override void Initialize(XmlLoaderInfo info) {
+		protected internal override void Initialize(XmlLoaderInfo info) {
 			userImage = new StringValue(this, string.Empty);
 			userImage.SetFlag(DataObject.IsGeneratedFlagObject, true);
 		}

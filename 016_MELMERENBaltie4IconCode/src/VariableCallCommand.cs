@@ -155,7 +155,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// After loading, the constant is restored from its saved prototype name when no prototype
 		/// is set.
 		/// </summary>
-		protected override void Initialize(XmlLoaderInfo info)
+		protected internal override void Initialize(XmlLoaderInfo info)
 		{
 			if (constantPrototype.Value == null && constant != null)
 				ConstantPrototype.Value = ConstantPrototypeManager.GetConstantPrototype(constant);
@@ -449,12 +449,12 @@ namespace MELMEREN.Baltie4.IconCode
 
 			public override string Name { get { return name; } }
 
-			protected override void Perform()
+			protected internal override void Perform()
 			{
 				command.Type = newType;
 			}
 
-			protected override void Reverse()
+			protected internal override void Reverse()
 			{
 				command.Type = oldType;
 			}

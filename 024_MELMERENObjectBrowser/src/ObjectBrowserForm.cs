@@ -1751,14 +1751,14 @@ namespace MELMEREN.ObjectBrowser
                 get { return ""; }
             }
 
-            protected override void Perform()
+            protected internal override void Perform()
             {
                 if( navigateTo != null )
                 {
                     tree.FocusItem( navigateTo, false );
                 }
             }
-            protected override void Reverse()
+            protected internal override void Reverse()
             {
                 if( prevItem != null )
                 {

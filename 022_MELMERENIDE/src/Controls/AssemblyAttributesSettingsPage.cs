@@ -321,7 +321,7 @@ namespace MELMEREN.IDE.Controls
 		/// Refills every caption and every default value. Any text box content not later
 		/// overwritten from the project ends up as these localized defaults.
 		/// </summary>
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 

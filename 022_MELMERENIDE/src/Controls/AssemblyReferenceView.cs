@@ -41,7 +41,7 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 		
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 			nameColumn.Text    = LocalizationManager.GetString("MELMEREN.IDE.Controls.AssemblyReferenceView.nameColumn");

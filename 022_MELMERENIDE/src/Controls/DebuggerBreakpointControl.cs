@@ -100,7 +100,7 @@ namespace MELMEREN.IDE.Controls
         /// Localizes all components
         /// </summary>
         /// <param name="e"></param>
-        protected override void OnLocalizationChanged(EventArgs e)
+        protected internal override void OnLocalizationChanged(EventArgs e)
         {
             base.OnLocalizationChanged (e);
             chName.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerBreakpointControl.Name");

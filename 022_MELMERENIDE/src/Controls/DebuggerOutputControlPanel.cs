@@ -334,7 +334,7 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 		
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 			this.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerOutputControlPanel.Text");

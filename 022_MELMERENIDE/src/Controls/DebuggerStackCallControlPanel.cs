@@ -51,7 +51,7 @@ namespace MELMEREN.IDE.Controls
 			this.ResumeLayout(false);
 		}
 
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 			// The panel title is read again each time the localization changes.

@@ -35,7 +35,7 @@ namespace MELMEREN.IDE.Controls
 		/// designer default "Threads" set in InitializeComponent shows only until the first
 		/// localization change.
 		/// </summary>
-		protected override void OnLocalizationChanged(libc.EventArgs e)
+		protected internal override void OnLocalizationChanged(libc.EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 

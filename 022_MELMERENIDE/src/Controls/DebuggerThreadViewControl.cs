@@ -90,7 +90,7 @@ namespace MELMEREN.IDE.Controls
 			this.BackColor = Color.White;
 		}
 		
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 			

@@ -221,7 +221,7 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			// we have to override the columns here, the control doesn't do it for us
 			base.OnLocalizationChanged (e);
@@ -353,7 +353,7 @@ namespace MELMEREN.IDE.Controls
 				}
 			}
 
-			protected override bool ValidateMnemonics(string mnemonics) {
+			protected internal override bool ValidateMnemonics(string mnemonics) {
 				return ProcessValidateMnemonics(mnemonics, Name);
 			}
 
@@ -435,15 +435,15 @@ namespace MELMEREN.IDE.Controls
 				return rect;
 			}
 
-			protected override void PaintHighlightBackground(Graphics g, Rectangle rect, TreeControl treeCtl) {				
+			protected internal override void PaintHighlightBackground(Graphics g, Rectangle rect, TreeControl treeCtl) {				
 				base.PaintHighlightBackground (g, GetRect (rect), treeCtl);
 			}
 
-			protected override void PaintSelectionBackground(Graphics g, Rectangle rect, TreeControl treeCtl) {				
+			protected internal override void PaintSelectionBackground(Graphics g, Rectangle rect, TreeControl treeCtl) {				
 				base.PaintSelectionBackground (g, GetRect (rect), treeCtl);
 			}
 
-			protected override void PaintSelectionCue(Graphics g, Rectangle rect, TreeControl treeCtl) {
+			protected internal override void PaintSelectionCue(Graphics g, Rectangle rect, TreeControl treeCtl) {
 				base.PaintSelectionCue (g, GetRect (rect), treeCtl);
 			}
 

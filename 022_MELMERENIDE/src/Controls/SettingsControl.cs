@@ -168,7 +168,7 @@ namespace MELMEREN.IDE.Controls
 			CommitValues(topLevelPage.SettingsPageCollection);
 		}
 
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 			foreach (PageTreeNode pageNode in treeView1.Nodes) {

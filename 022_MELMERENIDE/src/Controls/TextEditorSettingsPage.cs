@@ -42,7 +42,7 @@ namespace MELMEREN.IDE.Controls {
         /// Raises the <see cref="LocalizationChanged"/> event.
         /// </summary>
         /// <param name="e">The data for this event.</param>
-        protected override void OnLocalizationChanged(EventArgs e) {
+        protected internal override void OnLocalizationChanged(EventArgs e) {
             base.OnLocalizationChanged(e);
 
             gbFont.Text = Localization.LocalizationManager.GetString("MELMEREN.IDE.Controls.TextEditorSettingsPage.gbFont.Text");

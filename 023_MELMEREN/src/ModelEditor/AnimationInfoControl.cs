@@ -29,7 +29,7 @@ namespace MELMEREN.ModelEditor
 		/// Handles changes to the current localization.
 		/// </summary>
 		/// <param name="e">An EventArgs object that contains the event data.</param>
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 

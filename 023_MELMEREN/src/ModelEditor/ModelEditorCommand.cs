@@ -52,7 +52,7 @@ namespace MELMEREN.ModelEditor
 		}
 
 		//***********************************************
-		protected override void Perform()
+		protected internal override void Perform()
 		{
 			if (isAdd)
 			{
@@ -69,7 +69,7 @@ namespace MELMEREN.ModelEditor
 		}
 
 		//***********************************************
-		protected override void Reverse()
+		protected internal override void Reverse()
 		{
 			if (isAdd)
 			{
@@ -131,13 +131,13 @@ namespace MELMEREN.ModelEditor
 		}
 
 		//***********************************************
-		protected override void Perform()
+		protected internal override void Perform()
 		{
 			sprite.Position = endPosition;
 		}
 
 		//***********************************************
-		protected override void Reverse()
+		protected internal override void Reverse()
 		{
 			sprite.Position = startPosition;
 		}
@@ -188,7 +188,7 @@ namespace MELMEREN.ModelEditor
 		}
 
 		//***********************************************
-		protected override void Perform()
+		protected internal override void Perform()
 		{
 			// Orientation is zeroed first so that Rotate yields exactly the stored orientation
 			// instead of adding to the current one.
@@ -197,7 +197,7 @@ namespace MELMEREN.ModelEditor
 		}
 
 		//***********************************************
-		protected override void Reverse()
+		protected internal override void Reverse()
 		{
 			sprite.SetOrientation(Microsoft.DirectX.Vector3.Empty);
 			sprite.Rotate(startWorldOrientation);
@@ -249,13 +249,13 @@ namespace MELMEREN.ModelEditor
 		}
 
 		//***********************************************
-		protected override void Perform()
+		protected internal override void Perform()
 		{
 			sprite.ScaleXYZ = endScaleXYZ;
 		}
 
 		//***********************************************
-		protected override void Reverse()
+		protected internal override void Reverse()
 		{
 			sprite.ScaleXYZ = startScaleXYZ;
 		}

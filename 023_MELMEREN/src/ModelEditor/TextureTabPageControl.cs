@@ -459,7 +459,7 @@ namespace MELMEREN.ModelEditor
         }
 
 
-        protected override void OnLocalizationChanged(EventArgs e)
+        protected internal override void OnLocalizationChanged(EventArgs e)
         {
             base.OnLocalizationChanged(e);
 

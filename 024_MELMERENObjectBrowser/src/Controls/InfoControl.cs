@@ -505,7 +505,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 		/// Метод вызывается при локализации окна управления
 		/// </summary>
 		/// <param name="e">Параметры связанных с событием данных.</param>
-		protected override void OnLocalizationChanged(System.EventArgs e)
+		protected internal override void OnLocalizationChanged(System.EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 			this.Text = 

@@ -355,7 +355,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 
         #region Control Methods
 
-        protected override void OnLocalizationChanged(EventArgs e)
+        protected internal override void OnLocalizationChanged(EventArgs e)
         {
             base.OnLocalizationChanged (e);
             this.Text = LocalizationManager.GetString("MELMEREN.ObjectBrowser.Controls.NavigatorControl.Text");

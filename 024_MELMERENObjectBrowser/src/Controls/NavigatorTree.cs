@@ -290,7 +290,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 			}
 		}
 		
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 			Columns[0].Text= LocalizationManager.GetString("MELMEREN.ObjectBrowser.Controls.NagivatorTree.Name");

@@ -207,7 +207,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 
 			#region Control Methods
 
-			protected override void OnLocalizationChanged(EventArgs e)
+			protected internal override void OnLocalizationChanged(EventArgs e)
 			{
               		base.OnLocalizationChanged (e);
 				lblHlp.Text = "SDK Documentation path is part of URL which begins with prefix \"ms-help:\". It is the base path of your SDK documentation.";

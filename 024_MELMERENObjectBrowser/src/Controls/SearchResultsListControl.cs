@@ -223,7 +223,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 		/// <summary>
 		/// Localize the form's strings.
 		/// </summary>
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 			

@@ -50,7 +50,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		private System.Windows.Forms.CheckBox cbShowAdvancedMembers;
 		private System.Windows.Forms.CheckBox cbDoNotShowGraphicCursor;
 
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 
@@ -223,7 +223,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			}
 		}
 
-		protected override void OnCommit()
+		protected internal override void OnCommit()
 		{
 			base.OnCommit ();
 			// Commit writes the working copy into the persistent defaults. OnReset copies in the
@@ -231,7 +231,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			this.settings.CopyTo(PersistantBaltieEditorControlSettings.DefaultPersistantSettings);
 		}
 
-		protected override void OnReset()
+		protected internal override void OnReset()
 		{
 			base.OnReset ();
 			this.SuspendLayout();

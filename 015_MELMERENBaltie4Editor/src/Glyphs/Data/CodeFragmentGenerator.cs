@@ -393,7 +393,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 			}
 		}
 
-		protected override void Initialize(XmlLoaderInfo info) {
+		protected internal override void Initialize(XmlLoaderInfo info) {
 			base.Initialize(info);
 
 			if (_categories!=null) {

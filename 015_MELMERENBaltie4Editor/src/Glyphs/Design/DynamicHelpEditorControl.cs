@@ -72,7 +72,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
       this.HelpProvider = Data.NullDynamicHelpProvider.Null;
 		}
 
-    protected override void OnLocalizationChanged(EventArgs e)
+    protected internal override void OnLocalizationChanged(EventArgs e)
     {
       base.OnLocalizationChanged (e);
 

@@ -493,7 +493,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		{
 			base.OnVisibleChanged(e);
 		}
-        protected override void OnLocalizationChanged(EventArgs e)
+        protected internal override void OnLocalizationChanged(EventArgs e)
         {
             base.OnLocalizationChanged(e);
             lblName.Text = GetString("lblName.Text");

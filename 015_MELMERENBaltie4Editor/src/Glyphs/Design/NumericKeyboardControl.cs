@@ -504,7 +504,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		}
 
 
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 

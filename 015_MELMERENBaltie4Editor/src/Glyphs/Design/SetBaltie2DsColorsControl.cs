@@ -201,7 +201,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		#endregion
 
 		#region Overriden Framework Methods
-		protected override void OnLocalizationChanged( EventArgs e )
+		protected internal override void OnLocalizationChanged( EventArgs e )
 		{
 			base.OnLocalizationChanged( e );
 

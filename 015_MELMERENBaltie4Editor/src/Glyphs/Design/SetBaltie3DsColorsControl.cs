@@ -202,7 +202,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 		}
 		#endregion
 
-		protected override void OnLocalizationChanged( EventArgs e ) {
+		protected internal override void OnLocalizationChanged( EventArgs e ) {
 			base.OnLocalizationChanged( e );
 			this.btnCancel.ToolTip = ModalFormEditor.ToolTipCancel;
 			this.btnOK.ToolTip = ModalFormEditor.ToolTipOK;
