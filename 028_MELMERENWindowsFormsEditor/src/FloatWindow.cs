@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using MELMEREN.Win32;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using MELMEREN.Win32;
 
 namespace MELMEREN.Windows.Forms.Editor {
 	/// <summary>
