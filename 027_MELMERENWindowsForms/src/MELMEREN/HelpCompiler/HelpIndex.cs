@@ -8,7 +8,7 @@ namespace MELMEREN.HelpCompiler
 	/// <summary>
 	/// Index of help keys read from XML, reachable both by position and by id.
 	/// </summary>
-	public class HelpIndex
+	internal partial class HelpIndex
 	{
 		public class Key
 		{
