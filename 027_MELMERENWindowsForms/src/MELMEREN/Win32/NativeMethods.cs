@@ -1040,26 +1040,53 @@ namespace MELMEREN.Win32 {
 			if (IsWin32) {
 				return DrawTextExWin32(hdc, text, length, ref rect, format, ref parameters);
 			}
-			Graphics graphics = hdc.Wrapper as Graphics;
 			DeviceContextState state = GetState(hdc);
-			if (graphics == null || state == null) {
+			if (state == null || hdc.Handle == IntPtr.Zero) {
 				return 0;
 			}
+			// The Graphics that gave the HDC is busy until ReleaseHdc, so the text goes onto the
+			// device context through a Graphics of its own, as GDI would draw it.
+			using (Graphics graphics = Graphics.FromHdc(hdc.Handle)) {
+				return DrawTextManaged(graphics, state, text.Substring(0, Math.Min(length, text.Length)), ref rect, format, parameters);
+			}
+		}
+
+		private static int DrawTextManaged(Graphics graphics, DeviceContextState state, string text, ref RECT rect, uint format, tagDRAWTEXTPARAMS parameters) {
 			Font font = state.Font ?? Control.DefaultFont;
-			string shown = text.Substring(0, Math.Min(length, text.Length));
 			TextFormatFlags textFlags = (TextFormatFlags)(format & ~(DT_CALCRECT | DT_MODIFYSTRING | DT_TABSTOP));
 			int margins = parameters.iLeftMargin + parameters.iRightMargin;
 			if ((format & DT_CALCRECT) != 0) {
 				Size proposed = new Size(Math.Max(rect.Width - margins, 0), rect.Height);
-				Size size = TextRenderer.MeasureText(graphics, shown, font, proposed, textFlags);
+				Size size = TextRenderer.MeasureText(graphics, text, font, proposed, textFlags);
 				rect.Right = rect.Left + size.Width + margins;
 				rect.Bottom = rect.Top + size.Height;
 				return size.Height;
 			}
-			Rectangle bounds = System.Drawing.Rectangle.FromLTRB(rect.Left + parameters.iLeftMargin, rect.Top, rect.Right - parameters.iRightMargin, rect.Bottom);
-			Color back = state.BkMode == (int)BackgroundMode.OPAQUE ? ColorTranslator.FromWin32(state.BkColor) : Color.Empty;
-			TextRenderer.DrawText(graphics, shown, font, bounds, ColorTranslator.FromWin32(state.TextColor), back, textFlags);
-			return TextRenderer.MeasureText(graphics, shown, font, bounds.Size, textFlags).Height;
+			System.Drawing.Rectangle bounds = System.Drawing.Rectangle.FromLTRB(rect.Left + parameters.iLeftMargin, rect.Top, rect.Right - parameters.iRightMargin, rect.Bottom);
+			Size extent = TextRenderer.MeasureText(graphics, text, font, bounds.Size, textFlags);
+			if (state.BkMode == (int)BackgroundMode.OPAQUE) {
+				// OPAQUE fills the cells of the text (not the whole rectangle) with the back color.
+				int x = bounds.Left, y = bounds.Top;
+				if ((textFlags & TextFormatFlags.HorizontalCenter) != 0) {
+					x += (bounds.Width - extent.Width) / 2;
+				} else if ((textFlags & TextFormatFlags.Right) != 0) {
+					x = bounds.Right - extent.Width;
+				}
+				if ((textFlags & TextFormatFlags.SingleLine) != 0 && (textFlags & TextFormatFlags.VerticalCenter) != 0) {
+					y += (bounds.Height - extent.Height) / 2;
+				} else if ((textFlags & TextFormatFlags.SingleLine) != 0 && (textFlags & TextFormatFlags.Bottom) != 0) {
+					y = bounds.Bottom - extent.Height;
+				}
+				System.Drawing.Rectangle cells = new System.Drawing.Rectangle(x, y, extent.Width, extent.Height);
+				if ((textFlags & TextFormatFlags.NoClipping) == 0) {
+					cells.Intersect(bounds);
+				}
+				using (SolidBrush brush = new SolidBrush(ColorTranslator.FromWin32(state.BkColor))) {
+					graphics.FillRectangle(brush, cells);
+				}
+			}
+			TextRenderer.DrawText(graphics, text, font, bounds, ColorTranslator.FromWin32(state.TextColor), textFlags);
+			return extent.Height;
 		}
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "SelectObject")]

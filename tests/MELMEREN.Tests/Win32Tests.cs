@@ -1,0 +1,190 @@
+using System;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using MELMEREN.Win32;
+using MELMEREN.Windows.Forms;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// MELMEREN.Win32 calls user32/gdi32/uxtheme; under Mono on Linux these go through managed
+	// paths that must give the results the Win32 calls give. The Windows Forms helpers of 027
+	// keep weak listeners, snap scroll positions and order tabs.
+	public class Win32Tests
+	{
+		[Fact]
+		public void GdiMeasureTextGivesTheSizeTextRendererMeasures()
+		{
+			using (Bitmap bitmap = new Bitmap(200, 50))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 12f))
+			{
+				Size measured = Utilities.GDIMeasureText(g, font, "Hello world", Size.Empty, Utilities.DrawTextFlags.DT_SINGLELINE);
+				Size expected = TextRenderer.MeasureText(g, "Hello world", font, Size.Empty, TextFormatFlags.SingleLine);
+				Assert.Equal(expected, measured);
+				Assert.True(measured.Width > Utilities.GDIMeasureText(g, font, "Hello", Size.Empty, Utilities.DrawTextFlags.DT_SINGLELINE).Width);
+			}
+		}
+
+		[Fact]
+		public void GdiDrawTextPaintsInTheTextColorAndFillsAnOpaqueBackground()
+		{
+			using (Bitmap bitmap = new Bitmap(120, 40))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 14f, FontStyle.Bold))
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+				{
+					g.Clear(Color.White);
+					Utilities.GDIDrawText(g, font, "MMMM", new Rectangle(0, 0, 120, 40), Color.Black, Color.Red, Utilities.DrawTextFlags.DT_SINGLELINE | Utilities.DrawTextFlags.DT_VCENTER);
+				}
+				int dark = 0, red = 0, white = 0;
+				for (int x = 0; x < bitmap.Width; x++)
+				{
+					for (int y = 0; y < bitmap.Height; y++)
+					{
+						Color c = bitmap.GetPixel(x, y);
+						if (c.R < 80 && c.G < 80 && c.B < 80) dark++;
+						else if (c.R > 200 && c.G < 60 && c.B < 60) red++;
+						else if (c.R > 240 && c.G > 240 && c.B > 240) white++;
+					}
+				}
+				Assert.True(dark > 20, "text drawn in the text color");
+				Assert.True(red > 20, "background of the text filled with the back color");
+				Assert.True(white > 0, "outside the text the bitmap is left alone");
+			}
+		}
+
+		[Fact]
+		public void IsChildWindowFollowsTheParentChain()
+		{
+			using (Form form = new Form())
+			{
+				Panel panel = new Panel();
+				Button button = new Button();
+				panel.Controls.Add(button);
+				form.Controls.Add(panel);
+				form.CreateControl();
+				panel.CreateControl();
+				button.CreateControl();
+				Assert.True(Utilities.IsChildWindow(form.Handle, button.Handle));
+				Assert.True(Utilities.IsChildWindow(panel.Handle, button.Handle));
+				Assert.False(Utilities.IsChildWindow(button.Handle, panel.Handle));
+				Assert.False(Utilities.IsChildWindow(button.Handle, button.Handle));
+			}
+		}
+
+		[Fact]
+		public void VisualStylesLoadWithoutUxThemeAndReportNoTheme()
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+				return;
+			Assert.False(VisualStyles.IsThemeActive);
+			Assert.False(VisualStyles.IsAppThemed);
+		}
+
+		private class Listener
+		{
+			public int Calls;
+			public void OnChange() { Calls++; }
+		}
+
+		private static int staticCalls;
+		private static void OnStaticChange() { staticCalls++; }
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static WeakReference AddCollectableListener(WeakDelegateList list)
+		{
+			Listener listener = new Listener();
+			list.Add(new Action(listener.OnChange));
+			return new WeakReference(listener);
+		}
+
+		[Fact]
+		public void WeakDelegateListDoesNotKeepItsTargetsAlive()
+		{
+			WeakDelegateList list = new WeakDelegateList();
+			WeakReference collected = AddCollectableListener(list);
+			Listener kept = new Listener();
+			list.Add(new Action(kept.OnChange));
+			list.Add(new Action(OnStaticChange));
+			staticCalls = 0;
+
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			Assert.False(collected.IsAlive);
+
+			list.Invoke(null);
+			Assert.Equal(1, kept.Calls);
+			Assert.Equal(1, staticCalls);
+
+			list.Remove(new Action(kept.OnChange));
+			list.Invoke(null);
+			Assert.Equal(1, kept.Calls);
+			Assert.Equal(2, staticCalls);
+			GC.KeepAlive(kept);
+		}
+
+		[Fact]
+		public void AutoScrollNewValueChangesOnlyWhenAllowed()
+		{
+			AutoScrollEventArgs free = new AutoScrollEventArgs(true, new Point(0, 0), new Point(0, 37));
+			free.NewValue = new Point(0, 32);
+			Assert.Equal(new Point(0, 32), free.NewValue);
+
+			AutoScrollEventArgs fixedArgs = new AutoScrollEventArgs(false, new Point(0, 0), new Point(0, 37));
+			fixedArgs.NewValue = new Point(0, 32);
+			Assert.Equal(new Point(0, 37), fixedArgs.NewValue);
+			Assert.Equal(new Point(0, 0), fixedArgs.OldValue);
+		}
+
+		[Fact]
+		public void TabOrderRunsAcrossRowsThenDownAndIntoContainers()
+		{
+			using (Form form = new Form())
+			{
+				Button bottomLeft = new Button { Location = new Point(10, 100) };
+				Button topRight = new Button { Location = new Point(200, 10) };
+				Panel topLeft = new Panel { Location = new Point(10, 10), Size = new Size(100, 50) };
+				TextBox inner2 = new TextBox { Location = new Point(5, 30) };
+				TextBox inner1 = new TextBox { Location = new Point(5, 5) };
+				topLeft.Controls.Add(inner2);
+				topLeft.Controls.Add(inner1);
+				form.Controls.Add(bottomLeft);
+				form.Controls.Add(topRight);
+				form.Controls.Add(topLeft);
+
+				new TabOrderManager(form).SetTabOrder(TabOrderManager.TabScheme.AcrossFirst);
+
+				Assert.Equal(0, topLeft.TabIndex);
+				Assert.Equal(1, topRight.TabIndex);
+				Assert.Equal(2, bottomLeft.TabIndex);
+				Assert.Equal(0, inner1.TabIndex);
+				Assert.Equal(1, inner2.TabIndex);
+			}
+		}
+
+		[Fact]
+		public void MenuExtenderOwnerDrawsTheItemsItExtendsUntilRemoved()
+		{
+			using (MenuExtender extender = new MenuExtender())
+			{
+				MenuItem withIcon = new MenuItem("Copy");
+				MenuItem plain = new MenuItem("Paste");
+				extender.SetImageIndex(withIcon, 3);
+				Assert.True(withIcon.OwnerDraw);
+				Assert.False(plain.OwnerDraw);
+
+				extender.SetExtEnable(plain, true);
+				Assert.True(plain.OwnerDraw);
+				extender.SetExtEnable(plain, false);
+				Assert.False(plain.OwnerDraw);
+
+				extender.Remove(withIcon);
+				Assert.False(withIcon.OwnerDraw);
+				Assert.Equal(-1, extender.GetImageIndex(withIcon));
+			}
+		}
+	}
+}
