@@ -74,6 +74,36 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		private class RecordingControl : Control
+		{
+			public int LastMessage;
+			public IntPtr LastWParam = new IntPtr(-2);
+
+			protected override void WndProc(ref Message m)
+			{
+				if (m.Msg == 0x000B)
+				{
+					LastMessage = m.Msg;
+					LastWParam = m.WParam;
+				}
+				base.WndProc(ref m);
+			}
+		}
+
+		[Fact]
+		public void SetRedrawSendsTheMessageToTheWindowProcedure()
+		{
+			using (RecordingControl control = new RecordingControl())
+			{
+				control.CreateControl();
+				Utilities.SetRedraw(control, false);
+				Assert.Equal(0x000B, control.LastMessage);
+				Assert.Equal(IntPtr.Zero, control.LastWParam);
+				Utilities.SetRedraw(control, true);
+				Assert.NotEqual(IntPtr.Zero, control.LastWParam);
+			}
+		}
+
 		[Fact]
 		public void VisualStylesLoadWithoutUxThemeAndReportNoTheme()
 		{

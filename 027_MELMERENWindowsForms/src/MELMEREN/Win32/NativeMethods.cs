@@ -368,12 +368,17 @@ namespace MELMEREN.Win32 {
 		}
 
 		/// <summary>
+		/// What CallXplatUI returns when the driver has no such method.
+		/// </summary>
+		private static readonly object NoXplatUIMethod = new object();
+
+		/// <summary>
 		/// Calls an internal method of the Windows Forms driver (Mono's XplatUI) that does the
-		/// work of a user32 function; returns null when the driver has no such method.
+		/// work of a user32 function; returns NoXplatUIMethod when the driver has no such method.
 		/// </summary>
 		private static object CallXplatUI(string name, params object[] args) {
 			if (xplatUI == null) {
-				return null;
+				return NoXplatUIMethod;
 			}
 			foreach (MethodInfo method in xplatUI.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
 				ParameterInfo[] parameters = method.GetParameters();
@@ -392,7 +397,7 @@ namespace MELMEREN.Win32 {
 					return method.Invoke(null, args);
 				}
 			}
-			return null;
+			return NoXplatUIMethod;
 		}
 
 		private static CreateParams GetCreateParams(Control control) {
@@ -422,7 +427,7 @@ namespace MELMEREN.Win32 {
 				return IntPtr.Zero;
 			}
 			object result = CallXplatUI("SendMessage", hWnd.Handle, msg, wParam, lParam);
-			if (result != null) {
+			if (result != NoXplatUIMethod) {
 				return (IntPtr)result;
 			}
 			Control control = Control.FromHandle(hWnd.Handle);
@@ -492,7 +497,7 @@ namespace MELMEREN.Win32 {
 					return index == GWL_STYLE ? cp.Style : cp.ExStyle;
 				case GWL_HWNDPARENT:
 					Form form = control as Form;
-					return form != null && form.Owner != null ? form.Owner.Handle.ToInt32() : 0;
+					return form != null && form.Owner != null ? unchecked((int)form.Owner.Handle.ToInt64()) : 0;
 			}
 			return 0;
 		}
@@ -726,7 +731,7 @@ namespace MELMEREN.Win32 {
 				return GetFocusWin32();
 			}
 			object focus = CallXplatUI("GetFocus");
-			return focus == null ? IntPtr.Zero : (IntPtr)focus;
+			return focus is IntPtr ? (IntPtr)focus : IntPtr.Zero;
 		}
 
 		[DllImport(DllImport.User32, EntryPoint = "IsChild")]
@@ -826,7 +831,7 @@ namespace MELMEREN.Win32 {
 				area.Intersect(clip.Value);
 			}
 			bool children = (flags & SW_SCROLLCHILDREN) != 0;
-			if (CallXplatUI("ScrollWindow", hWnd, area, dx, dy, children) == null && xplatUI == null) {
+			if (CallXplatUI("ScrollWindow", hWnd, area, dx, dy, children) == NoXplatUIMethod) {
 				control.Invalidate(area, children);
 			}
 			if ((flags & SW_INVALIDATE) != 0) {
