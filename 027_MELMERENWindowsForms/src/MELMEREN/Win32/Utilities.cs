@@ -88,6 +88,28 @@ namespace MELMEREN.Win32
 			DT_NOFULLWIDTHCHARBREAK= 0x00080000,
 			DT_HIDEPREFIX          = 0x00100000,
 			DT_PREFIXONLY          = 0x00200000,
+			// the same flags under the names other callers use
+			Top                    = DT_TOP,
+			TopLeft                = DT_TOP | DT_LEFT,
+			Left                   = DT_LEFT,
+			LEFT                   = DT_LEFT,
+			LeftAlign              = DT_LEFT,
+			Center                 = DT_CENTER,
+			CENTER                 = DT_CENTER,
+			Right                  = DT_RIGHT,
+			VCenter                = DT_VCENTER,
+			VCENTER                = DT_VCENTER,
+			VerticalCenter         = DT_VCENTER,
+			VerticalCentring       = DT_VCENTER,
+			Bottom                 = DT_BOTTOM,
+			SingleLine             = DT_SINGLELINE,
+			SINGLELINE             = DT_SINGLELINE,
+			SINGLE_LINE            = DT_SINGLELINE,
+			NoClip                 = DT_NOCLIP,
+			NoClipping             = DT_NOCLIP,
+			NoPrefix               = DT_NOPREFIX,
+			NOPREFIX               = DT_NOPREFIX,
+			PrefixOnly             = DT_PREFIXONLY,
 		}
 
 		[CLSCompliant(false)]
