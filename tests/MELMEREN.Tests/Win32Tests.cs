@@ -28,6 +28,29 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void LockedGraphicsMeasureInTheFontOfEachCall()
+		{
+			using (Bitmap bitmap = new Bitmap(200, 50))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font small = new Font(FontFamily.GenericSansSerif, 8f))
+			using (Font big = new Font(FontFamily.GenericSansSerif, 20f))
+			{
+				Size expectedSmall = TextRenderer.MeasureText(g, "Text", small, Size.Empty, TextFormatFlags.SingleLine);
+				Size expectedBig = TextRenderer.MeasureText(g, "Text", big, Size.Empty, TextFormatFlags.SingleLine);
+				Utilities.LockGraphicsForGDIRendering(g);
+				try
+				{
+					Assert.Equal(expectedBig, Utilities.GDIMeasureText(g, big, "Text", Size.Empty, Utilities.DrawTextFlags.SingleLine));
+					Assert.Equal(expectedSmall, Utilities.GDIMeasureText(g, small, "Text", Size.Empty, Utilities.DrawTextFlags.SingleLine));
+				}
+				finally
+				{
+					Assert.True(Utilities.UnlockGraphicsForGDIRendering() == false);
+				}
+			}
+		}
+
+		[Fact]
 		public void GdiDrawTextPaintsInTheTextColorAndFillsAnOpaqueBackground()
 		{
 			using (Bitmap bitmap = new Bitmap(120, 40))

@@ -75,9 +75,7 @@ namespace MELMEREN.Win32 {
 		#region Enums
 		/// <summary>GWL_* indexes of Get/SetWindowLong.</summary>
 		public enum GWL {
-			HWNDPARENT = -8,
-			STYLE = -16,
-			EXSTYLE = -20
+			HWNDPARENT = -8
 		}
 
 		/// <summary>
@@ -115,8 +113,7 @@ namespace MELMEREN.Win32 {
 		}
 
 		public enum DIB {
-			RGBColors = 0,
-			PalColors = 1
+			RGBColors = 0
 		}
 
 		public enum PenStyle {
@@ -138,9 +135,6 @@ namespace MELMEREN.Win32 {
 		public sealed class HWND {
 			public static readonly IntPtr NULL = IntPtr.Zero;
 			public static readonly IntPtr TOP = IntPtr.Zero;
-			public static readonly IntPtr BOTTOM = new IntPtr(1);
-			public static readonly IntPtr TOPMOST = new IntPtr(-1);
-			public static readonly IntPtr NOTOPMOST = new IntPtr(-2);
 			private HWND() {}
 		}
 
@@ -248,17 +242,6 @@ namespace MELMEREN.Win32 {
 		}
 
 		[StructLayout(LayoutKind.Sequential)]
-		public struct WINDOWPOS {
-			public IntPtr hwnd;
-			public IntPtr hwndInsertAfter;
-			public int x;
-			public int y;
-			public int cx;
-			public int cy;
-			public int flags;
-		}
-
-		[StructLayout(LayoutKind.Sequential)]
 		public struct _NCCALCSIZE_PARAMS {
 			public RECT NewRect;
 			public RECT OldRect;
@@ -342,12 +325,17 @@ namespace MELMEREN.Win32 {
 		/// </summary>
 		private sealed class DeviceContextState {
 			public Font Font;
-			public IntPtr FontHandle;
+			public IntPtr FontHandle = StockFont;
 			public Hashtable Fonts = new Hashtable();
 			public int TextColor;
 			public int BkColor = 0x00FFFFFF;
 			public int BkMode = (int)BackgroundMode.OPAQUE;
 		}
+
+		/// <summary>
+		/// The handle SelectObject returns for the font a device context starts with.
+		/// </summary>
+		private static readonly IntPtr StockFont = new IntPtr(1);
 
 		private static readonly ConditionalWeakTable<object, DeviceContextState> deviceContexts =
 			new ConditionalWeakTable<object, DeviceContextState>();
@@ -1100,18 +1088,20 @@ namespace MELMEREN.Win32 {
 		/// <summary>
 		/// Selects a GDI object into a device context and returns the one it replaces. Without
 		/// Win32 fonts (HandleRef wrapping a Font) are remembered for DrawTextEx; selecting a
-		/// handle returned earlier puts that font back.
+		/// handle returned earlier puts that font back, the first one returned being the
+		/// context's own font.
 		/// </summary>
 		public static IntPtr SelectObject(HandleRef hdc, HandleRef obj) {
 			if (IsWin32) {
 				return SelectObjectWin32(hdc, obj);
 			}
 			DeviceContextState state = GetState(hdc);
-			if (state == null) {
+			if (state == null || obj.Handle == IntPtr.Zero) {
 				return IntPtr.Zero;
 			}
 			Font font = obj.Wrapper as Font ?? state.Fonts[obj.Handle] as Font;
-			if (font == null && obj.Handle != IntPtr.Zero) {
+			if (font == null && obj.Handle != StockFont) {
+				// not a font: bitmaps, brushes and pens are no objects on this path
 				return IntPtr.Zero;
 			}
 			IntPtr previous = state.FontHandle;
@@ -1193,10 +1183,6 @@ namespace MELMEREN.Win32 {
 		/// </summary>
 		public static bool DeleteObject(HandleRef obj) {
 			return IsWin32 ? DeleteObjectWin32(obj) : obj.Handle != IntPtr.Zero;
-		}
-
-		public static bool DeleteObject(IntPtr obj) {
-			return DeleteObject(new HandleRef(null, obj));
 		}
 
 		// Without Win32 the bitmap, brush, pen and memory-DC calls below create no GDI object:
