@@ -18,5 +18,15 @@ namespace MELMEREN.XUtility
 		/// The name of the application as shown to the user.
 		/// </summary>
 		string ApplicationName { get; }
+
+		/// <summary>
+		/// The help file of the application, or null when it has none.
+		/// </summary>
+		Uri ApplicationHelpUrl { get; }
+
+		/// <summary>
+		/// The index that maps help keywords to topics of the help file, or null.
+		/// </summary>
+		Uri ApplicationHelpIndexUrl { get; }
 	}
 }
