@@ -79,6 +79,30 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void MeasureTextModifyShortensAPathInTheMiddleToFit()
+		{
+			using (Bitmap bitmap = new Bitmap(300, 50))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 10f))
+			{
+				string path = string.Concat("C:\\Documents\\Projects\\Samples\\Very long folder name", "\\program.txt");
+				string original = string.Copy(path);
+				int width = TextRenderer.MeasureText(g, "C:\\Docu...\\program.txt", font, Size.Empty, TextFormatFlags.SingleLine).Width + 2;
+				Utilities.GDIMeasureTextModify(g, font, ref path, new Size(width, 20), Utilities.DrawTextFlags.DT_SINGLELINE | Utilities.DrawTextFlags.DT_PATH_ELLIPSIS);
+				string shown = path.IndexOf('\0') >= 0 ? path.Substring(0, path.IndexOf('\0')) : path;
+				Assert.NotEqual(original, shown);
+				Assert.StartsWith("C:\\", shown);
+				Assert.Contains("...", shown);
+				Assert.EndsWith("\\program.txt", shown);
+				Assert.True(TextRenderer.MeasureText(g, shown, font, Size.Empty, TextFormatFlags.SingleLine).Width <= width);
+
+				string fits = string.Concat("C:\\a", "\\b.txt");
+				Utilities.GDIMeasureTextModify(g, font, ref fits, new Size(300, 20), Utilities.DrawTextFlags.DT_SINGLELINE | Utilities.DrawTextFlags.DT_PATH_ELLIPSIS);
+				Assert.Equal("C:\\a\\b.txt", fits);
+			}
+		}
+
+		[Fact]
 		public void IsChildWindowFollowsTheParentChain()
 		{
 			using (Form form = new Form())

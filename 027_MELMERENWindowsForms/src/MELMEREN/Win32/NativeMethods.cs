@@ -68,7 +68,10 @@ namespace MELMEREN.Win32 {
 		private const int SIMPLEREGION = 2;
 		private const uint DT_TABSTOP = 0x00000080;
 		private const uint DT_CALCRECT = 0x00000400;
+		private const uint DT_PATH_ELLIPSIS = 0x00004000;
+		private const uint DT_END_ELLIPSIS = 0x00008000;
 		private const uint DT_MODIFYSTRING = 0x00010000;
+		private const uint DT_WORD_ELLIPSIS = 0x00040000;
 		private const int FirstRegisteredMessage = 0xC000;
 		#endregion
 
@@ -1040,14 +1043,26 @@ namespace MELMEREN.Win32 {
 			// The Graphics that gave the HDC is busy until ReleaseHdc, so the text goes onto the
 			// device context through a Graphics of its own, as GDI would draw it.
 			using (Graphics graphics = Graphics.FromHdc(hdc.Handle)) {
-				return DrawTextManaged(graphics, state, text.Substring(0, Math.Min(length, text.Length)), ref rect, format, parameters);
+				return DrawTextManaged(graphics, state, text, length, ref rect, format, parameters);
 			}
 		}
 
-		private static int DrawTextManaged(Graphics graphics, DeviceContextState state, string text, ref RECT rect, uint format, tagDRAWTEXTPARAMS parameters) {
+		private static int DrawTextManaged(Graphics graphics, DeviceContextState state, string buffer, int length, ref RECT rect, uint format, tagDRAWTEXTPARAMS parameters) {
 			Font font = state.Font ?? Control.DefaultFont;
 			TextFormatFlags textFlags = (TextFormatFlags)(format & ~(DT_CALCRECT | DT_MODIFYSTRING | DT_TABSTOP));
 			int margins = parameters.iLeftMargin + parameters.iRightMargin;
+			// A terminating NUL (left by an earlier DT_MODIFYSTRING) ends the text.
+			string text = buffer.Substring(0, Math.Min(length, buffer.Length));
+			if (text.IndexOf('\0') >= 0) {
+				text = text.Substring(0, text.IndexOf('\0'));
+			}
+			if ((format & DT_MODIFYSTRING) != 0 && (format & (DT_END_ELLIPSIS | DT_PATH_ELLIPSIS | DT_WORD_ELLIPSIS)) != 0) {
+				string fitted = Ellipsize(graphics, font, text, rect.Width - margins, textFlags & ~(TextFormatFlags.EndEllipsis | TextFormatFlags.PathEllipsis | TextFormatFlags.WordEllipsis), (format & DT_PATH_ELLIPSIS) != 0);
+				if (fitted != text) {
+					WriteInPlace(buffer, fitted);
+					text = fitted;
+				}
+			}
 			if ((format & DT_CALCRECT) != 0) {
 				Size proposed = new Size(Math.Max(rect.Width - margins, 0), rect.Height);
 				Size size = TextRenderer.MeasureText(graphics, text, font, proposed, textFlags);
@@ -1080,6 +1095,52 @@ namespace MELMEREN.Win32 {
 			}
 			TextRenderer.DrawText(graphics, text, font, bounds, ColorTranslator.FromWin32(state.TextColor), textFlags);
 			return extent.Height;
+		}
+
+		/// <summary>
+		/// The text shortened with "..." to fit width as DrawText does it: at the end, or, for a
+		/// path, in the middle so that the last part of the path stays.
+		/// </summary>
+		private static string Ellipsize(Graphics graphics, Font font, string text, int width, TextFormatFlags flags, bool path) {
+			if (TextRenderer.MeasureText(graphics, text, font, Size.Empty, flags).Width <= width) {
+				return text;
+			}
+			int separator = Math.Max(text.LastIndexOf('\\'), text.LastIndexOf('/'));
+			if (path && separator > 0) {
+				string last = text.Substring(separator);
+				for (int keep = separator - 1; keep > 0; keep--) {
+					string candidate = text.Substring(0, keep) + "..." + last;
+					if (TextRenderer.MeasureText(graphics, candidate, font, Size.Empty, flags).Width <= width) {
+						return candidate;
+					}
+				}
+				return "..." + last;
+			}
+			for (int keep = text.Length - 1; keep > 0; keep--) {
+				string candidate = text.Substring(0, keep) + "...";
+				if (TextRenderer.MeasureText(graphics, candidate, font, Size.Empty, flags).Width <= width) {
+					return candidate;
+				}
+			}
+			return "...";
+		}
+
+		/// <summary>
+		/// Writes value into the characters of buffer, as DrawText with DT_MODIFYSTRING writes
+		/// into the string it was given: at most its length, ended by a NUL when shorter.
+		/// </summary>
+		private static void WriteInPlace(string buffer, string value) {
+			GCHandle pin = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+			try {
+				IntPtr chars = pin.AddrOfPinnedObject();
+				int count = Math.Min(value.Length, buffer.Length);
+				Marshal.Copy(value.ToCharArray(0, count), 0, chars, count);
+				if (count < buffer.Length) {
+					Marshal.WriteInt16(chars, count * 2, 0);
+				}
+			} finally {
+				pin.Free();
+			}
 		}
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "SelectObject")]

@@ -386,6 +386,13 @@ namespace MELMEREN.Win32
 
 		[CLSCompliant(false)]
 		public static Size GDIMeasureTextModify(Graphics graphics, Font font,
+			ref string text, Size size, DrawTextFlags flags)
+		{
+			return GDIMeasureTextModify(graphics, font, ref text, size, flags, 0, 0, 0);
+		}
+
+		[CLSCompliant(false)]
+		public static Size GDIMeasureTextModify(Graphics graphics, Font font,
 			ref string text, Size size, DrawTextFlags flags,
 			int tablen, int lmargin, int rmargin)
 		{
