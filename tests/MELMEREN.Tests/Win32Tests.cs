@@ -103,6 +103,30 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void WaveLineZigzagsInItsColorAboveTheLineOnly()
+		{
+			using (Bitmap bitmap = new Bitmap(100, 20))
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+				{
+					g.Clear(Color.White);
+					ImageUtility.DrawWaveLine(g, 10, 10, 40, Color.Red);
+				}
+				Func<int, int, bool> red = (x, y) => bitmap.GetPixel(x, y).ToArgb() == Color.Red.ToArgb();
+				for (int x = 10; x < 50; x++)
+				{
+					Assert.Equal(x % 4 == 0, red(x, 7));
+					Assert.Equal(x % 2 == 1, red(x, 8));
+					Assert.Equal(x % 4 == 2, red(x, 9));
+					Assert.False(red(x, 6));
+					Assert.False(red(x, 10));
+				}
+				Assert.False(red(9, 8));
+				Assert.False(red(51, 8));
+			}
+		}
+
+		[Fact]
 		public void IsChildWindowFollowsTheParentChain()
 		{
 			using (Form form = new Form())

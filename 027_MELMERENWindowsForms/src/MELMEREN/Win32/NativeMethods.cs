@@ -273,8 +273,9 @@ namespace MELMEREN.Win32 {
 		}
 
 		/// <summary>
-		/// A packed 8x8 monochrome DIB (header, black and white palette, 8 rows padded to 32 bits)
-		/// for CreateDIBPatternBrushPt.
+		/// A packed 8x8 monochrome DIB for CreateDIBPatternBrushPt: header, a palette that draws
+		/// 0 bits white and 1 bits black, and 8 rows padded to 32 bits. The DIB is bottom-up:
+		/// the first row given is the bottom row of the pattern.
 		/// </summary>
 		[StructLayout(LayoutKind.Sequential)]
 		public struct MonochromeDIB8x8 {
@@ -293,9 +294,6 @@ namespace MELMEREN.Win32 {
 			public int Color1;
 			public int Row0, Row1, Row2, Row3, Row4, Row5, Row6, Row7;
 
-			/// <summary>
-			/// Rows are given top first; a DIB stores them bottom up.
-			/// </summary>
 			public MonochromeDIB8x8(byte row0, byte row1, byte row2, byte row3, byte row4, byte row5, byte row6, byte row7) {
 				biSize = 40;
 				biWidth = 8;
@@ -308,16 +306,16 @@ namespace MELMEREN.Win32 {
 				biYPelsPerMeter = 0;
 				biClrUsed = 2;
 				biClrImportant = 2;
-				Color0 = 0x00000000;
-				Color1 = 0x00FFFFFF;
-				Row0 = row7;
-				Row1 = row6;
-				Row2 = row5;
-				Row3 = row4;
-				Row4 = row3;
-				Row5 = row2;
-				Row6 = row1;
-				Row7 = row0;
+				Color0 = 0x00FFFFFF;
+				Color1 = 0x00000000;
+				Row0 = row0;
+				Row1 = row1;
+				Row2 = row2;
+				Row3 = row3;
+				Row4 = row4;
+				Row5 = row5;
+				Row6 = row6;
+				Row7 = row7;
 			}
 		}
 		#endregion
@@ -398,6 +396,68 @@ namespace MELMEREN.Win32 {
 
 		private static Rectangle ScreenBounds(Control control) {
 			return control.Parent == null ? control.Bounds : control.Parent.RectangleToScreen(control.Bounds);
+		}
+		#endregion
+
+		#region Managed GDI objects (paths without Win32)
+		/// <summary>
+		/// A monochrome bitmap made by CreateBitmap: rows of bits, the leftmost pixel in the high
+		/// bit, each row padded to 16 bits.
+		/// </summary>
+		private sealed class MonochromeBitmap {
+			public int Width;
+			public int Height;
+			public int Stride;
+			public byte[] Bits;
+
+			public bool IsSet(int x, int y) {
+				return (Bits[y * Stride + x / 8] & (0x80 >> (x % 8))) != 0;
+			}
+		}
+
+		/// <summary>
+		/// A memory device context made by CreateCompatibleDC and the bitmap selected into it.
+		/// </summary>
+		private sealed class MemoryDC {
+			public IntPtr Bitmap;
+		}
+
+		private static readonly Hashtable gdiObjects = new Hashtable();
+		private static int lastGdiObject = 0x10000;
+
+		private static IntPtr AddGdiObject(object gdiObject) {
+			lock (gdiObjects) {
+				IntPtr handle = new IntPtr(++lastGdiObject);
+				gdiObjects[handle] = gdiObject;
+				return handle;
+			}
+		}
+
+		private static object GetGdiObject(IntPtr handle) {
+			lock (gdiObjects) {
+				return gdiObjects[handle];
+			}
+		}
+
+		private static bool RemoveGdiObject(IntPtr handle) {
+			lock (gdiObjects) {
+				bool known = gdiObjects.Contains(handle);
+				gdiObjects.Remove(handle);
+				return known;
+			}
+		}
+
+		private static IntPtr CreateMonochromeBitmap(int width, int height, int planes, int bitsPerPixel, byte[] bits) {
+			int stride = (width + 15) / 16 * 2;
+			if (planes != 1 || bitsPerPixel != 1 || width <= 0 || height <= 0 || bits == null || bits.Length < stride * height) {
+				return IntPtr.Zero;
+			}
+			MonochromeBitmap bitmap = new MonochromeBitmap();
+			bitmap.Width = width;
+			bitmap.Height = height;
+			bitmap.Stride = stride;
+			bitmap.Bits = (byte[])bits.Clone();
+			return AddGdiObject(bitmap);
 		}
 		#endregion
 
@@ -1156,6 +1216,15 @@ namespace MELMEREN.Win32 {
 			if (IsWin32) {
 				return SelectObjectWin32(hdc, obj);
 			}
+			MemoryDC memory = GetGdiObject(hdc.Handle) as MemoryDC;
+			if (memory != null) {
+				if (!(GetGdiObject(obj.Handle) is MonochromeBitmap)) {
+					return IntPtr.Zero;
+				}
+				IntPtr previousBitmap = memory.Bitmap;
+				memory.Bitmap = obj.Handle;
+				return previousBitmap;
+			}
 			DeviceContextState state = GetState(hdc);
 			if (state == null || obj.Handle == IntPtr.Zero) {
 				return IntPtr.Zero;
@@ -1239,16 +1308,17 @@ namespace MELMEREN.Win32 {
 		private static extern bool DeleteObjectWin32(HandleRef obj);
 
 		/// <summary>
-		/// Frees a GDI object. Without Win32 there are no GDI objects to free (font handles
-		/// belong to GDI+), so nothing is done.
+		/// Frees a GDI object. Without Win32 only the bitmaps made by CreateBitmap are freed
+		/// (font handles belong to GDI+).
 		/// </summary>
 		public static bool DeleteObject(HandleRef obj) {
-			return IsWin32 ? DeleteObjectWin32(obj) : obj.Handle != IntPtr.Zero;
+			return IsWin32 ? DeleteObjectWin32(obj) : RemoveGdiObject(obj.Handle) || obj.Handle != IntPtr.Zero;
 		}
 
-		// Without Win32 the bitmap, brush, pen and memory-DC calls below create no GDI object:
-		// they return zero, which GDI itself returns when it cannot create one, and the raster
-		// calls that would use these objects draw nothing.
+		// Without Win32 monochrome bitmaps and memory device contexts are kept as managed
+		// objects, which BitBlt draws from. Brushes and pens are not made: those calls return
+		// zero, which GDI itself returns when it cannot create an object, and the raster calls
+		// that would use them draw nothing.
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "CreateBitmap")]
 		private static extern IntPtr CreateBitmapWin32(int width, int height, int planes, int bitsPerPixel, byte[] bits);
@@ -1257,11 +1327,19 @@ namespace MELMEREN.Win32 {
 		private static extern IntPtr CreateBitmapWin32(int width, int height, int planes, int bitsPerPixel, short[] bits);
 
 		public static IntPtr CreateBitmap(int width, int height, int planes, int bitsPerPixel, byte[] bits) {
-			return IsWin32 ? CreateBitmapWin32(width, height, planes, bitsPerPixel, bits) : IntPtr.Zero;
+			return IsWin32 ? CreateBitmapWin32(width, height, planes, bitsPerPixel, bits) : CreateMonochromeBitmap(width, height, planes, bitsPerPixel, bits);
 		}
 
 		public static IntPtr CreateBitmap(int width, int height, int planes, int bitsPerPixel, short[] bits) {
-			return IsWin32 ? CreateBitmapWin32(width, height, planes, bitsPerPixel, bits) : IntPtr.Zero;
+			if (IsWin32) {
+				return CreateBitmapWin32(width, height, planes, bitsPerPixel, bits);
+			}
+			byte[] bytes = null;
+			if (bits != null) {
+				bytes = new byte[bits.Length * 2];
+				Buffer.BlockCopy(bits, 0, bytes, 0, bytes.Length);
+			}
+			return CreateMonochromeBitmap(width, height, planes, bitsPerPixel, bytes);
 		}
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "CreateDIBPatternBrushPt")]
@@ -1290,14 +1368,14 @@ namespace MELMEREN.Win32 {
 		private static extern IntPtr CreateCompatibleDCWin32(HandleRef hdc);
 
 		public static IntPtr CreateCompatibleDC(HandleRef hdc) {
-			return IsWin32 ? CreateCompatibleDCWin32(hdc) : IntPtr.Zero;
+			return IsWin32 ? CreateCompatibleDCWin32(hdc) : AddGdiObject(new MemoryDC());
 		}
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "DeleteDC")]
 		private static extern bool DeleteDCWin32(HandleRef hdc);
 
 		public static bool DeleteDC(HandleRef hdc) {
-			return IsWin32 ? DeleteDCWin32(hdc) : hdc.Handle != IntPtr.Zero;
+			return IsWin32 ? DeleteDCWin32(hdc) : RemoveGdiObject(hdc.Handle);
 		}
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "SetBrushOrgEx")]
@@ -1310,8 +1388,36 @@ namespace MELMEREN.Win32 {
 		[DllImport(DllImport.Gdi32, EntryPoint = "BitBlt")]
 		private static extern bool BitBltWin32(HandleRef hdcDest, int x, int y, int width, int height, HandleRef hdcSource, int xSource, int ySource, int rop);
 
+		/// <summary>
+		/// Copies a block of a device context onto another with a raster operation. Without
+		/// Win32 the blit the library makes is done: from a memory device context holding a
+		/// monochrome bitmap, whose set bits are painted in the background color of the
+		/// destination while the other pixels are left alone (the operation S | (P &amp; D) with a
+		/// pattern that is black under the set bits, as ImageUtility uses it).
+		/// </summary>
 		public static bool BitBlt(HandleRef hdcDest, int x, int y, int width, int height, HandleRef hdcSource, int xSource, int ySource, int rop) {
-			return IsWin32 ? BitBltWin32(hdcDest, x, y, width, height, hdcSource, xSource, ySource, rop) : false;
+			if (IsWin32) {
+				return BitBltWin32(hdcDest, x, y, width, height, hdcSource, xSource, ySource, rop);
+			}
+			DeviceContextState state = GetState(hdcDest);
+			MemoryDC source = GetGdiObject(hdcSource.Handle) as MemoryDC;
+			MonochromeBitmap bitmap = source == null ? null : GetGdiObject(source.Bitmap) as MonochromeBitmap;
+			if (state == null || bitmap == null || hdcDest.Handle == IntPtr.Zero) {
+				return false;
+			}
+			using (Graphics graphics = Graphics.FromHdc(hdcDest.Handle))
+			using (SolidBrush brush = new SolidBrush(ColorTranslator.FromWin32(state.BkColor))) {
+				for (int row = 0; row < height; row++) {
+					for (int column = 0; column < width; column++) {
+						int sourceX = xSource + column;
+						int sourceY = ySource + row;
+						if (sourceX >= 0 && sourceY >= 0 && sourceX < bitmap.Width && sourceY < bitmap.Height && bitmap.IsSet(sourceX, sourceY)) {
+							graphics.FillRectangle(brush, x + column, y + row, 1, 1);
+						}
+					}
+				}
+			}
+			return true;
 		}
 
 		[DllImport(DllImport.Gdi32, EntryPoint = "SetROP2")]
