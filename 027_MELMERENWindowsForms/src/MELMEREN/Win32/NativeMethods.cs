@@ -648,14 +648,13 @@ namespace MELMEREN.Win32 {
 			if (IsWin32) {
 				return WindowFromPointWin32(new POINT(point.X, point.Y));
 			}
-			Form active = Form.ActiveForm;
-			Control found = active != null && active.Visible && active.Bounds.Contains(point) ? active : null;
-			if (found == null) {
-				foreach (Form form in Application.OpenForms) {
-					if (form.Visible && form.Bounds.Contains(point)) {
-						found = form;
-						break;
-					}
+			// Top-most forms lie above the others, and of the rest the form opened last (an owned
+			// form opens after its owner) is taken to lie above the earlier ones.
+			Control found = null;
+			for (int i = Application.OpenForms.Count - 1; i >= 0; i--) {
+				Form form = Application.OpenForms[i];
+				if (form.Visible && form.Bounds.Contains(point) && (found == null || form.TopMost && !((Form)found).TopMost)) {
+					found = form;
 				}
 			}
 			if (found == null) {
