@@ -18,7 +18,6 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.XUtility;
 using MELMEREN.Windows.Forms;
-using MELMEREN.Windows.Win32;
 using MELMEREN.Windows.Forms.TextEditor;
 using MELMEREN.Localization;
 using MELMEREN.Xml;
