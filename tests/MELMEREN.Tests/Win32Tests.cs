@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using MELMEREN.Win32;
 using MELMEREN.Windows.Forms;
+using MELMEREN.XUtility;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -263,6 +264,43 @@ namespace MELMEREN.Tests
 				Assert.Equal(2, bottomLeft.TabIndex);
 				Assert.Equal(0, inner1.TabIndex);
 				Assert.Equal(1, inner2.TabIndex);
+			}
+		}
+
+		private class ApplicationInfo : AbstractXService, IXApplicationService
+		{
+			private readonly Form mainForm;
+			public ApplicationInfo(Form mainForm) { this.mainForm = mainForm; }
+			public Form ApplicationMainForm { get { return mainForm; } }
+			public string ApplicationName { get { return "Test application"; } }
+			public Uri ApplicationHelpUrl { get { return null; } }
+			public Uri ApplicationHelpIndexUrl { get { return null; } }
+		}
+
+		[Fact]
+		public void ApplicationManagerAnswersFromTheApplicationService()
+		{
+			using (Form mainForm = new Form())
+			{
+				mainForm.Icon = SystemIcons.Question;
+				Assert.Null(ApplicationManager.ApplicationMainForm);
+				Assert.Equal(Application.ProductName, ApplicationManager.ApplicationName);
+
+				ApplicationInfo info = new ApplicationInfo(mainForm);
+				XServiceManager.Services.AddService(info, typeof(IXApplicationService));
+				try
+				{
+					Assert.Same(mainForm, ApplicationManager.ApplicationMainForm);
+					Assert.Equal("Test application", ApplicationManager.ApplicationName);
+					Assert.Same(mainForm.Icon, ApplicationManager.ApplicationIcon);
+					// without a help file there is nothing to show and nothing fails
+					ApplicationManager.ShowHelp("cmd_TypeIsSubclassOf");
+				}
+				finally
+				{
+					XServiceManager.Services.RemoveService(info);
+				}
+				Assert.Null(ApplicationManager.ApplicationMainForm);
 			}
 		}
 
