@@ -10,5 +10,11 @@ namespace MELMEREN.Windows.Forms.UICommandManagement
         IsAvailable = 0x1,
         IsChecked = 0x2,
         IsVisible = 0x4,        
+        // Names of the older state set, still used by the IDE's actions, as combinations of the
+        // flags above: an older action was always visible, and a toggle is shown through IsChecked.
+        Enabled = IsAvailable | IsVisible,
+        Disabled = IsVisible,
+        Checked = IsChecked,
+        Toggable = IsVisible,
     }
 }
