@@ -14,7 +14,7 @@ using ListView=MELMEREN.Windows.Forms.ListView;
 
 namespace MELMEREN.Baltie4.Editor
 {
-public class ColorChoiceControl : UserControl
+public class ColorChoiceControl : System.Windows.Forms.UserControl
 {
 	private System.ComponentModel.IContainer components;
 

@@ -738,7 +738,7 @@ namespace MELMEREN.Baltie4.Editor
 				ControlStyles.DoubleBuffer, true);
 			VisualStyleEnabled = false;
 			BackColor = SystemColors.Control;
-			BorderStyle = BorderStyle.Fixed3D;
+			BorderStyle = BorderStyle.Sunken;
 			BorderColor = BackColor;
 			
 			rows = new ArrayList();

@@ -83,9 +83,9 @@ namespace MELMEREN.Windows.Forms
 		}
 
 		[System.ComponentModel.Category("Appearance")]
-		[System.ComponentModel.DefaultValue(BorderStyle.Fixed3D)]
+		[System.ComponentModel.DefaultValue(System.Windows.Forms.BorderStyle.Fixed3D)]
 		[System.ComponentModel.RefreshProperties(RefreshProperties.Repaint)]
-		public new BorderStyle BorderStyle
+		public new System.Windows.Forms.BorderStyle BorderStyle
 		{
 			get
 			{

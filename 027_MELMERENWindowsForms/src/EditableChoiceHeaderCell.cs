@@ -18,7 +18,7 @@ namespace MELMEREN.Windows.Forms
 		/// <summary>
 		/// Drop-down editor that lists every choice with the same painter the cell uses.
 		/// </summary>
-		private class EditorListBox : ListBox, IHeaderCellEditor
+		private class EditorListBox : System.Windows.Forms.ListBox, IHeaderCellEditor
 		{
 			private readonly EditableChoiceHeaderCell cell;
 
@@ -28,7 +28,7 @@ namespace MELMEREN.Windows.Forms
 				this.TabStop = false;
 				this.DrawMode = DrawMode.OwnerDrawVariable;
 				this.Items.AddRange(cell.texts);
-				this.BorderStyle = BorderStyle.FixedSingle;
+				this.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 				this.IntegralHeight = true;
 			}
 

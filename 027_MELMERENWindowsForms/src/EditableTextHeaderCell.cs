@@ -90,7 +90,7 @@ namespace MELMEREN.Windows.Forms
 				this.Cell = cell;
 
 				this.Text = this.Cell.Text;
-				this.BorderStyle = BorderStyle.None;
+				this.BorderStyle = System.Windows.Forms.BorderStyle.None;
 				this.AutoResize = true;
 				this.FormattingRectangle = new Rectangle(ExtentSize.Width + 10, ExtentSize.Height + 10, ExtentSize.Width, ExtentSize.Height);
 

@@ -192,7 +192,7 @@ namespace MELMEREN.ModelEditor
 			// 
 			// SplitterControls
 			// 
-			this.SplitterControls.BorderStyle = BorderStyle.None;
+			this.SplitterControls.BorderStyle = System.Windows.Forms.BorderStyle.None;
 			this.SplitterControls.BackColor = SystemColors.Control;
 			this.SplitterControls.Location = new Point(230, 0);
 			this.SplitterControls.Size = new Size(5, 547);

@@ -107,7 +107,7 @@ namespace MELMEREN.ModelEditor
 
 			this.ImgListToolBar = new ImageList(this.Components);
 			this.imgListToolBar2 = new ImageList(this.Components);
-			this.PanelToolTip = new ToolTip(this.Components);
+			this.PanelToolTip = new System.Windows.Forms.ToolTip(this.Components);
 			this.ViewportPanelPreview = new XViewportInputPanel();
 			this.PanelContextMenu = new ContextMenu();
 			this.miModelRemove = new MenuItem();

@@ -388,7 +388,7 @@ namespace MELMEREN.ModelEditor
 			get { return axes; }
 			set { axes = value; }
 		}
-		protected ToolTip PanelToolTip
+		protected System.Windows.Forms.ToolTip PanelToolTip
 		{
 			get { return panelToolTip; }
 			set { panelToolTip = value; }

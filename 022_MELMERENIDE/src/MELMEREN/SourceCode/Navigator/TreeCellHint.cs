@@ -37,7 +37,7 @@ namespace MELMEREN.SourceCode.Navigator
                 return Color.DarkGray;
             }
         }
-        protected override void OnMouseMove(MouseEventArgs e, int cellX, int cellY)
+        protected internal override void OnMouseMove(MouseEventArgs e, int cellX, int cellY)
         {
             base.OnMouseMove(e, cellX, cellY);
             // Dragging with the left button over a hint selects its row.

@@ -32,7 +32,7 @@ namespace MELMEREN.SourceCode.Navigator
 		/// <summary>
 		/// Occures when something with the font might have changed.
 		/// </summary>
-		protected override void OnControlFontChanged(EventArgs e)
+		protected internal override void OnControlFontChanged(EventArgs e)
 		{
 			// Dropping the cache makes the next CurrentFont read call GetFont again with the new
 			// control font.
@@ -63,7 +63,7 @@ namespace MELMEREN.SourceCode.Navigator
 		/// <summary>
 		/// Occurs when the user has released the mouse over the item.
 		/// </summary>
-        protected override bool OnMouseUp(MouseEventArgs e, int cellX, int cellY, bool focusedItemChanged)
+        protected internal override bool OnMouseUp(MouseEventArgs e, int cellX, int cellY, bool focusedItemChanged)
 		{
             // The base handler runs first; if it consumed the event, no context menu is shown.
             if (base.OnMouseUp(e, cellX, cellY, focusedItemChanged))
