@@ -90,17 +90,21 @@ namespace MELMEREN.Windows.Forms
 			int		imageWidth = imageList != null ? imageList.ImageSize.Width + Gap : 0;
 			int		imageHeight = imageList != null ? imageList.ImageSize.Height : 0;
 
-			Font	font = CurrentFont;
+			// An empty text still takes one line.
 			string	text = CurrentText;
-			int		textHeight;
-			if ( wordWrap && ! string.IsNullOrEmpty( text ) )
+			if ( string.IsNullOrEmpty( text ) )
+				text = " ";
+			TextFormatFlags	flags = TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
+			Size	proposed = Size.Empty;
+			if ( wordWrap )
 			{
 				int		width = ColumnWidth - imageWidth - 2 * Gap;
-				textHeight = TextRenderer.MeasureText( g, text, font, new Size( width > 1 ? width : 1, int.MaxValue ),
-					TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding ).Height;
+				proposed = new Size( width > 1 ? width : 1, int.MaxValue );
+				flags |= TextFormatFlags.WordBreak;
 			}
 			else
-				textHeight = font.Height;
+				flags |= TextFormatFlags.SingleLine;
+			int		textHeight = TextRenderer.MeasureText( g, text, CurrentFont, proposed, flags ).Height;
 
 			return Math.Max( textHeight, imageHeight ) + 2 * Gap;
 		}

@@ -1,0 +1,162 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using MELMEREN.Windows.Forms;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// The tree/grid control behind the IDE's navigator, debugger watches and object browser:
+	// rows are as tall as their cells, expanded items add their children's rows, and the header's
+	// columns decide the content width and where text wraps.
+	public class TreeControlTests
+	{
+		class TextCell : TreeCellText
+		{
+			private readonly string text;
+			public TextCell(string text) { this.text = text; }
+			protected override string CurrentText { get { return text; } }
+		}
+
+		static TreeItem Item(string text)
+		{
+			TreeItem item = new TreeItem();
+			item.Cells.Add(new TextCell(text));
+			return item;
+		}
+
+		// A shown form around a tree with one 200 pixel column, the way the IDE's panels hold it.
+		static TreeControl ShowTree(Form form)
+		{
+			TreeControl tree = new TreeControl();
+			tree.Dock = DockStyle.Fill;
+			tree.Columns.Add(new TreeHeaderColumn("Name", 200));
+			form.Size = new Size(400, 300);
+			form.Controls.Add(tree);
+			form.Show();
+			return tree;
+		}
+
+		static void Invoke(Control control, string method, EventArgs e)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+		}
+
+		[Fact]
+		public void ExpandingAnItemAddsItsChildRowsAndCollapsingTakesThemAway()
+		{
+			using (Form form = new Form())
+			{
+				TreeControl tree = ShowTree(form);
+				TreeItem root = Item("root"), a = Item("a"), b = Item("b"), next = Item("next");
+				root.Items.Add(a);
+				root.Items.Add(b);
+				tree.Items.Add(root);
+				tree.Items.Add(next);
+
+				Assert.True(root.ItemHeight >= tree.Font.Height, "a row is at least as tall as its text");
+				int collapsed = tree.AutoScrollMaximum.Height;
+				Assert.Equal(root.ItemHeight + next.ItemHeight + 1, collapsed);
+				Assert.Same(next, root.NextVisible);
+
+				root.Expanded = true;
+				Assert.Equal(collapsed + a.ItemHeight + b.ItemHeight, tree.AutoScrollMaximum.Height);
+				Assert.Same(a, root.NextVisible);
+				Assert.Same(next, b.NextVisible);
+
+				root.Expanded = false;
+				Assert.Equal(collapsed, tree.AutoScrollMaximum.Height);
+				Assert.Same(next, root.NextVisible);
+			}
+		}
+
+		[Fact]
+		public void ColumnWidthChangesReachTheTreeAndRewrapTheText()
+		{
+			using (Form form = new Form())
+			{
+				TreeControl tree = ShowTree(form);
+				TreeItem wrapped = Item("several words that wrap once the column gets narrow");
+				TreeItem oneLine = Item("several words that stay on one line however narrow");
+				((TreeCellText)oneLine.Cells[0]).WordWrap = false;
+				tree.Items.Add(wrapped);
+				tree.Items.Add(oneLine);
+				tree.Columns[0].Width = 2000;
+				int wide = wrapped.ItemHeight, single = oneLine.ItemHeight;
+				Assert.Equal(single, wide);
+
+				tree.Columns[0].Width = 60;
+				Assert.Equal(60, tree.AutoScrollMaximum.Width);
+				Assert.True(wrapped.ItemHeight > wide, "narrower column, more lines");
+				Assert.Equal(single, oneLine.ItemHeight);
+				Assert.Equal(wrapped.ItemHeight + oneLine.ItemHeight + 1, tree.AutoScrollMaximum.Height);
+
+				tree.Columns[0].Width = 2000;
+				Assert.Equal(wide, wrapped.ItemHeight);
+
+				TreeHeaderColumn second = new TreeHeaderColumn("Value", 120);
+				tree.Columns.Add(second);
+				Assert.Equal(2120, tree.AutoScrollMaximum.Width);
+				second.Dispose();
+				Assert.Single(tree.Columns);
+				Assert.Equal(2000, tree.AutoScrollMaximum.Width);
+			}
+		}
+
+		[Fact]
+		public void DraggingAHeaderEdgeResizesTheColumnUnlessTrackingRefuses()
+		{
+			using (Form form = new Form())
+			{
+				TreeControl tree = ShowTree(form);
+				TreeHeader header = tree.TreeHeader;
+				int tracked = 0;
+				header.ColumnTracking += delegate(object sender, TreeHeaderColumnWidthConformableEventArgs ea) { ea.Accepted = ea.Width <= 300; };
+				header.AfterColumnTrack += delegate(object sender, TreeHeaderColumnWidthEventArgs ea) { tracked = ea.Width; };
+
+				Invoke(header, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 201, 5, 0));
+				Invoke(header, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 250, 5, 0));
+				Assert.Equal(250, tree.Columns[0].Width);
+				Assert.Equal(250, tree.AutoScrollMaximum.Width);
+				Invoke(header, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 350, 5, 0));
+				Assert.Equal(250, tree.Columns[0].Width);
+				Invoke(header, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 350, 5, 0));
+				Assert.Equal(250, tracked);
+
+				// Away from an edge a press starts no drag.
+				Invoke(header, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 5, 0));
+				Invoke(header, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 150, 5, 0));
+				Assert.Equal(250, tree.Columns[0].Width);
+			}
+		}
+
+#pragma warning disable 612, 618 // the obsolete integer-id commands still serve 024's help menu
+		class Target : IUICommandTarget
+		{
+			public int Executed;
+			public void OnRegister(UICommand cmd) { }
+			public void OnUpdateUICommand(UICommand cmd) { }
+			public void OnExecuteUICommand(UICommand cmd) { Executed++; }
+		}
+
+		[Fact]
+		public void IdCommandRunsItsTargetsAndFallsBackToTheGlobalOnes()
+		{
+			Target global = new Target(), local = new Target();
+			UICommandManager.RegisterGlobalTarget(990001, global);
+			UICommandManager.GetCommand(990001).Execute();
+			Assert.Equal(1, global.Executed);
+
+			UICommandManager.RegisterTarget(990001, local);
+			UICommandManager.GetCommand(990001).Execute();
+			Assert.Equal(1, local.Executed);
+			Assert.Equal(1, global.Executed);
+
+			UICommandManager.UnRegisterTarget(990001, local);
+			UICommandManager.GetCommand(990001).Execute();
+			Assert.Equal(2, global.Executed);
+		}
+#pragma warning restore 612, 618
+	}
+}
