@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using MELMEREN.Windows.Forms;
+using MELMEREN.Windows.Forms.MenuManagement;
+using MELMEREN.Windows.Forms.UICommandManagement;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -128,6 +130,29 @@ namespace MELMEREN.Tests
 				Invoke(header, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 5, 0));
 				Invoke(header, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 150, 5, 0));
 				Assert.Equal(250, tree.Columns[0].Width);
+			}
+		}
+
+		// The IDE's own actions still speak the older state names: a Toggable action starts shown
+		// but greyed, and Enabled/Checked light it up in the menu built from its command.
+		[Fact]
+		public void OlderActionStateNamesDriveTheBuiltMenuItem()
+		{
+			int runs = 0;
+			ManualStateAction action = new ManualStateAction(ActionState.Toggable, delegate { runs++; });
+			using (ContextMenu menu = new ContextMenu())
+			{
+				new MenuBuilder(menu, 0, new MenuTemplate(new MenuTemplateCommand(new LocalizedDefaultUICommand("Log", action))));
+				MenuItem item = menu.MenuItems[0];
+				Assert.True(item.Visible);
+				Assert.False(item.Enabled);
+				Assert.False(item.Checked);
+
+				action.State = ActionState.Toggable | ActionState.Enabled | ActionState.Checked;
+				Assert.True(item.Enabled);
+				Assert.True(item.Checked);
+				item.PerformClick();
+				Assert.Equal(1, runs);
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace MELMEREN.Windows.Forms.UICommandManagement
 		private IAction action;
 
 		public LocalizedDefaultUICommand(MutableString caption, IAction action)
-			: this(caption, null, Shortcut.None, action)
+			: this(caption, string.Empty, Shortcut.None, action)
 		{
 		}
 
@@ -99,7 +99,7 @@ namespace MELMEREN.Windows.Forms.UICommandManagement
 
 		public string VisualStyle
 		{
-			get { return null; }
+			get { return string.Empty; }
 		}
 
 		public event EventHandler StateChanged;
