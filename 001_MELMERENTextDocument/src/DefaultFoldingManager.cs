@@ -9,7 +9,7 @@ namespace MELMEREN.TextDocument
 	/// Keeps fold markers and translates coordinates between the full text and the folded view,
 	/// where each top-level fold shows as one character at its start.
 	/// </summary>
-	public class DefaultFoldingManager : IFoldingManagerController
+	public class DefaultFoldingManager : IFoldingManagerController, IDocumentCoordinatesTranslator
 	{
 		#region Private classes
 		private readonly IMarkerSet folds;

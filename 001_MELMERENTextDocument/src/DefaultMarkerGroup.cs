@@ -12,7 +12,7 @@ namespace MELMEREN.TextDocument
   /// <summary>
   /// Default marker group that tracks active markers of a document and keeps them in place on text replacement.
   /// </summary>
-  public class DefaultMarkerGroup : IMarkerGroupController
+  public class DefaultMarkerGroup : IMarkerGroupController, IMarkerGroupActivator
   {
     #region [ActiveMarkerItem Private Nested Struct Definition]
     /// <summary>

@@ -7,7 +7,6 @@ using System.Drawing.Design;
 using System.Diagnostics;
 using System.Globalization;
 
-using MELMEREN.Content.Parser;
 using MELMEREN.TextDocument.Editor;
 using MELMEREN.SourceCode;
 using MELMEREN.Threading;
@@ -1854,6 +1853,22 @@ namespace MELMEREN.TextDocument
 											ProcessTextOptions.MoveCursor | ProcessTextOptions.RecordControllerState );
 									}
 								}
+							}
+							break;
+
+						// the line of the text cursor, with its delimiter
+						case DocumentControllerCommand.SelectLine:
+							using( _selection.SyncLock.AcquireWriter() )
+							using( _textCursor.SyncLock.AcquireWriter() )
+							using( _document.SyncLock.AcquireReader() )
+							{
+								ITextLineCollection lines = _document.Text.Lines;
+								int line = _textCursor.Coordinates.Line;
+								TextCoordinates to = ( line + 1 < lines.Count ) ? new TextCoordinates( line + 1, 0 )
+									: new TextCoordinates( line, lines[line].Length );
+								_selection.Select( new TextCoordinates( line, 0 ), to );
+								SetTextCursor( to );
+								result = ProcessResult.Success;
 							}
 							break;
 

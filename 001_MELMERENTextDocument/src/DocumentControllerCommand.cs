@@ -22,5 +22,17 @@ namespace MELMEREN.TextDocument {
 		UnfoldRecursively,
 		UnfoldTextCursor,
 		UnfoldTextCursorEvenTouch,
+		
+		/// <summary>
+		/// Selects the whole line of the text cursor, its line delimiter included.
+		/// </summary>
+		SelectLine,
+		
+		/// <summary>Older name of <see cref="FoldLevel"/>.</summary>
+		Fold = FoldLevel,
+		/// <summary>Older name of <see cref="FoldLevel"/>; in top-level mode it folds the whole document.</summary>
+		FoldAllTopLevel = FoldLevel,
+		/// <summary>Older name of <see cref="UnfoldLevel"/>; in top-level mode it unfolds the whole document.</summary>
+		UnfoldAllTopLevel = UnfoldLevel,
 	}
 }

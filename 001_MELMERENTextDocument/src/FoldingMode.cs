@@ -5,6 +5,11 @@ namespace MELMEREN.TextDocument {
 	public enum FoldingMode {
 		SingleLevel,
 		DeepestLevels,
-		Recursively
+		Recursively,
+		
+		/// <summary>
+		/// Older name of <see cref="SingleLevel"/> (no deeper levels).
+		/// </summary>
+		None = SingleLevel
 	}
 }

@@ -5,6 +5,16 @@ namespace MELMEREN.TextDocument {
 	public enum FoldingMotionResult {
 		None,
 		Folded,
-		Unfolded
+		Unfolded,
+		
+		/// <summary>
+		/// Older name of <see cref="Folded"/>.
+		/// </summary>
+		Fold = Folded,
+		
+		/// <summary>
+		/// Older name of <see cref="Unfolded"/>.
+		/// </summary>
+		Unfold = Unfolded
 	}
 }

@@ -163,10 +163,10 @@ namespace MELMEREN.TextDocument
                                             // output is discarded.
                                             indentation2 = IndentationUtilities.CalcIndentation(replacedText, tabStop, out length, out indentation2);
 
-                                            // A negative difference with IndentDirection.Right
+                                            // A negative difference with a one-column step
                                             // makes the block shift left by that amount.
                                             if (indentation1 != indentation2)
-                                                controller.ProcessBlockIndent(start, atEnd, false, IndentDirection.Right, indentation2 - indentation1, false);
+                                                controller.ProcessBlockIndent(start, atEnd, false, 1, indentation2 - indentation1, false);
 
                                             // handle prefixes
 
@@ -260,7 +260,7 @@ namespace MELMEREN.TextDocument
                                             // Re-applies the same shift to the hidden fold body,
                                             // keeping the body aligned with the line that heads
                                             // it.
-                                            controller.ProcessBlockIndent(start, atEnd, indentation.UseTabsInIndent, IndentDirection.Right, lastIndentation, false);
+                                            controller.ProcessBlockIndent(start, atEnd, indentation.UseTabsInIndent, 1, lastIndentation, false);
                                         }
                                     }
                                 }

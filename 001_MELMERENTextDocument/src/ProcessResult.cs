@@ -6,6 +6,16 @@ namespace MELMEREN.TextDocument {
 	{
 		Success,
 		NoChange,
-		Failure
+		Failure,
+		
+		/// <summary>
+		/// The operation is not available in the current state, e.g. the controller is read-only.
+		/// </summary>
+		Disabled,
+		
+		/// <summary>
+		/// Older name of <see cref="NoChange"/>.
+		/// </summary>
+		NoAction = NoChange
 	}
 }

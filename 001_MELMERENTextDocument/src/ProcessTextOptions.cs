@@ -19,6 +19,31 @@ namespace MELMEREN.TextDocument {
 		
 		Select = 0x10,
 		
-		Default = MoveCursor | Deselect | RecordControllerState
+		Default = MoveCursor | Deselect | RecordControllerState,
+		
+		/// <summary>
+		/// Older name of <see cref="MoveCursor"/>.
+		/// </summary>
+		Cursor = MoveCursor,
+		
+		/// <summary>
+		/// Older name of <see cref="MoveCursor"/>.
+		/// </summary>
+		MoveTextCursor = MoveCursor,
+		
+		/// <summary>
+		/// Older name of <see cref="MoveCursor"/>: the caret follows the text as it is processed.
+		/// </summary>
+		Incremental = MoveCursor,
+		
+		/// <summary>
+		/// Older name of <see cref="RecordControllerState"/>.
+		/// </summary>
+		Undoable = RecordControllerState,
+		
+		/// <summary>
+		/// Older name of <see cref="Select"/>.
+		/// </summary>
+		Selection = Select
 	}
 }

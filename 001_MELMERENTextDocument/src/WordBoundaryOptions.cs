@@ -15,6 +15,17 @@ namespace MELMEREN.TextDocument {
 		
 		IgnoreWhitespaceBefore = 0x04,
 		
-		IgnoreWhitespaceAfter = 0x08
+		IgnoreWhitespaceAfter = 0x08,
+		
+		/// <summary>
+		/// Searching right from a position, the whole word at or after the position is taken in.
+		/// </summary>
+		IncludeAll = ExcludeRelCoords | IgnoreWhitespaceBefore,
+		
+		/// <summary>
+		/// Searching left from the end of a word, the boundary at the position itself is skipped, so
+		/// the start of the word is returned.
+		/// </summary>
+		IncludeStart = ExcludeRelCoords
 	}
 }

@@ -9,6 +9,11 @@ namespace MELMEREN.TextDocument.Editor {
 	{
 		None = 0x00,
 		
-		ScrollOptimizationDeprecated = 0x01
+		ScrollOptimizationDeprecated = 0x01,
+		
+		/// <summary>
+		/// The painter draws through GDI+ (<see cref="System.Drawing.Graphics"/>).
+		/// </summary>
+		GdiPlus = 0x02
 	}
 }

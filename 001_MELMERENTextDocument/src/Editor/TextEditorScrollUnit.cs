@@ -6,6 +6,11 @@ namespace MELMEREN.TextDocument.Editor {
 	{
 		Step,
 		Page,
-		Boundary
+		Boundary,
+		
+		/// <summary>
+		/// Older name of <see cref="Step"/>.
+		/// </summary>
+		Unit = Step
 	}
 }
