@@ -73,7 +73,7 @@ namespace MELMEREN.TextDocument
       {
         if (_lineCommentSymbol == null)
           _lineCommentSymbol
-            = CSharpParser.GetCSharpSymbol(SymbolConstants.LineComment);
+            = CSharpParser.GetCSharpSymbol(SymbolConstants.COMMENTLINE);
 
         return _lineCommentSymbol;
       }
@@ -86,7 +86,7 @@ namespace MELMEREN.TextDocument
       {
         if (_commentBeginSymbol == null)
           _commentBeginSymbol
-            = CSharpParser.GetCSharpSymbol(SymbolConstants.CommentBegin);
+            = CSharpParser.GetCSharpSymbol(SymbolConstants.COMMENTSTART);
 
         return _commentBeginSymbol;
       }
@@ -99,7 +99,7 @@ namespace MELMEREN.TextDocument
       {
         if (_commentEndSymbol == null)
           _commentEndSymbol
-            = CSharpParser.GetCSharpSymbol(SymbolConstants.CommentEnd);
+            = CSharpParser.GetCSharpSymbol(SymbolConstants.COMMENTEND);
 
         return _commentEndSymbol;
       }
@@ -112,7 +112,7 @@ namespace MELMEREN.TextDocument
       {
         if (_verbatimStringErrorSymbol == null)
           _verbatimStringErrorSymbol
-            = CSharpParser.GetCSharpSymbol(SymbolConstants.VerbatimStringError);
+            = CSharpParser.GetCSharpSymbol(SymbolConstants.VERBATIM_STRING_LITERAL_ERROR);
 
         return _verbatimStringErrorSymbol;
       }
@@ -125,7 +125,7 @@ namespace MELMEREN.TextDocument
       {
         if (_whitespaceSymbol == null)
           _whitespaceSymbol
-            = CSharpParser.GetCSharpSymbol(SymbolConstants.Whitespace);
+            = CSharpParser.GetCSharpSymbol(SymbolConstants.WHITESPACE);
 
         return _whitespaceSymbol;
       }
@@ -138,7 +138,7 @@ namespace MELMEREN.TextDocument
       {
         if (_ppSignSymbol == null)
           _ppSignSymbol
-            = CSharpParser.GetCSharpSymbol(SymbolConstants.Hash);
+            = CSharpParser.GetCSharpSymbol(SymbolConstants.PP_SIGN);
 
         return _ppSignSymbol;
       }
@@ -159,12 +159,15 @@ namespace MELMEREN.TextDocument
 
           // Numeric, string and unterminated verbatim string literals share one colour object.
           config = new TextColorConfiguration(Color.DarkCyan);
-          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.IntegerLiteral), config);
-          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.FloatingLiteral), config);
-          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.StringLiteral), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.DECIMAL_INTEGER_LITERAL), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.HEXADECIMAL_INTEGER_LITERAL), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.REAL_LITERAL), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.REGULAR_STRING_LITERAL), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.VERBATIM_STRING_LITERAL), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.CHARACTER_LITERAL), config);
           // A verbatim string still open at line end keeps the literal colour on every line it
           // spans.
-          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.VerbatimStringError), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.VERBATIM_STRING_LITERAL_ERROR), config);
 
           config = new TextColorConfiguration(Color.DarkRed);
           _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.BOOL), config);
@@ -176,7 +179,7 @@ namespace MELMEREN.TextDocument
           // Line comments get the same green as block comment text, which is reported as
           // LineCommentSymbol.
           config = new TextColorConfiguration(Color.Green);
-          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.LineComment), config);
+          _configurations.Add(CSharpParser.GetCSharpSymbol(SymbolConstants.COMMENTLINE), config);
         }
         return _configurations;
       }

@@ -188,7 +188,7 @@ namespace MELMEREN.TextDocument
         {
           if(_whitespaceSymbol == null)
             _whitespaceSymbol = CSharpParser.CSharpParser.GetCSharpSymbol(
-              SymbolConstants.SYMBOL_WHITESPACE);
+              SymbolConstants.WHITESPACE);
           return _whitespaceSymbol;
         }
       }
@@ -203,7 +203,7 @@ namespace MELMEREN.TextDocument
         {
           if(_regularStringLiteralErrorSymbol == null)
             _regularStringLiteralErrorSymbol = CSharpParser.CSharpParser.GetCSharpSymbol(
-              SymbolConstants.SYMBOL_REJECTREGULARSTRINGLIT);
+              SymbolConstants.REGULAR_STRING_LITERAL_ERROR);
           return _regularStringLiteralErrorSymbol;
         }
       }
@@ -218,7 +218,7 @@ namespace MELMEREN.TextDocument
         {
           if(_verbatimStringLiteralErrorSymbol == null)
             _verbatimStringLiteralErrorSymbol = CSharpParser.CSharpParser.GetCSharpSymbol(
-              SymbolConstants.SYMBOL_REJECTVERBATIMSTRINGLIT);
+              SymbolConstants.VERBATIM_STRING_LITERAL_ERROR);
           return _verbatimStringLiteralErrorSymbol;
         }
       }
@@ -233,7 +233,7 @@ namespace MELMEREN.TextDocument
         {
           if(_characterLiteralErrorSymbol == null)
             _characterLiteralErrorSymbol = CSharpParser.CSharpParser.GetCSharpSymbol(
-              SymbolConstants.SYMBOL_REJECTCHARACTERLIT);
+              SymbolConstants.CHARACTER_LITERAL_ERROR);
           return _characterLiteralErrorSymbol;
         }
       }

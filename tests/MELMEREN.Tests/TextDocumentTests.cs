@@ -1,0 +1,96 @@
+using System;
+using MELMEREN.SourceCode;
+using MELMEREN.TextDocument;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// The text engine driven the way the editor drives it: a Document edited through its
+	// DocumentController, with the undo buffer and folds following the edits.
+	public class TextDocumentTests
+	{
+		static TextCoordinates At(int line, int character)
+		{
+			return new TextCoordinates(line, character);
+		}
+
+		static DocumentController Open(string text)
+		{
+			Document document = new Document();
+			document.Load(text);
+			DocumentController controller = new DocumentController(new DefaultTextCaret(), null);
+			controller.Document = document;
+			return controller;
+		}
+
+		static string[] Lines(Document document)
+		{
+			ITextLineCollection lines = document.Text.Lines;
+			string[] result = new string[lines.Count];
+			for (int i = 0; i < result.Length; i++)
+			{
+				result[i] = lines[i].Contents;
+			}
+			return result;
+		}
+
+		[Fact]
+		public void InsertAndDeleteAcrossLines()
+		{
+			DocumentController controller = Open("abc\ndef\nghi");
+			Document document = controller.Document;
+
+			Assert.Equal(ProcessResult.Success, controller.ProcessText(At(0, 1), At(0, 1), "X\nY"));
+			Assert.Equal(new[] { "aX", "Ybc", "def", "ghi" }, Lines(document));
+			// The caret follows the inserted text.
+			Assert.Equal(At(1, 1), controller.TextCursor.Coordinates);
+
+			// From the middle of the second line to the middle of the last one.
+			Assert.Equal(ProcessResult.Success, controller.ProcessText(At(1, 1), At(3, 1), ""));
+			Assert.Equal(new[] { "aX", "Yhi" }, Lines(document));
+			Assert.Equal("aX", document.Text.Substring(At(0, 0), At(1, 0)).TrimEnd('\r', '\n'));
+		}
+
+		[Fact]
+		public void UndoOfAReplaceRestoresTheTextAndRedoRepeatsIt()
+		{
+			DocumentController controller = Open("int x = 1;\nx++;");
+			Document document = controller.Document;
+
+			controller.ProcessText(At(0, 4), At(0, 5), "count");
+			Assert.Equal(new[] { "int count = 1;", "x++;" }, Lines(document));
+			Assert.True(controller.UndoRedoBuffer.CanUndo);
+
+			controller.UndoRedoBuffer.Undo(controller);
+			Assert.Equal(new[] { "int x = 1;", "x++;" }, Lines(document));
+			Assert.False(controller.UndoRedoBuffer.CanUndo);
+			Assert.True(controller.UndoRedoBuffer.CanRedo);
+
+			controller.UndoRedoBuffer.Redo(controller);
+			Assert.Equal(new[] { "int count = 1;", "x++;" }, Lines(document));
+		}
+
+		[Fact]
+		public void AFoldFollowsAnEditBeforeItAndHidesItsLines()
+		{
+			DocumentController controller = Open("a\n{\n  b\n  c\n}\nd");
+			Document document = controller.Document;
+			controller.ProcessText(At(0, 0), At(0, 0), "first\n");
+
+			// Fold the block, which now starts on line 2.
+			controller.Selection.Select(At(2, 1), At(5, 1));
+			Assert.Equal(ProcessResult.Success, controller.ProcessCommand(DocumentControllerCommand.FoldSelection));
+			IMarkerSet folds = document.FoldingManager.Folds;
+			Assert.Equal(1, folds.Count);
+			// Lines 3 to 5 are hidden inside the fold.
+			Assert.Equal(7 - 3, document.FoldingManager.FoldedLineCount);
+
+			// An edit before the fold moves it down with the text.
+			controller.Selection.Deselect();
+			controller.ProcessText(At(0, 0), At(0, 0), "zero\n");
+			Assert.Equal(At(3, 1), folds[0].Start);
+			Assert.Equal(At(6, 1), folds[0].End);
+			Assert.Equal(8 - 3, document.FoldingManager.FoldedLineCount);
+		}
+	}
+}
