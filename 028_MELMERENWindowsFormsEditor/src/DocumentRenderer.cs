@@ -670,6 +670,57 @@ namespace MELMEREN.Windows.Forms.Editor
 		}
 
 		/// <summary>
+		/// Draws count characters of the line from charIndex with the text renderer. With wrapping
+		/// on, the text is cut where it passes the wrap width, as in AddTextToPoint, and each cut
+		/// continues on a new row at the wrap base; a row keeps at least one character.
+		/// </summary>
+		private void OutCharsEnqueue(ITextLine line, int charIndex, int count,
+			IDocumentTextRenderer textRenderer, PainterTextConfiguration textConf)
+		{
+			if (count <= 0)
+				return;
+
+			string text = line.Substring(charIndex, count);
+			float outputWidth = textRenderer.MeasureTextWidth(painter, outCharsX, outCharsY, text, textConf);
+			if (outWrapping)
+			{
+				bool rowStart = outCharsX <= outWrapBaseX;
+				while (outCharsX + outputWidth > outWrapX)
+				{
+					float fittedWidth;
+					int cch = textRenderer.ComputeCharacterAt(painter, outCharsX, outCharsY, text, textConf,
+						outWrapX - outCharsX, false, out fittedWidth);
+					if (cch <= 0 && rowStart)
+						cch = 1;
+					if (cch >= text.Length)
+						break;
+					if (cch > 0)
+					{
+						string rowText = text.Substring(0, cch);
+						float rowWidth = textRenderer.MeasureTextWidth(painter, outCharsX, outCharsY, rowText, textConf);
+						textRenderer.DrawText(painter, outCharsX, outCharsY, rowWidth, painter.LineHeight, rowText, textConf);
+						outCharsX += rowWidth;
+						OutWaveLineEnqueue(rowWidth);
+						text = text.Substring(cch);
+					}
+
+					// The next row keeps the line highlight band and the wave colour.
+					Color background = outBackgroundColor;
+					OutCharsFlush();
+					OutCharsInit(outWrapBaseX, outCharsY + painter.LineHeight);
+					OutCharsBackgroud(background);
+					rowStart = true;
+					outputWidth = textRenderer.MeasureTextWidth(painter, outCharsX, outCharsY, text, textConf);
+				}
+			}
+
+			textRenderer.DrawText(painter, outCharsX, outCharsY, outputWidth, painter.LineHeight, text, textConf);
+			outCharsX += outputWidth;
+
+			OutWaveLineEnqueue(outputWidth);
+		}
+
+		/// <summary>
 		/// Caption width is counted in space widths: three characters at 7 pixels take 21. The
 		/// frame starts one pixel in. The wave line is flushed and restarted after the caption so
 		/// the following text uses the effect active there.
