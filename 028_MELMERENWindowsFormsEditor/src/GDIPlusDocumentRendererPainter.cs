@@ -672,7 +672,9 @@ namespace MELMEREN.Windows.Forms.Editor {
             // The whole string is passed as is when the segment covers all of it, which avoids a
             // Substring allocation. The height is limited to one line, and with LineLimit only
             // whole lines are fitted.
-            float width = graphics.MeasureString(length == text.Length ? text : text.Substring(index, length), font, new SizeF(maxWidth, lineHeight), StringFmt, out charactersFitted, out linesFitted).Width;
+            // The box is two lines high: libgdiplus lays a line out taller than the rounded font
+            // height and, with LineLimit, would fit nothing; NoWrap still keeps the text on one line.
+            float width = graphics.MeasureString(length == text.Length ? text : text.Substring(index, length), font, new SizeF(maxWidth, 2 * lineHeight), StringFmt, out charactersFitted, out linesFitted).Width;
             // GDI+ reports at least one fitted character even when that character is wider than
             // the box. That case is treated as nothing fitting, so a caller never steps past a
             // glyph it cannot show.

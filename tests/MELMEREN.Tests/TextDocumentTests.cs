@@ -1,6 +1,9 @@
 using System;
+using System.Drawing;
+using System.Windows.Forms;
 using MELMEREN.SourceCode;
 using MELMEREN.TextDocument;
+using MELMEREN.Windows.Forms.Editor;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -91,6 +94,87 @@ namespace MELMEREN.Tests
 			Assert.Equal(At(3, 1), folds[0].Start);
 			Assert.Equal(At(6, 1), folds[0].End);
 			Assert.Equal(8 - 3, document.FoldingManager.FoldedLineCount);
+		}
+
+		// The editor control with its keys reachable from the test.
+		class KeyedEditor : TextEditor
+		{
+			public void Down(Keys keyData)
+			{
+				OnKeyDown(new KeyEventArgs(keyData));
+			}
+
+			public void Type(string text)
+			{
+				foreach (char c in text)
+					OnKeyPress(new KeyPressEventArgs(c));
+			}
+
+			public void PaintTo(Bitmap bitmap)
+			{
+				using (Graphics graphics = Graphics.FromImage(bitmap))
+					OnPaint(new PaintEventArgs(graphics, new Rectangle(0, 0, bitmap.Width, bitmap.Height)));
+			}
+		}
+
+		[Fact]
+		public void TheEditorTypesMovesUndoesAndDrawsTheText()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Size = new Size(300, 200);
+				form.Controls.Add(editor);
+				editor.Document.Load("class A\n{\n}");
+
+				editor.Controller.ProcessMovement(At(1, 1), false, false);
+				editor.Down(Keys.Return);
+				editor.Type("int x;");
+				Assert.Equal(new[] { "class A", "{", "int x;", "}" }, Lines(editor.Document));
+
+				// Shift+Home selects back to the line start, typing replaces the selection.
+				editor.Down(Keys.Shift | Keys.Home);
+				editor.Type("y");
+				Assert.Equal("y", editor.Document.Text.Lines[2].Contents);
+
+				editor.Down(Keys.Control | Keys.Z);
+				Assert.Equal("int x;", editor.Document.Text.Lines[2].Contents);
+
+				// The first line is drawn in the text colour on the window background, and the
+				// undo restored the selection over the whole third line.
+				using (Bitmap bitmap = new Bitmap(300, 200))
+				{
+					editor.PaintTo(bitmap);
+					int lineHeight = (int)editor.LineHeight;
+					bool ink = false;
+					for (int x = 0; x < 100 && !ink; x++)
+						for (int y = 0; y < lineHeight && !ink; y++)
+							ink = bitmap.GetPixel(x, y).GetBrightness() < 0.5f;
+					Assert.True(ink);
+					int selected = 0;
+					for (int x = 0; x < 100; x++)
+						if (bitmap.GetPixel(x, 2 * lineHeight + 1).ToArgb() == SystemColors.Highlight.ToArgb())
+							selected++;
+					Assert.InRange(selected, 30, 80);
+				}
+			}
+		}
+
+		[Fact]
+		public void ClipboardKeysOfTheEditorStayADemoLimitation()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Document.Load("abc");
+				int limitations = 0;
+				editor.Controller.DemoLimitationOccurred += (sender, e) => limitations++;
+				editor.Controller.Selection.Select(At(0, 0), At(0, 3));
+
+				editor.Down(Keys.Control | Keys.X);
+				editor.Down(Keys.Control | Keys.V);
+				Assert.Equal(2, limitations);
+				Assert.Equal(new[] { "abc" }, Lines(editor.Document));
+			}
 		}
 	}
 }
