@@ -176,5 +176,31 @@ namespace MELMEREN.Tests
 				Assert.Equal(new[] { "abc" }, Lines(editor.Document));
 			}
 		}
+
+		[Fact]
+		public void TheFoldingGutterFoldsTheBlockOfTheClickedLineAfterAnEdit()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Controller.FoldingStrategy = LineFoldingStrategy.Default;
+				FoldingGutterBar bar = new FoldingGutterBar(false);
+				editor.GutterBars.Insert(0, bar);
+				editor.Document.Load("class A\n{\n\tvoid M()\n\t{\n\t}\n}");
+				editor.Controller.ProcessMovement(At(0, 0), false, false);
+				editor.Type("// top");
+				editor.Down(Keys.Return);
+				Assert.Equal("// top", editor.Document.Text.Lines[0].Contents);
+
+				// The indented block under "{" now follows line 2; folding it hides lines 3 to 5.
+				bar.ProcessMouseClick(new GutterBarMouseEventArgs(MouseButtons.Left, 1, 2, 0, 0, 2));
+				IMarkerSet folds = editor.Document.FoldingManager.Folds;
+				Assert.Equal(1, folds.Count);
+				Assert.Equal(2, folds[0].Start.Line);
+				Assert.Equal(7 - 3, editor.Document.FoldingManager.FoldedLineCount);
+
+				bar.ProcessMouseClick(new GutterBarMouseEventArgs(MouseButtons.Left, 1, 2, 0, 0, 2));
+				Assert.Equal(0, folds.Count);
+			}
+		}
 	}
 }
