@@ -1,0 +1,206 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using MELMEREN.SourceCode;
+using MELMEREN.TextDocument;
+using MELMEREN.Windows.Forms.Editor;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// The text engine driven the way the editor drives it: a Document edited through its
+	// DocumentController, with the undo buffer and folds following the edits.
+	public class TextDocumentTests
+	{
+		static TextCoordinates At(int line, int character)
+		{
+			return new TextCoordinates(line, character);
+		}
+
+		static DocumentController Open(string text)
+		{
+			Document document = new Document();
+			document.Load(text);
+			DocumentController controller = new DocumentController(new DefaultTextCaret(), null);
+			controller.Document = document;
+			return controller;
+		}
+
+		static string[] Lines(Document document)
+		{
+			ITextLineCollection lines = document.Text.Lines;
+			string[] result = new string[lines.Count];
+			for (int i = 0; i < result.Length; i++)
+			{
+				result[i] = lines[i].Contents;
+			}
+			return result;
+		}
+
+		[Fact]
+		public void InsertAndDeleteAcrossLines()
+		{
+			DocumentController controller = Open("abc\ndef\nghi");
+			Document document = controller.Document;
+
+			Assert.Equal(ProcessResult.Success, controller.ProcessText(At(0, 1), At(0, 1), "X\nY"));
+			Assert.Equal(new[] { "aX", "Ybc", "def", "ghi" }, Lines(document));
+			// The caret follows the inserted text.
+			Assert.Equal(At(1, 1), controller.TextCursor.Coordinates);
+
+			// From the middle of the second line to the middle of the last one.
+			Assert.Equal(ProcessResult.Success, controller.ProcessText(At(1, 1), At(3, 1), ""));
+			Assert.Equal(new[] { "aX", "Yhi" }, Lines(document));
+			Assert.Equal("aX", document.Text.Substring(At(0, 0), At(1, 0)).TrimEnd('\r', '\n'));
+		}
+
+		[Fact]
+		public void UndoOfAReplaceRestoresTheTextAndRedoRepeatsIt()
+		{
+			DocumentController controller = Open("int x = 1;\nx++;");
+			Document document = controller.Document;
+
+			controller.ProcessText(At(0, 4), At(0, 5), "count");
+			Assert.Equal(new[] { "int count = 1;", "x++;" }, Lines(document));
+			Assert.True(controller.UndoRedoBuffer.CanUndo);
+
+			controller.UndoRedoBuffer.Undo(controller);
+			Assert.Equal(new[] { "int x = 1;", "x++;" }, Lines(document));
+			Assert.False(controller.UndoRedoBuffer.CanUndo);
+			Assert.True(controller.UndoRedoBuffer.CanRedo);
+
+			controller.UndoRedoBuffer.Redo(controller);
+			Assert.Equal(new[] { "int count = 1;", "x++;" }, Lines(document));
+		}
+
+		[Fact]
+		public void AFoldFollowsAnEditBeforeItAndHidesItsLines()
+		{
+			DocumentController controller = Open("a\n{\n  b\n  c\n}\nd");
+			Document document = controller.Document;
+			controller.ProcessText(At(0, 0), At(0, 0), "first\n");
+
+			// Fold the block, which now starts on line 2.
+			controller.Selection.Select(At(2, 1), At(5, 1));
+			Assert.Equal(ProcessResult.Success, controller.ProcessCommand(DocumentControllerCommand.FoldSelection));
+			IMarkerSet folds = document.FoldingManager.Folds;
+			Assert.Equal(1, folds.Count);
+			// Lines 3 to 5 are hidden inside the fold.
+			Assert.Equal(7 - 3, document.FoldingManager.FoldedLineCount);
+
+			// An edit before the fold moves it down with the text.
+			controller.Selection.Deselect();
+			controller.ProcessText(At(0, 0), At(0, 0), "zero\n");
+			Assert.Equal(At(3, 1), folds[0].Start);
+			Assert.Equal(At(6, 1), folds[0].End);
+			Assert.Equal(8 - 3, document.FoldingManager.FoldedLineCount);
+		}
+
+		// The editor control with its keys reachable from the test.
+		class KeyedEditor : TextEditor
+		{
+			public void Down(Keys keyData)
+			{
+				OnKeyDown(new KeyEventArgs(keyData));
+			}
+
+			public void Type(string text)
+			{
+				foreach (char c in text)
+					OnKeyPress(new KeyPressEventArgs(c));
+			}
+
+			public void PaintTo(Bitmap bitmap)
+			{
+				using (Graphics graphics = Graphics.FromImage(bitmap))
+					OnPaint(new PaintEventArgs(graphics, new Rectangle(0, 0, bitmap.Width, bitmap.Height)));
+			}
+		}
+
+		[Fact]
+		public void TheEditorTypesMovesUndoesAndDrawsTheText()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Size = new Size(300, 200);
+				form.Controls.Add(editor);
+				editor.Document.Load("class A\n{\n}");
+
+				editor.Controller.ProcessMovement(At(1, 1), false, false);
+				editor.Down(Keys.Return);
+				editor.Type("int x;");
+				Assert.Equal(new[] { "class A", "{", "int x;", "}" }, Lines(editor.Document));
+
+				// Shift+Home selects back to the line start, typing replaces the selection.
+				editor.Down(Keys.Shift | Keys.Home);
+				editor.Type("y");
+				Assert.Equal("y", editor.Document.Text.Lines[2].Contents);
+
+				editor.Down(Keys.Control | Keys.Z);
+				Assert.Equal("int x;", editor.Document.Text.Lines[2].Contents);
+
+				// The first line is drawn in the text colour on the window background, and the
+				// undo restored the selection over the whole third line.
+				using (Bitmap bitmap = new Bitmap(300, 200))
+				{
+					editor.PaintTo(bitmap);
+					int lineHeight = (int)editor.LineHeight;
+					bool ink = false;
+					for (int x = 0; x < 100 && !ink; x++)
+						for (int y = 0; y < lineHeight && !ink; y++)
+							ink = bitmap.GetPixel(x, y).GetBrightness() < 0.5f;
+					Assert.True(ink);
+					int selected = 0;
+					for (int x = 0; x < 100; x++)
+						if (bitmap.GetPixel(x, 2 * lineHeight + 1).ToArgb() == SystemColors.Highlight.ToArgb())
+							selected++;
+					Assert.InRange(selected, 30, 80);
+				}
+			}
+		}
+
+		[Fact]
+		public void ClipboardKeysOfTheEditorStayADemoLimitation()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Document.Load("abc");
+				int limitations = 0;
+				editor.Controller.DemoLimitationOccurred += (sender, e) => limitations++;
+				editor.Controller.Selection.Select(At(0, 0), At(0, 3));
+
+				editor.Down(Keys.Control | Keys.X);
+				editor.Down(Keys.Control | Keys.V);
+				Assert.Equal(2, limitations);
+				Assert.Equal(new[] { "abc" }, Lines(editor.Document));
+			}
+		}
+
+		[Fact]
+		public void TheFoldingGutterFoldsTheBlockOfTheClickedLineAfterAnEdit()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Controller.FoldingStrategy = LineFoldingStrategy.Default;
+				FoldingGutterBar bar = new FoldingGutterBar(false);
+				editor.GutterBars.Insert(0, bar);
+				editor.Document.Load("class A\n{\n\tvoid M()\n\t{\n\t}\n}");
+				editor.Controller.ProcessMovement(At(0, 0), false, false);
+				editor.Type("// top");
+				editor.Down(Keys.Return);
+				Assert.Equal("// top", editor.Document.Text.Lines[0].Contents);
+
+				// The indented block under "{" now follows line 2; folding it hides lines 3 to 5.
+				bar.ProcessMouseClick(new GutterBarMouseEventArgs(MouseButtons.Left, 1, 2, 0, 0, 2));
+				IMarkerSet folds = editor.Document.FoldingManager.Folds;
+				Assert.Equal(1, folds.Count);
+				Assert.Equal(2, folds[0].Start.Line);
+				Assert.Equal(7 - 3, editor.Document.FoldingManager.FoldedLineCount);
+
+				bar.ProcessMouseClick(new GutterBarMouseEventArgs(MouseButtons.Left, 1, 2, 0, 0, 2));
+				Assert.Equal(0, folds.Count);
+			}
+		}
+	}
+}
