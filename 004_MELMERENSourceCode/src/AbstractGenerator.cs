@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using MELMEREN.Tools;
 using MELMEREN.XUtility;
 using MELMEREN.Parser;
 using MELMEREN.CodeCompletion;

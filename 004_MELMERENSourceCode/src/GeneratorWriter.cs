@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Collections;
 using System.Runtime.CompilerServices;
 
-using CodeCompletion;
+using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode.Languages;
 
 #endregion

@@ -6,7 +6,7 @@ namespace MELMEREN.SourceCode
 	/// Represents anevent declaration.
 	/// </summary>
 	[CLSCompliant(false)]
-	public interface IEvent : IExplicitInterfaceImplementation, IProperTypeMember, IHasLinkage
+	public interface IEvent : IExplicitInterfaceImplementation, IProperTypeMember, IHasLinkage, IHasName
 	{
 		/// <summary>
 		/// Gets the type of the delegate of the event.

@@ -3,7 +3,7 @@ namespace MELMEREN.SourceCode
 	/// <summary>
 	/// Represents a field declaration.
 	/// </summary>
-	public interface IField : IProperTypeMember, IHasFieldModifier, IHasType
+	public interface IField : IProperTypeMember, IHasFieldModifier, IHasType, IHasName
 	{
 		/// <summary>
 		/// Gets the initialization expression for the field.

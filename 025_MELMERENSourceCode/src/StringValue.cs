@@ -4,7 +4,7 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.UserData;
 
-namespace MELMEREN.SourceCode
+namespace MELMEREN.SourceCode.UserData
 {
 	/// <summary>
 	/// Mutable string value; null is stored as the empty string.

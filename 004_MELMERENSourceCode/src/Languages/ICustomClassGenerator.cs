@@ -1,6 +1,5 @@
 using System;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Languages.CSharp;
 using MELMEREN.Parser;
 using System.CodeDom.Compiler;
 

@@ -622,6 +622,58 @@ namespace MELMEREN.SourceCode.Languages
 		}
 
     /// <summary>
+    /// Like CanFormatValue(object) for a type; an array type counts when its element type does.
+    /// </summary>
+    public bool CanFormatValue(Type type)
+    {
+      if (type == null)
+        return true;
+      if (type.IsArray)
+        return CanFormatValue(type.GetElementType());
+      return type.IsSubclassOf(typeof (Enum))
+        || (type == typeof (IntPtr))
+        || type.Equals(typeof (string))
+        || type.Equals(typeof (decimal))
+        || (!type.IsPointer && type.IsPrimitive);
+    }
+
+    public string FormatValue(Array value)
+    {
+      return FormatValue(value, false);
+    }
+
+    /// <summary>
+    /// An array is written as an array creation, e.g. int[]{1,2} becomes "new int[]{1, 2}", and a
+    /// null array as "null". Element types that cannot be formatted throw.
+    /// </summary>
+    public string FormatValue(Array value, bool hexadecimal)
+    {
+      if (value == null)
+        return "null";
+
+      Type elementType = value.GetType().GetElementType();
+      StringBuilder b = new StringBuilder("new ");
+      if (elementType == typeof(IntPtr) || elementType.IsSubclassOf(typeof(Enum)))
+        b.Append(elementType.FullName);
+      else if (CanFormatValue(elementType) && !elementType.IsArray)
+        b.Append(Utility.Format(LanguageManager.JSharpLanguage.BuiltinTypes.GetBuiltinTypeFromSystemType(elementType).Value, false, null, true));
+      else
+        throw new NotSupportedException("Cannot format value of type " + elementType.FullName);
+      b.Append("[]{");
+
+      int ctItems = 0;
+      foreach (object item in value)
+      {
+        if (ctItems++ != 0)
+          b.Append(", ");
+        b.Append(FormatValue(item, hexadecimal));
+      }
+
+      b.Append("}");
+      return b.ToString();
+    }
+
+    /// <summary>
     /// Dispatches on the exact runtime type, and null gives "null". Enums are tested last with
     /// IsSubclassOf because each enum is its own type. The hexadecimal flag is ignored for string,
     /// floating-point, decimal, bool and IntPtr. Any other type throws NotSupportedException.

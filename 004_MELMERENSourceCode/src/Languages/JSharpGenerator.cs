@@ -1,13 +1,6 @@
 using System;
 using System.IO;
 using MELMEREN.XUtility;
-using MELMEREN.Auxiliary;
-using MELMEREN.Auxiliary.Tools;
-using MELMEREN.CodeCompletion.CSharp;
-using MELMEREN.CodeCompletion.CSharp.Auxiliary;
-using MELMEREN.CodeCompletion.CSharp.Structures;
-using MELMEREN.CodeCompletion.CSharp.Scanner;
-using MELMEREN.CodeCompletion.CSharp.Analyzer;
 using MELMEREN.SourceCode.XmlDoc;
 using MELMEREN.Localization;
 using MELMEREN.Parser;

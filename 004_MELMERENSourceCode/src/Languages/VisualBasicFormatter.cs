@@ -1,5 +1,4 @@
 using System;
-using MELMEREN.SourceCode.Resources;
 
 using System.Text;
 using System.Globalization;

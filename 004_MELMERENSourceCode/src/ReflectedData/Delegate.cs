@@ -12,7 +12,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 	public class Delegate :
 		TypeDeclaration,
 		IDelegate,
-		IHasFormalParameterList
+		IHasFormalParameterList, ICodeCompletionObject, ICodeCompletionContainer
 	{
 		// parameters...
 		GenericTypeParameterCollection typeParameters;

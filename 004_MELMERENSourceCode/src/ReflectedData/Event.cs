@@ -9,7 +9,7 @@ namespace MELMEREN.SourceCode.ReflectedData
     /// <summary>
     ///		Represents an event declaration in runtime.
     /// </summary>
-    public class Event: LinkageTypeMember, IEvent
+    public class Event: LinkageTypeMember, IEvent, IStringValue, IImplicitInterfaceImplementation, ICodeCompletionObject, IHasCodeCompletionClassification, ICodeCompletionContainer
     {
         internal TypeReference _implicitInterface;
         private TypeReference delegateType;
@@ -89,7 +89,7 @@ namespace MELMEREN.SourceCode.ReflectedData
         /// <remarks>This method implements the <see cref="IExplicitInterfaceImplementation" /> interface.</remarks>
         public ITypeReference ExplicitInterface { get{ return interfaceType; } }
 
-        public override MELMEREN.CodeCompletion.IBooleanValue IsHiding
+        public override IBooleanValue IsHiding
             { get{ return hidingAllowed; } }
 
         /// <summary>

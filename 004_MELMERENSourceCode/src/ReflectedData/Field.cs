@@ -3,7 +3,6 @@ using System.Reflection;
 
 using MELMEREN.CodeCompletion;
 using MELMEREN.XUtility;
-using MELMEREN.SourceCode.Scripting;
 using MELMEREN.SourceCode.Languages;
 
 namespace MELMEREN.SourceCode.ReflectedData {

@@ -1,6 +1,4 @@
 using System;
-using MELMEREN.Localization.ResourceManager;
-using MELMEREN.SourceCode.Resources;
 
 using System.Reflection;
 

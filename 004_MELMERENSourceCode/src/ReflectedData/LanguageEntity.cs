@@ -51,7 +51,7 @@ namespace MELMEREN.SourceCode.ReflectedData
                     if (attributes[i] != null) {
                         // Non-Attribute entries become null through as, and reading GetType then
                         // throws.
-                        Attribute att = attributes[i] as Attribute;
+                        System.Attribute att = attributes[i] as System.Attribute;
                         string typeFullname = att.GetType().FullName;
                         // Hide compiler attributes from MELMEREN
                         if (typeFullname != "Xenocode.User.Attributes.AssemblyAttributes.SuppressDisassembly" 
@@ -119,9 +119,9 @@ namespace MELMEREN.SourceCode.ReflectedData
         internal struct AttributeInfo 
         {
             public AttributeTarget Target;
-            public Attribute Attribute;
+            public System.Attribute Attribute;
 
-            public AttributeInfo(Attribute attribute, AttributeTarget target) 
+            public AttributeInfo(System.Attribute attribute, AttributeTarget target) 
             {
                 Target = target;
                 Attribute = attribute;

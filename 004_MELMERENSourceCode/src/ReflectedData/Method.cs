@@ -11,7 +11,7 @@ namespace MELMEREN.SourceCode.ReflectedData
     /// <summary>
     ///		Represents a method declaration in runtime.
     /// </summary>
-    public class Method: LinkageTypeMember, IMethod
+    public class Method: LinkageTypeMember, IMethod, IStringValue, IImplicitInterfaceImplementation, ICodeCompletionObject, ICodeCompletionContainer
     {
         private GenericTypeParameterCollection typeParameters;
         [CLSCompliant(false)]
@@ -233,7 +233,7 @@ namespace MELMEREN.SourceCode.ReflectedData
         /// <remarks>This method implements the <see cref="IExplicitInterfaceImplementation" /> interface.</remarks>
         public ITypeReference ExplicitInterface { get{ return this.interfaceType; } }
 
-        public override MELMEREN.CodeCompletion.IBooleanValue IsHiding { get{ return this.hidingAllowed; } }
+        public override IBooleanValue IsHiding { get{ return this.hidingAllowed; } }
 
         [CLSCompliant(false)]
         public ITypeReference Type { get{ return this._type; } }

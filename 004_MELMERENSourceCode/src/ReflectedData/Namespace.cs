@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Security;
 using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode.XmlDoc;
-using IValue = MELMEREN.CodeCompletion.IValue;
 using TextRegionImplementation = MELMEREN.CodeCompletion.DefaultCompilationUnitSegmentRegion;
 
 namespace MELMEREN.SourceCode.ReflectedData
@@ -12,7 +11,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 	public abstract class Namespace :
 		LanguageEntity,
 		INamespace,
-		MELMEREN.CodeCompletion.ICodeCompletionContainer
+		MELMEREN.CodeCompletion.ICodeCompletionContainer, MELMEREN.CodeCompletion.ICodeCompletionObject
 	{
 		#region NamespaceMemberCollection, ActualMember
 

@@ -6,7 +6,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 	/// <summary>
 	/// A class representing a single namespace level within a nested namespace.
 	/// </summary>
-	public class NestedNamespace : Namespace, INestedNamespace
+	public class NestedNamespace : Namespace, INestedNamespace, IStringValue, ICodeCompletionObject, Namespace.IMember
 	{
 		/// <summary>
 		/// Set once by the constructor; no member of this class reassigns it.
@@ -86,7 +86,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 		/// <summary>
 		/// Handlers are discarded and this class never raises the event.
 		/// </summary>
-		event MELMEREN.ChangeEventHandler IGeneralValue.ValueChanged
+		event ChangeEventHandler IGeneralValue.ValueChanged
 		{
 			add { }
 			remove { }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.ComponentModel;
 using MELMEREN.SourceCode.Languages;
 
 namespace MELMEREN.SourceCode.ReflectedData {
@@ -13,7 +12,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
   /// <summary>
 	/// Wraps an enumeration.
 	/// </summary>
-  public class Enumeration : TypeDeclaration, IEnumeration {
+  public class Enumeration : TypeDeclaration, IEnumeration, ICodeCompletionObject, ICodeCompletionContainer, ITypeLiteral {
     private ITypeReference baseType;
     protected internal Enumeration(LanguageEntity parentEntity, Type systemType, string name, bool obfuscated)
       : base(parentEntity, systemType, name, obfuscated) {
@@ -219,7 +218,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
   /// <summary>
   /// Wraps a class, structure or interface.
   /// </summary>
-  public class Class : TypeDeclaration, IClass {
+  public class Class : TypeDeclaration, IClass, ICodeCompletionObject, ICodeCompletionContainer, ICodeCompletionBaseTypes {
     private static readonly ParameterModifier[] EmptyParameterModifiers = new ParameterModifier[0];
 
     private GenericTypeParameterCollection typeParameters;

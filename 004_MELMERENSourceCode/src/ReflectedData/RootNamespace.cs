@@ -1413,6 +1413,14 @@ namespace MELMEREN.SourceCode.ReflectedData
 			}
 		}
 
+		/// <summary>
+		/// Searches the namespaces and types of the assembly for members with a matching name.
+		/// </summary>
+		public ITypeMember[] FindMembers(IFindMemberParameters args)
+		{
+			return MemberFinder.FindMembers(this, args);
+		}
+
 		ICompilationUnitSegmentRegion CodeCompletion.ICodeCompletionObject.Location
 		{
 			get

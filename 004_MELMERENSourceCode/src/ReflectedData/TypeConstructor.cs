@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Xml;
 using MELMEREN.CodeCompletion;
-using MELMEREN.Tools.Utility;
 using MELMEREN.SourceCode.XmlDoc;
 
 namespace MELMEREN.SourceCode.ReflectedData {

@@ -11,7 +11,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 		TypeMember,
 		ITypeDeclaration,
 		Namespace.IMember,
-		IStringValue
+		IStringValue, ICodeCompletionObject
 	{
 		#region Initializing tables with access modifiers
 		private IModule module;

@@ -7,13 +7,12 @@ using System.ComponentModel;
 using MELMEREN.CodeCompletion;
 
 using MELMEREN.SourceCode.XmlDoc;
-using MELMEREN.SourceCode.Scripting;
 
 namespace MELMEREN.SourceCode.ReflectedData {
 	/// <summary>
 	/// TypeMember
 	/// </summary>
-	public abstract class TypeMember : LanguageEntity, ITypeMember, ICodeCompletionObject, IHasCodeCompletionClassification {
+	public abstract class TypeMember : LanguageEntity, ITypeMember, ICodeCompletionObject, IHasCodeCompletionClassification, ICodeCompletionAttributeSet {
 
 		#region IHasXmlDocumentation Members
 

@@ -9,7 +9,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 	/// <summary>
 	/// This component represents a value that is a reference to a type.
 	/// </summary>
-	public class TypeReference : DataObject, ITypeReference
+	public class TypeReference : DataObject, ITypeReference, IStringValue
 	{
 		#region Static methods
 

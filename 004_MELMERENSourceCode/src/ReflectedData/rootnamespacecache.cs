@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Collections.Generic;
 using System.Security.Policy;
 
-using MELMEREN.Tools.Utility;
 
 namespace MELMEREN.SourceCode.ReflectedData
 {

@@ -192,7 +192,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 	/// <summary>
 	/// Splits reflected parameters into fixed ones and at most one trailing params array.
 	/// </summary>
-	public class FormalParameterList : DataObject, IFormalParameterList
+	public class FormalParameterList : DataObject, IFormalParameterList, MELMEREN.CodeCompletion.ICodeCompletionParameters
 	{
 		public class FixedFormalParameterCollection : DataObjectCollection, IFixedFormalParameterCollection
 		{

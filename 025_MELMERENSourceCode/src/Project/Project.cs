@@ -13,14 +13,10 @@ using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 
-using MELMEREN.Tools.Utility;
-using MELMEREN.SourceCode.Code.Completion;
 
-using MELMEREN.SourceCode.Resources;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.TextDocument;
-using MELMEREN.SourceCode.CodeCompletion.Snippets;
 using MELMEREN.XUtility;
 using MELMEREN.SourceCode.ReflectedData;
 using DataObject=MELMEREN.SourceCode.UserData.DataObject;

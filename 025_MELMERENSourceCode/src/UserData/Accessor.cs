@@ -3,10 +3,10 @@ using System;
 namespace MELMEREN.SourceCode.UserData
 {
 	[Serializable]
-	[XMLElement(100, "code")]
+	[XMLElement(100, "code", "")]
 	[XMLCollection(50, "attributes", "Attribute", typeof(Attribute))]
 	[XMLAttribute("isDeclared", "Declared")]
-	public class Accessor : DataObject, IAccessor
+	public class Accessor : DataObject, IAccessor, IXmlCustomFieldDelegator
 	{
 		private AttributeCollection attributes;
 		internal BooleanValue isDeclared;

@@ -1,6 +1,5 @@
 using System;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Utilities;
 
 namespace MELMEREN.SourceCode.UserData
 {

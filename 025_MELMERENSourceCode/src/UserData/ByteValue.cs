@@ -1,6 +1,5 @@
 using System;
 using MELMEREN.SourceCode.Languages;
-using MELMEREN.SourceCode.Utilities;
 
 namespace MELMEREN.SourceCode.UserData
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using MELMEREN.SourceCode.Utilities;
 using MELMEREN.SourceCode.Languages;
 using System.Collections;
 

@@ -1,12 +1,7 @@
 namespace MELMEREN.SourceCode.UserData {
     using System;
     using System.Runtime.CompilerServices;
-    using MELMEREN.CompilerServices;
-    using MELMEREN.SourceCode.CodeCompletion;
-    using MELMEREN.SourceCode.Utility;
     using MELMEREN.SourceCode.Languages;
-    using MELMEREN.SourceCode.Compiling;
-    using MELMEREN.SourceCode.Translating;
     using MELMEREN.CodeCompletion;
 
 
@@ -21,7 +16,7 @@ namespace MELMEREN.SourceCode.UserData {
     [XMLElement(300, "addAccessor", "Add")]
     [XMLElement(400, "removeAccessor", "Remove")]
     [XMLElement(600, "interfaceType", "Implements")]
-    public class Event : LinkageTypeMember, IEvent {
+    public class Event : LinkageTypeMember, IEvent, ICodeCompletionObject, ICodeCompletionContainer {
         protected XmlDocumentation xmlDocumentation;
         /// <summary>
         /// A shared EventHandler type reference with no owner, used as the default delegate type by

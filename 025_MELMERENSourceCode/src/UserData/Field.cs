@@ -1,7 +1,6 @@
 using System;
 
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.ErrorReporting;
 using MELMEREN.SourceCode.Languages;
 
 namespace MELMEREN.SourceCode.UserData

@@ -9,10 +9,10 @@ namespace MELMEREN.SourceCode.UserData
 	[XMLCollectionAttribute(300, "interfaceConstraintTypes", "InterfaceConstraints", typeof(TypeReference))]
 	[XMLAttributeAttribute("constructorConstraint", "ConstructorConstraint", Default = false)]
 	[XMLElementAttribute(200, "classConstraintType", "ClassConstraint")]
-	[XMLAttributeAttribute("typeConstraint", "TypeConstraint", Default = TypeConstraint.None)]
+	[XMLAttributeAttribute("typeConstraint", "TypeConstraint", Default = MELMEREN.CodeCompletion.TypeConstraint.None)]
 	[XMLAttributeAttribute("name", "Name")]
 	public class GenericTypeParameter:
-		DataObject, IGenericTypeParameter, ICodeCompletionConstraints
+		DataObject, IGenericTypeParameter, ICodeCompletionConstraints, ICodeCompletionObject
 	{																											 
 		internal StringValue name;
 		internal TypeConstraintValue typeConstraint;

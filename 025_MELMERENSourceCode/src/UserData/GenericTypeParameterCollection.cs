@@ -8,7 +8,7 @@ namespace MELMEREN.SourceCode.UserData
 	/// </summary>
 	public class GenericTypeParameterCollection: 
 				DataObject.DataObjectCollection,
-				IGenericTypeParameterCollection
+				IGenericTypeParameterCollection, ICodeCompletionParameters
 					
 	{
 		public GenericTypeParameterCollection(DataObject owner)

@@ -10,7 +10,7 @@ namespace MELMEREN.SourceCode.UserData
     /// </summary>
     [XMLAttribute("namespaceName", "Name")]
     [XMLAttribute("aliasName", "AliasName", Default = "")]
-    public class ImportedNamespace : DataObject, IImportedNamespace
+    public class ImportedNamespace : DataObject, IImportedNamespace, ICodeCompletionObject
     {
         #region initialisation
         protected ImportedNamespace(XmlLoaderInfo info)

@@ -1,5 +1,4 @@
 using System;
-using MELMEREN.SourceCode.Utilities;
 
 namespace MELMEREN.SourceCode.UserData
 {

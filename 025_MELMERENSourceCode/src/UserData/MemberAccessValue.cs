@@ -1,5 +1,4 @@
 using System;
-using MELMEREN.SourceCode.Utilities;
 using MELMEREN.SourceCode.Languages;
 
 namespace MELMEREN.SourceCode.UserData

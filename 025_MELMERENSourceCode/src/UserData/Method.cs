@@ -1,13 +1,8 @@
 namespace MELMEREN.SourceCode.UserData {
     using System;
     using System.Reflection;
-    using MELMEREN.CompilerServices;
     using MELMEREN.CodeCompletion;
-    using MELMEREN.SourceCode.Utility;
     using MELMEREN.SourceCode.Languages;
-    using MELMEREN.SourceCode.Compiling;
-    using MELMEREN.SourceCode.Translating;
-    using MELMEREN.SourceCode.CodeCompletion;
 
     /// <summary>
     /// Persisted shape of a method. The number in each XMLElement attribute is taken to order the

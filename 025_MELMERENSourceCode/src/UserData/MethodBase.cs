@@ -1,12 +1,8 @@
 namespace MELMEREN.SourceCode.UserData {
     using System;
-    using MELMEREN.CompilerServices;
     using MELMEREN.CodeCompletion;
-    using MELMEREN.SourceCode.Utility;
-    using MELMEREN.SourceCode.Compiling;
-    using MELMEREN.SourceCode.CodeCompletion;
 
-    public abstract class MethodBase : LinkageTypeMember, IMethod, IXmlCustomFieldDelegator {
+    public abstract class MethodBase : LinkageTypeMember, IMethod, IXmlCustomFieldDelegator, ICodeCompletionObject, ICodeCompletionContainer {
         protected abstract void SetType(TypeReference type);
         protected abstract void SetExplicitInterface(TypeReference type);
         public abstract GenericTypeParameterCollection TypeParameters {get;}

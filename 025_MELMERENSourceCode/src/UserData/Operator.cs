@@ -9,7 +9,7 @@ namespace MELMEREN.SourceCode.UserData
 	[Serializable]
 	[XMLElement(200, "type", "Type")]
 	[XMLElement(1000, "code", "Code")]
-	public abstract class Operator : AccessTypeMember, MELMEREN.SourceCode.UserData.IOperator, MELMEREN.SourceCode.IXmlCustomFieldDelegator
+	public abstract class Operator : AccessTypeMember, MELMEREN.SourceCode.IOperator, MELMEREN.SourceCode.UserData.IXmlCustomFieldDelegator
 	{
 		internal TypeReference type;
 		protected Operator(XmlLoaderInfo info) : base(info)
@@ -92,7 +92,7 @@ namespace MELMEREN.SourceCode.UserData
 		/// For the XML field "code" the lookup is passed to the code value; any other field, or a
 		/// refused lookup, returns false with all outputs null.
 		/// </summary>
-		bool MELMEREN.SourceCode.IXmlCustomFieldDelegator.GetCustomFieldInfo(string fieldName, out object obj, out System.Reflection.FieldInfo field, out XMLNameOverrideAttribute[] names)
+		bool MELMEREN.SourceCode.UserData.IXmlCustomFieldDelegator.GetCustomFieldInfo(string fieldName, out object obj, out System.Reflection.FieldInfo field, out XMLNameOverrideAttribute[] names)
 		{
 			if (fieldName == "code")
 			{

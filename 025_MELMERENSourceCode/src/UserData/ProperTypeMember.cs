@@ -12,7 +12,7 @@ namespace MELMEREN.SourceCode.UserData
 	/// </summary>
 	[Serializable]
 	[XMLAttribute("unsafeModifier", "UnsafeModifier", Default=false)]
-	public abstract class ProperTypeMember : TypeMemberCCObject, IProperTypeMember
+	public abstract class ProperTypeMember : TypeMemberCCObject, IProperTypeMember, ICodeCompletionObject, IXmlDocFullInfo, IXmlCref
 	{
 		internal BooleanValue unsafeModifier;
 

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.ErrorReporting;
 using MELMEREN.SourceCode.Languages;
 
 namespace MELMEREN.SourceCode.UserData

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using MELMEREN.SourceCode.Project;
-using MELMEREN.SourceCode.Utilities;
 
 namespace MELMEREN.SourceCode.UserData
 {

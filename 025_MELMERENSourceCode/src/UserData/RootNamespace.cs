@@ -13,7 +13,7 @@ namespace MELMEREN.SourceCode.UserData
     /// Root of a file's namespace tree; it also serves as the code completion root, so it supplies
     /// the reference set used to resolve names.
     /// </summary>
-    public class RootNamespace : Namespace, IRootNamespace
+    public class RootNamespace : Namespace, IRootNamespace, ICodeCompletionObject
     {
         #region initialisation
         protected RootNamespace(XmlLoaderInfo info)
@@ -69,6 +69,14 @@ namespace MELMEREN.SourceCode.UserData
         public ICodeCompletionObject CodeCompletionRoot
         {
             get { return this; }
+        }
+
+        /// <summary>
+        /// Searches the namespaces and types of the project item for members with a matching name.
+        /// </summary>
+        public ITypeMember[] FindMembers(IFindMemberParameters args)
+        {
+            return MemberFinder.FindMembers(this, args);
         }
 
         CodeCompletionClassification IHasCodeCompletionClassification.Classification

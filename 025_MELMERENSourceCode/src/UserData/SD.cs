@@ -9,7 +9,7 @@ namespace MELMEREN.SourceCode.UserData {
 	[XMLElement(100, "formalParameters", "Parameters")]
 	[XMLCollection(200, "superConstructorArgs", "SuperConstructorArgs", typeof(PositionalParameter))]
 	[XMLElement(1000, "code", "Code")]
-	public class Constructor: AccessTypeMember, IConstructor, IXmlCustomFieldDelegator {
+	public class Constructor: AccessTypeMember, IConstructor, IXmlCustomFieldDelegator, IHasCode, MELMEREN.CodeCompletion.ICodeCompletionObject, MELMEREN.CodeCompletion.ICodeCompletionContainer {
 		protected	XmlDocumentation		xmlDocumentation;
 		internal	SuperCallValue			superCall;
 		internal	PositionalParameterCollection
@@ -235,7 +235,7 @@ namespace MELMEREN.SourceCode.UserData {
 	[Serializable]
 	[XMLElement(11, "xmlDocumentation", "XmlDocumentation", Optional=true)]
 	[XMLElement(1000, "code", "Code")]
-	public class Destructor: ProperTypeMember, IDestructor, IXmlCustomFieldDelegator {
+	public class Destructor: ProperTypeMember, IDestructor, IXmlCustomFieldDelegator, MELMEREN.CodeCompletion.ICodeCompletionObject, MELMEREN.CodeCompletion.ICodeCompletionContainer {
 		private 	IMemberAccessValue			access;
 		protected	XmlDocumentation			xmlDocumentation;
 		private		CodeValue					code;
@@ -365,7 +365,7 @@ namespace MELMEREN.SourceCode.UserData {
 	[Serializable]
 	[XMLElement(11, "xmlDocumentation", "XmlDocumentation", Optional=true)]
 	[XMLElement(1000, "code", "Code")]
-	public class TypeConstructor: ProperTypeMember, ITypeConstructor, IXmlCustomFieldDelegator {
+	public class TypeConstructor: ProperTypeMember, ITypeConstructor, IXmlCustomFieldDelegator, MELMEREN.CodeCompletion.ICodeCompletionObject, MELMEREN.CodeCompletion.ICodeCompletionContainer {
 		private 	IMemberAccessValue			access;
 		protected	XmlDocumentation			xmlDocumentation;
 		private		CodeValue					code;
@@ -492,7 +492,7 @@ namespace MELMEREN.SourceCode.UserData {
 	// ----------------------------------------------------------[EnumerationMember]
 
 	[Serializable]
-	public class EnumerationMember: LanguageEntity, IEnumerationMember {
+	public class EnumerationMember: LanguageEntity, IEnumerationMember, MELMEREN.CodeCompletion.ICodeCompletionObject {
 		internal	StringValue		name;
 		internal	StringValue		initialExpression;
 		

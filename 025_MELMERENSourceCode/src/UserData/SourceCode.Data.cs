@@ -883,7 +883,7 @@ namespace MELMEREN.SourceCode.UserData {
 	/// </summary>
 	[XMLCollection(300, "imports", "Import", typeof(ImportedNamespace))]
 	[XMLCollection(100, "members", ExtensionIdentifier = "NamespaceMembers")]
-	public abstract class Namespace : NamespaceMember, INamespace, MELMEREN.CodeCompletion.ICodeCompletionContainer, IHasCodeCompletionLocationManager {
+	public abstract class Namespace : NamespaceMember, INamespace, MELMEREN.CodeCompletion.ICodeCompletionContainer, IHasCodeCompletionLocationManager, MELMEREN.CodeCompletion.ICodeCompletionObject {
 		#region internal fields
 
 		/// <summary>
@@ -1195,7 +1195,7 @@ namespace MELMEREN.SourceCode.UserData {
 	/// Represents a namespace defined with another namespace.
 	/// </summary>
 	[XMLAttribute("name", "Name", Default = "")]
-	public class NestedNamespace : Namespace, INestedNamespace {
+	public class NestedNamespace : Namespace, INestedNamespace, MELMEREN.CodeCompletion.ICodeCompletionObject {
 		#region constructors
 
 		///<summary>

@@ -8,7 +8,6 @@ namespace MELMEREN.SourceCode.UserData
 	using MELMEREN;
 	using MELMEREN.CodeCompletion;
 	using MELMEREN.CSharpParser.CodeCompletion;
-	using MELMEREN.SourceCode.ErrorReporting;
 	using MELMEREN.SourceCode.Languages;
 	using MELMEREN.TextDocument;
 	using MELMEREN.Threading;

@@ -12,7 +12,7 @@ namespace MELMEREN.SourceCode.UserData
     [XMLAttribute ("name", "Name")]
     [XMLAttribute ("access", "Access")]
     [XMLAttribute ("hidingAllowed", "IsHiding")]
-    public abstract class TypeDeclaration : TypeMemberCCObject, ITypeDeclaration
+    public abstract class TypeDeclaration : TypeMemberCCObject, ITypeDeclaration, ICodeCompletionObject
     {
         internal StringValue name;
         internal MemberAccessValue access;
@@ -183,7 +183,7 @@ namespace MELMEREN.SourceCode.UserData
     [XMLAttribute ("unsafeModifier", "UnsafeModifier", Default=false)]
     public class Delegate : TypeDeclaration,
         IDelegate,
-        ICodeCompletionContainer
+        ICodeCompletionContainer, IHasUnsafeMember, ICodeCompletionObject
     {
         internal BooleanValue unsafeModifier;
         internal GenericTypeParameterCollection typeParameters;
@@ -365,7 +365,7 @@ namespace MELMEREN.SourceCode.UserData
 	#endregion
 
 	#region Enumeration
-	public class Enumeration : TypeDeclaration, IEnumeration, ICodeCompletionContainer, ITypeLiteral
+	public class Enumeration : TypeDeclaration, IEnumeration, ICodeCompletionContainer, ITypeLiteral, ICodeCompletionObject
 	{
 		private static ITypeReference baseType;
 

@@ -11,7 +11,7 @@ namespace MELMEREN.SourceCode.UserData
 	/// InvalidOperationException, so callers must check the kind before asking.
 	/// </summary>
 	[Serializable]
-	public abstract class TypeMemberCCObject : TypeMember, ICodeCompletionObject
+	public abstract class TypeMemberCCObject : TypeMember, ICodeCompletionObject, IHasCodeCompletionLocationManager
 	{
 		protected TypeMemberCCObject(XmlLoaderInfo info) : base(info)
 		{

@@ -8,7 +8,7 @@ namespace MELMEREN.SourceCode.UserData {
   using MELMEREN.CSharpParser.CodeCompletion;
 
   public class TypeReference: GeneralValue, ITypeReference,
-    IXmlCustomSerializer2 {
+    IXmlCustomSerializer2, IStringValue {
     private IStringValue persistantValue;
 
     /// <summary>

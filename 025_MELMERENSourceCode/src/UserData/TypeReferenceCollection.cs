@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using MELMEREN.SourceCode.Utilities;
 
 namespace MELMEREN.SourceCode.UserData
 {

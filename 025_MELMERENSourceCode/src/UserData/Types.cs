@@ -21,7 +21,7 @@ namespace MELMEREN.SourceCode.UserData
   [XMLElement(360, "baseType", "BaseType")]
   [XMLAttribute("inheritance", "Inheritance")]
   public class Class : TypeDeclaration, IClass, ICodeCompletionObject, IHasCodeCompletionClassification,
-    ICodeCompletionContainer, ICodeCompletionBaseTypes
+    ICodeCompletionContainer, ICodeCompletionBaseTypes, IHasBaseType
   {
     internal GenericTypeParameterCollection typeParameters;
     internal ClassTypeValue classType;
@@ -816,7 +816,7 @@ namespace MELMEREN.SourceCode.UserData
   /// <summary>
   /// Represents an array formal parameter that is used in an indexer or method declaration.
   /// </summary>
-  public class ArrayFormalParameter : FormalParameter, IArrayFormalParameter
+  public class ArrayFormalParameter : FormalParameter, IArrayFormalParameter, ICodeCompletionObject
   {
     /// <summary>
     /// Constructor for the deserializer.
@@ -866,7 +866,7 @@ namespace MELMEREN.SourceCode.UserData
   /// Represents a fixed formal parameter that is used in an indexer or method declaration.
   /// </summary>
   [XMLAttribute("access", "Access")]
-  public class FixedFormalParameter : FormalParameter, IFixedFormalParameter
+  public class FixedFormalParameter : FormalParameter, IFixedFormalParameter, ICodeCompletionObject
   {
     // Live Data
 

@@ -5,7 +5,7 @@ namespace MELMEREN.SourceCode.UserData
 	/// <summary>
 	/// Base for all attributes that steer saving the model to XML.
 	/// </summary>
-	public abstract class XMLSaverAttribute: Attribute {
+	public abstract class XMLSaverAttribute: System.Attribute {
 		protected XMLSaverAttribute() {}
 	}
 
