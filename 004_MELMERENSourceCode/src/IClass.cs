@@ -8,7 +8,7 @@ namespace MELMEREN.SourceCode
 	/// Represents a class to be generated.
 	/// </summary>
 	[CLSCompliant(false)]
-	public interface IClass : ITypeDeclaration
+	public interface IClass : ITypeDeclaration, IHasBaseType
 	{
     /// <summary>
     /// Gets a collection of generic type parameters to be generated.

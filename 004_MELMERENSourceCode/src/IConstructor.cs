@@ -3,7 +3,7 @@ namespace MELMEREN.SourceCode
 	/// <summary>
 	/// Represents a constructor declaration.
 	/// </summary>
-	public interface IConstructor : IHasFormalParameterList
+	public interface IConstructor : IHasFormalParameterList, IProperTypeMember, IHasMemberAccess, IHasCode
 	{
 		/// <summary>
 		/// Gets the constructor call performed at the very beginning.

@@ -6,7 +6,7 @@ namespace MELMEREN.SourceCode
 	/// Represents a delegate to be generated.
 	/// </summary>
 	[CLSCompliant(false)]
-	public interface IDelegate : IHasFormalParameterList, ITypeDeclaration
+	public interface IDelegate : IHasFormalParameterList, ITypeDeclaration, IHasUnsafeMember
 	{
     /// <summary>
     /// Gets a collection of generic type parameters to be generated.

@@ -6,7 +6,7 @@ namespace MELMEREN.SourceCode
 	/// Represents anevent declaration.
 	/// </summary>
 	[CLSCompliant(false)]
-	public interface IEvent : IExplicitInterfaceImplementation, IProperTypeMember, IHasLinkage, IHasName
+	public interface IEvent : IExplicitInterfaceImplementation, IProperTypeMember, IHasLinkage, IHasName, IHasMemberAccess
 	{
 		/// <summary>
 		/// Gets the type of the delegate of the event.

@@ -10,8 +10,15 @@ namespace MELMEREN.SourceCode {
 		Private = ClassAccessFlag,
 		Protected = FamilyAccessFlag | ClassAccessFlag,
 		Internal = AssemblyAccessFlag | ClassAccessFlag,
-		ProtectedInternal = FamilyAccessFlag | AssemblyAccessFlag | ClassAccessFlag,
+		InternalProtected = FamilyAccessFlag | AssemblyAccessFlag | ClassAccessFlag,
 		Public = PublicAccessFlag | AssemblyAccessFlag | FamilyAccessFlag | ClassAccessFlag,
+
+		// Names other versions of the code use for the same levels (as unions of the flags).
+		ProtectedInternal = InternalProtected,
+		ProtectedFriend = InternalProtected,
+		Friend = Internal,
+		PrivateProtected = Protected,
+		PublicInternal = Public,
 
 		/// <summary>
 		/// The single flag bits are hidden from property browsers so that only the combined levels

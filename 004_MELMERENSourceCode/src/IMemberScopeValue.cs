@@ -4,7 +4,12 @@ namespace MELMEREN.SourceCode {
 	/// </summary>
 	public enum MemberScope {
 		Instance,
-		Class
+		Class,
+
+		// Names other versions of the code use; a member without a scope is static.
+		InstanceVirtual = Instance,
+		Static = Class,
+		None = Class
 	}
 	public interface IMemberScopeValue : IGeneralValue, IChangeNotifier, IHasReadOnly {
 		MemberScope Value { get; set; }

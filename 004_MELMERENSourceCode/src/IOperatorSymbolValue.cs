@@ -7,8 +7,8 @@ namespace MELMEREN.SourceCode {
 		/// The members of this enum are the operators that can be overloaded. They come in three
 		/// groups: unary, binary arithmetic and bitwise, and comparison.
 		/// </summary>
-		Addition,
-		Subtraction,
+		Plus,
+		Minus,
 		LogicalNot,
 		OnesComplement,
 		Increment,
@@ -28,7 +28,28 @@ namespace MELMEREN.SourceCode {
 		GreaterThan,
 		GreaterThanOrEqual,
 		LessThan,
-		LessThanOrEqual
+		LessThanOrEqual,
+
+		// Names other versions of the code use for the same operators; the project file writes
+		// the names above.
+		Addition = Plus,
+		Subtraction = Minus,
+		And = BitwiseAnd,
+		Or = BitwiseOr,
+		Xor = ExclusiveOr,
+		Not = LogicalNot,
+		BitNot = OnesComplement,
+		Product = Multiply,
+		Divide = Division,
+		Modulo = Modulus,
+		Equal = Equality,
+		NotEqual = Inequality,
+		ShiftLeft = LeftShift,
+		ShiftRight = RightShift,
+		GreaterEqualThan = GreaterThanOrEqual,
+		LessEqualThan = LessThanOrEqual,
+		Truecheck = True,
+		Falsecheck = False
 	}
 
 	/// <summary>

@@ -13,6 +13,16 @@ namespace MELMEREN.SourceCode {
 		CloseExtraIndent1 = 0x00000100,
 		CloseExtraIndent2 = 0x00000200,
 		CloseExtraIndent3 = 0x00000400,
-		CloseExtraIndent4 = 0x00000800
+		CloseExtraIndent4 = 0x00000800,
+
+		// Names other versions of the code use for the same flags.
+		AATwo = OpenExtraIndent1,
+		ATwo = OpenExtraIndent2,
+		Two = OpenExtraIndent3,
+		TwoT = OpenExtraIndent4,
+		TATwo = CloseExtraIndent1,
+		TTwo = CloseExtraIndent2,
+		ToTwo = CloseExtraIndent3,
+		ToTwoT = CloseExtraIndent4
 	}
 }

@@ -6,6 +6,7 @@ namespace MELMEREN.SourceCode {
 	/// </summary>
 	[Flags]
 	public enum ResponsibleObjectCharacteristics {
+		None = 0,
 		/// <summary>
 		/// Each flag is a single bit, so the two can be combined.
 		/// </summary>

@@ -29,6 +29,11 @@ namespace MELMEREN.SourceCode {
 		Unchecked,
 		Switch,
 		Block,
-		Max
+		Max,
+
+		// Names other versions of the code use for the same scopes.
+		None = Unknown,
+		ProcedureDeclaration = MethodProcedure,
+		FunctionDeclaration = MethodFunction
 	}
 }

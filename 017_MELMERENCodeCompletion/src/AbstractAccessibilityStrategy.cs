@@ -2,7 +2,6 @@ namespace MELMEREN.CodeCompletion
 {
 	using System;
 	
-	using MELMEREN.CodeCompletion.CodeAnalysis;
 	
 	public abstract class AbstractAccessibilityStrategy : IAccessibilityStrategy
 	{

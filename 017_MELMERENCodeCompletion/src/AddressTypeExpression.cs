@@ -1,8 +1,5 @@
 using System;
 
-using MELMEREN.CodeCompletion.CodeModel;
-using MELMEREN.CodeCompletion.CodeModel.Expressions;
-using MELMEREN.CodeCompletion.CodeModel.ObjectTypes;
 
 namespace MELMEREN.CodeCompletion
 {

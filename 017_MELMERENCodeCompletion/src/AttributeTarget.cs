@@ -16,6 +16,23 @@ namespace MELMEREN.CodeCompletion
 		Type,
 		TypeVar,
 		Module,
-		Assembly
+		Assembly,
+		/// <summary>
+		/// The Optional pseudo-attribute target of a parameter, as the project file writes it.
+		/// </summary>
+		Optional,
+
+		// Names other versions of the code use for the same targets.
+		None = Unspecified,
+		Default = Unspecified,
+		Unknown = Unspecified,
+		EMPTY = Unspecified,
+		All = Unspecified,
+		ReferencedElement = Unspecified,
+		LocalVariable = Unspecified,
+		Parameter = Param,
+		ReturnValue = Return,
+		TypeParameter = TypeVar,
+		TypeVariable = TypeVar
 	}
 }

@@ -38,6 +38,21 @@ namespace MELMEREN.CodeCompletion
 		
 		Value,
 		ThisValue,
-		BaseValue
+		BaseValue,
+
+		// Names other versions of the code use for the same kinds.
+		None = CompilationUnit,
+		Structure = Struct,
+		Enumeration = Enum,
+		EnumerationMember = EnumMember,
+		EnumMemberField = EnumMember,
+		TypeConstructor = TypeInitializer,
+		ExplicitOperator = CastOperator,
+		GenericTypeParameter = TypeParameter,
+		TypeParameterInstance = TypeParameter,
+		ImportedNamespace = UsingNamespace,
+		ImportedNamespaceAlias = UsingAlias,
+		ImportedTypeAlias = UsingAlias,
+		Alias = UsingAlias
 	}
 }

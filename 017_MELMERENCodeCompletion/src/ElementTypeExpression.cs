@@ -3,8 +3,6 @@ namespace MELMEREN.CodeCompletion
 	using System;
 	using System.Collections.Generic;
 
-	using MELMEREN.CodeCompletion.CodeModel;
-	using MELMEREN.CodeCompletion.CodeModel.Expressions;
 
 	/// <summary>
 	/// Indexing "expr[args]". An ambiguous target uses its first candidate. Arguments are resolved

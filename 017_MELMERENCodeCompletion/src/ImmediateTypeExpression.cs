@@ -1,5 +1,4 @@
 using System;
-using MELMEREN.Tools.Utility;
 
 namespace MELMEREN.CodeCompletion
 {

@@ -4,9 +4,6 @@ namespace MELMEREN.CodeCompletion
 
 	using System;
 
-	using MELMEREN.CodeCompletion.CodeModel;
-	using MELMEREN.CodeCompletion.CodeModel.Expressions;
-	using MELMEREN.CodeCompletion.CodeModel.Bindings;
 
 	#endregion
 

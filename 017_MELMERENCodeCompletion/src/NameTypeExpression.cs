@@ -4,7 +4,6 @@ namespace MELMEREN.CodeCompletion
 
 	using System;
 
-	using MELMEREN.CodeCompletion.CodeModel;
 
 	#endregion
 

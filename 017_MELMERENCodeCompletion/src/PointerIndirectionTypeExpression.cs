@@ -2,9 +2,6 @@ namespace MELMEREN.CodeCompletion
 {
 	using System;
 
-	using MELMEREN.CodeCompletion.CodeModel;
-	using MELMEREN.CodeCompletion.CodeModel.Expressions;
-	using MELMEREN.CodeCompletion.CodeModel.ObjectTypes;
 
 	/// <summary>
 	/// Dereference "*expr". It strips one pointer level from a value-like operand.

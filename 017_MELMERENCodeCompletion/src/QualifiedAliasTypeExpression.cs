@@ -1,7 +1,5 @@
 using System;
 
-using MELMEREN.CodeCompletion.CodeModel;
-using MELMEREN.CodeCompletion.CodeModel.Aliases;
 
 namespace MELMEREN.CodeCompletion
 {

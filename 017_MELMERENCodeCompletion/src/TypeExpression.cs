@@ -5,8 +5,6 @@ namespace MELMEREN.CodeCompletion
 	using System;
 	using System.Collections.Generic;
 
-	using MELMEREN.CodeCompletion.CodeModel;
-	using MELMEREN.CodeCompletion.CodeModel.Expressions;
 
 	#endregion
 

@@ -10,6 +10,10 @@ namespace MELMEREN.CodeCompletion
 		Name,
 		Array,
 		Pointer,
-		Nullable
+		Nullable,
+
+		// Names other versions of the code use for the same categories.
+		Basic = Builtin,
+		TypeName = Name
 	}
 }

@@ -277,7 +277,7 @@ namespace MELMEREN.SourceCode.Languages
             if( ( par.Additionals & CodeCompletionAdditionals.Params ) != 0 ) // params
                 text = "params ";
             else if( ( par.Additionals & CodeCompletionAdditionals.Modifier ) != 0 ) // out or ref
-                text = ( par.Additionals & CodeCompletionAdditionals.Ref ) != 0 ? "ref " : "out ";
+                text = ( par.Additionals & CodeCompletionAdditionals.In ) != 0 ? "ref " : "out ";
             else // ""
                 text = string.Empty;
 

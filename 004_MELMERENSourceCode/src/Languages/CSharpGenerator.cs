@@ -292,7 +292,7 @@ namespace MELMEREN.SourceCode.Languages
             this.writer.BeginObject(typeDecl);
             GenerateAttributes(typeDecl);
             GenerateAccessModifierValue(typeDecl.Access);
-            GenerateStringValue(typeDecl.Parent.Name);
+            GenerateStringValue(((IHasName)typeDecl.Parent).Name);
             GenerateFormalParameters(typeDecl.FormalParameters);
             if(typeDecl.SuperCall.Value != SuperCall.None)
             {
@@ -472,8 +472,8 @@ namespace MELMEREN.SourceCode.Languages
             if(typeDecl == null) return;
             this.writer.BeginObject(typeDecl);
             GenerateAttributes(typeDecl);
-            this.writer.BeginObject(typeDecl.Parent.Name);
-            this.writer.Write("~" + typeDecl.Parent.Name.Value);
+            this.writer.BeginObject(((IHasName)typeDecl.Parent).Name);
+            this.writer.Write("~" + ((IHasName)typeDecl.Parent).Name.Value);
             this.writer.EndObject();
             this.writer.Write("()");
             GenerateCodeValue(containerGenerator, typeDecl.Code, ScopeType.Destructor);

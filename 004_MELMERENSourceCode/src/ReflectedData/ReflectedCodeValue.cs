@@ -11,7 +11,7 @@ namespace MELMEREN.SourceCode.ReflectedData
     /// Code value shared by every reflected method. It has no parent entity and returns itself as
     /// its own code.
     /// </summary>
-    internal class ReflectedCodeValue: LanguageEntity, ICodeValue
+    internal class ReflectedCodeValue: LanguageEntity, ICodeValue, ICode
     {
         static ICodeValue instance;
         private ReflectedCodeValue(): base(null)

@@ -189,7 +189,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 					while (paramIndex< typeParams.Length && typeParams[paramIndex].DeclaringType.Equals(type))
 					{
 						bool argByRef;
-						map[typeParams[paramIndex].Name]= CodeCompletion.Utility.BuildTypeLiteral(typeArgs[paramIndex], (IBuiltinTypes) null, out argByRef);
+						map[typeParams[paramIndex].Name]= CodeCompletion.Utility.BuildTypeLiteral(typeArgs[paramIndex], (MELMEREN.CodeCompletion.IBuiltinTypes) null, out argByRef);
 						paramIndex++;
 					}
 					return map;

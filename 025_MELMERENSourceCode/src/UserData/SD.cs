@@ -9,7 +9,7 @@ namespace MELMEREN.SourceCode.UserData {
 	[XMLElement(100, "formalParameters", "Parameters")]
 	[XMLCollection(200, "superConstructorArgs", "SuperConstructorArgs", typeof(PositionalParameter))]
 	[XMLElement(1000, "code", "Code")]
-	public class Constructor: AccessTypeMember, IConstructor, IXmlCustomFieldDelegator, IHasCode, MELMEREN.CodeCompletion.ICodeCompletionObject, MELMEREN.CodeCompletion.ICodeCompletionContainer {
+	public class Constructor: AccessTypeMember, IConstructor, IXmlCustomFieldDelegator, MELMEREN.CodeCompletion.ICodeCompletionObject, MELMEREN.CodeCompletion.ICodeCompletionContainer {
 		protected	XmlDocumentation		xmlDocumentation;
 		internal	SuperCallValue			superCall;
 		internal	PositionalParameterCollection

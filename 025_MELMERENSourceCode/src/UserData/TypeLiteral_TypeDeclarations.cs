@@ -183,7 +183,7 @@ namespace MELMEREN.SourceCode.UserData
     [XMLAttribute ("unsafeModifier", "UnsafeModifier", Default=false)]
     public class Delegate : TypeDeclaration,
         IDelegate,
-        ICodeCompletionContainer, IHasUnsafeMember, ICodeCompletionObject
+        ICodeCompletionContainer, ICodeCompletionObject
     {
         internal BooleanValue unsafeModifier;
         internal GenericTypeParameterCollection typeParameters;

@@ -21,7 +21,7 @@ namespace MELMEREN.SourceCode.UserData
   [XMLElement(360, "baseType", "BaseType")]
   [XMLAttribute("inheritance", "Inheritance")]
   public class Class : TypeDeclaration, IClass, ICodeCompletionObject, IHasCodeCompletionClassification,
-    ICodeCompletionContainer, ICodeCompletionBaseTypes, IHasBaseType
+    ICodeCompletionContainer, ICodeCompletionBaseTypes
   {
     internal GenericTypeParameterCollection typeParameters;
     internal ClassTypeValue classType;
