@@ -156,7 +156,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	public enum TextureFilter
 	{
-		None = 0,
+		None = 0, Point = 1, Linear = 2,
 	}
 
 	public enum TextureTransform
