@@ -38,11 +38,25 @@ namespace MELMEREN.XSpace
 		}
 
 		/// <summary>
-		/// The box of all vertices of a mesh.
+		/// The box of all vertices of a mesh (the position comes first in every vertex format).
 		/// </summary>
-		public static XAxisAlignedBox FromMesh(Mesh mesh)
+		public static unsafe XAxisAlignedBox FromMesh(Mesh mesh)
 		{
-			return XSpaceUtility.GetMeshVerticesBoundingVolume(mesh, 0, mesh.NumberVertices);
+			if (mesh == null) throw new ArgumentNullException("mesh");
+			XAxisAlignedBox result = Empty;
+			lock (mesh) {
+				int stride = VertexInformation.GetFormatSize(mesh.VertexFormat);
+				int count = mesh.NumberVertices;
+				GraphicsStream stream = mesh.LockVertexBuffer(LockFlags.ReadOnly);
+				try {
+					byte* data = (byte*)stream.InternalDataPointer;
+					for (int i = 0; i < count; i++)
+						result.Include(*(Vector3*)(data + i * stride));
+				} finally {
+					mesh.UnlockVertexBuffer();
+				}
+			}
+			return result;
 		}
 
 		/// <summary>
