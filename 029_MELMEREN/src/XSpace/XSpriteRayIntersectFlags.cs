@@ -68,6 +68,10 @@ namespace MELMEREN.XSpace
 		/// <summary> 
 		/// Ray intersects all sprites, all geometry with inner material faces, non transparent.
 		/// </summary>
-		DefaultNonTransparent = CullMaterialInner|OnlyVisible|NonTransparent
+		DefaultNonTransparent = CullMaterialInner|OnlyVisible|NonTransparent,
+		/// <summary>The world position of the hit is wanted.</summary>
+		DetermineWorldIntersectPoints = 512,
+		/// <summary>Only terrain sprites are tested.</summary>
+		Terrain = 1024
 	}
 }

@@ -279,10 +279,10 @@ namespace MELMEREN.XSpace {
 		//  Static fields
 		//
 		static readonly HashSet<XSprite> __addCollisionPair = new HashSet<XSprite>(32);
-		static readonly HashSet<XSprite>.Enumerator<XSprite> __addCollisionPairEnum = __addCollisionPair.GetEnumerator();
+		static HashSet<XSprite>.Enumerator __addCollisionPairEnum;
 
 		static readonly HashSet<XSprite> __removeCollisionPair = new HashSet<XSprite>(32);
-		static readonly HashSet<XSprite>.Enumerator<XSprite> __removeCollisionPairEnum = __removeCollisionPair.GetEnumerator();
+		static HashSet<XSprite>.Enumerator __removeCollisionPairEnum;
 
 
 
@@ -459,7 +459,7 @@ namespace MELMEREN.XSpace {
 
 					if (limit != limit_Max) limitList.InsertBefore(limit, limit_Max);
 
-					__addCollisionPairEnum.Reset();
+					__addCollisionPairEnum = __addCollisionPair.GetEnumerator();
 
 					while (__addCollisionPairEnum.MoveNext()) {
 						// Pairs are registered per axis j. A returned pair gets its time stamped,
@@ -639,7 +639,7 @@ namespace MELMEREN.XSpace {
 						// one shared enumerator of each static set. That is why all of this runs
 						// under the lock on __addCollisionPair.
 						var removeCount = __removeCollisionPair.Count;
-						__removeCollisionPairEnum.Reset();
+						__removeCollisionPairEnum = __removeCollisionPair.GetEnumerator();
 
 						while (__removeCollisionPairEnum.MoveNext()) {
 							var s = __removeCollisionPairEnum.Current;
@@ -649,7 +649,7 @@ namespace MELMEREN.XSpace {
 
 
 						var addCount = __addCollisionPair.Count;
-						__addCollisionPairEnum.Reset();
+						__addCollisionPairEnum = __addCollisionPair.GetEnumerator();
 
 						while (__addCollisionPairEnum.MoveNext()) {
 							var s = __addCollisionPairEnum.Current;
