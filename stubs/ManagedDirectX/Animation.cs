@@ -33,6 +33,19 @@ namespace Microsoft.DirectX.Direct3D
 	/// <summary>Skinning data of a mesh (the stand-in reads none, so it never hands one out).</summary>
 	public class SkinInformation
 	{
+		string[] boneNames = new string[0];
+
+		/// <summary>Number of bones that move the mesh.</summary>
+		public int NumberBones
+		{
+			get { return boneNames.Length; }
+		}
+
+		/// <summary>Name of bone <paramref name="bone"/>, which is the name of the frame that moves it.</summary>
+		public string GetBoneName(int bone)
+		{
+			return boneNames[bone];
+		}
 	}
 
 	/// <summary>The bones and attribute of a part of a skinned mesh.</summary>
@@ -147,8 +160,21 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>Plays animation sets on tracks. The stand-in keeps the global time and each track's set, position, speed and state.</summary>
-	public class AnimationController
+	public class AnimationController : IDisposable
 	{
+		bool disposed;
+
+		/// <summary>True after <see cref="Dispose"/>.</summary>
+		public bool Disposed
+		{
+			get { return disposed; }
+		}
+
+		public void Dispose()
+		{
+			disposed = true;
+		}
+
 		AnimationSet[] sets;
 		AnimationSet[] trackSets;
 		double[] trackPositions;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using MELMEREN.Baltie;
 using MELMEREN.XSpace;
 using Microsoft.DirectX;
 using Xunit;

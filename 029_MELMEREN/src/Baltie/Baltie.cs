@@ -17,7 +17,7 @@ using MELMEREN.XSpace;
 using MELMEREN.XSpace.Design;
 using MELMEREN.XUtility;
 using RENSANIA;
-using XSpriteCollection = MELMEREN.XSpace.XSpriteCollection;
+using XSpriteCollection = MELMEREN.XSpace.XSprite.XSpriteCollection;
 
 namespace MELMEREN.Baltie
 {

@@ -22,7 +22,7 @@ namespace MELMEREN.XSpace
 	/// the parent's world transformation, and the model transformation (set by animations) comes
 	/// in front of both for the sprite's own geometry.
 	/// </remarks>
-	public class XSprite : XDisposableObject, IXSpriteCollectionOwner, ICloneable
+	public class XSprite : XDisposableObject, IXSpriteCollectionOwner, ICloneable, IXRenderableTransform
 	{
 		#region Nested types
 
@@ -317,6 +317,7 @@ namespace MELMEREN.XSpace
 		private Color color = Color.White;
 		private string text;
 		private XCullingTechniques cullingTechnique = XCullingTechniques.None;
+		private FillMode renderDetail = FillMode.Solid;
 		private XCollisionDetection collisionDetection = XCollisionDetection.AxisAlignedBox;
 
 		internal Vector3 position;
@@ -421,6 +422,13 @@ namespace MELMEREN.XSpace
 		{
 			get { return text; }
 			set { text = value; }
+		}
+
+		/// <summary>Whether the sprite is drawn solid, as wire frame or as points.</summary>
+		public FillMode RenderDetail
+		{
+			get { return renderDetail; }
+			set { renderDetail = value; }
 		}
 
 		/// <summary>How the sprite is culled before drawing.</summary>
@@ -1569,10 +1577,10 @@ namespace MELMEREN.XSpace
 
 		#region IXRenderableTransform defaults
 
-		/// <summary>Solid drawing.</summary>
+		/// <summary>The <see cref="RenderDetail"/>.</summary>
 		public virtual FillMode GetDetailMode()
 		{
-			return FillMode.Solid;
+			return renderDetail;
 		}
 
 		/// <summary>Squared distance of the sprite from <paramref name="camera"/>, for sorting transparent sprites.</summary>

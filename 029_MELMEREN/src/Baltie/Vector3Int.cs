@@ -1,6 +1,6 @@
 using System;
 
-namespace MELMEREN.XSpace
+namespace MELMEREN.Baltie
 {
 	/// <summary>
 	/// Integer three-component vector, e.g. the grid position of a cube in a Baltie space.
