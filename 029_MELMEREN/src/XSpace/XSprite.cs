@@ -948,6 +948,18 @@ namespace MELMEREN.XSpace
 			}
 		}
 
+		/// <summary>Moves the sprite to the parent's origin.</summary>
+		public void ResetPosition()
+		{
+			Position = Vector3.Empty;
+		}
+
+		/// <summary>Turns the sprite back to the parent's orientation.</summary>
+		public void ResetOrientation()
+		{
+			Orientation = Quaternion.Identity;
+		}
+
 		/// <summary>
 		/// Puts the sprite back to the origin, unturned, unscaled, without pivot, velocity or auto-rotation.
 		/// </summary>
@@ -1571,6 +1583,12 @@ namespace MELMEREN.XSpace
 				decorator.PutRenderable(this, queue, context);
 			foreach (XSprite sub in Sprites.ToArray())
 				if (sub.Visible) sub.PutRenderable(queue, context);
+		}
+
+		/// <summary>Queues the sprite and its subsprites when it is visible (the viewport's entry).</summary>
+		internal void QueueRenderable(XRenderQueue queue, XRenderContext context)
+		{
+			if (Visible) PutRenderable(queue, context);
 		}
 
 		#endregion
