@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using MELMEREN.XUtility;
 using MELMEREN.IDE.Utilities;
 using MELMEREN.IDE.Controls;
-using MELMEREN.IDE.DocumentManagement;
 using System.Globalization;
 using MELMEREN.Localization;
 
