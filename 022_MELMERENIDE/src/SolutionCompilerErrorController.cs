@@ -10,7 +10,7 @@ namespace MELMEREN.IDE {
     using MELMEREN.IDE.DocumentManagement;
     using MELMEREN.SourceCode;
     using MELMEREN.SourceCode.Languages;
-    using MELMEREN.SourceCode.UserData.DataObject;
+    using static MELMEREN.SourceCode.UserData.DataObject;
     using MELMEREN.SourceCode.Project;
     using MELMEREN.SourceCode.Build;
     using MELMEREN.XUtility;

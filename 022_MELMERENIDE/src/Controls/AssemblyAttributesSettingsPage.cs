@@ -12,7 +12,7 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.FileFormat.CSharp;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 using MELMEREN.Windows.Forms;
 using MELMEREN.XUtility;
 

@@ -1,7 +1,7 @@
 using System;
 using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 using System.Diagnostics;
 
 namespace MELMEREN.IDE.Debugger {

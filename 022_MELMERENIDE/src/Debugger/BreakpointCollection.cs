@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

@@ -9,7 +9,7 @@ using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 
 namespace MELMEREN.IDE.Debugger
 {

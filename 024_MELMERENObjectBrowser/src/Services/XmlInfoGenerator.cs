@@ -5,7 +5,7 @@ using System.Xml;
 using MELMEREN.CodeCompletion;
 using MELMEREN.CodeCompletion.XmlDoc;
 using MELMEREN.IDE.Services;
-using MELMEREN.ObjectBrowser.Controls.NavigatorTree;
+using static MELMEREN.ObjectBrowser.Controls.NavigatorTree;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.ReflectedData;

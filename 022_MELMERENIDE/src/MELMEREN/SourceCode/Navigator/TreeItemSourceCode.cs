@@ -1,6 +1,6 @@
 using System;
 
-using MELMEREN.Windows.Forms.TreeItem;
+using static MELMEREN.Windows.Forms.TreeItem;
 using MELMEREN.CodeCompletion;
 using MELMEREN.Windows.Forms;
 
