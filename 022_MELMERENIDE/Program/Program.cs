@@ -1,0 +1,102 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+using MELMEREN.IDE;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Services;
+using MELMEREN.IDE.Services.Implementations;
+using MELMEREN.IDE.Utilities;
+using MELMEREN.XUtility;
+
+// PropertyService roots the IDE's settings at the key this attribute of the entry assembly names.
+[assembly: PropertyServiceKey(typeof(MELMEREN.IDE.Program))]
+[assembly: AssemblyTitle("MELMEREN IDE")]
+[assembly: AssemblyProduct("MELMEREN IDE")]
+
+namespace MELMEREN.IDE
+{
+	/// <summary>
+	/// The start of the IDE: shows the splash, registers the services, creates the main window
+	/// and runs it; at exit the settings are saved.
+	/// </summary>
+	public static class Program
+	{
+		[STAThread]
+		public static void Main()
+		{
+			Application.EnableVisualStyles();
+			Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+			Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
+
+			XSplashLauncher splash = new XSplashLauncher(Application.ProductName);
+			splash.Launch();
+
+			RegisterServices();
+			StandardWorkspace mainWindow = CreateMainWindow();
+			splash.Terminate(mainWindow);
+
+			Application.Run(mainWindow);
+
+			XUserSettings.Save();
+			splash.Dispose();
+		}
+
+		/// <summary>
+		/// Registers the services the IDE needs before its main window exists.
+		/// </summary>
+		public static void RegisterServices()
+		{
+			XServiceManager services = XServiceManager.Services;
+
+			// The shared services of IDEBackground's static constructor. IDEBackground.LoadServices()
+			// takes over here once IDEBackground builds (it waits on 025's Solution and the 018
+			// debugger); the class browser icons and project initializer wait on 017 and 025.
+			services.AddService(new MenuIconService());
+			services.AddService(new ResourceService());
+			services.AddService(new PropertyService());
+			services.AddService(new CodeStyleService());
+			services.AddService(new ColorNameService());
+			services.AddService(new FontsAndColorsService());
+			services.AddService(new MSPaintImageEditorAdapter());
+
+			// Services with no implementation of their own in the parts.
+			services.AddService(new DemoUnavailableFunctionNotifierService());
+			services.AddService(new ErrorReportingService());
+			services.AddService(new MELMEREN.IDE.Services.Implementations.DefaultUICommandContainerService());
+		}
+
+		/// <summary>
+		/// Creates the main window over the registered command and icon services, and registers
+		/// the services that belong to it: the application service naming it the main form, and
+		/// the status bar at its bottom.
+		/// </summary>
+		public static StandardWorkspace CreateMainWindow()
+		{
+			XServiceManager services = XServiceManager.Services;
+			StandardWorkspace mainWindow = new StandardWorkspace(
+				(IUICommandContainerService)services[typeof(IUICommandContainerService)],
+				(IMenuIconService)services[typeof(IMenuIconService)]);
+			services.AddService(new IDEApplicationService(mainWindow, Application.ProductName, null, null));
+			services.AddService(new StatusBarServiceAdapter(mainWindow));
+			return mainWindow;
+		}
+
+		/// <summary>
+		/// An exception no one caught on the UI thread is shown by the error reporting service.
+		/// </summary>
+		private static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
+		{
+			IErrorReportingService errorReporting = (IErrorReportingService)XServiceManager.Services[typeof(IErrorReportingService)];
+			if (errorReporting != null)
+			{
+				errorReporting.ShowException(e.Exception);
+			}
+			else
+			{
+				HandledExceptionForm.ShowHandledException(e.Exception);
+			}
+		}
+	}
+}
