@@ -157,10 +157,15 @@ namespace MELMEREN.IDE.Controls
 			return new MenuTemplateCommand(command);
 		}
 
+		/// <summary>
+		/// The window's own actions leave the command service with it.
+		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
+				commandService.DefaultActions.Remove("File.Exit");
+				commandService.DefaultActions.Remove("View.Fullscreen");
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();

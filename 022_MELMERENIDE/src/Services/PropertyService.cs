@@ -58,7 +58,7 @@ namespace MELMEREN.IDE.Services
 		public void InitializeService()
 		{
 			Assembly a = Assembly.GetEntryAssembly();
-			object[] customAttributes = a.GetCustomAttributes(typeof(PropertyServiceKeyAttribute), false);
+			object[] customAttributes = a != null ? a.GetCustomAttributes(typeof(PropertyServiceKeyAttribute), false) : null;
 			// If no <PropertyServiceKeyAttribute> has been defined, the following key will be used:
 			string rootKeyName = customAttributes != null && customAttributes.Length == 1 ? ((PropertyServiceKeyAttribute)customAttributes[0]).KeyName :
 				"MELMEREN.IDE.Services.PropertyService";

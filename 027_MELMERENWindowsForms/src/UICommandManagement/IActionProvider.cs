@@ -249,9 +249,10 @@ namespace MELMEREN.Windows.Forms.UICommandManagement
 				IAction action = proxyContainer[ actionName ] ;
 				if ( action == null )
 				{
-					// A new proxy starts without a target until UnderlyingActionProvider is set or
-					// reports a change.
+					// A new proxy starts on the underlying provider's action of that name, and follows
+					// it when UnderlyingActionProvider is set or reports a change.
 					action = new ProxyAction() ;
+					((ProxyAction)action).Action = underlyingActionProvider != null ? underlyingActionProvider[ actionName ] : null ;
 					proxyContainer.Add( actionName, action ) ;
 				}
 				return action ;

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using MELMEREN.IDE;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Services;
+using MELMEREN.Windows.Forms;
+using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// The IDE's start registers its services and builds the main window's menus from named commands.
+	public class IdeStartTests
+	{
+		private static readonly object gate = new object();
+		private static bool registered;
+
+		private static void RegisterOnce()
+		{
+			lock (gate)
+			{
+				if (!registered)
+				{
+					Program.RegisterServices();
+					registered = true;
+				}
+			}
+		}
+
+		[Fact]
+		public void StartLeavesEachServiceFindableAndInitialized()
+		{
+			RegisterOnce();
+			Type[] types = { typeof(IMenuIconService), typeof(IResourceService), typeof(IPropertyService), typeof(MELMEREN.SourceCode.ICodeStyleService),
+				typeof(IColorNameService), typeof(IFontsAndColorsService), typeof(IImageEditorService),
+				typeof(IDemoUnavailableFunctionNotifierService), typeof(IErrorReportingService), typeof(IUICommandContainerService) };
+			foreach (Type type in types)
+			{
+				object service = XServiceManager.Services[type];
+				Assert.True(type.IsInstanceOfType(service), type.Name);
+				Assert.True(((IXService)service).IsInitialized, type.Name);
+			}
+			Assert.NotNull(((IPropertyService)XServiceManager.Services[typeof(IPropertyService)]).RootKey);
+			Assert.True(((IMenuIconService)XServiceManager.Services[typeof(IMenuIconService)]).Icons.GetImageIndex("File.Exit") > 0);
+		}
+
+		[Fact]
+		public void MainWindowBuildsItsMenusFromTheCommandNames()
+		{
+			RegisterOnce();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				Assert.Same(main, ApplicationManager.ApplicationMainForm);
+				Assert.NotNull(XServiceManager.Services[typeof(IStatusBarService)]);
+				Assert.Equal(new[] { "File", "Edit", "View" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
+				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[0];
+				Assert.Equal("Exit", exit.Text.Replace("&", ""));
+				Assert.True(exit.Visible);
+				Assert.True(exit.Enabled);
+
+				// The Edit commands run the active editor's actions: with none, Undo is hidden.
+				IUICommand undo = commands.UICommands["Edit.Undo"];
+				Assert.Equal(ActionState.None, undo.State);
+				int undone = 0;
+				using (ActionContainer editor = new ActionContainer())
+				{
+					editor.Add("Edit.Undo", new ManualStateAction(() => undone++));
+					commands.SetOverrideActionProvider(editor);
+					Assert.Equal(ActionState.IsAvailable | ActionState.IsVisible, undo.State);
+					undo.Execute();
+					Assert.Equal(1, undone);
+					Assert.True(main.MainMenu.MenuItems[1].MenuItems[0].Visible);
+					commands.ResetOverrideActionProvider();
+				}
+
+				IUICommand fullScreen = commands.UICommands["View.Fullscreen"];
+				fullScreen.Execute();
+				Assert.True(main.IsFullScreen);
+				Assert.Equal(ActionState.IsChecked, fullScreen.State & ActionState.IsChecked);
+			}
+			finally
+			{
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+			}
+			Assert.Null(commands.DefaultActions["File.Exit"]);
+		}
+	}
+}
