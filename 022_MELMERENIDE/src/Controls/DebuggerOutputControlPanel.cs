@@ -101,7 +101,7 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 		
-		private TextEditor tbOutput;
+		private MELMEREN.Windows.Forms.Editor.TextEditor tbOutput;
 		private System.ComponentModel.IContainer components;
 		
 		private Key rootKey = null;

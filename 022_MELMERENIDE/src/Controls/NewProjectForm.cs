@@ -13,6 +13,7 @@ using MELMEREN.Windows.Forms;
 using MELMEREN.XUtility;
 using MELMEREN.SourceCode;
 using MELMEREN.IDE.Utilities;
+using Environment = System.Environment;
 
 namespace MELMEREN.IDE.Controls
 {

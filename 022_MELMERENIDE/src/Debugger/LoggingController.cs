@@ -8,6 +8,7 @@ using MELMEREN.Debugging;
 using MELMEREN.IDE.Debugger.Controls;
 using MELMEREN.IDE.Source.Search;
 using MELMEREN.IDE.Utilities;
+using Environment = System.Environment;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.CompletionProvider;

@@ -3,6 +3,7 @@ using System.Drawing;
 
 using MELMEREN.SourceCode;
 using MELMEREN.TextDocument;
+using Document = MELMEREN.TextDocument.Document;
 
 using MELMEREN.IDE.Debugger;
 using MELMEREN.IDE.DocumentManagement;

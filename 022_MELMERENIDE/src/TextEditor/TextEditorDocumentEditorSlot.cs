@@ -6,6 +6,7 @@ namespace MELMEREN.IDE.TextEditor
     using MELMEREN.IDE.DocumentManagement;
     using MELMEREN.SourceCode;
     using MELMEREN.TextDocument;
+    using Document = MELMEREN.TextDocument.Document;
     using MELMEREN.Windows.Forms.Editor;
     using MELMEREN.CodeCompletion.TextEditor;
 

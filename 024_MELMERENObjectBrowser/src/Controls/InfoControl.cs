@@ -2,7 +2,7 @@ using MELMEREN.CodeCompletion;
 using MELMEREN.CodeCompletion.XmlDoc;
 using MELMEREN.Localization;
 using MELMEREN.ObjectBrowser.Services;
-using MELMEREN.ObjectBrowser.Services.XSLT;
+using static MELMEREN.ObjectBrowser.Services.XSLT;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.ReflectedData;
 using MELMEREN.Windows.Forms;
