@@ -5,5 +5,4 @@ namespace MELMEREN.ObjectBrowser {
 	/// Callback for showing an exception that was caught.
 	/// </summary>
 	public delegate void ShowHandledExceptionDelegate(Exception exc);
-	public delegate void NavigateEventHandler(object sender, NavigateEventArgs e);
 }
