@@ -19,7 +19,7 @@ namespace MELMEREN.IDE
 {
 	/// <summary>
 	/// The start of the IDE: shows the splash, registers the services, creates the main window
-	/// and runs it; at exit the settings are saved.
+	/// and runs it; at exit the assembly caches and the settings are saved.
 	/// </summary>
 	public static class Program
 	{
@@ -39,6 +39,7 @@ namespace MELMEREN.IDE
 
 			Application.Run(mainWindow);
 
+			MELMEREN.GAC.AssemblyLocations.FlushCaches();
 			XUserSettings.Save();
 			splash.Dispose();
 		}
