@@ -34,7 +34,14 @@ namespace MELMEREN.Windows.Forms.Editor
 		private readonly Timer caretTimer;
 
 		/// <summary>
-		/// The keyboard controllers, ordered by ascending priority value: the first is asked first.
+		/// The priorities of the editor's own keyboard controllers: below those of any controller
+		/// added by users of the editor, which are asked first.
+		/// </summary>
+		private const int DefaultKeyboardControllerPriority = -100;
+		private const int FindControllerPriority = -90;
+
+		/// <summary>
+		/// The keyboard controllers, ordered by descending priority: the first is asked first.
 		/// </summary>
 		private readonly List<KeyValuePair<int, IKeyboardController>> keyboardControllers = new List<KeyValuePair<int, IKeyboardController>>();
 		private readonly List<KeyValuePair<int, IMouseHook>> mouseHooks = new List<KeyValuePair<int, IMouseHook>>();
@@ -106,9 +113,9 @@ namespace MELMEREN.Windows.Forms.Editor
 			gutterBars = new GutterBar.GutterBarCollection(this);
 
 			defaultKeyboardController = new DefaultKeyboardController(controller, this);
-			AddKeyboardController(defaultKeyboardController, 0);
+			AddKeyboardController(defaultKeyboardController, DefaultKeyboardControllerPriority);
 			findController = new DefaultFindController(this);
-			AddKeyboardController(findController.KeyboardController, 10);
+			AddKeyboardController(findController.KeyboardController, FindControllerPriority);
 
 			Document = new Document();
 		}
@@ -435,15 +442,15 @@ namespace MELMEREN.Windows.Forms.Editor
 
 		#region Keyboard controllers and mouse hooks
 		/// <summary>
-		/// Adds a keyboard controller. Controllers with a lower <paramref name="priority"/> value are
-		/// asked first; the default controller has priority 0.
+		/// Adds a keyboard controller. Controllers with a higher <paramref name="priority"/> are
+		/// asked first; the editor's own editing keys come last (priority -100).
 		/// </summary>
 		public void AddKeyboardController(IKeyboardController keyboardController, int priority)
 		{
 			if (keyboardController == null)
 				throw new ArgumentNullException("keyboardController");
 			int index = 0;
-			while (index < keyboardControllers.Count && keyboardControllers[index].Key <= priority)
+			while (index < keyboardControllers.Count && keyboardControllers[index].Key >= priority)
 				index++;
 			keyboardControllers.Insert(index, new KeyValuePair<int, IKeyboardController>(priority, keyboardController));
 		}
@@ -457,15 +464,15 @@ namespace MELMEREN.Windows.Forms.Editor
 		}
 
 		/// <summary>
-		/// Adds a mouse hook. Hooks with a lower <paramref name="priority"/> value are asked first,
-		/// and all of them before the editor's own handling.
+		/// Adds a mouse hook. Hooks with a higher <paramref name="priority"/> are asked first, and
+		/// all of them before the editor's own handling.
 		/// </summary>
 		public void AddMouseHook(IMouseHook mouseHook, int priority)
 		{
 			if (mouseHook == null)
 				throw new ArgumentNullException("mouseHook");
 			int index = 0;
-			while (index < mouseHooks.Count && mouseHooks[index].Key <= priority)
+			while (index < mouseHooks.Count && mouseHooks[index].Key >= priority)
 				index++;
 			mouseHooks.Insert(index, new KeyValuePair<int, IMouseHook>(priority, mouseHook));
 		}

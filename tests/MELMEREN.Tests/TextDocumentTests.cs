@@ -202,5 +202,27 @@ namespace MELMEREN.Tests
 				Assert.Equal(0, folds.Count);
 			}
 		}
+
+		// Swallows the character 'x' before the editor's own typing sees it.
+		class SwallowX : IKeyboardController
+		{
+			public bool IsAwaited(TextEditor editor, Keys keyData) { return false; }
+			public bool IsAwaited(TextEditor editor, char charCode, Keys modifierKeys) { return charCode == 'x'; }
+			public KeyboardProcessResult ProcessDown(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
+			public KeyboardProcessResult ProcessUp(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
+			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed) { return KeyboardProcessResult.Dump; }
+			public void Dispose() {}
+		}
+
+		[Fact]
+		public void AnAddedKeyboardControllerIsAskedBeforeTheEditorsOwnTyping()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.AddKeyboardController(new SwallowX(), -10);
+				editor.Type("axb");
+				Assert.Equal(new[] { "ab" }, Lines(editor.Document));
+			}
+		}
 	}
 }
