@@ -376,6 +376,11 @@ namespace MELMEREN.Windows.Forms.Editor
 
 		#region Events
 		/// <summary>
+		/// Occurs before another document is set.
+		/// </summary>
+		public event EventHandler DocumentChanging;
+
+		/// <summary>
 		/// Occurs after another document was set.
 		/// </summary>
 		public event EventHandler DocumentChanged;
@@ -395,6 +400,16 @@ namespace MELMEREN.Windows.Forms.Editor
 		/// Occurs when the selection of the controller changed.
 		/// </summary>
 		public event TextEditorSelectionEventHandler SelectionChanged;
+
+		/// <summary>
+		/// Raises <see cref="DocumentChanging"/>.
+		/// </summary>
+		protected virtual void OnDocumentChanging(EventArgs e)
+		{
+			EventHandler handler = DocumentChanging;
+			if (handler != null)
+				handler(this, e);
+		}
 
 		/// <summary>
 		/// Raises <see cref="DocumentChanged"/>.
@@ -1141,6 +1156,7 @@ namespace MELMEREN.Windows.Forms.Editor
 		#region Document events
 		private void controller_DocumentChanging(object sender, EventArgs e)
 		{
+			OnDocumentChanging(EventArgs.Empty);
 			if (document != null)
 			{
 				document.Text.Changed -= text_Changed;
