@@ -453,7 +453,7 @@ namespace MELMEREN.Windows.Forms.Editor
                 )
             { } // .ctor
             private readonly static TextColorConfiguration ColorConf = new TextColorConfiguration(
-                Drawing.Color.Transparent, Drawing.Color.LightGray
+                System.Drawing.Color.Transparent, System.Drawing.Color.LightGray
             );
         } // class HighlighterMarker
         #endregion // HighlighterMarker class

@@ -206,7 +206,11 @@ namespace MELMEREN.Windows.Forms.Editor
 		public bool ReadOnly
 		{
 			get { return controller.ReadOnly; }
-			set { controller.ReadOnly = value; }
+			set
+			{
+				controller.ReadOnly = value;
+				UpdateUIState();
+			}
 		}
 
 		/// <summary>
@@ -873,6 +877,18 @@ namespace MELMEREN.Windows.Forms.Editor
 		}
 		#endregion
 
+		#region Partial hooks
+		/// <summary>
+		/// Brings the state of the user interface commands up to date (TextEditor.UICommands.cs).
+		/// </summary>
+		partial void UpdateUIState();
+
+		/// <summary>
+		/// Shows the context menu at the client point (TextEditor.UICommands.cs).
+		/// </summary>
+		partial void ShowContextMenu(Point location);
+		#endregion
+
 		#region Painting
 		protected override void OnPaint(PaintEventArgs e)
 		{
@@ -948,6 +964,7 @@ namespace MELMEREN.Windows.Forms.Editor
 				return;
 			}
 			UpdateScrollBars();
+			UpdateUIState();
 			Invalidate();
 		}
 
@@ -1085,6 +1102,8 @@ namespace MELMEREN.Windows.Forms.Editor
 				selecting = false;
 				Capture = false;
 			}
+			else if (e.Button == MouseButtons.Right && e.X >= TextArea.Left)
+				ShowContextMenu(e.Location);
 		}
 
 		protected override void OnMouseClick(MouseEventArgs e)
