@@ -85,6 +85,8 @@ namespace MELMEREN.Windows.Forms.Editor
         private readonly PrivateKeyboardController keyboardController;
         private readonly TextPointCoordinatesEventHandler textCursor_CoordinatesChanged_Handler;
         private readonly TextReplaceEventHandler text_Changed_Handler;
+        private readonly TextChangingEventHandler text_Changing_Handler;
+        private bool textChanging;
         private TextEditor editor;
         private Document trackedDocument;
         private TextCoordinates anchorCoordinates;
@@ -119,6 +121,7 @@ namespace MELMEREN.Windows.Forms.Editor
             keyboardController = new PrivateKeyboardController(this);
             textCursor_CoordinatesChanged_Handler = textCursor_CoordinatesChanged;
             text_Changed_Handler = text_Changed;
+            text_Changing_Handler = text_Changing;
         }
 
         protected override void Dispose(bool disposing)
@@ -319,10 +322,17 @@ namespace MELMEREN.Windows.Forms.Editor
             if (trackedDocument == document)
                 return;
             if (trackedDocument != null)
+            {
+                trackedDocument.Text.Changing -= text_Changing_Handler;
                 trackedDocument.Text.Changed -= text_Changed_Handler;
+            }
             trackedDocument = document;
+            textChanging = false;
             if (trackedDocument != null)
+            {
+                trackedDocument.Text.Changing += text_Changing_Handler;
                 trackedDocument.Text.Changed += text_Changed_Handler;
+            }
         }
 
         protected override void OnVisibleChanged(EventArgs e)
@@ -350,6 +360,14 @@ namespace MELMEREN.Windows.Forms.Editor
         }
 
         /// <summary>
+        /// The caret moves with an edit before the regions do, so it is checked after the edit.
+        /// </summary>
+        private void text_Changing(object sender, TextChangingEventArgs e)
+        {
+            textChanging = true;
+        }
+
+        /// <summary>
         /// An edit moves the regions with the text; typing at their end extends them.
         /// </summary>
         private void text_Changed(object sender, TextReplaceEventArgs e)
@@ -358,9 +376,25 @@ namespace MELMEREN.Windows.Forms.Editor
             visibilityEnd = TextCoordinates.Patch(visibilityEnd, e.Start, e.End, e.NewEnd, true);
             parameterStart = TextCoordinates.Patch(parameterStart, e.Start, e.End, e.NewEnd);
             parameterEnd = TextCoordinates.Patch(parameterEnd, e.Start, e.End, e.NewEnd, true);
+            textChanging = false;
+            if (editor != null)
+            {
+                ITextPoint textCursor = editor.Controller.TextCursor;
+                TextCoordinates caret = textCursor.Coordinates;
+                CheckCaret(new TextPointCoordinatesEventArgs(textCursor, caret, caret));
+            }
         }
 
         private void textCursor_CoordinatesChanged(object sender, TextPointCoordinatesEventArgs e)
+        {
+            if (!textChanging)
+                CheckCaret(e);
+        }
+
+        /// <summary>
+        /// Closes the window or tells the owner when the caret left a region.
+        /// </summary>
+        private void CheckCaret(TextPointCoordinatesEventArgs e)
         {
             if (!Visible)
                 return;

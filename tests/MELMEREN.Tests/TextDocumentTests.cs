@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Text;
 using System.Windows.Forms;
 using MELMEREN.SourceCode;
 using MELMEREN.TextDocument;
@@ -222,6 +223,108 @@ namespace MELMEREN.Tests
 				editor.AddKeyboardController(new SwallowX(), -10);
 				editor.Type("axb");
 				Assert.Equal(new[] { "ab" }, Lines(editor.Document));
+			}
+		}
+
+		class ListItem : IListWindowItem
+		{
+			readonly string text;
+			public ListItem(string text) { this.text = text; }
+			public string Text { get { return text; } }
+			public string Description { get { return text; } }
+			public void Measure(ListWindow window, MELMEREN.Windows.Forms.ListBoxMeasureItemEventArgs e) { e.ItemHeight = window.Font.Height + 2; }
+			public void Draw(ListWindow window, MELMEREN.Windows.Forms.ListBoxDrawItemEventArgs e) { e.Graphics.DrawString(text, window.Font, Brushes.Black, e.Bounds.Location); }
+		}
+
+		[Fact]
+		public void TheMemberListCompletesTheEditedWordWithTheChosenItem()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (ListWindow list = new ListWindow())
+			{
+				editor.Dock = DockStyle.Fill;
+				form.Controls.Add(editor);
+				form.Show();
+				editor.Document.Load("x.Fo");
+				editor.Controller.ProcessMovement(At(0, 4), false, false);
+				list.Editor = editor;
+				editor.AddKeyboardController(list.KeyboardController, 10);
+				list.Items.Add(new ListItem("Bar"));
+				list.Items.Add(new ListItem("Foo"));
+				list.AnchorCoordinates = At(0, 2);
+				list.SelectedIndex = 0;
+				list.Show();
+
+				// Down moves in the list, not the caret; Return replaces "Fo" with the item.
+				editor.Down(Keys.Down);
+				Assert.Equal(1, list.SelectedIndex);
+				Assert.Equal(At(0, 4), editor.Controller.TextCursor.Coordinates);
+				editor.Down(Keys.Return);
+				Assert.False(list.Visible);
+				Assert.Equal(new[] { "x.Foo" }, Lines(editor.Document));
+			}
+		}
+
+		class Overload : IParameterListWindowItem
+		{
+			public void AppendText(StringBuilder output, int parameterIndex) { output.Append("M(int a, int b)"); }
+			public void AppendDocumentationText(StringBuilder output, int parameterIndex) {}
+		}
+
+		class CallTip : ParameterListWindow
+		{
+			public int Escaped;
+			protected override void OnVisibilityRegionEscaped(TextPointCoordinatesEventArgs e) { Escaped++; }
+		}
+
+		[Fact]
+		public void TheParameterTipFollowsTypingInTheCallAndClosesOutsideIt()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (CallTip tip = new CallTip())
+			{
+				form.Controls.Add(editor);
+				form.Show();
+				editor.Document.Load("M(1, 2);");
+				tip.Editor = editor;
+				tip.Items.Add(new Overload());
+				tip.VisibilityRegionSet(At(0, 2), At(0, 6));
+				tip.ParameterRegionSet(At(0, 2), At(0, 3));
+				editor.Controller.ProcessMovement(At(0, 6), false, false);
+				tip.Show();
+
+				// Typing at the end of the call widens it; leaving it closes the tip.
+				editor.Type("0");
+				editor.Controller.ProcessMovement(At(0, 7), false, false);
+				Assert.True(tip.Visible);
+				editor.Controller.ProcessMovement(At(0, 9), false, false);
+				Assert.False(tip.Visible);
+				Assert.Equal(1, tip.Escaped);
+			}
+		}
+
+		[Fact]
+		public void TheEditorCommandsFollowTheUndoBufferAndKeepTheClipboardLimited()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Document.Load("abc");
+				Assert.False(editor.UIPredicates["Edit.UndoAvailable"].Value);
+				editor.Type("x");
+				Assert.True(editor.UIPredicates["Edit.UndoAvailable"].Value);
+				editor.UIActions["Edit.Undo"].Execute();
+				Assert.Equal(new[] { "abc" }, Lines(editor.Document));
+
+				int limitations = 0;
+				editor.Controller.DemoLimitationOccurred += (sender, e) => limitations++;
+				editor.Controller.Selection.Select(At(0, 0), At(0, 2));
+				editor.UIActions["Edit.Copy"].Execute();
+				Assert.Equal(1, limitations);
+
+				editor.ReadOnly = true;
+				Assert.False(editor.UIPredicates["Controller.NotReadOnly"].Value);
 			}
 		}
 	}
