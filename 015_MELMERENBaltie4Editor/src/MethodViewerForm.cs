@@ -33,7 +33,7 @@ namespace MELMEREN.Baltie4.Editor
     private FlatButton btnCancel;
     private HelperListBox lbHelpersWindow;
     private System.Windows.Forms.Label lblCount;
-    private MELMEREN.Baltie4.Editor.GlyphButton btnMethodHeader;
+    private MELMEREN.Windows.Forms.GlyphButton btnMethodHeader;
     private System.Windows.Forms.CheckBox cbSortByName;
 
     private void InitializeComponent()
@@ -41,7 +41,7 @@ namespace MELMEREN.Baltie4.Editor
       this.btnCancel = new MELMEREN.Windows.Forms.FlatButton();
       this.lbHelpersWindow = new MELMEREN.Baltie4.Editor.MethodViewerForm.HelperListBox();
       this.lblCount = new System.Windows.Forms.Label();
-      this.btnMethodHeader = new MELMEREN.Baltie4.Editor.GlyphButton();
+      this.btnMethodHeader = new MELMEREN.Windows.Forms.GlyphButton();
       this.cbSortByName = new System.Windows.Forms.CheckBox();
       this.SuspendLayout();
       // 
