@@ -34,6 +34,14 @@ namespace MELMEREN.Baltie4.Editor
 		}
 
 		/// <summary>
+		/// Shows a single glyph in the first cell.
+		/// </summary>
+		public void InitializeCells(Glyph glyph)
+		{
+			InitializeCells(new Glyph[] { glyph }, GlyphsPerLine > 0 ? GlyphsPerLine : 1);
+		}
+
+		/// <summary>
 		/// Puts the glyph (or nothing, for null) into cell (<paramref name="x"/>,
 		/// <paramref name="y"/>); rows and cells up to it are added empty when missing.
 		/// </summary>

@@ -1,0 +1,30 @@
+using System;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.IconCode;
+
+namespace MELMEREN.Baltie4.Editor.Glyphs
+{
+	/// <summary>
+	/// Glyph of the keyword <see cref="DoKeywordCommand"/>.
+	/// </summary>
+	[Serializable]
+	public class DoKeywordGlyph : KeywordGlyph, IBodyMethodGlyph
+	{
+		protected DoKeywordGlyph(DoKeywordCommand command) : base(command)
+		{
+		}
+
+		public override int ImageIndex
+		{
+			// Cell of the command's picture in the standard glyph strip.
+			get { return 457; }
+		}
+
+		// IBodyMethodGlyph
+
+		public virtual bool IsBodyMethodGlyph
+		{
+			get { return true; }
+		}
+	}
+}

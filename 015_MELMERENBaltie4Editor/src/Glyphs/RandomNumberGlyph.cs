@@ -1,0 +1,22 @@
+using System;
+using MELMEREN.Baltie4.IconCode;
+
+namespace MELMEREN.Baltie4.Editor.Glyphs
+{
+	/// <summary>
+	/// Glyph of the command <see cref="RandomNumberCommand"/>.
+	/// </summary>
+	[Serializable]
+	public class RandomNumberGlyph : StandartImageGlyph
+	{
+		protected RandomNumberGlyph(RandomNumberCommand command) : base(command)
+		{
+		}
+
+		public override int ImageIndex
+		{
+			// Cell of the command's picture in the standard glyph strip.
+			get { return 466; }
+		}
+	}
+}

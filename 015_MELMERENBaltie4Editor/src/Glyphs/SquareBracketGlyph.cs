@@ -1,0 +1,69 @@
+#region using
+using System;
+using System.Drawing;
+using MELMEREN.XUtility;
+using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE.Services;
+#endregion
+
+namespace MELMEREN.Baltie4.Editor.Glyphs
+{
+	/// <summary>
+	/// Glyph of a squarebracket bracket (<see cref="SquareBracketCommand"/>), drawn from the
+	/// SquareBracketParenthesis strip like <see cref="BraceGlyph"/>.
+	/// </summary>
+	[Serializable]
+	public class SquareBracketGlyph : ParenthesisGlyph
+	{
+		private static Bitmap parenthesisBitmap;
+		private static int colorSchemaCount;
+
+		protected SquareBracketGlyph(SquareBracketCommand command) : base(command)
+		{
+		}
+
+		/// <summary>
+		/// The strip must be 54 pixels high, two 27-pixel rows, and a whole multiple of 11 wide;
+		/// the width fixes the schema count.
+		/// </summary>
+		static SquareBracketGlyph()
+		{
+			IResourceService resourceService = (IResourceService)XServiceManager.Services.GetService(typeof(IResourceService));
+			parenthesisBitmap = resourceService.GetBitmap("MELMEREN.Baltie4.Editor.Images.SquareBracketParenthesis");
+
+			if(parenthesisBitmap.Height != 54 || parenthesisBitmap.Width % 11 != 0)
+			{
+				throw new ApplicationException("SquareBracketParenthesis image is not valid.");
+			}
+
+			colorSchemaCount = parenthesisBitmap.Width / 11;
+		}
+
+		public override int ImageIndex
+		{
+			get
+			{
+				// Design mode shows one combined icon regardless of direction; the cells also key
+				// the image cache, so opening and closing brackets differ.
+				if(this.DesignMode)
+					return 522;
+				if(this.IconDirection != IconDirection.Down)
+					return 525;
+				return 524;
+			}
+		}
+
+		protected override Bitmap GetParenthesisBitmap()
+		{
+			return parenthesisBitmap;
+		}
+
+		protected override int ColorSchemaCount
+		{
+			get
+			{
+				return colorSchemaCount;
+			}
+		}
+	}
+}
