@@ -88,6 +88,15 @@ namespace MELMEREN.Win32
 			DT_NOFULLWIDTHCHARBREAK= 0x00080000,
 			DT_HIDEPREFIX          = 0x00100000,
 			DT_PREFIXONLY          = 0x00200000,
+			// The same flags under the names other versions of this enum gave them, which the
+			// icon editor and the IDE still use.
+			SingleLine = DT_SINGLELINE, SINGLELINE = DT_SINGLELINE, SINGLE_LINE = DT_SINGLELINE,
+			NoPrefix = DT_NOPREFIX, NOPREFIX = DT_NOPREFIX, PrefixOnly = DT_PREFIXONLY,
+			NoClip = DT_NOCLIP, NoClipping = DT_NOCLIP,
+			VCenter = DT_VCENTER, VCENTER = DT_VCENTER, VerticalCenter = DT_VCENTER, VerticalCentring = DT_VCENTER,
+			Center = DT_CENTER, CENTER = DT_CENTER, Right = DT_RIGHT,
+			Left = DT_LEFT, LEFT = DT_LEFT, LeftAlign = DT_LEFT,
+			Top = DT_TOP, Bottom = DT_BOTTOM, TopLeft = DT_TOP | DT_LEFT,
 		}
 
 		[CLSCompliant(false)]
