@@ -228,6 +228,14 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		}
 
 		/// <summary>
+		/// Shows the command as a new glyph at the row end.
+		/// </summary>
+		public Glyph Add(IconCommand command)
+		{
+			return Insert(Count, command);
+		}
+
+		/// <summary>
 		/// Shows the command as a new glyph at <paramref name="index"/>.
 		/// </summary>
 		public Glyph Insert(int index, IconCommand command)

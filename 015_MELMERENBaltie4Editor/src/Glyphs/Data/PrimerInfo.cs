@@ -10,7 +10,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 	{
 		private readonly int primerIndex;
 		private readonly bool pasteOnly;
-		private readonly Point primerOffset;
+		private Point primerOffset;
 		private readonly Bitmap primerBitmap;
 		private readonly Color transparentColor;
 
@@ -41,11 +41,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		}
 
 		/// <summary>
-		/// Gets how far the marker is shifted against the picture.
+		/// Gets or sets how far the marker is shifted against the picture.
 		/// </summary>
 		public Point PrimerOffset
 		{
 			get { return primerOffset; }
+			set { primerOffset = value; }
 		}
 
 		/// <summary>
