@@ -11,7 +11,7 @@ using MELMEREN.Baltie4.Editor.Glyphs;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.IconCode;
 
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode;
 

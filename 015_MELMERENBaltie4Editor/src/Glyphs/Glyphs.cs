@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 
 using MELMEREN.Baltie4.IconCode;
 

@@ -16,7 +16,7 @@ using FileDialog=System.Windows.Forms.FileDialog;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;
-using MELMEREN.Win32.Utilities;
+using static MELMEREN.Win32.Utilities;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs
 {

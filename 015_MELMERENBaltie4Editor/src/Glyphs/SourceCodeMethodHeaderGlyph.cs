@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using MELMEREN.Win32.Utilities;
+using static MELMEREN.Win32.Utilities;
 using MELMEREN.XUtility;
 using MELMEREN.Localization;
 using MELMEREN.IDE;

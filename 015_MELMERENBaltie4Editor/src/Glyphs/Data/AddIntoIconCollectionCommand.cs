@@ -1,8 +1,8 @@
 using System;
 
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.IDE.CommandManager;
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.IDE.CommandManager;
+using static MELMEREN.SourceCode.UserData.DataObject;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 {

@@ -10,7 +10,7 @@ using MELMEREN.XUtility;
 using MELMEREN.IDE.Services;
 using MELMEREN.Windows.Forms.TextEditor;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.SourceCode.UserData.DataObject;
 using MELMEREN.IDE.Controls;
 using MELMEREN.SourceCode.Glyph;
 using MELMEREN.Windows.Forms.TextEditor.Glyph;

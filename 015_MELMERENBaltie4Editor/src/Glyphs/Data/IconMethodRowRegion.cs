@@ -18,7 +18,7 @@ using MELMEREN.SourceCode.DataColumns.Design;
 using MELMEREN.Windows.Forms.TvTableControl;
 using MELMEREN.Windows.Forms.TvTableControl.Design;
 using MELMEREN.IDE;
-using MELMEREN.IDE.CommandManager;
+using static MELMEREN.IDE.CommandManager;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Base;
 using MELMEREN.Baltie4.Editor.Dll;

@@ -12,7 +12,7 @@ using MELMEREN.Baltie4.Editor.Glyphs.Data.Constants;
 using MELMEREN.Windows.Drawing;
 using MELMEREN.Tools.XUtil;
 using MELMEREN.XUtility;
-using MELMEREN.Win32.Utilities;
+using static MELMEREN.Win32.Utilities;
 using MELMEREN.SourceCode;
 using MELMEREN.IDE;
 

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 //
 using MELMEREN.SourceCode;
 using MELMEREN.Tools.XUtil;
-using MELMEREN.IDE.CommandManager;
+using static MELMEREN.IDE.CommandManager;
 using MELMEREN.IDE;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Design

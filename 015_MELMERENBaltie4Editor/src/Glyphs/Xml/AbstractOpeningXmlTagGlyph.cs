@@ -16,8 +16,8 @@ using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.IconCode.Xml;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.SourceCode.UserData.LanguageObjects;
-using MELMEREN.SourceCode.UserData.DataObject;
-using MELMEREN.IDE.CommandManager;
+using static MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.IDE.CommandManager;
 
 #if UNSAFE
 using Point = System.Drawing.Point;
