@@ -6,7 +6,6 @@ using System.ComponentModel;
 using MELMEREN;
 using MELMEREN.XUtility;
 using MELMEREN.Windows.Forms;
-using MELMEREN.Windows.Forms.TextEditor;
 
 using MELMEREN.SourceCode;
 using MELMEREN.Baltie4.Editor.Glyphs;
@@ -14,9 +13,6 @@ using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.IconCode;
 
 using MELMEREN.IDE.Services;
-using MELMEREN.IDE.TextEditorControl;
-using MELMEREN.Baltie4.IconCode.CSharp;
-using MELMEREN.Baltie4.IconCode.WebScript;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 

@@ -13,7 +13,7 @@ namespace MELMEREN.HelpCompiler
     /// Every value in the list is distinct, so a key never points at two topics. Keep new values
     /// distinct too.
     /// </summary>
-    internal sealed class HelpIndex
+    internal sealed class HelpKeys
     {
         /// <summary>
         /// Member names drop a value's dots, underscores and tilde and add the Key prefix, so the
