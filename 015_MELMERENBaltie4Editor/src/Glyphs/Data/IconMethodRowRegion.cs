@@ -26,7 +26,6 @@ using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.SourceCode;
 using MELMEREN.IDE.Services;
 
-using IdeAppState = MELMEREN.Project.IdeAppState;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
     public class IconMethodRowRegion : IconCodeRowRegion {

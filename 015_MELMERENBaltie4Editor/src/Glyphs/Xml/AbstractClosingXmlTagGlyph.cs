@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using IdeAppState = MELMEREN.Project.IdeAppState;
 using DrawTextFlags = MELMEREN.Win32.Utilities.DrawTextFlags;
 
 using MELMEREN.TextDocument.UserData.Attributes;

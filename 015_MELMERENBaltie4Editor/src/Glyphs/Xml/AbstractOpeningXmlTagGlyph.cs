@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml.Serialization;
 
-using IdeAppState = MELMEREN.Project.IdeAppState;
 using DrawTextFlags = MELMEREN.Win32.Utilities.DrawTextFlags;
 
 using MELMEREN.TextDocument.UserData.Attributes;
