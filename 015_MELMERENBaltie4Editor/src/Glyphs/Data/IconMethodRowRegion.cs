@@ -18,7 +18,7 @@ using MELMEREN.SourceCode.DataColumns.Design;
 using MELMEREN.Windows.Forms.TvTableControl;
 using MELMEREN.Windows.Forms.TvTableControl.Design;
 using MELMEREN.IDE;
-using MELMEREN.IDE.CommandManager;
+using static MELMEREN.IDE.CommandManager;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Base;
 using MELMEREN.Baltie4.Editor.Dll;
@@ -26,7 +26,6 @@ using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.SourceCode;
 using MELMEREN.IDE.Services;
 
-using IdeAppState = MELMEREN.Project.IdeAppState;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
     public class IconMethodRowRegion : IconCodeRowRegion {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml.Serialization;
 
-using IdeAppState = MELMEREN.Project.IdeAppState;
 using DrawTextFlags = MELMEREN.Win32.Utilities.DrawTextFlags;
 
 using MELMEREN.TextDocument.UserData.Attributes;
@@ -16,8 +15,8 @@ using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.IconCode.Xml;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.SourceCode.UserData.LanguageObjects;
-using MELMEREN.SourceCode.UserData.DataObject;
-using MELMEREN.IDE.CommandManager;
+using static MELMEREN.SourceCode.UserData.DataObject;
+using static MELMEREN.IDE.CommandManager;
 
 #if UNSAFE
 using Point = System.Drawing.Point;
