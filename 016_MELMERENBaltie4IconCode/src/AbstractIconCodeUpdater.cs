@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using MELMEREN.Baltie4.IconCode.Utilities;
 using MELMEREN.CodeCompletion;
 using MELMEREN.Parser;
 using MELMEREN.SourceCode;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Design;
 using MELMEREN.CodeCompletion;
-using MELMEREN.CodeCompletion.PseudoParser;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.Tools.Utility;

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using MELMEREN.SourceCode.Data;
 using MELMEREN.SourceCode;
 using MELMEREN.CodeCompletion;
 

@@ -3,7 +3,6 @@ using MELMEREN.Localization;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.CSharpParser;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.ProjectManagement;
 using MELMEREN.XUtility;
 
 namespace MELMEREN.Baltie4.IconCode

@@ -3,7 +3,6 @@ using System;
 namespace MELMEREN.Baltie4.IconCode
 {
 	using MELMEREN.SourceCode.UserData;
-	using MELMEREN.Baltie4.CodeCompletion;
 
 	[Serializable]
 	[XMLAttribute("isExtended", "Extended", Default = false)]

@@ -1,9 +1,7 @@
 using System;
 using System.Globalization;
 using MELMEREN.Localization;
-using MELMEREN.Runtime;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Path;
 
 using MELMEREN.SourceCode.UserData;
 

@@ -1,11 +1,9 @@
 using System;
 
-using MELMEREN.SourceCode.Text;
 
 using MELMEREN.IDE;
 
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.IO;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.ReflectedData;
 

@@ -1,7 +1,6 @@
 using System;
 using MELMEREN.Collections;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Serialization;
 
 using MELMEREN.Tools.Utility.CustomTypeDescriptors;
 

@@ -1,9 +1,7 @@
 using System;
 
-using MELMEREN.SourceCode.Text;
 
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.IO;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.ReflectedData;
 

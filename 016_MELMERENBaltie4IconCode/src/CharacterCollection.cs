@@ -9,7 +9,6 @@ using System.Security.Permissions;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.SourceCode.UserData.CustomSerialisationStrategies;
 using MELMEREN.Windows;
 
 namespace MELMEREN.Baltie4.IconCode

@@ -5,7 +5,6 @@ using MELMEREN.Baltie4.IconCode;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.Localization;
-using MELMEREN.IDE.CommandManager;
 using MELMEREN.XUtility;
 using MELMEREN.Windows.Forms;
 

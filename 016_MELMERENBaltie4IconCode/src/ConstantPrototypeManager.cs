@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.IO;
 using MELMEREN.SourceCode.UserData;
 
 using System.Windows.Forms;

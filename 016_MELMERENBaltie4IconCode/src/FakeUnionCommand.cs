@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.CSharpParser.Statements;
-using MELMEREN.CSharpParser.Expressions;
 using MELMEREN.CodeCompletion;
-using MELMEREN.CodeCompletion.CompletionLists.Type;
 
 namespace MELMEREN.Baltie4.IconCode
 {

@@ -1,6 +1,5 @@
 using System;
 using MELMEREN.Localization;
-using MELMEREN.SourceCode.Parsing;
 using MELMEREN.SourceCode;
 
 namespace MELMEREN.Baltie4.IconCode

@@ -4,18 +4,12 @@ using MELMEREN.SourceCode.UserData;
 using MELMEREN.Baltie4;
 using System.Collections;
 using System.Collections.Generic;
-using MELMEREN.Localization.Mapping;
 using MELMEREN.XUtility.Collections;
 using MELMEREN.CodeCompletion;
-using MELMEREN.Baltie4.CodeNodes;
-using MELMEREN.Windows.Forms.Dialogs;
 using System.Windows.Forms;
-using MELMEREN.Baltie4.CodeExecution;
 using MELMEREN.XUtility;
 using Point=System.Drawing.Point;
 using System.Reflection;
-using MELMEREN.CodeCompletion.Indexing;
-using MELMEREN.Parser.Parsing;
 using MELMEREN.Tools.Utility;
 using MELMEREN.Baltie4.IconCode.Xml;
 

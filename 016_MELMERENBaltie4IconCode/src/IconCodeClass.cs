@@ -3,11 +3,8 @@ using System.ComponentModel;
 
 using MELMEREN.XUtility;
 using MELMEREN.Parser;
-using MELMEREN.Parser.Nodes;
-using MELMEREN.Parser.Lexers;
 
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Parsing.CSharp;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.SourceCode.Languages;

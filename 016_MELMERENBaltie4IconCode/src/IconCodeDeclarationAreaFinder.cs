@@ -5,7 +5,6 @@ using MELMEREN.Parser;
 using MELMEREN.Localization;
 using MELMEREN.CSharpParser;
 using MELMEREN.SourceCode;
-using MELMEREN.IDE.Core;
 using MELMEREN.CodeCompletion;
 using MELMEREN.Tools.Utility;
 

@@ -10,7 +10,6 @@ namespace MELMEREN.Baltie4.IconCode
     using MELMEREN.Tools.Utility;
 	using MELMEREN.Localization;
     using MELMEREN.SourceCode;
-    using MELMEREN.SourceCode.Data;
     using MELMEREN.SourceCode.Languages;
     using MELMEREN.Parser;
     using MELMEREN.CodeCompletion;

@@ -8,7 +8,6 @@ using System.Reflection;
 using MELMEREN.Parser;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
-using MELMEREN.SourceCode.Data;
 
 namespace MELMEREN.Baltie4.IconCode
 {

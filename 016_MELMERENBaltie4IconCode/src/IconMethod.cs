@@ -7,11 +7,7 @@ namespace MELMEREN.Baltie4.IconCode
 	using MELMEREN.SourceCode;
 	using MELMEREN.SourceCode.UserData;
 	using MELMEREN.SourceCode.Languages;
-	using MELMEREN.SourceCode.UserData.Parser;
-	using MELMEREN.SourceCode.UserData.Logic;
-	using MELMEREN.SourceCode.UserData.Logic.Architectural;
 	using Architectural = MELMEREN.SourceCode.UserData.Logic.Architectural;
-	using MELMEREN.SourceCode.Languages.CSharp.UserData;
 	using MELMEREN.Baltie4;
 	using UserData = MELMEREN.SourceCode.UserData;
 	using Parser = MELMEREN.SourceCode.UserData.Parser;

@@ -1,11 +1,9 @@
 using System;
 using System.Text;
-using MELMEREN.Baltie4.IconCode.Utilities;
 using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.Languages;
-using MELMEREN.SourceCode.Data;
 using MELMEREN.Parser;
 
 namespace MELMEREN.Baltie4.IconCode

@@ -1,8 +1,6 @@
 using System;
 
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.ParserRuns;
-using MELMEREN.SourceCode.Documentation;
 using MELMEREN.SourceCode.UserData;
 
 using MELMEREN.CodeCompletion;

@@ -1,7 +1,6 @@
 using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.Tools.Utility;
-using MELMEREN.Baltie4.IconCode.Properties;
 using MELMEREN.XUtility;
 
 namespace MELMEREN.Baltie4.IconCode

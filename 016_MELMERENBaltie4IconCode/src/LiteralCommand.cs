@@ -8,7 +8,6 @@ using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode;
 using MELMEREN.XUtility;
 using MELMEREN.SourceCode.Project;
-using MELMEREN.SourceCode.CodeGeneration;
 
 namespace MELMEREN.Baltie4.IconCode
 {

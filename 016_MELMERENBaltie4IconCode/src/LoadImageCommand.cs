@@ -4,10 +4,8 @@ using System.CodeDom;
 using MELMEREN.CodeCompletion;
 using MELMEREN.Parser;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Configuration;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.SourceCode.Writers;
 using MELMEREN.Tools;
 using MELMEREN.Localization;
 

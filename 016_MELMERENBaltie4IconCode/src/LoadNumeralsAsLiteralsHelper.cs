@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using MELMEREN.SourceCode.Data;
 using MELMEREN.SourceCode.Languages;
 
 namespace MELMEREN.Baltie4.IconCode

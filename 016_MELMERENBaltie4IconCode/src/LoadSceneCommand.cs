@@ -2,7 +2,6 @@ using System;
 using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.Tools.Utility;
-using MELMEREN.Baltie4.IconCode.Properties;
 using MELMEREN.XUtility;
 
 namespace MELMEREN.Baltie4.IconCode

@@ -3,10 +3,8 @@ using System.Resources;
 
 using MELMEREN.IDE;
 using MELMEREN.XUtility;
-using MELMEREN.SourceCode.Text;
 
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.IO;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.Localization;
 

@@ -2,7 +2,6 @@ using System;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.CSharpParser;
-using MELMEREN.SourceCode.ProjectManagement;
 
 namespace MELMEREN.Baltie4.IconCode {
 	/// <summary>

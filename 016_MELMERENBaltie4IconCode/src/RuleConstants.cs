@@ -1,4 +1,3 @@
-using MELMEREN.CodeCompletion.Languages;
 namespace MELMEREN.Baltie4.IconCode
 {
 	/// <summary>

@@ -5,8 +5,6 @@ namespace MELMEREN.Baltie4.IconCode
 {
 	using MELMEREN.SourceCode.UserData;
 	using MELMEREN.SourceCode;
-	using MELMEREN.SourceCode.Data;
-	using MELMEREN.Baltie4.CodeCompletion;
 
 	/// <summary>
 	/// Base for scene commands that take a text argument and can be shown extended; derived classes

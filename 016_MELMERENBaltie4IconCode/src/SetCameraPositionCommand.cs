@@ -3,11 +3,9 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.Text;
 
-using MELMEREN.IDE.Core;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.SourceCode.ComponentModel;
 using MELMEREN.CodeCompletion;
 using MELMEREN.CSharpParser;
 

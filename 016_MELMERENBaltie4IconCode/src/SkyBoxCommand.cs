@@ -3,7 +3,6 @@ using System.Drawing;
 using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.Baltie4.IconCode.Properties;
 
 namespace MELMEREN.Baltie4.IconCode
 {

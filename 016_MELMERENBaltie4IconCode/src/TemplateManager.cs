@@ -7,7 +7,6 @@ using System.Reflection;
 using MELMEREN.CodeCompletion;
 using MELMEREN.IDE;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.TemplateEngine;
 using MELMEREN.XUtility;
 using MELMEREN.Localization;
 

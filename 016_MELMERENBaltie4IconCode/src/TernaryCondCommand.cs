@@ -6,7 +6,6 @@ namespace MELMEREN.Baltie4.IconCode
 	using MELMEREN.Localization;
 	using MELMEREN.SourceCode.UserData;
 	using MELMEREN.SourceCode;
-	using MELMEREN.SourceCode.Data;
 
 	[Serializable]
 	public class TernaryCondCommand : MacroCommand

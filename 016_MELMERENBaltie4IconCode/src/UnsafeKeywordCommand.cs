@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Text;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.UserData;
 

@@ -9,7 +9,6 @@ namespace MELMEREN.Baltie4.IconCode
 	using MELMEREN.Localization;
 	using MELMEREN.SourceCode;
 	using MELMEREN.SourceCode.UserData;
-	using MELMEREN.SourceCode.Data;
 
 	[Serializable]
 	[XMLAttribute("memberScope", "Scope", Default = MemberScope.Object)]
