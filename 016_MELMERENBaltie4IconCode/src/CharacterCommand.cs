@@ -34,7 +34,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// Supported only in 2D or 3D templates whose project template exists and allows
 		/// characters; any other category, or a missing project template, yields false.
 		/// </summary>
-		public override bool IsCommandSupported(MELMEREN.SourceCode.Data.Template template)
+		public override bool IsCommandSupported(Template template)
 		{
 			if (template == null)
 				throw new ArgumentNullException("template");

@@ -5,6 +5,7 @@ using MELMEREN.Baltie4.IconCode;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.Localization;
+using MELMEREN.IDE;
 using MELMEREN.XUtility;
 using MELMEREN.Windows.Forms;
 
@@ -122,7 +123,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// A command that changes the pen color.
 		/// </summary>
 		/// <seealso cref="Command"/>
-		public class ColorChangedCommand : Command
+		public class ColorChangedCommand : CommandManager.Command
 		{
 			/// <summary>
 			/// Holds both the old and the new color and flag, so that perform and undo set the pair

@@ -520,7 +520,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// </summary>
 		/// <param name="template">Reference na aktualni sablonu.</param>
 		/// <returns>Vraci <b>true</b>, pokud je ikonovy kod podporovan sablonou, jinak <b>false</b>.</returns>
-		public override bool IsCommandSupported(MELMEREN.IDE.Core.Template template)
+		public override bool IsCommandSupported(Template template)
 		{
 			// A null template is rejected rather than treated as unsupported.
 			if(template == null) throw new ArgumentNullException("template");

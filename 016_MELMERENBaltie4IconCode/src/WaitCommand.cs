@@ -24,7 +24,7 @@ namespace MELMEREN.Baltie4.IconCode
 		#endregion
 
 		#region Methoden
-		public override bool IsCommandSupported(SourceCode.Data.Template template)
+		public override bool IsCommandSupported(Template template)
 		{
 			if(template == null) throw new ArgumentNullException("template");
 			// Only 2D, 3D and Console templates support this command. A null template throws.

@@ -1,0 +1,362 @@
+namespace MELMEREN.Baltie4.IconCode
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Globalization;
+	using MELMEREN.Localization;
+	using MELMEREN.Parser;
+	using MELMEREN.SourceCode;
+
+	/// <summary>
+	/// The rule actions of the GenerateCode stage: every reduced rule gets the C# text of its
+	/// icons as a <see cref="GenerationText"/> in its symbol's Data, and the text of the whole
+	/// program is handed to the run when PROGRAM is reduced. Each statement is written on a
+	/// line of its own; the bodies of loops and conditions are indented one level.
+	/// </summary>
+	public partial class IconCodeParser
+	{
+		#region Code generation tables
+		/// <summary>
+		/// The C# text of the keyword, operator and punctuation icons.
+		/// </summary>
+		/// The table is keyed by symbol name, the name the grammar gives the symbol.
+		private static readonly Dictionary<string, string> tokenTexts = CreateTokenTexts();
+
+		private static Dictionary<string, string> CreateTokenTexts()
+		{
+			Dictionary<SymbolConstants, string> texts = new Dictionary<SymbolConstants, string>();
+			texts[SymbolConstants.LPAREN] = "(";
+			texts[SymbolConstants.RPAREN] = ")";
+			texts[SymbolConstants.LSQBRACKET] = "[";
+			texts[SymbolConstants.RSQBRACKET] = "]";
+			texts[SymbolConstants.COMMA] = ", ";
+			texts[SymbolConstants.SEMI] = ";";
+			texts[SymbolConstants.DOT] = ".";
+			texts[SymbolConstants.PLUS] = " + ";
+			texts[SymbolConstants.MINUS] = " - ";
+			texts[SymbolConstants.TIMES] = " * ";
+			texts[SymbolConstants.DIV] = " / ";
+			texts[SymbolConstants.PERCENT] = " % ";
+			texts[SymbolConstants.AMP] = " & ";
+			texts[SymbolConstants.PIPE] = " | ";
+			texts[SymbolConstants.CARET] = " ^ ";
+			texts[SymbolConstants.LTLT] = " << ";
+			texts[SymbolConstants.GTGT] = " >> ";
+			texts[SymbolConstants.LT] = " < ";
+			texts[SymbolConstants.GT] = " > ";
+			texts[SymbolConstants.LTEQ] = " <= ";
+			texts[SymbolConstants.GTEQ] = " >= ";
+			texts[SymbolConstants.EQEQ] = " == ";
+			texts[SymbolConstants.EXCLAMEQ] = " != ";
+			texts[SymbolConstants.AMPAMP] = " && ";
+			texts[SymbolConstants.PIPEPIPE] = " || ";
+			texts[SymbolConstants.EXCLAM] = "!";
+			texts[SymbolConstants.TILDE] = "~";
+			texts[SymbolConstants.PLUSPLUS] = "++";
+			texts[SymbolConstants.MINUSMINUS] = "--";
+			texts[SymbolConstants.EQ] = " = ";
+			texts[SymbolConstants.PLUSEQ] = " += ";
+			texts[SymbolConstants.MINUSEQ] = " -= ";
+			texts[SymbolConstants.TIMESEQ] = " *= ";
+			texts[SymbolConstants.DIVEQ] = " /= ";
+			texts[SymbolConstants.PERCENTEQ] = " %= ";
+			texts[SymbolConstants.AMPEQ] = " &= ";
+			texts[SymbolConstants.PIPEEQ] = " |= ";
+			texts[SymbolConstants.CARETEQ] = " ^= ";
+			texts[SymbolConstants.LTLTEQ] = " <<= ";
+			texts[SymbolConstants.GTGTEQ] = " >>= ";
+			texts[SymbolConstants.TERNARYCOND] = " ? ";
+			texts[SymbolConstants.TERNARYSEP] = " : ";
+			texts[SymbolConstants.TRUE] = "true";
+			texts[SymbolConstants.FALSE] = "false";
+			texts[SymbolConstants.THISREFERENCE] = "this";
+			texts[SymbolConstants.REF] = "ref ";
+			texts[SymbolConstants.OUT] = "out ";
+			texts[SymbolConstants.IF] = "if ";
+			texts[SymbolConstants.ELSE] = "else";
+			texts[SymbolConstants.WHILE] = "while ";
+			texts[SymbolConstants.DO] = "do";
+			texts[SymbolConstants.FOR] = "for ";
+			texts[SymbolConstants.FOREACH] = "foreach ";
+			texts[SymbolConstants.USING] = "using ";
+			texts[SymbolConstants.LOCK] = "lock ";
+			texts[SymbolConstants.CHECKED] = "checked";
+			texts[SymbolConstants.UNCHECKED] = "unchecked";
+			texts[SymbolConstants.TRY] = "try";
+			texts[SymbolConstants.CATCH] = "catch";
+			texts[SymbolConstants.FINALLY] = "finally";
+			texts[SymbolConstants.SWITCH] = "switch ";
+			texts[SymbolConstants.CASE] = "case ";
+			texts[SymbolConstants.DEFAULT] = "default";
+			texts[SymbolConstants.TKNBREAK] = "break";
+			texts[SymbolConstants.TKNCONTINUE] = "continue";
+			texts[SymbolConstants.TKNRETURN] = "return";
+			texts[SymbolConstants.TKNTHROW] = "throw";
+			texts[SymbolConstants.TKNAPPEXIT] = "System.Windows.Forms.Application.Exit()";
+			Dictionary<string, string> byName = new Dictionary<string, string>();
+			foreach (KeyValuePair<SymbolConstants, string> text in texts)
+				byName[text.Key.ToString()] = text.Value;
+			return byName;
+		}
+
+		/// <summary>
+		/// The counters of the counted cycles being generated, innermost last: each entry holds
+		/// the names of the iteration variable and of the final value.
+		/// </summary>
+		private readonly List<string[]> countedCycles = new List<string[]>();
+		#endregion
+
+		#region ReduceAction
+		protected override void ReduceAction(Parser.ParseRun run, Rule rule, ParseSymbol lhsSymbol)
+		{
+			if (((IconCodeParseRun)run).Stage != IconCodeParserStage.GenerateCode)
+			{
+				base.ReduceAction(run, rule, lhsSymbol);
+				return;
+			}
+
+			IconCodeGenerateRun generateRun = (IconCodeGenerateRun)run;
+			int count = rule.RhsCount;
+			ParseSymbol[] rhs = new ParseSymbol[count];
+			for (int i = 0; i < count; i++)
+			{
+				rhs[i] = run.Stack[run.Stack.Count - count + i];
+			}
+
+			lhsSymbol.Data = GenerateRule(generateRun, (RuleConstants)rule.RuleIndex, rhs, lhsSymbol);
+		}
+
+		/// <summary>
+		/// The C# text of one reduced rule.
+		/// </summary>
+		private GenerationText GenerateRule(IconCodeGenerateRun run, RuleConstants rule, ParseSymbol[] rhs, ParseSymbol lhsSymbol)
+		{
+			switch (rule)
+			{
+				case RuleConstants.PROGRAM:
+					// The whole program: the run's text is what IconCodeGenerator writes.
+					this.countedCycles.Clear();
+					if (rhs[0].Data is GenerationText)
+						run.GetText().Add((GenerationText)rhs[0].Data);
+					return run.GetText();
+
+				case RuleConstants.STATEMENT_NO_BLOCK:
+				case RuleConstants.STATEMENT_NESTED_NO_BLOCK:
+					// HEAD_TAIL STATEMENT_COMMON: one statement on a line of its own.
+					return new GenerationText(null, Text(run, rhs[1]), GeneratorWriter.NLIfNotYet);
+
+				case RuleConstants.STATEMENT_NO_BLOCK2:
+				case RuleConstants.INDENT_STATEMENT_NESTED3:
+					// Inline C# written by the user is taken as it is.
+					return new GenerationText(null, Text(run, rhs[0]), GeneratorWriter.NL);
+
+				case RuleConstants.STATEMENT_COMMON1:
+				case RuleConstants.STATEMENT_COMMON12:
+				case RuleConstants.STATEMENT_COMMON1_TKNBREAK:
+				case RuleConstants.STATEMENT_COMMON1_TKNCONTINUE:
+				case RuleConstants.STATEMENT_COMMON1_TKNRETURN:
+				case RuleConstants.STATEMENT_COMMON1_TKNTHROW:
+				case RuleConstants.STATEMENT_COMMON1_TKNAPPEXIT:
+					// An expression, a declaration or a jump: the statement ends with ';'.
+					return new GenerationText(null, Text(run, rhs[0]), ";");
+
+				case RuleConstants.STATEMENT_COMMON1_TKNRETURN_SEMI:
+				case RuleConstants.STATEMENT_COMMON1_TKNTHROW_SEMI:
+				case RuleConstants.STATEMENT_COMMON1_TKNRETURN2:
+				case RuleConstants.STATEMENT_COMMON1_TKNTHROW2:
+					return new GenerationText(null, Text(run, rhs[0]), " ", Text(run, rhs[1]), ";");
+
+				case RuleConstants.INDENT_STATEMENT_NESTED:
+					// A single statement as the body of a loop or condition is indented.
+					return new GenerationText(null, 1, GeneratorWriter.NL, Text(run, rhs[0]));
+
+				case RuleConstants.INDENT_STATEMENT_NESTED2:
+					return new GenerationText(null, GeneratorWriter.NL, Text(run, rhs[0]));
+
+				case RuleConstants.BLOCK_LBRACE_RBRACE:
+					// LBRACE SAVE_CONTEXT BLOCK_ENTERED BLOCK_STATEMENTS RBRACE
+					return new GenerationText(rhs[0].Data, "{", GeneratorWriter.NL,
+						new GenerationText(null, 1, Text(run, rhs[3])), "}", GeneratorWriter.NL);
+
+				case RuleConstants.STATEMENT_COMMON1_IF_LPARAN_RPARAN:
+				case RuleConstants.STATEMENT_COMMON1_WHILE_LPARAN_RPARAN:
+				case RuleConstants.STATEMENT_COMMON1_LOCK_LPARAN_RPARAN:
+				case RuleConstants.STATEMENT_COMMON1_USING_LPARAN_RPARAN:
+					// KEYWORD ( EXPRESSION ) BODY
+					return new GenerationText(rhs[0].Data, Text(run, rhs[0]), "(", Text(run, rhs[2]), ")", Text(run, rhs[4]));
+
+				case RuleConstants.STATEMENT_COMMON1_IF_LPARAN_RPARAN_ELSE:
+					return new GenerationText(rhs[0].Data, "if (", Text(run, rhs[2]), ")", Text(run, rhs[4]),
+						GeneratorWriter.NL, "else", Text(run, rhs[6]));
+
+				case RuleConstants.STATEMENT_COMMON1_DO_WHILE_LPARAN_RPARAN:
+					return new GenerationText(rhs[0].Data, "do", Text(run, rhs[1]), GeneratorWriter.NL,
+						"while (", Text(run, rhs[4]), ");");
+
+				case RuleConstants.COUNTED_CYCLE_ITERATION_VARIABLE_FINITE:
+				case RuleConstants.COUNTED_CYCLE_ITERATION_VARIABLE_INFINITE:
+					// Reduced before the body: the counters of the cycle are named here, so the
+					// counter icons inside the body can refer to them.
+					this.countedCycles.Add(new string[] {
+						"I" + run.IssueIndex().ToString(CultureInfo.InvariantCulture),
+						"I" + run.IssueIndex().ToString(CultureInfo.InvariantCulture) });
+					return null;
+
+				case RuleConstants.STATEMENT_COMMON1_COUNTEDCYCLE:
+				{
+					// EXPRESSION COUNTEDCYCLE COUNTED_CYCLE_ITERATION_VARIABLE_FINITE BODY:
+					// for (int I1 = 0, I2 = count ; I1 < I2 ; I1++) body
+					string[] counter = PopCountedCycle();
+					return new GenerationText(rhs[1].Data,
+						"for (int ", counter[0], " = 0, ", counter[1], " = ", Text(run, rhs[0]), " ; ",
+						counter[0], " < ", counter[1], " ; ", counter[0], "++)", Text(run, rhs[3]));
+				}
+
+				case RuleConstants.STATEMENT_COMMON1_INFINITY_COUNTEDCYCLE:
+				{
+					string[] counter = PopCountedCycle();
+					return new GenerationText(rhs[1].Data,
+						"for (int ", counter[0], " = 0 ; ; ", counter[0], "++)", Text(run, rhs[3]));
+				}
+
+				case RuleConstants.PRIMARY_EXPRESSION_COUNTEDCYCLECOUNTER:
+					return CountedCycleCounter(run, rhs[0], lhsSymbol);
+
+				case RuleConstants.PRIMARY_EXPRESSION_LITERAL:
+					return new GenerationText(rhs[0].Data, ((LiteralCommand)rhs[0].Data).FormatLiteral());
+
+				case RuleConstants.PRIMARY_EXPRESSION_VARIABLE:
+					return new GenerationText(rhs[0].Data, ((VariableCallCommand)rhs[0].Data).Name.Value);
+
+				case RuleConstants.METHOD_CALL_METHODCALL:
+					return new GenerationText(rhs[0].Data, ((SourceCodeMethodCallCommand)rhs[0].Data).Name.Value, "()");
+
+				case RuleConstants.METHOD_CALL_METHODCALL_LPARAN_RPARAN:
+					return new GenerationText(rhs[0].Data, ((SourceCodeMethodCallCommand)rhs[0].Data).Name.Value,
+						"(", Text(run, rhs[2]), ")");
+
+				case RuleConstants.NONARRAY_VARIABLE_DECL_VARIABLEDECL:
+				{
+					VariableHeaderCommand header = (VariableHeaderCommand)rhs[0].Data;
+					return new GenerationText(header, header.Type.Value, " ", header.Name.Value);
+				}
+			}
+
+			// A statement made of one character command, with or without its arguments in
+			// brackets: the call of the character's method of the same name.
+			if (rhs.Length > 0 && rhs[0].Data is CharacterCommand && (rhs.Length == 1 || rhs.Length == 4))
+			{
+				string name = rule.ToString();
+				if (name.StartsWith("STATEMENT_COMMON1_", StringComparison.Ordinal))
+					return CharacterCall(run, rhs, lhsSymbol, true);
+				if (name.StartsWith("BALTIE_EXPRESSION_", StringComparison.Ordinal))
+					return CharacterCall(run, rhs, lhsSymbol, false);
+			}
+
+			// Any other rule: the texts of its symbols one after another.
+			if (rhs.Length == 1 && rhs[0].Data is GenerationText)
+			{
+				return (GenerationText)rhs[0].Data;
+			}
+			GenerationText result = new GenerationText();
+			foreach (ParseSymbol symbol in rhs)
+			{
+				GenerationText text = Text(run, symbol);
+				if (text != null)
+					result.Add(text);
+			}
+			return result;
+		}
+		#endregion
+
+		#region Generation helpers
+		/// <summary>
+		/// The C# text of a symbol: the text a reduced rule left in its Data, or the text of the
+		/// icon a terminal stands for; null for an empty symbol.
+		/// </summary>
+		private GenerationText Text(IconCodeGenerateRun run, ParseSymbol symbol)
+		{
+			if (symbol.Data is GenerationText)
+				return (GenerationText)symbol.Data;
+			if (symbol.Data is InlineCodeParseResults)
+			{
+				// Inline C# written by the user is taken as it is.
+				InlineCodeCommand inline = ((InlineCodeParseResults)symbol.Data).Command;
+				return new GenerationText(inline, inline.Text.Value);
+			}
+			if (symbol.Symbol.Type != SymbolType.Terminal)
+				return null;
+
+			string text;
+			if (tokenTexts.TryGetValue(symbol.Symbol.Name, out text))
+				return new GenerationText(symbol.Data, text);
+
+			// An icon the generator has no C# for is reported at its place.
+			ReportError(run, new ParserError(InvalidTemplate, symbol.Region, symbol.RegionStart, symbol.RegionEnd), true);
+			return new GenerationText(symbol.Data, String.Format(LocalizationManager.CurrentUICulture, ErrorText, InvalidTemplate));
+		}
+
+		/// <summary>
+		/// The call of a character's method: "baltie0.Go();" or "baltie0.Go(arguments);" as a
+		/// statement, without the ';' in an expression. The method has the name of the command's
+		/// type without "Baltie" and "Command"; the speed icon sets the character's Speed.
+		/// </summary>
+		private GenerationText CharacterCall(IconCodeGenerateRun run, ParseSymbol[] rhs, ParseSymbol lhsSymbol, bool statement)
+		{
+			CharacterCommand command = (CharacterCommand)rhs[0].Data;
+			if (!IsValidCharacter(run, command, command.Character, lhsSymbol, false))
+				return (GenerationText)lhsSymbol.Data;
+
+			string variable = GenerateCharacterVariableName(run, command.Character);
+			GenerationText arguments = rhs.Length == 4 ? Text(run, rhs[2]) : null;
+			string end = statement ? ";" : String.Empty;
+			if (command is BaltieSpeedCommand)
+			{
+				// The icon's own speed ("∞" is the highest one) or the speed in brackets; in an
+				// expression the character's current speed.
+				if (!statement)
+					return new GenerationText(command, variable, ".Speed");
+				string speed = ((BaltieSpeedCommand)command).Text.Value;
+				return new GenerationText(command, variable, ".Speed = ", arguments != null ? (object)arguments :
+					(speed == "∞" ? "double.PositiveInfinity" : speed), end);
+			}
+
+			string method = command.GetType().Name;
+			if (method.StartsWith("Baltie", StringComparison.Ordinal))
+				method = method.Substring("Baltie".Length);
+			if (method.EndsWith("Command", StringComparison.Ordinal))
+				method = method.Substring(0, method.Length - "Command".Length);
+
+			GenerationText result = new GenerationText(command, variable, ".", method, "(");
+			if (arguments != null)
+				result.Add(arguments);
+			result.Add(")" + end);
+			return result;
+		}
+
+		/// <summary>
+		/// A run of n counter icons names the counter of the n-th enclosing counted cycle
+		/// (one icon: the innermost); final-value icons name its final value.
+		/// </summary>
+		private GenerationText CountedCycleCounter(IconCodeGenerateRun run, ParseSymbol symbol, ParseSymbol lhsSymbol)
+		{
+			IconCommand[] icons = (IconCommand[])symbol.Data;
+			int level = this.countedCycles.Count - icons.Length;
+			if (level < 0)
+			{
+				ReportError(run, new ParserError(InvalidArgument, symbol.Region, symbol.RegionStart, symbol.RegionEnd), true);
+				return new GenerationText(icons[0], String.Format(LocalizationManager.CurrentUICulture, ErrorText, InvalidArgument));
+			}
+			string[] counter = this.countedCycles[level];
+			return new GenerationText(icons[0], icons[0] is CountedCycleFinalValueCommand ? counter[1] : counter[0]);
+		}
+
+		private string[] PopCountedCycle()
+		{
+			string[] counter = this.countedCycles[this.countedCycles.Count - 1];
+			this.countedCycles.RemoveAt(this.countedCycles.Count - 1);
+			return counter;
+		}
+		#endregion
+	}
+}
