@@ -884,7 +884,7 @@ namespace MELMEREN.Baltie4.IconCode
     {
       // The copy has a null owner and no generator, and holds deep copies of the commands made
       // through each command's Clone.
-      IconCode code = new IconCode(null);
+      IconCode code = new IconCode((LanguageEntity)null);
       foreach (IconCommand ic in icons)
       {
         // Adds without the collection's usual checks, on the basis that the clones come from a

@@ -1,26 +1,28 @@
-namespace MELMEREN.Baltie4.IconCode
-{
+using MELMEREN.SourceCode.UserData;
+
+namespace MELMEREN.Baltie4.IconCode {
 	/// <summary>
-	/// An updater of an Baltie class content (entity members as fields,
-	/// properties and methods).
+	/// The icons of a class itself (its fields and their initial values), outside any method;
+	/// its owner is an IconCodeClass, so the Class property throws for any other owner.
 	/// </summary>
-	/// <seealso cref="IconCodeUpdater"/>
-	public class IconCodeClassContentUpdater : IconCodeUpdater
-	{
-		public IconCodeClassContentUpdater(IconCodeClassContent iconCode)
-			: base(iconCode)
-		{
+	public class IconCodeClassContent : IconCode {
+		/// <summary>
+		/// Supplies the updater that parses the icons as class members.
+		/// </summary>
+		protected override void CreateIconCodeUpdater() {
+			updater = new IconCodeClassContentUpdater(this);
 		}
 
-		/// <summary>
-		/// Makes the parse treat the code as class members rather than statements.
-		/// </summary>
-		protected override bool IsClassContent
-		{
-			get
-			{
-				return true;
-			}
+		protected IconCodeClassContent(XmlLoaderInfo info) : base(info) { }
+
+		#region Constructor
+		public IconCodeClassContent(IconCodeClass owner) : base(owner) { }
+		#endregion Constructor
+
+		#region Properties
+		public IconCodeClass Class {
+			get { return (IconCodeClass)Owner; }
 		}
+		#endregion Properties
 	}
 }

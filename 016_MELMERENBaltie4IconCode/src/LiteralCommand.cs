@@ -130,7 +130,7 @@ namespace MELMEREN.Baltie4.IconCode
 				// instances.
 				if( _csSymbolIntegerDecimal == null ) {
 					_csSymbolIntegerDecimal = CSharpParser.CSharpParser.GetCSharpSymbol(
-						SymbolConstants.SymbolIntegerDecimal );
+						MELMEREN.CSharpParser.SymbolConstants.DECIMAL_INTEGER_LITERAL );
 				}
 				return _csSymbolIntegerDecimal;
 			}
@@ -143,7 +143,7 @@ namespace MELMEREN.Baltie4.IconCode
 			get {
 				if( _csSymbolIntegerHexadecimal == null ) {
 					_csSymbolIntegerHexadecimal = CSharpParser.CSharpParser.GetCSharpSymbol(
-						SymbolConstants.SymbolIntegerHexadecimal );
+						MELMEREN.CSharpParser.SymbolConstants.HEXADECIMAL_INTEGER_LITERAL );
 				}
 				return _csSymbolIntegerHexadecimal;
 			}
@@ -156,7 +156,7 @@ namespace MELMEREN.Baltie4.IconCode
 			get {
 				if( _csSymbolReal == null ) {
 					_csSymbolReal = CSharpParser.CSharpParser.GetCSharpSymbol(
-						SymbolConstants.SymbolReal );
+						MELMEREN.CSharpParser.SymbolConstants.REAL_LITERAL );
 				}
 				return _csSymbolReal;
 			}
@@ -169,7 +169,7 @@ namespace MELMEREN.Baltie4.IconCode
 			get {
 				if( _csSymbolDouble == null ) {
 					_csSymbolDouble = CSharpParser.CSharpParser.GetCSharpSymbol(
-						SymbolConstants.SymbolReal );
+						MELMEREN.CSharpParser.SymbolConstants.REAL_LITERAL );
 				}
 				return _csSymbolDouble;
 			}
@@ -182,7 +182,7 @@ namespace MELMEREN.Baltie4.IconCode
 			get {
 				if( _csSymbolChar == null ) {
 					_csSymbolChar = CSharpParser.CSharpParser.GetCSharpSymbol(
-						SymbolConstants.SymbolChar );
+						MELMEREN.CSharpParser.SymbolConstants.CHARACTER_LITERAL );
 				}
 				return _csSymbolChar;
 			}

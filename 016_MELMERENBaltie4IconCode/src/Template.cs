@@ -58,6 +58,16 @@ namespace MELMEREN.Baltie4.IconCode
 		/// </summary>
 		static XmlSerializer serCodeFragments;
 
+		/// <summary>
+		/// The values of <see cref="Category"/> the commands test for; the same as the
+		/// Category* constants of <see cref="TemplateManager"/>.
+		/// </summary>
+		public const string TwoDCategory = TemplateManager.Category2D;
+		public const string ThreeDCategory = TemplateManager.Category3D;
+		public const string ConsoleCategory = TemplateManager.CategoryConsole;
+		public const string HTMLCategory = TemplateManager.CategoryHTML;
+		public const string WindowsCategory = TemplateManager.CategoryWindows;
+
 		public string Name;
 		public string Category;
 		public string Language;

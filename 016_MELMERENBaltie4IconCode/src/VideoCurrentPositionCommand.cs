@@ -1,0 +1,30 @@
+using System;
+using MELMEREN.SourceCode.UserData;
+
+namespace MELMEREN.Baltie4.IconCode
+{
+	/// <summary>
+	/// The position reached in the video being played.
+	/// </summary>
+	[Serializable]
+	public class VideoCurrentPositionCommand : MacroCommand
+	{
+		protected VideoCurrentPositionCommand(XmlLoaderInfo info) : base(info)
+		{
+		}
+
+		public VideoCurrentPositionCommand()
+		{
+		}
+
+		/// <summary>
+		/// Offered only in templates that report a programming category.
+		/// </summary>
+		public override bool IsCommandSupported(Template template)
+		{
+			if (template == null)
+				throw new ArgumentNullException("template");
+			return template.IsProgrammingCategory;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using MELMEREN.SourceCode.UserData;
+
+namespace MELMEREN.Baltie4.IconCode
+{
+	/// <summary>
+	/// Pauses the video being played.
+	/// </summary>
+	[Serializable]
+	public class VideoPauseCommand : MacroCommand
+	{
+		protected VideoPauseCommand(XmlLoaderInfo info) : base(info)
+		{
+		}
+
+		public VideoPauseCommand()
+		{
+		}
+
+		/// <summary>
+		/// Offered only in templates that report a programming category.
+		/// </summary>
+		public override bool IsCommandSupported(Template template)
+		{
+			if (template == null)
+				throw new ArgumentNullException("template");
+			return template.IsProgrammingCategory;
+		}
+	}
+}
