@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Globalization;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode.UserData;
+using DataObject = MELMEREN.SourceCode.UserData.DataObject;
 using MELMEREN.CSharpParser;
 using MELMEREN.SourceCode;
 using MELMEREN.CodeCompletion;

@@ -1,4 +1,4 @@
-using MELMEREN.SourceCode.UserData;
+using MELMEREN.SourceCode;
 
 namespace MELMEREN.Baltie4.IconCode
 {
