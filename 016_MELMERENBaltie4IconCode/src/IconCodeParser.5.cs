@@ -27,6 +27,8 @@ namespace MELMEREN.Baltie4.IconCode
 			Dictionary<SymbolConstants, string> texts = new Dictionary<SymbolConstants, string>();
 			texts[SymbolConstants.LPAREN] = "(";
 			texts[SymbolConstants.RPAREN] = ")";
+			texts[SymbolConstants.LBRACE] = "{";
+			texts[SymbolConstants.RBRACE] = "}";
 			texts[SymbolConstants.LSQBRACKET] = "[";
 			texts[SymbolConstants.RSQBRACKET] = "]";
 			texts[SymbolConstants.COMMA] = ", ";
@@ -93,6 +95,8 @@ namespace MELMEREN.Baltie4.IconCode
 			texts[SymbolConstants.TKNRETURN] = "return";
 			texts[SymbolConstants.TKNTHROW] = "throw";
 			texts[SymbolConstants.TKNAPPEXIT] = "System.Windows.Forms.Application.Exit()";
+			// The generated programs hold a RandomGenerator (System.Random) of their own.
+			texts[SymbolConstants.RANDOM] = "RandomGenerator.Next";
 			Dictionary<string, string> byName = new Dictionary<string, string>();
 			foreach (KeyValuePair<SymbolConstants, string> text in texts)
 				byName[text.Key.ToString()] = text.Value;
@@ -236,10 +240,34 @@ namespace MELMEREN.Baltie4.IconCode
 						"(", Text(run, rhs[2]), ")");
 
 				case RuleConstants.NONARRAY_VARIABLE_DECL_VARIABLEDECL:
+					return Declaration(rhs[0], null);
+
+				case RuleConstants.ARRAY_VARIABLE_DECL_VARIABLEDECL:
+					// In C# the ranks follow the type: int[,] name.
+					return Declaration(rhs[0], Text(run, rhs[1]));
+
+				case RuleConstants.CATCH_SPECIFIER_VARIABLEDECL:
+					return new GenerationText(null, " (", Declaration(rhs[0], null), ")");
+
+				case RuleConstants.STATEMENT_COMMON1_FOREACH_LPARAN_RPARAN:
+					// FOREACH ( VARIABLE_DECL EXPRESSION ) BODY
+					return new GenerationText(rhs[0].Data, "foreach (", Text(run, rhs[2]), " in ", Text(run, rhs[3]), ")", Text(run, rhs[5]));
+
+				case RuleConstants.STATEMENT_COMMON1_TKNTHROWLITERAL:
 				{
-					VariableHeaderCommand header = (VariableHeaderCommand)rhs[0].Data;
-					return new GenerationText(header, header.Type.Value, " ", header.Name.Value);
+					// The throw icon followed by a literal: an exception with that message.
+					IconCommand[] icons = (IconCommand[])rhs[0].Data;
+					return new GenerationText(icons[0], "throw new System.Exception(", ((LiteralCommand)icons[1]).FormatLiteral(), ");");
 				}
+
+				case RuleConstants.SWITCH_LABEL_CASE:
+					return new GenerationText(rhs[0].Data, "case ", Text(run, rhs[1]), ":", GeneratorWriter.NL);
+
+				case RuleConstants.SWITCH_LABEL_DEFAULT:
+					return new GenerationText(rhs[0].Data, "default:", GeneratorWriter.NL);
+
+				case RuleConstants.PRIMARY_EXPRESSION_RANDOM:
+					return new GenerationText(rhs[0].Data, "RandomGenerator.Next()");
 			}
 
 			// A statement made of one character command, with or without its arguments in
@@ -283,6 +311,11 @@ namespace MELMEREN.Baltie4.IconCode
 				// Inline C# written by the user is taken as it is.
 				InlineCodeCommand inline = ((InlineCodeParseResults)symbol.Data).Command;
 				return new GenerationText(inline, inline.Text.Value);
+			}
+			if (symbol.Symbol.Equals(GetSymbol(SymbolConstants.ERROR2)) || symbol.Symbol.Equals(GetSymbol(SymbolConstants.ERROR)))
+			{
+				// The parser has reported this syntax error already; the output only marks it.
+				return new GenerationText(symbol.Data, String.Format(LocalizationManager.CurrentUICulture, ErrorText, String.Empty));
 			}
 			if (symbol.Symbol.Type != SymbolType.Terminal)
 				return null;
@@ -331,6 +364,19 @@ namespace MELMEREN.Baltie4.IconCode
 			if (arguments != null)
 				result.Add(arguments);
 			result.Add(")" + end);
+			return result;
+		}
+
+		/// <summary>
+		/// The declaration of a variable icon: its type, the ranks of an array, and its name.
+		/// </summary>
+		private static GenerationText Declaration(ParseSymbol symbol, GenerationText ranks)
+		{
+			VariableHeaderCommand header = (VariableHeaderCommand)symbol.Data;
+			GenerationText result = new GenerationText(header, header.Type.Value);
+			if (ranks != null)
+				result.Add(ranks);
+			result.Add(" " + header.Name.Value);
 			return result;
 		}
 
