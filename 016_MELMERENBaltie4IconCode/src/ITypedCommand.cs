@@ -1,3 +1,4 @@
+using System.Collections;
 using MELMEREN.SourceCode;
 
 namespace MELMEREN.Baltie4.IconCode
@@ -23,5 +24,23 @@ namespace MELMEREN.Baltie4.IconCode
 		{
 			get;
 		}
+
+		/// <summary>
+		/// The tooltip name of the declaration's scope (field, parameter, local variable).
+		/// </summary>
+		string ScopeToolTipName
+		{
+			get;
+		}
+
+		/// <summary>
+		/// The names already declared where this declaration is visible.
+		/// </summary>
+		IEnumerable GetUsedNames();
+
+		/// <summary>
+		/// True when the identifier is none of the given names.
+		/// </summary>
+		bool IsUniqueName(string identifier, IEnumerable names);
 	}
 }
