@@ -108,18 +108,28 @@ namespace MELMEREN.Baltie4.IconCode
 		/// the names of the iteration variable and of the final value.
 		/// </summary>
 		private readonly List<string[]> countedCycles = new List<string[]>();
+
+		/// <summary>
+		/// The run the counters belong to; a new run starts with none.
+		/// </summary>
+		private Parser.ParseRun countedCyclesRun;
 		#endregion
 
 		#region ReduceAction
 		protected override void ReduceAction(Parser.ParseRun run, Rule rule, ParseSymbol lhsSymbol)
 		{
-			if (((IconCodeParseRun)run).Stage != IconCodeParserStage.GenerateCode)
+			IconCodeGenerateRun generateRun = run as IconCodeGenerateRun;
+			if (generateRun == null || generateRun.Stage != IconCodeParserStage.GenerateCode)
 			{
 				base.ReduceAction(run, rule, lhsSymbol);
 				return;
 			}
+			if (this.countedCyclesRun != run)
+			{
+				this.countedCycles.Clear();
+				this.countedCyclesRun = run;
+			}
 
-			IconCodeGenerateRun generateRun = (IconCodeGenerateRun)run;
 			int count = rule.RhsCount;
 			ParseSymbol[] rhs = new ParseSymbol[count];
 			for (int i = 0; i < count; i++)
@@ -139,7 +149,6 @@ namespace MELMEREN.Baltie4.IconCode
 			{
 				case RuleConstants.PROGRAM:
 					// The whole program: the run's text is what IconCodeGenerator writes.
-					this.countedCycles.Clear();
 					if (rhs[0].Data is GenerationText)
 						run.GetText().Add((GenerationText)rhs[0].Data);
 					return run.GetText();
