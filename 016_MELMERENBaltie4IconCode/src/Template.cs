@@ -795,15 +795,6 @@ namespace MELMEREN.Baltie4.IconCode
 			}
 
 			/// <summary>
-			/// Every predefined type: value and object types, with or without a public
-			/// constructor, and enumerations (the editor's predefined-types menu).
-			/// </summary>
-			public string[] Types
-			{
-				get { return Split(_ValueTypesWithoutPublicConstructor + ";" + _ValueTypesWithPublicConstructor + ";" + _ObjectTypesWithoutPublicConstructor + ";" + _ObjectTypesWithPublicConstructor + ";" + _Enumeration); }
-			}
-
-			/// <summary>
 			/// Splits a ';'-separated list, trims each entry and drops empty ones. The result is
 			/// then sorted by namespace and, within the same namespace, by type name. For example,
 			/// " B.X ; A.Z;A.Y;" becomes ["A.Y", "A.Z", "B.X"].
