@@ -20,6 +20,9 @@ namespace MELMEREN.SourceCode
 		/// <summary>
 		/// The class is marked as static.
 		/// </summary>
-		Static
+		Static,
+
+		// Name other versions of the code use for a class without modifier.
+		None = Normal
 	}
 }

@@ -71,6 +71,12 @@ namespace MELMEREN.SourceCode
     /// Masks the value that contains all the behavior flags for the linkage.
     /// </summary>
     [System.ComponentModel.Browsable(false)]
-    LinkageMask = 15
+    LinkageMask = 15,
+
+    // Names other versions of the code use: no linkage keyword is the plain (Static) value.
+    [System.ComponentModel.Browsable(false)]
+    None = Static,
+    [System.ComponentModel.Browsable(false)]
+    AbstractDefault = Abstract
   }
 }

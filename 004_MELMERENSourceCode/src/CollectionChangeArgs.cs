@@ -19,7 +19,11 @@ namespace MELMEREN.SourceCode
 			/// Remove and Insert events.
 			/// </summary>
 			Insert,
-			Remove
+			Remove,
+
+			// Names other versions of the code use for the same operations.
+			Added = Insert,
+			Removed = Remove
 		}
 
 		/// <summary>

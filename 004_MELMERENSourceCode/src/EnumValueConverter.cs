@@ -179,7 +179,7 @@ namespace MELMEREN.SourceCode
 		static LocalizedEnumConverter()
 		{
 			version = 1 ;
-			Localization.LocalizationManager.CurrentUICultureChanged += new EventHandler(LocalizationManager_CurrentUICultureChanged);
+			global::MELMEREN.Localization.LocalizationManager.CurrentUICultureChanged += new EventHandler(LocalizationManager_CurrentUICultureChanged);
 			// The manual call raises version from 1 to 2 at start-up.
 			LocalizationManager_CurrentUICultureChanged ( null, null ); 
 		}
@@ -280,7 +280,7 @@ namespace MELMEREN.SourceCode
 
 			// Example key: the prefix plus "." plus the enum's full type name plus "." plus the
 			// entry name, such as "...Values.MyNs.Color.Red".
-			string es = Localization.LocalizationManager.GetString ( a, "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName ); 
+			string es = global::MELMEREN.Localization.LocalizationManager.GetString ( a, "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName ); 
 			// name must be translated, else we are clean default value.
 			System.Diagnostics.Debug.Assert ( es != null, "missing key: [" + "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName + "]" ); 
 			// In release builds a missing key makes this return null without any warning.
@@ -308,7 +308,7 @@ namespace MELMEREN.SourceCode
 		static LocalizedBooleanConverter()
 		{
 			instance = new LocalizedBooleanConverter () ; 
-			Localization.LocalizationManager.CurrentUICultureChanged += new EventHandler(LocalizationManager_CurrentUICultureChanged);
+			global::MELMEREN.Localization.LocalizationManager.CurrentUICultureChanged += new EventHandler(LocalizationManager_CurrentUICultureChanged);
 			LocalizationManager_CurrentUICultureChanged ( null, null ); 
 		}
 
@@ -316,9 +316,9 @@ namespace MELMEREN.SourceCode
 		{
 			// Reloaded on each culture change so display and parsing follow the current UI
 			// culture.
-			trueString = Localization.LocalizationManager.GetString(System.Reflection.Assembly.GetEntryAssembly(), "MELMEREN.SourceCode.LocalizedBooleanConverter.True");
+			trueString = global::MELMEREN.Localization.LocalizationManager.GetString(System.Reflection.Assembly.GetEntryAssembly(), "MELMEREN.SourceCode.LocalizedBooleanConverter.True");
 			System.Diagnostics.Debug.Assert(trueString != null);
-			falseString = Localization.LocalizationManager.GetString(System.Reflection.Assembly.GetEntryAssembly(), "MELMEREN.SourceCode.LocalizedBooleanConverter.False");
+			falseString = global::MELMEREN.Localization.LocalizationManager.GetString(System.Reflection.Assembly.GetEntryAssembly(), "MELMEREN.SourceCode.LocalizedBooleanConverter.False");
 			System.Diagnostics.Debug.Assert(falseString != null);
 		}
 
@@ -331,9 +331,9 @@ namespace MELMEREN.SourceCode
 			{
 				// The comparison is case-sensitive under the UI culture; text that doesn't match
 				// falls through to the base parser, which handles "True" and "False".
-				if(string.Compare(trueString, cv, false, Localization.LocalizationManager.CurrentUICulture) == 0) 
+				if(string.Compare(trueString, cv, false, global::MELMEREN.Localization.LocalizationManager.CurrentUICulture) == 0) 
 					return true;
-				if(string.Compare(falseString, cv, false, Localization.LocalizationManager.CurrentUICulture) == 0) 
+				if(string.Compare(falseString, cv, false, global::MELMEREN.Localization.LocalizationManager.CurrentUICulture) == 0) 
 					return false;
 			}
 			return base.ConvertFrom(context, culture, value);

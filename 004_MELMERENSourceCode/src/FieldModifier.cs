@@ -16,6 +16,13 @@ namespace MELMEREN.SourceCode
 		/// <summary>
 		/// Specifies that the value of the field cannot be changed.
 		/// </summary>
-		Constant
+		Constant,
+		/// <summary>
+		/// Specifies that the field may be changed by other threads at any time.
+		/// </summary>
+		Volatile,
+
+		// Name other versions of the code use for the same modifier.
+		Const = Constant
 	}
 }

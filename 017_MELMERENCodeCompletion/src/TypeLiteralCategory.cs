@@ -14,6 +14,10 @@ namespace MELMEREN.CodeCompletion
 
 		// Names other versions of the code use for the same categories.
 		Basic = Builtin,
-		TypeName = Name
+		TypeName = Name,
+		PlainDeclType = Name,
+		// A type text that did not parse is kept as written.
+		Mapped = Error,
+		None = Error
 	}
 }

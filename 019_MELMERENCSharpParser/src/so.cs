@@ -712,7 +712,12 @@ public enum CodeCompletionArea
     /// This is for places where only a type name fits. The list offered there differs from the one
     /// for a general Expression.
     /// </summary>
-    Type              // expecting an identifier for a type (e.g.: new ...)
+    Type,             // expecting an identifier for a type (e.g.: new ...)
+
+    // Names other versions of the code use for the same areas.
+    Source = Statements,
+    MemberClass = ClassBody,
+    NamespaceGlobal = NamespaceBody
 }  
 /// <summary>
 /// Anything that supplies text to code completion implements this contract. Several members are

@@ -1879,8 +1879,8 @@ namespace MELMEREN.SourceCode.Project
 				// Called once here so the synonyms are filled in before any property or
 				// configuration change occurs.
 				properties_Changed(null, null);
-				project.ActiveConfigurationChanged+=new MELMEREN.SourceCode.Project.ChangeEventHandler(properties_Changed);
-				project.properties.Changed+=new MELMEREN.SourceCode.Project.ChangeEventHandler(properties_Changed);
+				project.ActiveConfigurationChanged+=new MELMEREN.SourceCode.ChangeEventHandler(properties_Changed);
+				project.properties.Changed+=new MELMEREN.SourceCode.ChangeEventHandler(properties_Changed);
 			}
 
 			/// <summary>

@@ -159,7 +159,7 @@ namespace MELMEREN.SourceCode.Project
 			this.Add("DefaultNamespace", string.Empty, string.Empty);
 			this.Add("PlatformName", string.Empty, string.Empty);
 			this.Add(new NonExportableProperty(this, "BuildFileName"));
-			this.Add("ProjectType", Project.ProjectType.DesktopApplication, Project.ProjectType.DesktopApplication);
+			this.Add("ProjectType", ProjectType.DesktopApplication, ProjectType.DesktopApplication);
 		}
 
 		public override void Save(IXmlSaverObjectManager saverObjManager, XmlElement element)

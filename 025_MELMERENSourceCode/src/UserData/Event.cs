@@ -79,12 +79,12 @@ namespace MELMEREN.SourceCode.UserData {
             this.delegateType = new TypeReference(this, delegateType);
             this.addAccessor = new Accessor(this, addCode);
             this.removeAccessor = new Accessor(this, removeCode);
-            interfaceType = new TypeReference(this, null, true);
+            interfaceType = new TypeReference(this, (ITypeReference)null, true);
         }
 
         public static Event CreateDeepClone(IEvent eventInstance) {
             if(eventInstance == null) throw new ArgumentNullException("eventInstance");
-            Event clone = new Event(null);
+            Event clone = new Event((LanguageEntity)null);
             clone.OnCreateDeepClone(eventInstance);
             return clone;
         }

@@ -38,7 +38,7 @@ namespace MELMEREN.SourceCode.UserData
 			this.typeConstraint = new TypeConstraintValue(this, typeConstraint);
 			// The class constraint is always a TypeReference, holding null when unset. This lets
 			// code test IsAssigned without a null check.
-			classConstraintType = new TypeReference(this, null);
+			classConstraintType = new TypeReference(this, (ITypeReference)null);
 			this.constructorConstraint = new BooleanValue(this, constructorConstraint);
 		}
 

@@ -22,7 +22,7 @@ namespace MELMEREN.SourceCode.UserData
         {
         }
         public ImportedNamespace(string namespaceName, string aliasName)
-            : base(null)
+            : base((DataObject)null)
         {
             this.namespaceName = new StringValue(this, namespaceName);
             this.aliasName = new StringValue(this, aliasName);

@@ -94,7 +94,7 @@ namespace MELMEREN.SourceCode.UserData {
         /// </summary>
         public static Method CreateDeepClone(IMethod method) {
             if(method == null) throw (new ArgumentNullException("method"));
-            Method clone = new Method(null);
+            Method clone = new Method((LanguageEntity)null);
             clone.OnCreateDeepClone(method);
             return clone;
         }
@@ -112,7 +112,7 @@ namespace MELMEREN.SourceCode.UserData {
             formalParameters = new FormalParameterList(this);
             // Built with null and the third argument set, which leaves the method not explicitly
             // implementing any interface.
-            interfaceType = new TypeReference(this, null, true);
+            interfaceType = new TypeReference(this, (ITypeReference)null, true);
             this.code = new CodeValue(this, code);
             isExtern = new ExternBooleanValue(this, this.code);
         }

@@ -43,7 +43,7 @@ namespace MELMEREN.SourceCode.UserData
             {
                 throw new ArgumentNullException("rootNamespace");
             }
-            RootNamespace result = new RootNamespace(null);
+            RootNamespace result = new RootNamespace((DataObject)null);
             result.OnCreateDeepClone(rootNamespace);
             return result;
         }

@@ -113,7 +113,7 @@ namespace MELMEREN.SourceCode.UserData {
 		/// The short form always uses SuperCall.None; use the four-argument constructor to set a
 		/// super call.
 		/// </summary>
-		public Constructor(LanguageEntity owner, MemberAccess access, Code code): this(owner, access, SuperCall.None, code) {
+		public Constructor(LanguageEntity owner, MemberAccess access, Code code): this(owner, access, MELMEREN.SourceCode.SuperCall.None, code) {
 		}
 		
 		//---IConstructor

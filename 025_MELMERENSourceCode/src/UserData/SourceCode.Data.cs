@@ -1034,7 +1034,7 @@ namespace MELMEREN.SourceCode.UserData {
 		/// </summary>
 		void MELMEREN.CodeCompletion.ICodeCompletionContainer.ListUsingNamespaces(MELMEREN.CodeCompletion.ICodeCompletionResult result) {
 			foreach(ImportedNamespace import in this.imports)
-				if(import.Classification == MELMEREN.CodeCompletion.CodeCompletionClassification.ImportedNamespace)
+				if(((MELMEREN.CodeCompletion.ICodeCompletionObject)import).Classification == MELMEREN.CodeCompletion.CodeCompletionClassification.ImportedNamespace)
 					result.Add(import);
 
 			foreach(INamespaceMember member in members)
@@ -1051,12 +1051,11 @@ namespace MELMEREN.SourceCode.UserData {
 
 		void MELMEREN.CodeCompletion.ICodeCompletionContainer.ListAliases(string nameFilter, MELMEREN.CodeCompletion.ICodeCompletionResult result) {
 			foreach(ImportedNamespace import in this.imports)
-				switch (import.Classification) {
-					case MELMEREN.CodeCompletion.CodeCompletionClassification.ImportedNamespaceAlias:
-					case MELMEREN.CodeCompletion.CodeCompletionClassification.ImportedTypeAlias:
+				switch (((MELMEREN.CodeCompletion.ICodeCompletionObject)import).Classification) {
+					case MELMEREN.CodeCompletion.CodeCompletionClassification.UsingAlias:
 						// A null filter lists every alias. Otherwise the name must match exactly,
 						// case included, since string == compares ordinally.
-						if (nameFilter == null || nameFilter == import.Name)
+						if (nameFilter == null || nameFilter == ((MELMEREN.CodeCompletion.ICodeCompletionObject)import).Name)
 							result.Add(import);
 						break;
 				}

@@ -134,7 +134,7 @@ namespace MELMEREN.SourceCode.UserData
         {
             get
             {
-                return LanguageManager.CSharpLanguage.ComposeFullName (this);
+                return LanguageManager.CSharpLanguage.ComposeFullName ((ICodeObject)this);
             }
         }
 
@@ -454,7 +454,7 @@ namespace MELMEREN.SourceCode.UserData
 		    if (enumeration == null)
 		        throw new ArgumentNullException ("enumeration");
 
-		    Enumeration clone = new Enumeration (null);
+		    Enumeration clone = new Enumeration ((LanguageEntity)null);
 		    clone.OnCreateDeepClone (enumeration);
 		    return clone;
 		}

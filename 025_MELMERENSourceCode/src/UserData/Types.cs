@@ -117,7 +117,7 @@ namespace MELMEREN.SourceCode.UserData
       if (cls == null) throw new ArgumentNullException("cls");
       // The copy starts as an empty, parentless public class with no inheritance modifier, and
       // every copied value is then written over it.
-      Class clone = new Class(null);
+      Class clone = new Class((LanguageEntity)null);
       clone.OnCreateDeepClone(cls);
       return clone;
     }
@@ -323,9 +323,6 @@ namespace MELMEREN.SourceCode.UserData
         // an unknown value throws.
         switch (this.inheritance.Value)
         {
-          case ClassInheritance.Virtual:
-            retval |= CodeCompletionAdditionals.Virtual;
-            break;
           case ClassInheritance.Abstract:
             retval |= CodeCompletionAdditionals.Abstract;
             break;
