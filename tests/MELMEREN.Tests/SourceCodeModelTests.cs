@@ -1,0 +1,84 @@
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Xsl;
+using MELMEREN.SourceCode.Project;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// Project.LoadProject passes an older project file through one XSLT sheet per schema step,
+	// read from the library's own resources by these names.
+	public class SourceCodeModelTests
+	{
+		private static readonly string[] UpgradeSteps =
+		{
+			"1.0to1.1", "1.1to2.0", "3.0to4.0", "4.0to4.1", "4.1to4.2", "4.2to4.3", "4.3to4.4",
+			"4.4to4.5", "4.5to4.6", "4.6to4.7", "4.7to4.13", "4.13to4.14", "4.14to4.15"
+		};
+
+		private const string OldProject =
+			"<MELMERENProject SchemaVersion=\"4.5\"><Project id=\"1\" Language=\"C#\" Guid=\"{0}\">" +
+			"<Properties><Property Name=\"AssemblyName\" Value=\"Demo\" /></Properties>" +
+			"<ProjectItem id=\"2\"><RootNamespace id=\"3\"><![CDATA[x < y]]></RootNamespace></ProjectItem>" +
+			"</Project></MELMERENProject>";
+
+		private static string Transform(Assembly library, string step, string xml)
+		{
+			XslCompiledTransform sheet = new XslCompiledTransform();
+			using (Stream stream = library.GetManifestResourceStream("MELMEREN.SourceCode.Data.Project.Transformations." + step + ".xslt"))
+			{
+				Assert.NotNull(stream);
+				sheet.Load(XmlReader.Create(stream));
+			}
+			StringWriter output = new StringWriter();
+			using (XmlWriter writer = XmlWriter.Create(output, sheet.OutputSettings))
+				sheet.Transform(XmlReader.Create(new StringReader(xml)), writer);
+			return output.ToString();
+		}
+
+		// Elements, attributes and text; code text counts the same whether it is written as
+		// CDATA or escaped.
+		private static string Canonical(string xml)
+		{
+			XmlDocument document = new XmlDocument();
+			document.LoadXml(xml);
+			foreach (XmlNode cdata in document.SelectNodes("//text()"))
+				if (cdata.NodeType == XmlNodeType.CDATA)
+					cdata.ParentNode.ReplaceChild(document.CreateTextNode(cdata.Value), cdata);
+			return document.DocumentElement.OuterXml;
+		}
+
+		[Fact]
+		public void EveryUpgradeStepIsEmbeddedAndKeepsTheProjectReadable()
+		{
+			Assembly library = typeof(SuppressDirtyChangeEventArgs).Assembly;
+			string xml = OldProject;
+			foreach (string step in UpgradeSteps)
+				xml = Transform(library, step, xml);
+
+			// The chain ends with the same elements, attributes and code text it started with.
+			Assert.Equal(Canonical(OldProject), Canonical(xml));
+		}
+
+		[Fact]
+		public void EditorBrowsableListIsAWellFormedMemberList()
+		{
+			Assembly library = typeof(SuppressDirtyChangeEventArgs).Assembly;
+			using (Stream stream = library.GetManifestResourceStream("MELMEREN.SourceCode.EditorBrowsableExtension.EditorBrowsableExtensions.xml"))
+			{
+				Assert.NotNull(stream);
+				XmlDocument document = new XmlDocument();
+				document.Load(stream);
+				// EditorBrowsableProvider reads memberinfo elements with a cref directly under the root.
+				foreach (XmlNode node in document.DocumentElement.ChildNodes)
+				{
+					if (node.NodeType != XmlNodeType.Element)
+						continue;
+					Assert.Equal("memberinfo", node.Name);
+					Assert.NotNull(node.Attributes["cref"]);
+				}
+			}
+		}
+	}
+}
