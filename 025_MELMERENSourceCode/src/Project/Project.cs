@@ -860,7 +860,7 @@ namespace MELMEREN.SourceCode.Project
 				String longInternetCache=MELMEREN.SourceCode.Project.ProjectBuildAdapter.GetLongPathName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.InternetCache));
 				String longTempFolder=MELMEREN.SourceCode.Project.ProjectBuildAdapter.GetLongPathName(MELMEREN.SourceCode.Project.ProjectBuildAdapter.GetTempPath());
 				//Is the project loaded from temp folder?
-				if (System.String.Compare(longChild, 0, longInternetCache, 0, longInternetCache.Length, true, System.Globalization.CultureInfo.InvariantCulture)==0 ||
+				if ((longInternetCache.Length!=0 && System.String.Compare(longChild, 0, longInternetCache, 0, longInternetCache.Length, true, System.Globalization.CultureInfo.InvariantCulture)==0) ||
 					System.String.Compare(longChild, 0, longTempFolder, 0, longTempFolder.Length, true, System.Globalization.CultureInfo.InvariantCulture)==0)
 					project.Properties.FileName=System.IO.Path.GetFileName(fileName);
 				else

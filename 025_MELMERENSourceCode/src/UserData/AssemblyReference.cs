@@ -115,6 +115,8 @@ namespace MELMEREN.SourceCode.UserData
 				found = AssemblyLocations.InstanceFramework.FindAssembly(saved.Name, saved.Version.Major, saved.Version.Minor);
 			if (found == null)
 				found = AssemblyLocations.InstanceFramework.FindAssembly(saved.Name);
+			if (found == null)
+				found = FindLoadable(saved);
 
 			if (found == null)
 			{
@@ -132,6 +134,26 @@ namespace MELMEREN.SourceCode.UserData
 				this.fullName = found.FullName;
 				this.path = GetPath(found);
 			}
+		}
+
+		/// <summary>
+		/// The runtime's own lookup (its global cache), for assemblies the framework's folders do
+		/// not list: first by the saved full name, then by the simple name.
+		/// </summary>
+		private static AssemblyName FindLoadable(AssemblyName saved)
+		{
+			foreach (string name in new string[] { saved.FullName, saved.Name })
+			{
+				try
+				{
+					return Assembly.Load(name).GetName();
+				}
+				catch (IOException)
+				{
+					// Not found (or not loadable) under this name.
+				}
+			}
+			return null;
 		}
 
 		private static void AddReport(Report report)

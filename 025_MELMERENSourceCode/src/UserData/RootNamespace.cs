@@ -182,7 +182,7 @@ namespace MELMEREN.SourceCode.UserData
             /// Shared by every instance and looked up once, when the class is first used.
             /// </summary>
             private static readonly AssemblyReference mscorlibReference 
-                = new AssemblyReference(null, AssemblyLocations.InstanceFramework.FindAssembly("mscorlib"));
+                = new AssemblyReference(null, AssemblyLocations.InstanceFramework.FindAssembly("mscorlib") ?? typeof(object).Assembly.GetName());
         }
         #endregion
     }
