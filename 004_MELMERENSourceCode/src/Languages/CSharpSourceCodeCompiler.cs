@@ -127,7 +127,8 @@ namespace MELMEREN.SourceCode.Languages
 		protected override string CompilerName
 		{
 			get {
-				return "csc.exe";
+				// Under Mono the C# compiler is mcs, which takes csc's options.
+				return Type.GetType("Mono.Runtime") != null ? "mcs.exe" : "csc.exe";
 			}
 		}
 

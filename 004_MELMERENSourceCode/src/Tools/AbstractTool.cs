@@ -68,6 +68,9 @@ namespace MELMEREN.SourceCode.Tools
         {
             get
             {
+                // Mono keeps the tools it has (mcs.exe, al.exe) in its runtime directory itself.
+                if (Type.GetType("Mono.Runtime") != null)
+                    return Path.Combine(RuntimeEnvironment.GetRuntimeDirectory(), ToolName);
                 return RuntimeInstallDirectory + ToolName;
             }
         }
