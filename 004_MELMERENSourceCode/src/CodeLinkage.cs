@@ -77,6 +77,8 @@ namespace MELMEREN.SourceCode
     [System.ComponentModel.Browsable(false)]
     None = Static,
     [System.ComponentModel.Browsable(false)]
-    AbstractDefault = Abstract
+    AbstractDefault = Abstract,
+    [System.ComponentModel.Browsable(false)]
+    Normal = Static
   }
 }

@@ -22,7 +22,9 @@ namespace MELMEREN.SourceCode
 		/// </summary>
 		Volatile,
 
-		// Name other versions of the code use for the same modifier.
-		Const = Constant
+		// Names other versions of the code use for the same modifiers.
+		Const = Constant,
+		Var = None,
+		Unspecified = None
 	}
 }

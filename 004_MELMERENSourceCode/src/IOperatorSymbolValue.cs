@@ -49,7 +49,15 @@ namespace MELMEREN.SourceCode {
 		GreaterEqualThan = GreaterThanOrEqual,
 		LessEqualThan = LessThanOrEqual,
 		Truecheck = True,
-		Falsecheck = False
+		Falsecheck = False,
+		Exclusive = ExclusiveOr,
+		Multiplication = Multiply,
+		BitwiseNot = OnesComplement,
+		GreaterThanEqual = GreaterThanOrEqual,
+		LessThanEqual = LessThanOrEqual,
+		// Plus and Minus serve as unary operators too (ISymbolOperator.IsBinary tells them apart).
+		Unary_Add = Plus,
+		Unary_Subtraction = Minus
 	}
 
 	/// <summary>

@@ -5,7 +5,11 @@ namespace MELMEREN.SourceCode {
 	public enum ParameterAccess {
 		In,
 		Ref,
-		Out
+		Out,
+
+		// Names other versions of the code use for the same passing modes.
+		None = In,
+		InOut = Ref
 	}
 	public interface IParameterAccessValue : IGeneralValue, IChangeNotifier, IHasReadOnly {
 		ParameterAccess Value { get; set; }

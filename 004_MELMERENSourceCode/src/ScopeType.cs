@@ -33,7 +33,9 @@ namespace MELMEREN.SourceCode {
 
 		// Names other versions of the code use for the same scopes.
 		None = Unknown,
+		NoScope = Unknown,
 		ProcedureDeclaration = MethodProcedure,
-		FunctionDeclaration = MethodFunction
+		FunctionDeclaration = MethodFunction,
+		Function = MethodFunction
 	}
 }
