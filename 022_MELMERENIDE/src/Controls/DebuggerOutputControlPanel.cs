@@ -101,7 +101,7 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 		
-		private TextEditor tbOutput;
+		private MELMEREN.Windows.Forms.Editor.TextEditor tbOutput;
 		private System.ComponentModel.IContainer components;
 		
 		private Key rootKey = null;
@@ -334,7 +334,7 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 		
-		protected override void OnLocalizationChanged(EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 			this.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerOutputControlPanel.Text");

@@ -2,7 +2,7 @@ using MELMEREN.CodeCompletion;
 using MELMEREN.CodeCompletion.XmlDoc;
 using MELMEREN.Localization;
 using MELMEREN.ObjectBrowser.Services;
-using MELMEREN.ObjectBrowser.Services.XSLT;
+using static MELMEREN.ObjectBrowser.Services.XSLT;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.ReflectedData;
 using MELMEREN.Windows.Forms;
@@ -505,7 +505,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 		/// Метод вызывается при локализации окна управления
 		/// </summary>
 		/// <param name="e">Параметры связанных с событием данных.</param>
-		protected override void OnLocalizationChanged(System.EventArgs e)
+		protected internal override void OnLocalizationChanged(System.EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 			this.Text = 

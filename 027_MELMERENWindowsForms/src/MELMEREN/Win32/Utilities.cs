@@ -88,6 +88,28 @@ namespace MELMEREN.Win32
 			DT_NOFULLWIDTHCHARBREAK= 0x00080000,
 			DT_HIDEPREFIX          = 0x00100000,
 			DT_PREFIXONLY          = 0x00200000,
+			// the same flags under the names other callers use
+			Top                    = DT_TOP,
+			TopLeft                = DT_TOP | DT_LEFT,
+			Left                   = DT_LEFT,
+			LEFT                   = DT_LEFT,
+			LeftAlign              = DT_LEFT,
+			Center                 = DT_CENTER,
+			CENTER                 = DT_CENTER,
+			Right                  = DT_RIGHT,
+			VCenter                = DT_VCENTER,
+			VCENTER                = DT_VCENTER,
+			VerticalCenter         = DT_VCENTER,
+			VerticalCentring       = DT_VCENTER,
+			Bottom                 = DT_BOTTOM,
+			SingleLine             = DT_SINGLELINE,
+			SINGLELINE             = DT_SINGLELINE,
+			SINGLE_LINE            = DT_SINGLELINE,
+			NoClip                 = DT_NOCLIP,
+			NoClipping             = DT_NOCLIP,
+			NoPrefix               = DT_NOPREFIX,
+			NOPREFIX               = DT_NOPREFIX,
+			PrefixOnly             = DT_PREFIXONLY,
 		}
 
 		[CLSCompliant(false)]
@@ -360,6 +382,13 @@ namespace MELMEREN.Win32
 			// Every successful lock must be matched by one unlock, or the HDC stays taken from the
 			// Graphics.
 			lockCounter ++;
+		}
+
+		[CLSCompliant(false)]
+		public static Size GDIMeasureTextModify(Graphics graphics, Font font,
+			ref string text, Size size, DrawTextFlags flags)
+		{
+			return GDIMeasureTextModify(graphics, font, ref text, size, flags, 0, 0, 0);
 		}
 
 		[CLSCompliant(false)]
