@@ -23,6 +23,7 @@ namespace MELMEREN.SourceCode
 		Static,
 
 		// Name other versions of the code use for a class without modifier.
+		[System.ComponentModel.Browsable(false)]
 		None = Normal
 	}
 }

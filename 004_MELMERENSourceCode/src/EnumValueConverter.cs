@@ -271,8 +271,11 @@ namespace MELMEREN.SourceCode
 			Type t = value . GetType () ; 
 			System.Reflection.Assembly a = System.Reflection.Assembly.GetEntryAssembly () ; 
 
-			// gets enum entry name
+			// gets enum entry name: the first declared name of the value, since names declared
+			// later for the same value are other versions' spellings of it
 			string enumEntryName = ( ( Enum ) value ) . ToString () ; 
+			foreach ( System.Reflection.FieldInfo field in t . GetFields ( System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public ) )
+				if ( field . GetValue ( null ) . Equals ( value ) ) { enumEntryName = field . Name ; break ; }
 
 			// custom assembly else default assembly for localization
 			if ( t.Namespace != null && ! t.Namespace.StartsWith ( "System"  ) && t . Assembly != typeof ( LocalizedEnumConverter ) . Assembly  ) 

@@ -23,8 +23,11 @@ namespace MELMEREN.SourceCode
 		Volatile,
 
 		// Names other versions of the code use for the same modifiers.
+		[System.ComponentModel.Browsable(false)]
 		Const = Constant,
+		[System.ComponentModel.Browsable(false)]
 		Var = None,
+		[System.ComponentModel.Browsable(false)]
 		Unspecified = None
 	}
 }

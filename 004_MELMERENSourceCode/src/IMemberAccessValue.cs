@@ -14,10 +14,15 @@ namespace MELMEREN.SourceCode {
 		Public = PublicAccessFlag | AssemblyAccessFlag | FamilyAccessFlag | ClassAccessFlag,
 
 		// Names other versions of the code use for the same levels (as unions of the flags).
+		[System.ComponentModel.Browsable(false)]
 		ProtectedInternal = InternalProtected,
+		[System.ComponentModel.Browsable(false)]
 		ProtectedFriend = InternalProtected,
+		[System.ComponentModel.Browsable(false)]
 		Friend = Internal,
+		[System.ComponentModel.Browsable(false)]
 		PrivateProtected = Protected,
+		[System.ComponentModel.Browsable(false)]
 		PublicInternal = Public,
 
 		/// <summary>

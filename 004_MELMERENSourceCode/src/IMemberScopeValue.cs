@@ -7,8 +7,11 @@ namespace MELMEREN.SourceCode {
 		Class,
 
 		// Names other versions of the code use; a member without a scope is static.
+		[System.ComponentModel.Browsable(false)]
 		InstanceVirtual = Instance,
+		[System.ComponentModel.Browsable(false)]
 		Static = Class,
+		[System.ComponentModel.Browsable(false)]
 		None = Class
 	}
 	public interface IMemberScopeValue : IGeneralValue, IChangeNotifier, IHasReadOnly {

@@ -8,7 +8,9 @@ namespace MELMEREN.SourceCode {
 		Out,
 
 		// Names other versions of the code use for the same passing modes.
+		[System.ComponentModel.Browsable(false)]
 		None = In,
+		[System.ComponentModel.Browsable(false)]
 		InOut = Ref
 	}
 	public interface IParameterAccessValue : IGeneralValue, IChangeNotifier, IHasReadOnly {

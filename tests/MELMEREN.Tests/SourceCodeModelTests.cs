@@ -1,7 +1,9 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Xsl;
+using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Project;
 using Xunit;
 
@@ -79,6 +81,20 @@ namespace MELMEREN.Tests
 					Assert.NotNull(node.Attributes["cref"]);
 				}
 			}
+		}
+
+		// Older spellings of the model's enum values (MemberAccess.PublicInternal, OperatorSymbol.
+		// Addition, ...) are kept as aliases; a property grid still offers each value once.
+		[Fact]
+		public void PropertyGridsOfferEachValueOnceWithoutTheOlderSpellings()
+		{
+			MemberAccess[] levels = FiltredEnumConverter.GetValues(typeof(MemberAccess)).Cast<MemberAccess>().ToArray();
+			Assert.Equal(new[] { MemberAccess.Private, MemberAccess.Protected, MemberAccess.Internal, MemberAccess.InternalProtected, MemberAccess.Public }, levels);
+
+			OperatorSymbol[] operators = FiltredEnumConverter.GetValues(typeof(OperatorSymbol)).Cast<OperatorSymbol>().ToArray();
+			Assert.Equal(22, operators.Length);
+			Assert.Equal(operators.Length, operators.Distinct().Count());
+			Assert.Equal(OperatorSymbol.Plus, OperatorSymbol.Addition);
 		}
 	}
 }
