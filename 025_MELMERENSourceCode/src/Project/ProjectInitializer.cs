@@ -30,8 +30,8 @@ namespace MELMEREN.SourceCode.Project
 		}
 
 		/// <summary>
-		/// Adds a synonym or replaces the text of one already added. A null text removes nothing;
-		/// the synonym then translates to the empty string.
+		/// Adds a synonym or replaces the text of one already added. A null text is kept as the
+		/// empty string.
 		/// </summary>
 		public void AddSynonym(string synonym, string text)
 		{
