@@ -20,6 +20,10 @@ namespace MELMEREN.SourceCode
 		/// <summary>
 		/// The class is marked as static.
 		/// </summary>
-		Static
+		Static,
+
+		// Name other versions of the code use for a class without modifier.
+		[System.ComponentModel.Browsable(false)]
+		None = Normal
 	}
 }

@@ -16,6 +16,18 @@ namespace MELMEREN.SourceCode
 		/// <summary>
 		/// Specifies that the value of the field cannot be changed.
 		/// </summary>
-		Constant
+		Constant,
+		/// <summary>
+		/// Specifies that the field may be changed by other threads at any time.
+		/// </summary>
+		Volatile,
+
+		// Names other versions of the code use for the same modifiers.
+		[System.ComponentModel.Browsable(false)]
+		Const = Constant,
+		[System.ComponentModel.Browsable(false)]
+		Var = None,
+		[System.ComponentModel.Browsable(false)]
+		Unspecified = None
 	}
 }

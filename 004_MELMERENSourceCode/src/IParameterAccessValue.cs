@@ -5,7 +5,13 @@ namespace MELMEREN.SourceCode {
 	public enum ParameterAccess {
 		In,
 		Ref,
-		Out
+		Out,
+
+		// Names other versions of the code use for the same passing modes.
+		[System.ComponentModel.Browsable(false)]
+		None = In,
+		[System.ComponentModel.Browsable(false)]
+		InOut = Ref
 	}
 	public interface IParameterAccessValue : IGeneralValue, IChangeNotifier, IHasReadOnly {
 		ParameterAccess Value { get; set; }

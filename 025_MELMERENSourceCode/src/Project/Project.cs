@@ -860,7 +860,7 @@ namespace MELMEREN.SourceCode.Project
 				String longInternetCache=MELMEREN.SourceCode.Project.ProjectBuildAdapter.GetLongPathName(System.Environment.GetFolderPath(System.Environment.SpecialFolder.InternetCache));
 				String longTempFolder=MELMEREN.SourceCode.Project.ProjectBuildAdapter.GetLongPathName(MELMEREN.SourceCode.Project.ProjectBuildAdapter.GetTempPath());
 				//Is the project loaded from temp folder?
-				if (System.String.Compare(longChild, 0, longInternetCache, 0, longInternetCache.Length, true, System.Globalization.CultureInfo.InvariantCulture)==0 ||
+				if ((longInternetCache.Length!=0 && System.String.Compare(longChild, 0, longInternetCache, 0, longInternetCache.Length, true, System.Globalization.CultureInfo.InvariantCulture)==0) ||
 					System.String.Compare(longChild, 0, longTempFolder, 0, longTempFolder.Length, true, System.Globalization.CultureInfo.InvariantCulture)==0)
 					project.Properties.FileName=System.IO.Path.GetFileName(fileName);
 				else
@@ -1879,8 +1879,8 @@ namespace MELMEREN.SourceCode.Project
 				// Called once here so the synonyms are filled in before any property or
 				// configuration change occurs.
 				properties_Changed(null, null);
-				project.ActiveConfigurationChanged+=new MELMEREN.SourceCode.Project.ChangeEventHandler(properties_Changed);
-				project.properties.Changed+=new MELMEREN.SourceCode.Project.ChangeEventHandler(properties_Changed);
+				project.ActiveConfigurationChanged+=new MELMEREN.SourceCode.ChangeEventHandler(properties_Changed);
+				project.properties.Changed+=new MELMEREN.SourceCode.ChangeEventHandler(properties_Changed);
 			}
 
 			/// <summary>

@@ -43,7 +43,7 @@ namespace MELMEREN.SourceCode.UserData
             {
                 throw new ArgumentNullException("rootNamespace");
             }
-            RootNamespace result = new RootNamespace(null);
+            RootNamespace result = new RootNamespace((DataObject)null);
             result.OnCreateDeepClone(rootNamespace);
             return result;
         }
@@ -182,7 +182,7 @@ namespace MELMEREN.SourceCode.UserData
             /// Shared by every instance and looked up once, when the class is first used.
             /// </summary>
             private static readonly AssemblyReference mscorlibReference 
-                = new AssemblyReference(null, AssemblyLocations.InstanceFramework.FindAssembly("mscorlib"));
+                = new AssemblyReference(null, AssemblyLocations.InstanceFramework.FindAssembly("mscorlib") ?? typeof(object).Assembly.GetName());
         }
         #endregion
     }
