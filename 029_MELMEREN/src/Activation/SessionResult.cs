@@ -9,6 +9,7 @@ namespace MELMEREN.Activation
 	public enum SessionResult
 	{
 		OK = 0,
+		Success = OK,
 		SerializationError,
 		SignatureError,
 		StateError

@@ -10,6 +10,8 @@ namespace MELMEREN.Baltie2D
 		/// <summary>Direction is rotated by 90 degrees to right.</summary>
 		South,
 		/// <summary>Direction is rotated by 180 degrees.</summary>
-		West
+		West,
+		/// <summary>Same as <see cref="East"/>: facing right.</summary>
+		Right = East
 	}
 }
