@@ -93,7 +93,7 @@ namespace MELMEREN.Baltie2D {
             if (tile.BankIndex == ImpassableNum || tile.BankIndex == BorderNum) {
                 if (bmpImpassable == null) {
                     Assembly assembly = typeof(Baltie2D).Assembly;
-                    bmpImpassable = InternalUtilities.ImageFromStreamFast(
+                    bmpImpassable = (Bitmap)InternalUtilities.ImageFromStreamFast(
                         assembly.GetManifestResourceStream("RENSANIA.Images.BorderTile.png"), false
                         );
                 }
@@ -123,7 +123,7 @@ namespace MELMEREN.Baltie2D {
             else if (tile.BankIndex == NoneNum && Baltie2DTile.DrawEmptyTile) {
                 if (bmpNone == null) {
                     Assembly assembly = typeof(Baltie2D).Assembly;
-                    bmpNone = InternalUtilities.ImageFromStreamFast(
+                    bmpNone = (Bitmap)InternalUtilities.ImageFromStreamFast(
                         assembly.GetManifestResourceStream("RENSANIA.Images.NoneTile.png"), false
                         );
                     // Black becomes transparent once, when the empty-cell image is first loaded,
