@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using MELMEREN.Activation;
+using MELMEREN.Baltie;
 using MELMEREN.Baltie2D;
 using MELMEREN.DirectX.DirectMusic;
 using Xunit;
@@ -10,7 +11,8 @@ namespace MELMEREN.Tests
 	// Rules of the 2D world's runtime that the built code enforces: the runtime's licence
 	// provider never hands out a licence that holds a key, the activation server's stand-in
 	// refuses every session, the direction names of older programs mean the same headings, and
-	// sounds play only while the audio engine is up.
+	// sounds play only while the audio engine is up, and Balties' messages are taken by sender
+	// and text in the order they came.
 	public class World2DTests
 	{
 		[LicenseProvider(typeof(MELMERENLicenseProvider))]
@@ -89,6 +91,38 @@ namespace MELMEREN.Tests
 			{
 				System.IO.File.Delete(file);
 			}
+		}
+			[Fact]
+		public void MessagesAreTakenBySenderAndTextInOrder()
+		{
+			object a = new object(), b = new object();
+			BaltieMessageQueueBase queue = new BaltieMessageQueueBase();
+			queue.QueueUp(new BaltieMessageBase(a, null, "hi"));
+			queue.QueueUp(new BaltieMessageBase(b, null, "hi"));
+			queue.QueueUp(new BaltieMessageBase(a, null, "bye"));
+			Assert.Null(queue.Get(b, "bye"));
+			Assert.Same(b, queue.Get(b, null).From);
+			Assert.Equal("bye", queue.Get(a, "bye").Text);
+			Assert.Equal("hi", queue.Get(null, null).Text);
+			Assert.Null(queue.Get(null, null));
+		}
+
+		[Fact]
+		public void WaitingEndsWhenTheMessageComesOrTimeRunsOut()
+		{
+			object a = new object();
+			BaltieMessageQueueBase queue = new BaltieMessageQueueBase();
+			Assert.Null(queue.WaitFor(a, "go", 50));
+			System.Threading.Thread sender = new System.Threading.Thread(() =>
+			{
+				System.Threading.Thread.Sleep(100);
+				queue.QueueUp(new BaltieMessageBase(new object(), null, "go"));
+				queue.QueueUp(new BaltieMessageBase(a, null, "go"));
+			});
+			sender.Start();
+			BaltieMessageBase message = queue.WaitFor(a, "go", 10000);
+			sender.Join();
+			Assert.Same(a, message.From);
 		}
 	}
 }
