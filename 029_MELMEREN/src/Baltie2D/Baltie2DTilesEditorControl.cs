@@ -14,7 +14,6 @@ namespace MELMEREN.Baltie2D
 
 	using MELMEREN.XUtility;
 	using MELMEREN.DirectX.DirectMusic;
-	using MELMEREN.AudioWrap;
 	using System.Globalization;
 	using RENSANIA;
 
