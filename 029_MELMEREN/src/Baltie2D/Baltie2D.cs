@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Threading;
 using MELMEREN.XSpace;
+using MELMEREN.DirectX.DirectMusic;
 
 namespace MELMEREN.Baltie2D
 {
@@ -30,6 +31,8 @@ namespace MELMEREN.Baltie2D
 		private int fieldX, fieldY;
 		private Baltie2DDirection direction = Baltie2DDirection.East;
 		private double speed = DefaultSpeed;
+		private Baltie2DSounds sounds;
+		private static Baltie2DSounds defaultSounds;
 
 		/// <summary>
 		/// Makes a hidden Baltie with the given coat colour, on field (0, 0) facing east.
@@ -138,6 +141,56 @@ namespace MELMEREN.Baltie2D
 		}
 		#endregion
 
+		#region Sounds
+		/// <summary>
+		/// The sounds the Baltie plays; a copy of the runtime's own sounds until changed.
+		/// </summary>
+		public Baltie2DSounds Sounds
+		{
+			get
+			{
+				lock (SyncRoot)
+				{
+					if (sounds == null)
+						sounds = (Baltie2DSounds)GetDefaultSounds().Clone();
+					return sounds;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The runtime's own sounds, loaded once from the library's resources; empty while the
+		/// audio engine is not initialized.
+		/// </summary>
+		private static Baltie2DSounds GetDefaultSounds()
+		{
+			lock (typeof(Baltie2D))
+			{
+				if (defaultSounds != null)
+					return defaultSounds;
+				Baltie2DSounds loaded = new Baltie2DSounds();
+				if (!Audio.IsInitialized)
+					return loaded;
+				// Min and Max only name the range; the sound files bear the other names.
+				foreach (string name in Enum.GetNames(typeof(Baltie2DSound)))
+					if (name != "Min" && name != "Max")
+						loaded[(Baltie2DSound)Enum.Parse(typeof(Baltie2DSound), name)] =
+							new MusicSegment(typeof(Baltie2D), "RENSANIA.Audio." + name + ".wav");
+				return defaultSounds = loaded;
+			}
+		}
+
+		/// <summary>Plays one of the Baltie's sounds, when audio is on and the Baltie is not too fast.</summary>
+		private void PlaySound(Baltie2DSound sound)
+		{
+			if (speed > MaxSpeed || !Audio.IsInitialized)
+				return;
+			MusicSegment segment = Sounds[sound];
+			if (segment != null)
+				segment.Play();
+		}
+		#endregion
+
 		#region Moves
 		/// <summary>
 		/// Puts the Baltie on field (x, y) at once; fields outside the area are refused.
@@ -185,6 +238,7 @@ namespace MELMEREN.Baltie2D
 				if (moved)
 					SetPosition(front.X, front.Y);
 			}
+			PlaySound(moved ? Baltie2DSound.Step : Baltie2DSound.ErrorMessage);
 			Pause();
 			return moved;
 		}
@@ -193,6 +247,7 @@ namespace MELMEREN.Baltie2D
 		public void TurnLeft()
 		{
 			Direction = (Baltie2DDirection)((int)direction + 3);
+			PlaySound(Baltie2DSound.TurnLeft);
 			Pause();
 		}
 
@@ -200,6 +255,7 @@ namespace MELMEREN.Baltie2D
 		public void TurnRight()
 		{
 			Direction = (Baltie2DDirection)((int)direction + 1);
+			PlaySound(Baltie2DSound.TurnRight);
 			Pause();
 		}
 
@@ -207,6 +263,7 @@ namespace MELMEREN.Baltie2D
 		public void Show()
 		{
 			Visible = true;
+			PlaySound(Baltie2DSound.Show);
 			Pause();
 		}
 
@@ -218,6 +275,7 @@ namespace MELMEREN.Baltie2D
 			if (area == null)
 				throw new InvalidOperationException();
 			area.SetTile(x, y, area.TilesBank[tile]);
+			PlaySound(Baltie2DSound.Conjure);
 			Pause();
 		}
 
