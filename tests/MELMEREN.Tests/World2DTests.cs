@@ -1,0 +1,128 @@
+using System;
+using System.ComponentModel;
+using MELMEREN.Activation;
+using MELMEREN.Baltie;
+using MELMEREN.Baltie2D;
+using MELMEREN.DirectX.DirectMusic;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// Rules of the 2D world's runtime that the built code enforces: the runtime's licence
+	// provider never hands out a licence that holds a key, the activation server's stand-in
+	// refuses every session, the direction names of older programs mean the same headings, and
+	// sounds play only while the audio engine is up, and Balties' messages are taken by sender
+	// and text in the order they came.
+	public class World2DTests
+	{
+		[LicenseProvider(typeof(MELMERENLicenseProvider))]
+		private class LicensedThing
+		{
+		}
+
+		[Fact]
+		public void RaisedFlagGivesALicenceThatHoldsNone()
+		{
+			MELMERENLicense.GenerateNoLicense = true;
+			License license;
+			try
+			{
+				license = LicenseManager.Validate(typeof(LicensedThing), new LicensedThing());
+			}
+			finally
+			{
+				MELMERENLicense.GenerateNoLicense = false;
+			}
+			Assert.IsType<MELMERENLicense>(license);
+			Assert.Null(license.LicenseKey);
+		}
+
+		[Fact]
+		public void WithoutTheFlagNoLicenceIsFound()
+		{
+			Assert.Throws<LicenseException>(() => LicenseManager.Validate(typeof(LicensedThing), new LicensedThing()));
+			Assert.False(LicenseManager.IsValid(typeof(LicensedThing)));
+		}
+
+		[Fact]
+		public void ActivationServerRefusesEverySession()
+		{
+			ISecureSessionServer server = new SecureSessionServer();
+			Assert.NotEqual(SessionResult.OK, server.BeginSession(new byte[][] { new byte[16] }));
+			byte[] response = new byte[1];
+			Assert.NotEqual(SessionResult.OK, server.Request(new byte[] { 1, 2, 3 }, out response));
+			Assert.Null(response);
+			Assert.NotEqual(SessionResult.Success, server.EndSession());
+		}
+
+		[Fact]
+		public void RightIsTheEastHeading()
+		{
+			Assert.Equal(Baltie2DDirection.East, Baltie2DDirection.Right);
+			Assert.Equal(Baltie2DDirection.West, (Baltie2DDirection)(((int)Baltie2DDirection.Right + 2) % 4));
+		}
+			[Fact]
+		public void SegmentsPlayOnlyWhileTheEngineIsUp()
+		{
+			string file = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllBytes(file, new byte[] { 82, 73, 70, 70 });
+			try
+			{
+				using (MusicSegment segment = new MusicSegment(file))
+				{
+					Assert.False(Audio.IsInitialized);
+					Assert.Throws<InvalidOperationException>(() => segment.Play());
+					Audio.Initialize();
+					try
+					{
+						using (MusicSegmentState state = segment.Play())
+							Assert.Same(segment, state.MusicSegment);
+						Assert.NotNull(Audio.Listener3D);
+					}
+					finally
+					{
+						Audio.ShutDown();
+					}
+					Assert.False(Audio.IsInitialized);
+					Assert.Throws<InvalidOperationException>(() => segment.Play());
+				}
+			}
+			finally
+			{
+				System.IO.File.Delete(file);
+			}
+		}
+			[Fact]
+		public void MessagesAreTakenBySenderAndTextInOrder()
+		{
+			object a = new object(), b = new object();
+			BaltieMessageQueueBase queue = new BaltieMessageQueueBase();
+			queue.QueueUp(new BaltieMessageBase(a, null, "hi"));
+			queue.QueueUp(new BaltieMessageBase(b, null, "hi"));
+			queue.QueueUp(new BaltieMessageBase(a, null, "bye"));
+			Assert.Null(queue.Get(b, "bye"));
+			Assert.Same(b, queue.Get(b, null).From);
+			Assert.Equal("bye", queue.Get(a, "bye").Text);
+			Assert.Equal("hi", queue.Get(null, null).Text);
+			Assert.Null(queue.Get(null, null));
+		}
+
+		[Fact]
+		public void WaitingEndsWhenTheMessageComesOrTimeRunsOut()
+		{
+			object a = new object();
+			BaltieMessageQueueBase queue = new BaltieMessageQueueBase();
+			Assert.Null(queue.WaitFor(a, "go", 50));
+			System.Threading.Thread sender = new System.Threading.Thread(() =>
+			{
+				System.Threading.Thread.Sleep(100);
+				queue.QueueUp(new BaltieMessageBase(new object(), null, "go"));
+				queue.QueueUp(new BaltieMessageBase(a, null, "go"));
+			});
+			sender.Start();
+			BaltieMessageBase message = queue.WaitFor(a, "go", 10000);
+			sender.Join();
+			Assert.Same(a, message.From);
+		}
+	}
+}
