@@ -11,7 +11,7 @@ namespace MELMEREN.MetadataApi
 		/// A token of 0 has no table bits set. The other Nil values keep their table bits with row
 		/// 0.
 		/// </summary>
-		static public readonly mdToken Nil = new mdToken(0);
+		static public readonly mdToken Nil = new mdToken(0u);
 
 		static public readonly mdToken mdModuleNil = new mdToken(CorTokenType.mdtModule);
 		static public readonly mdToken mdTypeRefNil = new mdToken(CorTokenType.mdtTypeRef);
