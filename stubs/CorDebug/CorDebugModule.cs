@@ -63,5 +63,10 @@ namespace MELMEREN.CorDebugApi
 		{
 			throw new COMException("The stand-in debugging services do not read functions.", E_NOTIMPL);
 		}
+
+		public ICorDebugClass GetClassFromToken(mdToken typeDef)
+		{
+			throw new COMException("The stand-in debugging services do not read classes.", E_NOTIMPL);
+		}
 	}
 }

@@ -58,6 +58,11 @@ namespace MELMEREN.CorDebugApi
 			throw new COMException("The stand-in debugging services do not evaluate code.", E_NOTIMPL);
 		}
 
+		public ICorDebugStepper CreateStepper()
+		{
+			throw new COMException("The stand-in debugging services do not step.", E_NOTIMPL);
+		}
+
 		public ICorDebugValue GetObject()
 		{
 			throw new COMException("The stand-in debugging services do not read values.", E_NOTIMPL);

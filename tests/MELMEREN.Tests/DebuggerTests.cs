@@ -72,6 +72,13 @@ namespace MELMEREN.Tests
 				appDomain.Continue(false);
 			}
 
+			// The stand-in never hits breakpoints, steps, breaks or evaluates.
+			public void Breakpoint(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugBreakpoint breakpoint) { Events.Add("Breakpoint"); }
+			public void StepComplete(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugStepper stepper, int reason) { Events.Add("StepComplete"); }
+			public void Break(ICorDebugAppDomain appDomain, ICorDebugThread thread) { Events.Add("Break"); }
+			public void EvalComplete(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugEval eval) { Events.Add("EvalComplete"); }
+			public void EvalException(ICorDebugAppDomain appDomain, ICorDebugThread thread, ICorDebugEval eval) { Events.Add("EvalException"); }
+
 			public void LogMessage(ICorDebugAppDomain appDomain, ICorDebugThread thread, int level, string logSwitchName, string message)
 			{
 				Output.Append(message);

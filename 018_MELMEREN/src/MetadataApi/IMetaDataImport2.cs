@@ -16,6 +16,11 @@ namespace MELMEREN.MetadataApi
 	[Guid("FCE5EFA0-8BBA-4f8e-A036-8F2022B08466")]
 	public interface IMetaDataImport2
 	{
+		/// <summary>
+		/// Finds the TypeDef of a full type name (nested in <paramref name="tkEnclosingClass"/>, or top level for a nil token).
+		/// </summary>
+		void FindTypeDefByName(string szTypeDef, mdToken tkEnclosingClass, out mdToken ptd);
+
 		void CloseEnum(IntPtr hEnum);
 
 		void CountEnum(IntPtr hEnum, out uint count);
@@ -45,6 +50,11 @@ namespace MELMEREN.MetadataApi
 		void GetGenericParamProps(mdToken gp, out uint pulParamSeq, out GenericParameterAttributes pdwParamFlags, out mdToken ptOwner, out uint reserved, StringBuilder wzName, uint cchName, out uint pchName);
 
 		void GetCustomAttributeByName(mdToken tkObj, string szName, out IntPtr ppData, out uint pcbData);
+
+		/// <summary>
+		/// Finds the method of a name and signature blob declared in a TypeDef.
+		/// </summary>
+		void FindMethod(mdToken td, string szName, byte[] pvSigBlob, uint cbSigBlob, out mdToken pmb);
 
 		void GetTypeSpecFromToken(mdToken typespec, out IntPtr ppvSig, out uint pcbSig);
 

@@ -16,6 +16,12 @@ namespace MELMEREN.SymbolStoreApi
 	public interface ISymUnmanagedReader
 	{
 		/// <summary>
+		/// Gets the document of the URL, or <see langword="null"/> when the symbols name no such
+		/// document; empty GUIDs match any language, vendor and document type.
+		/// </summary>
+		ISymUnmanagedDocument GetDocument(string url, Guid language, Guid languageVendor, Guid documentType);
+
+		/// <summary>
 		/// Gets the method with the given MethodDef token.
 		/// </summary>
 		ISymUnmanagedMethod GetMethod(mdToken method);

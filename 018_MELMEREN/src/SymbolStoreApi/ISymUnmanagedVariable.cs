@@ -16,6 +16,11 @@ namespace MELMEREN.SymbolStoreApi
 	public interface ISymUnmanagedVariable
 	{
 		/// <summary>
+		/// Copies the variable's name; with a <see langword="null"/> buffer only <paramref name="pcchName"/> is set.
+		/// </summary>
+		void GetName(uint cchName, out uint pcchName, StringBuilder szName);
+
+		/// <summary>
 		/// Gets the variable's attributes.
 		/// </summary>
 		CorSymVarFlag GetAttributes();
