@@ -5,6 +5,7 @@ namespace MELMEREN
 	public abstract class DisposableObject : IDisposable
 	{
 		protected bool disposed;
+		private bool disposing;
 
 		/// <summary>
 		/// The finalizer calls Dispose(false), so overrides must not touch other managed objects
@@ -35,7 +36,15 @@ namespace MELMEREN
 			lock (this)
 			{
 				wasDisposed = disposed;
-				Dispose (true);
+				disposing = true;
+				try
+				{
+					Dispose (true);
+				}
+				finally
+				{
+					disposing = false;
+				}
 				GC.SuppressFinalize (this);
 			}
 			if (!wasDisposed)
@@ -64,6 +73,17 @@ namespace MELMEREN
 			get
 			{
 				return disposed;
+			}
+		}
+
+		/// <summary>
+		/// True while an explicit Dispose runs.
+		/// </summary>
+		public bool IsDisposing
+		{
+			get
+			{
+				return disposing;
 			}
 		}
 

@@ -228,7 +228,7 @@ namespace MELMEREN.Debugging
 							// defaults to 0.
 							if (method.HasDebugInfo)
 							{
-								int ipIndex = method.SequencePoints.FindIPIndex(ip);
+								uint ipIndex = method.SequencePoints.FindIPIndex(ip);
 								ipPos = new DebugIPPosition(method,ip,ipIndex);
 							}
 							else ipPos = new DebugIPPosition(method,ip,0);

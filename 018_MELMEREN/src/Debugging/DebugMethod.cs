@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Text;
 
-using MELMEREN.Debugging.ValueObjects;
 
 using MELMEREN.CodeCompletion;
 

@@ -32,7 +32,7 @@ namespace MELMEREN.Debugging
 
 				// genArgs is given to the parser so that generic parameters in the spec can be
 				// resolved against it.
-				CorBlobParserDebugType blobParser = new CorBlobParserDebugType(
+				CorBlobParserDebugType<object, object, object, object> blobParser = new CorBlobParserDebugType<object, object, object, object>(
 					new CorBlobReader(pvSig, cbSig),
 					module,
 					genArgs,

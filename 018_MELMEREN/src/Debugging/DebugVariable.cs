@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using MELMEREN.Debugging.ValueObjects;
 
 using MELMEREN.CorDebugApi;
 
@@ -38,6 +37,9 @@ namespace MELMEREN.Debugging {
  /// </summary>
  [CLSCompliant(false)]
  public sealed class DebugVariableParameter : DebugVariable {
+  internal readonly DebugMethod method;
+  internal readonly uint index;
+
   /// <summary>
   /// index is the IL argument index passed to GetArgument, with 0 being "this" for instance
   /// methods.

@@ -21,7 +21,7 @@ namespace MELMEREN.Debugging
         /// Arrays and pointers are checked first so that an int[] or int* is never matched by the
         /// element-type comparisons below.
         /// </summary>
-        public static CorElementType ToCorElementType(Type type)
+        public static CorElementType ToCorElementType(this Type type)
         {
             if (type.IsArray)
             {
@@ -67,7 +67,7 @@ namespace MELMEREN.Debugging
         /// Object, String and Array are matched by name first, so only the remaining primitive
         /// element types reach the IsPrimitive fallback.
         /// </summary>
-        public static DebugTypeCategory ToDebugTypeCategory(CorElementType corType)
+        public static DebugTypeCategory ToDebugTypeCategory(this CorElementType corType)
         {
             switch (corType)
             {
@@ -125,7 +125,7 @@ namespace MELMEREN.Debugging
         /// Returns null for any element type without a fixed runtime-library class, such as arrays,
         /// pointers or ValueType.
         /// </summary>
-        public static DebugClass GetPrimitiveClass(CorElementType corType, Debugger debugger)
+        public static DebugClass GetPrimitiveClass(this CorElementType corType, Debugger debugger)
         {
             switch (corType)
             {
@@ -188,7 +188,7 @@ namespace MELMEREN.Debugging
         /// Returns null for non-primitive element types, so callers must handle that before using
         /// the literal.
         /// </summary>
-        public static ITypeLiteral BuildTypeLiteral(CorElementType corType)
+        public static ITypeLiteral BuildTypeLiteral(this CorElementType corType)
         {
             switch (corType)
             {
