@@ -60,7 +60,7 @@ namespace MELMEREN.Debugging
             }
 
             if (this.icdThread != null) {
-                Marshal.ReleaseComObject(this.icdThread);
+                if (Marshal.IsComObject(this.icdThread)) Marshal.ReleaseComObject(this.icdThread);
                 this.icdThread = null;
             }
             base.Dispose(disposing);
