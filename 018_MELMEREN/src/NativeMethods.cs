@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace MELMEREN
+namespace MELMEREN.Debugging
 {
 	/// <summary>
 	/// The Win32 calls of the debugger. Off Windows there are no Win32 handles (the debugging

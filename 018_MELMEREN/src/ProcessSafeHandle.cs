@@ -2,6 +2,7 @@ using System;
 using System.Runtime;
 using System.Security;
 using Microsoft.Win32.SafeHandles;
+using MELMEREN.Debugging;
 
 namespace MELMEREN
 {
