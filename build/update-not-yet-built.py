@@ -62,3 +62,9 @@ while True:
 total = len(glob.glob(os.path.join(ROOT, "0*", "src", "**", "*.cs"), recursive=True))
 left = sum(len(read(p)) for p in parts)
 print(f"not yet built: {left} of {total} files")
+# The programs and tests build on the library: a file they need must not have dropped out.
+out = subprocess.run(["dotnet", "build", os.path.join(ROOT, "MELMEREN.sln"), "-v", "q", "-clp:NoSummary", "-nologo"],
+                     stdout=subprocess.PIPE, stderr=subprocess.STDOUT, text=True).stdout
+if " error " in out:
+    print("the solution does not build:\n" + "\n".join(sorted({l.strip() for l in out.splitlines() if " error " in l})))
+    sys.exit(1)
