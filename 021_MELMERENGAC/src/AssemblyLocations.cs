@@ -104,6 +104,15 @@ namespace MELMEREN.GAC
         {
         }
 
+        // Mono has no registry entries: its framework folder (where mscorlib lives) and its GAC
+        // (gac\Name\Version__Token\Name.dll) are added instead, the framework folder searched first.
+        if (Type.GetType("Mono.Runtime") != null)
+        {
+          string frameworkDir = Path.GetDirectoryName(typeof(object).Assembly.Location);
+          AddAssemblyLocation(Path.Combine(Path.GetDirectoryName(frameworkDir), "gac"), 3);
+          AddAssemblyLocation(frameworkDir, 1);
+        }
+
         // Added last with unlimited depth, so the program folder and all of its subfolders are
         // searched before any framework folder.
         AddAssemblyLocation(Application.StartupPath, Int32.MaxValue);
@@ -439,6 +448,40 @@ namespace MELMEREN.GAC
       for (int i = paths.Count - 1; i >= 0; i--)
       {
         this.AddAssemblyLocation(paths[i], depth);
+      }
+    }
+
+    /// <summary>Adds a collection of locations, without their subdirectories, at the given
+    /// position of the search order.</summary>
+    /// <param name="paths">Specifies the collection containing the locations, must not be null.</param>
+    /// <param name="position">Specifies wether the locations are searched before or after the present ones.</param>
+    /// <exception cref="System.ArgumentNullException">If <paramref name="paths"/> is null.</exception>
+    public void AddAssemblyLocation(StringCollection paths, PosType position)
+    {
+      if (paths == null)
+      {
+        throw new ArgumentNullException("paths");
+      }
+      if (position == PosType.First)
+      {
+        this.AddAssemblyLocation(paths, 1);
+        return;
+      }
+
+      lock (this.SyncRoot)
+      {
+        // Appended in the order of paths, each behind all locations already known.
+        foreach (string path in paths)
+        {
+          string fullPath = System.IO.Path.GetFullPath(path);
+
+          if (Directory.Exists(fullPath) && this.locations.Contains(fullPath) == false)
+          {
+            this.locations.Add(fullPath);
+            this.ResetCache();
+            this.enumeratorVersionTag = null;
+          }
+        }
       }
     }
 
