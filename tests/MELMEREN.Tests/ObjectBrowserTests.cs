@@ -2,6 +2,9 @@ using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
+using System.Text;
+using System.Xml;
+using System.Xml.Xsl;
 using MELMEREN.GAC;
 using Xunit;
 
@@ -9,7 +12,8 @@ namespace MELMEREN.Tests
 {
 	// 021 finds framework assemblies for the references of a project and the object browser.
 	// Under Mono there are no registry entries, so the lookup must come from Mono's framework
-	// folder and GAC. The object browser's tree (024) waits on the code completion model (017).
+	// folder and GAC. The object browser's tree (024) waits on the code completion model (017);
+	// its info pane's stylesheets are embedded and turn the generator's XML into linked pages.
 	public class ObjectBrowserTests
 	{
 		[Fact]
@@ -49,6 +53,76 @@ namespace MELMEREN.Tests
 			{
 				Directory.Delete(root, true);
 			}
+		}
+
+		// Joins common.xsl with a page stylesheet the way InfoControl.ProcessCommonXSLT does:
+		// common's children, then the page's children without the first one.
+		private static XslCompiledTransform LoadPage(string page)
+		{
+			Assembly library = typeof(AssemblyLocations).Assembly;
+			XmlDocument common = new XmlDocument();
+			common.Load(library.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.common.xsl"));
+			XmlDocument main = new XmlDocument();
+			main.Load(library.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources." + page));
+			StringBuilder text = new StringBuilder();
+			using (XmlWriter writer = XmlWriter.Create(text))
+			{
+				writer.WriteStartElement("xsl", "transform", "http://www.w3.org/1999/XSL/Transform");
+				writer.WriteAttributeString("version", "1.0");
+				foreach (XmlNode node in common.ChildNodes[1])
+				{
+					node.WriteTo(writer);
+				}
+				for (int i = 1; i < main.ChildNodes[1].ChildNodes.Count; i++)
+				{
+					main.ChildNodes[1].ChildNodes[i].WriteTo(writer);
+				}
+				writer.WriteEndElement();
+			}
+			XslCompiledTransform xslt = new XslCompiledTransform();
+			xslt.Load(XmlReader.Create(new StringReader(text.ToString())));
+			return xslt;
+		}
+
+		private const string GeneratedXml =
+			"<?xml version=\"1.0\"?><MELMERENDoc SchemaVersion=\"1.0\">" +
+			"<RootNamespace Cref=\"R:Lib\" Name=\"Lib\" Icon=\"0\">" +
+			"<Namespace Cref=\"N:Lib.Shapes\" Name=\"Lib.Shapes\" FullName=\"Lib.Shapes\" Icon=\"1\" IsMain=\"true\">" +
+			"<XmlDoc><summary>Shapes to draw.</summary></XmlDoc>" +
+			"<Class Cref=\"T:Lib.Shapes.Circle\" Name=\"Circle\" FullName=\"Lib.Shapes.Circle\" Icon=\"2\"><XmlDoc><summary>A round shape, see <see cref=\"T:Lib.Shapes.Square\"/> and <see cref=\"M:Lib.Shapes.Square.#ctor\"/>.</summary></XmlDoc></Class>" +
+			"<Class Cref=\"T:Lib.Shapes.Square\" Name=\"Square\" FullName=\"Lib.Shapes.Square\" Icon=\"2\"/>" +
+			"</Namespace></RootNamespace></MELMERENDoc>";
+
+		private static string Transform(string page)
+		{
+			XsltArgumentList args = new XsltArgumentList();
+			args.AddParam("TempResourcePath", string.Empty, "/tmp/ob");
+			StringWriter html = new StringWriter();
+			LoadPage(page).Transform(XmlReader.Create(new StringReader(GeneratedXml)), args, html);
+			return html.ToString();
+		}
+
+		[Fact]
+		public void MembersPageLinksEachMemberOfTheSelectedObject()
+		{
+			string html = Transform("members.xsl");
+			Assert.Contains("<a href=\"about:black#sgphelp://T:Lib.Shapes.Circle\">Circle</a>", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://T:Lib.Shapes.Square\">Square</a>", html);
+			Assert.Contains("A round shape, see <a href=\"about:black#sgphelp://T:Lib.Shapes.Square\">", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://M:Lib.Shapes.Square.@@@ctor\">Lib.Shapes.Square.#ctor</a>", html);
+			Assert.Contains("src=\"file:////tmp/ob/2.png\"", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://R:Lib\">Lib</a>", html);
+			Assert.Contains("/tmp/ob/default.css", html);
+		}
+
+		[Fact]
+		public void OverviewPageShowsSummaryAndLinksToTheMembers()
+		{
+			string html = Transform("overview.xsl");
+			Assert.Contains("Shapes to draw.", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://N:Lib.Shapes@Members\">Lib.Shapes</a>", html);
+			Assert.DoesNotContain("Circle", html);
+			Assert.NotNull(typeof(AssemblyLocations).Assembly.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.default.js"));
 		}
 	}
 }
