@@ -8,10 +8,8 @@ namespace MELMEREN.ObjectBrowser
     using MELMEREN.IDE.Controls;
     using MELMEREN.IDE;
     using MELMEREN.ObjectBrowser.Controls;
-    using MELMEREN.ObjectBrowser.HtmlGenerators;
     using MELMEREN.ObjectBrowser.Services;
     using MELMEREN.ObjectBrowser.TreeItems;
-    using MELMEREN.Resources;
     using MELMEREN.SourceCode;
     using MELMEREN.SourceCode.Project;
     using MELMEREN.SourceCode.ReflectedData;

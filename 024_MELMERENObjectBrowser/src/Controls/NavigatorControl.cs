@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Security;
 
 using MELMEREN.SourceCode.Navigator;
-using MELMEREN.SourceCode.Contexts;
-using MELMEREN.SourceCode.Layout.Design;
 using MELMEREN.ObjectBrowser.TreeItems;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;

@@ -2,7 +2,6 @@ using System;
 
 using MELMEREN.Localization;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Analysis;
 using MELMEREN.SourceCode.Navigator;
 using MELMEREN.ObjectBrowser.TreeItems;
 

@@ -8,7 +8,6 @@ using MELMEREN.IDE.Services;
 using MELMEREN.SourceCode.Navigator;
 using MELMEREN.SourceCode.ReflectedData;
 using MELMEREN.SourceCode.Languages;
-using MELMEREN.SourceCode.Compiling;
 
 namespace MELMEREN.ObjectBrowser.TreeItems
 {

@@ -13,7 +13,6 @@ using System;
 
 using SdcLanguages = MELMEREN.SourceCode.Languages;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Contexts;
 using MELMEREN.SourceCode.Navigator;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;

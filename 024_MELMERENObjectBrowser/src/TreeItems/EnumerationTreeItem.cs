@@ -14,7 +14,6 @@ using System.Collections.Generic;
 
 using SdcLanguages = MELMEREN.SourceCode.Languages;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Contexts;
 using MELMEREN.SourceCode.Navigator;
 using MELMEREN.Localization;
 using CC = MELMEREN.CodeCompletion;

@@ -5,7 +5,6 @@ using MELMEREN.Localization;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Navigator;
-using MELMEREN.SourceCode.Navigator.Commands;
 
 namespace MELMEREN.ObjectBrowser.TreeItems {
 	internal class OperatorTreeItem : BaseTypeMemberTreeItem {

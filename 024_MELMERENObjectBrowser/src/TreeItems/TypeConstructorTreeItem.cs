@@ -6,7 +6,6 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Navigator;
-using MELMEREN.SourceCode.Data.CodeCompletion;
 
 using System;
 using System.Drawing;

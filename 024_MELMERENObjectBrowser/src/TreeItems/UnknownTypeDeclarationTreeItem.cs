@@ -5,7 +5,6 @@ using MELMEREN.Windows.Forms;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Navigator;
 using MELMEREN.SourceCode.Languages;
-using MELMEREN.SourceCode.Data.CodeCompletion;
 
 using System;
 
