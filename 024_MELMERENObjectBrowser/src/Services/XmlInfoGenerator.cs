@@ -1048,7 +1048,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
                     OperatorSymbol operatorSymbol;
 
-                    name = SymbolOperator.GetOperator(representant.Name, out operatorSymbol)
+                    name = SourceCode.ReflectedData.SymbolOperator.GetOperator(representant.Name, out operatorSymbol)
                                ? language.CreateFormatter().FormatOperatorSymbol(operatorSymbol)
                                : "???";
                     break;

@@ -218,7 +218,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
     methodAvailable = Utility.IsTypeDeclaration(ccObject.Classification);
 
     ICodeCompletionObject rootObject = Utility.GetCompilationUnit(ccObject);
-    RootNamespace rootnamespace = rootObject.UnderlyingObject as RootNamespace;
+    SourceCode.ReflectedData.RootNamespace rootnamespace = rootObject.UnderlyingObject as SourceCode.ReflectedData.RootNamespace;
     if (rootnamespace != null)
     {
      // The comparison is on the lowercased simple name. mscorlib, any name starting with "system",

@@ -96,7 +96,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 
                // A formatter is created on every text request, so the parameter list follows the
                // current language.
-               IFormatter formatter = LanguageManager.CurrentLanguage.CreateFormatter();
+               ILanguageFormatter formatter = LanguageManager.CurrentLanguage.CreateFormatter();
                String formalParameterList = formatter.FormatFormalParameterList(codeCompletionObject.FormalParameters, false, false, true);
 
                // For example, a parent "Foo" with the formatted list "int x" gives "Foo (int x)".

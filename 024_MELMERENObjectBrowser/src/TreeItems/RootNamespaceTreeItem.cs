@@ -104,7 +104,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 				{
 					foreach (ICodeCompletionObjectResolution or in it)
 					{
-						TreeControl nTree = TreeControl;
+						Controls.NavigatorTree nTree = TreeControl;
 						nsti = new NamespaceTreeItem(or);
 						Items.Add(nsti);
 						// Visibility is set after Items.Add, so TreeControl is read from this

@@ -13,6 +13,10 @@ namespace MELMEREN.Documentation
 		Anywhere,
 		WholeWord,
 		StartsWith,
-		EndsWith
+		EndsWith,
+		/// <summary>The whole name equals the term (the object browser's search).</summary>
+		Exact,
+		/// <summary>The object browser's name for <see cref="Anywhere"/>.</summary>
+		Substring = Anywhere
 	}
 }
