@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using System.Xml.Xsl;
+using MELMEREN.GAC;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// 021 finds framework assemblies for the references of a project and the object browser.
+	// Under Mono there are no registry entries, so the lookup must come from Mono's framework
+	// folder and GAC. The object browser's tree (024) waits on the code completion model (017);
+	// its info pane's stylesheets are embedded and turn the generator's XML into linked pages.
+	public class ObjectBrowserTests
+	{
+		[Fact]
+		public void FrameworkAssemblyIsFoundInMonosFolders()
+		{
+			AssemblyName name = AssemblyLocations.InstanceFramework.FindAssembly("System.Xml", 4);
+			Assert.NotNull(name);
+			Assert.Equal("System.Xml", name.Name);
+			Assert.Equal(4, name.Version.Major);
+			Assert.True(File.Exists(XAssemblyUtility.GetAssemblyPath(name)));
+			Assert.NotNull(AssemblyLocations.InstanceFramework.FindAssembly("mscorlib"));
+			Assert.Null(AssemblyLocations.InstanceFramework.FindAssembly("No.Such.Assembly.Anywhere"));
+		}
+
+		[Fact]
+		public void LocationsAddedLastAreSearchedAfterThePresentOnes()
+		{
+			string root = Path.Combine(Path.GetTempPath(), "gac-order-" + Guid.NewGuid().ToString("N"));
+			string first = Directory.CreateDirectory(Path.Combine(root, "first")).FullName;
+			string last = Directory.CreateDirectory(Path.Combine(root, "last")).FullName;
+			try
+			{
+				AssemblyLocations locations = AssemblyLocations.InstanceCompactFramework;
+				locations.AddAssemblyLocation(new StringCollection { first }, PosType.First);
+				locations.AddAssemblyLocation(new StringCollection { last, Path.Combine(root, "missing") }, PosType.Last);
+				Assert.Equal(first, locations.Locations[0]);
+				Assert.Equal(last, locations.Locations[locations.Locations.Count - 1]);
+				Assert.False(locations.Locations.Contains(Path.Combine(root, "missing")));
+
+				// An assembly in the folder added last is found there.
+				File.Copy(typeof(AssemblyLocations).Assembly.Location, Path.Combine(last, "MELMEREN.dll"));
+				AssemblyName found = locations.FindAssembly("MELMEREN");
+				Assert.NotNull(found);
+				Assert.Equal(Path.Combine(last, "MELMEREN.dll"), XAssemblyUtility.GetAssemblyPath(found));
+			}
+			finally
+			{
+				Directory.Delete(root, true);
+			}
+		}
+
+		// Joins common.xsl with a page stylesheet the way InfoControl.ProcessCommonXSLT does:
+		// common's children, then the page's children without the first one.
+		private static XslCompiledTransform LoadPage(string page)
+		{
+			Assembly library = typeof(AssemblyLocations).Assembly;
+			XmlDocument common = new XmlDocument();
+			common.Load(library.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.common.xsl"));
+			XmlDocument main = new XmlDocument();
+			main.Load(library.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources." + page));
+			StringBuilder text = new StringBuilder();
+			using (XmlWriter writer = XmlWriter.Create(text))
+			{
+				writer.WriteStartElement("xsl", "transform", "http://www.w3.org/1999/XSL/Transform");
+				writer.WriteAttributeString("version", "1.0");
+				foreach (XmlNode node in common.ChildNodes[1])
+				{
+					node.WriteTo(writer);
+				}
+				for (int i = 1; i < main.ChildNodes[1].ChildNodes.Count; i++)
+				{
+					main.ChildNodes[1].ChildNodes[i].WriteTo(writer);
+				}
+				writer.WriteEndElement();
+			}
+			XslCompiledTransform xslt = new XslCompiledTransform();
+			xslt.Load(XmlReader.Create(new StringReader(text.ToString())));
+			return xslt;
+		}
+
+		private const string GeneratedXml =
+			"<?xml version=\"1.0\"?><MELMERENDoc SchemaVersion=\"1.0\">" +
+			"<RootNamespace Cref=\"R:Lib\" Name=\"Lib\" Icon=\"0\">" +
+			"<Namespace Cref=\"N:Lib.Shapes\" Name=\"Lib.Shapes\" FullName=\"Lib.Shapes\" Icon=\"1\" IsMain=\"true\">" +
+			"<XmlDoc><summary>Shapes to draw.</summary></XmlDoc>" +
+			"<Class Cref=\"T:Lib.Shapes.Circle\" Name=\"Circle\" FullName=\"Lib.Shapes.Circle\" Icon=\"2\"><XmlDoc><summary>A round shape, see <see cref=\"T:Lib.Shapes.Square\"/> and <see cref=\"M:Lib.Shapes.Square.#ctor\"/>.</summary></XmlDoc></Class>" +
+			"<Class Cref=\"T:Lib.Shapes.Square\" Name=\"Square\" FullName=\"Lib.Shapes.Square\" Icon=\"2\"/>" +
+			"</Namespace></RootNamespace></MELMERENDoc>";
+
+		private static string Transform(string page)
+		{
+			XsltArgumentList args = new XsltArgumentList();
+			args.AddParam("TempResourcePath", string.Empty, "/tmp/ob");
+			StringWriter html = new StringWriter();
+			LoadPage(page).Transform(XmlReader.Create(new StringReader(GeneratedXml)), args, html);
+			return html.ToString();
+		}
+
+		[Fact]
+		public void MembersPageLinksEachMemberOfTheSelectedObject()
+		{
+			string html = Transform("members.xsl");
+			Assert.Contains("<a href=\"about:black#sgphelp://T:Lib.Shapes.Circle\">Circle</a>", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://T:Lib.Shapes.Square\">Square</a>", html);
+			Assert.Contains("A round shape, see <a href=\"about:black#sgphelp://T:Lib.Shapes.Square\">", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://M:Lib.Shapes.Square.@@@ctor\">Lib.Shapes.Square.#ctor</a>", html);
+			Assert.Contains("src=\"file:////tmp/ob/2.png\"", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://R:Lib\">Lib</a>", html);
+			Assert.Contains("/tmp/ob/default.css", html);
+		}
+
+		[Fact]
+		public void OverviewPageShowsSummaryAndLinksToTheMembers()
+		{
+			string html = Transform("overview.xsl");
+			Assert.Contains("Shapes to draw.", html);
+			Assert.Contains("<a href=\"about:black#sgphelp://N:Lib.Shapes@Members\">Lib.Shapes</a>", html);
+			Assert.DoesNotContain("Circle", html);
+			Assert.NotNull(typeof(AssemblyLocations).Assembly.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.default.js"));
+		}
+	}
+}
