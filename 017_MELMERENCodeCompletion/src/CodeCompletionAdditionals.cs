@@ -76,6 +76,10 @@ namespace MELMEREN.CodeCompletion
 		Params						= ParameterArray,
 		ParamArray					= ParameterArray,
 		Const						= Constant,
+		Readonly					= ReadOnly,
+		Overriden					= Overridden,
+		// A static class is abstract and sealed, as the runtime marks it.
+		StaticClass					= Abstract | Sealed,
 		IsConstant					= Constant,
 		StaticActuality				= Constant,
 		HasGetAccessor				= HasGetter,

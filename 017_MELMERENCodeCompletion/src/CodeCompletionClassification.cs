@@ -46,6 +46,7 @@ namespace MELMEREN.CodeCompletion
 		Enumeration = Enum,
 		EnumerationMember = EnumMember,
 		EnumMemberField = EnumMember,
+		EnumConstant = EnumMember,
 		TypeConstructor = TypeInitializer,
 		ExplicitOperator = CastOperator,
 		GenericTypeParameter = TypeParameter,

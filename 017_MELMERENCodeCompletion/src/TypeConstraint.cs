@@ -7,6 +7,11 @@ namespace MELMEREN.CodeCompletion
 	{
 		None,
 		Reference,
-		Value
+		Value,
+
+		// Names other versions of the code use for the same constraints.
+		Class = Reference,
+		Structure = Value,
+		Struct = Value
 	}
 }

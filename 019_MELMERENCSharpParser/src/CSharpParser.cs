@@ -433,7 +433,8 @@ namespace MELMEREN.CSharpParser
 			Override      = 0x1000,
 			Extern        = 0x2000,
 
-			ProtectionModifiers = Public | Protected | Internal | Private
+			ProtectionModifiers = Public | Protected | Internal | Private,
+			Visibility    = ProtectionModifiers
 		}
 
 		protected enum ParameterModifier
@@ -441,7 +442,8 @@ namespace MELMEREN.CSharpParser
 			In,
 			Out,
 			Ref,
-			Params
+			Params,
+			None = In
 		}
 
 		protected enum PrimitiveType

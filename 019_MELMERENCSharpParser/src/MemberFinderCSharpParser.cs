@@ -73,7 +73,7 @@ namespace MELMEREN.CSharpParser
                    symbol.Symbol.Equals(CSharpParser.GetCSharpSymbol(SymbolConstants.CHARACTER_LITERAL_ERROR))
                  )
           )
-          { switch(stateMark)
+          { switch((State)stateMark)
             { case State.Simple_name_expression:
                 SetPrecedingTextFromTop(run,2);
                 activePoint = ActivePoint.MemberAccessInstance;

@@ -22,6 +22,10 @@ namespace MELMEREN.CodeCompletion.TextEditor
 		ParameterListMethod,
 		ParameterListIndexer,
 		ParameterListConstructor,
-		ParameterListGenerics
+		ParameterListGenerics,
+
+		// Names other versions of the code use for the same points.
+		SimpleNameNamespaceUsingDirective = SimpleNameNamespaceUsingDirectiveMode,
+		SimpleNameTypeUsingDirective = SimpleNameTypeUsingDirectiveMode
 	}
 }

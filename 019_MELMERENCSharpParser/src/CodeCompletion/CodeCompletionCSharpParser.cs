@@ -572,7 +572,7 @@ namespace MELMEREN.CSharpParser.CodeCompletion
                 {
                     TypeParameterCodeNode typeParameter = run.Stack[rule, -2].Data as TypeParameterCodeNode;
                     if (typeParameter is null) break;
-                    typeParameter.AddConstraintType(OnTypeReferenceTypeName(run.Stack[rule, 0].Data));
+                    typeParameter.AddConstraintType((ITypeLiteral)OnTypeReferenceTypeName(run.Stack[rule, 0].Data));
                     break;
                 }
 
@@ -595,7 +595,7 @@ namespace MELMEREN.CSharpParser.CodeCompletion
                 {
                     TypeParameterCodeNode typeParameter = run.Stack[rule, -2].Data as TypeParameterCodeNode;
                     if (typeParameter is null) break;
-                    typeParameter.AddConstraintType(OnTypeReferenceTypeName(run.Stack[rule, 2].Data));
+                    typeParameter.AddConstraintType((ITypeLiteral)OnTypeReferenceTypeName(run.Stack[rule, 2].Data));
                     break;
                 }
 
@@ -603,7 +603,7 @@ namespace MELMEREN.CSharpParser.CodeCompletion
                 {
                     TypeParameterCodeNode typeParameter = run.Stack[rule, -2].Data as TypeParameterCodeNode;
                     if (typeParameter is null) break;
-                    typeParameter.AddConstraintType(OnTypeReferenceTypeName(run.Stack[rule, 2].Data));
+                    typeParameter.AddConstraintType((ITypeLiteral)OnTypeReferenceTypeName(run.Stack[rule, 2].Data));
                     break;
                 }
             #endregion
