@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MELMEREN.CodeCompletion;
+using MELMEREN.CSharpParser;
+using MELMEREN.CSharpParser.CodeCompletion;
+using MELMEREN.Parser;
+using MELMEREN.SourceCode;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// The C# parser (019, driven by the shipped grammar table) builds the code-completion model
+	// (017) of a text: types, members, parameters and locals, and type strings become type literals.
+	public class CodeCompletionTests
+	{
+		private sealed class Collector : ICodeCompletionResult
+		{
+			public readonly List<ICodeCompletionObject> Items = new List<ICodeCompletionObject>();
+			public void Add(ICodeCompletionObject ccObject) { Items.Add(ccObject); }
+		}
+
+		private const string Source =
+			"using System;\n" +
+			"namespace Demo\n" +
+			"{\n" +
+			"\tpublic class Sample : Base, IDisposable\n" +
+			"\t{\n" +
+			"\t\tprivate int count;\n" +
+			"\t\tpublic int Count { get { return count; } }\n" +
+			"\t\tpublic string Join(string left, ref int right)\n" +
+			"\t\t{\n" +
+			"\t\t\tint local = right;\n" +
+			"\t\t\treturn left;\n" +
+			"\t\t}\n" +
+			"\t\tpublic void Dispose() { }\n" +
+			"\t}\n" +
+			"}\n";
+
+		private static ExtensionCodeNode Parse(string text)
+		{
+			CodeCompletionCSharpParser parser = new CodeCompletionCSharpParser();
+			parser.ResetResult(null, null, null);
+			bool ok = CSharpParser.CSharpParser.Launcher.Default.ParseFile(parser, new CSharpTokenizer(new ScannerReader(new StringReader(text))));
+			Assert.True(ok);
+			return parser.ResultCodeTree;
+		}
+
+		private static List<ICodeCompletionObject> List(System.Action<Collector> list)
+		{
+			Collector collector = new Collector();
+			list(collector);
+			return collector.Items;
+		}
+
+		[Fact]
+		public void ParsedClassListsItsMembersWithTheirKindsAndTypes()
+		{
+			ExtensionCodeNode root = Parse(Source);
+			ICodeCompletionObject ns = List(c => root.ListNamespaces(null, c)).Single();
+			Assert.Equal("Demo", ns.Name);
+			ICodeCompletionObject sample = List(c => ns.Container.ListTypes("Sample", c)).Single();
+			Assert.Equal(CodeCompletionClassification.Class, sample.Classification);
+			Assert.Equal("Base", sample.BaseTypes.BaseType.Format());
+			Assert.Equal(new[] { "IDisposable" }, sample.BaseTypes.Interfaces.Select(t => t.Format()).ToArray());
+
+			List<ICodeCompletionObject> members = List(c => sample.Container.ListNontypeMembers(null, c));
+			Assert.Equal(new[] { "count", "Count", "Join", "Dispose" }, members.Select(m => m.Name).ToArray());
+			Assert.Equal(CodeCompletionClassification.Field, members[0].Classification);
+			Assert.Equal(0, (int)(members[0].Additionals & CodeCompletionAdditionals.VisibilityMask));
+
+			ICodeCompletionObject count = members[1];
+			Assert.Equal(CodeCompletionClassification.Property, count.Classification);
+			Assert.NotEqual(0, (int)(count.Additionals & CodeCompletionAdditionals.HasGetter));
+			Assert.Equal(0, (int)(count.Additionals & CodeCompletionAdditionals.HasSetter));
+
+			ICodeCompletionObject join = members[2];
+			Assert.Equal(CodeCompletionClassification.Method, join.Classification);
+			Assert.Equal("string", join.Type.Format());
+			Assert.Same(sample, join.Parent);
+			Assert.Equal(2, join.FormalParameters.Count);
+			ICodeCompletionObject right = join.FormalParameters[1];
+			Assert.Equal("right", right.Name);
+			Assert.Equal(CodeCompletionAdditionals.ParameterIn | CodeCompletionAdditionals.ParameterOut, right.Additionals);
+			// the parameters are the variables the method body sees
+			Assert.Equal(new[] { "left", "right" }, List(c => join.Container.ListVariables(null, c)).Select(v => v.Name).ToArray());
+		}
+
+		[Fact]
+		public void LocalIsFoundInTheBlockAtItsPositionAndSeenFromItsDeclarationOn()
+		{
+			ExtensionCodeNode root = Parse(Source);
+			// line 10 (0-based 9) holds "int local = right;"
+			CodeNode node = root.Find(new TextCoordinates(10, 4));
+			ICodeCompletionObject block = node.NearestCCObject;
+			Assert.Equal(CodeCompletionClassification.Block, block.Classification);
+			Assert.Equal("Join", block.Parent.Name);
+			ICodeCompletionObject local = List(c => block.Container.ListVariables(null, c)).Single();
+			Assert.Equal("local", local.Name);
+			Assert.Equal(CodeCompletionClassification.LocalVariable, local.Classification);
+			Assert.Equal("int", local.Type.Format());
+		}
+
+		[Fact]
+		public void TypeStringBecomesATypeLiteralAndFormatsBack()
+		{
+			ITypeLiteral literal = TypeLiteralBuilder.Parse("System.Collections.Generic.Dictionary<string, int[,]>");
+			Assert.Equal(TypeLiteralCategory.Name, literal.Category);
+			SimpleName last = literal.Name.Tail.Tail.Tail.Name;
+			Assert.Equal("Dictionary", last.Identifier);
+			Assert.Equal(2, last.TypeArguments.Count);
+			Assert.Same(DefaultTypeLiteralBuiltin.String, last.TypeArguments[0]);
+			Assert.Equal(TypeLiteralCategory.Array, last.TypeArguments[1].Category);
+			Assert.Equal(2, last.TypeArguments[1].ArrayDimensions);
+			Assert.Equal("System.Collections.Generic.Dictionary<string,int[,]>", literal.Format());
+
+			Assert.Same(DefaultTypeLiteralError.Instance, TypeLiteralBuilder.Parse("int["));
+		}
+	}
+}
