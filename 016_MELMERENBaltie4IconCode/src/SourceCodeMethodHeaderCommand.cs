@@ -15,7 +15,6 @@ namespace MELMEREN.Baltie4.IconCode {
 	using ICodeCompletionContainer = MELMEREN.CodeCompletion.ICodeCompletionContainer;
 	using ObjectResolutionItem = MELMEREN.CodeCompletion.ObjectResolutionItem;
 	using TypeSubstitutionMap = MELMEREN.CodeCompletion.TypeSubstitutionMap;
-	using TypeInformationResult = MELMEREN.CodeCompletion.TypeInformationResult;
 	using CodeCompletionClassification = MELMEREN.CodeCompletion.CodeCompletionClassification;
 	using CCUtility = MELMEREN.CodeCompletion.Utility;
 	using ResolutionContext = MELMEREN.CodeCompletion.ResolutionContext;

@@ -5,7 +5,6 @@ using MELMEREN.Baltie4.Editor.Global;
 using MELMEREN.IDE;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;
-using MELMEREN.Utility;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;

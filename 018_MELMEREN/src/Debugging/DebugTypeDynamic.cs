@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 
 using MELMEREN.CodeCompletion;
-using MELMEREN.Utility;
 using CorElementType = MELMEREN.MetadataApi.CorElementType;
 using ICorDebugILFrame = MELMEREN.CorDebugApi.ICorDebugILFrame;
 using ICorDebugType = MELMEREN.CorDebugApi.ICorDebugType;

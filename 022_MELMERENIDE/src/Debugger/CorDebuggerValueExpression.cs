@@ -6,7 +6,6 @@ using MELMEREN.SourceCode.Data.ObjectDescriptions;
 using MELMEREN.SourceCode.SyntaxItems;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Languages.CSharp;
-using MELMEREN.Utility;
 using MELMEREN.IDE.Properties;
 using MELMEREN.SourceCode.Data;
 

@@ -6,8 +6,6 @@ using MELMEREN.SourceCode.Data;
 using MELMEREN.SourceCode.Helpers;
 
 using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
-using LangKeyword = MELMEREN.CSharpParser.LanguageKeyword;
-using LangSyntaxFacts = MELMEREN.CSharpParser.LanguageSyntaxFacts;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

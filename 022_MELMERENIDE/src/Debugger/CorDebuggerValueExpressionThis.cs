@@ -8,8 +8,6 @@ using MELMEREN.CodeCompletion;
 using MELMEREN.SourceCode.Helpers;
 
 using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
-using LangKeyword = MELMEREN.CSharpParser.LanguageKeyword;
-using LangSyntaxFacts = MELMEREN.CSharpParser.LanguageSyntaxFacts;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

@@ -14,7 +14,6 @@ using MELMEREN.Windows.Forms;
 
 using MELMEREN.XSpace;
 using MELMEREN.XUtility;
-using MELMEREN.Utility;
 using MELMEREN.File;
 using MELMEREN.File.Ogre3D;
 using MELMEREN.Localization;
