@@ -102,6 +102,33 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void CrefOfAParsedMethodNamesItsTypeAndParameterTypes()
+		{
+			const string text =
+				"namespace Demo.Inner\n" +
+				"{\n" +
+				"\tclass Node\n" +
+				"\t{\n" +
+				"\t\tpublic Node Link(Node other, Node[,] grid, ref Node last) { return other; }\n" +
+				"\t\tpublic Node(Node parent) { }\n" +
+				"\t}\n" +
+				"}\n";
+			CodeCompletionCSharpParser parser = new CodeCompletionCSharpParser();
+			RootCodeNode root = new RootCodeNode();
+			parser.ResetResult(null, null, root);
+			Assert.True(CSharpParser.CSharpParser.Launcher.Default.ParseFile(parser, new CSharpTokenizer(new ScannerReader(new StringReader(text)))));
+			ICodeCompletionObject ns = List(c => root.ListNamespaces(null, c)).Single();
+			ICodeCompletionObject inner = List(c => ns.Container.ListNamespaces(null, c)).Single();
+			ICodeCompletionObject node = List(c => inner.Container.ListTypes("Node", c)).Single();
+			List<ICodeCompletionObject> members = List(c => node.Container.ListNontypeMembers(null, c));
+
+			MELMEREN.CodeCompletion.XmlDoc.XmlCrefComposer composer = MELMEREN.CodeCompletion.XmlDoc.XmlCrefComposer.Instance;
+			Assert.Equal("T:Demo.Inner.Node", composer.Compose(node));
+			Assert.Equal("M:Demo.Inner.Node.Link(Demo.Inner.Node,Demo.Inner.Node[0:,0:],Demo.Inner.Node@)", composer.Compose(members[0]));
+			Assert.Equal("M:Demo.Inner.Node.#ctor(Demo.Inner.Node)", composer.Compose(members[1]));
+		}
+
+		[Fact]
 		public void TypeStringBecomesATypeLiteralAndFormatsBack()
 		{
 			ITypeLiteral literal = TypeLiteralBuilder.Parse("System.Collections.Generic.Dictionary<string, int[,]>");
