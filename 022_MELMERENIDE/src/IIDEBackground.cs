@@ -4,15 +4,12 @@ using System.Windows.Forms;
 
 using MELMEREN.Localization;
 using MELMEREN.TextDocument;
-using MELMEREN.TextDocument.Rendering;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.SourceCode.Project;
-using MELMEREN.TextDocument.ExternalSource;
 using MELMEREN.Tools.Utility;
 using MELMEREN.XUtility;
 
-using MELMEREN.IDE.Plugins;
 using MELMEREN.IDE.CodeNavigator;
 using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;

@@ -12,7 +12,6 @@ namespace MELMEREN.IDE {
     using MELMEREN.SourceCode.Languages;
     using static MELMEREN.SourceCode.UserData.DataObject;
     using MELMEREN.SourceCode.Project;
-    using MELMEREN.SourceCode.Build;
     using MELMEREN.XUtility;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Drawing;
 using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.XUtility;
-using MELMEREN.SourceCode.Languages.CSharp.SyntaxNodes;
 
 namespace MELMEREN.IDE.CodeNavigator
 {

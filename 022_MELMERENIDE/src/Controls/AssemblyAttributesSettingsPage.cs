@@ -9,7 +9,6 @@ using MELMEREN.IDE.Services;
 using MELMEREN.IDE.Utilities;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.FileFormat.CSharp;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.SourceCode.UserData;
 using static MELMEREN.SourceCode.UserData.DataObject;

@@ -12,7 +12,6 @@ using MELMEREN.Debugging;
 using MELMEREN.Localization;
 using MELMEREN.Tools.Utility;
 using MELMEREN.IDE.Debugger;
-using MELMEREN.IDE.Forms;
 using MELMEREN.IDE.Services;
 
 namespace MELMEREN.IDE.Controls

@@ -1,5 +1,4 @@
 using System;
-using MELMEREN.IDE.Controls.DocumentErrorDetails;
 
 namespace MELMEREN.IDE.Controls
 {

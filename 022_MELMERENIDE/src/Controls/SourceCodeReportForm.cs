@@ -5,7 +5,6 @@ namespace MELMEREN.IDE.Controls {
     using MELMEREN.Windows.Forms;
     using MELMEREN.SourceCode;
     using MELMEREN.SourceCode.Project;
-    using MELMEREN.SourceCode.Build;
     using MELMEREN.SourceCode.UserData;
     using MELMEREN.Localization;
     using MELMEREN.IDE.Services;

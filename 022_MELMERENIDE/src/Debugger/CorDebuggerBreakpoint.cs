@@ -8,7 +8,6 @@ using MELMEREN.IDE.CodeNavigator;
 using MELMEREN.IDE.DocumentManagement;
 using System.Runtime.InteropServices;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.SyntaxTreeNodes;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.Project;
 

@@ -2,12 +2,7 @@ using System;
 using MELMEREN.Debugging;
 using MELMEREN.SourceCode;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Data.ObjectDescriptions;
-using MELMEREN.SourceCode.SyntaxItems;
 using MELMEREN.SourceCode.Languages;
-using MELMEREN.SourceCode.Languages.CSharp;
-using MELMEREN.Utility;
-using MELMEREN.IDE.Properties;
 using MELMEREN.SourceCode.Data;
 
 namespace MELMEREN.IDE.Debugger

@@ -3,7 +3,6 @@ using System;
 using MELMEREN.Debugging;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
-using MELMEREN.SourceCode.Helpers;
 
 using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
 using LangKeyword = MELMEREN.CSharpParser.LanguageKeyword;

@@ -5,7 +5,6 @@ using MELMEREN.Debugging;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Helpers;
 
 using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
 using LangKeyword = MELMEREN.CSharpParser.LanguageKeyword;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using MELMEREN.TextDocument;
 using MELMEREN.XUtility;
 
-using MELMEREN.IDE.Plugins;
 using MELMEREN.IDE.CodeNavigator;
 using MELMEREN.IDE.DocumentManagement;
 

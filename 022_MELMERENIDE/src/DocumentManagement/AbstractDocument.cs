@@ -1,6 +1,5 @@
 using System;
 using MELMEREN.SourceCode.Project;
-using MELMEREN.IDE.Controls.CodeEditor.UI;
 using System.Windows.Forms;
 
 namespace MELMEREN.IDE.DocumentManagement

@@ -1,5 +1,4 @@
 using MELMEREN.SourceCode.Project;
-using MELMEREN.IDE.Controls.CodeEditor.UI;
 using System.Windows.Forms;
 
 namespace MELMEREN.IDE.DocumentManagement

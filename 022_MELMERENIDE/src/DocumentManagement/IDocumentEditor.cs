@@ -6,15 +6,10 @@ using MELMEREN.Localization;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.TextDocument;
-using MELMEREN.TextDocument.Rendering;
-using MELMEREN.TextDocument.ExternalSource;
-using MELMEREN.TextDocument.Search;
 using MELMEREN.Tools.Utility;
 
-using MELMEREN.IDE.Menu;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.CodeNavigator;
-using MELMEREN.IDE.Search;
 
 namespace MELMEREN.IDE.DocumentManagement
 {

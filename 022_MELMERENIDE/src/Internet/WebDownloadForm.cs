@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using MELMEREN.XUtility;
 using MELMEREN.IDE.Services;
 using System.ComponentModel;
-using MELMEREN.IDE.Localization;
 using MELMEREN.IDE.Controls;
 using MELMEREN.Windows.Forms;
 

@@ -6,7 +6,6 @@ using System.CodeDom.Compiler;
 
 using MELMEREN.SourceCode;
 using MELMEREN.TextDocument;
-using MELMEREN.SourceCode.Services;
 using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.CodeCompletion.TextEditor;
 using MELMEREN.IDE.DocumentManagement;

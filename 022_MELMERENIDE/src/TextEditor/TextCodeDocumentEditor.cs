@@ -6,7 +6,6 @@ namespace MELMEREN.IDE.TextEditor
     using MELMEREN.Collections;
     using MELMEREN.IDE.DocumentManagement;
     using MELMEREN.SourceCode;
-    using MELMEREN.SourceCode.Language;
     using MELMEREN.SourceCode.UserData;
     using MELMEREN.TextDocument;
     using MELMEREN.Windows.Forms;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using MELMEREN.IDE.Plugins;
 using MELMEREN.Windows.Forms;
 
 namespace MELMEREN.IDE.Controls.Toolbars

@@ -2,7 +2,6 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Project;
 
 using MELMEREN.Localization;
-using MELMEREN.IDE.CodeObjectTree;
 
 namespace MELMEREN.Documentation
 {

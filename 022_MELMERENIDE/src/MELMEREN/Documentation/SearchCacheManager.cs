@@ -1,6 +1,5 @@
 using System.Collections;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.Documentation;
 
 namespace MELMEREN.Documentation {
 	/// <summary>
