@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using Debugger = MELMEREN.CorDebug;
 using MELMEREN.IDE.Debugger;
 
 using MELMEREN.IDE.Services;
