@@ -56,7 +56,7 @@ namespace MELMEREN.Tests
 			{
 				Assert.Same(main, ApplicationManager.ApplicationMainForm);
 				Assert.NotNull(XServiceManager.Services[typeof(IStatusBarService)]);
-				Assert.Equal(new[] { "File", "Edit", "View" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
+				Assert.Equal(new[] { "File", "Edit", "View", "Help" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
 				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[0];
 				Assert.Equal("Exit", exit.Text.Replace("&", ""));
 				Assert.True(exit.Visible);
@@ -89,6 +89,42 @@ namespace MELMEREN.Tests
 				main.Dispose();
 			}
 			Assert.Null(commands.DefaultActions["File.Exit"]);
+			Assert.Null(commands.DefaultActions["Help.Help"]);
+		}
+
+		// The web download form's worker reads a URL to the end, reporting the bytes so far, or keeps the failure.
+		[Fact]
+		public void WebDownloadDeliversALocalUrlOrKeepsItsFailure()
+		{
+			string path = System.IO.Path.GetTempFileName();
+			try
+			{
+				byte[] content = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
+				System.IO.File.WriteAllBytes(path, content);
+				MELMEREN.IDE.Internet.DownloadThread download = new MELMEREN.IDE.Internet.DownloadThread();
+				download.DownloadUrl = new Uri(path).AbsoluteUri;
+				byte[] received = null;
+				int lastRead = 0, total = 0, errors = 0;
+				download.ProgressCallback += (read, length) => { lastRead = read; total = length; };
+				download.CompleteCallback += data => received = data;
+				download.ErrorCallback += (sender, e) => errors++;
+				download.Download();
+				Assert.Equal(content, received);
+				Assert.Equal(3000, lastRead);
+				Assert.Equal(3000, total);
+				Assert.Equal(0, errors);
+
+				download.DownloadUrl = new Uri(path + ".missing").AbsoluteUri;
+				received = null;
+				download.Download();
+				Assert.Null(received);
+				Assert.Equal(1, errors);
+				Assert.NotNull(download.Exception);
+			}
+			finally
+			{
+				System.IO.File.Delete(path);
+			}
 		}
 	}
 }

@@ -30,6 +30,7 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
 			new string[] { "View", "View.Fullscreen" },
+			new string[] { "Help", "Help.Help" },
 		};
 
 		/// <summary>
@@ -122,13 +123,15 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: leaving the IDE and switching to full screen.
+		/// The actions the window runs itself: leaving the IDE, switching to full screen and opening
+		/// the application's help.
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 		}
 
 		private void ToggleFullScreen()
@@ -166,6 +169,7 @@ namespace MELMEREN.IDE.Controls
 			{
 				commandService.DefaultActions.Remove("File.Exit");
 				commandService.DefaultActions.Remove("View.Fullscreen");
+				commandService.DefaultActions.Remove("Help.Help");
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();
