@@ -933,12 +933,12 @@ namespace MELMEREN.IDE.Debugger
 			public CustomizedDebugger(bool unmanaged) : base(unmanaged)
 			{}
 			
-			protected override string FormatTypeLiteral(ITypeLiteral typeLiteral)
+			protected internal override string FormatTypeLiteral(ITypeLiteral typeLiteral)
 			{
 				return MELMEREN.SourceCode.Languages.LanguageManager.CurrentLanguage.FormatType(typeLiteral);
 			}
 			
-			protected override string FormatValue(object value)
+			protected internal override string FormatValue(object value)
 			{
 				try
 				{

@@ -6,6 +6,7 @@ using System.CodeDom.Compiler;
 
 using MELMEREN.SourceCode;
 using MELMEREN.TextDocument;
+using Document = MELMEREN.TextDocument.Document;
 using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.CodeCompletion.TextEditor;
 using MELMEREN.IDE.DocumentManagement;
