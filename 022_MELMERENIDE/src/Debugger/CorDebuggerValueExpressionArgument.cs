@@ -6,9 +6,6 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.CodeCompletion;
 
-using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
-using LangKeyword = MELMEREN.CSharpParser.LanguageKeyword;
-using LangSyntaxFacts = MELMEREN.CSharpParser.LanguageSyntaxFacts;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

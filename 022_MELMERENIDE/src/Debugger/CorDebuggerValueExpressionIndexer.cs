@@ -4,9 +4,6 @@ using MELMEREN.Debugging;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 
-using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
-using LangKeyword = MELMEREN.CSharpParser.LanguageKeyword;
-using LangSyntaxFacts = MELMEREN.CSharpParser.LanguageSyntaxFacts;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

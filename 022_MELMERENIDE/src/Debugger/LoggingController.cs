@@ -12,7 +12,6 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.XUtility;
-using MELMERENIcon=MELMEREN.IDE.Controls.MELMERENIcon;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>
