@@ -3,9 +3,7 @@ using System;
 using MELMEREN.Debugging;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
-using MELMEREN.SourceCode.Helpers;
 
-using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

@@ -5,9 +5,7 @@ using MELMEREN.Debugging;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.CodeCompletion;
-using MELMEREN.SourceCode.Helpers;
 
-using DSynFacade = MELMEREN.IDE.Debugger.CorDebuggerSyntaxFacade;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>

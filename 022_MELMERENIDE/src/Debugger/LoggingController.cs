@@ -5,20 +5,13 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using MELMEREN.Debugging;
-using MELMEREN.IDE.Debugger.Controls;
-using MELMEREN.IDE.Source.Search;
 using MELMEREN.IDE.Utilities;
 using Environment = System.Environment;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.CompletionProvider;
-using MELMEREN.SourceCode.Documentation;
-using MELMEREN.SourceCode.Documentation.Doc;
-using MELMEREN.SourceCode.Documentation.Comments;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.XUtility;
-using MELMERENIcon=MELMEREN.IDE.Controls.MELMERENIcon;
 
 namespace MELMEREN.IDE.Debugger {
 	/// <summary>
