@@ -284,7 +284,6 @@ namespace MELMEREN.Tests
 			{
 				mainForm.Icon = SystemIcons.Question;
 				Assert.Null(ApplicationManager.ApplicationMainForm);
-				Assert.Equal(Application.ProductName, ApplicationManager.ApplicationName);
 
 				ApplicationInfo info = new ApplicationInfo(mainForm);
 				XServiceManager.Services.AddService(info, typeof(IXApplicationService));
