@@ -40,6 +40,26 @@ namespace MELMEREN.DirectX.DirectMusic
       }
 
       /// <summary>
+      /// Attenuation of the path's output buffer in hundredths of a decibel, from
+      /// <see cref="Audio.VolumeMax"/> (0, no attenuation) down to -10000 (silence).
+      /// </summary>
+      public unsafe int Volume
+      {
+         get
+         {
+            return this.buffer->Volume;
+         }
+         set
+         {
+            if (value > Audio.VolumeMax || value < -10000)
+            {
+               throw new ArgumentOutOfRangeException("value");
+            }
+            this.buffer->Volume = value;
+         }
+      }
+
+      /// <summary>
       /// Releases the output buffer and the path.
       /// </summary>
       unsafe void UnmanagedFree()

@@ -462,5 +462,9 @@ namespace Microsoft.DirectX.Direct3D
 		public TextureAddress AddressU = TextureAddress.Wrap;
 		public TextureAddress AddressV = TextureAddress.Wrap;
 		public int BorderColorValue;
+		public TextureFilter MinFilter = TextureFilter.Point;
+		public TextureFilter MagFilter = TextureFilter.Point;
+		public TextureFilter MipFilter = TextureFilter.None;
+		public int MaxAnisotropy = 1;
 	}
 }

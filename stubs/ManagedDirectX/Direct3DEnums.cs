@@ -80,7 +80,7 @@ namespace Microsoft.DirectX.Direct3D
 	public enum VertexFormats
 	{
 		Position = 0x2, Transformed = 0x4, Normal = 0x10, PositionNormal = 0x12, Diffuse = 0x40,
-		Texture1 = 0x100,
+		Texture1 = 0x100, Texture2 = 0x200,
 	}
 
 	public enum PrimitiveType
@@ -120,7 +120,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	public enum Blend
 	{
-		SourceAlpha = 5, InvSourceAlpha = 6,
+		Zero = 1, One = 2, SourceAlpha = 5, InvSourceAlpha = 6, DestinationColor = 9,
 	}
 
 	public enum FogMode
@@ -156,7 +156,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	public enum TextureFilter
 	{
-		None = 0, Point = 1, Linear = 2,
+		None = 0, Point = 1, Linear = 2, Anisotropic = 3,
 	}
 
 	public enum TextureTransform

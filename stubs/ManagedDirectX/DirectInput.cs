@@ -74,6 +74,12 @@ namespace Microsoft.DirectX.DirectInput
 			return new DeviceList();
 		}
 
+		/// <summary>No device suits the actions: the stand-in has none attached.</summary>
+		public static SemanticsInstanceList GetDevices(ActionFormat actionFormat, string userName, EnumDevicesBySemanticsFlags flags)
+		{
+			return new SemanticsInstanceList();
+		}
+
 		/// <summary>The stand-in has no configuration dialog; the mapping stays as it is.</summary>
 		public static void ConfigureDevices(ConfigureDevicesParameters parameters, ConfigureDevicesFlags flags)
 		{
@@ -137,6 +143,15 @@ namespace Microsoft.DirectX.DirectInput
 		}
 
 		public void Poll()
+		{
+		}
+
+		/// <summary>Binds the actions to the device's objects: the stand-in's devices have none.</summary>
+		public void BuildActionMap(ActionFormat actionFormat, string userName, ActionMapControl flags)
+		{
+		}
+
+		public void SetActionMap(ActionFormat actionFormat, string userName, ApplyActionMap flags)
 		{
 		}
 
@@ -331,9 +346,46 @@ namespace Microsoft.DirectX.DirectInput
 		public int ObjectId;
 	}
 
-	/// <summary>A set of actions.</summary>
+	/// <summary>A set of actions of one game genre.</summary>
 	public class ActionFormat
 	{
+		public Guid ActionMapGuid;
+		public int Genre;
+		public int BufferSize;
+		public Action[] Actions = new Action[0];
+	}
+
+	[Flags]
+	public enum EnumDevicesBySemanticsFlags
+	{
+		AttachedOnly = 0,
+	}
+
+	public enum ActionMapControl
+	{
+		Default = 0,
+	}
+
+	public enum ApplyActionMap
+	{
+		Default = 0,
+	}
+
+	/// <summary>A device found for the actions of an action format.</summary>
+	public struct SemanticsInstance
+	{
+		public DeviceInstance Instance;
+	}
+
+	/// <summary>Devices found by <see cref="Manager.GetDevices(ActionFormat, string, EnumDevicesBySemanticsFlags)"/>.</summary>
+	public class SemanticsInstanceList : IEnumerable
+	{
+		ArrayList devices = new ArrayList();
+
+		public IEnumerator GetEnumerator()
+		{
+			return devices.GetEnumerator();
+		}
 	}
 
 	/// <summary>What the device configuration dialog shows.</summary>

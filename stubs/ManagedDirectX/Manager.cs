@@ -229,6 +229,12 @@ namespace Microsoft.DirectX.Direct3D
 			get { return new DeviceCaps(); }
 		}
 
+		/// <summary>The stand-in samples without anisotropic filtering.</summary>
+		public int MaxAnisotropy
+		{
+			get { return 1; }
+		}
+
 		/// <summary>The stand-in generates no mipmaps.</summary>
 		public DriverCaps DriverCaps
 		{

@@ -106,6 +106,13 @@ namespace Microsoft.DirectX.Direct3D
 			get { return vertexBuffer.Description.Size / VertexInformation.GetFormatSize(vertexFormat); }
 		}
 
+		/// <summary>Draws the faces of one attribute id; the stand-in device draws nothing.</summary>
+		public void DrawSubset(int attributeId)
+		{
+			if (disposed)
+				throw new ObjectDisposedException("mesh");
+		}
+
 		public void Dispose()
 		{
 			if (disposed)

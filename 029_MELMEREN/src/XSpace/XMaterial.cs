@@ -1,7 +1,6 @@
 using System;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using Drawing = System.Drawing;
 using Globalization = System.Globalization;
 using IO = System.IO;
 using Threading = System.Threading;
@@ -9,6 +8,7 @@ using MELMEREN.XUtility;
 using RENSANIA;
 
 namespace MELMEREN.XSpace {
+	using Drawing = System.Drawing;
 	/// <summary>
 	/// Represents a material state within the XSpace engine.
 	/// 

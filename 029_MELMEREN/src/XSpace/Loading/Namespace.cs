@@ -1,0 +1,4 @@
+namespace MELMEREN.XSpace.Loading
+{
+	// Declares the namespace for the files that import it; it has no types of its own.
+}
