@@ -292,6 +292,13 @@ namespace Microsoft.DirectX.Direct3D
 			OptimizeInPlace(flags, (int[])null);
 		}
 
+		/// <summary>True when the ray hits a face.</summary>
+		public bool Intersect(Vector3 rayPos, Vector3 rayDir)
+		{
+			IntersectInformation[] hits;
+			return Intersect(rayPos, rayDir, out hits);
+		}
+
 		/// <summary>The first face the ray hits (nearest to its origin, either side of the face).</summary>
 		public bool Intersect(Vector3 rayPos, Vector3 rayDir, out IntersectInformation closestHit)
 		{

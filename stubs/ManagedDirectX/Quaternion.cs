@@ -129,6 +129,12 @@ namespace Microsoft.DirectX
 				k1 * q1.Z + k2 * q2.Z, k1 * q1.W + k2 * q2.W);
 		}
 
+		/// <summary>The opposite rotation of a unit quaternion.</summary>
+		public static Quaternion Conjugate(Quaternion q)
+		{
+			return new Quaternion(-q.X, -q.Y, -q.Z, q.W);
+		}
+
 		/// <summary>The rotation <paramref name="left"/> followed by <paramref name="right"/> (the Hamilton product right x left).</summary>
 		public static Quaternion operator *(Quaternion left, Quaternion right)
 		{

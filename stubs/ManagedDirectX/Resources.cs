@@ -140,6 +140,14 @@ namespace Microsoft.DirectX.Direct3D
 			return memory.Lock(offsetToLock, sizeToLock, flags);
 		}
 
+		/// <summary>Locks the vertices as an array of <paramref name="typeVertex"/> (the buffer's vertex type).</summary>
+		public Array Lock(int offsetToLock, Type typeVertex, LockFlags flags, params int[] ranks)
+		{
+			if (typeVertex != vertexType)
+				throw new ArgumentException(null, "typeVertex");
+			return Lock(offsetToLock, flags);
+		}
+
 		/// <summary>Locks the vertices from byte <paramref name="offsetToLock"/> as an array of the buffer's vertex type; <see cref="Unlock"/> writes the array back.</summary>
 		public Array Lock(int offsetToLock, LockFlags flags)
 		{
@@ -316,6 +324,12 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			pitch = Pitch;
 			return memory.Lock(rect.Y * pitch + rect.X * PixelSize(description.Format), 0, flags);
+		}
+
+		public GraphicsStream LockRectangle(Rectangle rect, LockFlags flags)
+		{
+			int pitch;
+			return LockRectangle(rect, flags, out pitch);
 		}
 
 		public GraphicsStream LockRectangle(LockFlags flags, out int pitch)

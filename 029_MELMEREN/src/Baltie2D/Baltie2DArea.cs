@@ -194,7 +194,7 @@ namespace MELMEREN.Baltie2D
 				if (tile != Baltie2DTile.None)
 				{
 					XSprite2D sprite = new XSprite2D(TilesBank.GetTilesBitmap(tile));
-					sprite.Position = GetFieldPosition(x, y);
+					((XSprite)sprite).Position = GetFieldPosition(x, y);
 					fieldSprites[x, y] = sprite;
 					Add(sprite);
 				}

@@ -33,5 +33,11 @@ namespace MELMEREN.XSpace
 			Tu = tu;
 			Tv = tv;
 		}
+
+		/// <summary>Sets the vertex colour.</summary>
+		public void SetColor(System.Drawing.Color color)
+		{
+			Color = color.ToArgb();
+		}
 	}
 }

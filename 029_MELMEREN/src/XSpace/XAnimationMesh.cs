@@ -11,7 +11,7 @@ namespace MELMEREN.XSpace
 	/// (<see cref="UpdateTransform"/>), copies the pose and puts them back
 	/// (<see cref="ResetTransform"/>) while holding the mesh's lock.
 	/// </summary>
-	public class XAnimationMesh : XDisposableObject
+	public class XAnimationMesh : XDisposableObject, IXFromResource
 	{
 		private readonly XAnimationFrame rootFrame;
 		private readonly AnimationController animationController;

@@ -12,6 +12,8 @@ namespace MELMEREN.XSpace
 		/// </summary>
 		Material = 0,
 
+		Default = 0,
+
 		/// <summary> All materials are processed counter-clockwise.
 		/// </summary>
 		CounterClockwise = 1,

@@ -71,6 +71,14 @@ namespace MELMEREN.XSpace
 			{
 				get { return !IsEmpty && File.Exists(FullFileName); }
 			}
+
+			/// <summary>
+			/// The file as a resource location; null for the empty location.
+			/// </summary>
+			public MELMEREN.XUtility.IXResourceLocation GetResourceLocation()
+			{
+				return IsEmpty ? null : new XFileResourceLocation(FullFileName);
+			}
 		}
 
 		private static readonly object syncRoot = new object();

@@ -6,9 +6,9 @@ using Microsoft.DirectX.Direct3D;
 namespace MELMEREN.XSpace
 {
 	/// <summary>
-	/// The twelve edges of a box drawn as lines. The box is given by its eight corners, corner
-	/// i taking the maximum on X when bit 0 of i is set, on Y for bit 1 and on Z for bit 2 (the
-	/// order of <see cref="IXBoxVertices.GetVertex"/>).
+	/// The twelve edges of a box drawn as lines. The box is given by its eight corners: the
+	/// four of the bottom face in turn around it, then the four of the top face in the same
+	/// turn (corner 4 + i above corner i).
 	/// </summary>
 	public class XLineBoxPrimitive : XLinePrimitiveBase
 	{
@@ -32,15 +32,16 @@ namespace MELMEREN.XSpace
 			if (corners == null) throw new ArgumentNullException("corners");
 			if (corners.Length != 8) throw new ArgumentException(null, "corners");
 
-			// Each edge joins a corner to the one differing in a single axis bit.
+			// Each face's ring of four edges, then the four edges joining the faces.
 			Vector3[] lines = new Vector3[24];
 			int n = 0;
-			for (int bit = 1; bit <= 4; bit <<= 1) {
-				for (int i = 0; i < 8; i++) {
-					if ((i & bit) != 0) continue;
-					lines[n++] = corners[i];
-					lines[n++] = corners[i | bit];
-				}
+			for (int i = 0; i < 4; i++) {
+				lines[n++] = corners[i];
+				lines[n++] = corners[(i + 1) % 4];
+				lines[n++] = corners[4 + i];
+				lines[n++] = corners[4 + (i + 1) % 4];
+				lines[n++] = corners[i];
+				lines[n++] = corners[4 + i];
 			}
 			base.SetVertices(lines);
 		}
@@ -55,9 +56,12 @@ namespace MELMEREN.XSpace
 				IsEmpty = true;
 				return;
 			}
+			// GetVertex numbers corners by bits (X = 1, Y = 2, Z = 4); this walks them around the
+			// bottom face and then the top face.
+			int[] ring = { 0, 1, 5, 4, 2, 3, 7, 6 };
 			Vector3[] corners = new Vector3[8];
 			for (int i = 0; i < 8; i++)
-				corners[i] = box.GetVertex(i);
+				corners[i] = box.GetVertex(ring[i]);
 			SetVertices(corners);
 		}
 

@@ -9,6 +9,10 @@ namespace MELMEREN.XSpace {
 		/// </summary>
 		Unspecified = 0,
 
+		/// <summary> Same as <see cref="Unspecified"/>: no cull bit set.
+		/// </summary>
+		Default = 0,
+
 		/// <summary> Counter-clockwise culling. Commonly used for front faces.
 		/// </summary>
 		CounterClockwise = 1,

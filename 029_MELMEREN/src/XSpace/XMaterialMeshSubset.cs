@@ -133,6 +133,18 @@ namespace MELMEREN.XSpace
 			}
 		}
 
+		/// <summary>
+		/// A copy drawn with the same material and over the same range, with no handlers of
+		/// <see cref="MaterialChanged"/>; the caller sets the copy's mesh.
+		/// </summary>
+		public XMaterialMeshSubset Clone()
+		{
+			XMaterialMeshSubset clone = (XMaterialMeshSubset)MemberwiseClone();
+			clone.MaterialChanged = null;
+			clone.boundingVolumeValid = false;
+			return clone;
+		}
+
 		XMaterial IXRenderableMaterial.GetMaterial()
 		{
 			return material;

@@ -27,6 +27,8 @@ namespace MELMEREN.XSpace
 		public Vector3 Position;
 		/// <summary>The normal at the point hit, blended from the corner normals.</summary>
 		public Vector3 Normal;
+		/// <summary>True when the face hit is of a transparent material and a face behind it was not chosen.</summary>
+		public bool IsTransparent;
 		/// <summary>Vertex indices of the face's corners.</summary>
 		public int[] FaceVertexIndices;
 		/// <summary>Positions of the face's corners.</summary>

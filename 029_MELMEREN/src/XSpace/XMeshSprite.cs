@@ -8,9 +8,16 @@ namespace MELMEREN.XSpace
 	/// <summary>
 	/// A sprite that shows a mesh. Its bounding volume and ray hits are those of the mesh.
 	/// </summary>
-	public class XMeshSprite : XSprite, IXSpriteWithMesh
+	public class XMeshSprite : XMaterialSprite, IXSpriteWithMesh
 	{
 		private XMaterialMesh mesh;
+
+		/// <summary>
+		/// For derived sprites that make their mesh after construction and set <see cref="Mesh"/>.
+		/// </summary>
+		protected XMeshSprite()
+		{
+		}
 
 		/// <summary>Creates a sprite showing <paramref name="mesh"/>.</summary>
 		public XMeshSprite(XMaterialMesh mesh)
@@ -34,10 +41,14 @@ namespace MELMEREN.XSpace
 		}
 
 		/// <summary>The material of the mesh.</summary>
-		public XMaterial Material
+		public override XMaterial Material
 		{
-			get { return mesh.Material; }
-			set { mesh.Material = value; }
+			get { return mesh != null ? mesh.Material : base.Material; }
+			set
+			{
+				if (mesh != null) mesh.Material = value;
+				else base.Material = value;
+			}
 		}
 
 		/// <summary>The mesh's bounding volume.</summary>
@@ -68,8 +79,9 @@ namespace MELMEREN.XSpace
 		[EditorBrowsable(EditorBrowsableState.Advanced)]
 		protected override void PutRenderable(XRenderQueue queue, XRenderContext context)
 		{
-			foreach (XMaterialMeshSubset subset in mesh.Subsets)
-				queue.Add(subset, this, subset);
+			if (mesh != null)
+				foreach (XMaterialMeshSubset subset in mesh.Subsets)
+					queue.Add(subset, this, subset);
 			base.PutRenderable(queue, context);
 		}
 

@@ -10,6 +10,8 @@ namespace MELMEREN.XSpace
 
 		/// <summary> No check.
 		/// </summary>
+		None = 0,
+
 		Default = 0,
 
 		/// <summary> Mesh bit (<see cref="SimpleMesh"/> ∨ <see cref="AnimationMesh"/>).

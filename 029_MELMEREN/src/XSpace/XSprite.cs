@@ -299,8 +299,19 @@ namespace MELMEREN.XSpace
 
 		private static int lastId;
 
-		/// <summary>Direction the sprite looks to, unrotated: +Z.</summary>
-		protected static readonly Vector3 ForwardDirection = new Vector3(0f, 0f, 1f);
+		/// <summary>Direction the sprite looks to, unrotated: +Z unless a derived sprite faces another way.</summary>
+		protected Vector3 ForwardDirection = new Vector3(0f, 0f, 1f);
+
+		/// <summary>
+		/// Length of one unit of the space in metres, as the 3D sound measures distances.
+		/// </summary>
+		public static float LengthUnit = 1f;
+
+		/// <summary>Turns a direction in the parent's coordinates into the orientation that faces it.</summary>
+		protected internal delegate Quaternion PointAtHandler(Vector3 parentLocalDirection);
+
+		/// <summary>How <see cref="PointAtParentLocalDirection"/> turns the sprite; the shortest turn unless a derived sprite sets another.</summary>
+		protected internal PointAtHandler pointAtAlgorithm;
 		/// <summary>Upward direction of the sprite, unrotated: +Y.</summary>
 		protected static readonly Vector3 UpwardDirection = new Vector3(0f, 1f, 0f);
 
@@ -486,7 +497,14 @@ namespace MELMEREN.XSpace
 			}
 		}
 
+		/// <summary>The subsprite at <paramref name="index"/> of <see cref="Sprites"/>.</summary>
+		public XSprite this[int index]
+		{
+			get { return Sprites[index]; }
+		}
+
 		/// <summary>The subsprites.</summary>
+
 		public XSpriteCollection Sprites
 		{
 			get
@@ -689,16 +707,24 @@ namespace MELMEREN.XSpace
 			Position = new Vector3(x, y, z);
 		}
 
+		/// <summary>Moves the sprite to (<paramref name="x"/>, <paramref name="y"/>) in the parent's plane, keeping its Z (for 2D sprites).</summary>
+		public void SetPosition(float x, float y)
+		{
+			SetPosition(x, y, position.Z);
+		}
+
 		/// <summary>The X of <see cref="Position"/>.</summary>
 		public float X
 		{
 			get { return position.X; }
+			set { SetPosition(value, position.Y, position.Z); }
 		}
 
 		/// <summary>The Y of <see cref="Position"/>.</summary>
 		public float Y
 		{
 			get { return position.Y; }
+			set { SetPosition(position.X, value, position.Z); }
 		}
 
 		/// <summary>
@@ -749,6 +775,45 @@ namespace MELMEREN.XSpace
 					OnLocalTransformationChanged();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The turn that brings +Z onto <see cref="ForwardDirection"/>.
+		/// </summary>
+		public Quaternion DirectionOrientation
+		{
+			get { return XSpaceUtility.Vector3RotationTo(XSpaceUtility.AxisZ, ForwardDirection); }
+		}
+
+		/// <summary>
+		/// Turns the sprite so that it faces <paramref name="direction"/>, given in the parent's
+		/// coordinates.
+		/// </summary>
+		public void PointAtParentLocalDirection(Vector3 direction)
+		{
+			if (direction.X == 0f && direction.Y == 0f && direction.Z == 0f) return;
+			PointAtHandler algorithm = pointAtAlgorithm;
+			Orientation = algorithm != null ? algorithm(direction) : PointAtShortestRotation(direction);
+		}
+
+		/// <summary>
+		/// The orientation reached from the unturned one by the shortest turn that brings the
+		/// forward direction onto <paramref name="direction"/>.
+		/// </summary>
+		protected internal Quaternion PointAtShortestRotation(Vector3 direction)
+		{
+			return XSpaceUtility.Vector3RotationTo(ForwardDirection, direction);
+		}
+
+		/// <summary>
+		/// The orientation facing <paramref name="direction"/> by a turn about the vertical axis
+		/// and a tilt up or down, without rolling: the sprite's up direction stays upward.
+		/// </summary>
+		protected internal Quaternion PointAtYawUpRotation(Vector3 direction)
+		{
+			float yaw = (float)Math.Atan2(direction.X, direction.Z);
+			float pitch = -(float)Math.Atan2(direction.Y, Math.Sqrt(direction.X * direction.X + direction.Z * direction.Z));
+			return Quaternion.Conjugate(DirectionOrientation) * Quaternion.RotationYawPitchRoll(yaw, pitch, 0f);
 		}
 
 		private static Quaternion FromAngles(float x, float y, float z)
@@ -1623,6 +1688,12 @@ namespace MELMEREN.XSpace
 		public virtual Matrix GetTransformMatrix(XRenderContext context, int index)
 		{
 			return ModelWorldTransformation;
+		}
+
+		/// <summary>True when the world transformation scales (normals then need renormalizing).</summary>
+		public bool IsScaled
+		{
+			get { return GetIsScaled(); }
 		}
 
 		/// <summary>True when the world transformation scales (normals then need renormalizing).</summary>

@@ -162,6 +162,19 @@ namespace MELMEREN.XSpace
 				if (!running) return;
 				running = false;
 				Detach();
+				System.Threading.Monitor.PulseAll(SyncRoot);
+			}
+		}
+
+		/// <summary>
+		/// Waits until the animation has ended (returns at once when it is not running).
+		/// </summary>
+		public void Join()
+		{
+			lock (SyncRoot)
+			{
+				while (running)
+					System.Threading.Monitor.Wait(SyncRoot, 50);
 			}
 		}
 
@@ -260,6 +273,7 @@ namespace MELMEREN.XSpace
 				{
 					running = false;
 					Detach();
+					System.Threading.Monitor.PulseAll(SyncRoot);
 				}
 			}
 		}

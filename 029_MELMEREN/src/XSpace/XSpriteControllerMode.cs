@@ -11,6 +11,8 @@ namespace MELMEREN.XSpace
 	{
 		/// <summary> Do not consider vertical part of Position. Used for projecting orientation to xz plane.
 		/// </summary>
+		None = 0,
+
 		HorizontalMove = 1,
 
 		/// <summary> Use collision detection while moving.

@@ -20,6 +20,11 @@ namespace MELMEREN.XUtility
 		string FullName { get; }
 
 		/// <summary>
+		/// True when the resource is there to be opened.
+		/// </summary>
+		bool Exists { get; }
+
+		/// <summary>
 		/// A new stream of the resource's content, or null when it cannot be opened. The caller
 		/// closes it.
 		/// </summary>

@@ -24,6 +24,14 @@ namespace MELMEREN.XUtility
 		{
 		}
 
+		/// <summary>
+		/// An error caused by <paramref name="innerException"/>.
+		/// </summary>
+		public XRtlException(string message, Exception innerException)
+			: base(message, innerException)
+		{
+		}
+
 		protected XRtlException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
