@@ -65,7 +65,7 @@ namespace BaltieProject
             }
 
             // Waits for the other animation threads to end before closing the application.
-            XSpace.XSpace.JoinAnimationThreads();
+            MELMEREN.XSpace.XSpace.JoinAnimationThreads();
             Application.Exit();
         }
 

@@ -45,7 +45,7 @@ namespace MELMEREN.DirectX.DirectMusic
       /// <summary>
       /// Initializes the engine for the given window; a second call does nothing.
       /// </summary>
-      public static unsafe void Initialize(Control window)
+      public static unsafe void Initialize(IWin32Window window)
       {
          lock (syncRoot)
          {

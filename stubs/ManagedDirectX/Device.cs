@@ -133,7 +133,17 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			PresentParameters p = presentationParameters.Length > 0 ? (PresentParameters)presentationParameters[0].Clone() : new PresentParameters();
 			IntPtr window = p.DeviceWindowHandle != IntPtr.Zero ? p.DeviceWindowHandle : creationParameters.FocusWindow;
-			System.Windows.Forms.Control control = window != IntPtr.Zero ? System.Windows.Forms.Control.FromHandle(window) : null;
+			System.Windows.Forms.Control control = null;
+			try
+			{
+				if (window != IntPtr.Zero)
+					control = System.Windows.Forms.Control.FromHandle(window);
+			}
+			catch (InvalidCastException)
+			{
+				// Mono's Control.FromHandle fails for a window that is not a control (a bare
+				// NativeWindow); such a window has no client size to take.
+			}
 			if (control != null)
 			{
 				if (p.BackBufferWidth == 0)

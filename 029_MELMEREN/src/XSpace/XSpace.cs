@@ -501,7 +501,7 @@ namespace MELMEREN.XSpace
         {
             if (!MELMEREN.DirectX.DirectMusic.Audio.IsInitialized)
             {
-                MELMEREN.DirectX.DirectMusic.Audio.Initialize((Control)DefaultScreen.FakeForm);
+                MELMEREN.DirectX.DirectMusic.Audio.Initialize(DefaultScreen.FakeForm);
             }
         }
 

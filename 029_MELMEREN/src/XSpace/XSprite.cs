@@ -1096,10 +1096,20 @@ namespace MELMEREN.XSpace
 		protected void NeedValidWorldTransform()
 		{
 			lock (SyncRoot) {
+				// A derived UpdateWorldTransform that reads the world transformation after the
+				// base part (the camera does) finds it current and must not start over.
+				if (updatingWorldTransform) return;
 				if (parent != null) parent.NeedValidWorldTransform();
-				UpdateWorldTransform();
+				updatingWorldTransform = true;
+				try {
+					UpdateWorldTransform();
+				} finally {
+					updatingWorldTransform = false;
+				}
 			}
 		}
+
+		private bool updatingWorldTransform;
 
 		/// <summary>
 		/// Computes the world transformation from the local one and the parent's.
