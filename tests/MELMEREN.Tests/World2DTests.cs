@@ -124,5 +124,24 @@ namespace MELMEREN.Tests
 			sender.Join();
 			Assert.Same(a, message.From);
 		}
+
+		[Fact]
+		public void GoingEastStepsOntoTheNextFieldAndStopsAtTheEdge()
+		{
+			Baltie2DArea area = new Baltie2DArea();
+			MELMEREN.Baltie2D.Baltie2D baltie = new MELMEREN.Baltie2D.Baltie2D();
+			area.Add(baltie);
+			baltie.Speed = MELMEREN.Baltie2D.Baltie2D.MaxSpeed;
+			baltie.Direction = Baltie2DDirection.East;
+			baltie.SetPosition(2, 3);
+			Assert.True(baltie.Go());
+			Assert.Equal(3, baltie.FieldX);
+			Assert.Equal(3, baltie.FieldY);
+
+			baltie.SetPosition(area.FieldCountX - 1, 3);
+			Assert.False(baltie.Go());
+			Assert.Equal(area.FieldCountX - 1, baltie.FieldX);
+			Assert.Equal(3, baltie.FieldY);
+		}
 	}
 }

@@ -104,21 +104,55 @@ namespace MELMEREN.Tests
 			EventHandler counter = delegate { changes++; };
 			XFileResourceLocator.ProjectFolderChanged += counter;
 			try {
-				File.WriteAllText(Path.Combine(folder, "MELMEREN.57.sgpm"), "");
-				Assert.Null(XFileResourceLocator.FindFile("MELMEREN.57.sgpm"));
+				File.WriteAllText(Path.Combine(folder, "MELMEREN.997.sgpm"), "");
+				Assert.Null(XFileResourceLocator.FindFile("MELMEREN.997.sgpm"));
 				XFileResourceLocator.ProjectFolder = folder;
 				Assert.Equal(1, changes);
-				Assert.Equal(Path.Combine(folder, "MELMEREN.57.sgpm"), XFileResourceLocator.FindFile("MELMEREN.57.sgpm"));
-				XFileResourceLocator.Location location = XFileResourceLocator.FindFileLocation("MELMEREN.57.sgpm");
+				Assert.Equal(Path.Combine(folder, "MELMEREN.997.sgpm"), XFileResourceLocator.FindFile("MELMEREN.997.sgpm"));
+				XFileResourceLocator.Location location = XFileResourceLocator.FindFileLocation("MELMEREN.997.sgpm");
 				Assert.True(location.Exists);
-				Assert.Equal("MELMEREN.57.sgpm", location.FileName);
-				Assert.True(XFileResourceLocator.FindFileLocation("MELMEREN.58.sgpm").IsEmpty);
+				Assert.Equal("MELMEREN.997.sgpm", location.FileName);
+				Assert.True(XFileResourceLocator.FindFileLocation("MELMEREN.998.sgpm").IsEmpty);
 				string[][] found = XFileResourceLocator.FindFiles(new System.Text.RegularExpressions.Regex(@"(?<n>MELMEREN\.\d+)\.sgpm$"), 10, "n");
-				Assert.Contains(found, pair => pair[0] == folder && pair[1] == "MELMEREN.57");
+				Assert.Contains(found, pair => pair[0] == folder && pair[1] == "MELMEREN.997");
 			} finally {
 				XFileResourceLocator.ProjectFolderChanged -= counter;
 				XFileResourceLocator.ProjectFolder = oldFolder;
 				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void TurnedSpriteStepsAlongItsNewHeading()
+		{
+			XSprite sprite = new XSprite();
+			sprite.SetPosition(1, 0, 2);
+			// A quarter turn to the right turns the forward +Z onto +X.
+			sprite.RotateDgr(0, 90, 0);
+			sprite.MoveLocalInDirection(new Vector3(0, 0, 1));
+			Near(new Vector3(2, 0, 2), sprite.Position);
+
+			XSprite pointed = new XSprite();
+			pointed.PointAtParentLocalDirection(new Vector3(-1, 0, 0));
+			pointed.MoveLocalInDirection(new Vector3(0, 0, 2));
+			Near(new Vector3(-2, 0, 0), pointed.Position);
+		}
+
+		[Fact]
+		public void AnimatorPlacesTheSpriteAlongItsPathThroughTheSharedTransform()
+		{
+			Matrix old = XSpriteAnimator.TransformMatrix;
+			try {
+				XSpriteAnimator.TransformMatrix = Matrix.Translation(0, 10, 0);
+				XSimpleSpriteAnimator animator = new XSimpleSpriteAnimator();
+				animator.Sprite = new XSprite();
+				animator.StartPosition = new Vector3(0, 0, 0);
+				animator.EndPosition = new Vector3(4, 0, 0);
+				animator.Animate(1.0, 1.0, false);
+				Near(new Vector3(4, 10, 0), animator.Sprite.Position);
+				Near(new Vector3(4, 0, 0), animator.Position);
+			} finally {
+				XSpriteAnimator.TransformMatrix = old;
 			}
 		}
 	}
