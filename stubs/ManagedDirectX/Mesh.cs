@@ -106,6 +106,13 @@ namespace Microsoft.DirectX.Direct3D
 			get { return vertexBuffer.Description.Size / VertexInformation.GetFormatSize(vertexFormat); }
 		}
 
+		/// <summary>Draws the faces of one attribute id; the stand-in device draws nothing.</summary>
+		public void DrawSubset(int attributeId)
+		{
+			if (disposed)
+				throw new ObjectDisposedException("mesh");
+		}
+
 		public void Dispose()
 		{
 			if (disposed)
@@ -283,6 +290,13 @@ namespace Microsoft.DirectX.Direct3D
 		public void OptimizeInPlace(MeshFlags flags, GraphicsStream adjacencyIn)
 		{
 			OptimizeInPlace(flags, (int[])null);
+		}
+
+		/// <summary>True when the ray hits a face.</summary>
+		public bool Intersect(Vector3 rayPos, Vector3 rayDir)
+		{
+			IntersectInformation[] hits;
+			return Intersect(rayPos, rayDir, out hits);
 		}
 
 		/// <summary>The first face the ray hits (nearest to its origin, either side of the face).</summary>
