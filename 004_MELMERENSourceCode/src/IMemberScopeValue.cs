@@ -12,7 +12,11 @@ namespace MELMEREN.SourceCode {
 		[System.ComponentModel.Browsable(false)]
 		Static = Class,
 		[System.ComponentModel.Browsable(false)]
-		None = Class
+		None = Class,
+		[System.ComponentModel.Browsable(false)]
+		Object = Instance,
+		[System.ComponentModel.Browsable(false)]
+		Public = Instance
 	}
 	public interface IMemberScopeValue : IGeneralValue, IChangeNotifier, IHasReadOnly {
 		MemberScope Value { get; set; }

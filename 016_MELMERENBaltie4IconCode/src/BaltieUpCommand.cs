@@ -4,6 +4,7 @@ using System;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.ReflectedData;
+using BooleanValue = MELMEREN.SourceCode.UserData.BooleanValue;
 
 using MELMEREN.Localization;
 using MELMEREN.CodeCompletion;

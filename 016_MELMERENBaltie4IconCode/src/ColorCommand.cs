@@ -171,7 +171,7 @@ namespace MELMEREN.Baltie4.IconCode
 				get { return ""; }
 			}
 
-			protected override void Perform()
+			protected internal override void Perform()
 			{
 				// The color is set before the flag, and each setter raises its own change
 				// notification.
@@ -179,7 +179,7 @@ namespace MELMEREN.Baltie4.IconCode
 				cmd.BaltieColor = newBaltieColor;
 			}
 
-			protected override void Reverse()
+			protected internal override void Reverse()
 			{
 				cmd.Color = oldColor;
 				cmd.BaltieColor = oldBaltieColor;

@@ -20,6 +20,8 @@ using MELMEREN.XUtility;
 
 namespace MELMEREN.Baltie4.IconCode {
 	using MELMEREN.SourceCode.ReflectedData;
+	using GeneralValue = MELMEREN.SourceCode.UserData.GeneralValue;
+	using DataObject = MELMEREN.SourceCode.UserData.DataObject;
 
 	/// <summary>
 	/// Catalogue of constant prototypes, filled once by the static constructor from the embedded

@@ -6,7 +6,7 @@ namespace MELMEREN.Baltie4.IconCode
 {
 	[Serializable]
 	[XMLAttribute("template", "Template", Default = "Baltie 3D Application")]
-	[XMLElement(100, "code")]
+	[XMLElement(100, "code", "")]
 	public class DirectIconNamespaceContent : NamespaceMember, IDirectContent, IXmlCustomFieldDelegator
 	{
 		internal CodeValue code;

@@ -817,7 +817,7 @@ namespace MELMEREN.Baltie4.IconCode
     /// <param name="atIndex">The index.</param>
     /// <param name="template">The template.</param>
     /// <returns>The active point.</returns>
-    public ActivePoint GetActivePoint(int atIndex, Template template)
+    public MELMEREN.CSharpParser.ActivePoint GetActivePoint(int atIndex, Template template)
     {
       // A new tokenizer over the current icons is built on every call, so the result reflects
       // edits made since the last call.

@@ -7,15 +7,11 @@ namespace MELMEREN.Baltie4.IconCode
 	using MELMEREN.SourceCode;
 	using MELMEREN.SourceCode.UserData;
 	using MELMEREN.SourceCode.Languages;
-	using Architectural = MELMEREN.SourceCode.UserData.Logic.Architectural;
 	using MELMEREN.Baltie4;
 	using UserData = MELMEREN.SourceCode.UserData;
-	using Parser = MELMEREN.SourceCode.UserData.Parser;
 
-	using Char = MELMEREN.SourceCode.UserData.Char;
 	using Event = MELMEREN.SourceCode.UserData.Event;
 	using Field = MELMEREN.SourceCode.UserData.Field;
-	using ICustomAttributeTarget = MELMEREN.SourceCode.UserData.ICustomAttributeTarget;
 
 	/// <summary>
 	/// Represents a method of a IconCode.

@@ -18,6 +18,7 @@ namespace MELMEREN.Baltie4.IconCode {
 	using CodeCompletionClassification = MELMEREN.CodeCompletion.CodeCompletionClassification;
 	using CCUtility = MELMEREN.CodeCompletion.Utility;
 	using ResolutionContext = MELMEREN.CodeCompletion.ResolutionContext;
+	using StringValue = MELMEREN.SourceCode.UserData.StringValue;
 
 	/// <summary>
 	/// Source code method header.
