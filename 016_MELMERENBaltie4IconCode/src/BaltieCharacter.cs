@@ -290,7 +290,7 @@ namespace MELMEREN.Baltie4.IconCode
         /// With no argument the command starts as IconDirection.StartEnd.
         /// </summary>
         public SquareBracketCommand()
-            : this(IconDirection.StartEnd)
+            : this(MELMEREN.Baltie4.IconCode.IconDirection.StartEnd)
         { }
 
         public SquareBracketCommand(IconDirection value)

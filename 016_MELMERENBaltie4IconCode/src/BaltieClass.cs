@@ -13,6 +13,7 @@ using MELMEREN.Localization;
 using DrawingPoint = System.Drawing.Point;
 using DrawingSize = System.Drawing.Size;
 using DrawingColor = System.Drawing.Color;
+using Property = MELMEREN.SourceCode.Project.Property;
 
 namespace MELMEREN.Baltie4.IconCode
 {

@@ -44,7 +44,7 @@ namespace MELMEREN.Baltie4.IconCode
 					if (value == null)
 						throw new ArgumentNullException("value");
 					this.colors= (Color[])value.Clone();
-					this.OnChanged(new ChangeEventArgs(this));
+					this.OnChanged(new MELMEREN.SourceCode.ChangeEventArgs(this));
 				}
 			}
 		}

@@ -515,10 +515,10 @@ namespace MELMEREN.Baltie4.IconCode {
 							case SourceCode.OperatorSymbol.RightShift:
 								skoInSI = SymbolConstants.GTGT;
 								break;
-							case SourceCode.OperatorSymbol.Subtraction:
+							case SourceCode.OperatorSymbol.Decrement:
 								skoInSI = SymbolConstants.MINUSMINUS;
 								break;
-							case SourceCode.OperatorSymbol.Addition:
+							case SourceCode.OperatorSymbol.Increment:
 								skoInSI = SymbolConstants.PLUSPLUS;
 								break;
 							case SourceCode.OperatorSymbol.LogicalNot:
@@ -948,7 +948,7 @@ namespace MELMEREN.Baltie4.IconCode {
 
 				switch ((MELMEREN.CSharpParser.RuleConstants)rule.RuleIndex) {
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementExpression:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF2:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps = run.Stack[rule, 0];
@@ -977,7 +977,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementExpression3:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_NEW_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps2 = run.Stack[rule, 0];
@@ -991,7 +991,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementExpression6:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_ERROR_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps2a = run.Stack[rule, 0];
@@ -1002,7 +1002,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.Phrase: // single
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF4: // single
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps3 = run.Stack[rule, 0];
@@ -1014,7 +1014,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.Phrase6: // multiple
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF: // multiple
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps4 = run.Stack[rule, 0];
@@ -1027,7 +1027,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementExpression11:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF3:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps5 = run.Stack[rule, 0];
@@ -1037,7 +1037,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.WhileStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_WHILE_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps6 = run.Stack[rule, 0];
@@ -1048,7 +1048,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.DoStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_DO_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps7 = run.Stack[rule, 0];
@@ -1059,7 +1059,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.IfStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_IF_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps8 = run.Stack[rule, 0];
@@ -1070,7 +1070,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.ElseStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_ELSE_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps9 = run.Stack[rule, 0];
@@ -1081,7 +1081,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.ForStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_FOR_LPARAN_SEMI_SEMI_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps0 = run.Stack[rule, 0];
@@ -1091,7 +1091,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
-					case MELMEREN.CSharpParser.RuleConstants.ForeachStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_FOREACH_LPARAN_IN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps0b = run.Stack[rule, 0];
@@ -1101,7 +1101,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
-					case MELMEREN.CSharpParser.RuleConstants.LockStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_LOCK_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps0c = run.Stack[rule, 0];
@@ -1111,7 +1111,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
-					case MELMEREN.CSharpParser.RuleConstants.UsingStatement:
+					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_USING_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol ps0d = run.Stack[rule, 0];
@@ -1122,15 +1122,15 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.BlockStatement:
-					case MELMEREN.CSharpParser.RuleConstants.BlockStatement2:
+					case MELMEREN.CSharpParser.RuleConstants.BLOCK_STATEMENT_ENTERED:
+					case MELMEREN.CSharpParser.RuleConstants.BLOCK_ENTERED:
 						// Everything inside a braced block is nested. From here on, reductions do
 						// not record top-level statements until the context is restored.
 						topLevelStatements = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementList:
-					case MELMEREN.CSharpParser.RuleConstants.StatementList3:
+					case MELMEREN.CSharpParser.RuleConstants.STATEMENT_LIST_RECOVERED:
+					case MELMEREN.CSharpParser.RuleConstants.STATEMENT_LIST_RECOVERED_ERROR:
 						if (!topLevelStatements)
 							return;
 						ParseSymbol psl = run.Stack[rule, 0];
@@ -1140,8 +1140,8 @@ namespace MELMEREN.Baltie4.IconCode {
 						errorOccurred = false;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementList2:
-					case MELMEREN.CSharpParser.RuleConstants.StatementList4:
+					case MELMEREN.CSharpParser.RuleConstants.STATEMENT_LIST_RECOVERED2:
+					case MELMEREN.CSharpParser.RuleConstants.STATEMENT_LIST_RECOVERED_ERROR2:
 						if (!topLevelStatements)
 							return;
 						// For these rules the new statement is the second stack symbol, after the
@@ -1154,58 +1154,58 @@ namespace MELMEREN.Baltie4.IconCode {
 						break;
 
 					// Data classification votes
-					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionExpression: // data
-					case MELMEREN.CSharpParser.RuleConstants.NameExpression:
-					case MELMEREN.CSharpParser.RuleConstants.NameExpression2:
+					case MELMEREN.CSharpParser.RuleConstants.LV_TYPE_OR_EXPRESSION_NAME: // data
+					case MELMEREN.CSharpParser.RuleConstants.LV_TYPE_OR_EXPRESSION_NAME0:
+					case MELMEREN.CSharpParser.RuleConstants.LV_TYPE_OR_EXPRESSION_NAME0_DOT:
 						lhsSymbol.Data = ExpressionClassification.MemberAccessSyntaxValid;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionSuffix: // data
-					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionSuffix2:
-					case MELMEREN.CSharpParser.RuleConstants.PrimaryExpressionSuffix3:
+					case MELMEREN.CSharpParser.RuleConstants.MEMBER_ACCESS_DOT_IDENTIFIER: // data
+					case MELMEREN.CSharpParser.RuleConstants.ELEMENT_ACCESS:
+					case MELMEREN.CSharpParser.RuleConstants.ELEMENT_ACCESS2:
 						// Suffixes keep only the member-access bit of their base expression and
 						// drop its kind.
 						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.AssignmentExpression: // data
+					case MELMEREN.CSharpParser.RuleConstants.ASSIGNMENT: // data
 						// An assignment drops the member-access bit, so it is never counted as
 						// valid member access.
 						lhsSymbol.Data = ExpressionClassification.Assignment; // not fair
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.InvocationExpression: // data
+					case MELMEREN.CSharpParser.RuleConstants.INVOCATION_EXPRESSION2: // data
 						lhsSymbol.Data = ExpressionClassification.Invocation | ExpressionClassification.MemberAccessSyntaxValid;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.InvocationExpression4: // data
+					case MELMEREN.CSharpParser.RuleConstants.INVOCATION_EXPRESSION: // data
 						// The member-access bit of the invoked expression is combined with the
 						// Invocation kind.
 						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid | ExpressionClassification.Invocation;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.StatementExpression4: // data
-					case MELMEREN.CSharpParser.RuleConstants.StatementExpression5:
+					case MELMEREN.CSharpParser.RuleConstants.POST_INCREMENT_EXPRESSION_PLUSPLUS2: // data
+					case MELMEREN.CSharpParser.RuleConstants.POST_DECREMENT_EXPRESSION_MINUSMINUS2:
 						// Setting both kinds gives bit pattern 3, which the mask reads as
 						// IncrementDecrement.
 						lhsSymbol.Data = ExpressionClassification.Assignment | ExpressionClassification.Invocation | ExpressionClassification.MemberAccessSyntaxValid;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.IncrementExpression: // data
-					case MELMEREN.CSharpParser.RuleConstants.IncrementExpression3:
+					case MELMEREN.CSharpParser.RuleConstants.POST_INCREMENT_EXPRESSION_PLUSPLUS: // data
+					case MELMEREN.CSharpParser.RuleConstants.POST_DECREMENT_EXPRESSION_MINUSMINUS:
 						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid | ExpressionClassification.IncrementDecrement;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.IncrementExpression2: // data
-					case MELMEREN.CSharpParser.RuleConstants.IncrementStatement:
+					case MELMEREN.CSharpParser.RuleConstants.PRE_INCREMENT_EXPRESSION_PLUSPLUS: // data
+					case MELMEREN.CSharpParser.RuleConstants.PRE_DECREMENT_EXPRESSION_MINUSMINUS:
 						lhsSymbol.Data = ExpressionClassification.IncrementDecrement;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.ObjectCreationExpression2: // data
+					case MELMEREN.CSharpParser.RuleConstants.OBJECT_CREATION_EXPRESSION_NEW: // data
 						lhsSymbol.Data = ExpressionClassification.NewObject;
 						break;
 
-					case MELMEREN.CSharpParser.RuleConstants.TypeRef:
+					case MELMEREN.CSharpParser.RuleConstants.TYPE:
 						lhsSymbol.Data = run.Stack[rule, 0].Data;
 						break;
 				}

@@ -258,7 +258,7 @@ namespace MELMEREN.Baltie4.IconCode
 			// The cast assumes the content's generator is an IconCodeGenerator; anything else
 			// throws InvalidCastException.
 			IconCodeGenerator codeGenerator = (IconCodeGenerator)iconContent.CreateCodeGenerator();
-			codeGenerator.Generate(containerGenerator, generator, writer, iconContent, parserErrorHandler, ScopeType.Public);
+			codeGenerator.Generate(containerGenerator, generator, writer, iconContent, parserErrorHandler, ScopeType.NoScope);
 		}
 
 		#endregion
@@ -387,7 +387,7 @@ namespace MELMEREN.Baltie4.IconCode
 			CodeCompletionAdditionals ICodeCompletionObject.Additionals
 			{
 				get {
-					CodeCompletionAdditionals additionals = CodeCompletionAdditionals.Any;
+					CodeCompletionAdditionals additionals = CodeCompletionAdditionals.None;
 					return additionals;
 				}
 			}

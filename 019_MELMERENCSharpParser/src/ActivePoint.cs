@@ -72,5 +72,11 @@ namespace MELMEREN.CSharpParser {
         /// Type parameter list for type-name [instead of: There is  a valid type-name, followed by '&lt;', or immediately followed by a valid type-list or type, or a valid type-list or type and ','].
         /// </summary>
         ParameterListGenerics,
+
+        /// <summary>
+        /// Name another version uses for <see cref="MemberAccessGeneral"/>.
+        /// </summary>
+        [System.ComponentModel.Browsable(false)]
+        Member = MemberAccessGeneral,
     };
 }
