@@ -21,6 +21,10 @@ namespace MELMEREN.SourceCode
 		/// Specifies that the field may be changed by other threads at any time.
 		/// </summary>
 		Volatile,
+		/// <summary>
+		/// Specifies that the member can be assigned but not read.
+		/// </summary>
+		WriteOnly,
 
 		// Names other versions of the code use for the same modifiers.
 		[System.ComponentModel.Browsable(false)]

@@ -37,6 +37,11 @@ namespace MELMEREN.SourceCode {
 		AssemblyAccessFlag = 4,
 		[System.ComponentModel.Browsable(false)]
 		PublicAccessFlag = 8,
+		/// <summary>
+		/// Flag other versions of the code set on static members; no access level includes it.
+		/// </summary>
+		[System.ComponentModel.Browsable(false)]
+		Static = 16,
 	}
 
 	/// <summary>

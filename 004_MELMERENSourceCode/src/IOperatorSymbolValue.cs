@@ -29,6 +29,11 @@ namespace MELMEREN.SourceCode {
 		GreaterThanOrEqual,
 		LessThan,
 		LessThanOrEqual,
+		/// <summary>
+		/// No operator chosen yet (a new operator icon); property grids do not offer it.
+		/// </summary>
+		[System.ComponentModel.Browsable(false)]
+		None,
 
 		// Names other versions of the code use for the same operators; the project file writes
 		// the names above.

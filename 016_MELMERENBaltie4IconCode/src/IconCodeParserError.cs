@@ -10,7 +10,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// <summary>
 		/// The error line.
 		/// </summary>
-		public readonly InlineCodeCommand InlineCommand;
+		public readonly IconCommand InlineCommand;
 		
 		/// <summary>
 		/// The error message.
@@ -22,7 +22,7 @@ namespace MELMEREN.Baltie4.IconCode
 		/// </summary>
 		/// <param name="inlineCommand">The command.</param>
 		/// <param name="error">The error.</param>
-		public IconCodeParserError(InlineCodeCommand inlineCommand, ParserError error)
+		public IconCodeParserError(IconCommand inlineCommand, ParserError error)
 		{
 			InlineCommand = inlineCommand;
 			Error = error;

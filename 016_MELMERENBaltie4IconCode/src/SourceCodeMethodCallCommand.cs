@@ -129,7 +129,7 @@ namespace MELMEREN.Baltie4.IconCode
 				}
 				// Outside design mode the tooltip shows the method name in bold, after it has
 				// passed through MakeToolTipSafeString.
-				return LocalizationManager.GetString(ToolTipBaseKey + ".ToolTip.Editable", new object[] { SourceCodeMethodCallCommand.MakeBoldTooltip(MakeToolTipSafeString(Name.Value)) });
+				return LocalizationManager.GetString(ToolTipBaseKey + ".ToolTip.Editable", new object[] { MakeBoldTooltip(MakeToolTipSafeString(Name.Value)) });
 			}
 		}
 

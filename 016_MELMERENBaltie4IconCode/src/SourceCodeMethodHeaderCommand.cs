@@ -19,6 +19,9 @@ namespace MELMEREN.Baltie4.IconCode {
 	using CCUtility = MELMEREN.CodeCompletion.Utility;
 	using ResolutionContext = MELMEREN.CodeCompletion.ResolutionContext;
 	using StringValue = MELMEREN.SourceCode.UserData.StringValue;
+	using DataObject = MELMEREN.SourceCode.UserData.DataObject;
+	using Class = MELMEREN.SourceCode.UserData.Class;
+	using TypeReference = MELMEREN.SourceCode.ReflectedData.TypeReference;
 
 	/// <summary>
 	/// Source code method header.

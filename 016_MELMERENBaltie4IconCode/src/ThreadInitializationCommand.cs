@@ -69,7 +69,7 @@ namespace MELMEREN.Baltie4.IconCode
                     if (context.Current is BraceCommand)
                     {
                         BraceCommand brace = (BraceCommand)context.Current;
-                        if (brace.IconDirection.Value == Direction.Right)
+                        if (brace.IconDirection.Value == IconDirection.Right)
                         {
                             // Right brace opens a level; only the first one starts the body.
                             braceLevel += 1;

@@ -529,13 +529,13 @@ namespace MELMEREN.Baltie4.IconCode
 			}
 			public void Add(ICodeCompletionObject ccObject) {
 				switch(ccObject.Classification) {
-					case CodeCompletionClassification.FIELD:
-						if((ccObject.Additionals & CodeCompletionObjectAdditionals.CONSTANT) != CodeCompletionObjectAdditionals.NONE)  {
+					case CodeCompletionClassification.Field:
+						if((ccObject.Additionals & CodeCompletionAdditionals.Constant) != CodeCompletionAdditionals.None)  {
 							destination.Add(ccObject);
 						}
 						break;
-					case CodeCompletionClassification.PROPERTY:
-					case CodeCompletionClassification.EVENT:
+					case CodeCompletionClassification.Property:
+					case CodeCompletionClassification.Event:
 						destination.Add(ccObject);
 						break;
 				}

@@ -54,6 +54,8 @@ namespace MELMEREN.CodeCompletion
 		ImportedNamespace = UsingNamespace,
 		ImportedNamespaceAlias = UsingAlias,
 		ImportedTypeAlias = UsingAlias,
-		Alias = UsingAlias
+		Alias = UsingAlias,
+		Variable = LocalVariable,
+		DeclarationLocalVariableReference = LocalVariable
 	}
 }

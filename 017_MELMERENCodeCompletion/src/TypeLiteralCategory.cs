@@ -16,6 +16,7 @@ namespace MELMEREN.CodeCompletion
 		Basic = Builtin,
 		TypeName = Name,
 		PlainDeclType = Name,
+		Type = Name,
 		// A type text that did not parse is kept as written.
 		Mapped = Error,
 		None = Error

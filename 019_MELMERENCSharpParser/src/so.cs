@@ -717,7 +717,9 @@ public enum CodeCompletionArea
     // Names other versions of the code use for the same areas.
     Source = Statements,
     MemberClass = ClassBody,
-    NamespaceGlobal = NamespaceBody
+    NamespaceGlobal = NamespaceBody,
+    CodeContent = Statements,
+    StaticBaseType = Type
 }  
 /// <summary>
 /// Anything that supplies text to code completion implements this contract. Several members are
