@@ -7,6 +7,7 @@ Run from the repository's root."""
 import os, re, subprocess, sys, glob
 ROOT = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
 PROJ = os.path.join(ROOT, "build", "Library", "MELMEREN.csproj")
+FIRST_COMMIT = "adf942f867546f00ef9e384257c371063f1889b3"
 ERR = re.compile(r"^(/.*?\.cs)\(\d+,\d+\): error (CS\d+)", re.M)
 
 def read(part):
@@ -36,8 +37,14 @@ if "--count" in sys.argv:
     sln = open(os.path.join(ROOT, "MELMEREN.sln")).read().replace("\\", "/")
     lib = open(PROJ).read()
     built = 0
+    # Only files of the first commit count (the files added since are left out).
+    first = subprocess.run(["git", "-C", ROOT, "ls-tree", "-r", "--name-only", FIRST_COMMIT],
+                           stdout=subprocess.PIPE, stderr=subprocess.DEVNULL, text=True).stdout.split()
+    first_set = set(first)
     for f in glob.glob(os.path.join(ROOT, "0*", "src", "**", "*.cs"), recursive=True):
         rel = os.path.relpath(f, ROOT)
+        if first and rel not in first_set:
+            continue
         part = rel.split("/")[0]
         if f"$(RepoRoot){part}/src/" in lib:
             built += rel not in listed("not-yet-built.txt") | listed("duplicates.txt") and rel not in lib
