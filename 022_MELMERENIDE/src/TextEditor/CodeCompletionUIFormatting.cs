@@ -11,7 +11,6 @@ using MELMEREN.Localization;
 using MELMEREN.SourceCode.Localization;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.CodeCompletion;
-using MELMEREN.CodeCompletion.CSharp;
 using MELMEREN.IDE.TextEditor;
 
 namespace MELMEREN.IDE.TextEditor
