@@ -54,6 +54,10 @@ namespace MELMEREN.CodeCompletion
 		ImportedNamespace = UsingNamespace,
 		ImportedNamespaceAlias = UsingAlias,
 		ImportedTypeAlias = UsingAlias,
-		Alias = UsingAlias
+		Alias = UsingAlias,
+		RootNamespace = CompilationUnit,
+		InstanceConstructor = Constructor,
+		Operator = SymbolOperator,
+		ConversionOperator = CastOperator
 	}
 }

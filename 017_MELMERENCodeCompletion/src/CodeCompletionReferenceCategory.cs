@@ -5,6 +5,9 @@ namespace MELMEREN.CodeCompletion
 	/// </summary>
 	public enum CodeCompletionReferenceCategory
 	{
-		Assembly
+		Assembly,
+
+		// The name other versions of the code use for the same category.
+		AssemblyName = Assembly
 	}
 }

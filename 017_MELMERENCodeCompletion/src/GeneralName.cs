@@ -221,6 +221,23 @@ namespace MELMEREN.CodeCompletion
             : this(alias, name, null)
         {
         }
+        /// <summary>
+        /// Builds a dotted name from its parts, the first part at the head, such as the result of
+        /// "System.Threading.ThreadAbortException".Split('.'). No part carries type arguments.
+        /// </summary>
+        public GeneralName(string[] identifiers)
+            : this(string.Empty, new SimpleName(identifiers[0]), TailOf(identifiers))
+        {
+        }
+        private static QualName TailOf(string[] identifiers)
+        {
+            QualName tail = null;
+            for (int i = identifiers.Length - 1; i > 0; i--)
+            {
+                tail = new QualName(new SimpleName(identifiers[i]), tail);
+            }
+            return tail;
+        }
         public GeneralName(string alias, SimpleName name, QualName tail)
             : base(name, tail)
         {

@@ -719,7 +719,7 @@ namespace MELMEREN.IDE.Debugger
 					if (field != null)
 					{
 						IDebugValue fieldValue = value.GetObjectFieldValue(field);
-						if (fieldValue == null || fieldValue.Category == DebugTypeCategory.Null)
+						if (fieldValue == null || fieldValue.IsNull)
 						{
 							lastExceptionObjectMessage = null;
 						}
