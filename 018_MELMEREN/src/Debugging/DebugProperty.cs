@@ -112,6 +112,28 @@ namespace MELMEREN.Debugging
         }
 
         /// <summary>
+        /// Gets the metadata attributes of the getter (its accessibility among them), read from
+        /// the module's metadata.
+        /// </summary>
+        public MethodAttributes GetterAttributes
+        {
+            get
+            {
+                if (IsDisposed)
+                    throw new ObjectDisposedException(GetType().FullName);
+                if (!HasGetter)
+                    throw new InvalidOperationException("The property has no getter.");
+                mdToken mdClass;
+                uint cchName, cbSigBlob, codeRVA, implFlags;
+                MethodAttributes attributes;
+                IntPtr sigBlob;
+                cls.Module.mdImport.GetMethodProps(getter, out mdClass, null, 0, out cchName, out attributes,
+                    out sigBlob, out cbSigBlob, out codeRVA, out implFlags);
+                return attributes;
+            }
+        }
+
+        /// <summary>
         /// Gets the getter's function of the debugging services.
         /// </summary>
         internal ICorDebugFunction GetGetter()

@@ -105,5 +105,10 @@ namespace MELMEREN.Debugging
 		{
 			get;
 		}
+
+		/// <summary>
+		/// Raised when the type has been disposed.
+		/// </summary>
+		event EventHandler Disposed;
 	}
 }

@@ -118,5 +118,10 @@ namespace MELMEREN.Debugging
 		{
 			get;
 		}
+
+		/// <summary>
+		/// Raised when the value has been disposed.
+		/// </summary>
+		event EventHandler Disposed;
 	}
 }

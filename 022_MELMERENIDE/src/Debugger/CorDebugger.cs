@@ -346,7 +346,7 @@ namespace MELMEREN.IDE.Debugger
         }
 
         public CorDebugger(IIDEBackground ideBackground)
-            : base(null)
+            : base((MELMEREN.SourceCode.UserData.DataObject)null)
         {
             // The background supplies the solution events this service listens to, so it is
             // required.

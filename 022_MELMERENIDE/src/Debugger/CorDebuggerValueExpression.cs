@@ -371,7 +371,7 @@ namespace MELMEREN.IDE.Debugger
                 {
                     if (DebugValue == null || DebugValue.IsDisposed)
                         return string.Empty;
-                    return Utility.Format(DebugValue.ValueType.CodeCompletionType);
+                    return MELMEREN.CodeCompletion.Utility.Format(DebugValue.ValueType.CodeCompletionType);
                 }
                 catch (ObjectDisposedException ex)
                 {
@@ -416,7 +416,7 @@ namespace MELMEREN.IDE.Debugger
                 {
                     if (DebugValue == null || DebugValue.IsDisposed)
                         return string.Empty;
-                    return Utility.Format(DebugValue.ValueType.CodeCompletionType);
+                    return MELMEREN.CodeCompletion.Utility.Format(DebugValue.ValueType.CodeCompletionType);
                 }
                 catch (ObjectDisposedException ex)
                 {
@@ -461,7 +461,7 @@ namespace MELMEREN.IDE.Debugger
                     SourceCode.Languages.LanguageManager.CurrentLanguage.BuiltinTypes.GetBuiltinTypeFromSystemType(stringType);
                 if (builtinType == null)
                     return stringType.FullName;
-                return Utility.Format(((SourceCode.ITypeLiteralValue)builtinType).Value);
+                return MELMEREN.CodeCompletion.Utility.Format(((SourceCode.ITypeLiteralValue)builtinType).Value);
             }
         }
         // ==================================================
