@@ -26,6 +26,12 @@ namespace MELMEREN.TextDocument {
 		/// Searching left from the end of a word, the boundary at the position itself is skipped, so
 		/// the start of the word is returned.
 		/// </summary>
-		IncludeStart = ExcludeRelCoords
+		IncludeStart = ExcludeRelCoords,
+
+		// Names other versions of the code use: the position itself counts and whitespace ends
+		// the word (no flag), or the whole word at or after the position is taken in.
+		RelativeToTextCoords = None,
+		StopAtWhitespace = None,
+		IncludeIdentifiers = IncludeAll
 	}
 }

@@ -58,6 +58,7 @@ namespace MELMEREN.CodeCompletion
 		RootNamespace = CompilationUnit,
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
-		ConversionOperator = CastOperator
+		ConversionOperator = CastOperator,
+		DelegateDeclaration = Delegate
 	}
 }

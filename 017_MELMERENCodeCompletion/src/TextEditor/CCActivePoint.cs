@@ -26,6 +26,22 @@ namespace MELMEREN.CodeCompletion.TextEditor
 
 		// Names other versions of the code use for the same points.
 		SimpleNameNamespaceUsingDirective = SimpleNameNamespaceUsingDirectiveMode,
-		SimpleNameTypeUsingDirective = SimpleNameTypeUsingDirectiveMode
+		SimpleNameTypeUsingDirective = SimpleNameTypeUsingDirectiveMode,
+		ObjectCreation = SimpleNameType,
+		StaticMemberAccess = MemberAccessType,
+		SimpleName = SimpleNameGeneral,
+		MemberAccess = MemberAccessGeneral,
+		PointerIndirectionAccess = MemberAccessPointer,
+		ObjectCreationParameters = ParameterListConstructor,
+		IndexerParameters = ParameterListIndexer,
+		MethodParameters = ParameterListMethod,
+		ExplicitGenericTypeArguments = ParameterListGenerics,
+
+		// Points other versions of the code tell apart; the C# connection does not raise them.
+		ObjectCreationWithGenerics,
+		SimpleNameWithGenerics,
+		MemberAccessPublicOnly,
+		PointerIndirectionAccessPublicOnly,
+		SizeOfExpression
 	}
 }

@@ -1167,7 +1167,7 @@ namespace MELMEREN.IDE.Debugger
 
                 // Access is taken from the getter's attributes, not the setter's, so it reflects
                 // how the value can be read.
-                return ReflectedData.Method.GetAccessFor(debugProperty.GetterAttributes);
+                return MELMEREN.SourceCode.ReflectedData.Method.GetAccessFor(debugProperty.GetterAttributes);
             }
             // Access cannot be changed for a debugger entry, so assignments are accepted and
             // ignored.
