@@ -164,6 +164,15 @@ namespace MELMEREN.Windows.Forms.Editor
 		}
 
 		/// <summary>
+		/// Shows the document and edits it with the given undo/redo buffer controller (null lets
+		/// the controller make its own).
+		/// </summary>
+		public void SetDocument(Document document, IUndoRedoBufferController undoRedoBuffer)
+		{
+			controller.SetDocument(document, undoRedoBuffer);
+		}
+
+		/// <summary>
 		/// Gets or sets the decorator that colours the text; null shows it in the default colours.
 		/// The decorator follows the text of the shown document.
 		/// </summary>
