@@ -106,6 +106,16 @@ namespace MELMEREN.XUtility
 				Set(name, value);
 			}
 
+			/// <summary>
+			/// The string value <paramref name="name"/>, as <see cref="GetValue"/> and
+			/// <see cref="SetValue"/>.
+			/// </summary>
+			public string this[string name]
+			{
+				get { return GetValue(name); }
+				set { SetValue(name, value); }
+			}
+
 			public bool GetBooleanValue(string name, bool defaultValue)
 			{
 				bool result;
