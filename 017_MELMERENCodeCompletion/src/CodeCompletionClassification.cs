@@ -56,6 +56,11 @@ namespace MELMEREN.CodeCompletion
 		ImportedTypeAlias = UsingAlias,
 		Alias = UsingAlias,
 		Variable = LocalVariable,
-		DeclarationLocalVariableReference = LocalVariable
+		DeclarationLocalVariableReference = LocalVariable,
+		RootNamespace = CompilationUnit,
+		InstanceConstructor = Constructor,
+		Operator = SymbolOperator,
+		ConversionOperator = CastOperator,
+		DelegateDeclaration = Delegate
 	}
 }
