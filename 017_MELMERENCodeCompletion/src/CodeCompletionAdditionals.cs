@@ -73,6 +73,9 @@ namespace MELMEREN.CodeCompletion
 		ByRef						= ParameterOut,
 		Modifier					= ParameterOut,
 		RefOutProperty				= ParameterOut,
+		// ref and out both set ParameterOut; ref adds ParameterIn.
+		SpecialParam				= ParameterOut,
+		RefKeyword					= ParameterIn,
 		Params						= ParameterArray,
 		ParamArray					= ParameterArray,
 		Const						= Constant,

@@ -40,6 +40,8 @@ namespace MELMEREN.CodeCompletion
 		ThisValue,
 		BaseValue,
 
+		MethodGroup,
+
 		// Names other versions of the code use for the same kinds.
 		None = CompilationUnit,
 		Structure = Struct,
@@ -60,6 +62,7 @@ namespace MELMEREN.CodeCompletion
 		RootNamespace = CompilationUnit,
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
+		OperatorSpecificTypesCombination = SymbolOperator,
 		ConversionOperator = CastOperator,
 		DelegateDeclaration = Delegate
 	}

@@ -11,6 +11,7 @@ using MELMEREN.Localization;
 using MELMEREN.SourceCode.Localization;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.CodeCompletion;
+using MELMEREN.XUtility;
 using MELMEREN.IDE.TextEditor;
 
 namespace MELMEREN.IDE.TextEditor
@@ -1051,7 +1052,7 @@ namespace MELMEREN.IDE.TextEditor
         // Disposing the StringWriter does not discard what it wrote: the transform output goes
         // straight into the caller's builder, so a partial result stays in sb if the transform
         // fails midway.
-        using (var tw = new IO.StringWriter(sb))
+        using (var tw = new System.IO.StringWriter(sb))
         {
           // The extension object is registered here on every call, so the caller's argument list
           // must be a fresh instance per call; adding the same namespace twice to one list throws,
@@ -1090,7 +1091,12 @@ namespace MELMEREN.IDE.TextEditor
       using (new TimeDiagnostics("Loading CCFormatting xslt transforms"))
       {
         // Load xslt transforms
-        (xsltSummary = new Xsl.XslCompiledTransform()).Load(typeof(XmlDocTransform));
+        // The stylesheet XmlDocTransform.xslt is embedded in this assembly.
+        using (var reader = Xml.XmlReader.Create(typeof(CodeCompletionUIFormatting).Assembly.GetManifestResourceStream(
+          "MELMEREN.IDE.TextEditor.XmlDocTransform.xslt")))
+        {
+          (xsltSummary = new Xsl.XslCompiledTransform()).Load(reader);
+        }
 
         LocalizationManager.CurrentUICultureChanged +=
           new EventHandler(LocalizationManager_CurrentUICultureChanged);
