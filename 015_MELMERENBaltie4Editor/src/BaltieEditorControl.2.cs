@@ -2962,7 +2962,7 @@ namespace MELMEREN.Baltie4.Editor {
 
 			// Initialize border
 			base.BorderColor = System.Drawing.SystemColors.ControlDark;
-			this.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.Solid | MELMEREN.Windows.Forms.BorderStyle.EnhancedWindowsBorder | MELMEREN.Windows.Forms.BorderStyle.Shadow;
+			this.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.FixedSingle;
 			this.IsMouseWheelEnhancedScrollingEnabled = true;
 
 			rows = new RowCollection(this);
@@ -4578,12 +4578,18 @@ namespace MELMEREN.Baltie4.Editor {
 		}
 
 		Size IDragDropControl.AutoScrollPage {
+			get {
+				return base.AutoScrollPage;
+			}
 			set {
 				base.AutoScrollPage = value;
 			}
 		}
 
 		Size IDragDropControl.AutoScrollMaximum {
+			get {
+				return base.AutoScrollMaximum;
+			}
 			set {
 				base.AutoScrollMaximum = value;
 			}

@@ -19,10 +19,11 @@ using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.HtmlHelp;
 using System.IO;
 
-using MELMEREN.Windows.Forms.Win;
 
 namespace MELMEREN.Baltie4.Editor
 {
+	using IconCode = MELMEREN.Baltie4.IconCode.IconCode;
+
 	/// <summary>
 	/// Turns clipboard contents (internal icon code, plain text or an embedded PNG chunk in HTML)
 	/// into a drag operation, and writes selected glyphs back to the clipboard as icon code plus a

@@ -10,7 +10,6 @@ using MELMEREN.Baltie4.Editor;
 using MELMEREN.Baltie4.Editor.Glyphs;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;
 using MELMEREN.Windows.Forms;
-using ListView=MELMEREN.Windows.Forms.ListView;
 
 namespace MELMEREN.Baltie4.Editor
 {

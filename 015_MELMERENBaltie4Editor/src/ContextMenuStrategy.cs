@@ -10,7 +10,6 @@ namespace MELMEREN.Baltie4.Editor
 	using MELMEREN.Baltie4.Editor.Glyphs;
 	using MELMEREN.Baltie4.Editor.Glyphs.Data;
 	using MELMEREN.SourceCode;
-	using MELMEREN.Windows.Forms.TextEditor.PreviewAndPrint;
 
 	/// <summary>
 	/// Builds and shows the right-click menu for the editor control. The menu items are created

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using MELMEREN.Baltie4.Editor.Glyphs;
-using MELMEREN.Baltie4.Parser;
 using MELMEREN.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing;
@@ -11,7 +10,6 @@ using System.IO;
 using System.Xml;
 using MELMEREN.Baltie4.IconCode;
 using System.Globalization;
-using MELMEREN.IDE.Core;
 
 namespace MELMEREN.Baltie4.Editor
 {

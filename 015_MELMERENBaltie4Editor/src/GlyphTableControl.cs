@@ -10,17 +10,13 @@ using MELMEREN.Parser;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.Windows.Forms;
-using MELMEREN.Windows.Forms.TextEditor;
-using MELMEREN.Windows.Forms.TextEditor.CodeCompletion;
-using MELMEREN.Windows.Forms.TextEditor.ObjectBrowser;
+using MELMEREN.Windows.Forms.Editor;
 
 using MELMEREN.CSharpParser;
 
 using MELMEREN.Baltie4.Editor.Glyphs;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Baltie4.Settings;
-using DrawHelper=global::MELMEREN.Baltie4.Editor.Glyphs.DrawHelper;
 
 namespace MELMEREN.Baltie4.Editor
 {
@@ -1755,6 +1751,10 @@ namespace MELMEREN.Baltie4.Editor
 
 		Size IDragDropControl.AutoScrollPage
 		{
+			get
+			{
+				return this.AutoScrollPage;
+			}
 			set
 			{
 				this.AutoScrollPage = value;
@@ -1763,6 +1763,10 @@ namespace MELMEREN.Baltie4.Editor
 
 		Size IDragDropControl.AutoScrollMaximum
 		{
+			get
+			{
+				return this.AutoScrollMaximum;
+			}
 			set
 			{
 				this.AutoScrollMaximum = value;

@@ -11,7 +11,6 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using System.ComponentModel;
-using MELMEREN.Baltie4.Editor.Glyphs.Generator;
 using MELMEREN.XUtility;
 using MELMEREN.IDE.Controls;
 

@@ -9,9 +9,9 @@ namespace MELMEREN.Baltie4.Editor
 	public interface IUndoRedoEngine
 	{
 		/// <summary>
-		/// Gets the IDE's undo manager the steps go to.
+		/// Gets or sets the IDE's undo manager the steps go to.
 		/// </summary>
-		CommandManager CommandManager { get; }
+		CommandManager CommandManager { get; set; }
 
 		void BeginUndoRedoOperation();
 

@@ -10,17 +10,14 @@ using System.Reflection;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Baltie4.Editor.Forms;
-using MELMEREN.Baltie4.Editor.Classes;
 using MELMEREN.IDE;
 using MELMEREN.IDE.Services;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.XUtility;
 using MELMEREN.Windows.Forms;
-using MELMEREN.Windows.Forms.TextEditor;
+using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.Localization;
-using MELMEREN.Xml;
 using MELMEREN.Win32;
 using MELMEREN.CodeCompletion;
 

@@ -70,7 +70,7 @@ namespace MELMEREN.Baltie4.Editor {
 			/// Selection is reset and painting suspended around the whole group, so the editor
 			/// redraws once.
 			/// </summary>
-			protected override void Perform() {
+			protected internal override void Perform() {
 				try {
 					editor.BeginUpdate();
 					editor.ResetSelection();
@@ -84,7 +84,7 @@ namespace MELMEREN.Baltie4.Editor {
 				Reverse();
 			}
 
-			protected override void Reverse() {
+			protected internal override void Reverse() {
 				try {
 					editor.BeginUpdate();
 					editor.ResetSelection();

@@ -105,6 +105,13 @@ namespace MELMEREN.IDE
 			}
 		}
 
+		/// <summary>
+		/// Makes one undo step of the commands.
+		/// </summary>
+		public GroupCommand CreateGroupCommand(string name, Command[] commands)
+		{
+			return new GroupCommand(this, name, commands);
+		}
 		#endregion
 
 		#region Dispose

@@ -10,6 +10,11 @@ namespace MELMEREN.Windows.Forms
 		Cancel,
 		SelectObject,
 		Move,
-		Copy
+		Copy,
+		// Names other versions use; each a bit of its own, clear of Cancel.
+		Select = SelectObject,
+		None = 8,
+		Error = 16,
+		Ignore = 32
 	}
 }

@@ -7,6 +7,7 @@ namespace MELMEREN.Windows.Forms
 	{
 		Standart,
 		Ballon,
+		BallonToolTip = Ballon,
 		Image
 	}
 }

@@ -5,7 +5,6 @@ using MELMEREN.XUtility;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs;
-using MELMEREN.Baltie4.Editor.Glyphs.CSharp;
 #endregion
 
 namespace MELMEREN.Baltie4.Editor.Glyphs

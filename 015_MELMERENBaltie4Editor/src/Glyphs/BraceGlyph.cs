@@ -5,7 +5,6 @@ using System.Drawing;
 using MELMEREN.XUtility;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Editor.Glyphs.CSharp;
 
 using MELMEREN.IDE.Services;
 #endregion

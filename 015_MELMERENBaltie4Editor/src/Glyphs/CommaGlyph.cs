@@ -1,7 +1,6 @@
 using System;
 
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Forward;
 using MELMEREN.Baltie4.IconCode;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs

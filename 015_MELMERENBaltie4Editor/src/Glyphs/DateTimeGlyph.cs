@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using MELMEREN.Baltie4.Editor.Global;
 using MELMEREN.IDE;
 using MELMEREN.Localization;
 using MELMEREN.SourceCode;

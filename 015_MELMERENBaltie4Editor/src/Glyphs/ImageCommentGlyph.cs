@@ -8,7 +8,6 @@ using MELMEREN.SourceCode;
 
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Editor.Helpers;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs
 {

@@ -5,7 +5,6 @@ using MELMEREN.TextDocument;
 using MELMEREN.TextDocument.Editor;
 using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Baltie4.Editor.Glyphs.Helpers;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Editor.Glyphs.CSharp;
 #endregion
 
 namespace MELMEREN.Baltie4.Editor.Glyphs

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using MELMEREN.IDE;
 using MELMEREN.SourceCode;
-using MELMEREN.Baltie4.Editor.Glyphs.Helpers;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;

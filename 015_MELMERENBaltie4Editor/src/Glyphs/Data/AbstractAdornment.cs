@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Forward;
 using MELMEREN.IDE.Services;
 using MELMEREN.XUtility;
 

@@ -1,6 +1,7 @@
 using System;
 
 using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE;
 using static MELMEREN.IDE.CommandManager;
 using static MELMEREN.SourceCode.UserData.DataObject;
 
@@ -77,7 +78,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			}
 		}
 
-		protected override void Perform()
+		protected internal override void Perform()
 		{
 			// Each item is inserted after the one before it, so the array order is kept; for items
 			// A, B and C after P the result is P, A, B, C.
@@ -94,7 +95,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		/// Removal goes through the DataObjectCollection overload and does not depend on prevItem,
 		/// so the items are removed wherever they ended up.
 		/// </summary>
-		protected override void Reverse()
+		protected internal override void Reverse()
 		{
 			for (int i = 0; i < count; i++)
 			{

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Forward;
 using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;
 using MELMEREN.Tools;

@@ -8,14 +8,10 @@ using MELMEREN.Windows.Forms;
 using MELMEREN.XUtility;
 
 using MELMEREN.IDE.Services;
-using MELMEREN.Windows.Forms.TextEditor;
+using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.Baltie4.IconCode;
 using static MELMEREN.SourceCode.UserData.DataObject;
 using MELMEREN.IDE.Controls;
-using MELMEREN.SourceCode.Glyph;
-using MELMEREN.Windows.Forms.TextEditor.Glyph;
-using MELMEREN.SourceCode.Glyph.Data;
-using MELMEREN.SourceCode.Languages.Analyzers;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 {

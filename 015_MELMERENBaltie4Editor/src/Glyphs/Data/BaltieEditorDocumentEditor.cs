@@ -5,9 +5,7 @@ using System.Drawing;
 
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
-using MELMEREN.SourceCode.Data.Table;
 using MELMEREN.SourceCode.UserData;
-using MELMEREN.SourceCode.Data.VariableIndexBuilder;
 using MELMEREN.IDE.Services;
 
 using MELMEREN.Baltie4.IconCode;

@@ -2,15 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using MELMEREN.Tools.Utility;
-using MELMEREN.Windows.Forms.TextEditor;
+using MELMEREN.Windows.Forms.Editor;
 using System.ComponentModel.Design;
 using MELMEREN.Windows.Forms;
 using MELMEREN.SourceCode;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Windows.Forms.TextEditor.Glyphs;
 using System.ComponentModel;
 using System.Reflection;
-using MELMEREN.Baltie4.IconCode.IconCodes;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 {

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using MELMEREN;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.PlugInData;
 using MELMEREN.Tools.XUtil;
 using System.Runtime.CompilerServices;
 

@@ -1,5 +1,4 @@
 using System;
-using MELMEREN.Baltie4.Editor.Glyphs.IconCommands;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 {

@@ -8,7 +8,6 @@ using MELMEREN.IDE;
 using MELMEREN.IDE.TextEditor;
 using MELMEREN.Parser;
 using MELMEREN.SourceCode;
-using MELMEREN.SourceCode.CompilerError;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.ReflectedData;
 using MELMEREN.SourceCode.XmlDoc;

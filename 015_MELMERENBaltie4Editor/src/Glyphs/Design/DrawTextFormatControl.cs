@@ -6,7 +6,6 @@ using System.Windows.Forms;
 namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 {
 	using System.Drawing.Drawing2D;
-	using MELMEREN.Forms;
 	using MELMEREN.Localization;
 	using MELMEREN.Windows.Forms;
 	using MELMEREN.XUtility;

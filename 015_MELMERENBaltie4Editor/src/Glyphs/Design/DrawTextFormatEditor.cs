@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using MELMEREN.Baltie4.Editor;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Forms;
 using MELMEREN.Localization;
 using MELMEREN.Tools.Utility;
 using MELMEREN.IDE;

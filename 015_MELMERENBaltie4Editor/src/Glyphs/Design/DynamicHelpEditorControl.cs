@@ -13,7 +13,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 	using MELMEREN.Localization;
 	using MELMEREN.XUtility;
   using MELMEREN.Windows.Forms;
-	using MELMEREN.Windows.Forms.TextEditor;
+	using MELMEREN.Windows.Forms.Editor;
 	using System.Globalization;
 
 	/// <summary>

@@ -6,20 +6,16 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Baltie4.SourceCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 
 using MELMEREN.Collections;
-using MELMEREN.ComponentModel;
 using MELMEREN.CodeCompletion;
 using MELMEREN.CodeCompletion.TextEditor;
-using MELMEREN.CodeCompletion.Smart;
 using CsEditor = MELMEREN.CSharpParser.TextEditor;
 using MELMEREN.CSharpParser;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.SourceCode.Languages;
-using MELMEREN.SourceCode.Parsing;
 using MELMEREN.TextDocument;
 using MELMEREN.Localization;
 using MELMEREN.Threading;
@@ -28,7 +24,6 @@ using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.XUtility;
 
 using MELMEREN.IDE.Services;
-using MELMEREN.IDE.Navigation;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 {

@@ -10,11 +10,10 @@ using System.Timers;
 
 using MELMEREN.XUtility;
 using MELMEREN.Windows.Forms;
-using MELMEREN.Windows.Forms.TextEditor;
+using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.IDE.Core;
 using MELMEREN.Localization;
 
 #endregion

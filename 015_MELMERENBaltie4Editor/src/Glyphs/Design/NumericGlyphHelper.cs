@@ -8,8 +8,6 @@ using System.Windows.Forms.VisualStyles;
 //
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Editor.Glyphs.Data.Constants;
-using MELMEREN.Windows.Drawing;
 using MELMEREN.Tools.XUtil;
 using MELMEREN.XUtility;
 using static MELMEREN.Win32.Utilities;

@@ -10,7 +10,6 @@ using MELMEREN.Localization;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs;
 using System.Globalization;
-using MELMEREN.IDE.ProjectSystem.Services;
 using MELMEREN.Win32;
 using MELMEREN.Baltie4.IconCode;
 

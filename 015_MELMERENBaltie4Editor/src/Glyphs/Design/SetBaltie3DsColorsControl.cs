@@ -5,8 +5,6 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 	using System.Drawing.Design;
 	using System.Windows.Forms;
 	using Microsoft.DirectX;
-	using MELMEREN.Baltie.Tools;
-	using MELMEREN.Baltie4.Editor.Drawing.Design;
 	using MELMEREN.Baltie4.IconCode;
 	using MELMEREN.IDE.Services;
 	using MELMEREN.Localization;

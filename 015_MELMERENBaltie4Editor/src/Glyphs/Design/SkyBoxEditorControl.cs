@@ -10,9 +10,6 @@ using Utilities = MELMEREN.Win32.Utilities;
 using MELMEREN.IDE;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.SourceCode;
-using ScriptType = MELMEREN.Baltie4.IconCode.ScriptType;
-using ScriptData = MELMEREN.Baltie4.IconCode.ScriptData;
-using ImageList = MELMEREN.Windows.Forms.ImageList;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 {

@@ -4,11 +4,9 @@ using System.Windows.Forms;
 
 using DrawTextFlags = MELMEREN.Win32.Utilities.DrawTextFlags;
 
-using MELMEREN.TextDocument.UserData.Attributes;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.IconCode.Xml;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.SourceCode.UserData.LanguageObjects;
 
 #if UNSAFE
 using Point = System.Drawing.Point;

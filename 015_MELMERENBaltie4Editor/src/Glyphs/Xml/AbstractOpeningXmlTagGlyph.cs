@@ -9,12 +9,10 @@ using System.Xml.Serialization;
 
 using DrawTextFlags = MELMEREN.Win32.Utilities.DrawTextFlags;
 
-using MELMEREN.TextDocument.UserData.Attributes;
 using MELMEREN.Localization;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.IconCode.Xml;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.SourceCode.UserData.LanguageObjects;
 using static MELMEREN.SourceCode.UserData.DataObject;
 using static MELMEREN.IDE.CommandManager;
 

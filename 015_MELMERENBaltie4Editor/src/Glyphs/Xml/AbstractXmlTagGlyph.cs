@@ -3,11 +3,9 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 
-using MELMEREN.TextDocument.UserData.Attributes;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.IconCode.Xml;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.SourceCode.UserData.LanguageObjects;
 
 #if UNSAFE
 using Point = System.Drawing.Point;

@@ -6,9 +6,6 @@ using MELMEREN.IDE.Services;
 
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Editor.CodeCompletion;
-using MELMEREN.Baltie4.Editor.Glyphs.IfStatements;
-using MELMEREN.Baltie4.IconCode.WebScript;
 
 #endregion
 

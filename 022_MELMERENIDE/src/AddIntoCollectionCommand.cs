@@ -1,0 +1,47 @@
+using System.Collections;
+
+namespace MELMEREN.IDE
+{
+	/// <summary>
+	/// Undoable insertion of an item into a list at an index; reversing removes it again.
+	/// </summary>
+	public class AddIntoCollectionCommand : CommandManager.Command
+	{
+		private IList collection;
+		private object item;
+		private int index;
+
+		public AddIntoCollectionCommand(CommandManager commandManager, IList collection, object item, int index) : base(commandManager)
+		{
+			if (collection == null)
+				throw new System.ArgumentNullException("collection");
+
+			this.collection = collection;
+			this.item = item;
+			this.index = index;
+		}
+
+		public override string Name
+		{
+			get { return string.Empty; }
+		}
+
+		/// <summary>
+		/// Gets the item the command inserts.
+		/// </summary>
+		public object Item
+		{
+			get { return item; }
+		}
+
+		protected internal override void Perform()
+		{
+			collection.Insert(index, item);
+		}
+
+		protected internal override void Reverse()
+		{
+			collection.Remove(item);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System.Collections;
+
+namespace MELMEREN.IDE
+{
+	/// <summary>
+	/// Undoable removal of an item from a list; reversing puts it back where it stood.
+	/// </summary>
+	public class RemoveFromCollectionCommand : CommandManager.Command
+	{
+		private IList collection;
+		private object item;
+		private int index;
+
+		public RemoveFromCollectionCommand(CommandManager commandManager, IList collection, object item) : base(commandManager)
+		{
+			if (collection == null)
+				throw new System.ArgumentNullException("collection");
+
+			this.collection = collection;
+			this.item = item;
+			this.index = collection.IndexOf(item);
+		}
+
+		public override string Name
+		{
+			get { return string.Empty; }
+		}
+
+		/// <summary>
+		/// Gets the item the command removes.
+		/// </summary>
+		public object Item
+		{
+			get { return item; }
+		}
+
+		protected internal override void Perform()
+		{
+			index = collection.IndexOf(item);
+			collection.Remove(item);
+		}
+
+		protected internal override void Reverse()
+		{
+			collection.Insert(index, item);
+		}
+	}
+}
