@@ -23,6 +23,7 @@ using System.IO;
 namespace MELMEREN.Baltie4.Editor
 {
 	using IconCode = MELMEREN.Baltie4.IconCode.IconCode;
+	using DataObject = System.Windows.Forms.DataObject;
 
 	/// <summary>
 	/// Turns clipboard contents (internal icon code, plain text or an embedded PNG chunk in HTML)

@@ -11,6 +11,7 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.Editor;
+using BorderStyle = MELMEREN.Windows.Forms.BorderStyle;
 
 using MELMEREN.CSharpParser;
 

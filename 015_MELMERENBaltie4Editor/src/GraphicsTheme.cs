@@ -8,6 +8,12 @@ using MELMEREN.XUtility;
 
 namespace MELMEREN.Baltie4.Editor {
 	public class GraphicsTheme {
+		/// <summary>
+		/// Cells of the glyph strip (<see cref="ImageList"/>) the editor draws itself.
+		/// </summary>
+		public enum Image {
+			Literal = 1021,
+		}
 		public static void Initialize() {
 		}
 		/// <summary>
@@ -103,14 +109,14 @@ namespace MELMEREN.Baltie4.Editor {
 		public static Brush SelectionBrush { get {
 			return selectionBrush;
 		}}
-		public static Image BackgroundDefault { get {
+		public static System.Drawing.Image BackgroundDefault { get {
 			return backgroundDefault;
 		}}
 		public static ImageListEx BackgroundImages { get {
 			return GraphicsTheme.background;
 		}}
 
-		public static Image ImageCannotBeLoaded { get {
+		public static System.Drawing.Image ImageCannotBeLoaded { get {
 			if(imageCannotBeLoaded == null) {
 				// Cell 1 of the missing-image strip, cached on first request.
 				imageCannotBeLoaded = ImageMissing.Images[1];
@@ -143,8 +149,8 @@ namespace MELMEREN.Baltie4.Editor {
 		private static Color darkDarkGray;
 		private static Pen darkDarkGrayPen;
 		private static Brush darkGrayBrush;
-		private static Image imageCannotBeLoaded;
-		private static Image backgroundDefault;
+		private static System.Drawing.Image imageCannotBeLoaded;
+		private static System.Drawing.Image backgroundDefault;
 		private static Icon icon;
 		private static Icon iconBig;
 		private static ImageListEx imageMissing;

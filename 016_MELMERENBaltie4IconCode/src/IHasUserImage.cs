@@ -5,5 +5,9 @@ namespace MELMEREN.Baltie4.IconCode
 	/// </summary>
 	public interface IHasUserImage
 	{
+		/// <summary>
+		/// Gets the number of the user's picture, or null for the command's own.
+		/// </summary>
+		MELMEREN.SourceCode.UserData.StringValue UserImage { get; }
 	}
 }

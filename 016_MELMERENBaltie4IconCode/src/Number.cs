@@ -30,6 +30,17 @@ namespace MELMEREN.Baltie4.IconCode
 		Infinity,
 		Point = Dot,
 		ESymbol = Mantissa,
-		PositiveInfinity = Infinity
+		PositiveInfinity = Infinity,
+		// Digit names another version uses.
+		_0 = Zero,
+		_1 = One,
+		_2 = Two,
+		_3 = Three,
+		_4 = Four,
+		_5 = Five,
+		_6 = Six,
+		_7 = Seven,
+		_8 = Eight,
+		_9 = Nine
 	}
 }

@@ -74,6 +74,11 @@ namespace MELMEREN.CSharpParser {
         ParameterListGenerics,
 
         /// <summary>
+        /// Another version's point for text that begins a statement (icon code inline text).
+        /// </summary>
+        PrefixStatement,
+
+        /// <summary>
         /// Name another version uses for <see cref="MemberAccessGeneral"/>.
         /// </summary>
         [System.ComponentModel.Browsable(false)]

@@ -1,17 +1,17 @@
-using System.Collections;
+using MELMEREN.SourceCode;
 
 namespace MELMEREN.IDE
 {
 	/// <summary>
-	/// Undoable insertion of an item into a list at an index; reversing removes it again.
+	/// Undoable insertion of an item into a collection at an index; reversing removes it again.
 	/// </summary>
 	public class AddIntoCollectionCommand : CommandManager.Command
 	{
-		private IList collection;
-		private object item;
+		private IChangeReportingCollection collection;
+		private IChangeNotifier item;
 		private int index;
 
-		public AddIntoCollectionCommand(CommandManager commandManager, IList collection, object item, int index) : base(commandManager)
+		public AddIntoCollectionCommand(CommandManager commandManager, IChangeReportingCollection collection, IChangeNotifier item, int index) : base(commandManager)
 		{
 			if (collection == null)
 				throw new System.ArgumentNullException("collection");
@@ -29,7 +29,7 @@ namespace MELMEREN.IDE
 		/// <summary>
 		/// Gets the item the command inserts.
 		/// </summary>
-		public object Item
+		public IChangeNotifier Item
 		{
 			get { return item; }
 		}

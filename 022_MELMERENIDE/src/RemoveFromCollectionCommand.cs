@@ -1,17 +1,17 @@
-using System.Collections;
+using MELMEREN.SourceCode;
 
 namespace MELMEREN.IDE
 {
 	/// <summary>
-	/// Undoable removal of an item from a list; reversing puts it back where it stood.
+	/// Undoable removal of an item from a collection; reversing puts it back where it stood.
 	/// </summary>
 	public class RemoveFromCollectionCommand : CommandManager.Command
 	{
-		private IList collection;
-		private object item;
+		private IChangeReportingCollection collection;
+		private IChangeNotifier item;
 		private int index;
 
-		public RemoveFromCollectionCommand(CommandManager commandManager, IList collection, object item) : base(commandManager)
+		public RemoveFromCollectionCommand(CommandManager commandManager, IChangeReportingCollection collection, IChangeNotifier item) : base(commandManager)
 		{
 			if (collection == null)
 				throw new System.ArgumentNullException("collection");
@@ -29,7 +29,7 @@ namespace MELMEREN.IDE
 		/// <summary>
 		/// Gets the item the command removes.
 		/// </summary>
-		public object Item
+		public IChangeNotifier Item
 		{
 			get { return item; }
 		}

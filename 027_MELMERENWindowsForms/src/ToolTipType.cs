@@ -8,6 +8,7 @@ namespace MELMEREN.Windows.Forms
 		Standart,
 		Ballon,
 		BallonToolTip = Ballon,
+		Balloon = Ballon,
 		Image
 	}
 }

@@ -30,6 +30,11 @@ namespace MELMEREN.Windows.Forms.Editor {
 		/// すべて。
 		/// </summary>
 		All = Highlighting | VisualEffects | Foldings,
+		/// <summary>
+		/// Features another version names (raster text, width of the longest line); this renderer draws without them.
+		/// </summary>
+		DoRaster = 8,
+		MaxWidth = 16,
 	}
 
 }

@@ -99,7 +99,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		/// </summary>
 		public static Glyph CreateConstantGlyph(string constantName)
 		{
-			IconCode.ConstantPrototype constantPrototype =
+			IconCode.ConstantPrototypeManager.ConstantPrototype constantPrototype =
 				IconCode.ConstantPrototypeManager.GetConstantPrototype(constantName);
 			return Data.GlyphFactory.CreateInstance(new IconCode.VariableCallCommand(constantPrototype));
 		}
@@ -283,7 +283,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		/// </summary>
 		public static Glyph[] ExpandAsLiteral(string value)
 		{
-			MELMEREN.Collections.FastArray<Glyph> glyphs = new MELMEREN.Collections.FastArray<Glyph>();
+			FastArray<Glyph> glyphs = new FastArray<Glyph>();
 			//add an object Glyph with IconCode.LiteralCommand
 			IconCode.LiteralCommand command;
 			// The infinity symbols are matched before any parsing and always become Single
@@ -350,7 +350,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		/// </summary>
 		public static Glyph[] ExpandAsNumbers( string value)
 		{
-			MELMEREN.Collections.FastArray<Glyph> glyphs = new MELMEREN.Collections.FastArray<Glyph>();
+			FastArray<Glyph> glyphs = new FastArray<Glyph>();
 			// Negative infinity has no numeral of its own, so it is built from unary minus
 			// followed by the positive infinity numeral.
 			if(value == MELMEREN.Baltie4.IconCode.IconCommand.NumberFormatInfo.NegativeInfinitySymbol)

@@ -287,7 +287,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 					)
 				   )
 				{
-					painter = new GDIDocumentRendererPainter( e.Font );
+					painter = new GDIPlusDocumentRendererPainter( e.Font );
 
 					// The GDI painter ignores the graphics transform, so the translation is added
 					// to the position by hand.
@@ -325,7 +325,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			}
 
 			float renderedWidth;
-			using ( IDocumentRendererPainter painter = new GDIDocumentRendererPainter( base.Font ) )
+			using ( IDocumentRendererPainter painter = new GDIPlusDocumentRendererPainter( base.Font ) )
 			{
 				DocumentRenderer dr = new DocumentRenderer( painter );
 				renderedWidth = dr.MeasureDocument( g, this.renderDocument, this.renderHighlighting, DocumentRenderFeatures.DoRaster | DocumentRenderFeatures.MaxWidth ).Width;

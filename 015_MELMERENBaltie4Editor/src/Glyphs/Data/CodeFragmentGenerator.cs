@@ -90,7 +90,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 				string newSchemaLocation;
 				Version projectVersion = Project.GetSchemaVersion(out newSchemaLocation);
 				XmlProjectSaver saver = new XmlProjectSaver(
-					new XmlSerializationInfo(XmlSerializationOption.None), 
+					new XmlSerializationInfo(1L), 
 					projectVersion, newSchemaLocation, null, writer);
 
 				IconCodeFragment frag = new IconCodeFragment();
@@ -126,7 +126,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 			IconCodeFragment frag;
 			using (Stream stream = new MemoryStream(bytes)) {
 				XmlProjectLoader loader = 
-					new XmlProjectLoader(new XmlSerializationInfo(XmlSerializationOption.None), stream);
+					new XmlProjectLoader(new XmlSerializationInfo(1L), stream);
 				XmlSourceCodeLoader slLoader = new XmlSourceCodeLoader();
 				frag = (IconCodeFragment) slLoader.Load(loader, typeof(IconCodeFragment));
 			}
@@ -152,7 +152,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 				string newSchemaLocation;
 				Version projectVersion = Project.GetSchemaVersion(out newSchemaLocation);
 				XmlProjectSaver saver = new XmlProjectSaver(
-					new XmlSerializationInfo(XmlSerializationOption.None), 
+					new XmlSerializationInfo(1L), 
 					projectVersion, newSchemaLocation, null, writer);
 
 				IconCodeFragment frag = new IconCodeFragment();
@@ -349,7 +349,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 		protected IconCodeFragment(XmlLoaderInfo info) : base(info) {
 		}
 
-		public IconCodeFragment() : base(null) {
+		public IconCodeFragment() : base((DataObject)null) {
 			// Only this constructor creates _flags; the loader constructor relies on
 			// deserialization to set it.
 			this._flags = new Int32Value(this, 0);

@@ -350,7 +350,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                     // If any glyph cannot be removed, or is a method header, nothing is changed
                     // and null is returned.
                     if (!glyph.CanRemove ||
-                        glyph is MELMEREN.Baltie4.Editor.Glyphs.Data.SourceCodeMethodHeaderGlyph)
+                        glyph is MELMEREN.Baltie4.Editor.Glyphs.SourceCodeMethodHeaderGlyph)
                     {
                         return null;
                     }

@@ -11,6 +11,21 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		: base(codeLoaderInfo, startRow, owner, sync)
 		{ }
 
+		/// <summary>
+		/// Namespaces and icon classes get rows; other members stay hidden.
+		/// </summary>
+		protected override bool CanCreateRegion(ICodeObject o)
+		{
+			return o is Namespace || o is MELMEREN.Baltie4.IconCode.IconCodeClass;
+		}
+
+		protected override RowRegion CreateRegion(ICodeObject item, GlyphCollection startRow)
+		{
+			if (item is Namespace)
+				return new NamespaceRowRegion(CodeLoaderInfo, startRow, (Namespace)item, sync);
+			return new ClassRowRegion(CodeLoaderInfo, startRow, (MELMEREN.Baltie4.IconCode.IconCodeClass)item, sync);
+		}
+
 		public override RowRegion RegionOnNextRow
 		{
 			get

@@ -564,11 +564,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
         { // Enable OB for current project.
           // The project references are added so the object browser can resolve the current
           // project's types.
-          ObjectBrowser.Instance.AddReferences(
+          MELMEREN.ObjectBrowser.ObjectBrowser.Instance.AddReferences(
             projectService.CurrentProject.References);
         }
 
-        ObjectBrowser.Instance.NavigateTo(ApplicationManager.ApplicationMainForm, HelpProvider.CurrentCCObject);
+        MELMEREN.ObjectBrowser.ObjectBrowser.Instance.NavigateTo(ApplicationManager.ApplicationMainForm, HelpProvider.CurrentCCObject);
       }
     }
 

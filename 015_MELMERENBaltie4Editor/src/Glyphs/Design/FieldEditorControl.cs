@@ -580,10 +580,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// tbType
 			// 
-			this.tbType.AcceptsReturn = true;
-			this.tbType.AcceptsTab = true;
 			this.tbType.BackColor = System.Drawing.SystemColors.Window;
-			this.tbType.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.FixedSingle;
 			this.tbType.Location = new System.Drawing.Point(80, 64);
 			this.tbType.Name = "tbType";
 			this.tbType.Size = new System.Drawing.Size(336, 23);

@@ -43,6 +43,27 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		private MELMEREN.Windows.Forms.GlyphButton btnFraction;
 
 
+		/// <summary>
+		/// Cells of the glyph strip (<see cref="GraphicsTheme.ImageList"/>) the keys show.
+		/// </summary>
+		public enum Images
+		{
+			Delete = 1024,
+			Fraction,
+			Num0,
+			Num1,
+			Num2,
+			Num3,
+			Num4,
+			Num5,
+			Num6,
+			Num7,
+			Num8,
+			Num9,
+			Infinity,
+			PlusMinus,
+		}
+
 		public NumericKeyboardControl()
 		{
 			InitializeComponent();

@@ -15,6 +15,8 @@ using MELMEREN.Baltie4.IconCode;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 {
+	using IconCode = MELMEREN.Baltie4.IconCode.IconCode;
+
 	/// <summary>
 	/// Window position and size are stored under this fixed key, so renaming it loses the saved
 	/// layout.

@@ -73,8 +73,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 		public TextEditorInline ()
 		{
-			this.AcceptsReturn = false;
-			this.CaretRightMarginTolerance = 1;
+			this.SingleLine = true;
 			// The document holds a single line of text, and Enter is not accepted as input.
 			this.Document = new Document (new SinglelineText ());
 			this.HighlightingDecorator = new DefaultHighlightingDecorator(new CSharpHighlightingProvider());
