@@ -164,7 +164,9 @@ namespace MELMEREN.SourceCode.Project
 		/// <param name="name">Name of project.</param>
 		public Project(DataObject owner, string name) : base (owner)
 		{
-			this.properties=new ProjectProperties(this);
+			// The collections (the properties among them) come first, so the file and assembly
+			// names set below are kept.
+			InitCollections();
 			this._setFileName(name);
 			this.Properties.AssemblyName=System.IO.Path.GetFileNameWithoutExtension(name);
 			this.languageName=new StringValue(this, DefaultLanguage.Name);
@@ -174,8 +176,6 @@ namespace MELMEREN.SourceCode.Project
 
 			// The GUID is stored wrapped in braces, for example "{xxxxxxxx-xxxx-...}".
 			this.guid="{"+System.Guid.NewGuid().ToString()+"}";
-
-			InitCollections();
 		}
 
 		private ILanguage language = LanguageManager.CSharpLanguage;

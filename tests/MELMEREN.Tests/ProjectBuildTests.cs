@@ -1,0 +1,99 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using MELMEREN.SourceCode;
+using MELMEREN.SourceCode.Languages;
+using MELMEREN.SourceCode.Project;
+using MELMEREN.SourceCode.UserData;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// A project made in code (025's Project/Solution over the user-data model): saved to its XML
+	// project file and loaded back, built by Project.Build through ProjectBuildAdapter into an exe
+	// that Mono runs, and a compile error mapped back into the method text as the IDE does it.
+	public class ProjectBuildTests
+	{
+		// One item holding class Program with static void Main() { body }.
+		static Project MakeProject(string body)
+		{
+			Project project = new Project(null, "Hello.proj");
+			RootNamespace root = new RootNamespace((DataObject)null);
+			project.ProjectItems.Add(new ProjectItem(project, root));
+			Class program = Class.CreateClass(root);
+			program.Name.Value = "Program";
+			root.Members.Add(program);
+			TextCode code = new TextCode(null, new MELMEREN.Threading.ReaderWriterLock());
+			code.Text = body;
+			program.Members.Add(new Method(program, "Main", LanguageManager.CSharpLanguage.BuiltinTypes.voidT,
+				MemberAccess.Public, MemberScope.Static, CodeLinkage.None, false, code));
+			project.Configurations.Add(new ProjectConfiguration("Debug", null, "bin", project));
+			project.Properties.OutputType = OutputType.Executable;
+			return project;
+		}
+
+		static Project Build(Project project, Solution solution)
+		{
+			solution.Projects.Add(project);
+			solution.StartUpProject = project;
+			solution.SolutionBuild.Build(project, true);
+			return project;
+		}
+
+		[Fact]
+		public void ProjectMadeInCodeIsSavedAndLoadedBackEqual()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			MakeProject("System.Console.WriteLine(\"hello\");").SaveAs(Path.Combine(folder, "Hello.proj"));
+			Project loaded = Project.LoadProject(Path.Combine(folder, "Hello.proj"));
+			// A project read through a text reader takes its encoding from it; saved as UTF-8 again.
+			loaded.SaveAs(Path.Combine(folder, "Again.proj"), Encoding.UTF8);
+
+			Assert.Equal(File.ReadAllText(Path.Combine(folder, "Hello.proj")), File.ReadAllText(Path.Combine(folder, "Again.proj")));
+			Method main = (Method)((Class)loaded.ProjectItems[0].RootNamespace.Members[0]).Members[0];
+			Assert.Equal("System.Console.WriteLine(\"hello\");", ((TextCode)main.Code.Value).Text);
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void BuiltProjectIsRunByMonoWhenTheSolutionRunsIt()
+		{
+			Solution solution = new Solution(null, "Hello");
+			Project project = Build(MakeProject("System.Console.WriteLine(\"hello from the project\");"), solution);
+			Assert.False(project.LastBuildInfo.Errors.HasErrors);
+
+			// With nothing changed since the build, Run asks for the run without building again.
+			string output = null;
+			solution.SolutionBuild.RunRequest += (sender, e) =>
+			{
+				ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + e.Project.Properties.BuildFileName + "\"");
+				start.UseShellExecute = false;
+				start.RedirectStandardOutput = true;
+				using (Process process = Process.Start(start))
+				{
+					output = process.StandardOutput.ReadToEnd();
+					process.WaitForExit();
+				}
+			};
+			solution.SolutionBuild.Run();
+			Assert.Equal("hello from the project", output.Trim());
+		}
+
+		[Fact]
+		public void CompileErrorComesBackAtItsLineOfTheMethodText()
+		{
+			Project project = Build(MakeProject("int a = 1;\nint b = ;"), new Solution(null, "Broken"));
+			CompilerError error = (CompilerError)Assert.Single(project.LastBuildInfo.Errors);
+			Assert.False(error.IsWarning);
+
+			// The IDE finds the item by the error's file name, then the method text's place in the
+			// generated file, and turns the file line into a line of that text.
+			ProjectItem item = project.ProjectItems[0];
+			Assert.Equal(((IBuildSourceFile)item).FileName, error.FileName);
+			Method main = (Method)((Class)item.RootNamespace.Members[0]).Members[0];
+			CodeLocation text = item.LocateObjectInCompiledTable(((TextCode)main.Code.Value).Document);
+			Assert.Equal(1, text.ToLocal(error.Line, error.Column).Line);
+		}
+	}
+}
