@@ -1,14 +1,19 @@
 using System.CodeDom.Compiler;
+using System.IO;
 using System.Linq;
+using System.Text;
 using MELMEREN.Baltie4.IconCode;
+using MELMEREN.SourceCode;
+using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
+using MELMEREN.SourceCode.UserData;
 using Xunit;
 
 namespace MELMEREN.Tests
 {
 	// "New project from a template": each template names its project file, which opens through
 	// Project.LoadProject and, for the templates that make programs, builds against the runtime
-	// library.
+	// library; an icon program put into such a project is saved, loaded and built with it.
 	public class TemplateProjectTests
 	{
 		[Fact]
@@ -35,6 +40,45 @@ namespace MELMEREN.Tests
 			// Icon programs (2D, 3D, console, Windows) and C# programs; not the HTML page, the text
 			// file or the empty C# project.
 			Assert.Equal(13, built);
+		}
+	
+		static string Save(Project project)
+		{
+			MemoryStream stream = new MemoryStream();
+			project.Save(stream, Encoding.UTF8);
+			return Encoding.UTF8.GetString(stream.ToArray());
+		}
+
+		[Fact]
+		public void IconProgramMadeFromCommandsIsSavedLoadedBackAndBuiltIntoTheForm()
+		{
+			// 3 times { if (counter == 1) break } in the main icon method of a new 3D project.
+			Project project = TemplateManager.TemplateFromName("Baltie 3D Application").ProjectTemplate.FileTemplate.LoadTemplate();
+			RootNamespace root = project.ProjectItems[0].RootNamespace;
+			IconCodeClass form = (IconCodeClass)((NestedNamespace)root.Members[0]).Members[0];
+			IconMethod main = form.Members.Cast<object>().OfType<IconMethod>().Single();
+			((IconCode)main.Code.Value).Icons.AddRange(IconCode.FromSourceString(
+				"Number_Three,CountedCycle,Brace_Start,If,RoundBracket_Start,CountedCounter,OpSymbol_Equality,Number_One,RoundBracket_End,Break,Brace_End"));
+
+			string xml = Save(project);
+			Project loaded = Project.LoadProject(new MemoryStream(Encoding.UTF8.GetBytes(xml)), Encoding.UTF8);
+			Assert.Equal(xml, Save(loaded));
+
+			StringWriter source = new StringWriter();
+			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+			{
+				generator.GenerateRootNamespace(loaded.ProjectItems[0].RootNamespace);
+				generator.Finish();
+			}
+			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+			Assert.Contains("for (int I1 = 0, I2 = 3 ; I1 < I2 ; I1++)", lines);
+			Assert.Contains("if (I1 == 1)", lines);
+			Assert.Contains("break;", lines);
+
+			Solution solution = new Solution(null, "Icons");
+			solution.Projects.Add(loaded);
+			solution.SolutionBuild.Build(loaded, true);
+			Assert.False(loaded.LastBuildInfo.Errors.HasErrors);
 		}
 	}
 }
