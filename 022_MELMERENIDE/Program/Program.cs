@@ -41,6 +41,7 @@ namespace MELMEREN.IDE
 
 			MELMEREN.GAC.AssemblyLocations.FlushCaches();
 			XUserSettings.Save();
+			((IDEBackground)XServiceManager.Services[typeof(IIDEBackground)]).Dispose();
 			splash.Dispose();
 		}
 
@@ -49,23 +50,21 @@ namespace MELMEREN.IDE
 		/// </summary>
 		public static void RegisterServices()
 		{
+			// The shared services (menu and class browser icons, resources, properties, code style,
+			// colours, fonts, image editor, project initializers) come from IDEBackground's static
+			// constructor.
+			IDEBackground.LoadServices();
 			XServiceManager services = XServiceManager.Services;
-
-			// The shared services of IDEBackground's static constructor. IDEBackground.LoadServices()
-			// takes over here once IDEBackground builds (it waits on 025's Solution and the 018
-			// debugger); the class browser icons and project initializer wait on 017 and 025.
-			services.AddService(new MenuIconService());
-			services.AddService(new ResourceService());
-			services.AddService(new PropertyService());
-			services.AddService(new CodeStyleService());
-			services.AddService(new ColorNameService());
-			services.AddService(new FontsAndColorsService());
-			services.AddService(new MSPaintImageEditorAdapter());
 
 			// Services with no implementation of their own in the parts.
 			services.AddService(new DemoUnavailableFunctionNotifierService());
 			services.AddService(new ErrorReportingService());
 			services.AddService(new MELMEREN.IDE.Services.Implementations.DefaultUICommandContainerService());
+			CompileSolutionModalForm.InstallBatchBuildUIProviderService();
+
+			// The IDE's hub registers itself with its documents, code navigator, compiler error
+			// controller and debugger.
+			new IDEBackground();
 		}
 
 		/// <summary>
@@ -79,6 +78,7 @@ namespace MELMEREN.IDE
 			StandardWorkspace mainWindow = new StandardWorkspace(
 				(IUICommandContainerService)services[typeof(IUICommandContainerService)],
 				(IMenuIconService)services[typeof(IMenuIconService)]);
+			((IDEBackground)services[typeof(IIDEBackground)]).MainWindow = mainWindow;
 			services.AddService(new IDEApplicationService(mainWindow, Application.ProductName, null, null));
 			services.AddService(new StatusBarServiceAdapter(mainWindow));
 			return mainWindow;

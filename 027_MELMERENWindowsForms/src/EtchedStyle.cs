@@ -9,7 +9,9 @@ namespace MELMEREN.Windows.Forms {
 	/// </summary>
 	public enum EtchedStyle {
 		Vertical,
-		Horizontal
+		Horizontal,
+		// The name another version uses for the horizontal line.
+		Etched = Horizontal
 	}
 	#endregion
 }

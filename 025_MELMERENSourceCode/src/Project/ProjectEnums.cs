@@ -19,6 +19,11 @@ namespace MELMEREN.SourceCode.Project
 		WinExecutable = 0,
 		Executable = 1,
 		TypeLibrary = 2,
+
+		// Names other versions of the code use for the same kinds.
+		WindowsApplication = WinExecutable,
+		ConsoleApplication = Executable,
+		Library = TypeLibrary,
 	}
 
 	public enum ProjectItemCopyToOutput
@@ -46,6 +51,12 @@ namespace MELMEREN.SourceCode.Project
 		SmartDeviceApplication = 1,
 		ASPXApplication = 2,
 		ASPXCompactApplication = 3,
+
+		// Names other versions of the code use: web projects start a page, the others a program.
+		CLI = DesktopApplication,
+		_11 = SmartDeviceApplication,
+		Web = ASPXApplication,
+		X = ASPXCompactApplication,
 	}
 
 	public enum ReportKind
@@ -70,5 +81,8 @@ namespace MELMEREN.SourceCode.Project
 		Program = 1,
 		Project = 2,
 		URL = 3,
+
+		// The name other versions of the code use.
+		ExternalProgram = Program,
 	}
 }
