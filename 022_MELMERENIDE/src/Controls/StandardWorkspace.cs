@@ -7,6 +7,7 @@ using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.MenuManagement;
 using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
 
 namespace MELMEREN.IDE.Controls
 {
@@ -30,7 +31,18 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
 			new string[] { "View", "View.Fullscreen" },
+			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
+			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 			new string[] { "Help", "Help.Help" },
+		};
+
+		/// <summary>
+		/// The commands whose actions the window registers itself.
+		/// </summary>
+		private static readonly string[] DefaultActionNames = new string[]
+		{
+			"File.Exit", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
 		/// <summary>
@@ -38,7 +50,8 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] ToolbarLayout = new string[]
 		{
-			"Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "View.Fullscreen"
+			"Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
+			"", "Build.StepIn", "Build.StepOver", "Build.StepOut", "", "View.Fullscreen"
 		};
 
 		private readonly IUICommandContainerService commandService;
@@ -49,6 +62,8 @@ namespace MELMEREN.IDE.Controls
 		private readonly MenuBuilder menuBuilder;
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
+		private readonly IIDEBackground ide;
+		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 
 		/// <summary>
 		/// Registers the window's own actions in the command service, then builds the menus and
@@ -59,6 +74,10 @@ namespace MELMEREN.IDE.Controls
 			if (commandService == null) throw new ArgumentNullException("commandService");
 			if (menuIcons == null) throw new ArgumentNullException("menuIcons");
 			this.commandService = commandService;
+			ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
+			if (ide == null) throw new InvalidOperationException("IDEBackground is not registered.");
+			ide.SolutionChanged += new EventHandler(ide_SolutionChanged);
+			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
 			Text = ApplicationManager.ApplicationName;
@@ -123,8 +142,9 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: leaving the IDE, switching to full screen and opening
-		/// the application's help.
+		/// The actions the window runs itself: leaving the IDE, switching to full screen, opening
+		/// the application's help; building, running and debugging the IDE's solution (available
+		/// while there is one) and the debugger's break, stop and steps.
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
@@ -132,6 +152,19 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
+			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
+			actions.Add("Build.Start", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Debug(); }));
+			actions.Add("Build.StartWithoutDebugging", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Run(); }));
+			actions.Add("Build.BreakAll", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.Break(); }));
+			actions.Add("Build.Stop", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.Stop(); }));
+			actions.Add("Build.StepIn", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepInto(); }));
+			actions.Add("Build.StepOver", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOver(); }));
+			actions.Add("Build.StepOut", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOut(); }));
+		}
+
+		private void ide_SolutionChanged(object sender, EventArgs e)
+		{
+			hasSolution.Value = ide.Solution != null;
 		}
 
 		private void ToggleFullScreen()
@@ -167,9 +200,12 @@ namespace MELMEREN.IDE.Controls
 		{
 			if (disposing)
 			{
-				commandService.DefaultActions.Remove("File.Exit");
-				commandService.DefaultActions.Remove("View.Fullscreen");
-				commandService.DefaultActions.Remove("Help.Help");
+				foreach (string name in DefaultActionNames)
+				{
+					commandService.DefaultActions.Remove(name);
+				}
+				ide.SolutionChanged -= new EventHandler(ide_SolutionChanged);
+				hasSolution.Dispose();
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();
