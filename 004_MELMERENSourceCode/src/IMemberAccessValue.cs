@@ -24,6 +24,14 @@ namespace MELMEREN.SourceCode {
 		PrivateProtected = Protected,
 		[System.ComponentModel.Browsable(false)]
 		PublicInternal = Public,
+		[System.ComponentModel.Browsable(false)]
+		PublicMethod = Public,
+		[System.ComponentModel.Browsable(false)]
+		PublicMethodStatic = Public,
+		[System.ComponentModel.Browsable(false)]
+		PublicMethodFinal = Public,
+		[System.ComponentModel.Browsable(false)]
+		PublicMethodFinalStatic = Public,
 
 		/// <summary>
 		/// The single flag bits are hidden from property browsers so that only the combined levels

@@ -48,6 +48,7 @@ namespace MELMEREN.CodeCompletion
 		EnumMemberField = EnumMember,
 		EnumConstant = EnumMember,
 		TypeConstructor = TypeInitializer,
+		PropertyStatic = Property,
 		ExplicitOperator = CastOperator,
 		GenericTypeParameter = TypeParameter,
 		TypeParameterInstance = TypeParameter,

@@ -15,9 +15,9 @@ namespace MELMEREN.IDE
 	/// </summary>
 	internal class SolutionDebugRunBinder
 	{
-		IDEBackground ideBackground;
+		IIDEBackground ideBackground;
 		
-		public SolutionDebugRunBinder(IDEBackground ideBackground)
+		public SolutionDebugRunBinder(IIDEBackground ideBackground)
 		{
 			if (ideBackground == null)
 			{

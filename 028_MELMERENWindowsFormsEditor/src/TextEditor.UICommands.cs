@@ -26,6 +26,7 @@ namespace MELMEREN.Windows.Forms.Editor
 		private PrimitivePredicate predicateCanRedo;
 		private PrimitivePredicate predicateSelectionPresent;
 		private MenuTemplate contextMenuTemplate;
+		private readonly MenuTemplate customContextMenuItems = new MenuTemplate();
 		private TemplateContextMenu contextMenu;
 		private IImageListProvider contextMenuIcons;
 		private IUndoRedoBuffer watchedUndoRedoBuffer;
@@ -81,6 +82,15 @@ namespace MELMEREN.Windows.Forms.Editor
 				}
 				return uiCommands;
 			}
+		}
+
+		/// <summary>
+		/// Gets the items users of the editor add to its context menu, shown after its own.
+		/// </summary>
+		[Browsable(false)]
+		public MenuTemplate CustomContextMenuItems
+		{
+			get { return customContextMenuItems; }
 		}
 
 		/// <summary>
@@ -233,9 +243,13 @@ namespace MELMEREN.Windows.Forms.Editor
 		partial void ShowContextMenu(Point location)
 		{
 			if (contextMenuTemplate == null)
+			{
 				contextMenuTemplate = CreateContextMenuTemplate();
-			if (contextMenuTemplate == null)
-				return;
+				if (contextMenuTemplate == null)
+					return;
+				if (customContextMenuItems.Count > 0)
+					contextMenuTemplate.Add(MenuTemplateSeparator.DefaultInstance, customContextMenuItems);
+			}
 			if (contextMenu == null)
 				contextMenu = new TemplateContextMenu(contextMenuIcons, contextMenuTemplate);
 			if (contextMenu.MenuItems.Count > 0)

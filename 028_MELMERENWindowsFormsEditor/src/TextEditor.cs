@@ -66,6 +66,10 @@ namespace MELMEREN.Windows.Forms.Editor
 		private bool singleLine;
 		private int gutterSeparatorSpace;
 		private bool caretShown = true;
+		private bool showCaret = true;
+		private bool autoScroll;
+		private bool autoHideScrollBars;
+		private BorderStyle borderStyle = BorderStyle.None;
 		private bool selecting;
 		private GutterBar mouseGutterBar;
 		#endregion
@@ -291,6 +295,87 @@ namespace MELMEREN.Windows.Forms.Editor
 					throw new ArgumentOutOfRangeException("value");
 				gutterSeparatorSpace = value;
 				HandleGutterWidthChanged();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets whether the caret is drawn while the editor has the focus.
+		/// </summary>
+		[DefaultValue(true)]
+		public bool ShowCaret
+		{
+			get { return showCaret; }
+			set
+			{
+				showCaret = value;
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets whether the view follows the caret wherever it is moved, also by code (as
+		/// when text is appended with the caret).
+		/// </summary>
+		[DefaultValue(false)]
+		public bool AutoScroll
+		{
+			get { return autoScroll; }
+			set { autoScroll = value; }
+		}
+
+		/// <summary>
+		/// Gets or sets whether a scroll bar is hidden while the whole text fits in its direction.
+		/// </summary>
+		[DefaultValue(false)]
+		public bool AutoHideScrollBars
+		{
+			get { return autoHideScrollBars; }
+			set
+			{
+				autoHideScrollBars = value;
+				UpdateScrollBars();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the border: the line styles give a single line, the others a sunken edge.
+		/// </summary>
+		[DefaultValue(BorderStyle.None)]
+		public BorderStyle BorderStyle
+		{
+			get { return borderStyle; }
+			set
+			{
+				if (borderStyle == value)
+					return;
+				borderStyle = value;
+				if (IsHandleCreated)
+					RecreateHandle();
+			}
+		}
+
+		protected override CreateParams CreateParams
+		{
+			get
+			{
+				const int WS_BORDER = 0x00800000;
+				const int WS_EX_CLIENTEDGE = 0x00000200;
+				CreateParams createParams = base.CreateParams;
+				switch (borderStyle)
+				{
+					case BorderStyle.None:
+						break;
+					case BorderStyle.FixedSingle:
+					case BorderStyle.FixedDouble:
+					case BorderStyle.Dotted:
+					case BorderStyle.Dashed:
+						createParams.Style |= WS_BORDER;
+						break;
+					default:
+						createParams.ExStyle |= WS_EX_CLIENTEDGE;
+						break;
+				}
+				return createParams;
 			}
 		}
 
@@ -945,7 +1030,7 @@ namespace MELMEREN.Windows.Forms.Editor
 			}
 
 			// caret
-			if (Focused && caretShown)
+			if (Focused && showCaret && caretShown)
 			{
 				Point caret = CoordinatesToPoint(controller.TextCursor.Coordinates);
 				if (caret.X >= area.Left)
@@ -984,8 +1069,8 @@ namespace MELMEREN.Windows.Forms.Editor
 		{
 			if (vScrollBar == null)
 				return;
-			vScrollBar.Visible = !singleLine;
-			hScrollBar.Visible = !singleLine;
+			vScrollBar.Visible = !singleLine && (!autoHideScrollBars || DisplayLineCount > PageLines);
+			hScrollBar.Visible = !singleLine && (!autoHideScrollBars || maxLineWidth > TextArea.Width);
 			Rectangle area = TextArea;
 
 			int pageLines = PageLines;
@@ -1241,6 +1326,9 @@ namespace MELMEREN.Windows.Forms.Editor
 		{
 			caretShown = true;
 			InvalidateText();
+			// The caret may move under the document's locks, so the view follows it afterwards.
+			if (autoScroll && IsHandleCreated && !IsDisposed)
+				BeginInvoke(new MethodInvoker(ScrollToCaret));
 		}
 
 		private void selection_Changed(object sender, EventArgs e)

@@ -54,6 +54,14 @@ namespace MELMEREN.CorDebugApi
 			return 0;
 		}
 
+		/// <summary>
+		/// The size of the module's file (the image is not mapped by the stand-in).
+		/// </summary>
+		public uint GetSize()
+		{
+			return (uint)new System.IO.FileInfo(this.fileName).Length;
+		}
+
 		public object GetMetaDataInterface(ref Guid riid)
 		{
 			throw new COMException("The stand-in debugging services do not read metadata.", E_NOTIMPL);

@@ -17,6 +17,7 @@ namespace MELMEREN.Debugging
 		private readonly Debugger debugger;
 		private readonly string name;
 		private readonly ulong baseAddress;
+		private readonly uint size;
 
 		internal ICorDebugModule icdModule;
 		internal IMetaDataImport2 mdImport;
@@ -45,6 +46,7 @@ namespace MELMEREN.Debugging
 			icdModule.GetName(length, out length, sbName);
 			this.name = sbName.ToString();
 			this.baseAddress = icdModule.GetBaseAddress();
+			this.size = icdModule.GetSize();
 
 			try
 			{
@@ -93,6 +95,14 @@ namespace MELMEREN.Debugging
 		public ulong BaseAddress
 		{
 			get { return this.baseAddress; }
+		}
+
+		/// <summary>
+		/// Gets the size of the module in bytes.
+		/// </summary>
+		public uint Size
+		{
+			get { return this.size; }
 		}
 
 		/// <summary>

@@ -46,6 +46,7 @@ namespace MELMEREN.Debugging
 		private ICorDebugProcess icdProcess;
 		private System.Diagnostics.Process process;
 		private int processId;
+		private string processName;
 
 		private bool isDebugging;
 		private bool isStopped;
@@ -186,6 +187,14 @@ namespace MELMEREN.Debugging
 		}
 
 		/// <summary>
+		/// Gets the name of the debuggee process: its program's file name without the extension.
+		/// </summary>
+		public string ProcessName
+		{
+			get { return this.processName; }
+		}
+
+		/// <summary>
 		/// Gets the number of the debuggee's managed threads.
 		/// </summary>
 		public int ThreadCount
@@ -249,6 +258,7 @@ namespace MELMEREN.Debugging
 				this.isStopped = false;
 				this.stopReason = DebugStopReason.None;
 				this.evalTimeOut = false;
+				this.processName = Path.GetFileNameWithoutExtension(application);
 				this.icdProcess = this.icdServices.CreateProcess(application,
 					"\"" + application + "\" " + (commandLine ?? string.Empty), IntPtr.Zero, IntPtr.Zero,
 					false, 0, IntPtr.Zero, directory, IntPtr.Zero, IntPtr.Zero, 0);

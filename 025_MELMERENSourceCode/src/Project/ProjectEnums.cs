@@ -19,6 +19,9 @@ namespace MELMEREN.SourceCode.Project
 		WinExecutable = 0,
 		Executable = 1,
 		TypeLibrary = 2,
+
+		// Name other versions of the code use for the same kind.
+		Library = TypeLibrary,
 	}
 
 	public enum ProjectItemCopyToOutput
@@ -46,6 +49,12 @@ namespace MELMEREN.SourceCode.Project
 		SmartDeviceApplication = 1,
 		ASPXApplication = 2,
 		ASPXCompactApplication = 3,
+
+		// Names other versions of the code use for the same kinds.
+		CLI = DesktopApplication,
+		_11 = SmartDeviceApplication,
+		Web = ASPXApplication,
+		X = ASPXCompactApplication,
 	}
 
 	public enum ReportKind
@@ -70,5 +79,8 @@ namespace MELMEREN.SourceCode.Project
 		Program = 1,
 		Project = 2,
 		URL = 3,
+
+		// Name other versions of the code use for the same action.
+		ExternalProgram = Program,
 	}
 }
