@@ -40,6 +40,8 @@ namespace MELMEREN.CodeCompletion
 		ThisValue,
 		BaseValue,
 
+		MethodGroup,
+
 		// The "...Data" names of the class browser's version.
 		NamespaceData = Namespace,
 		ClassData = Class,
@@ -85,6 +87,7 @@ namespace MELMEREN.CodeCompletion
 		RootNamespace = CompilationUnit,
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
+		OperatorSpecificTypesCombination = SymbolOperator,
 		ConversionOperator = CastOperator,
 		DelegateDeclaration = Delegate
 	}
