@@ -195,6 +195,12 @@ namespace Microsoft.DirectX.Direct3D
 				presentationParameters.BackBufferFormat == Format.Unknown ? Format.X8R8G8B8 : presentationParameters.BackBufferFormat);
 		}
 
+		/// <summary>The back buffer of the device's one swap chain, as <see cref="GetRenderTarget"/>.</summary>
+		public Surface GetBackBuffer(int swapChain, int backBuffer, BackBufferType type)
+		{
+			return GetRenderTarget(0);
+		}
+
 		public void Clear(ClearFlags flags, Color color, float zdepth, int stencil)
 		{
 		}

@@ -164,6 +164,11 @@ namespace Microsoft.DirectX.Direct3D
 		Disable = 0, Count2 = 2,
 	}
 
+	public enum BackBufferType
+	{
+		Mono = 0, Left = 1, Right = 2,
+	}
+
 	public enum ImageFileFormat
 	{
 		Bmp = 0, Jpg = 1, Tga = 2, Png = 3, Dds = 4, Ppm = 5, Dib = 6, Hdr = 7, Pfm = 8,

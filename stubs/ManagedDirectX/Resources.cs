@@ -222,7 +222,12 @@ namespace Microsoft.DirectX.Direct3D
 		public IndexBuffer(Type typeIndexType, int numberIndices, Device device, Usage usage, Pool pool)
 			: this(Marshal.SizeOf(typeIndexType) == 4, numberIndices, usage, pool)
 		{
+			indexType = typeIndexType;
 		}
+
+		Type indexType;
+		Array lockedArray;
+		int lockedOffset;
 
 		internal IndexBuffer(bool sixteenBit32, int numberIndices, Usage usage, Pool pool)
 		{
@@ -244,8 +249,44 @@ namespace Microsoft.DirectX.Direct3D
 			return memory.Lock(offsetToLock, sizeToLock, flags);
 		}
 
+		/// <summary>Locks the indices from byte <paramref name="offsetToLock"/> as an array of the buffer's index type; <see cref="Unlock"/> writes the array back.</summary>
+		public Array Lock(int offsetToLock, LockFlags flags)
+		{
+			if (indexType == null)
+				throw new InvalidOperationException("The buffer was not created with an index type.");
+			int size = Marshal.SizeOf(indexType);
+			Array array = Array.CreateInstance(indexType, (memory.Size - offsetToLock) / size);
+			GCHandle handle = GCHandle.Alloc(array, GCHandleType.Pinned);
+			try
+			{
+				VertexBuffer.Copy(new IntPtr((long)memory.Data + offsetToLock), handle.AddrOfPinnedObject(), array.Length * size);
+			}
+			finally
+			{
+				handle.Free();
+			}
+			if ((flags & LockFlags.ReadOnly) == 0)
+			{
+				lockedArray = array;
+				lockedOffset = offsetToLock;
+			}
+			return array;
+		}
+
 		public void Unlock()
 		{
+			if (lockedArray == null)
+				return;
+			GCHandle handle = GCHandle.Alloc(lockedArray, GCHandleType.Pinned);
+			try
+			{
+				VertexBuffer.Copy(handle.AddrOfPinnedObject(), new IntPtr((long)memory.Data + lockedOffset), lockedArray.Length * Marshal.SizeOf(indexType));
+			}
+			finally
+			{
+				handle.Free();
+			}
+			lockedArray = null;
 		}
 
 		/// <summary>The index at position <paramref name="i"/>.</summary>
@@ -546,6 +587,31 @@ namespace Microsoft.DirectX.Direct3D
 				using (GraphicsStream s = texture.LockRectangle(0, LockFlags.ReadOnly, out pitch))
 					for (int y = 0; y < d.Height; y++)
 						VertexBuffer.Copy(new IntPtr((long)s.InternalData + y * pitch), new IntPtr((long)data.Scan0 + y * data.Stride), d.Width * 4);
+				image.UnlockBits(data);
+				ImageFormat format = destFormat == ImageFileFormat.Jpg ? ImageFormat.Jpeg
+					: destFormat == ImageFileFormat.Bmp || destFormat == ImageFileFormat.Dib ? ImageFormat.Bmp : ImageFormat.Png;
+				image.Save(destFile, format);
+			}
+		}
+	}
+
+	/// <summary>D3DX surface files.</summary>
+	public static class SurfaceLoader
+	{
+		/// <summary>Writes the rectangle <paramref name="sourceRectangle"/> of a 32-bit surface as an image file.</summary>
+		public static void Save(string destFile, ImageFileFormat destFormat, Surface sourceSurface, Rectangle sourceRectangle)
+		{
+			SurfaceDescription d = sourceSurface.Description;
+			if (Surface.PixelSize(d.Format) != 4)
+				throw new NotSupportedException("Only 32-bit surfaces are saved.");
+			Rectangle r = Rectangle.Intersect(sourceRectangle, new Rectangle(0, 0, d.Width, d.Height));
+			using (Bitmap image = new Bitmap(Math.Max(r.Width, 1), Math.Max(r.Height, 1), PixelFormat.Format32bppArgb))
+			{
+				BitmapData data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+				int pitch;
+				using (GraphicsStream s = sourceSurface.LockRectangle(r, LockFlags.ReadOnly, out pitch))
+					for (int y = 0; y < r.Height; y++)
+						VertexBuffer.Copy(new IntPtr((long)s.InternalData + y * pitch), new IntPtr((long)data.Scan0 + y * data.Stride), r.Width * 4);
 				image.UnlockBits(data);
 				ImageFormat format = destFormat == ImageFileFormat.Jpg ? ImageFormat.Jpeg
 					: destFormat == ImageFileFormat.Bmp || destFormat == ImageFileFormat.Dib ? ImageFormat.Bmp : ImageFormat.Png;

@@ -14,8 +14,6 @@ using MELMEREN.Windows.Forms;
 
 using MELMEREN.XSpace;
 using MELMEREN.XUtility;
-using MELMEREN.File;
-using MELMEREN.File.Ogre3D;
 using MELMEREN.Localization;
 
 using MELMEREN.Hierarchy;

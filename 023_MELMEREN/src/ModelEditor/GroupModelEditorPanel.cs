@@ -8,7 +8,6 @@ using MELMEREN.IDE;
 using MELMEREN.IDE.Services;
 using MELMEREN.IDE.Controls;
 using MELMEREN.Baltie;
-using MELMEREN.Baltie.SGPM;
 using MELMEREN.Windows;
 using MELMEREN.Windows.Forms;
 using System.ComponentModel;

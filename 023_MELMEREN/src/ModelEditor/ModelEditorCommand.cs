@@ -1,4 +1,4 @@
-using MELMEREN.IDE.CommandManager;
+using MELMEREN.IDE;
 using MELMEREN.XSpace;
 
 namespace MELMEREN.ModelEditor

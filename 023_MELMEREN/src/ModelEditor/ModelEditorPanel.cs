@@ -122,6 +122,7 @@ namespace MELMEREN.ModelEditor
 		public virtual XModel CurrentModel
 		{
 			get { return EditedModel; }
+			set { LoadModel(value); }
 		}
 		protected XModel EditedModel
 		{

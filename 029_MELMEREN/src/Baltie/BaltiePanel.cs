@@ -30,6 +30,7 @@ namespace MELMEREN.Baltie
 		public BaltiePanel()
 		{
 			world = new XWorld();
+			XSpace.XSpace.Add(world);
 			baltieSpace = new BaltieSpace();
 			world.Add(baltieSpace.Scene.RootSprite);
 

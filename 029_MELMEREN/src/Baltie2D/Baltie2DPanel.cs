@@ -26,6 +26,7 @@ namespace MELMEREN.Baltie2D
 		public Baltie2DPanel()
 		{
 			world2D = new XWorld2D();
+			XSpace.XSpace.Add(world2D);
 			baltieArea = new Baltie2DArea();
 			world2D.Add(baltieArea);
 
@@ -36,6 +37,7 @@ namespace MELMEREN.Baltie2D
 			Add(viewport);
 
 			world = new XWorld();
+			XSpace.XSpace.Add(world);
 			textArea2D = new XTextArea2D(this);
 			world.Add(textArea2D);
 

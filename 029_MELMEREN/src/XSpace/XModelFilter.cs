@@ -32,6 +32,30 @@ namespace MELMEREN.XSpace
 
 		/// <summary> <see cref="Mesh"/> ∨ <see cref="Scene"/>.
 		/// </summary>
-		All = 243
+		All = 243,
+
+		/// <summary> Models the basic model editor edits (<see cref="SimpleMesh"/>).
+		/// </summary>
+		BasicModel = SimpleMesh,
+
+		/// <summary> Models the animated model editor edits (<see cref="AnimationMesh"/>).
+		/// </summary>
+		AnimModel = AnimationMesh,
+
+		/// <summary> Models the group model editor edits (<see cref="Scene"/>).
+		/// </summary>
+		GroupModel = Scene,
+
+		/// <summary> Every kind of model (<see cref="All"/>).
+		/// </summary>
+		AcceptAll = All,
+
+		/// <summary> Models made into one sprite from a mesh file (<see cref="Mesh"/>).
+		/// </summary>
+		AcceptModelSprite = Mesh,
+
+		/// <summary> Models made from a scene file (<see cref="Scene"/>).
+		/// </summary>
+		AcceptSceneModel = Scene
 	}
 }

@@ -74,6 +74,15 @@ namespace MELMEREN.XSpace
 		ZMinCenter = ZMin|XCenter|YCenter,
 
 		/// <summary> Z max, X center, Y center (just z point).</summary>
-		ZMaxCenter = ZMax|XCenter|YCenter
+		ZMaxCenter = ZMax|XCenter|YCenter,
+
+		/// <summary> The far side along Z (Z max), the other axes centred.</summary>
+		North = ZMax,
+
+		/// <summary> The bottom (Y min), the other axes centred.</summary>
+		Bottom = YMin,
+
+		/// <summary> X min, Y max, Z min: the upper left corner of the front side.</summary>
+		UpperLeftFront = XMin|YMax|ZMin
 	}
 }

@@ -144,6 +144,31 @@ namespace MELMEREN.XSpace
 		}
 
 		/// <summary>
+		/// Puts a new camera into <paramref name="world"/> and a viewport showing its view over
+		/// the whole panel on top of the panel's viewports.
+		/// </summary>
+		public XCameraViewport CreateViewport(XWorld world)
+		{
+			if (world == null) throw new ArgumentNullException("world");
+			XCamera camera = new XCamera();
+			world.Add(camera);
+			XCameraViewport viewport = new XCameraViewport(camera);
+			Add(viewport);
+			return viewport;
+		}
+
+		/// <summary>
+		/// As <see cref="CreateViewport"/>, but the viewport has no background of its own, so
+		/// the viewports under it show through.
+		/// </summary>
+		public XCameraViewport CreateOverlayViewport(XWorld world)
+		{
+			XCameraViewport viewport = CreateViewport(world);
+			viewport.IsOverlay = true;
+			return viewport;
+		}
+
+		/// <summary>
 		/// Draws the viewports from the back to the front and shows the result.
 		/// </summary>
 		/// <returns>True when a viewport was drawn.</returns>

@@ -27,8 +27,9 @@ namespace MELMEREN.XSpace
 		private double lastTime;
 
 		/// <summary>
-		/// Creates an empty world and puts it into the space, whose render thread animates it.
-		/// The timer is stopped: the world stands still until it is started.
+		/// Creates an empty world; the space's render thread animates it once it is put into the
+		/// space with <see cref="XSpace.Add(XWorld)"/>. The timer is stopped: the world stands
+		/// still until it is started.
 		/// </summary>
 		public XWorld()
 		{
@@ -36,7 +37,6 @@ namespace MELMEREN.XSpace
 			rootSprite.Name = "Root";
 			rootSprite.world = this;
 			collisionTable = new XSweepAndPruneCollisionTable(this);
-			XSpace.Add(this);
 		}
 
 		/// <summary>The sprite all sprites of the world are under.</summary>

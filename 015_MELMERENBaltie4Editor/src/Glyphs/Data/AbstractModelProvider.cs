@@ -98,7 +98,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
         public abstract bool DrawImage(object cookie, System.Drawing.Graphics g, int x, int y, int w, int h);
         public abstract bool DrawImage(object cookie, System.Drawing.Graphics g, int x, int y);
         public abstract bool ShouldDrawBackground(object cookie);
-        public abstract object CreateCookie(MELMEREN.Baltie4.Editor.Glyphs.Data.Glyph glyph, string modelName);
+        public abstract object CreateCookie(MELMEREN.Baltie4.Editor.Glyphs.Glyph glyph, string modelName);
         public abstract System.Type ModelIdentifierType { get; }
         public abstract void DestroyCookie(object cookie);
         public abstract System.Drawing.Size GetImageSize(object cookie);

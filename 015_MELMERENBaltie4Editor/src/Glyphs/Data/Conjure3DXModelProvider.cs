@@ -4,9 +4,7 @@ using System.Drawing;
 using MELMEREN.XSpace;
 
 using MELMEREN.ModelEditor;
-using MELMEREN.TextEditor;
 using MELMEREN.Windows.Forms;
-using MELMEREN.Retirement.Conjure;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 {
