@@ -43,6 +43,11 @@ namespace MELMEREN.CodeCompletion
 		External			= 1 << 20,
 		
 		Obfuscated			= 1 << 24,
+		
+		/// <summary>
+		/// A referenced declaration that could not be loaded; the object browser shows no page for it.
+		/// </summary>
+		NotEvaluableReferencedDeclaration	= 1 << 25,
 
 		// Names other versions of the code use for the same flags.
 		Public						= VisibilityPublic,
@@ -78,11 +83,23 @@ namespace MELMEREN.CodeCompletion
 		Const						= Constant,
 		Readonly					= ReadOnly,
 		Overriden					= Overridden,
+		Override					= Overridden,
+		Instance					= InstanceMember,
+		UNSPECIFIED					= None,
+		AccessFlagged				= VisibilityAssembly,
+		ParamsModifierApplicable	= ParameterArray,
+		// A ref or out parameter carries ParameterOut; a ref one ParameterIn as well.
+		NotNormalCLSMethodTerm		= ParameterOut,
+		LegacyParameterModifierReferenceApplicable	= ParameterIn,
 		// A static class is abstract and sealed, as the runtime marks it.
 		StaticClass					= Abstract | Sealed,
 		IsConstant					= Constant,
 		StaticActuality				= Constant,
 		HasGetAccessor				= HasGetter,
+		Getter						= HasGetter,
+		PropertyGetter				= HasGetter,
+		Setter						= HasSetter,
+		PropertySetter				= HasSetter,
 		GetAccessor					= HasGetter,
 		HasSetAccessor				= HasSetter,
 		SetAccessor					= HasSetter,
@@ -96,6 +113,10 @@ namespace MELMEREN.CodeCompletion
 		Operator					= None,
 		Destructor					= None,
 		PartialMethod				= None,
-		Volatile					= None
+		Volatile					= None,
+		MemberOfClass				= None,
+		ComplementVisibility		= None,
+		HasError					= None,
+		HasWarning					= None
 	}
 }

@@ -61,6 +61,9 @@ namespace MELMEREN.CodeCompletion
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
 		ConversionOperator = CastOperator,
-		DelegateDeclaration = Delegate
+		DelegateDeclaration = Delegate,
+		// The root of a compilation unit or assembly, the namespace without a name.
+		UnnamedRootNamespace = CompilationUnit,
+		Other = CompilationUnit
 	}
 }

@@ -432,9 +432,8 @@ namespace MELMEREN.ObjectBrowser {
 							this.searcher.options.CallBack(ccObject);
 						break;
 
-					// Constructors, constants and destructors are never reported.
+					// Constructors and destructors are never reported (constants are fields here).
 					case CodeCompletionClassification.Constructor:
-					case CodeCompletionClassification.Const:
 					case CodeCompletionClassification.Destructor:
 						break;
 				}

@@ -8,7 +8,9 @@ namespace MELMEREN.IDE.Controls
 	public enum AddReferenceSelectionMode
 	{
 		SelectAssemblyReference,
-		LoadAssembly
+		LoadAssembly,
+		// The name another version of the code gives picking from the list (several at once).
+		Multiselection = SelectAssemblyReference
 	}
 	
 }

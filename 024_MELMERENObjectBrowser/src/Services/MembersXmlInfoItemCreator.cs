@@ -116,7 +116,8 @@ namespace MELMEREN.ObjectBrowser.Services
 									// dropped.
 									switch(resolutionItem.Object.Classification)
 									{
-										case CodeCompletionClassification.NontypeMember:
+										case CodeCompletionClassification.Event:
+										case CodeCompletionClassification.Indexer:
 										case CodeCompletionClassification.Method:
 										case CodeCompletionClassification.Field:
 										case CodeCompletionClassification.Property:

@@ -1414,9 +1414,9 @@ namespace MELMEREN.ObjectBrowser.Services
             {
                 switch (type.Category)
                 {
-                    case TypeLiteralCategory.DeclaringOpenType:
-                    case TypeLiteralCategory.NullableType:
-                    case TypeLiteralCategory.ArrayType:
+                    case TypeLiteralCategory.Pointer:
+                    case TypeLiteralCategory.Nullable:
+                    case TypeLiteralCategory.Array:
                         type = type.Type;
                         continue;
                 }

@@ -264,7 +264,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 
       // change color of tree item based on flags
       // skip all our own reflector sources
-      if ((resObj.Additionals & (CodeCompletionObjectAdditional.HasError | CodeCompletionObjectAdditional.HasWarning)) == (CodeCompletionObjectAdditional)0 )
+      if ((resObj.Additionals & (CodeCompletionAdditionals.HasError | CodeCompletionAdditionals.HasWarning)) == (CodeCompletionAdditionals)0 )
       {
        TreeControl tc = this.Item.TreeControl;
        bool isFocused = (tc != null && tc.Focused);

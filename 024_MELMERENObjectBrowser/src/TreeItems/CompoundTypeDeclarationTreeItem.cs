@@ -221,8 +221,8 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 									case CodeCompletionClassification.Indexer:
 										externalItem = new IndexerTreeItem(objectResolution, flags);
 										break;
-									case CodeCompletionClassification.UnaryOperator:
-									case CodeCompletionClassification.BinaryOperator:
+									case CodeCompletionClassification.SymbolOperator:
+									case CodeCompletionClassification.CastOperator:
 										externalItem = new OperatorTreeItem(objectResolution, flags);
 										break;
 									// Classifications without a node type are dropped; continue

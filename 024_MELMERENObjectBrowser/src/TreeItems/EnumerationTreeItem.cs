@@ -152,7 +152,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 
                 public void Add(ICodeCompletionObject ccObject) {
                     // Objects flagged with ComplementVisibility are skipped and get no tree item.
-                    if ((ccObject.Additionals & CodeCompletionAdditionalInformation.ComplementVisibility) == 0) {
+                    if ((ccObject.Additionals & CodeCompletionAdditionals.ComplementVisibility) == 0) {
                         DefaultCodeCompletionObjectResolution enumResolution = new DefaultCodeCompletionObjectResolution();
                         enumResolution.Add(ccObject, TypeSubstitutionMap.EmptyMap);
                         // Each member gets its own single-entry resolution with an empty

@@ -99,7 +99,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 							? Utility.Format(eii) + SdcLanguages.LanguageManager.CurrentLanguage.TypeSeparator
 							: string.Empty;
 
-						ICodeCompletionType type = ccObject.Type;
+						ITypeLiteral type = ccObject.Type;
 						Debug.Assert(type != null);
 						// Invariant culture keeps the sort key independent of the user's locale;
 						// the result has the form "prefix this [params] : type".
