@@ -89,6 +89,9 @@ namespace MELMEREN.CodeCompletion
 		Operator = SymbolOperator,
 		OperatorSpecificTypesCombination = SymbolOperator,
 		ConversionOperator = CastOperator,
-		DelegateDeclaration = Delegate
+		DelegateDeclaration = Delegate,
+		// The root of a compilation unit or assembly, the namespace without a name.
+		UnnamedRootNamespace = CompilationUnit,
+		Other = CompilationUnit
 	}
 }
