@@ -64,17 +64,53 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		const string Triangle = "  3;\n  -0.5;0.0;0.0;,\n  0.5;0.0;0.0;,\n  0.0;1.0;0.0;;\n  1;\n  3;0,1,2;;\n";
+
 		[Fact]
-		public void ModelKindsPickTheirEditor()
+		public void MeshModelOpensInTheEditorOfItsKind()
 		{
-			// The editor's filters name the model kinds: basic models are meshes without frames,
-			// group models are scenes.
-			Assert.Equal(XModelFilter.SimpleMesh, XModelFilter.BasicModel);
-			Assert.Equal(XModelFilter.AnimationMesh, XModelFilter.AnimModel);
-			Assert.Equal(XModelFilter.Scene, XModelFilter.GroupModel);
-			// Opening a group takes any kind of model but a scene or a mesh: the viewer then
-			// checks nothing and lists all.
-			Assert.Equal(XModelFilter.None, XModelFilter.AcceptAll ^ (XModelFilter.AcceptModelSprite | XModelFilter.AcceptSceneModel));
+			IdeStartTests.RegisterOnce();
+			string folder = Path.Combine(Path.GetTempPath(), "model-editor-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string oldFolder = XFileResourceLocator.ProjectFolder;
+			try
+			{
+				// A bare mesh is a basic model; a frame tree with an animation is an animated one.
+				File.WriteAllText(Path.Combine(folder, "Plain.sgpm"), "xof 0303txt 0032\nMesh Plain {\n" + Triangle + "}\n");
+				File.WriteAllText(Path.Combine(folder, "Framed.sgpm"), "xof 0303txt 0032\nFrame Body {\n Frame Arm {\n  Mesh ArmMesh {\n" + Triangle + "  }\n }\n}\nFrame Leg {\n Mesh LegMesh {\n" + Triangle + " }\n}\n" +
+					"AnimationSet Wave {\n Animation {\n  { Arm }\n  AnimationKey {\n   2;\n   2;\n   0;3;0.0,0.0,0.0;;,\n   4800;3;0.0,1.0,0.0;;;\n  }\n }\n}\n");
+				XFileResourceLocator.ProjectFolder = folder;
+
+				using (ModelEditorForm form = new ModelEditorForm())
+				{
+					form.SelectedModel = XModel.Get("Plain.sgpm");
+					Assert.Equal(0, form.TabControlSelectedIndex);
+					Assert.Equal("Faces: 1", form.StatusBarPanelFacesText);
+					Assert.Equal("Vertices: 3", form.StatusBarPanelVerticesText);
+
+					form.SelectedModel = XModel.Get("Framed.sgpm");
+					Assert.Equal(2, form.TabControlSelectedIndex);
+					// The animated model's bones are listed under the model's file name.
+					TreeView bones = Controls(Panel<AnimModelEditorPanel>(form)).OfType<TreeView>().Single();
+					Assert.Equal("Framed.sgpm", bones.Nodes[0].Text);
+					Assert.NotEmpty(bones.Nodes[0].Nodes);
+				}
+			}
+			finally
+			{
+				XFileResourceLocator.ProjectFolder = oldFolder;
+				Directory.Delete(folder, true);
+			}
+		}
+
+		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+		{
+			foreach (Control child in parent.Controls)
+			{
+				yield return child;
+				foreach (Control grandChild in Controls(child))
+					yield return grandChild;
+			}
 		}
 
 		[Fact]
