@@ -36,6 +36,8 @@ namespace MELMEREN.Tests
 
 				using (ModelEditorForm form = new ModelEditorForm())
 				{
+					form.Show();
+					Application.DoEvents();
 					form.SelectedModel = group;
 					// A group model goes to the group editor, whose tab comes up.
 					Assert.Equal(1, form.TabControlSelectedIndex);
