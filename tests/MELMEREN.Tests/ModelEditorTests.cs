@@ -116,6 +116,37 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void ShowOpensTheEditorOnTheModelWhileViewersCloseOnEdit()
+		{
+			IdeStartTests.RegisterOnce();
+			XModel model = XModel.GetModels(XModelFilter.BasicModel).First(m => m != null);
+			XModel shown = null;
+			bool closeOnEditWhileOpen = false;
+			XModelViewerForm.CloseOnEdit = false;
+			using (Timer timer = new Timer())
+			{
+				// The editor is a dialog: it is looked at and closed from the message loop.
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					ModelEditorForm open = Application.OpenForms.OfType<ModelEditorForm>().FirstOrDefault(f => f.Visible);
+					if (open == null)
+						return;
+					timer.Stop();
+					shown = open.SelectedModel;
+					closeOnEditWhileOpen = XModelViewerForm.CloseOnEdit;
+					open.Close();
+				};
+				timer.Start();
+				ModelEditorApp.Show(null, model);
+			}
+			ModelEditorApp.Dispose();
+			Assert.Same(model, shown);
+			Assert.True(closeOnEditWhileOpen);
+			Assert.False(XModelViewerForm.CloseOnEdit);
+		}
+
+		[Fact]
 		public void ViewerHandsOnOnlyAModelPickedWithOK()
 		{
 			XModel model = XModel.GetModels(XModelFilter.Mesh).First(m => m != null);
