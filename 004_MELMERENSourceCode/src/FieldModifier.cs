@@ -32,6 +32,8 @@ namespace MELMEREN.SourceCode
 		[System.ComponentModel.Browsable(false)]
 		Var = None,
 		[System.ComponentModel.Browsable(false)]
-		Unspecified = None
+		Unspecified = None,
+		[System.ComponentModel.Browsable(false)]
+		Public = None
 	}
 }

@@ -13,5 +13,14 @@ namespace MELMEREN.Baltie4.IconCode {
         ClassContent = 1,
         
         MethodContent = 2,
+        
+        /// <summary>Another version's name for <see cref="ClassContent"/> (fields of the class).</summary>
+        Global = ClassContent,
+        
+        /// <summary>Another version's name for <see cref="MethodContent"/> (variables of a method).</summary>
+        Local = MethodContent,
+        
+        /// <summary>Another version's name for <see cref="MethodHeader"/> (parameters of a method).</summary>
+        Class = MethodHeader,
     }
 }

@@ -83,6 +83,10 @@ namespace MELMEREN.CodeCompletion
 		// ref and out both set ParameterOut; ref adds ParameterIn.
 		SpecialParam				= ParameterOut,
 		RefKeyword					= ParameterIn,
+		// The parameter specifier bits as the icon editor names them: out is Out alone, ref is In and Out.
+		SpecialParameterSpecifierMask	= ParameterIn | ParameterOut,
+		OutParameter				= ParameterOut,
+		RefParameter				= ParameterIn | ParameterOut,
 		Params						= ParameterArray,
 		ParamArray					= ParameterArray,
 		Const						= Constant,

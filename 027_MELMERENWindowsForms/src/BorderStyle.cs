@@ -19,6 +19,10 @@ namespace MELMEREN.Windows.Forms {
 		FixedSingle,
 		FixedDouble,
 		Dotted,
-		Dashed
+		Dashed,
+		// Names other versions use for the sunken three-dimensional edge.
+		Fixed3D = Sunken,
+		ThreeDimensional = Sunken,
+		Client = Sunken
 	}
 }

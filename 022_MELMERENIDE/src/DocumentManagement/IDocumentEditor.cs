@@ -24,7 +24,14 @@ namespace MELMEREN.IDE.DocumentManagement
 		DebuggerBreakpointCurrentFrame,
 		DebuggerCurrentFrame,
 		DebuggerExecutionPoint,
-		Selection
+		Selection,
+		// Names another version uses: a search result, the debugger's next statement and its
+		// calling frame, each also with the editor's form brought to the front.
+		SelectResult = Selection,
+		NormalMarkingNextState = DebuggerExecutionPoint,
+		RemovePreviousAndNormalMarkingCallingState = DebuggerCurrentFrame,
+		NormalMarkingNextStateAndBringFrontForm = Selection + 1,
+		RemovePreviousAndNormalMarkingCallingStateAndBringFrontForm
 	}
 
 	/// <summary>

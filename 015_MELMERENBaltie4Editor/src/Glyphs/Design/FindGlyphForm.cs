@@ -315,7 +315,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		void OnClearSearch( )
 		{
 			// No icons.
-			glyphTableControl.InitializeCells( null, 12 );
+			glyphTableControl.InitializeCells( (Glyph[])null, 12 );
 
 			lbMessage.Visible = false;
 		}

@@ -222,7 +222,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
                 LiteralGlyph gl = (LiteralGlyph)GlyphFactory.CreateInstance(lit);
                 gl.Font = NumericGlyphHelper.LiteralFont;
-                float w2 = gl.MeasureGlyphExact(g);
+                float w2 = (float)gl.MeasureGlyphExact(g);
 
                 // Only 6 is divided by the grid width, not the sum; with a width of 40.2 and a
                 // grid of 12 the result is Ceiling(40.7) = 41.

@@ -544,8 +544,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			btnFive.ToolTip = GetString("5");
 			btnFraction.ToolTip = GetString("Fraction");
 
-			btnCancel.ToolTip = MELMEREN.Baltie4.Editor.ModalFormEditor.ToolTipCancel;
-			btnOK.ToolTip = MELMEREN.Baltie4.Editor.ModalFormEditor.ToolTipOK;
+			btnCancel.ToolTip = MELMEREN.Baltie4.Editor.Glyphs.Design.ModalFormEditor.ToolTipCancel;
+			btnOK.ToolTip = MELMEREN.Baltie4.Editor.Glyphs.Design.ModalFormEditor.ToolTipOK;
 		}
 
 		/// <param name="value"></param>

@@ -399,7 +399,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			this.glyphTableControl1.Size = new System.Drawing.Size(606, 232);
 			this.glyphTableControl1.TabIndex = 0;
 			this.glyphTableControl1.VisualStyleEnabled = false;
-			this.glyphTableControl1.HighlightCellChanged += new MELMEREN.Baltie4.Editor.Glyphs.Design.GlyphTableControl.CellChangedHandler(this.glyphTableControl1_HighlightCellChanged);
+			this.glyphTableControl1.HighlightCellChanged += new MELMEREN.Baltie4.Editor.GlyphTableControl.CellChangedHandler(this.glyphTableControl1_HighlightCellChanged);
 			// 
 			// cmHelp
 			// 

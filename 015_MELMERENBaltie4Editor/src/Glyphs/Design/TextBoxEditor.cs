@@ -10,7 +10,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 	/// </summary>
 	public class TextBoxEditor : TextBaseEditor
 	{
-		protected TextBox textBox;
+		protected internal TextBox textBox;
 
 		public TextBoxEditor() : base()
 		{
