@@ -39,6 +39,8 @@ namespace MELMEREN.Baltie4.Editor {
 				resSrv.AddBitmap("MELMEREN.Baltie4.Editor.Images.Arrow", assem,"MELMEREN.Baltie4.Editor.Images.Arrow.png");
 				resSrv.AddBitmap("MELMEREN.Baltie4.Editor.Images.PredefinedConstants", assem,"MELMEREN.Baltie4.Editor.Images.PredefinedConstants.png");
 				resSrv.AddBitmap("MELMEREN.Baltie4.Editor.Images.ArrowSmall", assem,"MELMEREN.Baltie4.Editor.Images.ArrowSmall.png");
+				// The help button of the documentation popup; the IDE's icon-code project names it so.
+				resSrv.AddBitmap("MELMEREN.Baltie4.Images.Help", assem,"MELMEREN.Baltie4.Editor.Images.Help.png");
 				
 			}
 			using (Bitmap bitmap = LoadImage(Assembly.GetExecutingAssembly().GetManifestResourceStream("MELMEREN.Baltie4.Editor.Images.ModelViewerStrip.png"))) {

@@ -1,9 +1,12 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using MELMEREN.Baltie4.Editor;
 using MELMEREN.Baltie4.Editor.Glyphs;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.Editor.Glyphs.Design;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.IDE;
 using Xunit;
@@ -40,7 +43,8 @@ namespace MELMEREN.Tests
 				Form.Show();
 				Application.DoEvents();
 				Editor.CommandManager = CommandManager;
-				Editor.LoadCode(IconCodeGlyphCodeProvider.CreateProvider(Code, true));
+				// Without the background syntax checker, which reports to the editor from its own thread.
+				Editor.LoadCode(IconCodeGlyphCodeProvider.CreateProvider(Code, false));
 			}
 
 			public IconCommand[] Icons
@@ -56,6 +60,24 @@ namespace MELMEREN.Tests
 				// The drag starts away from the editor, so the drop counts as a move of the mouse.
 				Cursor.Position = new Point(Form.Right + 50, Form.Bottom + 50);
 				Editor.SimpleDragDropController.DoDragDrop(glyph);
+				Release(column, row);
+			}
+
+			/// <summary>
+			/// Presses the left button on the glyph (the editor starts dragging it) and lets it go
+			/// over the grid cell (column, row).
+			/// </summary>
+			public void Move(Glyph glyph, int column, int row)
+			{
+				Point from = new Point(glyph.Bounds.X + 5, glyph.Bounds.Y + Editor.EditorGridHeight / 2);
+				Cursor.Position = new Point(Form.Right + 50, Form.Bottom + 50);
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(Editor, new object[] { new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0) });
+				Release(column, row);
+			}
+
+			private void Release(int column, int row)
+			{
 				Point client = new Point(Editor.AutoScrollMargin.Width + column * Editor.EditorGridWidth + 5,
 					row * Editor.EditorGridHeight + Editor.EditorGridHeight / 2);
 				Cursor.Position = Editor.PointToScreen(client);
@@ -90,6 +112,103 @@ namespace MELMEREN.Tests
 				Assert.Equal(new IconCommand[] { go }, Array.FindAll(host.Icons, c => !(c is EndOfLineCommand)));
 				Assert.True(host.CommandManager.Redo());
 				Assert.Same(turn.IconCommand, host.Icons[0]);
+			}
+		}
+		[Fact]
+		public void DraggedIconMovesInTheCodeAndUndoPutsItBack()
+		{
+			BaltieGoCommand go = new BaltieGoCommand();
+			BaltieTurnLeftCommand turn = new BaltieTurnLeftCommand();
+			using (Host host = new Host(go, turn, new EndOfLineCommand()))
+			{
+				host.Move(host.Editor.Rows[0][0], 2, 0);
+
+				// The glyph that arrives is a copy; the original and its command leave.
+				Assert.Same(turn, host.Icons[0]);
+				Assert.IsType<BaltieGoCommand>(host.Icons[1]);
+				Assert.Equal(3, host.Icons.Length);
+				Assert.Equal(3, host.Editor.Rows[0].Count);
+
+				Assert.True(host.CommandManager.Undo());
+				Assert.Same(go, host.Icons[0]);
+				Assert.Same(turn, host.Icons[1]);
+				Assert.Equal(3, host.Icons.Length);
+			}
+		}
+
+		[Fact]
+		public void DeletedSelectionLeavesTheCodeAndUndoBringsItBack()
+		{
+			BaltieGoCommand go = new BaltieGoCommand();
+			BaltieTurnLeftCommand turn = new BaltieTurnLeftCommand();
+			using (Host host = new Host(go, turn, new EndOfLineCommand()))
+			{
+				Glyph glyph = host.Editor.Rows[0][0];
+				host.Editor.SetSelection(glyph, glyph);
+				host.Editor.ProcessCommand(BaltieEditorControl.EditorCommand.Delele);
+
+				Assert.Same(turn, host.Icons[0]);
+				Assert.DoesNotContain(go, host.Icons);
+				Assert.True(host.CommandManager.Undo());
+				Assert.Same(go, host.Icons[0]);
+				Assert.Same(turn, host.Icons[1]);
+			}
+		}
+
+		[Fact]
+		public void TextTypedInTheInlineEditorBecomesTheIconsValueAsOneUndoStep()
+		{
+			TextCommentCommand comment = new TextCommentCommand("old");
+			using (Host host = new Host(comment, new EndOfLineCommand()))
+			{
+				Glyph glyph = host.Editor.Rows[0][0];
+				glyph.BeginEdit();
+				TextBoxEditor textBox = null;
+				foreach (Control control in host.Editor.Controls)
+					if (control is TextBoxEditor && control.Visible)
+						textBox = (TextBoxEditor)control;
+				Assert.NotNull(textBox);
+				textBox.Text = "new";
+				glyph.EndEdit(false);
+
+				Assert.Equal("new", comment.Text.Value);
+				Assert.True(host.CommandManager.Undo());
+				Assert.Equal("old", comment.Text.Value);
+			}
+		}
+
+		// Searches the editor for a sequence of glyphs, as the find and replace form asks.
+		private sealed class FindGlyphs : IFindAndReplaceProvider
+		{
+			public BaltieEditorControl BaltieEditorControl { get; set; }
+			public FindAndReplaceType FindAndReplaceType { get { return FindAndReplaceType.Glyphs; } }
+			public string FindWhatString { get { return null; } }
+			public Glyph[] FindWhatGlyphs { get; set; }
+			public string ReplaceWithString { get { return null; } }
+			public bool MatchIconTypeOnly { get { return true; } }
+			public Glyph[] ReplaceWithGlyphs { get { return null; } }
+			public bool ReplaceMode { get; set; }
+			public bool MatchCase { get { return false; } }
+			public bool MatchWholeWord { get { return false; } }
+			public bool ReverseDirection { get { return false; } }
+			public Point CurrentCoordinates { get; set; }
+		}
+
+		[Fact]
+		public void FindSelectsTheIconLookedFor()
+		{
+			using (Host host = new Host(new BaltieGoCommand(), new EndOfLineCommand(),
+				new BaltieGoCommand(), new BaltieTurnLeftCommand(), new EndOfLineCommand()))
+			{
+				FindGlyphs what = new FindGlyphs();
+				what.BaltieEditorControl = host.Editor;
+				what.FindWhatGlyphs = new[] { GlyphFactory.CreateInstance(new BaltieTurnLeftCommand()) };
+				FindAndReplaceEngine engine = new FindAndReplaceEngine();
+
+				Assert.Equal(1, engine.CountMatches(what));
+				engine.Find(what);
+				Assert.Same(host.Editor.Rows[1][1], host.Editor.SelectionStart);
+				Assert.Equal(1, host.Editor.SelectionLength);
 			}
 		}
 	}
