@@ -15,6 +15,8 @@ namespace MELMEREN.Windows.Forms
 		Select = SelectObject,
 		None = 8,
 		Error = 16,
-		Ignore = 32
+		Ignore = 32,
+		MoveToListBox = 64,
+		RightButtonNotSupported = 128
 	}
 }

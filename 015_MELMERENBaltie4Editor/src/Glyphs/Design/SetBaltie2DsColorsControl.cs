@@ -61,9 +61,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			baltiePanel1.Baltie.Visible = true;
 
 			// Set the dimensions of the field.
-			baltiePanel1.BaltieArea.FieldCountX = 2;
+			baltiePanel1.BaltieArea.SetFieldCount(2, baltiePanel1.BaltieArea.FieldCountY);
 			// Keeps the preview field small enough to fit the panel.
-			baltiePanel1.BaltieArea.FieldCountY = 2;
+			baltiePanel1.BaltieArea.SetFieldCount(2, 2);
 		}
 		#endregion
 
