@@ -87,7 +87,10 @@ namespace MELMEREN.CSharpParser
 			{
 				// The table is built once and then only read. There are 77 entries, so a capacity
 				// of 128 avoids rehashing. Adding a duplicate keyword would throw
-				// ArgumentException the first time the table is built.
+				// ArgumentException the first time the table is built. Parsers run on several
+				// threads (the updaters), so the table is built under a lock that every reader
+				// passes, and none sees it half filled.
+				lock (keywordToSymbolLock)
 				if (_keywordToSymbol == null)
 				{
 					_keywordToSymbol = new Hashtable(128);
@@ -174,6 +177,7 @@ namespace MELMEREN.CSharpParser
 			}
 		}
 		private static Hashtable _keywordToSymbol = null;
+		private static readonly object keywordToSymbolLock = new object();
 
 		private Tokenizer subTokenizer;
 

@@ -119,7 +119,7 @@ namespace MELMEREN.Tests
 				"  public class Counter : Base {\n" +
 				"    private int count = 0;\n" +
 				"    public int Count { get { return count; } }\n" +
-				"    public void Add(int n) { for (int i = 0; i < n; i++) count += i * 2; Console.WriteLine(\"done\"); }\n" +
+				"    public void Add(int n, int* data) { int? limit = null; for (int i = 0; i < n; i++) count += i * 2; Console.WriteLine(\"done\"); }\n" +
 				"  }\n" +
 				"}\n")));
 			Assert.Empty(parser.Errors);
