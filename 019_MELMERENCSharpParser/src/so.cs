@@ -714,8 +714,9 @@ public enum CodeCompletionArea
     /// </summary>
     Type,             // expecting an identifier for a type (e.g.: new ...)
 
-    // Names other versions of the code use for the same areas.
-    Source = Statements,
+    // Names other versions of the code use for the same areas. Source is a method's text
+    // (TextCode), a block whose locals the completion sees from inside it.
+    Source = StatementBlock,
     MemberClass = ClassBody,
     NamespaceGlobal = NamespaceBody,
     CodeContent = Statements,

@@ -1,11 +1,17 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using MELMEREN.CodeCompletion;
+using MELMEREN.CodeCompletion.TextEditor;
 using MELMEREN.CSharpParser;
 using MELMEREN.CSharpParser.CodeCompletion;
+using MELMEREN.CSharpParser.TextEditor;
 using MELMEREN.Parser;
 using MELMEREN.SourceCode;
+using MELMEREN.SourceCode.Languages;
+using MELMEREN.SourceCode.Project;
+using MELMEREN.SourceCode.UserData;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -142,6 +148,46 @@ namespace MELMEREN.Tests
 			Assert.Equal("System.Collections.Generic.Dictionary<string,int[,]>", literal.Format());
 
 			Assert.Same(DefaultTypeLiteralError.Instance, TypeLiteralBuilder.Parse("int["));
+		}
+	
+		[Fact]
+		public void CompletionAfterAStringLocalOfAMethodOffersStringsInstanceMembers()
+		{
+			// A method of a project's class, its text edited as the IDE's C# editor does it: the
+			// text's updater parses it, the connection finds the caret's spot, and the members of
+			// the value before the dot come from the reflected mscorlib.
+			Project project = new Project(null, "Demo.proj");
+			RootNamespace root = new RootNamespace((DataObject)null);
+			project.ProjectItems.Add(new ProjectItem(project, root));
+			Class program = Class.CreateClass(root);
+			root.Members.Add(program);
+			TextCode code = new TextCode(null, new MELMEREN.Threading.ReaderWriterLock());
+			program.Members.Add(new MELMEREN.SourceCode.UserData.Method(program, "Main", LanguageManager.CSharpLanguage.BuiltinTypes.voidT,
+				MemberAccess.Public, MemberScope.Static, CodeLinkage.None, false, code));
+			ManualResetEvent updated = new ManualResetEvent(false);
+			code.Updater.Suspend();
+			code.Updater.Updated += (sender, e) => updated.Set();
+			code.Text = "string someString = \"text\";\nsomeString.";
+			code.Updater.Resume();
+			Assert.True(updated.WaitOne(10000));
+
+			TextEditorCSharpCCConnectionUpdater connection = new TextEditorCSharpCCConnectionUpdater(code.Updater);
+			TextCoordinates caret = new TextCoordinates(1, 11);
+			CCActivePoint point;
+			TextCoordinates start, contextCoords;
+			TypeExpression before;
+			string prefix;
+			connection.GetTextInfoMembers(caret, out point, out start, out before, out prefix);
+			Assert.Equal(CCActivePoint.MemberAccessInstance, point);
+			ResolutionContext context = new ResolutionContext(connection.GetContext(caret, out contextCoords),
+				new FixedTextLocation(connection.ParentTextLocation, contextCoords));
+			ICodeCompletionNameResolution value = before.Resolve(context);
+			Assert.Equal(1, value.Count);
+
+			string[] names = new Resolver(context).MemberAccess(value.Representant, true).Select(m => m.Representant.Representant.Object.Name).ToArray();
+			Assert.Contains("Length", names);
+			Assert.Contains("Substring", names);
+			Assert.DoesNotContain("Empty", names); // static: not reached through a value
 		}
 	}
 }

@@ -27,13 +27,14 @@ namespace MELMEREN.SourceCode.ReflectedData {
 		#region ICodeCompletionObject Members
 
 		/// <summary>
-		/// Instance members get the Virtual flag; Class-scoped members keep the base flags.
+		/// Instance members get the InstanceMember flag, which member access through a value
+		/// looks for; Class-scoped members keep the base flags.
 		/// </summary>
 		protected override CodeCompletionAdditionals CodeCompletionAdditionals {
 			get {
 				CodeCompletionAdditionals result = base.CodeCompletionAdditionals;
 				if (this.Scope.Value == MemberScope.Instance)
-					result |= CodeCompletionAdditionals.Virtual;
+					result |= CodeCompletionAdditionals.InstanceMember;
 				return result;
 			}
 		}
