@@ -61,6 +61,9 @@ namespace MELMEREN.IDE
 			services.AddService(new ErrorReportingService());
 			services.AddService(new MELMEREN.IDE.Services.Implementations.DefaultUICommandContainerService());
 			CompileSolutionModalForm.InstallBatchBuildUIProviderService();
+			IconCodeProjectService projects = new IconCodeProjectService();
+			services.AddService(projects);
+			services.AddService(projects, typeof(MELMEREN.Baltie4.IconCode.IIconCodeProjectService));
 
 			// The IDE's hub registers itself with its documents, code navigator, compiler error
 			// controller and debugger.

@@ -17,7 +17,7 @@ namespace MELMEREN.Tests
 		private static readonly object gate = new object();
 		private static bool registered;
 
-		private static void RegisterOnce()
+		internal static void RegisterOnce()
 		{
 			lock (gate)
 			{
@@ -57,7 +57,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ApplicationManager.ApplicationMainForm);
 				Assert.NotNull(XServiceManager.Services[typeof(IStatusBarService)]);
 				Assert.Equal(new[] { "File", "Edit", "View", "Build", "Debugger", "Help" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
-				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[0];
+				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[3];
 				Assert.Equal("Exit", exit.Text.Replace("&", ""));
 				Assert.True(exit.Visible);
 				Assert.True(exit.Enabled);

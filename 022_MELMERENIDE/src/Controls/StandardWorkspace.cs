@@ -27,7 +27,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.Exit" },
+			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
 			new string[] { "View", "View.Fullscreen" },
@@ -41,7 +41,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.Exit", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -50,7 +50,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] ToolbarLayout = new string[]
 		{
-			"Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
+			"File.New", "File.Open", "", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
 			"", "Build.StepIn", "Build.StepOver", "Build.StepOut", "", "View.Fullscreen"
 		};
 
@@ -63,6 +63,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
 		private readonly IIDEBackground ide;
+		private readonly IProjectService projectService;
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 
 		/// <summary>
@@ -77,6 +78,8 @@ namespace MELMEREN.IDE.Controls
 			ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
 			if (ide == null) throw new InvalidOperationException("IDEBackground is not registered.");
 			ide.SolutionChanged += new EventHandler(ide_SolutionChanged);
+			projectService = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projectService == null) throw new InvalidOperationException("No project service is registered.");
 			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
@@ -142,13 +145,15 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: leaving the IDE, switching to full screen, opening
-		/// the application's help; building, running and debugging the IDE's solution (available
+		/// The actions the window runs itself: a new project from the default template, opening a
+		/// project, leaving the IDE, switching to full screen, opening the application's help; building, running and debugging the IDE's solution (available
 		/// while there is one) and the debugger's break, stop and steps.
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
+			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
+			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));

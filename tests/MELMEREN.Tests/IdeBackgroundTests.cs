@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE;
+using MELMEREN.IDE.CodeNavigator;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Debugger;
+using MELMEREN.IDE.Services;
+using MELMEREN.IDE.Services.Implementations;
+using MELMEREN.SourceCode.Project;
+using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// The start through IDEBackground: its hub services, the project service keeping the IDE's
+	// solution, and the Build and Debugger menus following it.
+	public class IdeBackgroundTests
+	{
+		private static IDEBackground Start()
+		{
+			IdeStartTests.RegisterOnce();
+			return (IDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
+		}
+
+		[Fact]
+		public void StartRegistersTheHubWithItsParts()
+		{
+			IDEBackground ide = Start();
+			Assert.Same(ide, XServiceManager.Services[typeof(ISolutionService)]);
+			Assert.Same(ide.CodeNavigator, XServiceManager.Services[typeof(ICodeNavigator)]);
+			Assert.Same(ide.Debugger, XServiceManager.Services[typeof(IDebugger)]);
+			Assert.NotNull(ide.Documents);
+			Assert.True(((IClassBrowserIconService)XServiceManager.Services[typeof(IClassBrowserIconService)]).ImageList.Images.Count > 0);
+			object projects = XServiceManager.Services[typeof(IProjectService)];
+			Assert.IsType<IconCodeProjectService>(projects);
+			Assert.Same(projects, XServiceManager.Services[typeof(IIconCodeProjectService)]);
+		}
+
+		[Fact]
+		public void OpenProjectBecomesTheStartUpProjectOfTheIdesSolution()
+		{
+			IDEBackground ide = Start();
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			Assert.Throws<InvalidProjectException>(() => projects.CurrentProject = new Project(null, "Empty"));
+			Assert.Null(ide.Solution);
+
+			Project project = new Project(null, "Pupil");
+			project.ProjectItems.Add(new ProjectItem(project));
+			int changes = 0;
+			EventHandler counted = (s, e) => changes++;
+			ide.SolutionChanged += counted;
+			try
+			{
+				projects.CurrentProject = project;
+				Assert.Same(project, ide.Solution.StartUpProject);
+				Assert.Same(ide.Solution, project.Solution);
+				projects.CurrentProject = null;
+				Assert.Null(ide.Solution);
+				Assert.Equal(2, changes);
+			}
+			finally
+			{
+				ide.SolutionChanged -= counted;
+			}
+		}
+
+		[Fact]
+		public void BuildAndDebuggerMenusFollowTheSolution()
+		{
+			IDEBackground ide = Start();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				Assert.Same(main, ide.MainWindow);
+				string[][] expected =
+				{
+					new[] { "File.New", "File.Open", "File.Exit" },
+					new[] { "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging" },
+					new[] { "Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
+				};
+				foreach (string[] names in expected)
+				{
+					foreach (string name in names)
+					{
+						Assert.NotNull(commands.UICommands[name]);
+						Assert.NotNull(commands.DefaultActions[name]);
+					}
+				}
+				Assert.Equal(new[] { "New project", "Open project...", "-", "Exit" },
+					main.MainMenu.MenuItems[0].MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
+
+				IUICommand start = commands.UICommands["Build.Start"];
+				IUICommand step = commands.UICommands["Build.StepOver"];
+				Assert.Equal(ActionState.None, start.State & ActionState.IsAvailable);
+				Assert.Equal(ActionState.None, step.State & ActionState.IsAvailable);
+				ide.Solution = new Solution(null, "s");
+				Assert.Equal(ActionState.IsAvailable, start.State & ActionState.IsAvailable);
+				Assert.Equal(ActionState.IsAvailable, step.State & ActionState.IsAvailable);
+				Assert.True(main.MainMenu.MenuItems[3].MenuItems[2].Enabled);
+				ide.Solution = null;
+				Assert.Equal(ActionState.None, start.State & ActionState.IsAvailable);
+			}
+			finally
+			{
+				ide.Solution = null;
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+			}
+			Assert.Null(commands.DefaultActions["Build.Start"]);
+		}
+	}
+}
