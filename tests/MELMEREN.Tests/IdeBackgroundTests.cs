@@ -8,6 +8,7 @@ using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Debugger;
 using MELMEREN.IDE.Services;
 using MELMEREN.IDE.Services.Implementations;
+using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.Windows.Forms.UICommandManagement;
 using MELMEREN.XUtility;
@@ -67,6 +68,40 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The project properties dialog writes its pages back on OK; the advanced options copy
+		// between projects.
+		[Fact]
+		public void ProjectPropertiesGoBackIntoTheProject()
+		{
+			Start();
+			Project project = new Project(null, "Pupil");
+			project.ProjectItems.Add(new ProjectItem(project));
+			project.Properties.AssemblyName = "Pupil";
+			project.Properties.OutputType = OutputType.TypeLibrary;
+			IReference reference = new MELMEREN.SourceCode.UserData.AssemblyReference(null, typeof(Form).Assembly.GetName());
+			project.References.Add(reference);
+			using (ProjectPropertiesForm form = new ProjectPropertiesForm(project))
+			{
+				form.Show();
+				((Button)form.AcceptButton).PerformClick();
+				Assert.Equal(DialogResult.OK, form.DialogResult);
+			}
+			Assert.Equal("Pupil", project.Properties.AssemblyName);
+			Assert.Equal(OutputType.TypeLibrary, project.Properties.OutputType);
+			Assert.Same(reference, Assert.Single(project.References.Cast<IReference>()));
+
+			project.Properties.DefaultNamespace = "Pupil.Code";
+			project.Properties.RunPostBuildEvent = RunPostBuildEvent.Always;
+			Project other = new Project(null, "Other");
+			using (ProjectAdvancedPropertiesForm form = new ProjectAdvancedPropertiesForm())
+			{
+				form.FromProject(project);
+				form.ToProject(other);
+			}
+			Assert.Equal("Pupil.Code", other.Properties.DefaultNamespace);
+			Assert.Equal(RunPostBuildEvent.Always, other.Properties.RunPostBuildEvent);
+		}
+
 		[Fact]
 		public void BuildAndDebuggerMenusFollowTheSolution()
 		{
@@ -78,7 +113,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ide.MainWindow);
 				string[][] expected =
 				{
-					new[] { "File.New", "File.Open", "File.Exit" },
+					new[] { "File.New", "File.Open", "File.Exit", "Edit.Properties" },
 					new[] { "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging" },
 					new[] { "Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 				};

@@ -29,7 +29,7 @@ namespace MELMEREN.IDE.Controls
 		{
 			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
-				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
+				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
 			new string[] { "View", "View.Fullscreen" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
@@ -41,7 +41,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.Exit", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -146,7 +146,8 @@ namespace MELMEREN.IDE.Controls
 
 		/// <summary>
 		/// The actions the window runs itself: a new project from the default template, opening a
-		/// project, leaving the IDE, switching to full screen, opening the application's help; building, running and debugging the IDE's solution (available
+		/// project, leaving the IDE, the open project's properties, switching to full screen, opening
+		/// the application's help; building, running and debugging the IDE's solution (available
 		/// while there is one) and the debugger's break, stop and steps.
 		/// </summary>
 		private void RegisterDefaultActions()
@@ -155,6 +156,7 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
 			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
+			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
@@ -165,6 +167,19 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("Build.StepIn", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepInto(); }));
 			actions.Add("Build.StepOver", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOver(); }));
 			actions.Add("Build.StepOut", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOut(); }));
+		}
+
+		/// <summary>
+		/// The properties of the solution's start-up project.
+		/// </summary>
+		private void ShowProjectProperties()
+		{
+			if (ide.Solution.StartUpProject == null)
+				return;
+			using (ProjectPropertiesForm form = new ProjectPropertiesForm(ide.Solution.StartUpProject))
+			{
+				form.ShowDialog(this);
+			}
 		}
 
 		private void ide_SolutionChanged(object sender, EventArgs e)
