@@ -102,6 +102,39 @@ namespace MELMEREN.Tests
 			Assert.Equal(RunPostBuildEvent.Always, other.Properties.RunPostBuildEvent);
 		}
 
+		private sealed class CountingPage : SettingsPageControl
+		{
+			public int Commits;
+
+			protected override void OnCommit() { Commits++; }
+		}
+
+		// The options dialog shows the environment pages, commits the changed ones on OK and
+		// leaves them to their group.
+		[Fact]
+		public void OptionsCommitTheEnvironmentPages()
+		{
+			Start();
+			CountingPage page = new CountingPage();
+			SettingsPageGroups.EnvironmentSettingsPageGroup.Add(page);
+			try
+			{
+				using (EnvironmentOptionsForm form = new EnvironmentOptionsForm())
+				{
+					form.Show();
+					page.IsDirty = true;
+					((Button)form.AcceptButton).PerformClick();
+				}
+				Assert.Equal(1, page.Commits);
+				Assert.False(page.IsDisposed);
+			}
+			finally
+			{
+				SettingsPageGroups.EnvironmentSettingsPageGroup.Remove(page);
+				page.Dispose();
+			}
+		}
+
 		[Fact]
 		public void BuildAndDebuggerMenusFollowTheSolution()
 		{
@@ -113,7 +146,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ide.MainWindow);
 				string[][] expected =
 				{
-					new[] { "File.New", "File.Open", "File.Exit", "Edit.Properties" },
+					new[] { "File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Options" },
 					new[] { "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging" },
 					new[] { "Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 				};

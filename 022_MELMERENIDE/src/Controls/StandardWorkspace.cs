@@ -30,7 +30,7 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
-			new string[] { "View", "View.Fullscreen" },
+			new string[] { "View", "View.Fullscreen", "", "View.Options" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 			new string[] { "Help", "Help.Help" },
@@ -41,7 +41,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -146,8 +146,8 @@ namespace MELMEREN.IDE.Controls
 
 		/// <summary>
 		/// The actions the window runs itself: a new project from the default template, opening a
-		/// project, leaving the IDE, the open project's properties, switching to full screen, opening
-		/// the application's help; building, running and debugging the IDE's solution (available
+		/// project, leaving the IDE, the open project's properties, switching to full screen, the options,
+		/// opening the application's help; building, running and debugging the IDE's solution (available
 		/// while there is one) and the debugger's break, stop and steps.
 		/// </summary>
 		private void RegisterDefaultActions()
@@ -158,6 +158,7 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("View.Options", new ManualStateAction(new MethodInvoker(ShowOptions)));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
 			actions.Add("Build.Start", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Debug(); }));
@@ -177,6 +178,14 @@ namespace MELMEREN.IDE.Controls
 			if (ide.Solution.StartUpProject == null)
 				return;
 			using (ProjectPropertiesForm form = new ProjectPropertiesForm(ide.Solution.StartUpProject))
+			{
+				form.ShowDialog(this);
+			}
+		}
+
+		private void ShowOptions()
+		{
+			using (EnvironmentOptionsForm form = new EnvironmentOptionsForm())
 			{
 				form.ShowDialog(this);
 			}
