@@ -146,7 +146,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ide.MainWindow);
 				string[][] expected =
 				{
-					new[] { "File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Options" },
+					new[] { "File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Options", "WWW.SendFeedback" },
 					new[] { "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging" },
 					new[] { "Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 				};

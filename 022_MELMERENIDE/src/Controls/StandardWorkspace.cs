@@ -33,6 +33,7 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "View", "View.Fullscreen", "", "View.Options" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
+			new string[] { "WWW", "WWW.SendFeedback" },
 			new string[] { "Help", "Help.Help" },
 		};
 
@@ -41,7 +42,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "WWW.SendFeedback", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -147,7 +148,7 @@ namespace MELMEREN.IDE.Controls
 		/// <summary>
 		/// The actions the window runs itself: a new project from the default template, opening a
 		/// project, leaving the IDE, the open project's properties, switching to full screen, the options,
-		/// opening the application's help; building, running and debugging the IDE's solution (available
+		/// sending feedback, opening the application's help; building, running and debugging the IDE's solution (available
 		/// while there is one) and the debugger's break, stop and steps.
 		/// </summary>
 		private void RegisterDefaultActions()
@@ -159,6 +160,7 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
 			actions.Add("View.Options", new ManualStateAction(new MethodInvoker(ShowOptions)));
+			actions.Add("WWW.SendFeedback", new ManualStateAction(delegate { ((IErrorReportingService)XServiceManager.Services[typeof(IErrorReportingService)]).ShowFeedback(); }));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
 			actions.Add("Build.Start", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Debug(); }));
