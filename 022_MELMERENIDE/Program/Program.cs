@@ -40,6 +40,7 @@ namespace MELMEREN.IDE
 			Application.Run(mainWindow);
 
 			MELMEREN.GAC.AssemblyLocations.FlushCaches();
+			SettingsPageGroups.Dispose();
 			XUserSettings.Save();
 			((IDEBackground)XServiceManager.Services[typeof(IIDEBackground)]).Dispose();
 			splash.Dispose();

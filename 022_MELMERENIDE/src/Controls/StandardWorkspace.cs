@@ -42,7 +42,8 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "WWW.SendFeedback", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "WWW.SendFeedback",
+			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -147,9 +148,10 @@ namespace MELMEREN.IDE.Controls
 
 		/// <summary>
 		/// The actions the window runs itself: a new project from the default template, opening a
-		/// project, leaving the IDE, the open project's properties, switching to full screen, the options,
-		/// sending feedback, opening the application's help; building, running and debugging the IDE's solution (available
-		/// while there is one) and the debugger's break, stop and steps.
+		/// project, leaving the IDE, the open project's properties, switching to full screen, the
+		/// options, sending feedback, opening the application's help; building, running and
+		/// debugging the IDE's solution and the debugger's break, stop and steps (these while there
+		/// is a solution).
 		/// </summary>
 		private void RegisterDefaultActions()
 		{

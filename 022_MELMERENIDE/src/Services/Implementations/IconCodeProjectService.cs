@@ -106,7 +106,7 @@ namespace MELMEREN.IDE.Services.Implementations
 			DirectoryKey.SetStringCollectionValue(RecentProjectsValueName, recent);
 		}
 
-		public StringCollection RecentProjects
+		private StringCollection RecentProjects
 		{
 			get { return DirectoryKey.GetStringCollectionValue(RecentProjectsValueName, new StringCollection()); }
 		}
