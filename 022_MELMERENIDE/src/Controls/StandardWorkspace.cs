@@ -27,12 +27,13 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.Exit" },
+			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
-				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
-			new string[] { "View", "View.Fullscreen" },
+				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
+			new string[] { "View", "View.Fullscreen", "", "View.Options" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
+			new string[] { "WWW", "WWW.SendFeedback" },
 			new string[] { "Help", "Help.Help" },
 		};
 
@@ -41,7 +42,8 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.Exit", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "WWW.SendFeedback",
+			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -50,7 +52,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] ToolbarLayout = new string[]
 		{
-			"Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
+			"File.New", "File.Open", "", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
 			"", "Build.StepIn", "Build.StepOver", "Build.StepOut", "", "View.Fullscreen"
 		};
 
@@ -63,6 +65,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
 		private readonly IIDEBackground ide;
+		private readonly IProjectService projectService;
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 
 		/// <summary>
@@ -77,6 +80,8 @@ namespace MELMEREN.IDE.Controls
 			ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
 			if (ide == null) throw new InvalidOperationException("IDEBackground is not registered.");
 			ide.SolutionChanged += new EventHandler(ide_SolutionChanged);
+			projectService = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projectService == null) throw new InvalidOperationException("No project service is registered.");
 			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
@@ -142,15 +147,22 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: leaving the IDE, switching to full screen, opening
-		/// the application's help; building, running and debugging the IDE's solution (available
-		/// while there is one) and the debugger's break, stop and steps.
+		/// The actions the window runs itself: a new project from the default template, opening a
+		/// project, leaving the IDE, the open project's properties, switching to full screen, the
+		/// options, sending feedback, opening the application's help; building, running and
+		/// debugging the IDE's solution and the debugger's break, stop and steps (these while there
+		/// is a solution).
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
+			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
+			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
+			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("View.Options", new ManualStateAction(new MethodInvoker(ShowOptions)));
+			actions.Add("WWW.SendFeedback", new ManualStateAction(delegate { ((IErrorReportingService)XServiceManager.Services[typeof(IErrorReportingService)]).ShowFeedback(); }));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
 			actions.Add("Build.Start", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Debug(); }));
@@ -160,6 +172,27 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("Build.StepIn", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepInto(); }));
 			actions.Add("Build.StepOver", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOver(); }));
 			actions.Add("Build.StepOut", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOut(); }));
+		}
+
+		/// <summary>
+		/// The properties of the solution's start-up project.
+		/// </summary>
+		private void ShowProjectProperties()
+		{
+			if (ide.Solution.StartUpProject == null)
+				return;
+			using (ProjectPropertiesForm form = new ProjectPropertiesForm(ide.Solution.StartUpProject))
+			{
+				form.ShowDialog(this);
+			}
+		}
+
+		private void ShowOptions()
+		{
+			using (EnvironmentOptionsForm form = new EnvironmentOptionsForm())
+			{
+				form.ShowDialog(this);
+			}
 		}
 
 		private void ide_SolutionChanged(object sender, EventArgs e)
