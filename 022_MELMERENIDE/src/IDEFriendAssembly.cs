@@ -4,3 +4,6 @@ using System.Runtime.CompilerServices;
 // services, which are internal to this library. IDEBackground.LoadServices() is meant to do that
 // from inside the library; until IDEBackground builds, the start creates them itself.
 [assembly: InternalsVisibleTo("MELMEREN.IDE")]
+
+// The tests drive the IDE's internal debugger classes (CorDebugger, SolutionDebugRunBinder).
+[assembly: InternalsVisibleTo("MELMEREN.Tests")]

@@ -100,7 +100,8 @@ namespace MELMEREN.SourceCode.Project
             }
             if (prj.ChangedFromLastBuild.IsDirtyTracked)
             {
-                this.Build(prj, false);
+                // The build's result decides below, so it is waited for.
+                this.Build(prj, true);
             }
             // A missing build result or error list cancels silently.
             if (prj.LastBuildInfo == null || prj.LastBuildInfo.Errors == null)
@@ -127,7 +128,8 @@ namespace MELMEREN.SourceCode.Project
             }
             if (prj.ChangedFromLastBuild.IsDirtyTracked)
             {
-                this.Build(prj, false);
+                // The build's result decides below, so it is waited for.
+                this.Build(prj, true);
             }
             if (prj.LastBuildInfo == null || prj.LastBuildInfo.Errors == null)
             {

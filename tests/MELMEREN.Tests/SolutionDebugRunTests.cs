@@ -1,0 +1,191 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using MELMEREN.IDE;
+using MELMEREN.IDE.CodeNavigator;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Debugger;
+using MELMEREN.IDE.DocumentManagement;
+using MELMEREN.IDE.Services;
+using MELMEREN.SourceCode;
+using MELMEREN.SourceCode.Languages;
+using MELMEREN.SourceCode.Project;
+using MELMEREN.SourceCode.UserData;
+using MELMEREN.XUtility;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// Debug → Start of the IDE: the solution builds its start-up project and asks for debugging,
+	// SolutionDebugRunBinder starts the built program under CorDebugger, and what the program
+	// writes and its exit reach the output panel. The breakpoint list shows the debugger's
+	// breakpoints and removes them.
+	public class SolutionDebugRunTests
+	{
+		// The IDE's background as far as the binder and the debugger use it: the solution, the
+		// debugger and the main window the debugger's output is handed to.
+		private sealed class Background : IIDEBackground
+		{
+			private Solution solution;
+			public CorDebugger CorDebugger;
+			public Form Window = new Form();
+
+			public event EventHandler SolutionChanged;
+			public event EventHandler SolutionChanging;
+
+			public Solution Solution
+			{
+				get { return solution; }
+				set
+				{
+					if (SolutionChanging != null) SolutionChanging(this, EventArgs.Empty);
+					solution = value;
+					if (SolutionChanged != null) SolutionChanged(this, EventArgs.Empty);
+				}
+			}
+
+			public IDebugger Debugger { get { return CorDebugger; } }
+			public IDocumentCollection Documents { get { return null; } }
+			public IFontsAndColorsService FontsAndColors { get { return null; } }
+			public ICodeNavigator CodeNavigator { get { return null; } }
+			public Form MainWindow { get { return Window; } }
+			public bool IsInitialized { get { return true; } }
+			public bool IsDisposed { get { return false; } }
+			public void InitializeService() { }
+			public void Dispose() { Window.Dispose(); }
+		}
+
+		private static Project MakeProject(string body)
+		{
+			Project project = new Project(null, "Hello.proj");
+			project.Properties.AssemblyName = "Hello";
+			RootNamespace root = new RootNamespace((MELMEREN.SourceCode.UserData.DataObject)null);
+			project.ProjectItems.Add(new ProjectItem(project, root));
+			Class program = Class.CreateClass(root);
+			program.Name.Value = "Program";
+			root.Members.Add(program);
+			TextCode code = new TextCode(null, new MELMEREN.Threading.ReaderWriterLock());
+			code.Text = body;
+			program.Members.Add(new Method(program, "Main", LanguageManager.CSharpLanguage.BuiltinTypes.voidT,
+				MemberAccess.Public, MemberScope.Static, CodeLinkage.None, false, code));
+			project.Configurations.Add(new ProjectConfiguration("Debug", null, "bin", project));
+			project.Properties.OutputType = OutputType.Executable;
+			return project;
+		}
+
+		[Fact]
+		public void DebugStartRunsTheBuiltProgramAndItsOutputAndExitReachTheOutputPanel()
+		{
+			Background background = new Background();
+			background.CorDebugger = new CorDebugger(background);
+			background.CorDebugger.InitializeService();
+			SolutionDebugRunBinder binder = new SolutionDebugRunBinder(background);
+			DebuggerOutputControlPanel panel = new DebuggerOutputControlPanel();
+			string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+			System.IO.Directory.CreateDirectory(directory);
+			try
+			{
+				background.Window.Controls.Add(panel);
+				Assert.NotEqual(IntPtr.Zero, background.Window.Handle);
+				background.CorDebugger.OutputListeners.Add(panel);
+
+				Solution solution = new Solution(null, "Hello");
+				Project project = MakeProject("System.Console.WriteLine(\"hello from the debuggee\");");
+				// A saved project: it is built into its bin folder and run from there.
+				project.FullPath = directory;
+				solution.Projects.Add(project);
+				solution.StartUpProject = project;
+				background.Solution = solution;
+
+				solution.SolutionBuild.Debug();
+				Assert.False(project.LastBuildInfo.Errors.HasErrors);
+
+				// The debugger's events come from its own thread and are written on the window's.
+				DateTime end = DateTime.Now.AddSeconds(60);
+				while (!panel.FormatOutput().Contains("The program has exited") && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				string output = panel.FormatOutput();
+				Assert.Contains("hello from the debuggee", output);
+				Assert.Contains("The program has exited", output);
+				Assert.True(output.IndexOf("hello from the debuggee") < output.IndexOf("The program has exited"));
+				Assert.False(background.CorDebugger.IsDebugging);
+			}
+			finally
+			{
+				background.CorDebugger.Dispose();
+				panel.Dispose();
+				background.Dispose();
+				System.IO.Directory.Delete(directory, true);
+			}
+		}
+
+		// An editor as far as a breakpoint needs one: the breakpoint keeps it and asks nothing.
+		private sealed class Editor : IDocumentEditor
+		{
+			public void Activate() { }
+			public IDocument Document { get { return null; } }
+			public bool ReadOnly { get; set; }
+			public IBuildSourceFile BuildSourceFile { get { return null; } }
+			public ProjectItem ProjectItem { get { return null; } }
+			public void HighlightCompilerError(System.CodeDom.Compiler.CompilerError[] error) { }
+			public object MarkSelection(Point pointStart, Point pointEnd, MarkSelectionStyle style) { return null; }
+			public void UnmarkSelection(object uniqueHandle) { }
+			public void NavigateTo() { }
+			public void NavigateTo(int line) { }
+			public void NavigateTo(int line, int column) { }
+			public void NavigateTo(Point location) { }
+			public Point ConvertToLocalCoordinates(int line, bool designMode) { return new Point(0, line); }
+			public Point ConvertToLocalCoordinates(int line, int column, bool designMode) { return new Point(column, line); }
+			public Point ConvertToLocalCoordinates(int line, int column, bool designMode, out int fileLine, out int fileColumn)
+			{
+				fileLine = line;
+				fileColumn = column;
+				return new Point(column, line);
+			}
+			public Point[] ConvertToFileCoordinates(ref int line, ref int column, bool designMode) { return new[] { new Point(column, line) }; }
+			public int GetInterestingLevel(int line, int column, bool designMode) { return 0; }
+			public void Dispose() { }
+		}
+
+		[Fact]
+		public void BreakpointListTakesAndRemovesABreakpoint()
+		{
+			Background background = new Background();
+			background.CorDebugger = new CorDebugger(background);
+			XServiceManager.Services.AddService(background.CorDebugger, typeof(IDebugger));
+			DebuggerBreakpointControl control = null;
+			try
+			{
+				control = new DebuggerBreakpointControl();
+				background.Window.Controls.Add(control);
+				background.Window.Show();
+				ListView list = control.Controls.OfType<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.OfType<Control>()))
+					.OfType<ListView>().Single();
+
+				IBreakpoint breakpoint = CorDebuggerBreakpoint.FromCodeLocation(new Editor(), 4, 0);
+				background.CorDebugger.Breakpoints.Add(breakpoint);
+				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
+				Assert.Equal("Location info: 5, 1", row.Text);
+				Assert.True(row.Checked);
+
+				// Delete in the list removes the selected breakpoint from the debugger.
+				row.Selected = true;
+				typeof(DebuggerBreakpointControl).GetMethod("RemoveSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, null);
+				Assert.Empty(list.Items);
+				Assert.Equal(0, background.CorDebugger.Breakpoints.Count);
+			}
+			finally
+			{
+				XServiceManager.Services.RemoveService(background.CorDebugger);
+				background.CorDebugger.Dispose();
+				if (control != null) control.Dispose();
+				background.Dispose();
+			}
+		}
+	}
+}
