@@ -46,6 +46,8 @@ namespace MELMEREN.IDE.Controls
 		private readonly MenuExtender menuExtender;
 		private readonly ToolBar toolBar;
 		private readonly TabControl documentTabs;
+		private readonly DebuggerOutputControlPanel outputPanel;
+		private readonly MELMEREN.IDE.Debugger.IDebugger debugger;
 		private readonly MenuBuilder menuBuilder;
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
@@ -68,6 +70,17 @@ namespace MELMEREN.IDE.Controls
 			documentTabs = new TabControl();
 			documentTabs.Dock = DockStyle.Fill;
 			Controls.Add(documentTabs);
+
+			// The debugger's output (what the debugged program writes, its exit) below the documents.
+			Splitter outputSplitter = new Splitter();
+			outputSplitter.Dock = DockStyle.Bottom;
+			Controls.Add(outputSplitter);
+			outputPanel = new DebuggerOutputControlPanel();
+			outputPanel.Dock = DockStyle.Bottom;
+			outputPanel.Height = 150;
+			Controls.Add(outputPanel);
+			debugger = (MELMEREN.IDE.Debugger.IDebugger)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Debugger.IDebugger)];
+			if (debugger != null) debugger.OutputListeners.Add(outputPanel);
 
 			toolBar = new ToolBar();
 			toolBar.Appearance = ToolBarAppearance.Flat;
@@ -110,6 +123,14 @@ namespace MELMEREN.IDE.Controls
 		public TabControl DocumentTabs
 		{
 			get { return documentTabs; }
+		}
+
+		/// <summary>
+		/// The panel that shows the debugger's output.
+		/// </summary>
+		public DebuggerOutputControlPanel OutputPanel
+		{
+			get { return outputPanel; }
 		}
 
 		public MainMenu MainMenu
@@ -174,6 +195,7 @@ namespace MELMEREN.IDE.Controls
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();
 				isFullScreen.Dispose();
+				if (debugger != null) debugger.OutputListeners.Remove(outputPanel);
 			}
 			base.Dispose(disposing);
 		}

@@ -20,7 +20,9 @@ namespace MELMEREN.SourceCode.Project
 		Executable = 1,
 		TypeLibrary = 2,
 
-		// Name other versions of the code use for the same kind.
+		// Names other versions of the code use for the same kinds.
+		WindowsApplication = WinExecutable,
+		ConsoleApplication = Executable,
 		Library = TypeLibrary,
 	}
 
@@ -50,7 +52,7 @@ namespace MELMEREN.SourceCode.Project
 		ASPXApplication = 2,
 		ASPXCompactApplication = 3,
 
-		// Names other versions of the code use for the same kinds.
+		// Names other versions of the code use: web projects start a page, the others a program.
 		CLI = DesktopApplication,
 		_11 = SmartDeviceApplication,
 		Web = ASPXApplication,
@@ -80,7 +82,7 @@ namespace MELMEREN.SourceCode.Project
 		Project = 2,
 		URL = 3,
 
-		// Name other versions of the code use for the same action.
+		// The name other versions of the code use.
 		ExternalProgram = Program,
 	}
 }
