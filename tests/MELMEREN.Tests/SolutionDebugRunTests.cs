@@ -155,9 +155,16 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void BreakpointListTakesAndRemovesABreakpoint()
 		{
+			// The list shows the breakpoints of the IDE's debugger service: the IDE's own when it is
+			// registered, otherwise one made here.
 			Background background = new Background();
-			background.CorDebugger = new CorDebugger(background);
-			XServiceManager.Services.AddService(background.CorDebugger, typeof(IDebugger));
+			background.CorDebugger = XServiceManager.Services[typeof(IDebugger)] as CorDebugger;
+			bool own = background.CorDebugger == null;
+			if (own)
+			{
+				background.CorDebugger = new CorDebugger(background);
+				XServiceManager.Services.AddService(background.CorDebugger, typeof(IDebugger));
+			}
 			DebuggerBreakpointControl control = null;
 			try
 			{
@@ -181,8 +188,11 @@ namespace MELMEREN.Tests
 			}
 			finally
 			{
-				XServiceManager.Services.RemoveService(background.CorDebugger);
-				background.CorDebugger.Dispose();
+				if (own)
+				{
+					XServiceManager.Services.RemoveService(background.CorDebugger);
+					background.CorDebugger.Dispose();
+				}
 				if (control != null) control.Dispose();
 				background.Dispose();
 			}
