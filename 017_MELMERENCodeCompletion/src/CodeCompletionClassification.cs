@@ -40,6 +40,32 @@ namespace MELMEREN.CodeCompletion
 		ThisValue,
 		BaseValue,
 
+		MethodGroup,
+
+		// The "...Data" names of the class browser's version.
+		NamespaceData = Namespace,
+		ClassData = Class,
+		StructData = Struct,
+		InterfaceData = Interface,
+		EnumData = Enum,
+		DelegateData = Delegate,
+		GenericParameterData = TypeParameter,
+		TypedefData = UsingAlias,
+		ExternAliasData = ExternAlias,
+		ConstructorData = Constructor,
+		TypeInitializerData = TypeInitializer,
+		DestructorData = Destructor,
+		VariableData = Field,
+		EventData = Event,
+		MethodData = Method,
+		PropertyData = Property,
+		IndexerData = Indexer,
+		OperatorData = SymbolOperator,
+		ConversionData = CastOperator,
+		VariantData = EnumMember,
+		ParameterData = Parameter,
+		LocalVariableData = LocalVariable,
+
 		// Names other versions of the code use for the same kinds.
 		None = CompilationUnit,
 		Structure = Struct,
@@ -61,7 +87,11 @@ namespace MELMEREN.CodeCompletion
 		RootNamespace = CompilationUnit,
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
+		OperatorSpecificTypesCombination = SymbolOperator,
 		ConversionOperator = CastOperator,
-		DelegateDeclaration = Delegate
+		DelegateDeclaration = Delegate,
+		// The root of a compilation unit or assembly, the namespace without a name.
+		UnnamedRootNamespace = CompilationUnit,
+		Other = CompilationUnit
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MELMEREN.IDE;
-using MELMEREN.IDE.CodeNavigator;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Debugger;
 using MELMEREN.IDE.DocumentManagement;
@@ -13,50 +12,18 @@ using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.SourceCode.UserData;
+using MELMEREN.Windows.Forms.UICommandManagement;
 using MELMEREN.XUtility;
 using Xunit;
 
 namespace MELMEREN.Tests
 {
-	// Debug → Start of the IDE: the solution builds its start-up project and asks for debugging,
-	// SolutionDebugRunBinder starts the built program under CorDebugger, and what the program
-	// writes and its exit reach the output panel. The breakpoint list shows the debugger's
+	// Build → Start of the IDE's main window: the solution builds its start-up project and asks for
+	// debugging, SolutionDebugRunBinder starts the built program under CorDebugger, and what the
+	// program writes and its exit reach the window's output panel. The breakpoint list shows the debugger's
 	// breakpoints and removes them.
 	public class SolutionDebugRunTests
 	{
-		// The IDE's background as far as the binder and the debugger use it: the solution, the
-		// debugger and the main window the debugger's output is handed to.
-		private sealed class Background : IIDEBackground
-		{
-			private Solution solution;
-			public CorDebugger CorDebugger;
-			public Form Window = new Form();
-
-			public event EventHandler SolutionChanged;
-			public event EventHandler SolutionChanging;
-
-			public Solution Solution
-			{
-				get { return solution; }
-				set
-				{
-					if (SolutionChanging != null) SolutionChanging(this, EventArgs.Empty);
-					solution = value;
-					if (SolutionChanged != null) SolutionChanged(this, EventArgs.Empty);
-				}
-			}
-
-			public IDebugger Debugger { get { return CorDebugger; } }
-			public IDocumentCollection Documents { get { return null; } }
-			public IFontsAndColorsService FontsAndColors { get { return null; } }
-			public ICodeNavigator CodeNavigator { get { return null; } }
-			public Form MainWindow { get { return Window; } }
-			public bool IsInitialized { get { return true; } }
-			public bool IsDisposed { get { return false; } }
-			public void InitializeService() { }
-			public void Dispose() { Window.Dispose(); }
-		}
-
 		private static Project MakeProject(string body)
 		{
 			Project project = new Project(null, "Hello.proj");
@@ -76,50 +43,47 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
-		public void DebugStartRunsTheBuiltProgramAndItsOutputAndExitReachTheOutputPanel()
+		public void BuildStartRunsTheBuiltProgramAndItsOutputAndExitReachTheOutputPanel()
 		{
-			Background background = new Background();
-			background.CorDebugger = new CorDebugger(background);
-			background.CorDebugger.InitializeService();
-			SolutionDebugRunBinder binder = new SolutionDebugRunBinder(background);
-			DebuggerOutputControlPanel panel = new DebuggerOutputControlPanel();
+			IdeStartTests.RegisterOnce();
+			IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
 			string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
 			System.IO.Directory.CreateDirectory(directory);
 			try
 			{
-				background.Window.Controls.Add(panel);
-				Assert.NotEqual(IntPtr.Zero, background.Window.Handle);
-				background.CorDebugger.OutputListeners.Add(panel);
-
-				Solution solution = new Solution(null, "Hello");
+				// The debugger's output is handed to the main window's thread.
+				Assert.NotEqual(IntPtr.Zero, main.Handle);
 				Project project = MakeProject("System.Console.WriteLine(\"hello from the debuggee\");");
 				// A saved project: it is built into its bin folder and run from there.
 				project.FullPath = directory;
+				Solution solution = new Solution(null, "Hello");
 				solution.Projects.Add(project);
 				solution.StartUpProject = project;
-				background.Solution = solution;
+				ide.Solution = solution;
 
-				solution.SolutionBuild.Debug();
+				commands.UICommands["Build.Start"].Execute();
 				Assert.False(project.LastBuildInfo.Errors.HasErrors);
 
 				// The debugger's events come from its own thread and are written on the window's.
 				DateTime end = DateTime.Now.AddSeconds(60);
-				while (!panel.FormatOutput().Contains("The program has exited") && DateTime.Now < end)
+				while (!main.OutputPanel.FormatOutput().Contains("The program has exited") && DateTime.Now < end)
 				{
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(20);
 				}
-				string output = panel.FormatOutput();
-				Assert.Contains("hello from the debuggee", output);
+				string output = main.OutputPanel.FormatOutput();
+				Assert.StartsWith("hello from the debuggee", output);
 				Assert.Contains("The program has exited", output);
-				Assert.True(output.IndexOf("hello from the debuggee") < output.IndexOf("The program has exited"));
-				Assert.False(background.CorDebugger.IsDebugging);
+				Assert.False(ide.Debugger.IsDebugging);
 			}
 			finally
 			{
-				background.CorDebugger.Dispose();
-				panel.Dispose();
-				background.Dispose();
+				ide.Solution = null;
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
 				System.IO.Directory.Delete(directory, true);
 			}
 		}
@@ -155,27 +119,21 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void BreakpointListTakesAndRemovesABreakpoint()
 		{
-			// The list shows the breakpoints of the IDE's debugger service: the IDE's own when it is
-			// registered, otherwise one made here.
-			Background background = new Background();
-			background.CorDebugger = XServiceManager.Services[typeof(IDebugger)] as CorDebugger;
-			bool own = background.CorDebugger == null;
-			if (own)
-			{
-				background.CorDebugger = new CorDebugger(background);
-				XServiceManager.Services.AddService(background.CorDebugger, typeof(IDebugger));
-			}
+			// The list shows the breakpoints of the IDE's debugger.
+			IdeStartTests.RegisterOnce();
+			CorDebugger debugger = (CorDebugger)XServiceManager.Services[typeof(IDebugger)];
 			DebuggerBreakpointControl control = null;
+			Form window = new Form();
 			try
 			{
 				control = new DebuggerBreakpointControl();
-				background.Window.Controls.Add(control);
-				background.Window.Show();
+				window.Controls.Add(control);
+				window.Show();
 				ListView list = control.Controls.OfType<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.OfType<Control>()))
 					.OfType<ListView>().Single();
 
 				IBreakpoint breakpoint = CorDebuggerBreakpoint.FromCodeLocation(new Editor(), 4, 0);
-				background.CorDebugger.Breakpoints.Add(breakpoint);
+				debugger.Breakpoints.Add(breakpoint);
 				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
 				Assert.Equal("Location info: 5, 1", row.Text);
 				Assert.True(row.Checked);
@@ -184,17 +142,12 @@ namespace MELMEREN.Tests
 				row.Selected = true;
 				typeof(DebuggerBreakpointControl).GetMethod("RemoveSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, null);
 				Assert.Empty(list.Items);
-				Assert.Equal(0, background.CorDebugger.Breakpoints.Count);
+				Assert.Equal(0, debugger.Breakpoints.Count);
 			}
 			finally
 			{
-				if (own)
-				{
-					XServiceManager.Services.RemoveService(background.CorDebugger);
-					background.CorDebugger.Dispose();
-				}
 				if (control != null) control.Dispose();
-				background.Dispose();
+				window.Dispose();
 			}
 		}
 	}
