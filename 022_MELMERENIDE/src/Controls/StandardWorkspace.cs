@@ -61,6 +61,8 @@ namespace MELMEREN.IDE.Controls
 		private readonly MenuExtender menuExtender;
 		private readonly ToolBar toolBar;
 		private readonly TabControl documentTabs;
+		private readonly DebuggerOutputControlPanel outputPanel;
+		private readonly MELMEREN.IDE.Debugger.IDebugger debugger;
 		private readonly MenuBuilder menuBuilder;
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
@@ -92,6 +94,17 @@ namespace MELMEREN.IDE.Controls
 			documentTabs = new TabControl();
 			documentTabs.Dock = DockStyle.Fill;
 			Controls.Add(documentTabs);
+
+			// The debugger's output (what the debugged program writes, its exit) below the documents.
+			System.Windows.Forms.Splitter outputSplitter = new System.Windows.Forms.Splitter();
+			outputSplitter.Dock = DockStyle.Bottom;
+			Controls.Add(outputSplitter);
+			outputPanel = new DebuggerOutputControlPanel();
+			outputPanel.Dock = DockStyle.Bottom;
+			outputPanel.Height = 150;
+			Controls.Add(outputPanel);
+			debugger = (MELMEREN.IDE.Debugger.IDebugger)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Debugger.IDebugger)];
+			if (debugger != null) debugger.OutputListeners.Add(outputPanel);
 
 			toolBar = new ToolBar();
 			toolBar.Appearance = ToolBarAppearance.Flat;
@@ -134,6 +147,14 @@ namespace MELMEREN.IDE.Controls
 		public TabControl DocumentTabs
 		{
 			get { return documentTabs; }
+		}
+
+		/// <summary>
+		/// The panel that shows the debugger's output.
+		/// </summary>
+		public DebuggerOutputControlPanel OutputPanel
+		{
+			get { return outputPanel; }
 		}
 
 		public MainMenu MainMenu
@@ -243,6 +264,7 @@ namespace MELMEREN.IDE.Controls
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();
 				isFullScreen.Dispose();
+				if (debugger != null) debugger.OutputListeners.Remove(outputPanel);
 			}
 			base.Dispose(disposing);
 		}
