@@ -57,7 +57,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ApplicationManager.ApplicationMainForm);
 				Assert.NotNull(XServiceManager.Services[typeof(IStatusBarService)]);
 				Assert.Equal(new[] { "File", "Edit", "View", "Help" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
-				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[0];
+				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[main.MainMenu.MenuItems[0].MenuItems.Count - 1];
 				Assert.Equal("Exit", exit.Text.Replace("&", ""));
 				Assert.True(exit.Visible);
 				Assert.True(exit.Enabled);
@@ -90,6 +90,49 @@ namespace MELMEREN.Tests
 			}
 			Assert.Null(commands.DefaultActions["File.Exit"]);
 			Assert.Null(commands.DefaultActions["Help.Help"]);
+		}
+
+		// File>Open's path: the file becomes a document whose editor shows it in a C# text code
+		// editor on a new tab, and an edit in the editor reaches the document's text.
+		[Fact]
+		public void OpenedSourceFileIsEditedInTheTextCodeEditor()
+		{
+			RegisterOnce();
+			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Opened" + Guid.NewGuid().ToString("N") + ".cs");
+			System.IO.File.WriteAllText(path, "class A\n{\n}\n");
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				// As in the running IDE, the main window has its handle, so the parser's reports
+				// reach the editor on the window's thread.
+				Assert.NotEqual(IntPtr.Zero, main.Handle);
+				MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = editor.TextCodeEditor;
+				Assert.Same(main.DocumentTabs.SelectedTab, control.Parent);
+				Assert.Equal(System.IO.Path.GetFileName(path), main.DocumentTabs.SelectedTab.Text);
+				Assert.True(editor.Document.Editors.Contains(editor));
+				Assert.Equal(System.IO.Path.GetFullPath(path), editor.BuildSourceFile.FileName);
+				Assert.Same(editor.TextDocument, control.Document);
+				Assert.IsType<MELMEREN.TextDocument.DefaultHighlightingDecorator>(control.HighlightingDecorator);
+				Assert.Equal("class A", control.Document.Text.Lines[0].Contents);
+				// Opening is not an undo step.
+				Assert.False(editor.UndoRedoBufferController.CanUndo);
+
+				MELMEREN.SourceCode.TextCoordinates at = new MELMEREN.SourceCode.TextCoordinates(0, 7);
+				control.Controller.ProcessText(at, at, " : B");
+				Assert.Equal("class A : B", editor.TextDocument.Text.Lines[0].Contents);
+				Assert.True(editor.UndoRedoBufferController.CanUndo);
+
+				editor.Document.Dispose();
+				Assert.True(control.IsDisposed);
+			}
+			finally
+			{
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+				System.IO.File.Delete(path);
+			}
 		}
 
 		// The web download form's worker reads a URL to the end, reporting the bytes so far, or keeps the failure.

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MELMEREN.IDE.Services;
+using MELMEREN.IDE.TextEditor;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.MenuManagement;
@@ -26,7 +27,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.Exit" },
+			new string[] { "File", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
 			new string[] { "View", "View.Fullscreen" },
@@ -129,9 +130,40 @@ namespace MELMEREN.IDE.Controls
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
+			actions.Add("File.Open", new ManualStateAction(new MethodInvoker(OpenFile)));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
+		}
+
+		/// <summary>
+		/// Asks for a C# source file and opens it in a document tab.
+		/// </summary>
+		private void OpenFile()
+		{
+			using (OpenFileDialog dialog = new OpenFileDialog())
+			{
+				dialog.Filter = "C# (*.cs)|*.cs";
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					OpenDocument(dialog.FileName);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens a C# source file in the text code editor on a new document tab and activates it.
+		/// </summary>
+		public SourceFileDocumentEditor OpenDocument(string fileName)
+		{
+			SourceFileDocumentEditor editor = SourceFileDocumentEditor.Open(fileName);
+			TabPage page = new TabPage(System.IO.Path.GetFileName(fileName));
+			editor.TextCodeEditor.Dock = DockStyle.Fill;
+			page.Controls.Add(editor.TextCodeEditor);
+			documentTabs.TabPages.Add(page);
+			documentTabs.SelectedTab = page;
+			editor.Activate();
+			return editor;
 		}
 
 		private void ToggleFullScreen()
@@ -167,6 +199,7 @@ namespace MELMEREN.IDE.Controls
 		{
 			if (disposing)
 			{
+				commandService.DefaultActions.Remove("File.Open");
 				commandService.DefaultActions.Remove("File.Exit");
 				commandService.DefaultActions.Remove("View.Fullscreen");
 				commandService.DefaultActions.Remove("Help.Help");

@@ -1,0 +1,79 @@
+namespace MELMEREN.IDE.TextEditor
+{
+    using System;
+    using System.IO;
+
+    using MELMEREN.IDE.DocumentManagement;
+    using MELMEREN.SourceCode.Project;
+    using MELMEREN.SourceCode.UserData;
+    using MELMEREN.Threading;
+
+    /// <summary>
+    /// The document editor of a C# source file: the file's text is held in a TextCode, and a
+    /// TextCodeEditor shows it through a TextEditorDocumentEditorSlot on its standard gutter bar.
+    /// </summary>
+    public class SourceFileDocumentEditor : TextCodeDocumentEditor
+    {
+        #region Construction
+
+        /// <summary>
+        /// Reads the file into a new document of a project item that names the file, and adds the
+        /// editor to the document's editors.
+        /// </summary>
+        public static SourceFileDocumentEditor Open(string fileName)
+        {
+            if (fileName == null)
+            {
+                throw new ArgumentNullException("fileName");
+            }
+
+            TextCode textCode = new TextCode(null, new ReaderWriterLock());
+            textCode.Text = File.ReadAllText(fileName);
+            // Loading the file is not a step the user can undo.
+            textCode.Document.UndoRedoBufferController.Clear();
+
+            ProjectItem projectItem = new ProjectItem(null);
+            projectItem.Properties.BuildSourceFile = Path.GetFullPath(fileName);
+
+            IDocument document = new Document(projectItem);
+            SourceFileDocumentEditor editor = new SourceFileDocumentEditor(document, textCode);
+            document.Editors.Add(editor);
+
+            return editor;
+        }
+
+        public SourceFileDocumentEditor(IDocument document, TextCode textCode) : base(document, textCode)
+        {
+            this.textCodeEditor = new TextCodeEditor();
+            this.slot = new TextEditorDocumentEditorSlot(this.textCodeEditor.StandardGutterBar);
+            this.slot.DocumentEditor = this;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.slot.Dispose();
+                this.textCodeEditor.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+        #endregion
+
+        public TextCodeEditor TextCodeEditor
+        {
+            get
+            {
+                return this.textCodeEditor;
+            }
+        }
+
+        #region Private Fields
+
+        private readonly TextCodeEditor textCodeEditor;
+
+        private readonly TextEditorDocumentEditorSlot slot;
+        #endregion
+    }
+}
