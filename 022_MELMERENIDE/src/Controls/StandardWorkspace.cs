@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MELMEREN.IDE.Services;
+using MELMEREN.IDE.TextEditor;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.MenuManagement;
@@ -219,6 +220,21 @@ namespace MELMEREN.IDE.Controls
 		private void ide_SolutionChanged(object sender, EventArgs e)
 		{
 			hasSolution.Value = ide.Solution != null;
+		}
+
+		/// <summary>
+		/// Opens a C# source file in the text code editor on a new document tab and activates it.
+		/// </summary>
+		public SourceFileDocumentEditor OpenDocument(string fileName)
+		{
+			SourceFileDocumentEditor editor = SourceFileDocumentEditor.Open(fileName);
+			TabPage page = new TabPage(System.IO.Path.GetFileName(fileName));
+			editor.TextCodeEditor.Dock = DockStyle.Fill;
+			page.Controls.Add(editor.TextCodeEditor);
+			documentTabs.TabPages.Add(page);
+			documentTabs.SelectedTab = page;
+			editor.Activate();
+			return editor;
 		}
 
 		private void ToggleFullScreen()
