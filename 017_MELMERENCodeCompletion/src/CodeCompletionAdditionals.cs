@@ -70,6 +70,8 @@ namespace MELMEREN.CodeCompletion
 		HasPublicProtectedAccessibility	= VisibilityPublic | VisibilityFamily,
 		HasAccessibility			= VisibilityMask,
 		IsPrivate					= None,
+		// The class browser's version flags a member that belongs to an instance as nested in it.
+		Nested						= InstanceMember,
 		In							= ParameterIn,
 		Field						= ParameterIn,
 		ParameterRef				= ParameterIn,

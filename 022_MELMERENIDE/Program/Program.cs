@@ -61,6 +61,7 @@ namespace MELMEREN.IDE
 			services.AddService(new ColorNameService());
 			services.AddService(new FontsAndColorsService());
 			services.AddService(new MSPaintImageEditorAdapter());
+			services.AddService(new ClassBrowserIconService());
 
 			// Services with no implementation of their own in the parts.
 			services.AddService(new DemoUnavailableFunctionNotifierService());

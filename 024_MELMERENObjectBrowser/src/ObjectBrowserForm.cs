@@ -682,7 +682,11 @@ namespace MELMEREN.ObjectBrowser
         /// <param name="implicitAsmName">Implicit assembly name to be loaded.</param>
         private void LoadImplicitAssembly( string implicitAsmName )
         {
-            MELMEREN.SourceCode.ReflectedData.RootNamespace rootNamespace = RootNamespaceCache.GetRootNamespace( AssemblyLocations.InstanceFramework.FindAssembly( implicitAsmName ) );
+            // An assembly the framework's folders do not hold (MELMEREN.XUtility is built into the library) is skipped.
+            AssemblyName implicitAsm = AssemblyLocations.InstanceFramework.FindAssembly( implicitAsmName );
+            if( implicitAsm == null )
+                return;
+            MELMEREN.SourceCode.ReflectedData.RootNamespace rootNamespace = RootNamespaceCache.GetRootNamespace( implicitAsm );
             if( rootNamespace != null )
             {
                 ICodeCompletionObject compilationUnit = rootNamespace.CodeCompletionRoot;

@@ -17,7 +17,7 @@ namespace MELMEREN.Tests
 		private static readonly object gate = new object();
 		private static bool registered;
 
-		private static void RegisterOnce()
+		internal static void RegisterOnce()
 		{
 			lock (gate)
 			{

@@ -5,7 +5,20 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
+using System.Linq;
+using System.Windows.Forms;
+using MELMEREN.CodeCompletion;
 using MELMEREN.GAC;
+using MELMEREN.IDE;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Services;
+using MELMEREN.ObjectBrowser;
+using MELMEREN.ObjectBrowser.Controls;
+using MELMEREN.ObjectBrowser.TreeItems;
+using MELMEREN.SourceCode.Navigator;
+using MELMEREN.Windows.Forms;
+using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -123,6 +136,76 @@ namespace MELMEREN.Tests
 			Assert.Contains("<a href=\"about:black#sgphelp://N:Lib.Shapes@Members\">Lib.Shapes</a>", html);
 			Assert.DoesNotContain("Circle", html);
 			Assert.NotNull(typeof(AssemblyLocations).Assembly.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.default.js"));
+		}
+
+		// A navigator item's code object, its name and kind.
+		private static ICodeCompletionObject ObjectOf(TreeItem item)
+		{
+			return ((TreeItemSourceCode)item).ResolutionRepresentant.Object;
+		}
+
+		// The children of an item, loaded as expanding it does.
+		private static TreeItem[] ChildrenOf(TreeItem item)
+		{
+			item.Expanded = true;
+			return item.Items.Cast<TreeItem>().ToArray();
+		}
+
+		private static TreeItem Child(TreeItem item, string caption)
+		{
+			return ChildrenOf(item).Single(child => child.Cells[0].ToReadableString() == caption);
+		}
+
+		// View > Object Browser shows the browser as a window of the main one; it opens on the
+		// framework's assemblies and lists, under each, its namespaces, their types and their members.
+		[Fact]
+		public void ViewObjectBrowserListsAnAssemblysNamespacesTypesAndMembers()
+		{
+			IdeStartTests.RegisterOnce();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				MenuItem view = main.MainMenu.MenuItems[2];
+				Assert.Contains("Object Browser", view.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
+				commands.UICommands["View.ObjectBrowser"].Execute();
+				ObjectBrowserForm browser = main.OwnedForms.OfType<ObjectBrowserForm>().Single();
+				Assert.True(browser.Visible);
+
+				// The framework's assemblies come in from a loader thread.
+				NavigatorTree tree = browser.NavigatorControl.TreeView;
+				TreeItem mscorlib = null;
+				for (DateTime until = DateTime.Now.AddSeconds(60); mscorlib == null && DateTime.Now < until; System.Threading.Thread.Sleep(20))
+				{
+					Application.DoEvents();
+					mscorlib = tree.Items.Cast<TreeItem>().FirstOrDefault(item => item.Cells[0].ToReadableString() == "mscorlib");
+				}
+				Assert.NotNull(mscorlib);
+				Assert.Equal(CodeCompletionClassification.UnnamedRootNamespace, ObjectOf(mscorlib).Classification);
+
+				// Namespaces are listed flat, by their full names.
+				TreeItem collections = Child(mscorlib, "System.Collections");
+				Assert.Equal(CodeCompletionClassification.Namespace, ObjectOf(collections).Classification);
+				TreeItem stack = Child(collections, "Stack");
+				Assert.Equal(CodeCompletionClassification.Class, ObjectOf(stack).Classification);
+				Assert.Same(ObjectOf(collections), ObjectOf(stack).Parent);
+
+				TreeItem[] members = ChildrenOf(stack);
+				TreeItem push = members.Single(item => item.Cells[0].ToReadableString() == "Push (object) : void");
+				Assert.Equal(CodeCompletionClassification.Method, ObjectOf(push).Classification);
+				TreeItem count = members.Single(item => ObjectOf(item).Name == "Count");
+				Assert.Equal(CodeCompletionClassification.Property, ObjectOf(count).Classification);
+				Assert.Contains(members, item => ObjectOf(item).Classification == CodeCompletionClassification.Constructor);
+				Assert.True(push.ItemVisible);
+			}
+			finally
+			{
+				MELMEREN.ObjectBrowser.ObjectBrowser.Instance.Close();
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+			}
+			Assert.Null(commands.DefaultActions["View.ObjectBrowser"]);
 		}
 	}
 }

@@ -56,7 +56,7 @@ namespace MELMEREN.SourceCode.Languages
 		/// or Keyword first.
 		/// </summary>
 		protected class BuiltinTypeReference :
-			ReflectedData.DataObject, ITypeReference, ITypeLiteralValue, IStringValue {
+			ReflectedData.DataObject, ITypeReference, ITypeLiteralValue, IStringValue, ITypeLiteral {
 			private BuiltinTypes types;
 			private static readonly uint[] emptyDims = new uint[0];
 			private static readonly string[] emptyTypeParts = new string[0];

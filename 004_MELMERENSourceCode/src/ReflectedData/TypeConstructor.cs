@@ -65,7 +65,8 @@ namespace MELMEREN.SourceCode.ReflectedData {
 
         CodeCompletionClassification IHasCodeCompletionClassification.Classification {
             get {
-                return CodeCompletionClassification.Constructor;
+                // The type initializer (static constructor), which takes no parameters.
+                return CodeCompletionClassification.TypeConstructor;
             }
         }
 

@@ -7,6 +7,7 @@ using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.MenuManagement;
 using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
 
 namespace MELMEREN.IDE.Controls
 {
@@ -29,7 +30,7 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "File", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
-			new string[] { "View", "View.Fullscreen" },
+			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser" },
 			new string[] { "Help", "Help.Help" },
 		};
 
@@ -131,6 +132,7 @@ namespace MELMEREN.IDE.Controls
 			ActionContainer actions = commandService.DefaultActions;
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("View.ObjectBrowser", new ManualStateAction(new MethodInvoker(ShowObjectBrowser)));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 		}
 
@@ -138,6 +140,18 @@ namespace MELMEREN.IDE.Controls
 		{
 			IsFullScreen = !IsFullScreen;
 			isFullScreen.Value = IsFullScreen;
+		}
+
+		/// <summary>
+		/// Shows the object browser, a window owned by this one, with the current project's
+		/// references added as the editor's "show in object browser" does.
+		/// </summary>
+		private void ShowObjectBrowser()
+		{
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projects != null && projects.CurrentProject != null)
+				ObjectBrowser.ObjectBrowser.Instance.AddReferences(projects.CurrentProject.References);
+			ObjectBrowser.ObjectBrowser.Instance.Show(this);
 		}
 
 		/// <summary>
@@ -169,6 +183,7 @@ namespace MELMEREN.IDE.Controls
 			{
 				commandService.DefaultActions.Remove("File.Exit");
 				commandService.DefaultActions.Remove("View.Fullscreen");
+				commandService.DefaultActions.Remove("View.ObjectBrowser");
 				commandService.DefaultActions.Remove("Help.Help");
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();

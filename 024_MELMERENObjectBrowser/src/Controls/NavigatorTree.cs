@@ -236,6 +236,8 @@ namespace MELMEREN.ObjectBrowser.Controls
 			this.Columns.Add(new MELMEREN.Windows.Forms.TreeHeaderColumn(300));
 			this.Columns.Add(new MELMEREN.Windows.Forms.TreeHeaderColumn(120));
 			this.Columns.Add(new MELMEREN.Windows.Forms.TreeHeaderColumn(500));
+			if(IsHandleCreated)
+				OnLocalizationChanged(EventArgs.Empty);
         }
 		
 		public TreeItemSourceCode LookUpFirstItem(ICodeCompletionObject ccObject)
@@ -292,6 +294,9 @@ namespace MELMEREN.ObjectBrowser.Controls
 		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
+			// Adding the first column measures the tree, which creates its handle before the other columns exist.
+			if(Columns.Count<3)
+				return;
 			Columns[0].Text= LocalizationManager.GetString("MELMEREN.ObjectBrowser.Controls.NagivatorTree.Name");
 			Columns[1].Text= LocalizationManager.GetString("MELMEREN.ObjectBrowser.Controls.NagivatorTree.Type");
 			Columns[2].Text= LocalizationManager.GetString("MELMEREN.ObjectBrowser.Controls.NagivatorTree.FullName");

@@ -31,7 +31,7 @@ namespace MELMEREN.ObjectBrowser.Services
   static ResourceManager()
   {
    // Set local path for working with URLs
-   _tempResourcePath = (Path.GetTempPath() + Assembly.GetEntryAssembly().GetName().Name + Path.DirectorySeparatorChar + "ObjectBrowser_Resources").Replace("\\", "/");
+   _tempResourcePath = (Path.GetTempPath() + (Assembly.GetEntryAssembly() ?? typeof(ResourceManager).Assembly).GetName().Name + Path.DirectorySeparatorChar + "ObjectBrowser_Resources").Replace("\\", "/");
   }
 
   public static void PrepareBrowserResources ()
