@@ -25,8 +25,8 @@ namespace MELMEREN.Tests
 {
 	// 021 finds framework assemblies for the references of a project and the object browser.
 	// Under Mono there are no registry entries, so the lookup must come from Mono's framework
-	// folder and GAC. The object browser's tree (024) waits on the code completion model (017);
-	// its info pane's stylesheets are embedded and turn the generator's XML into linked pages.
+	// folder and GAC. The object browser (024), opened from the IDE's View menu, lists reflected
+	// assemblies in its tree; its info pane's stylesheets turn the generator's XML into linked pages.
 	public class ObjectBrowserTests
 	{
 		[Fact]
@@ -156,31 +156,49 @@ namespace MELMEREN.Tests
 			return ChildrenOf(item).Single(child => child.Cells[0].ToReadableString() == caption);
 		}
 
-		// View > Object Browser shows the browser as a window of the main one; it opens on the
-		// framework's assemblies and lists, under each, its namespaces, their types and their members.
-		[Fact]
-		public void ViewObjectBrowserListsAnAssemblysNamespacesTypesAndMembers()
+		// Opens the browser with the IDE's View > Object Browser command, runs the check on it with
+		// its tree and the mscorlib item, then closes it with the main window.
+		private static void WithBrowserFromTheViewMenu(Action<StandardWorkspace, ObjectBrowserForm, TreeItem> check)
 		{
 			IdeStartTests.RegisterOnce();
 			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Program.CreateMainWindow();
 			try
 			{
-				MenuItem view = main.MainMenu.MenuItems[2];
-				Assert.Contains("Object Browser", view.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
 				commands.UICommands["View.ObjectBrowser"].Execute();
 				ObjectBrowserForm browser = main.OwnedForms.OfType<ObjectBrowserForm>().Single();
-				Assert.True(browser.Visible);
 
 				// The framework's assemblies come in from a loader thread.
-				NavigatorTree tree = browser.NavigatorControl.TreeView;
 				TreeItem mscorlib = null;
 				for (DateTime until = DateTime.Now.AddSeconds(60); mscorlib == null && DateTime.Now < until; System.Threading.Thread.Sleep(20))
 				{
 					Application.DoEvents();
-					mscorlib = tree.Items.Cast<TreeItem>().FirstOrDefault(item => item.Cells[0].ToReadableString() == "mscorlib");
+					mscorlib = browser.NavigatorControl.TreeView.Items.Cast<TreeItem>().FirstOrDefault(item => item.Cells[0].ToReadableString() == "mscorlib");
 				}
 				Assert.NotNull(mscorlib);
+				check(main, browser, mscorlib);
+			}
+			finally
+			{
+				MELMEREN.ObjectBrowser.ObjectBrowser.Instance.Close();
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+			}
+			Assert.Null(commands.DefaultActions["View.ObjectBrowser"]);
+		}
+
+		// View > Object Browser shows the browser as a window of the main one; it opens on the
+		// framework's assemblies and lists, under each, its namespaces, their types and their members.
+		[Fact]
+		public void ViewObjectBrowserListsAnAssemblysNamespacesTypesAndMembers()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				MenuItem view = main.MainMenu.MenuItems[2];
+				Assert.Contains("Object Browser", view.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
+				Assert.True(browser.Visible);
+				Assert.Same(main, browser.Owner);
 				Assert.Equal(CodeCompletionClassification.UnnamedRootNamespace, ObjectOf(mscorlib).Classification);
 
 				// Namespaces are listed flat, by their full names.
@@ -193,19 +211,41 @@ namespace MELMEREN.Tests
 				TreeItem[] members = ChildrenOf(stack);
 				TreeItem push = members.Single(item => item.Cells[0].ToReadableString() == "Push (object) : void");
 				Assert.Equal(CodeCompletionClassification.Method, ObjectOf(push).Classification);
+				Assert.True(push.ItemVisible);
 				TreeItem count = members.Single(item => ObjectOf(item).Name == "Count");
 				Assert.Equal(CodeCompletionClassification.Property, ObjectOf(count).Classification);
 				Assert.Contains(members, item => ObjectOf(item).Classification == CodeCompletionClassification.Constructor);
-				Assert.True(push.ItemVisible);
-			}
-			finally
+			});
+		}
+
+		// The tree keeps every member but shows one only when its access and its kind are switched
+		// on in the visibility settings: public and protected by default, private ones on request.
+		[Fact]
+		public void MembersShowByTheirAccessAndKindAsTheVisibilitySettingsSay()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
 			{
-				MELMEREN.ObjectBrowser.ObjectBrowser.Instance.Close();
-				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
-				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
-				main.Dispose();
-			}
-			Assert.Null(commands.DefaultActions["View.ObjectBrowser"]);
+				NavigatorTree.NavigatorTreeSettings settings = browser.NavigatorControl.TreeView.Settings;
+				TreeItem[] members = ChildrenOf(Child(Child(mscorlib, "System.Collections"), "Stack"));
+				TreeItem push = members.Single(item => ObjectOf(item).Name == "Push");
+				TreeItem size = members.Single(item => ObjectOf(item).Name == "_size");
+				Assert.Equal(CodeCompletionClassification.Field, ObjectOf(size).Classification);
+				Assert.Equal(CodeCompletionAdditionals.None, ObjectOf(size).Additionals & CodeCompletionAdditionals.VisibilityMask);
+				Assert.Equal(0, (int)(settings.VisibilityFlags & ItemVisibilityFlags.Private));
+				Assert.True(push.ItemVisible);
+				Assert.False(size.ItemVisible);
+
+				ItemVisibilityFlags defaults = settings.VisibilityFlags;
+				settings.VisibilityFlags = defaults | ItemVisibilityFlags.Private;
+				Assert.True(size.ItemVisible);
+				Assert.True(push.ItemVisible);
+
+				// Without methods among the kinds, a public method is hidden as well.
+				settings.VisibilityFlags = defaults & ~ItemVisibilityFlags.Methods;
+				Assert.False(push.ItemVisible);
+				Assert.False(size.ItemVisible);
+				Assert.True(members.Single(item => ObjectOf(item).Name == "Count").ItemVisible);
+			});
 		}
 	}
 }
