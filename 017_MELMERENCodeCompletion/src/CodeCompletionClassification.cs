@@ -40,6 +40,8 @@ namespace MELMEREN.CodeCompletion
 		ThisValue,
 		BaseValue,
 
+		MethodGroup,
+
 		// The "...Data" names of the class browser's version.
 		NamespaceData = Namespace,
 		ClassData = Class,
@@ -72,6 +74,7 @@ namespace MELMEREN.CodeCompletion
 		EnumMemberField = EnumMember,
 		EnumConstant = EnumMember,
 		TypeConstructor = TypeInitializer,
+		PropertyStatic = Property,
 		ExplicitOperator = CastOperator,
 		GenericTypeParameter = TypeParameter,
 		TypeParameterInstance = TypeParameter,
@@ -84,6 +87,7 @@ namespace MELMEREN.CodeCompletion
 		RootNamespace = CompilationUnit,
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
+		OperatorSpecificTypesCombination = SymbolOperator,
 		ConversionOperator = CastOperator,
 		DelegateDeclaration = Delegate,
 		// The root of a compilation unit or assembly, the namespace without a name.
