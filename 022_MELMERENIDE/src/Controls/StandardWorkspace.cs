@@ -31,7 +31,7 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
-			new string[] { "View", "View.Fullscreen", "", "View.Options" },
+			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.Options" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 			new string[] { "WWW", "WWW.SendFeedback" },
@@ -43,7 +43,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.Options", "WWW.SendFeedback",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
 			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
@@ -183,6 +183,7 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("View.ObjectBrowser", new ManualStateAction(new MethodInvoker(ShowObjectBrowser)));
 			actions.Add("View.Options", new ManualStateAction(new MethodInvoker(ShowOptions)));
 			actions.Add("WWW.SendFeedback", new ManualStateAction(delegate { ((IErrorReportingService)XServiceManager.Services[typeof(IErrorReportingService)]).ShowFeedback(); }));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
@@ -241,6 +242,18 @@ namespace MELMEREN.IDE.Controls
 		{
 			IsFullScreen = !IsFullScreen;
 			isFullScreen.Value = IsFullScreen;
+		}
+
+		/// <summary>
+		/// Shows the object browser, a window owned by this one, with the current project's
+		/// references added as the editor's "show in object browser" does.
+		/// </summary>
+		private void ShowObjectBrowser()
+		{
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projects != null && projects.CurrentProject != null)
+				ObjectBrowser.ObjectBrowser.Instance.AddReferences(projects.CurrentProject.References);
+			ObjectBrowser.ObjectBrowser.Instance.Show(this);
 		}
 
 		/// <summary>
