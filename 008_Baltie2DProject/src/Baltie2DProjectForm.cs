@@ -127,14 +127,14 @@ namespace Baltie2DProject
     
 				// The snowball flies from x 468 to x 78, starting at height 145 and ending at the
 				// random height y.
-				BaltieArea.AnimationTable.AddAnimation(14001, 468, 145, 78, y);
+				BaltieArea.AnimationTable.AddAnimation(14001, 468f, 145f, 78f, y);
 				BaltieArea.AnimationTable[0].Start();
 				// Waits 200.0 / 100 = 2.0 before hiding the snowball.
 				Panel.WaitForKey(200.0 / 100);
 				BaltieArea.AnimationTable[0].Sprite.Visible = false;
 
                 nahodab();
-				BaltieArea.AnimationTable.AddAnimation(14001, 78, 145, 468, y2);
+				BaltieArea.AnimationTable.AddAnimation(14001, 78f, 145f, 468f, y2);
 				BaltieArea.AnimationTable[1].Start();
 				Panel.WaitForKey(200.0 / 100);
 				BaltieArea.AnimationTable[1].Sprite.Visible = false;

@@ -485,6 +485,16 @@ namespace MELMEREN.XSpace
 
 		#region Tree
 
+		/// <summary>
+		/// The lock of the sprite: a subsprite shares the lock of its root, so locks are taken
+		/// root first everywhere (the world's step holds the root, then its collision table, then
+		/// the sprites it updates).
+		/// </summary>
+		public new object SyncRoot
+		{
+			get { XSprite p = parent; return p != null ? p.SyncRoot : base.SyncRoot; }
+		}
+
 		/// <summary>The sprite this one is a subsprite of; setting it moves the sprite.</summary>
 		public XSprite Parent
 		{
