@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MELMEREN.IDE.Services;
+using MELMEREN.IDE.TextEditor;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.MenuManagement;
@@ -27,12 +28,13 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.Exit" },
+			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
-				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
-			new string[] { "View", "View.Fullscreen" },
+				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
+			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.Options" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
+			new string[] { "WWW", "WWW.SendFeedback" },
 			new string[] { "Help", "Help.Help" },
 		};
 
@@ -41,7 +43,8 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.Exit", "View.Fullscreen", "Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
+			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
@@ -50,7 +53,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] ToolbarLayout = new string[]
 		{
-			"Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
+			"File.New", "File.Open", "", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
 			"", "Build.StepIn", "Build.StepOver", "Build.StepOut", "", "View.Fullscreen"
 		};
 
@@ -59,10 +62,13 @@ namespace MELMEREN.IDE.Controls
 		private readonly MenuExtender menuExtender;
 		private readonly ToolBar toolBar;
 		private readonly TabControl documentTabs;
+		private readonly DebuggerOutputControlPanel outputPanel;
+		private readonly MELMEREN.IDE.Debugger.IDebugger debugger;
 		private readonly MenuBuilder menuBuilder;
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
 		private readonly IIDEBackground ide;
+		private readonly IProjectService projectService;
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 
 		/// <summary>
@@ -77,6 +83,8 @@ namespace MELMEREN.IDE.Controls
 			ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
 			if (ide == null) throw new InvalidOperationException("IDEBackground is not registered.");
 			ide.SolutionChanged += new EventHandler(ide_SolutionChanged);
+			projectService = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projectService == null) throw new InvalidOperationException("No project service is registered.");
 			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
@@ -87,6 +95,17 @@ namespace MELMEREN.IDE.Controls
 			documentTabs = new TabControl();
 			documentTabs.Dock = DockStyle.Fill;
 			Controls.Add(documentTabs);
+
+			// The debugger's output (what the debugged program writes, its exit) below the documents.
+			System.Windows.Forms.Splitter outputSplitter = new System.Windows.Forms.Splitter();
+			outputSplitter.Dock = DockStyle.Bottom;
+			Controls.Add(outputSplitter);
+			outputPanel = new DebuggerOutputControlPanel();
+			outputPanel.Dock = DockStyle.Bottom;
+			outputPanel.Height = 150;
+			Controls.Add(outputPanel);
+			debugger = (MELMEREN.IDE.Debugger.IDebugger)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Debugger.IDebugger)];
+			if (debugger != null) debugger.OutputListeners.Add(outputPanel);
 
 			toolBar = new ToolBar();
 			toolBar.Appearance = ToolBarAppearance.Flat;
@@ -131,6 +150,14 @@ namespace MELMEREN.IDE.Controls
 			get { return documentTabs; }
 		}
 
+		/// <summary>
+		/// The panel that shows the debugger's output.
+		/// </summary>
+		public DebuggerOutputControlPanel OutputPanel
+		{
+			get { return outputPanel; }
+		}
+
 		public MainMenu MainMenu
 		{
 			get { return mainMenu; }
@@ -142,15 +169,23 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: leaving the IDE, switching to full screen, opening
-		/// the application's help; building, running and debugging the IDE's solution (available
-		/// while there is one) and the debugger's break, stop and steps.
+		/// The actions the window runs itself: a new project from the default template, opening a
+		/// project, leaving the IDE, the open project's properties, switching to full screen, the
+		/// options, sending feedback, opening the application's help; building, running and
+		/// debugging the IDE's solution and the debugger's break, stop and steps (these while there
+		/// is a solution).
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
+			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
+			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
+			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("View.ObjectBrowser", new ManualStateAction(new MethodInvoker(ShowObjectBrowser)));
+			actions.Add("View.Options", new ManualStateAction(new MethodInvoker(ShowOptions)));
+			actions.Add("WWW.SendFeedback", new ManualStateAction(delegate { ((IErrorReportingService)XServiceManager.Services[typeof(IErrorReportingService)]).ShowFeedback(); }));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
 			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
 			actions.Add("Build.Start", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Debug(); }));
@@ -162,15 +197,63 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("Build.StepOut", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOut(); }));
 		}
 
+		/// <summary>
+		/// The properties of the solution's start-up project.
+		/// </summary>
+		private void ShowProjectProperties()
+		{
+			if (ide.Solution.StartUpProject == null)
+				return;
+			using (ProjectPropertiesForm form = new ProjectPropertiesForm(ide.Solution.StartUpProject))
+			{
+				form.ShowDialog(this);
+			}
+		}
+
+		private void ShowOptions()
+		{
+			using (EnvironmentOptionsForm form = new EnvironmentOptionsForm())
+			{
+				form.ShowDialog(this);
+			}
+		}
+
 		private void ide_SolutionChanged(object sender, EventArgs e)
 		{
 			hasSolution.Value = ide.Solution != null;
+		}
+
+		/// <summary>
+		/// Opens a C# source file in the text code editor on a new document tab and activates it.
+		/// </summary>
+		public SourceFileDocumentEditor OpenDocument(string fileName)
+		{
+			SourceFileDocumentEditor editor = SourceFileDocumentEditor.Open(fileName);
+			TabPage page = new TabPage(System.IO.Path.GetFileName(fileName));
+			editor.TextCodeEditor.Dock = DockStyle.Fill;
+			page.Controls.Add(editor.TextCodeEditor);
+			documentTabs.TabPages.Add(page);
+			documentTabs.SelectedTab = page;
+			editor.Activate();
+			return editor;
 		}
 
 		private void ToggleFullScreen()
 		{
 			IsFullScreen = !IsFullScreen;
 			isFullScreen.Value = IsFullScreen;
+		}
+
+		/// <summary>
+		/// Shows the object browser, a window owned by this one, with the current project's
+		/// references added as the editor's "show in object browser" does.
+		/// </summary>
+		private void ShowObjectBrowser()
+		{
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projects != null && projects.CurrentProject != null)
+				ObjectBrowser.ObjectBrowser.Instance.AddReferences(projects.CurrentProject.References);
+			ObjectBrowser.ObjectBrowser.Instance.Show(this);
 		}
 
 		/// <summary>
@@ -210,6 +293,7 @@ namespace MELMEREN.IDE.Controls
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();
 				isFullScreen.Dispose();
+				if (debugger != null) debugger.OutputListeners.Remove(outputPanel);
 			}
 			base.Dispose(disposing);
 		}
