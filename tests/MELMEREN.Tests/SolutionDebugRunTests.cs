@@ -88,6 +88,68 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The modules list shows the debuggee's main module with its address range, process and
+		// symbols, and Debugger → Stop ends the program.
+		[Fact]
+		public void ModulesListShowsTheMainModuleAndStopEndsTheProgram()
+		{
+			IdeStartTests.RegisterOnce();
+			IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			DebuggerModulesControl modules = new DebuggerModulesControl();
+			string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+			System.IO.Directory.CreateDirectory(directory);
+			try
+			{
+				TabPage page = new TabPage("Modules");
+				page.Controls.Add(modules);
+				main.DocumentTabs.TabPages.Add(page);
+				Assert.NotEqual(IntPtr.Zero, main.Handle);
+				Assert.NotEqual(IntPtr.Zero, modules.Handle);
+				ListView list = modules.Controls.OfType<ListView>().Single();
+				Project project = MakeProject("System.Console.WriteLine(\"waiting\"); System.Threading.Thread.Sleep(60000);");
+				project.FullPath = directory;
+				Solution solution = new Solution(null, "Hello");
+				solution.Projects.Add(project);
+				solution.StartUpProject = project;
+				ide.Solution = solution;
+
+				commands.UICommands["Build.Start"].Execute();
+				DateTime end = DateTime.Now.AddSeconds(60);
+				while (list.Items.Count == 0 && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
+				string exe = project.Properties.BuildFileName;
+				Assert.Equal("Hello.exe", row.Text);
+				Assert.Equal("00000000-" + new System.IO.FileInfo(exe).Length.ToString("X8"), row.SubItems[1].Text);
+				Assert.Equal(exe, row.SubItems[2].Text);
+				Assert.Equal("[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] Hello", row.SubItems[5].Text);
+				Assert.Equal("No symbols loaded", row.SubItems[7].Text);
+
+				commands.UICommands["Build.Stop"].Execute();
+				while (!main.OutputPanel.FormatOutput().Contains("The program has exited") && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				Assert.Contains("The program has exited", main.OutputPanel.FormatOutput());
+				Assert.False(ide.Debugger.IsDebugging);
+			}
+			finally
+			{
+				ide.Solution = null;
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				modules.Dispose();
+				main.Dispose();
+				System.IO.Directory.Delete(directory, true);
+			}
+		}
+
 		// An editor as far as a breakpoint needs one: the breakpoint keeps it and asks nothing.
 		private sealed class Editor : IDocumentEditor
 		{
