@@ -43,6 +43,27 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		private MELMEREN.Windows.Forms.GlyphButton btnFraction;
 
 
+		/// <summary>
+		/// Cells of the glyph strip (<see cref="GraphicsTheme.ImageList"/>) the keys show.
+		/// </summary>
+		public enum Images
+		{
+			Delete = 1024,
+			Fraction,
+			Num0,
+			Num1,
+			Num2,
+			Num3,
+			Num4,
+			Num5,
+			Num6,
+			Num7,
+			Num8,
+			Num9,
+			Infinity,
+			PlusMinus,
+		}
+
 		public NumericKeyboardControl()
 		{
 			InitializeComponent();
@@ -523,8 +544,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			btnFive.ToolTip = GetString("5");
 			btnFraction.ToolTip = GetString("Fraction");
 
-			btnCancel.ToolTip = MELMEREN.Baltie4.Editor.ModalFormEditor.ToolTipCancel;
-			btnOK.ToolTip = MELMEREN.Baltie4.Editor.ModalFormEditor.ToolTipOK;
+			btnCancel.ToolTip = MELMEREN.Baltie4.Editor.Glyphs.Design.ModalFormEditor.ToolTipCancel;
+			btnOK.ToolTip = MELMEREN.Baltie4.Editor.Glyphs.Design.ModalFormEditor.ToolTipOK;
 		}
 
 		/// <param name="value"></param>
