@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows.Forms;
 using MELMEREN.Baltie;
 using MELMEREN.XSpace;
+using MELMEREN.XUtility;
 using Microsoft.DirectX;
 using Xunit;
 
@@ -66,8 +67,18 @@ namespace MELMEREN.Tests
 				}
 			});
 			ui.SetApartmentState(ApartmentState.STA);
-			ui.Start();
-			Assert.True(ui.Join(TimeSpan.FromSeconds(120)), "the program's window did not close");
+			bool raiseException = XExceptionManager.RaiseException;
+			XRtlExceptionDialog.Options options = XRtlExceptionDialog.DefaultOptions;
+			try {
+				ui.Start();
+				Assert.True(ui.Join(TimeSpan.FromSeconds(120)), "the program's window did not close");
+			} finally {
+				// The form made itself the application; later tests start without it.
+				IXApplicationService app = (IXApplicationService)XServiceManager.Services[typeof(IXApplicationService)];
+				if (app != null && app.ApplicationMainForm == form) XServiceManager.Services.RemoveService((IXService)app);
+				XExceptionManager.RaiseException = raiseException;
+				XRtlExceptionDialog.DefaultOptions = options;
+			}
 			Assert.Null(error);
 			Assert.Equal(1, filledBeforeAnyKey);
 			// Nine rows of nine, from cube (1, 0, 1) to (9, 0, 9); cube (0, 0, 0) stays empty.

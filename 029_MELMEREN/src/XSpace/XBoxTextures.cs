@@ -9,7 +9,8 @@ namespace MELMEREN.XSpace
 	/// <summary>
 	/// The six textures of a box seen from inside (a sky box), one per <see cref="XBoxTexture"/>
 	/// face. They are loaded from a base name with the face's name put before the extension,
-	/// e.g. "Images.SkyBox.jpg" gives "Images.SkyBox.Right.jpg", "Images.SkyBox.Left.jpg" ….
+	/// e.g. "Images.SkyBox.jpg" gives "Images.SkyBox.Right.jpg", "Images.SkyBox.Left.jpg" …;
+	/// a face without a picture of its own shows the picture of the base name.
 	/// </summary>
 	public class XBoxTextures
 	{
@@ -24,8 +25,13 @@ namespace MELMEREN.XSpace
 		public XBoxTextures(Type manifestType, string textureBaseName)
 		{
 			if (manifestType == null) throw new ArgumentNullException("manifestType");
-			for (int i = 0; i < textures.Length; i++)
-				textures[i] = XSpace.CreateTexture(manifestType, GetFaceName(textureBaseName, (XBoxTexture)i));
+			Texture whole = null;
+			for (int i = 0; i < textures.Length; i++) {
+				string face = GetFaceName(textureBaseName, (XBoxTexture)i);
+				// A picture with no face pictures of its own (the sky boxes) covers every face.
+				if (manifestType.Assembly.GetManifestResourceInfo(face) != null) textures[i] = XSpace.CreateTexture(manifestType, face);
+				else textures[i] = whole ?? (whole = XSpace.CreateTexture(manifestType, textureBaseName));
+			}
 			GetSize(out width, out height);
 		}
 
@@ -35,8 +41,12 @@ namespace MELMEREN.XSpace
 		/// </summary>
 		public XBoxTextures(string textureBaseFileName)
 		{
-			for (int i = 0; i < textures.Length; i++)
-				textures[i] = XSpace.CreateTexture(GetFaceName(textureBaseFileName, (XBoxTexture)i));
+			Texture whole = null;
+			for (int i = 0; i < textures.Length; i++) {
+				string face = GetFaceName(textureBaseFileName, (XBoxTexture)i);
+				if (XFileResourceLocator.FindFile(face) != null) textures[i] = XSpace.CreateTexture(face);
+				else textures[i] = whole ?? (whole = XSpace.CreateTexture(textureBaseFileName));
+			}
 			GetSize(out width, out height);
 		}
 
