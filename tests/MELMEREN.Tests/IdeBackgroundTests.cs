@@ -106,7 +106,7 @@ namespace MELMEREN.Tests
 		{
 			public int Commits;
 
-			protected override void OnCommit() { Commits++; }
+			protected internal override void OnCommit() { Commits++; }
 		}
 
 		// The options dialog shows the environment pages, commits the changed ones on OK and
