@@ -138,6 +138,12 @@ namespace MELMEREN.Tests
 			Assert.NotNull(typeof(AssemblyLocations).Assembly.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.default.js"));
 		}
 
+		private sealed class Collector : ICodeCompletionResult
+		{
+			public readonly System.Collections.Generic.List<ICodeCompletionObject> Items = new System.Collections.Generic.List<ICodeCompletionObject>();
+			public void Add(ICodeCompletionObject ccObject) { Items.Add(ccObject); }
+		}
+
 		// A navigator item's code object, its name and kind.
 		private static ICodeCompletionObject ObjectOf(TreeItem item)
 		{
@@ -246,6 +252,59 @@ namespace MELMEREN.Tests
 				Assert.False(size.ItemVisible);
 				Assert.True(members.Single(item => ObjectOf(item).Name == "Count").ItemVisible);
 			});
+		}
+
+		// The search dialog's searcher walks the compilation units it is given and reports the
+		// objects whose name, and the names of their parents, match the dotted subject, at any depth;
+		// constructors are never reported.
+		[Fact]
+		public void SearchReportsTheObjectsWhoseDottedNameMatches()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				ICodeCompletionObject tests = browser.CompilationUnits.Add(typeof(ObjectBrowserTests).Assembly.Location);
+				Assert.Contains(tests, browser.CompilationUnits.ToArray());
+				System.Collections.Generic.List<ICodeCompletionObject> found = new System.Collections.Generic.List<ICodeCompletionObject>();
+				Searcher.Options anyCase = new Searcher.Options(MELMEREN.Documentation.MatchModes.Exact, false, found.Add);
+
+				new Searcher(anyCase, tests).Search("objectbrowsertests.childrenof");
+				ICodeCompletionObject childrenOf = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.Method, childrenOf.Classification);
+				Assert.Equal("ChildrenOf", childrenOf.Name);
+				Assert.Equal("ObjectBrowserTests", childrenOf.Parent.Name);
+
+				// The last name of a namespace can lead the subject.
+				found.Clear();
+				new Searcher(anyCase, tests).Search("Tests.ObjectBrowserTests");
+				ICodeCompletionObject testClass = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.Class, testClass.Classification);
+
+				// An empty last part matches every name under the class, but its constructor.
+				found.Clear();
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.Substring, false, found.Add), tests).Search("ObjectBrowserTests.");
+				Assert.Contains(found, o => o.Name == "ChildrenOf");
+				Assert.DoesNotContain(found, o => o.Classification == CodeCompletionClassification.Constructor);
+				Collector members = new Collector();
+				testClass.Container.ListNontypeMembers(null, members);
+				Assert.Contains(members.Items, o => o.Classification == CodeCompletionClassification.Constructor);
+
+				// The members of an enumeration nested in a generic type are read from its fields.
+				found.Clear();
+				new Searcher(anyCase, tests).Search("GenericHolder.Kind.Second");
+				ICodeCompletionObject second = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.EnumMember, second.Classification);
+				Assert.Equal(5, Convert.ToInt32(((MELMEREN.SourceCode.ReflectedData.EnumerationMember)second.UnderlyingObject).NativeValue));
+
+				found.Clear();
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.StartsWith, true, found.Add), tests).Search("ObjectBrowserTests.Child");
+				Assert.Equal(new[] { "Child", "ChildrenOf" }, found.Select(o => o.Name).OrderBy(n => n).ToArray());
+			});
+		}
+
+		// A generic type with an enumeration inside, which the search above walks.
+		public class GenericHolder<T>
+		{
+			public enum Kind { First, Second = 5 }
 		}
 	}
 }

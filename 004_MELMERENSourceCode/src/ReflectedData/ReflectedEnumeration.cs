@@ -61,10 +61,11 @@ namespace MELMEREN.SourceCode.ReflectedData {
                 // GetNames and GetValues return their entries in the same order, so index i pairs
                 // each name with its value.
                 string[] names = Enum.GetNames(this.systemType);
-                Array values = Enum.GetValues(this.systemType);
+                // An enumeration nested in a generic type cannot have its values boxed; its fields give the raw constants.
+                Array values = this.systemType.ContainsGenericParameters ? null : Enum.GetValues(this.systemType);
                 Type underlayingType = Enum.GetUnderlyingType(this.systemType);
                 for(int i = 0; i < names.Length; i++) {
-                  object valueH = values.GetValue(i);
+                  object valueH = values != null ? values.GetValue(i) : this.systemType.GetField(names[i]).GetRawConstantValue();
                   // The boxed enumeration value is converted to its underlying integral type so
                   // the language formatter receives a plain number. The invariant culture keeps
                   // the conversion independent of the user's locale.
