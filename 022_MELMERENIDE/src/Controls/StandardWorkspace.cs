@@ -159,6 +159,9 @@ namespace MELMEREN.IDE.Controls
 			SourceFileDocumentEditor editor = SourceFileDocumentEditor.Open(fileName);
 			TabPage page = new TabPage(System.IO.Path.GetFileName(fileName));
 			editor.TextCodeEditor.Dock = DockStyle.Fill;
+			// While the editor has the focus, the Edit commands run its actions.
+			editor.TextCodeEditor.Enter += delegate { commandService.SetOverrideActionProvider(editor.TextCodeEditor.UIActions); };
+			editor.TextCodeEditor.Leave += delegate { commandService.ResetOverrideActionProvider(); };
 			page.Controls.Add(editor.TextCodeEditor);
 			documentTabs.TabPages.Add(page);
 			documentTabs.SelectedTab = page;
