@@ -100,11 +100,11 @@
   <!-- Running text: white space folded to single spaces, backslashes doubled for the markup. -->
   <xsl:template match="text()">
     <xsl:variable name="folded" select="normalize-space(.)" />
-    <xsl:if test="$folded != '' and starts-with(translate(., '&#9;&#10;&#13;', '   '), ' ') and preceding-sibling::node()"> </xsl:if>
+    <xsl:if test="$folded != '' and starts-with(translate(., '&#9;&#10;&#13;', '   '), ' ') and preceding-sibling::node()"><xsl:text> </xsl:text></xsl:if>
     <xsl:call-template name="escape">
       <xsl:with-param name="text" select="$folded" />
     </xsl:call-template>
-    <xsl:if test="$folded != '' and substring(translate(., '&#9;&#10;&#13;', '   '), string-length(.)) = ' ' and following-sibling::node()"> </xsl:if>
+    <xsl:if test="$folded != '' and substring(translate(., '&#9;&#10;&#13;', '   '), string-length(.)) = ' ' and following-sibling::node()"><xsl:text> </xsl:text></xsl:if>
   </xsl:template>
 
   <!-- <see cref="T:A.B"/> and <seealso/> show the name without its kind prefix; <paramref/> and
