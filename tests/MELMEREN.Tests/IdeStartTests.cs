@@ -115,6 +115,16 @@ namespace MELMEREN.Tests
 				Assert.Same(editor.TextDocument, control.Document);
 				Assert.IsType<MELMEREN.TextDocument.DefaultHighlightingDecorator>(control.HighlightingDecorator);
 				Assert.Equal("class A", control.Document.Text.Lines[0].Contents);
+				// The parser reads the file as a compilation unit, which holds no error.
+				bool parsed = false;
+				editor.SyntaxErrorsChanged += delegate { parsed = true; };
+				for (int i = 0; i < 100 && !parsed; i++)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(50);
+				}
+				Assert.True(parsed);
+				Assert.Empty(editor.SyntaxErrors);
 				// Opening is not an undo step.
 				Assert.False(editor.UndoRedoBufferController.CanUndo);
 

@@ -3,6 +3,7 @@ namespace MELMEREN.IDE.TextEditor
     using System;
     using System.IO;
 
+    using MELMEREN.CSharpParser.CodeCompletion;
     using MELMEREN.IDE.DocumentManagement;
     using MELMEREN.SourceCode.Project;
     using MELMEREN.SourceCode.UserData;
@@ -28,6 +29,8 @@ namespace MELMEREN.IDE.TextEditor
             }
 
             TextCode textCode = new TextCode(null, new ReaderWriterLock());
+            // A file is parsed as a whole compilation unit, not as the statements of a body.
+            textCode.Updater.Area = CodeCompletionArea.CompilationUnit;
             textCode.Text = File.ReadAllText(fileName);
             // Loading the file is not a step the user can undo.
             textCode.Document.UndoRedoBufferController.Clear();
