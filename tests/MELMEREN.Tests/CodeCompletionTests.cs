@@ -189,5 +189,48 @@ namespace MELMEREN.Tests
 			Assert.Contains("Substring", names);
 			Assert.DoesNotContain("Empty", names); // static: not reached through a value
 		}
+
+		[Fact]
+		public void CompletionOnAVariableOfTheProjectsOwnClassOffersItsInstanceMembers()
+		{
+			// The pupil's own class Program (user data, not reflected): its instance field and
+			// method are reached through a value of it, its static Main is not.
+			Project project = new Project(null, "Own.proj");
+			RootNamespace root = new RootNamespace((DataObject)null);
+			project.ProjectItems.Add(new ProjectItem(project, root));
+			Class program = Class.CreateClass(root);
+			program.Name.Value = "Program";
+			root.Members.Add(program);
+			program.Members.Add(new Field(program, "score", LanguageManager.CSharpLanguage.BuiltinTypes.intT,
+				FieldModifier.None, MemberAccess.Public, MemberScope.Instance, false));
+			program.Members.Add(new MELMEREN.SourceCode.UserData.Method(program, "Jump", LanguageManager.CSharpLanguage.BuiltinTypes.voidT,
+				MemberAccess.Public, MemberScope.Instance, CodeLinkage.None, false, new TextCode(null, new MELMEREN.Threading.ReaderWriterLock())));
+			TextCode code = new TextCode(null, new MELMEREN.Threading.ReaderWriterLock());
+			program.Members.Add(new MELMEREN.SourceCode.UserData.Method(program, "Main", LanguageManager.CSharpLanguage.BuiltinTypes.voidT,
+				MemberAccess.Public, MemberScope.Static, CodeLinkage.None, false, code));
+			ManualResetEvent updated = new ManualResetEvent(false);
+			code.Updater.Suspend();
+			code.Updater.Updated += (sender, e) => updated.Set();
+			code.Text = "Program own = new Program();\nown.";
+			code.Updater.Resume();
+			Assert.True(updated.WaitOne(10000));
+
+			TextEditorCSharpCCConnectionUpdater connection = new TextEditorCSharpCCConnectionUpdater(code.Updater);
+			TextCoordinates caret = new TextCoordinates(1, 4);
+			CCActivePoint point;
+			TextCoordinates start, contextCoords;
+			TypeExpression before;
+			string prefix;
+			connection.GetTextInfoMembers(caret, out point, out start, out before, out prefix);
+			ResolutionContext context = new ResolutionContext(connection.GetContext(caret, out contextCoords),
+				new FixedTextLocation(connection.ParentTextLocation, contextCoords));
+			ICodeCompletionNameResolution value = before.Resolve(context);
+			Assert.Equal(1, value.Count);
+
+			string[] names = new Resolver(context).MemberAccess(value.Representant, true).Select(m => m.Representant.Representant.Object.Name).ToArray();
+			Assert.Contains("score", names);
+			Assert.Contains("Jump", names);
+			Assert.DoesNotContain("Main", names);
+		}
 	}
 }

@@ -320,8 +320,8 @@ namespace MELMEREN.SourceCode.UserData
 		}
 
 		/// <summary>
-		/// A scope of None is reported as Static. For example, an instance member with a scope
-		/// other than None gets no Static flag.
+		/// Instance members get the InstanceMember flag, which member access through a value
+		/// looks for; a member without it is static.
 		/// </summary>
 		protected override CodeCompletionAdditionals CodeCompletionAdditionals
 		{
@@ -329,9 +329,9 @@ namespace MELMEREN.SourceCode.UserData
 			{
 				CodeCompletionAdditionals result = base.CodeCompletionAdditionals;
 
-				if(this.Scope.Value == MemberScope.None)
+				if(this.Scope.Value == MemberScope.Instance)
 				{
-					result |= CodeCompletionAdditionals.Static;
+					result |= CodeCompletionAdditionals.InstanceMember;
 				}
 
 				return result;
