@@ -1,6 +1,7 @@
 namespace MELMEREN.Baltie4.IconCode
 {
 	using System;
+	using System.Collections;
 	using System.Collections.Generic;
 	using System.Globalization;
 	using MELMEREN.Localization;
@@ -277,6 +278,31 @@ namespace MELMEREN.Baltie4.IconCode
 
 				case RuleConstants.PRIMARY_EXPRESSION_RANDOM:
 					return new GenerationText(rhs[0].Data, "RandomGenerator.Next()");
+
+				case RuleConstants.ARGUMENT_LIST:
+					// The arguments and the commas between them stay items of their own, so the
+					// call pattern of a functional icon can place each argument.
+					return new GenerationText(null, Text(run, rhs[0]));
+
+				case RuleConstants.ARGUMENT_LIST_COMMA:
+				{
+					GenerationText arguments = Text(run, rhs[0]);
+					arguments.Add(", ", Text(run, rhs[2]));
+					return arguments;
+				}
+
+				case RuleConstants.BALTIE_EXPRESSION_STATICPROPERTY:
+				case RuleConstants.BALTIE_EXPRESSION_STATICMETHOD:
+					return FunctionalCall(run, rhs[0], null, false);
+
+				case RuleConstants.BALTIE_EXPRESSION_STATICPROPERTY_LPARAN_RPARAN:
+				case RuleConstants.BALTIE_EXPRESSION_STATICMETHOD_LPARAN_RPARAN:
+				case RuleConstants.INVOCATION_EXPRESSION_FUNCTIONINVERSIBLE_LPARAN_RPARAN:
+					return FunctionalCall(run, rhs[0], Text(run, rhs[2]), false);
+
+				case RuleConstants.INVOCATION_EXPRESSION_INV_FUNCTIONINVERSIBLE_LPARAN_RPARAN:
+					// INV STATICMETHODINV ( ARGUMENT_LIST_OPT ): the inverse call.
+					return FunctionalCall(run, rhs[1], Text(run, rhs[3]), true);
 			}
 
 			// A statement made of one character command, with or without its arguments in
@@ -373,6 +399,28 @@ namespace MELMEREN.Baltie4.IconCode
 			if (arguments != null)
 				result.Add(arguments);
 			result.Add(")" + end);
+			return result;
+		}
+
+		/// <summary>
+		/// The code of a static member icon (Beep, a prototype's static method ...): the icon's
+		/// call pattern for the number of its arguments, "System.Math.Abs({0,})" say, with the
+		/// arguments put at its placeholders.
+		/// </summary>
+		private GenerationText FunctionalCall(IconCodeGenerateRun run, ParseSymbol icon, GenerationText arguments, bool inverse)
+		{
+			IFunctionalCommand command = (IFunctionalCommand)icon.Data;
+			ArrayList args = new ArrayList();
+			for (int i = 0; arguments != null && i < arguments.Count; i += 2)
+				args.Add(arguments[i]);
+			string pattern = inverse ? command.GetInverseMethodCall(args.Count) : command.GetMethodCall(args.Count);
+			if (pattern == null)
+			{
+				ReportError(run, new ParserError(InvalidTemplate, icon.Region, icon.RegionStart, icon.RegionEnd), true);
+				return new GenerationText(command, String.Format(LocalizationManager.CurrentUICulture, ErrorText, InvalidTemplate));
+			}
+			GenerationText result = new GenerationText(command);
+			FormatFunctionalArguments(result, pattern, args);
 			return result;
 		}
 

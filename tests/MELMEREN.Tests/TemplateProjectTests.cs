@@ -80,5 +80,33 @@ namespace MELMEREN.Tests
 			solution.SolutionBuild.Build(loaded, true);
 			Assert.False(loaded.LastBuildInfo.Errors.HasErrors);
 		}
+
+		[Fact]
+		public void StaticMemberIconsBecomeTheCallsTheirCommandsNameAndTheProgramBuilds()
+		{
+			// Beep (a static-property icon) and WriteLine(Sqrt(4)) (static-method prototype icons,
+			// one the argument of the other) in the icon method of a new console project.
+			Project project = TemplateManager.TemplateFromName("Console Application").ProjectTemplate.FileTemplate.LoadTemplate();
+			IconCodeClass program = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
+			IconMethod main = program.Members.Cast<object>().OfType<IconMethod>().Single();
+			((IconCode)main.Code.Value).Icons.AddRange(IconCode.FromSourceString(
+				"RENSANIA.Beep,EOL,WriteLine,RoundBracket_Start,Sqrt,RoundBracket_Start,Number_Four,RoundBracket_End,RoundBracket_End"));
+
+			StringWriter source = new StringWriter();
+			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+			{
+				generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
+				generator.Finish();
+			}
+			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+			Assert.Contains("MELMEREN.XUtility.XApplicationUtility.Beep();", lines);
+			Assert.Contains("System.Console.WriteLine(System.Math.Sqrt(4));", lines);
+
+			Solution solution = new Solution(null, "Console");
+			solution.Projects.Add(project);
+			solution.SolutionBuild.Build(project, true);
+			Assert.True(!project.LastBuildInfo.Errors.HasErrors,
+				string.Join("; ", project.LastBuildInfo.Errors.Cast<CompilerError>().Select(e => e.ToString())));
+		}
 	}
 }
