@@ -240,7 +240,7 @@ namespace MELMEREN.Baltie4.IconCode
 					return new GenerationText(rhs[0].Data, ((LiteralCommand)rhs[0].Data).FormatLiteral());
 
 				case RuleConstants.PRIMARY_EXPRESSION_VARIABLE:
-					return new GenerationText(rhs[0].Data, ((VariableCallCommand)rhs[0].Data).Name.Value);
+					return Variable((VariableCallCommand)rhs[0].Data);
 
 				case RuleConstants.METHOD_CALL_METHODCALL:
 					return new GenerationText(rhs[0].Data, ((SourceCodeMethodCallCommand)rhs[0].Data).Name.Value, "()");
@@ -422,6 +422,19 @@ namespace MELMEREN.Baltie4.IconCode
 			GenerationText result = new GenerationText(command);
 			FormatFunctionalArguments(result, pattern, args);
 			return result;
+		}
+
+		/// <summary>
+		/// A variable icon by its name; a constant icon (Pi, a key ...) by the static member its
+		/// prototype names, or by the code its template gives for it.
+		/// </summary>
+		private static GenerationText Variable(VariableCallCommand variable)
+		{
+			ConstantPrototypeManager.ConstantPrototype constant = variable.ConstantPrototype.Value;
+			if (constant == null)
+				return new GenerationText(variable, variable.Name.Value);
+			string code = variable.CurrentTemplate != null ? variable.CurrentTemplate.GetTemplateSpecificCode(constant.PrototypeName) : null;
+			return new GenerationText(variable, code != null ? code : constant.TextCode);
 		}
 
 		/// <summary>

@@ -84,13 +84,14 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void StaticMemberIconsBecomeTheCallsTheirCommandsNameAndTheProgramBuilds()
 		{
-			// Beep (a static-property icon) and WriteLine(Sqrt(4)) (static-method prototype icons,
-			// one the argument of the other) in the icon method of a new console project.
+			// Beep (a static-property icon) and WriteLine(Pow(Pi, 2)) (static-method prototype
+			// icons, one the argument of the other, and a constant icon) in the icon method of a
+			// new console project.
 			Project project = TemplateManager.TemplateFromName("Console Application").ProjectTemplate.FileTemplate.LoadTemplate();
 			IconCodeClass program = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
 			IconMethod main = program.Members.Cast<object>().OfType<IconMethod>().Single();
 			((IconCode)main.Code.Value).Icons.AddRange(IconCode.FromSourceString(
-				"RENSANIA.Beep,EOL,WriteLine,RoundBracket_Start,Sqrt,RoundBracket_Start,Number_Four,RoundBracket_End,RoundBracket_End"));
+				"RENSANIA.Beep,EOL,WriteLine,RoundBracket_Start,Pow,RoundBracket_Start,VarCall_Constant~Pi,Comma,Number_Two,RoundBracket_End,RoundBracket_End"));
 
 			StringWriter source = new StringWriter();
 			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
@@ -100,7 +101,7 @@ namespace MELMEREN.Tests
 			}
 			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
 			Assert.Contains("MELMEREN.XUtility.XApplicationUtility.Beep();", lines);
-			Assert.Contains("System.Console.WriteLine(System.Math.Sqrt(4));", lines);
+			Assert.Contains("System.Console.WriteLine(System.Math.Pow(System.Math.PI,2));", lines);
 
 			Solution solution = new Solution(null, "Console");
 			solution.Projects.Add(project);
