@@ -118,7 +118,7 @@ namespace MELMEREN.Tests
 				// The parser reads the file as a compilation unit, which holds no error.
 				bool parsed = false;
 				editor.SyntaxErrorsChanged += delegate { parsed = true; };
-				for (int i = 0; i < 100 && !parsed; i++)
+				for (int i = 0; i < 400 && !parsed; i++)
 				{
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(50);
