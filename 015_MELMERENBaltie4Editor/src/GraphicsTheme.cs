@@ -8,6 +8,12 @@ using MELMEREN.XUtility;
 
 namespace MELMEREN.Baltie4.Editor {
 	public class GraphicsTheme {
+		/// <summary>
+		/// Cells of the glyph strip (<see cref="ImageList"/>) the editor draws itself.
+		/// </summary>
+		public enum Image {
+			Literal = 1021,
+		}
 		public static void Initialize() {
 		}
 		/// <summary>
@@ -33,6 +39,8 @@ namespace MELMEREN.Baltie4.Editor {
 				resSrv.AddBitmap("MELMEREN.Baltie4.Editor.Images.Arrow", assem,"MELMEREN.Baltie4.Editor.Images.Arrow.png");
 				resSrv.AddBitmap("MELMEREN.Baltie4.Editor.Images.PredefinedConstants", assem,"MELMEREN.Baltie4.Editor.Images.PredefinedConstants.png");
 				resSrv.AddBitmap("MELMEREN.Baltie4.Editor.Images.ArrowSmall", assem,"MELMEREN.Baltie4.Editor.Images.ArrowSmall.png");
+				// The help button of the documentation popup; the IDE's icon-code project names it so.
+				resSrv.AddBitmap("MELMEREN.Baltie4.Images.Help", assem,"MELMEREN.Baltie4.Editor.Images.Help.png");
 				
 			}
 			using (Bitmap bitmap = LoadImage(Assembly.GetExecutingAssembly().GetManifestResourceStream("MELMEREN.Baltie4.Editor.Images.ModelViewerStrip.png"))) {
@@ -103,14 +111,14 @@ namespace MELMEREN.Baltie4.Editor {
 		public static Brush SelectionBrush { get {
 			return selectionBrush;
 		}}
-		public static Image BackgroundDefault { get {
+		public static System.Drawing.Image BackgroundDefault { get {
 			return backgroundDefault;
 		}}
 		public static ImageListEx BackgroundImages { get {
 			return GraphicsTheme.background;
 		}}
 
-		public static Image ImageCannotBeLoaded { get {
+		public static System.Drawing.Image ImageCannotBeLoaded { get {
 			if(imageCannotBeLoaded == null) {
 				// Cell 1 of the missing-image strip, cached on first request.
 				imageCannotBeLoaded = ImageMissing.Images[1];
@@ -143,8 +151,8 @@ namespace MELMEREN.Baltie4.Editor {
 		private static Color darkDarkGray;
 		private static Pen darkDarkGrayPen;
 		private static Brush darkGrayBrush;
-		private static Image imageCannotBeLoaded;
-		private static Image backgroundDefault;
+		private static System.Drawing.Image imageCannotBeLoaded;
+		private static System.Drawing.Image backgroundDefault;
 		private static Icon icon;
 		private static Icon iconBig;
 		private static ImageListEx imageMissing;

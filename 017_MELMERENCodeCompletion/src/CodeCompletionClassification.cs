@@ -42,6 +42,30 @@ namespace MELMEREN.CodeCompletion
 
 		MethodGroup,
 
+		// The "...Data" names of the class browser's version.
+		NamespaceData = Namespace,
+		ClassData = Class,
+		StructData = Struct,
+		InterfaceData = Interface,
+		EnumData = Enum,
+		DelegateData = Delegate,
+		GenericParameterData = TypeParameter,
+		TypedefData = UsingAlias,
+		ExternAliasData = ExternAlias,
+		ConstructorData = Constructor,
+		TypeInitializerData = TypeInitializer,
+		DestructorData = Destructor,
+		VariableData = Field,
+		EventData = Event,
+		MethodData = Method,
+		PropertyData = Property,
+		IndexerData = Indexer,
+		OperatorData = SymbolOperator,
+		ConversionData = CastOperator,
+		VariantData = EnumMember,
+		ParameterData = Parameter,
+		LocalVariableData = LocalVariable,
+
 		// Names other versions of the code use for the same kinds.
 		None = CompilationUnit,
 		Structure = Struct,
@@ -50,6 +74,7 @@ namespace MELMEREN.CodeCompletion
 		EnumMemberField = EnumMember,
 		EnumConstant = EnumMember,
 		TypeConstructor = TypeInitializer,
+		PropertyStatic = Property,
 		ExplicitOperator = CastOperator,
 		GenericTypeParameter = TypeParameter,
 		TypeParameterInstance = TypeParameter,
@@ -64,6 +89,9 @@ namespace MELMEREN.CodeCompletion
 		Operator = SymbolOperator,
 		OperatorSpecificTypesCombination = SymbolOperator,
 		ConversionOperator = CastOperator,
-		DelegateDeclaration = Delegate
+		DelegateDeclaration = Delegate,
+		// The root of a compilation unit or assembly, the namespace without a name.
+		UnnamedRootNamespace = CompilationUnit,
+		Other = CompilationUnit
 	}
 }

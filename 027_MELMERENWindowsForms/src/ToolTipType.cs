@@ -7,6 +7,8 @@ namespace MELMEREN.Windows.Forms
 	{
 		Standart,
 		Ballon,
+		BallonToolTip = Ballon,
+		Balloon = Ballon,
 		Image
 	}
 }

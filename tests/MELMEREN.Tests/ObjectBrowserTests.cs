@@ -5,15 +5,28 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
+using System.Linq;
+using System.Windows.Forms;
+using MELMEREN.CodeCompletion;
 using MELMEREN.GAC;
+using MELMEREN.IDE;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Services;
+using MELMEREN.ObjectBrowser;
+using MELMEREN.ObjectBrowser.Controls;
+using MELMEREN.ObjectBrowser.TreeItems;
+using MELMEREN.SourceCode.Navigator;
+using MELMEREN.Windows.Forms;
+using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
 using Xunit;
 
 namespace MELMEREN.Tests
 {
 	// 021 finds framework assemblies for the references of a project and the object browser.
 	// Under Mono there are no registry entries, so the lookup must come from Mono's framework
-	// folder and GAC. The object browser's tree (024) waits on the code completion model (017);
-	// its info pane's stylesheets are embedded and turn the generator's XML into linked pages.
+	// folder and GAC. The object browser (024), opened from the IDE's View menu, lists reflected
+	// assemblies in its tree; its info pane's stylesheets turn the generator's XML into linked pages.
 	public class ObjectBrowserTests
 	{
 		[Fact]
@@ -123,6 +136,175 @@ namespace MELMEREN.Tests
 			Assert.Contains("<a href=\"about:black#sgphelp://N:Lib.Shapes@Members\">Lib.Shapes</a>", html);
 			Assert.DoesNotContain("Circle", html);
 			Assert.NotNull(typeof(AssemblyLocations).Assembly.GetManifestResourceStream("MELMEREN.ObjectBrowser.Resources.default.js"));
+		}
+
+		private sealed class Collector : ICodeCompletionResult
+		{
+			public readonly System.Collections.Generic.List<ICodeCompletionObject> Items = new System.Collections.Generic.List<ICodeCompletionObject>();
+			public void Add(ICodeCompletionObject ccObject) { Items.Add(ccObject); }
+		}
+
+		// A navigator item's code object, its name and kind.
+		private static ICodeCompletionObject ObjectOf(TreeItem item)
+		{
+			return ((TreeItemSourceCode)item).ResolutionRepresentant.Object;
+		}
+
+		// The children of an item, loaded as expanding it does.
+		private static TreeItem[] ChildrenOf(TreeItem item)
+		{
+			item.Expanded = true;
+			return item.Items.Cast<TreeItem>().ToArray();
+		}
+
+		private static TreeItem Child(TreeItem item, string caption)
+		{
+			return ChildrenOf(item).Single(child => child.Cells[0].ToReadableString() == caption);
+		}
+
+		// Opens the browser with the IDE's View > Object Browser command, runs the check on it with
+		// its tree and the mscorlib item, then closes it with the main window.
+		private static void WithBrowserFromTheViewMenu(Action<StandardWorkspace, ObjectBrowserForm, TreeItem> check)
+		{
+			IdeStartTests.RegisterOnce();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				commands.UICommands["View.ObjectBrowser"].Execute();
+				ObjectBrowserForm browser = main.OwnedForms.OfType<ObjectBrowserForm>().Single();
+
+				// The framework's assemblies come in from a loader thread.
+				TreeItem mscorlib = null;
+				for (DateTime until = DateTime.Now.AddSeconds(60); mscorlib == null && DateTime.Now < until; System.Threading.Thread.Sleep(20))
+				{
+					Application.DoEvents();
+					mscorlib = browser.NavigatorControl.TreeView.Items.Cast<TreeItem>().FirstOrDefault(item => item.Cells[0].ToReadableString() == "mscorlib");
+				}
+				Assert.NotNull(mscorlib);
+				check(main, browser, mscorlib);
+			}
+			finally
+			{
+				MELMEREN.ObjectBrowser.ObjectBrowser.Instance.Close();
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+			}
+			Assert.Null(commands.DefaultActions["View.ObjectBrowser"]);
+		}
+
+		// View > Object Browser shows the browser as a window of the main one; it opens on the
+		// framework's assemblies and lists, under each, its namespaces, their types and their members.
+		[Fact]
+		public void ViewObjectBrowserListsAnAssemblysNamespacesTypesAndMembers()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				MenuItem view = main.MainMenu.MenuItems[2];
+				Assert.Contains("Object Browser", view.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
+				Assert.True(browser.Visible);
+				Assert.Same(main, browser.Owner);
+				Assert.Equal(CodeCompletionClassification.UnnamedRootNamespace, ObjectOf(mscorlib).Classification);
+
+				// Namespaces are listed flat, by their full names.
+				TreeItem collections = Child(mscorlib, "System.Collections");
+				Assert.Equal(CodeCompletionClassification.Namespace, ObjectOf(collections).Classification);
+				TreeItem stack = Child(collections, "Stack");
+				Assert.Equal(CodeCompletionClassification.Class, ObjectOf(stack).Classification);
+				Assert.Same(ObjectOf(collections), ObjectOf(stack).Parent);
+
+				TreeItem[] members = ChildrenOf(stack);
+				TreeItem push = members.Single(item => item.Cells[0].ToReadableString() == "Push (object) : void");
+				Assert.Equal(CodeCompletionClassification.Method, ObjectOf(push).Classification);
+				Assert.True(push.ItemVisible);
+				TreeItem count = members.Single(item => ObjectOf(item).Name == "Count");
+				Assert.Equal(CodeCompletionClassification.Property, ObjectOf(count).Classification);
+				Assert.Contains(members, item => ObjectOf(item).Classification == CodeCompletionClassification.Constructor);
+			});
+		}
+
+		// The tree keeps every member but shows one only when its access and its kind are switched
+		// on in the visibility settings: public and protected by default, private ones on request.
+		[Fact]
+		public void MembersShowByTheirAccessAndKindAsTheVisibilitySettingsSay()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				NavigatorTree.NavigatorTreeSettings settings = browser.NavigatorControl.TreeView.Settings;
+				TreeItem[] members = ChildrenOf(Child(Child(mscorlib, "System.Collections"), "Stack"));
+				TreeItem push = members.Single(item => ObjectOf(item).Name == "Push");
+				TreeItem size = members.Single(item => ObjectOf(item).Name == "_size");
+				Assert.Equal(CodeCompletionClassification.Field, ObjectOf(size).Classification);
+				Assert.Equal(CodeCompletionAdditionals.None, ObjectOf(size).Additionals & CodeCompletionAdditionals.VisibilityMask);
+				Assert.Equal(0, (int)(settings.VisibilityFlags & ItemVisibilityFlags.Private));
+				Assert.True(push.ItemVisible);
+				Assert.False(size.ItemVisible);
+
+				ItemVisibilityFlags defaults = settings.VisibilityFlags;
+				settings.VisibilityFlags = defaults | ItemVisibilityFlags.Private;
+				Assert.True(size.ItemVisible);
+				Assert.True(push.ItemVisible);
+
+				// Without methods among the kinds, a public method is hidden as well.
+				settings.VisibilityFlags = defaults & ~ItemVisibilityFlags.Methods;
+				Assert.False(push.ItemVisible);
+				Assert.False(size.ItemVisible);
+				Assert.True(members.Single(item => ObjectOf(item).Name == "Count").ItemVisible);
+			});
+		}
+
+		// The search dialog's searcher walks the compilation units it is given and reports the
+		// objects whose name, and the names of their parents, match the dotted subject, at any depth;
+		// constructors are never reported.
+		[Fact]
+		public void SearchReportsTheObjectsWhoseDottedNameMatches()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				ICodeCompletionObject tests = browser.CompilationUnits.Add(typeof(ObjectBrowserTests).Assembly.Location);
+				Assert.Contains(tests, browser.CompilationUnits.ToArray());
+				System.Collections.Generic.List<ICodeCompletionObject> found = new System.Collections.Generic.List<ICodeCompletionObject>();
+				Searcher.Options anyCase = new Searcher.Options(MELMEREN.Documentation.MatchModes.Exact, false, found.Add);
+
+				new Searcher(anyCase, tests).Search("objectbrowsertests.childrenof");
+				ICodeCompletionObject childrenOf = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.Method, childrenOf.Classification);
+				Assert.Equal("ChildrenOf", childrenOf.Name);
+				Assert.Equal("ObjectBrowserTests", childrenOf.Parent.Name);
+
+				// The last name of a namespace can lead the subject.
+				found.Clear();
+				new Searcher(anyCase, tests).Search("Tests.ObjectBrowserTests");
+				ICodeCompletionObject testClass = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.Class, testClass.Classification);
+
+				// An empty last part matches every name under the class, but its constructor.
+				found.Clear();
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.Substring, false, found.Add), tests).Search("ObjectBrowserTests.");
+				Assert.Contains(found, o => o.Name == "ChildrenOf");
+				Assert.DoesNotContain(found, o => o.Classification == CodeCompletionClassification.Constructor);
+				Collector members = new Collector();
+				testClass.Container.ListNontypeMembers(null, members);
+				Assert.Contains(members.Items, o => o.Classification == CodeCompletionClassification.Constructor);
+
+				// The members of an enumeration nested in a generic type are read from its fields.
+				found.Clear();
+				new Searcher(anyCase, tests).Search("GenericHolder.Kind.Second");
+				ICodeCompletionObject second = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.EnumMember, second.Classification);
+				Assert.Equal(5, Convert.ToInt32(((MELMEREN.SourceCode.ReflectedData.EnumerationMember)second.UnderlyingObject).NativeValue));
+
+				found.Clear();
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.StartsWith, true, found.Add), tests).Search("ObjectBrowserTests.Child");
+				Assert.Equal(new[] { "Child", "ChildrenOf" }, found.Select(o => o.Name).OrderBy(n => n).ToArray());
+			});
+		}
+
+		// A generic type with an enumeration inside, which the search above walks.
+		public class GenericHolder<T>
+		{
+			public enum Kind { First, Second = 5 }
 		}
 	}
 }

@@ -5,7 +5,6 @@ using MELMEREN.TextDocument;
 using MELMEREN.TextDocument.Editor;
 using MELMEREN.Windows.Forms.Editor;
 using MELMEREN.Baltie4.IconCode;
-using MELMEREN.Baltie4.Editor.Glyphs.Helpers;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs.Design;
 
@@ -288,7 +287,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 					)
 				   )
 				{
-					painter = new GDIDocumentRendererPainter( e.Font );
+					painter = new GDIPlusDocumentRendererPainter( e.Font );
 
 					// The GDI painter ignores the graphics transform, so the translation is added
 					// to the position by hand.
@@ -326,7 +325,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			}
 
 			float renderedWidth;
-			using ( IDocumentRendererPainter painter = new GDIDocumentRendererPainter( base.Font ) )
+			using ( IDocumentRendererPainter painter = new GDIPlusDocumentRendererPainter( base.Font ) )
 			{
 				DocumentRenderer dr = new DocumentRenderer( painter );
 				renderedWidth = dr.MeasureDocument( g, this.renderDocument, this.renderHighlighting, DocumentRenderFeatures.DoRaster | DocumentRenderFeatures.MaxWidth ).Width;

@@ -8,6 +8,7 @@ using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.MenuManagement;
 using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
 
 namespace MELMEREN.IDE.Controls
 {
@@ -27,11 +28,24 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.Open", "", "File.Exit" },
+			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
-				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace" },
-			new string[] { "View", "View.Fullscreen" },
+				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
+			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.Options" },
+			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
+			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
+			new string[] { "WWW", "WWW.SendFeedback" },
 			new string[] { "Help", "Help.Help" },
+		};
+
+		/// <summary>
+		/// The commands whose actions the window registers itself.
+		/// </summary>
+		private static readonly string[] DefaultActionNames = new string[]
+		{
+			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
+			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
+			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
 
 		/// <summary>
@@ -39,7 +53,8 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] ToolbarLayout = new string[]
 		{
-			"Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "View.Fullscreen"
+			"File.New", "File.Open", "", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "", "Build.Start", "Build.BreakAll", "Build.Stop",
+			"", "Build.StepIn", "Build.StepOver", "Build.StepOut", "", "View.Fullscreen"
 		};
 
 		private readonly IUICommandContainerService commandService;
@@ -47,9 +62,14 @@ namespace MELMEREN.IDE.Controls
 		private readonly MenuExtender menuExtender;
 		private readonly ToolBar toolBar;
 		private readonly TabControl documentTabs;
+		private readonly DebuggerOutputControlPanel outputPanel;
+		private readonly MELMEREN.IDE.Debugger.IDebugger debugger;
 		private readonly MenuBuilder menuBuilder;
 		private readonly ToolbarBuilder toolbarBuilder;
 		private readonly PrimitivePredicate isFullScreen = new PrimitivePredicate(false);
+		private readonly IIDEBackground ide;
+		private readonly IProjectService projectService;
+		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 
 		/// <summary>
 		/// Registers the window's own actions in the command service, then builds the menus and
@@ -60,6 +80,12 @@ namespace MELMEREN.IDE.Controls
 			if (commandService == null) throw new ArgumentNullException("commandService");
 			if (menuIcons == null) throw new ArgumentNullException("menuIcons");
 			this.commandService = commandService;
+			ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
+			if (ide == null) throw new InvalidOperationException("IDEBackground is not registered.");
+			ide.SolutionChanged += new EventHandler(ide_SolutionChanged);
+			projectService = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projectService == null) throw new InvalidOperationException("No project service is registered.");
+			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
 			Text = ApplicationManager.ApplicationName;
@@ -69,6 +95,17 @@ namespace MELMEREN.IDE.Controls
 			documentTabs = new TabControl();
 			documentTabs.Dock = DockStyle.Fill;
 			Controls.Add(documentTabs);
+
+			// The debugger's output (what the debugged program writes, its exit) below the documents.
+			System.Windows.Forms.Splitter outputSplitter = new System.Windows.Forms.Splitter();
+			outputSplitter.Dock = DockStyle.Bottom;
+			Controls.Add(outputSplitter);
+			outputPanel = new DebuggerOutputControlPanel();
+			outputPanel.Dock = DockStyle.Bottom;
+			outputPanel.Height = 150;
+			Controls.Add(outputPanel);
+			debugger = (MELMEREN.IDE.Debugger.IDebugger)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Debugger.IDebugger)];
+			if (debugger != null) debugger.OutputListeners.Add(outputPanel);
 
 			toolBar = new ToolBar();
 			toolBar.Appearance = ToolBarAppearance.Flat;
@@ -113,6 +150,14 @@ namespace MELMEREN.IDE.Controls
 			get { return documentTabs; }
 		}
 
+		/// <summary>
+		/// The panel that shows the debugger's output.
+		/// </summary>
+		public DebuggerOutputControlPanel OutputPanel
+		{
+			get { return outputPanel; }
+		}
+
 		public MainMenu MainMenu
 		{
 			get { return mainMenu; }
@@ -124,31 +169,58 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: leaving the IDE, switching to full screen and opening
-		/// the application's help.
+		/// The actions the window runs itself: a new project from the default template, opening a
+		/// project, leaving the IDE, the open project's properties, switching to full screen, the
+		/// options, sending feedback, opening the application's help; building, running and
+		/// debugging the IDE's solution and the debugger's break, stop and steps (these while there
+		/// is a solution).
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
-			actions.Add("File.Open", new ManualStateAction(new MethodInvoker(OpenFile)));
+			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
+			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
+			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
+			actions.Add("View.ObjectBrowser", new ManualStateAction(new MethodInvoker(ShowObjectBrowser)));
+			actions.Add("View.Options", new ManualStateAction(new MethodInvoker(ShowOptions)));
+			actions.Add("WWW.SendFeedback", new ManualStateAction(delegate { ((IErrorReportingService)XServiceManager.Services[typeof(IErrorReportingService)]).ShowFeedback(); }));
 			actions.Add("Help.Help", new ManualStateAction(new MethodInvoker(ApplicationManager.ShowHelp)));
+			actions.Add("Build.BuildProject", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Build(); }));
+			actions.Add("Build.Start", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Debug(); }));
+			actions.Add("Build.StartWithoutDebugging", new AutomaticStateAction(hasSolution, delegate { ide.Solution.SolutionBuild.Run(); }));
+			actions.Add("Build.BreakAll", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.Break(); }));
+			actions.Add("Build.Stop", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.Stop(); }));
+			actions.Add("Build.StepIn", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepInto(); }));
+			actions.Add("Build.StepOver", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOver(); }));
+			actions.Add("Build.StepOut", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOut(); }));
 		}
 
 		/// <summary>
-		/// Asks for a C# source file and opens it in a document tab.
+		/// The properties of the solution's start-up project.
 		/// </summary>
-		private void OpenFile()
+		private void ShowProjectProperties()
 		{
-			using (OpenFileDialog dialog = new OpenFileDialog())
+			if (ide.Solution.StartUpProject == null)
+				return;
+			using (ProjectPropertiesForm form = new ProjectPropertiesForm(ide.Solution.StartUpProject))
 			{
-				dialog.Filter = "C# (*.cs)|*.cs";
-				if (dialog.ShowDialog(this) == DialogResult.OK)
-				{
-					OpenDocument(dialog.FileName);
-				}
+				form.ShowDialog(this);
 			}
+		}
+
+		private void ShowOptions()
+		{
+			using (EnvironmentOptionsForm form = new EnvironmentOptionsForm())
+			{
+				form.ShowDialog(this);
+			}
+		}
+
+		private void ide_SolutionChanged(object sender, EventArgs e)
+		{
+			hasSolution.Value = ide.Solution != null;
 		}
 
 		/// <summary>
@@ -173,6 +245,18 @@ namespace MELMEREN.IDE.Controls
 		{
 			IsFullScreen = !IsFullScreen;
 			isFullScreen.Value = IsFullScreen;
+		}
+
+		/// <summary>
+		/// Shows the object browser, a window owned by this one, with the current project's
+		/// references added as the editor's "show in object browser" does.
+		/// </summary>
+		private void ShowObjectBrowser()
+		{
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projects != null && projects.CurrentProject != null)
+				ObjectBrowser.ObjectBrowser.Instance.AddReferences(projects.CurrentProject.References);
+			ObjectBrowser.ObjectBrowser.Instance.Show(this);
 		}
 
 		/// <summary>
@@ -202,14 +286,17 @@ namespace MELMEREN.IDE.Controls
 		{
 			if (disposing)
 			{
-				commandService.DefaultActions.Remove("File.Open");
-				commandService.DefaultActions.Remove("File.Exit");
-				commandService.DefaultActions.Remove("View.Fullscreen");
-				commandService.DefaultActions.Remove("Help.Help");
+				foreach (string name in DefaultActionNames)
+				{
+					commandService.DefaultActions.Remove(name);
+				}
+				ide.SolutionChanged -= new EventHandler(ide_SolutionChanged);
+				hasSolution.Dispose();
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();
 				menuExtender.Dispose();
 				isFullScreen.Dispose();
+				if (debugger != null) debugger.OutputListeners.Remove(outputPanel);
 			}
 			base.Dispose(disposing);
 		}

@@ -13,7 +13,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 	using MELMEREN.Localization;
 	using MELMEREN.XUtility;
   using MELMEREN.Windows.Forms;
-	using MELMEREN.Windows.Forms.TextEditor;
+	using MELMEREN.Windows.Forms.Editor;
 	using System.Globalization;
 
 	/// <summary>
@@ -564,11 +564,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
         { // Enable OB for current project.
           // The project references are added so the object browser can resolve the current
           // project's types.
-          ObjectBrowser.Instance.AddReferences(
+          MELMEREN.ObjectBrowser.ObjectBrowser.Instance.AddReferences(
             projectService.CurrentProject.References);
         }
 
-        ObjectBrowser.Instance.NavigateTo(ApplicationManager.ApplicationMainForm, HelpProvider.CurrentCCObject);
+        MELMEREN.ObjectBrowser.ObjectBrowser.Instance.NavigateTo(ApplicationManager.ApplicationMainForm, HelpProvider.CurrentCCObject);
       }
     }
 

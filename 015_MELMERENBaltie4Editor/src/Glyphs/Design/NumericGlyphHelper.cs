@@ -8,8 +8,6 @@ using System.Windows.Forms.VisualStyles;
 //
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
-using MELMEREN.Baltie4.Editor.Glyphs.Data.Constants;
-using MELMEREN.Windows.Drawing;
 using MELMEREN.Tools.XUtil;
 using MELMEREN.XUtility;
 using static MELMEREN.Win32.Utilities;
@@ -224,7 +222,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
                 LiteralGlyph gl = (LiteralGlyph)GlyphFactory.CreateInstance(lit);
                 gl.Font = NumericGlyphHelper.LiteralFont;
-                float w2 = gl.MeasureGlyphExact(g);
+                float w2 = (float)gl.MeasureGlyphExact(g);
 
                 // Only 6 is divided by the grid width, not the sum; with a width of 40.2 and a
                 // grid of 12 the result is Ceiling(40.7) = 41.

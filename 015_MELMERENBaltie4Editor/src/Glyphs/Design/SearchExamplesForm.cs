@@ -10,12 +10,13 @@ using MELMEREN.Localization;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.Editor.Glyphs;
 using System.Globalization;
-using MELMEREN.IDE.ProjectSystem.Services;
 using MELMEREN.Win32;
 using MELMEREN.Baltie4.IconCode;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 {
+	using IconCode = MELMEREN.Baltie4.IconCode.IconCode;
+
 	/// <summary>
 	/// Window position and size are stored under this fixed key, so renaming it loses the saved
 	/// layout.
