@@ -158,7 +158,7 @@ namespace MELMEREN.Tests
 						Assert.NotNull(commands.DefaultActions[name]);
 					}
 				}
-				Assert.Equal(new[] { "New project", "Open project...", "-", "Exit" },
+				Assert.Equal(new[] { "New project", "Open project...", "Open C# file...", "-", "Exit" },
 					main.MainMenu.MenuItems[0].MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
 
 				IUICommand start = commands.UICommands["Build.Start"];

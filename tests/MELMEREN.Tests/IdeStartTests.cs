@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using MELMEREN.IDE;
 using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;
 using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.UICommandManagement;
@@ -57,7 +58,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ApplicationManager.ApplicationMainForm);
 				Assert.NotNull(XServiceManager.Services[typeof(IStatusBarService)]);
 				Assert.Equal(new[] { "File", "Edit", "View", "Build", "Debugger", "WWW", "Help" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
-				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[3];
+				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[4];
 				Assert.Equal("Exit", exit.Text.Replace("&", ""));
 				Assert.True(exit.Visible);
 				Assert.True(exit.Enabled);
@@ -111,6 +112,8 @@ namespace MELMEREN.Tests
 				Assert.Same(main.DocumentTabs.SelectedTab, control.Parent);
 				Assert.Equal(System.IO.Path.GetFileName(path), main.DocumentTabs.SelectedTab.Text);
 				Assert.True(editor.Document.Editors.Contains(editor));
+				IDocumentCollection documents = ((IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)]).Documents;
+				Assert.True(documents.Contains(editor.Document));
 				Assert.Equal(System.IO.Path.GetFullPath(path), editor.BuildSourceFile.FileName);
 				Assert.Same(editor.TextDocument, control.Document);
 				Assert.IsType<MELMEREN.TextDocument.DefaultHighlightingDecorator>(control.HighlightingDecorator);
@@ -133,6 +136,7 @@ namespace MELMEREN.Tests
 				Assert.Equal("class A : B", editor.TextDocument.Text.Lines[0].Contents);
 				Assert.True(editor.UndoRedoBufferController.CanUndo);
 
+				documents.Remove(editor.Document);
 				editor.Document.Dispose();
 				Assert.True(control.IsDisposed);
 			}

@@ -28,7 +28,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.New", "File.Open", "", "File.Exit" },
+			new string[] { "File", "File.New", "File.Open", "File.OpenFile", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
 			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.Options" },
@@ -43,7 +43,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
+			"File.New", "File.Open", "File.OpenFile", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
 			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
@@ -180,6 +180,7 @@ namespace MELMEREN.IDE.Controls
 			ActionContainer actions = commandService.DefaultActions;
 			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
 			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
+			actions.Add("File.OpenFile", new ManualStateAction(new MethodInvoker(OpenFile)));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
@@ -224,11 +225,28 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// Opens a C# source file in the text code editor on a new document tab and activates it.
+		/// Asks for a C# source file and opens it in a document tab.
+		/// </summary>
+		private void OpenFile()
+		{
+			using (OpenFileDialog dialog = new OpenFileDialog())
+			{
+				dialog.Filter = "C# (*.cs)|*.cs";
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					OpenDocument(dialog.FileName);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens a C# source file as one of the IDE's documents, in the text code editor on a new
+		/// document tab, and activates it.
 		/// </summary>
 		public SourceFileDocumentEditor OpenDocument(string fileName)
 		{
 			SourceFileDocumentEditor editor = SourceFileDocumentEditor.Open(fileName);
+			ide.Documents.Add(editor.Document);
 			TabPage page = new TabPage(System.IO.Path.GetFileName(fileName));
 			editor.TextCodeEditor.Dock = DockStyle.Fill;
 			// While the editor has the focus, the Edit commands run its actions.
