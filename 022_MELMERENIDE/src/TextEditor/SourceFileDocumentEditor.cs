@@ -31,9 +31,6 @@ namespace MELMEREN.IDE.TextEditor
             TextCode textCode = new TextCode(null, new ReaderWriterLock());
             // A file is parsed as a whole compilation unit, not as the statements of a body.
             textCode.Updater.Area = CodeCompletionArea.CompilationUnit;
-            textCode.Text = File.ReadAllText(fileName);
-            // Loading the file is not a step the user can undo.
-            textCode.Document.UndoRedoBufferController.Clear();
 
             ProjectItem projectItem = new ProjectItem(null);
             projectItem.Properties.BuildSourceFile = Path.GetFullPath(fileName);
@@ -41,6 +38,11 @@ namespace MELMEREN.IDE.TextEditor
             IDocument document = new Document(projectItem);
             SourceFileDocumentEditor editor = new SourceFileDocumentEditor(document, textCode);
             document.Editors.Add(editor);
+
+            // The text comes in once the editor listens, so the parse of it reaches the editor.
+            textCode.Text = File.ReadAllText(fileName);
+            // Loading the file is not a step the user can undo.
+            textCode.Document.UndoRedoBufferController.Clear();
 
             return editor;
         }
