@@ -55,6 +55,7 @@ namespace MELMEREN.Tests
 								try { form.Invoke(new MethodInvoker(delegate { PressKey(form.Panel, Keys.Space); })); }
 								catch (ObjectDisposedException) { break; }
 								catch (InvalidOperationException) { break; }
+								catch (System.Reflection.TargetInvocationException) { break; }
 								Thread.Sleep(30);
 							}
 						});
