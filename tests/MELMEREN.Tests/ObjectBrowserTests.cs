@@ -256,55 +256,58 @@ namespace MELMEREN.Tests
 
 		// The search dialog's searcher walks the compilation units it is given and reports the
 		// objects whose name, and the names of their parents, match the dotted subject, at any depth;
-		// constructors are never reported.
+		// constructors are never reported. Here the unit is a small library added to the browser.
 		[Fact]
 		public void SearchReportsTheObjectsWhoseDottedNameMatches()
 		{
+			string dll = Path.Combine(Path.GetTempPath(), "ob-search-" + Guid.NewGuid().ToString("N") + ".dll");
+			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
+			parameters.OutputAssembly = dll;
+			System.CodeDom.Compiler.CompilerResults results = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+				"namespace Lib.Shapes {\n" +
+				"  public class Holder { public Holder() {} public void Child() {} public int ChildrenOf() { return 0; } public void Other() {} }\n" +
+				"  public class GenericHolder<T> { public enum Kind { First, Second = 5 } }\n" +
+				"}\n");
+			Assert.False(results.Errors.HasErrors);
 			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
 			{
-				ICodeCompletionObject tests = browser.CompilationUnits.Add(typeof(ObjectBrowserTests).Assembly.Location);
-				Assert.Contains(tests, browser.CompilationUnits.ToArray());
+				ICodeCompletionObject lib = browser.CompilationUnits.Add(dll);
+				Assert.Contains(lib, browser.CompilationUnits.ToArray());
 				System.Collections.Generic.List<ICodeCompletionObject> found = new System.Collections.Generic.List<ICodeCompletionObject>();
 				Searcher.Options anyCase = new Searcher.Options(MELMEREN.Documentation.MatchModes.Exact, false, found.Add);
 
-				new Searcher(anyCase, tests).Search("objectbrowsertests.childrenof");
+				new Searcher(anyCase, lib).Search("holder.childrenof");
 				ICodeCompletionObject childrenOf = Assert.Single(found);
 				Assert.Equal(CodeCompletionClassification.Method, childrenOf.Classification);
 				Assert.Equal("ChildrenOf", childrenOf.Name);
-				Assert.Equal("ObjectBrowserTests", childrenOf.Parent.Name);
+				Assert.Equal("Holder", childrenOf.Parent.Name);
 
 				// The last name of a namespace can lead the subject.
 				found.Clear();
-				new Searcher(anyCase, tests).Search("Tests.ObjectBrowserTests");
-				ICodeCompletionObject testClass = Assert.Single(found);
-				Assert.Equal(CodeCompletionClassification.Class, testClass.Classification);
+				new Searcher(anyCase, lib).Search("Shapes.Holder");
+				ICodeCompletionObject holder = Assert.Single(found);
+				Assert.Equal(CodeCompletionClassification.Class, holder.Classification);
 
 				// An empty last part matches every name under the class, but its constructor.
 				found.Clear();
-				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.Substring, false, found.Add), tests).Search("ObjectBrowserTests.");
-				Assert.Contains(found, o => o.Name == "ChildrenOf");
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.Substring, false, found.Add), lib).Search("Holder.");
+				Assert.Contains(found, o => o.Name == "Other");
 				Assert.DoesNotContain(found, o => o.Classification == CodeCompletionClassification.Constructor);
 				Collector members = new Collector();
-				testClass.Container.ListNontypeMembers(null, members);
+				holder.Container.ListNontypeMembers(null, members);
 				Assert.Contains(members.Items, o => o.Classification == CodeCompletionClassification.Constructor);
 
 				// The members of an enumeration nested in a generic type are read from its fields.
 				found.Clear();
-				new Searcher(anyCase, tests).Search("GenericHolder.Kind.Second");
+				new Searcher(anyCase, lib).Search("GenericHolder.Kind.Second");
 				ICodeCompletionObject second = Assert.Single(found);
 				Assert.Equal(CodeCompletionClassification.EnumMember, second.Classification);
 				Assert.Equal(5, Convert.ToInt32(((MELMEREN.SourceCode.ReflectedData.EnumerationMember)second.UnderlyingObject).NativeValue));
 
 				found.Clear();
-				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.StartsWith, true, found.Add), tests).Search("ObjectBrowserTests.Child");
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.StartsWith, true, found.Add), lib).Search("Holder.Child");
 				Assert.Equal(new[] { "Child", "ChildrenOf" }, found.Select(o => o.Name).OrderBy(n => n).ToArray());
 			});
-		}
-
-		// A generic type with an enumeration inside, which the search above walks.
-		public class GenericHolder<T>
-		{
-			public enum Kind { First, Second = 5 }
 		}
 	}
 }
