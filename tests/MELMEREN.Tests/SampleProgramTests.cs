@@ -79,6 +79,10 @@ namespace MELMEREN.Tests
 				if (app != null && app.ApplicationMainForm == form) XServiceManager.Services.RemoveService((IXService)app);
 				XExceptionManager.RaiseException = raiseException;
 				XRtlExceptionDialog.DefaultOptions = options;
+				// The program ends with Application.Exit on its animation thread, which under Mono
+				// posts the quit to the hidden parent window of the thread that made the first
+				// window, this one; it is taken here, or the next dialog's loop ends at once.
+				Application.DoEvents();
 			}
 			Assert.Null(error);
 			Assert.Equal(1, filledBeforeAnyKey);

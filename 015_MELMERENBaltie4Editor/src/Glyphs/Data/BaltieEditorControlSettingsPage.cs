@@ -79,7 +79,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			IconCode.IconCode iconCode = new IconCode.IconCode(null);
 			iconCode.Icons.Add(new LiteralCommand("string", LiteralType.StringLiteral, LiteralType.StringLiteral));
 			iconCode.Icons.Add(new LiteralCommand("3.14", LiteralType.FloatLiteral, LiteralType.FloatLiteral));
-			iconCode.Icons.Add(new LiteralCommand("1f", LiteralType.Byte, LiteralType.Byte));
+			iconCode.Icons.Add(new LiteralCommand("1f", LiteralType.FloatLiteral, LiteralType.FloatLiteral));
 			iconCode.Icons.Add(new LiteralCommand("1", LiteralType.Integer, LiteralType.Integer));
 			iconCode.Icons.Add(new EndOfLineCommand());
 			iconCode.Icons.Add(new TextCommentCommand("text"));
