@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.IDE;
 using MELMEREN.IDE.CodeNavigator;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Debugger;
+using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;
 using MELMEREN.IDE.Services.Implementations;
 using MELMEREN.SourceCode;
@@ -100,6 +102,40 @@ namespace MELMEREN.Tests
 			}
 			Assert.Equal("Pupil.Code", other.Properties.DefaultNamespace);
 			Assert.Equal(RunPostBuildEvent.Always, other.Properties.RunPostBuildEvent);
+		}
+
+		// File.New loads the default template's project, which becomes the IDE's solution, and its
+		// icon program opens in the icon editor on a document tab; closing the project closes it.
+		[Fact]
+		public void NewProjectOpensItsIconProgramInTheEditor()
+		{
+			IDEBackground ide = Start();
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				commands.UICommands["File.New"].Execute();
+				Project project = projects.CurrentProject;
+				Assert.Same(project, ide.Solution.StartUpProject);
+				IDocument document = Assert.Single(ide.Documents.Cast<IDocument>());
+				BaltieEditorDocumentEditor editor = Assert.IsType<BaltieEditorDocumentEditor>(Assert.Single(document.Editors.Cast<object>()));
+				Assert.Same(editor.BaltieEditorControl, main.DocumentTabs.SelectedTab.Controls[0]);
+				Assert.NotEmpty(editor.BaltieEditorControl.Rows);
+				Assert.Equal(ActionState.Disabled, commands.UICommands["Edit.Undo"].State);
+
+				projects.CloseProject();
+				Assert.Null(ide.Solution);
+				Assert.Empty(ide.Documents.Cast<IDocument>());
+				Assert.Equal(0, main.DocumentTabs.TabCount);
+				Assert.Equal(ActionState.None, commands.UICommands["Edit.Undo"].State);
+			}
+			finally
+			{
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+			}
 		}
 
 		private sealed class CountingPage : SettingsPageControl

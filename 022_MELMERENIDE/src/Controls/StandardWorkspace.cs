@@ -2,6 +2,11 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
+using MELMEREN.Baltie4.Editor;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE.Actions;
+using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;
 using MELMEREN.IDE.TextEditor;
 using MELMEREN.Localization;
@@ -70,6 +75,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly IIDEBackground ide;
 		private readonly IProjectService projectService;
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
+		private ActionContainer iconProgramActions;
 
 		/// <summary>
 		/// Registers the window's own actions in the command service, then builds the menus and
@@ -218,9 +224,90 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 
+		/// <summary>
+		/// The documents of the previous solution close; the icon program of the new one's start-up
+		/// project opens.
+		/// </summary>
 		private void ide_SolutionChanged(object sender, EventArgs e)
 		{
 			hasSolution.Value = ide.Solution != null;
+			CloseDocuments();
+			if (ide.Solution != null && ide.Solution.StartUpProject != null)
+			{
+				OpenIconProgram(ide.Solution.StartUpProject);
+			}
+		}
+
+		/// <summary>
+		/// Opens the project's icon program in the icon editor on a new document tab and activates
+		/// it; the editor's undo and redo answer the Edit menu. Null when the project has no icon
+		/// program.
+		/// </summary>
+		public BaltieEditorDocumentEditor OpenIconProgram(MELMEREN.SourceCode.Project.Project project)
+		{
+			MELMEREN.SourceCode.Project.ProjectItem item = ProjectItemUtility.GetIconCodeProjectItem(project);
+			IconCodeClass iconCodeClass = ProjectItemUtility.GetIconCodeClass(item);
+			if (iconCodeClass == null)
+			{
+				return null;
+			}
+			Document document = new Document(item);
+			ide.Documents.Add(document);
+			BaltieEditorControl control = new BaltieEditorControl();
+			TabPage page = new TabPage(project.Name);
+			control.Dock = DockStyle.Fill;
+			page.Controls.Add(control);
+			documentTabs.TabPages.Add(page);
+			documentTabs.SelectedTab = page;
+			control.CommandManager = new CommandManager();
+			control.LoadCode(RootNamespaceGlyphCodeProvider.CreateProvider(item.RootNamespace));
+			BaltieEditorDocumentEditor editor = new BaltieEditorDocumentEditor(document, control, iconCodeClass);
+			document.Editors.Add(editor);
+
+			iconProgramActions = new ActionContainer();
+			iconProgramActions.Add("Edit.Undo", new CommandManagerUndoAction(control.CommandManager));
+			iconProgramActions.Add("Edit.Redo", new CommandManagerRedoAction(control.CommandManager));
+			commandService.SetOverrideActionProvider(iconProgramActions);
+			editor.Activate();
+			return editor;
+		}
+
+		/// <summary>
+		/// Closes every document tab and the IDE's documents with their editors.
+		/// </summary>
+		private void CloseDocuments()
+		{
+			if (iconProgramActions != null)
+			{
+				commandService.ResetOverrideActionProvider();
+				iconProgramActions.Dispose();
+				iconProgramActions = null;
+			}
+			System.Collections.ArrayList documents = new System.Collections.ArrayList();
+			foreach (IDocument document in ide.Documents)
+			{
+				documents.Add(document);
+			}
+			foreach (IDocument document in documents)
+			{
+				// The icon editor lets go of its code first, so the code's background updater no
+				// longer calls into the closed editor.
+				foreach (IDocumentEditor editor in document.Editors)
+				{
+					if (editor is BaltieEditorDocumentEditor)
+						((BaltieEditorDocumentEditor)editor).BaltieEditorControl.LoadCode(null);
+				}
+				ide.Documents.Remove(document);
+				document.Dispose();
+			}
+			// No page stays selected while the pages go (Mono's tab control would look up the gone
+			// selected page when the focus moves on).
+			documentTabs.SelectedIndex = -1;
+			System.Collections.ArrayList pages = new System.Collections.ArrayList(documentTabs.TabPages);
+			foreach (TabPage page in pages)
+			{
+				page.Dispose();
+			}
 		}
 
 		/// <summary>

@@ -607,7 +607,16 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// the UI thread with BeginInvoke.
 			if (CodeLoaderInfo.BaltieEditorControl.InvokeRequired)
 			{
-				CodeLoaderInfo.BaltieEditorControl.BeginInvoke(new System.Windows.Forms.MethodInvoker(UpdaterUpdated));
+				try
+				{
+					CodeLoaderInfo.BaltieEditorControl.BeginInvoke(new System.Windows.Forms.MethodInvoker(UpdaterUpdated));
+				}
+				catch (InvalidOperationException)
+				{
+					// An editor closed while the update ran has no window left to take it.
+					if (CodeLoaderInfo.BaltieEditorControl.IsHandleCreated)
+						throw;
+				}
 				return;
 			}
 
