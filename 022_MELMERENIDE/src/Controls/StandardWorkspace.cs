@@ -91,6 +91,7 @@ namespace MELMEREN.IDE.Controls
 			ide.SolutionChanged += new EventHandler(ide_SolutionChanged);
 			projectService = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
 			if (projectService == null) throw new InvalidOperationException("No project service is registered.");
+			projectService.ProjectChanged += new EventHandler(projectService_ProjectChanged);
 			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
@@ -225,17 +226,20 @@ namespace MELMEREN.IDE.Controls
 			}
 		}
 
-		/// <summary>
-		/// The documents of the previous solution close; the icon program of the new one's start-up
-		/// project opens.
-		/// </summary>
 		private void ide_SolutionChanged(object sender, EventArgs e)
 		{
 			hasSolution.Value = ide.Solution != null;
+		}
+
+		/// <summary>
+		/// The documents of the previous project close; the icon program of the new one opens.
+		/// </summary>
+		private void projectService_ProjectChanged(object sender, EventArgs e)
+		{
 			CloseDocuments();
-			if (ide.Solution != null && ide.Solution.StartUpProject != null)
+			if (projectService.CurrentProject != null)
 			{
-				OpenIconProgram(ide.Solution.StartUpProject);
+				OpenIconProgram(projectService.CurrentProject);
 			}
 		}
 
@@ -391,11 +395,13 @@ namespace MELMEREN.IDE.Controls
 		{
 			if (disposing)
 			{
+				CloseDocuments();
 				foreach (string name in DefaultActionNames)
 				{
 					commandService.DefaultActions.Remove(name);
 				}
 				ide.SolutionChanged -= new EventHandler(ide_SolutionChanged);
+				projectService.ProjectChanged -= new EventHandler(projectService_ProjectChanged);
 				hasSolution.Dispose();
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();
