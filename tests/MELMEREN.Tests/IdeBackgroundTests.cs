@@ -115,6 +115,8 @@ namespace MELMEREN.Tests
 			StandardWorkspace main = Program.CreateMainWindow();
 			try
 			{
+				// Shown as the IDE shows it: the editor lets go of its message filter through its window.
+				main.Show();
 				commands.UICommands["File.New"].Execute();
 				Project project = projects.CurrentProject;
 				Assert.Same(project, ide.Solution.StartUpProject);
@@ -125,6 +127,7 @@ namespace MELMEREN.Tests
 				Assert.Equal(ActionState.Disabled, commands.UICommands["Edit.Undo"].State);
 
 				projects.CloseProject();
+				Application.DoEvents();
 				Assert.Null(ide.Solution);
 				Assert.Empty(ide.Documents.Cast<IDocument>());
 				Assert.Equal(0, main.DocumentTabs.TabCount);
