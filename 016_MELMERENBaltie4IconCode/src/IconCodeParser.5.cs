@@ -293,16 +293,36 @@ namespace MELMEREN.Baltie4.IconCode
 
 				case RuleConstants.BALTIE_EXPRESSION_STATICPROPERTY:
 				case RuleConstants.BALTIE_EXPRESSION_STATICMETHOD:
-					return FunctionalCall(run, rhs[0], null, false);
+					return FunctionalCall(run, rhs[0], null, null, false);
 
 				case RuleConstants.BALTIE_EXPRESSION_STATICPROPERTY_LPARAN_RPARAN:
 				case RuleConstants.BALTIE_EXPRESSION_STATICMETHOD_LPARAN_RPARAN:
 				case RuleConstants.INVOCATION_EXPRESSION_FUNCTIONINVERSIBLE_LPARAN_RPARAN:
-					return FunctionalCall(run, rhs[0], Text(run, rhs[2]), false);
+				case RuleConstants.BALTIE_UNARY_EXPRESSION_FUNCTIONTRANSFORMATION_LPARAN_RPARAN:
+					return FunctionalCall(run, rhs[0], null, Text(run, rhs[2]), false);
 
 				case RuleConstants.INVOCATION_EXPRESSION_INV_FUNCTIONINVERSIBLE_LPARAN_RPARAN:
 					// INV STATICMETHODINV ( ARGUMENT_LIST_OPT ): the inverse call.
-					return FunctionalCall(run, rhs[1], Text(run, rhs[3]), true);
+					return FunctionalCall(run, rhs[1], null, Text(run, rhs[3]), true);
+
+				case RuleConstants.BALTIE_UNARY_EXPRESSION_FUNCTIONTRANSFORMATION:
+					// FUNCTIONTRANSFORMATION UNARY_EXPRESSION: the value after the icon is its
+					// only argument.
+					return FunctionalCall(run, rhs[0], Text(run, rhs[1]), null, false);
+
+				case RuleConstants.MEMBER_ACCESS_OBJECTPROPERTYHEAD_OBJECTPROPERTY:
+					// PRIMARY_EXPRESSION OBJECTPROPERTYHEAD OBJECTPROPERTY: the object on the left
+					// is argument {0} of the object member's call pattern.
+					return FunctionalCall(run, rhs[2], Text(run, rhs[0]), null, false);
+
+				case RuleConstants.MEMBER_ACCESS_DOT_OBJECTPROPERTYHEAD_OBJECTPROPERTY:
+					return FunctionalCall(run, rhs[3], Text(run, rhs[0]), null, false);
+
+				case RuleConstants.MEMBER_ACCESS_OBJECTPROPERTYHEAD_OBJECTPROPERTY_LPARAN_RPARAN:
+					return FunctionalCall(run, rhs[2], Text(run, rhs[0]), Text(run, rhs[4]), false);
+
+				case RuleConstants.MEMBER_ACCESS_DOT_OBJECTPROPERTYHEAD_OBJECTPROPERTY_LPARAN_RPARAN:
+					return FunctionalCall(run, rhs[3], Text(run, rhs[0]), Text(run, rhs[5]), false);
 			}
 
 			// A statement made of one character command, with or without its arguments in
@@ -403,14 +423,18 @@ namespace MELMEREN.Baltie4.IconCode
 		}
 
 		/// <summary>
-		/// The code of a static member icon (Beep, a prototype's static method ...): the icon's
-		/// call pattern for the number of its arguments, "System.Math.Abs({0,})" say, with the
-		/// arguments put at its placeholders.
+		/// The code of a functional icon (Beep, a prototype's static method, a transformation, an
+		/// object's method or property ...): the icon's call pattern for the number of its
+		/// arguments, "System.Math.Abs({0,})" or "{0}.Start()" say, with the arguments put at its
+		/// placeholders. The first argument, if given, comes before those in brackets: the object
+		/// on the left of an object member, the value after a transformation.
 		/// </summary>
-		private GenerationText FunctionalCall(IconCodeGenerateRun run, ParseSymbol icon, GenerationText arguments, bool inverse)
+		private GenerationText FunctionalCall(IconCodeGenerateRun run, ParseSymbol icon, GenerationText first, GenerationText arguments, bool inverse)
 		{
 			IFunctionalCommand command = (IFunctionalCommand)icon.Data;
 			ArrayList args = new ArrayList();
+			if (first != null)
+				args.Add(first);
 			for (int i = 0; arguments != null && i < arguments.Count; i += 2)
 				args.Add(arguments[i]);
 			string pattern = inverse ? command.GetInverseMethodCall(args.Count) : command.GetMethodCall(args.Count);

@@ -27,7 +27,8 @@ namespace MELMEREN.Baltie4.IconCode
 		/// </summary>
 		ToString,
 		/// <summary>
-		/// A transformation of the value on the left by the call template.
+		/// A transformation of the value after the icon (or of the arguments in brackets) by the
+		/// call template.
 		/// </summary>
 		Transformation,
 		/// <summary>

@@ -109,5 +109,45 @@ namespace MELMEREN.Tests
 			Assert.True(!project.LastBuildInfo.Errors.HasErrors,
 				string.Join("; ", project.LastBuildInfo.Errors.Cast<CompilerError>().Select(e => e.ToString())));
 		}
+
+		[Fact]
+		public void ObjectMemberAndTransformationIconsBecomeTheCallsOfTheirCommandsAndTheProgramBuilds()
+		{
+			// table[0] go (an object-method icon), table[0] visibility(false) and
+			// table[0] phase(ToInt32 Sqrt(4)) (an object-property icon, and a transformation icon
+			// made in the editor's way, from a prototype) in the icon method of a new 2D project.
+			Project project = TemplateManager.TemplateFromName("Baltie 2D Application").ProjectTemplate.FileTemplate.LoadTemplate();
+			IconCodeClass form = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
+			IconMethod main = form.Members.Cast<object>().OfType<IconMethod>().Single();
+			IconPrototypeManager.IconPrototype toInt32 = new IconPrototypeManager.IconPrototype();
+			toInt32.PrototypeName = "ToInt32";
+			toInt32.MethodCall = "System.Convert.ToInt32({0})";
+			toInt32.ReturnType = "System.Int32";
+			toInt32.PrototypeType = PrototypeType.Transformation;
+			IconCollection icons = ((IconCode)main.Code.Value).Icons;
+			icons.AddRange(IconCode.FromSourceString(
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationGo,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationVisibility,RoundBracket_Start,VarCall_Constant~False,RoundBracket_End,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationPhase,RoundBracket_Start"));
+			icons.AddRange(new IconCommand[] { new PrototypeCommand(toInt32) });
+			icons.AddRange(IconCode.FromSourceString("Sqrt,RoundBracket_Start,Number_Four,RoundBracket_End,RoundBracket_End"));
+
+			StringWriter source = new StringWriter();
+			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+			{
+				generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
+				generator.Finish();
+			}
+			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+			Assert.Contains("this.BaltieArea.AnimationTable[0].Start();", lines);
+			Assert.Contains("this.BaltieArea.AnimationTable[0].Sprite.Visible = false;", lines);
+			Assert.Contains("this.BaltieArea.AnimationTable[0].CurrentFrame = System.Convert.ToInt32(System.Math.Sqrt(4));", lines);
+
+			Solution solution = new Solution(null, "Animation");
+			solution.Projects.Add(project);
+			solution.SolutionBuild.Build(project, true);
+			Assert.True(!project.LastBuildInfo.Errors.HasErrors,
+				string.Join("; ", project.LastBuildInfo.Errors.Cast<CompilerError>().Select(e => e.ToString())));
+		}
 	}
 }
