@@ -113,9 +113,10 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void ObjectMemberAndTransformationIconsBecomeTheCallsOfTheirCommandsAndTheProgramBuilds()
 		{
-			// table[0] go (an object-method icon), table[0] visibility(false) and
+			// table[0] go (an object-method icon), table[0] visibility(false),
 			// table[0] phase(ToInt32 Sqrt(4)) (an object-property icon, and a transformation icon
-			// made in the editor's way, from a prototype) in the icon method of a new 2D project.
+			// made in the editor's way, from a prototype) and table[0].phase(ToInt32(2)) in
+			// the icon method of a new 2D project.
 			Project project = TemplateManager.TemplateFromName("Baltie 2D Application").ProjectTemplate.FileTemplate.LoadTemplate();
 			IconCodeClass form = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
 			IconMethod main = form.Members.Cast<object>().OfType<IconMethod>().Single();
@@ -130,7 +131,10 @@ namespace MELMEREN.Tests
 				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationVisibility,RoundBracket_Start,VarCall_Constant~False,RoundBracket_End,EOL," +
 				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationPhase,RoundBracket_Start"));
 			icons.AddRange(new IconCommand[] { new PrototypeCommand(toInt32) });
-			icons.AddRange(IconCode.FromSourceString("Sqrt,RoundBracket_Start,Number_Four,RoundBracket_End,RoundBracket_End"));
+			icons.AddRange(IconCode.FromSourceString("Sqrt,RoundBracket_Start,Number_Four,RoundBracket_End,RoundBracket_End,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,Number_Dot,AnimationPhase,RoundBracket_Start"));
+			icons.AddRange(new IconCommand[] { new PrototypeCommand(toInt32) });
+			icons.AddRange(IconCode.FromSourceString("RoundBracket_Start,Number_Two,RoundBracket_End,RoundBracket_End"));
 
 			StringWriter source = new StringWriter();
 			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
@@ -142,6 +146,9 @@ namespace MELMEREN.Tests
 			Assert.Contains("this.BaltieArea.AnimationTable[0].Start();", lines);
 			Assert.Contains("this.BaltieArea.AnimationTable[0].Sprite.Visible = false;", lines);
 			Assert.Contains("this.BaltieArea.AnimationTable[0].CurrentFrame = System.Convert.ToInt32(System.Math.Sqrt(4));", lines);
+			// The dot icon between the object and its member; one value in brackets after a
+			// transformation icon is the bracketed value the icon transforms.
+			Assert.Contains("this.BaltieArea.AnimationTable[0].CurrentFrame = System.Convert.ToInt32((2));", lines);
 
 			Solution solution = new Solution(null, "Animation");
 			solution.Projects.Add(project);
