@@ -212,5 +212,55 @@ namespace MELMEREN.Tests
 				window.Dispose();
 			}
 		}
+
+		// In the IDE's main window, a click in the breakpoint gutter of a C# file opened as File → Open
+		// opens it sets a breakpoint on that line, which the breakpoint panel below the documents
+		// lists; a second click there takes it off the debugger and the list.
+		[Fact]
+		public void GutterClickInTheOpenedFileTogglesABreakpointInTheBreakpointPanel()
+		{
+			IdeStartTests.RegisterOnce();
+			CorDebugger debugger = (CorDebugger)XServiceManager.Services[typeof(IDebugger)];
+			string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Breakpoint" + Guid.NewGuid().ToString("N") + ".cs");
+			System.IO.File.WriteAllText(path, "class A\n{\n\tvoid M()\n\t{\n\t}\n}\n");
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				Assert.NotEqual(IntPtr.Zero, main.Handle);
+				Assert.Same(main, main.BreakpointPanel.Parent);
+				Assert.Equal(DockStyle.Bottom, main.BreakpointPanel.Dock);
+				ListView list = main.BreakpointPanel.Controls.OfType<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.OfType<Control>()))
+					.OfType<ListView>().Single();
+				MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = editor.TextCodeEditor;
+				Assert.True(control.TextArea.Height > 0);
+				// A left click in the standard gutter bar (the first, at the left edge) on the third line.
+				MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 2, (int)(control.LineHeight * 2.5f), 0);
+				MethodInfo onMouseClick = typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+
+				onMouseClick.Invoke(control, new object[] { click });
+				IBreakpoint breakpoint = Assert.Single(debugger.Breakpoints.Cast<IBreakpoint>());
+				Assert.Same(editor, breakpoint.DocumentEditor);
+				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
+				// The breakpoint starts after the line's indent: line 3, column 2.
+				Assert.Equal("Location info: 3, 2", row.Text);
+				Assert.True(row.Checked);
+
+				onMouseClick.Invoke(control, new object[] { click });
+				Assert.Equal(0, debugger.Breakpoints.Count);
+				Assert.Empty(list.Items);
+
+				IDocumentCollection documents = ((IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)]).Documents;
+				documents.Remove(editor.Document);
+				editor.Document.Dispose();
+			}
+			finally
+			{
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+				main.Dispose();
+				System.IO.File.Delete(path);
+			}
+		}
 	}
 }

@@ -63,6 +63,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly ToolBar toolBar;
 		private readonly TabControl documentTabs;
 		private readonly DebuggerOutputControlPanel outputPanel;
+		private readonly DebuggerBreakpointControl breakpointPanel;
 		private readonly MELMEREN.IDE.Debugger.IDebugger debugger;
 		private readonly MenuBuilder menuBuilder;
 		private readonly ToolbarBuilder toolbarBuilder;
@@ -104,6 +105,14 @@ namespace MELMEREN.IDE.Controls
 			outputPanel.Dock = DockStyle.Bottom;
 			outputPanel.Height = 150;
 			Controls.Add(outputPanel);
+			// The debugger's breakpoints, as the editors' gutter clicks and F9 toggle them, below the output.
+			System.Windows.Forms.Splitter breakpointSplitter = new System.Windows.Forms.Splitter();
+			breakpointSplitter.Dock = DockStyle.Bottom;
+			Controls.Add(breakpointSplitter);
+			breakpointPanel = new DebuggerBreakpointControl();
+			breakpointPanel.Dock = DockStyle.Bottom;
+			breakpointPanel.Height = 120;
+			Controls.Add(breakpointPanel);
 			debugger = (MELMEREN.IDE.Debugger.IDebugger)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Debugger.IDebugger)];
 			if (debugger != null) debugger.OutputListeners.Add(outputPanel);
 
@@ -156,6 +165,14 @@ namespace MELMEREN.IDE.Controls
 		public DebuggerOutputControlPanel OutputPanel
 		{
 			get { return outputPanel; }
+		}
+
+		/// <summary>
+		/// The panel that lists the debugger's breakpoints.
+		/// </summary>
+		public DebuggerBreakpointControl BreakpointPanel
+		{
+			get { return breakpointPanel; }
 		}
 
 		public MainMenu MainMenu
