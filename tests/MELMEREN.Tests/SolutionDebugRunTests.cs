@@ -21,7 +21,7 @@ namespace MELMEREN.Tests
 	// Build → Start of the IDE's main window: the solution builds its start-up project and asks for
 	// debugging, SolutionDebugRunBinder starts the built program under CorDebugger, and what the
 	// program writes and its exit reach the window's output panel. The breakpoint list shows the debugger's
-	// breakpoints and removes them.
+	// breakpoints and removes them, and the main window's breakpoint panel lists those an editor's gutter toggles.
 	public class SolutionDebugRunTests
 	{
 		private static Project MakeProject(string body)
