@@ -117,6 +117,10 @@ namespace MELMEREN.CSharpParser
 				// Listed so this rule is matched explicitly but needs no resolution.
 				case RuleConstants.LV_NAME_TYPE:
 					break;
+
+				case RuleConstants.LV_TYPE_OR_EXPRESSION_NAME:
+					this.SolveLocalNullableType( stack, rule, ref laSymbol );
+					break;
 			}
 		}
 
@@ -311,6 +315,36 @@ namespace MELMEREN.CSharpParser
 		}
 
 		/// <summary>
+		/// A '?' after a name where a local declaration may start is a nullable marker when a
+		/// declarator follows it (an identifier, then '=', ',' or ';'); otherwise it stays the
+		/// conditional operator.
+		/// </summary>
+		private void SolveLocalNullableType( ParseStack stack, Rule rule, ref ParseSymbol parserLASymbol )
+		{
+			if ( parserLASymbol == null || !parserLASymbol.Symbol.Equals( AmbiguityResolverTokenizer.Symbol_QUESTION ) )
+			{
+				return;
+			}
+
+			if ( stack.Count > rule.RhsCount && stack[ rule, -1 ].State[ AmbiguityResolverTokenizer.Symbol_LV_TYPE ] == null )
+			{
+				return;
+			}
+
+			Tokenizer tokenizer = this.tapSourceTokenizer.CreateLookaheadTokenizer();
+			if ( !tokenizer.Get().Symbol.Equals( AmbiguityResolverTokenizer.Symbol_IDENTIFIER ) )
+			{
+				return;
+			}
+
+			Symbol la2Symbol = tokenizer.Get().Symbol;
+			if ( la2Symbol.Equals( AmbiguityResolverTokenizer.Symbol_EQ ) || la2Symbol.Equals( AmbiguityResolverTokenizer.Symbol_COMMA ) || la2Symbol.Equals( AmbiguityResolverTokenizer.Symbol_SEMI ) )
+			{
+				parserLASymbol.Symbol = AmbiguityResolverTokenizer.Symbol_PSEUDO_NULLABLE;
+			}
+		}
+
+		/// <summary>
 		/// At the start of a switch block, a following 'default' gets a label prefix marker
 		/// regardless of what comes after it.
 		/// </summary>
@@ -409,6 +443,8 @@ namespace MELMEREN.CSharpParser
 
 		private static readonly Symbol Symbol_COLON = CSharpParser.GetCSharpSymbol( SymbolConstants.COLON );
 
+		private static readonly Symbol Symbol_COMMA = CSharpParser.GetCSharpSymbol( SymbolConstants.COMMA );
+
 		private static readonly Symbol Symbol_CONDITIONAL_EXPR_AMBIGUITY = CSharpParser.GetCSharpSymbol( SymbolConstants.CONDITIONAL_EXPR_AMBIGUITY );
 
 		private static readonly Symbol Symbol_DECIMAL_INTEGER_LITERAL = CSharpParser.GetCSharpSymbol( SymbolConstants.DECIMAL_INTEGER_LITERAL );
@@ -416,6 +452,8 @@ namespace MELMEREN.CSharpParser
 		private static readonly Symbol Symbol_DEFAULT = CSharpParser.GetCSharpSymbol( SymbolConstants.DEFAULT );
 
 		private static readonly Symbol Symbol_DOT = CSharpParser.GetCSharpSymbol( SymbolConstants.DOT );
+
+		private static readonly Symbol Symbol_EQ = CSharpParser.GetCSharpSymbol( SymbolConstants.EQ );
 
 		private static readonly Symbol Symbol_EXCLAM = CSharpParser.GetCSharpSymbol( SymbolConstants.EXCLAM );
 
@@ -435,6 +473,8 @@ namespace MELMEREN.CSharpParser
 		/// Solver state used by the nullable check; it must match the generated grammar tables.
 		/// </summary>
 		private static readonly LRState LRState_NullableOrConditionalExprSolver = CSharpParser.CSharpGrammar.GetLRState( 200 );
+
+		private static readonly Symbol Symbol_LV_TYPE = CSharpParser.GetCSharpSymbol( SymbolConstants.LV_TYPE );
 
 		private static readonly Symbol Symbol_LPARAN = CSharpParser.GetCSharpSymbol( SymbolConstants.LPARAN );
 
@@ -461,6 +501,8 @@ namespace MELMEREN.CSharpParser
 		private static readonly Symbol Symbol_REGULAR_STRING_LITERAL = CSharpParser.GetCSharpSymbol( SymbolConstants.REGULAR_STRING_LITERAL );
 
 		private static readonly Symbol Symbol_RPARAN = CSharpParser.GetCSharpSymbol( SymbolConstants.RPARAN );
+
+		private static readonly Symbol Symbol_SEMI = CSharpParser.GetCSharpSymbol( SymbolConstants.SEMI );
 
 		private static readonly Symbol Symbol_SWITCH_SECTION_ENTERED = CSharpParser.GetCSharpSymbol( SymbolConstants.SWITCH_SECTION_ENTERED );
 
