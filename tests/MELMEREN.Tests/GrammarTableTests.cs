@@ -120,12 +120,32 @@ namespace MELMEREN.Tests
 				"    private int count = 0;\n" +
 				"    public int Count { get { return count; } }\n" +
 				"    public void Add(int n, int* data) { int? limit = null; for (int i = 0; i < n; i++) count += i * 2; Console.WriteLine(\"done\"); }\n" +
+				"    void Link(Node* node) { int* at = &count; *at = *at + 1; node->next = null; Next()->prev = node; }\n" +
 				"  }\n" +
 				"}\n")));
 			Assert.Empty(parser.Errors);
 			// The reductions carry the rule numbers the reduce code switches on (019 RuleConstants).
 			Assert.Contains(599, parser.Rules); // CLASS_DECLARATION_HEADER_CLASS_IDENTIFIER
 			Assert.Contains(665, parser.Rules); // METHOD_DECLARATION_HEADER2 (void)
+			Assert.Contains(304, parser.Rules); // UNSAFE_UNARY_EXPRESSION_AMP
+			Assert.Contains(977, parser.Rules); // UNSAFE_POINTER_INDIRECTION_EXPRESSION_TIMES
+			Assert.Contains(978, parser.Rules); // UNSAFE_POINTER_MEMBER_ACCESS_MINUSGT_IDENTIFIER1 (a primary)
+			Assert.Contains(979, parser.Rules); // UNSAFE_POINTER_MEMBER_ACCESS_MINUSGT_IDENTIFIER2 (a name)
+		}
+
+		// The '?' of a nullable type is told from a conditional operator by 019's
+		// AmbiguityResolverTokenizer, so these go through CSharpParser itself.
+		[Fact]
+		public void CSharpParserTellsANamedNullableTypeFromAConditional()
+		{
+			MELMEREN.CSharpParser.CSharpParser parser = new MELMEREN.CSharpParser.CSharpParser();
+			List<ParserError> errors = new List<ParserError>();
+			parser.Error += (sender, e) => errors.Add(e.Error);
+			Assert.True(MELMEREN.CSharpParser.CSharpParser.Launcher.Default.ParseFile(parser, new MELMEREN.CSharpParser.CSharpTokenizer(new ScannerReader(new StringReader(
+				"class C {\n" +
+				"  void M(Point? at, int? n) { Point? p = at; Sys.Point? q = null, r; List<int>? s; using (Res? u = null) { } int k = flag ? 1 : 2; using (flag ? a : b) { } }\n" +
+				"}\n")))));
+			Assert.Empty(errors);
 		}
 
 		[Fact]
