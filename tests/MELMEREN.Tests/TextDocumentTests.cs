@@ -161,6 +161,36 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The find window's operator finds the next match after the caret and replaces whole
+		// words in the matching case only.
+		[Fact]
+		public void FindSelectsTheNextMatchAndReplaceAllTakesWholeWordsOfTheCase()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.Size = new Size(300, 200);
+				form.Controls.Add(editor);
+				editor.Document.Load("int count;\ncount = count + 1;\nCount = recount;");
+				FindWindow window = DefaultFindController.DefaultWindow;
+				window.Editor = editor;
+				window.FindWhat = "count";
+				window.ReplaceWith = "n";
+				window.MatchCase = true;
+				window.MatchWholeWord = true;
+				window.SearchUp = false;
+				window.Method = FindMethod.Exact;
+
+				editor.Controller.ProcessMovement(At(0, 0), false, false);
+				DefaultFindController.DefaultFindOperator.FindNext(window, editor);
+				Assert.Equal(At(0, 4), editor.Controller.Selection.Start);
+				Assert.Equal(At(0, 9), editor.Controller.Selection.End);
+
+				DefaultFindController.DefaultFindOperator.ReplaceAll(window, editor);
+				Assert.Equal(new[] { "int n;", "n = n + 1;", "Count = recount;" }, Lines(editor.Document));
+			}
+		}
+
 		[Fact]
 		public void ClipboardKeysOfTheEditorStayADemoLimitation()
 		{
