@@ -1154,15 +1154,15 @@ namespace MELMEREN.Baltie4.IconCode {
 						break;
 
 					// Data classification votes
-					case MELMEREN.CSharpParser.RuleConstants.LV_TYPE_OR_EXPRESSION_NAME: // data
-					case MELMEREN.CSharpParser.RuleConstants.LV_TYPE_OR_EXPRESSION_NAME0:
-					case MELMEREN.CSharpParser.RuleConstants.LV_TYPE_OR_EXPRESSION_NAME0_DOT:
+					// A name votes where it is read as an expression; a name itself keeps its Data,
+					// which LV_NAME_TYPE and array types read as a GeneralName.
+					case MELMEREN.CSharpParser.RuleConstants.UNARY_EXPRESSION2: // data
+					case MELMEREN.CSharpParser.RuleConstants.ELEMENT_ACCESS2:
 						lhsSymbol.Data = ExpressionClassification.MemberAccessSyntaxValid;
 						break;
 
 					case MELMEREN.CSharpParser.RuleConstants.MEMBER_ACCESS_DOT_IDENTIFIER: // data
 					case MELMEREN.CSharpParser.RuleConstants.ELEMENT_ACCESS:
-					case MELMEREN.CSharpParser.RuleConstants.ELEMENT_ACCESS2:
 						// Suffixes keep only the member-access bit of their base expression and
 						// drop its kind.
 						lhsSymbol.Data = ToExpressionClassification(run.Stack[rule, 0].Data) & ExpressionClassification.MemberAccessSyntaxValid;

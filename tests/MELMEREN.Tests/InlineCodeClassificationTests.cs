@@ -28,6 +28,8 @@ namespace MELMEREN.Tests
 		public void InlineStatementsAreStatements()
 		{
 			Assert.Equal(SymbolConstants.INLINESTATEMENTS.ToString(), SymbolOf("a(); b();"));
+			Assert.Equal(SymbolConstants.INLINESTATEMENTS.ToString(), SymbolOf("S s = null; a();"));
+			Assert.Equal(SymbolConstants.INLINESTATEMENTS.ToString(), SymbolOf("S? s = null; a();"));
 		}
 
 		[Fact]
