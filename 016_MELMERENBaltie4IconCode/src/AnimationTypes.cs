@@ -547,7 +547,7 @@ namespace MELMEREN.Baltie4.IconCode
     }
 
     /// <summary>
-    /// The loop time icon maps to LoopDuration, a double; help must name that same property.
+    /// The loop time icon maps to Duration, the length of one loop (a double); help must name that same property.
     /// </summary>
     [System.Serializable()]
     public class AnimationLoopTimeCommand : AnimationCommand
@@ -565,9 +565,9 @@ namespace MELMEREN.Baltie4.IconCode
         public override string GetMethodCall(int argumentCount)
         {
             if (argumentCount == 1)
-                return "{0}.LoopDuration";
+                return "{0}.Duration";
             else if (argumentCount == 2)
-                return "{0}.LoopDuration = {1}";
+                return "{0}.Duration = {1}";
             else
                 return null;
         }
@@ -586,7 +586,7 @@ namespace MELMEREN.Baltie4.IconCode
 
         public override HelpResolverStrategy[] DynamicHelp
         {
-            get { return new HelpResolverStrategy[] { new HelpResolverStrategyProperty("LoopDuration") }; }
+            get { return new HelpResolverStrategy[] { new HelpResolverStrategyProperty("Duration") }; }
         }
         #endregion
     }

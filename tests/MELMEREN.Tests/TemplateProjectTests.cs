@@ -116,7 +116,8 @@ namespace MELMEREN.Tests
 			// table[0] go (an object-method icon), table[0] visibility(false),
 			// table[0] phase(ToInt32 Sqrt(4)) (an object-property icon, and a transformation icon
 			// made in the editor's way, from a prototype) and table[0].phase(ToInt32(2)) in
-			// the icon method of a new 2D project.
+			// the icon method of a new 2D project, with table[0] loop count(2), phase loop count(2),
+			// loop time(4) and rewind.
 			Project project = TemplateManager.TemplateFromName("Baltie 2D Application").ProjectTemplate.FileTemplate.LoadTemplate();
 			IconCodeClass form = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
 			IconMethod main = form.Members.Cast<object>().OfType<IconMethod>().Single();
@@ -128,6 +129,10 @@ namespace MELMEREN.Tests
 			IconCollection icons = ((IconCode)main.Code.Value).Icons;
 			icons.AddRange(IconCode.FromSourceString(
 				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationGo,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationLoopCount,RoundBracket_Start,Number_Two,RoundBracket_End,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationPhaseLoopCount,RoundBracket_Start,Number_Two,RoundBracket_End,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationLoopTime,RoundBracket_Start,Number_Four,RoundBracket_End,EOL," +
+				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationRewind,EOL," +
 				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationVisibility,RoundBracket_Start,VarCall_Constant~False,RoundBracket_End,EOL," +
 				"AnimationTable,SquareBracket_Start,Number_Zero,SquareBracket_End,AnimationPhase,RoundBracket_Start"));
 			icons.AddRange(new IconCommand[] { new PrototypeCommand(toInt32) });
@@ -144,6 +149,10 @@ namespace MELMEREN.Tests
 			}
 			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
 			Assert.Contains("this.BaltieArea.AnimationTable[0].Start();", lines);
+			Assert.Contains("this.BaltieArea.AnimationTable[0].LoopCount = 2;", lines);
+			Assert.Contains("this.BaltieArea.AnimationTable[0].PhaseLoopCount = 2;", lines);
+			Assert.Contains("this.BaltieArea.AnimationTable[0].Duration = 4;", lines);
+			Assert.Contains("this.BaltieArea.AnimationTable[0].Rewind();", lines);
 			Assert.Contains("this.BaltieArea.AnimationTable[0].Sprite.Visible = false;", lines);
 			Assert.Contains("this.BaltieArea.AnimationTable[0].CurrentFrame = System.Convert.ToInt32(System.Math.Sqrt(4));", lines);
 			// The dot icon between the object and its member; one value in brackets after a

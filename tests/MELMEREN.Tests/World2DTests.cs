@@ -4,6 +4,7 @@ using MELMEREN.Activation;
 using MELMEREN.Baltie;
 using MELMEREN.Baltie2D;
 using MELMEREN.DirectX.DirectMusic;
+using MELMEREN.XSpace;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -12,7 +13,8 @@ namespace MELMEREN.Tests
 	// provider never hands out a licence that holds a key, the activation server's stand-in
 	// refuses every session, the direction names of older programs mean the same headings, and
 	// sounds play only while the audio engine is up, and Balties' messages are taken by sender
-	// and text in the order they came.
+	// and text in the order they came, and an animator with a loop count stops after that many
+	// loops and rewinds to its start, and its frames loop as its phase loop says.
 	public class World2DTests
 	{
 		[LicenseProvider(typeof(MELMERENLicenseProvider))]
@@ -142,6 +144,75 @@ namespace MELMEREN.Tests
 			Assert.False(baltie.Go());
 			Assert.Equal(area.FieldCountX - 1, baltie.FieldX);
 			Assert.Equal(3, baltie.FieldY);
+		}
+
+		[Fact]
+		public void AnAnimatorWithALoopCountStopsAtTheEndOfItsLastLoop()
+		{
+			XSprite sprite = new XSprite();
+			XSimpleSpriteAnimator animator = new XSimpleSpriteAnimator();
+			animator.Sprite = sprite;
+			animator.SetEndPosition(4, 0);
+			animator.Loop = XAnimationLoop.Forward;
+			animator.LoopCount = 2;
+			animator.Start();
+			sprite.Animate(0.0, 1.5);
+			Assert.True(animator.IsRunning);
+			sprite.Animate(0.0, 1.0);
+			Assert.False(animator.IsRunning);
+			Assert.Equal(4f, animator.Position.X, 3);
+
+			// Without a count the loops go on.
+			animator.LoopCount = 0;
+			animator.Start();
+			sprite.Animate(0.0, 2.5);
+			Assert.True(animator.IsRunning);
+			animator.Stop();
+		}
+
+		[Fact]
+		public void RewindGoesBackToTheStartAndARunningAnimationCarriesOn()
+		{
+			XSprite sprite = new XSprite();
+			XSimpleSpriteAnimator animator = new XSimpleSpriteAnimator();
+			animator.Sprite = sprite;
+			animator.SetEndPosition(4, 0);
+			animator.Start();
+			sprite.Animate(0.0, 1.0);
+			Assert.False(animator.IsRunning);
+			Assert.Equal(4f, animator.Position.X, 3);
+			animator.Rewind();
+			Assert.Equal(0f, animator.Position.X, 3);
+
+			animator.Loop = XAnimationLoop.Forward;
+			animator.LoopCount = 1;
+			animator.Start();
+			sprite.Animate(0.0, 0.75);
+			animator.Rewind();
+			Assert.Equal(0f, animator.Position.X, 3);
+			Assert.True(animator.IsRunning);
+			sprite.Animate(0.0, 0.75);
+			Assert.True(animator.IsRunning);
+			sprite.Animate(0.0, 0.5);
+			Assert.False(animator.IsRunning);
+		}
+
+		[Fact]
+		public void APhaseLoopRunsTheFramesThatManyTimesInAPass()
+		{
+			XSprite2D sprite = new XSprite2D(new System.Drawing.Bitmap(40, 10), 4, 1);
+			XSimpleSpriteAnimator animator = new XBillboardSpriteAnimator();
+			animator.Sprite = sprite;
+			animator.EndFrame = 3;
+			animator.PhaseLoop = XAnimationLoop.Forward;
+			animator.PhaseLoopCount = 2;
+			animator.Animate(0.6, 0.6, false);
+			Assert.Equal(0, sprite.Frame);
+			animator.Animate(0.4, 0.4, false);
+			Assert.Equal(3, sprite.Frame);
+			animator.PhaseLoop = XAnimationLoop.None;
+			animator.Animate(0.4, 0.4, false);
+			Assert.Equal(1, sprite.Frame);
 		}
 	}
 }

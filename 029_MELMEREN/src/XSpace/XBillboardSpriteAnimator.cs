@@ -45,6 +45,7 @@ namespace MELMEREN.XSpace
 		{
 			// The base moves the sprite along its path first; then frames and colour are applied.
 			base.OnAnimate(relativeTime, frameRelativeTime, backward);
+			frameRelativeTime = GetPhaseRelativeTime(frameRelativeTime, ref backward);
 
 			XBillboardSprite sprite = BillboardSprite;
 
@@ -148,7 +149,7 @@ namespace MELMEREN.XSpace
 			frameBack = startFrame > endFrame;
 			frameCount = Math.Abs(endFrame - startFrame) + 1;
 
-			if (phaseLoop == XAnimationLoop.PingPong)
+			if ((phaseLoopType == XAnimationLoop.None ? phaseLoop : phaseLoopType) == XAnimationLoop.PingPong)
 			{
 				// PingPong divides by frameCount minus 1 so the last frame is reached exactly at
 				// the end. Other loop modes divide by frameCount, giving each frame an equal

@@ -359,6 +359,106 @@ namespace MELMEREN.XSpace
 			}
 		}
 
+		/// <summary>
+		/// Number of loops the animation runs before it stops; 0 loops on until Stop. Counts only
+		/// while Loop is a loop mode (with None the animation runs once).
+		/// </summary>
+		public int LoopCount
+		{
+			get
+			{
+				return loopCount;
+			}
+			set
+			{
+				if (value < 0) throw new System.ArgumentOutOfRangeException("value");
+				lock (SyncRoot)
+				{
+					loopCount = value;
+				}
+			}
+		}
+
+		internal XAnimationLoop phaseLoopType = XAnimationLoop.None;
+		internal int phaseLoopCount = 1;
+
+		/// <summary>
+		/// How the frames (phases) repeat during one pass: with None they run once along the
+		/// pass, otherwise PhaseLoopCount times, forward, backward or to and fro.
+		/// </summary>
+		public XAnimationLoop PhaseLoop
+		{
+			get
+			{
+				return phaseLoopType;
+			}
+			set
+			{
+				lock (SyncRoot)
+				{
+					phaseLoopType = value;
+					UpdateAnimationInfo();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Number of times the frames run through during one pass when PhaseLoop is a loop mode.
+		/// </summary>
+		public int PhaseLoopCount
+		{
+			get
+			{
+				return phaseLoopCount;
+			}
+			set
+			{
+				if (value < 1) throw new System.ArgumentOutOfRangeException("value");
+				lock (SyncRoot)
+				{
+					phaseLoopCount = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Maps the point of the pass to the point of the frames' loop, as PhaseLoop and
+		/// PhaseLoopCount say; backward tells whether the frames run from the end.
+		/// </summary>
+		internal double GetPhaseRelativeTime(double frameRelativeTime, ref bool backward)
+		{
+			double phases = frameRelativeTime * phaseLoopCount;
+			switch (phaseLoopType)
+			{
+				case XAnimationLoop.Forward:
+					backward = false;
+					return phases >= phaseLoopCount ? 1.0 : phases - System.Math.Floor(phases);
+				case XAnimationLoop.Backward:
+					backward = true;
+					return phases >= phaseLoopCount ? 0.0 : 1.0 - (phases - System.Math.Floor(phases));
+				case XAnimationLoop.PingPong:
+					double phase = phases - 2.0 * System.Math.Floor(phases / 2.0);
+					backward = phase > 1.0;
+					return backward ? 2.0 - phase : phase;
+				default:
+					return frameRelativeTime;
+			}
+		}
+
+		/// <summary>
+		/// Goes back to the start of the animation: the sprite is put at the start of the first
+		/// pass and on its first frame, and a running animation carries on from there.
+		/// </summary>
+		public void Rewind()
+		{
+			lock (SyncRoot)
+			{
+				// A start delay still pending is kept.
+				elapsed = System.Math.Min(elapsed, 0.0);
+				Animate(0.0, 0.0, phaseLoop == XAnimationLoop.Backward);
+			}
+		}
+
 		public void SetLinePath()
 		{
 			lock (SyncRoot)

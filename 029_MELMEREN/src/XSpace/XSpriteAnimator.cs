@@ -18,7 +18,8 @@ namespace MELMEREN.XSpace
 		internal XSprite sprite;
 		internal double duration = 1.0;
 		internal XAnimationLoop phaseLoop = XAnimationLoop.None;
-		private double elapsed;
+		internal int loopCount;
+		internal double elapsed;
 		private bool running;
 		private bool handlerInstalled;
 		private XSpriteAnimateHandler handler;
@@ -267,6 +268,14 @@ namespace MELMEREN.XSpace
 						finished = passes >= 1.0;
 						t = finished ? 1.0 : passes;
 						break;
+				}
+				if (loopCount > 0 && phaseLoop != XAnimationLoop.None && passes >= loopCount)
+				{
+					// The last loop ends where its pass ends: at the end going forward, at the
+					// start going backward.
+					finished = true;
+					backward = phaseLoop == XAnimationLoop.Backward || (phaseLoop == XAnimationLoop.PingPong && loopCount % 2 == 0);
+					t = backward ? 0.0 : 1.0;
 				}
 				Animate(t, t, backward);
 				if (finished)
