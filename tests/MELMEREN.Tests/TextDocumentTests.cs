@@ -168,11 +168,12 @@ namespace MELMEREN.Tests
 		{
 			using (Form form = new Form())
 			using (KeyedEditor editor = new KeyedEditor())
+			using (FindWindow window = new FindWindow())
 			{
 				editor.Size = new Size(300, 200);
 				form.Controls.Add(editor);
 				editor.Document.Load("int count;\ncount = count + 1;\nCount = recount;");
-				FindWindow window = DefaultFindController.DefaultWindow;
+				window.FindOperator = DefaultFindController.DefaultFindOperator;
 				window.Editor = editor;
 				window.FindWhat = "count";
 				window.ReplaceWith = "n";
