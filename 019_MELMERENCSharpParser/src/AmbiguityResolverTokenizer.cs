@@ -121,6 +121,11 @@ namespace MELMEREN.CSharpParser
 				case RuleConstants.LV_TYPE_OR_EXPRESSION_NAME:
 					this.SolveLocalNullableType( stack, rule, ref laSymbol );
 					break;
+
+				case RuleConstants.MODIFIERS_OPT:
+				case RuleConstants.MODIFIERS_OPT2:
+					this.SolveMemberNullableType( ref laSymbol );
+					break;
 			}
 		}
 
@@ -341,6 +346,24 @@ namespace MELMEREN.CSharpParser
 			if ( la2Symbol.Equals( AmbiguityResolverTokenizer.Symbol_EQ ) || la2Symbol.Equals( AmbiguityResolverTokenizer.Symbol_COMMA ) || la2Symbol.Equals( AmbiguityResolverTokenizer.Symbol_SEMI ) )
 			{
 				parserLASymbol.Symbol = AmbiguityResolverTokenizer.Symbol_PSEUDO_NULLABLE;
+			}
+		}
+
+		/// <summary>
+		/// A '?' right after the first token of a member's type is a nullable marker. It is
+		/// relabelled here, before the type is read, as no state there shifts a plain '?'.
+		/// </summary>
+		private void SolveMemberNullableType( ref ParseSymbol parserLASymbol )
+		{
+			if ( parserLASymbol == null )
+			{
+				return;
+			}
+
+			ParseSymbol la1Symbol = this.tapSourceTokenizer.CreateLookaheadTokenizer().Get();
+			if ( la1Symbol.Symbol.Equals( AmbiguityResolverTokenizer.Symbol_QUESTION ) )
+			{
+				la1Symbol.Symbol = AmbiguityResolverTokenizer.Symbol_PSEUDO_NULLABLE;
 			}
 		}
 

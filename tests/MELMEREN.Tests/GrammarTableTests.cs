@@ -143,6 +143,7 @@ namespace MELMEREN.Tests
 			parser.Error += (sender, e) => errors.Add(e.Error);
 			Assert.True(MELMEREN.CSharpParser.CSharpParser.Launcher.Default.ParseFile(parser, new MELMEREN.CSharpParser.CSharpTokenizer(new ScannerReader(new StringReader(
 				"class C {\n" +
+				"  S? f; S? P { get; } S? M() { return null; } public static S? F; int? g; int? Q { get; } int? N() { return null; } string? t;\n" +
 				"  void M(Point? at, int? n) { Point? p = at; Sys.Point? q = null, r; List<int>? s; using (Res? u = null) { } int k = flag ? 1 : 2; using (flag ? a : b) { } }\n" +
 				"}\n")))));
 			Assert.Empty(errors);
