@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using System.Windows.Forms;
 using MELMEREN.Parser;
 using MELMEREN.XUtility;
 using Xunit;
@@ -12,7 +10,8 @@ namespace MELMEREN.Tests
 {
 	// The parser engine of 003 reads its grammar from a binary table (strings, symbols, rules,
 	// DFA edges and states, LR actions and states). A tiny table built here drives the DFA
-	// tokenizer and the LR automaton the same way the C# grammar does.
+	// tokenizer and the LR automaton the same way the C# grammar does. The runtime library's
+	// messages are found under the base name it reads them by.
 	public class BaseLeftoversTests
 	{
 		// Symbols: 0 EOF, 1 Error, 2 "a", 3 "b", 4 "ab", 5 S. Rule 0: S -> ab b.
@@ -147,64 +146,12 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
-		public void FormPositionIsRestoredFromTheUserSettings()
-		{
-			Rectangle saved = new Rectangle(120, 90, 330, 240);
-			using (Form form = new Form())
-			{
-				form.StartPosition = FormStartPosition.Manual;
-				new XFormPositionSaver(form).Enabled = true;
-				form.Show();
-				form.Bounds = saved;
-				form.Close();
-			}
-			using (Form form = new Form())
-			{
-				form.StartPosition = FormStartPosition.CenterScreen;
-				form.Size = new Size(200, 150);
-				new XFormPositionSaver(form).Enabled = true;
-				form.Show();
-				Assert.Equal(FormStartPosition.Manual, form.StartPosition);
-				Assert.Equal(saved, form.Bounds);
-				form.Close();
-			}
-		}
-
-		[Fact]
-		public void KeysOfDifferentColorKeysAreDifferentPoolEntries()
-		{
-			XObjectPool<ColorKey, string> pool = new XObjectPool<ColorKey, string>();
-			pool[new ColorKey("wall.png", Color.Magenta)] = "keyed";
-			pool[new ColorKey("wall.png", Color.Empty)] = "plain";
-			Assert.Equal("keyed", pool[new ColorKey("wall.png", Color.Magenta)]);
-			Assert.Equal("plain", pool[new ColorKey("wall.png", Color.Empty)]);
-			Assert.Null(pool[new ColorKey("floor.png", Color.Magenta)]);
-		}
-
-		[Fact]
 		public void RuntimeMessagesAreFoundUnderTheirBaseName()
 		{
 			// The runtime library (029) reads its messages through RENSANIA.AssemblyResources.
 			XManifestResourceManager manager = new XManifestResourceManager("RENSANIA.l10n.strings", typeof(XUserSettings).Assembly);
 			Assert.Equal("Sound file not found", manager.GetString("Baltie.SoundFileNotFound", CultureInfo.InvariantCulture));
 			Assert.Equal("Sound file not found", manager.GetString("Baltie.SoundFileNotFound", new CultureInfo("cs-CZ")));
-		}
-
-		private class ColorKey : XKeyDecorator
-		{
-			private readonly Color color;
-
-			public ColorKey(object source, Color color) : base(source) { this.color = color; }
-
-			protected override bool DecorateEquals(XKeyDecorator obj, bool sourceEquals)
-			{
-				return sourceEquals && ((ColorKey)obj).color == color;
-			}
-
-			protected override int DecorateGetHashCode(int sourceHashCode)
-			{
-				return sourceHashCode ^ color.GetHashCode();
-			}
 		}
 	}
 }

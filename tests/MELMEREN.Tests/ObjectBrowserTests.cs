@@ -106,10 +106,12 @@ namespace MELMEREN.Tests
 			"<Class Cref=\"T:Lib.Shapes.Square\" Name=\"Square\" FullName=\"Lib.Shapes.Square\" Icon=\"2\"/>" +
 			"</Namespace></RootNamespace></MELMERENDoc>";
 
+		private static readonly string TempResourcePath = Path.Combine(Path.GetTempPath(), "ob");
+
 		private static string Transform(string page)
 		{
 			XsltArgumentList args = new XsltArgumentList();
-			args.AddParam("TempResourcePath", string.Empty, "/tmp/ob");
+			args.AddParam("TempResourcePath", string.Empty, TempResourcePath);
 			StringWriter html = new StringWriter();
 			LoadPage(page).Transform(XmlReader.Create(new StringReader(GeneratedXml)), args, html);
 			return html.ToString();
@@ -123,9 +125,9 @@ namespace MELMEREN.Tests
 			Assert.Contains("<a href=\"about:black#sgphelp://T:Lib.Shapes.Square\">Square</a>", html);
 			Assert.Contains("A round shape, see <a href=\"about:black#sgphelp://T:Lib.Shapes.Square\">", html);
 			Assert.Contains("<a href=\"about:black#sgphelp://M:Lib.Shapes.Square.@@@ctor\">Lib.Shapes.Square.#ctor</a>", html);
-			Assert.Contains("src=\"file:////tmp/ob/2.png\"", html);
+			Assert.Contains("src=\"file:///" + TempResourcePath + "/2.png\"", html);
 			Assert.Contains("<a href=\"about:black#sgphelp://R:Lib\">Lib</a>", html);
-			Assert.Contains("/tmp/ob/default.css", html);
+			Assert.Contains(TempResourcePath + "/default.css", html);
 		}
 
 		[Fact]

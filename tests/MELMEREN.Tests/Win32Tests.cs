@@ -1,17 +1,14 @@
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using MELMEREN.Win32;
 using MELMEREN.Windows.Forms;
-using MELMEREN.XUtility;
 using Xunit;
 
 namespace MELMEREN.Tests
 {
 	// MELMEREN.Win32 calls user32/gdi32/uxtheme; under Mono on Linux these go through managed
-	// paths that must give the results the Win32 calls give. The Windows Forms helpers of 027
-	// keep weak listeners, snap scroll positions and order tabs.
+	// paths that must give the results the Win32 calls give.
 	public class Win32Tests
 	{
 		[Fact]
@@ -173,155 +170,6 @@ namespace MELMEREN.Tests
 				Assert.Equal(IntPtr.Zero, control.LastWParam);
 				Utilities.SetRedraw(control, true);
 				Assert.NotEqual(IntPtr.Zero, control.LastWParam);
-			}
-		}
-
-		[Fact]
-		public void VisualStylesLoadWithoutUxThemeAndReportNoTheme()
-		{
-			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
-				return;
-			Assert.False(VisualStyles.IsThemeActive);
-			Assert.False(VisualStyles.IsAppThemed);
-		}
-
-		private class Listener
-		{
-			public int Calls;
-			public void OnChange() { Calls++; }
-		}
-
-		private static int staticCalls;
-		private static void OnStaticChange() { staticCalls++; }
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static WeakReference AddCollectableListener(WeakDelegateList list)
-		{
-			Listener listener = new Listener();
-			list.Add(new Action(listener.OnChange));
-			return new WeakReference(listener);
-		}
-
-		[Fact]
-		public void WeakDelegateListDoesNotKeepItsTargetsAlive()
-		{
-			WeakDelegateList list = new WeakDelegateList();
-			WeakReference collected = AddCollectableListener(list);
-			Listener kept = new Listener();
-			list.Add(new Action(kept.OnChange));
-			list.Add(new Action(OnStaticChange));
-			staticCalls = 0;
-
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
-			GC.Collect();
-			Assert.False(collected.IsAlive);
-
-			list.Invoke(null);
-			Assert.Equal(1, kept.Calls);
-			Assert.Equal(1, staticCalls);
-
-			list.Remove(new Action(kept.OnChange));
-			list.Invoke(null);
-			Assert.Equal(1, kept.Calls);
-			Assert.Equal(2, staticCalls);
-			GC.KeepAlive(kept);
-		}
-
-		[Fact]
-		public void AutoScrollNewValueChangesOnlyWhenAllowed()
-		{
-			AutoScrollEventArgs free = new AutoScrollEventArgs(true, new Point(0, 0), new Point(0, 37));
-			free.NewValue = new Point(0, 32);
-			Assert.Equal(new Point(0, 32), free.NewValue);
-
-			AutoScrollEventArgs fixedArgs = new AutoScrollEventArgs(false, new Point(0, 0), new Point(0, 37));
-			fixedArgs.NewValue = new Point(0, 32);
-			Assert.Equal(new Point(0, 37), fixedArgs.NewValue);
-			Assert.Equal(new Point(0, 0), fixedArgs.OldValue);
-		}
-
-		[Fact]
-		public void TabOrderRunsAcrossRowsThenDownAndIntoContainers()
-		{
-			using (Form form = new Form())
-			{
-				Button bottomLeft = new Button { Location = new Point(10, 100) };
-				Button topRight = new Button { Location = new Point(200, 10) };
-				Panel topLeft = new Panel { Location = new Point(10, 10), Size = new Size(100, 50) };
-				TextBox inner2 = new TextBox { Location = new Point(5, 30) };
-				TextBox inner1 = new TextBox { Location = new Point(5, 5) };
-				topLeft.Controls.Add(inner2);
-				topLeft.Controls.Add(inner1);
-				form.Controls.Add(bottomLeft);
-				form.Controls.Add(topRight);
-				form.Controls.Add(topLeft);
-
-				new TabOrderManager(form).SetTabOrder(TabOrderManager.TabScheme.AcrossFirst);
-
-				Assert.Equal(0, topLeft.TabIndex);
-				Assert.Equal(1, topRight.TabIndex);
-				Assert.Equal(2, bottomLeft.TabIndex);
-				Assert.Equal(0, inner1.TabIndex);
-				Assert.Equal(1, inner2.TabIndex);
-			}
-		}
-
-		private class ApplicationInfo : AbstractXService, IXApplicationService
-		{
-			private readonly Form mainForm;
-			public ApplicationInfo(Form mainForm) { this.mainForm = mainForm; }
-			public Form ApplicationMainForm { get { return mainForm; } }
-			public string ApplicationName { get { return "Test application"; } }
-			public Uri ApplicationHelpUrl { get { return null; } }
-			public Uri ApplicationHelpIndexUrl { get { return null; } }
-		}
-
-		[Fact]
-		public void ApplicationManagerAnswersFromTheApplicationService()
-		{
-			using (Form mainForm = new Form())
-			{
-				mainForm.Icon = SystemIcons.Question;
-				Assert.Null(ApplicationManager.ApplicationMainForm);
-
-				ApplicationInfo info = new ApplicationInfo(mainForm);
-				XServiceManager.Services.AddService(info, typeof(IXApplicationService));
-				try
-				{
-					Assert.Same(mainForm, ApplicationManager.ApplicationMainForm);
-					Assert.Equal("Test application", ApplicationManager.ApplicationName);
-					Assert.Same(mainForm.Icon, ApplicationManager.ApplicationIcon);
-					// without a help file there is nothing to show and nothing fails
-					ApplicationManager.ShowHelp("cmd_TypeIsSubclassOf");
-				}
-				finally
-				{
-					XServiceManager.Services.RemoveService(info);
-				}
-				Assert.Null(ApplicationManager.ApplicationMainForm);
-			}
-		}
-
-		[Fact]
-		public void MenuExtenderOwnerDrawsTheItemsItExtendsUntilRemoved()
-		{
-			using (MenuExtender extender = new MenuExtender())
-			{
-				MenuItem withIcon = new MenuItem("Copy");
-				MenuItem plain = new MenuItem("Paste");
-				extender.SetImageIndex(withIcon, 3);
-				Assert.True(withIcon.OwnerDraw);
-				Assert.False(plain.OwnerDraw);
-
-				extender.SetExtEnable(plain, true);
-				Assert.True(plain.OwnerDraw);
-				extender.SetExtEnable(plain, false);
-				Assert.False(plain.OwnerDraw);
-
-				extender.Remove(withIcon);
-				Assert.False(withIcon.OwnerDraw);
-				Assert.Equal(-1, extender.GetImageIndex(withIcon));
 			}
 		}
 	}

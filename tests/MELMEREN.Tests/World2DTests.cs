@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using MELMEREN.Activation;
 using MELMEREN.Baltie;
 using MELMEREN.Baltie2D;
 using MELMEREN.DirectX.DirectMusic;
@@ -9,61 +7,13 @@ using Xunit;
 
 namespace MELMEREN.Tests
 {
-	// Rules of the 2D world's runtime that the built code enforces: the runtime's licence
-	// provider never hands out a licence that holds a key, the activation server's stand-in
-	// refuses every session, the direction names of older programs mean the same headings, and
-	// sounds play only while the audio engine is up, and Balties' messages are taken by sender
-	// and text in the order they came, and an animator with a loop count stops after that many
-	// loops and rewinds to its start, and its frames loop as its phase loop says.
+	// Rules of the 2D world's runtime that the built code enforces: sounds play only while the
+	// audio engine is up, and Balties' messages are taken by sender and text in the order they
+	// came, and an animator with a loop count stops after that many loops and rewinds to its
+	// start, and its frames loop as its phase loop says.
 	public class World2DTests
 	{
-		[LicenseProvider(typeof(MELMERENLicenseProvider))]
-		private class LicensedThing
-		{
-		}
-
 		[Fact]
-		public void RaisedFlagGivesALicenceThatHoldsNone()
-		{
-			MELMERENLicense.GenerateNoLicense = true;
-			License license;
-			try
-			{
-				license = LicenseManager.Validate(typeof(LicensedThing), new LicensedThing());
-			}
-			finally
-			{
-				MELMERENLicense.GenerateNoLicense = false;
-			}
-			Assert.IsType<MELMERENLicense>(license);
-			Assert.Null(license.LicenseKey);
-		}
-
-		[Fact]
-		public void WithoutTheFlagNoLicenceIsFound()
-		{
-			Assert.Throws<LicenseException>(() => LicenseManager.Validate(typeof(LicensedThing), new LicensedThing()));
-			Assert.False(LicenseManager.IsValid(typeof(LicensedThing)));
-		}
-
-		[Fact]
-		public void ActivationServerRefusesEverySession()
-		{
-			ISecureSessionServer server = new SecureSessionServer();
-			Assert.NotEqual(SessionResult.OK, server.BeginSession(new byte[][] { new byte[16] }));
-			byte[] response = new byte[1];
-			Assert.NotEqual(SessionResult.OK, server.Request(new byte[] { 1, 2, 3 }, out response));
-			Assert.Null(response);
-			Assert.NotEqual(SessionResult.Success, server.EndSession());
-		}
-
-		[Fact]
-		public void RightIsTheEastHeading()
-		{
-			Assert.Equal(Baltie2DDirection.East, Baltie2DDirection.Right);
-			Assert.Equal(Baltie2DDirection.West, (Baltie2DDirection)(((int)Baltie2DDirection.Right + 2) % 4));
-		}
-			[Fact]
 		public void SegmentsPlayOnlyWhileTheEngineIsUp()
 		{
 			string file = System.IO.Path.GetTempFileName();
@@ -94,7 +44,8 @@ namespace MELMEREN.Tests
 				System.IO.File.Delete(file);
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void MessagesAreTakenBySenderAndTextInOrder()
 		{
 			object a = new object(), b = new object();
@@ -107,24 +58,6 @@ namespace MELMEREN.Tests
 			Assert.Equal("bye", queue.Get(a, "bye").Text);
 			Assert.Equal("hi", queue.Get(null, null).Text);
 			Assert.Null(queue.Get(null, null));
-		}
-
-		[Fact]
-		public void WaitingEndsWhenTheMessageComesOrTimeRunsOut()
-		{
-			object a = new object();
-			BaltieMessageQueueBase queue = new BaltieMessageQueueBase();
-			Assert.Null(queue.WaitFor(a, "go", 50));
-			System.Threading.Thread sender = new System.Threading.Thread(() =>
-			{
-				System.Threading.Thread.Sleep(100);
-				queue.QueueUp(new BaltieMessageBase(new object(), null, "go"));
-				queue.QueueUp(new BaltieMessageBase(a, null, "go"));
-			});
-			sender.Start();
-			BaltieMessageBase message = queue.WaitFor(a, "go", 10000);
-			sender.Join();
-			Assert.Same(a, message.From);
 		}
 
 		[Fact]

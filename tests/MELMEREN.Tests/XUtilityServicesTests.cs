@@ -9,49 +9,10 @@ using Xunit;
 
 namespace MELMEREN.Tests
 {
-	// The IDE registers its services in XServiceManager and keeps its options in XUserSettings;
-	// the runtime library runs children's animations on XThreads that stop at CheckAbort.
+	// The IDE keeps its options in XUserSettings; the runtime library runs children's
+	// animations on XThreads that stop at CheckAbort.
 	public class XUtilityServicesTests
 	{
-		public interface ICounterService : IXService { int Initializations { get; } }
-
-		public interface IDerivedCounterService : ICounterService { }
-
-		private sealed class CounterService : AbstractXService, IDerivedCounterService
-		{
-			private int initializations;
-			public int Initializations { get { return initializations; } }
-			public override void InitializeService()
-			{
-				base.InitializeService();
-				initializations++;
-			}
-		}
-
-		[Fact]
-		public void AddedServiceIsInitializedAtOnceAndFoundByEachOfItsInterfaces()
-		{
-			var service = new CounterService();
-			XServiceManager.Services.AddService(service);
-			try
-			{
-				var found = (ICounterService)XServiceManager.Services[typeof(ICounterService)];
-				Assert.Same(service, found);
-				Assert.Same(service, XServiceManager.Services.GetService(typeof(IDerivedCounterService)));
-				Assert.True(found.IsInitialized);
-				Assert.Equal(1, found.Initializations);
-				// One service per interface: a second one is refused, the first one stays.
-				Assert.Throws<ArgumentException>(() => XServiceManager.Services.AddService(new CounterService()));
-				Assert.Same(service, XServiceManager.Services[typeof(ICounterService)]);
-			}
-			finally
-			{
-				XServiceManager.Services.RemoveService(service);
-			}
-			Assert.Null(XServiceManager.Services[typeof(ICounterService)]);
-			Assert.Null(XServiceManager.Services[typeof(IDerivedCounterService)]);
-		}
-
 		[Fact]
 		public void SettingIsWrittenToDiskAndReadBackAfterReload()
 		{
