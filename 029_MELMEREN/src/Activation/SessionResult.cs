@@ -9,7 +9,6 @@ namespace MELMEREN.Activation
 	public enum SessionResult
 	{
 		OK = 0,
-		Success = OK,
 		SerializationError,
 		SignatureError,
 		StateError
