@@ -13,7 +13,6 @@ namespace MELMEREN.Windows.Forms
 	/// stay clickable; items set to custom colors get the extender's own icon band and selection,
 	/// the others the system menu colors.
 	/// </summary>
-	[ProvideProperty("ExtEnable", typeof(MenuItem))]
 	[ProvideProperty("ImageIndex", typeof(MenuItem))]
 	public class MenuExtender : Component, IExtenderProvider
 	{
@@ -102,12 +101,6 @@ namespace MELMEREN.Windows.Forms
 		bool IExtenderProvider.CanExtend(object extendee)
 		{
 			return extendee is MenuItem && !(((MenuItem)extendee).Parent is MainMenu);
-		}
-
-		public bool GetExtEnable(IComponent component)
-		{
-			ItemInfo info = (ItemInfo)items[component];
-			return info != null && info.ExtEnable;
 		}
 
 		/// <summary>

@@ -29,34 +29,6 @@ namespace MELMEREN.Windows.Forms.Editor
         }
 
         /// <summary>
-        /// Gets the control in whose client coordinates the anchor rectangle is given; null when the
-        /// rectangle is in screen coordinates.
-        /// </summary>
-        [Browsable(false)]
-        public Control AnchorControl
-        {
-            get { return anchorControl; }
-        }
-
-        /// <summary>
-        /// Gets the rectangle the window is placed beside.
-        /// </summary>
-        [Browsable(false)]
-        public Rectangle AnchorRectangle
-        {
-            get { return anchorRectangle; }
-        }
-
-        /// <summary>
-        /// Gets the side of the anchor rectangle the window prefers.
-        /// </summary>
-        [Browsable(false)]
-        public RectAnchorPreferences AnchorPreferences
-        {
-            get { return anchorPreferences; }
-        }
-
-        /// <summary>
         /// Gets or sets the offset added to the position computed from the anchor.
         /// </summary>
         [Browsable(false)]

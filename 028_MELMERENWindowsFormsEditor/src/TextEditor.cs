@@ -204,15 +204,6 @@ namespace MELMEREN.Windows.Forms.Editor
 		}
 
 		/// <summary>
-		/// Gets the find controller that handles F3, Ctrl+F and Ctrl+H.
-		/// </summary>
-		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public DefaultFindController FindController
-		{
-			get { return findController; }
-		}
-
-		/// <summary>
 		/// Gets or sets whether the document may be changed through this editor.
 		/// </summary>
 		[DefaultValue(false)]
@@ -421,15 +412,6 @@ namespace MELMEREN.Windows.Forms.Editor
 		}
 
 		/// <summary>
-		/// Gets the display line shown at the top of the text area.
-		/// </summary>
-		[Browsable(false)]
-		public int TopLine
-		{
-			get { return topLine; }
-		}
-
-		/// <summary>
 		/// Gets the area of the control in which the text is drawn.
 		/// </summary>
 		[Browsable(false)]
@@ -588,14 +570,6 @@ namespace MELMEREN.Windows.Forms.Editor
 			while (index < mouseHooks.Count && mouseHooks[index].Key >= priority)
 				index++;
 			mouseHooks.Insert(index, new KeyValuePair<int, IMouseHook>(priority, mouseHook));
-		}
-
-		/// <summary>
-		/// Removes a mouse hook added by <see cref="AddMouseHook"/>.
-		/// </summary>
-		public void RemoveMouseHook(IMouseHook mouseHook)
-		{
-			mouseHooks.RemoveAll(entry => entry.Value == mouseHook);
 		}
 
 		/// <summary>

@@ -178,20 +178,6 @@ namespace MELMEREN.Debugging
 			return doc;
 		}
 
-		/// <summary>
-		/// Gets the documents of this module met so far.
-		/// </summary>
-		internal DebugDocument[] GetDocuments()
-		{
-			System.Collections.Generic.List<DebugDocument> list = new System.Collections.Generic.List<DebugDocument>();
-			lock (this.documents.SyncRoot)
-			{
-				foreach (DebugDocument document in this.documents)
-					list.Add(document);
-			}
-			return list.ToArray();
-		}
-
 		ICorDebugModule IComWrapper<ICorDebugModule>.ComObject
 		{
 			get { return this.icdModule; }

@@ -204,18 +204,6 @@ namespace MELMEREN.XSpace
 		}
 
 		/// <summary>
-		/// Replaces the folders the user chose and raises <see cref="UserFoldersChanged"/>.
-		/// </summary>
-		public static void SetCustomFindFolders(string[] folders)
-		{
-			lock (syncRoot) {
-				customFolders = folders == null ? new string[0] : (string[])folders.Clone();
-			}
-			EventHandler handler = UserFoldersChanged;
-			if (handler != null) handler(null, EventArgs.Empty);
-		}
-
-		/// <summary>
 		/// All folders searched, in search order, each once.
 		/// </summary>
 		public static string[] GetFindFolders()
