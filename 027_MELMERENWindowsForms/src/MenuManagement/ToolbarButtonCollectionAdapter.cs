@@ -168,6 +168,9 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 			ItemAdapter item = new ItemAdapter(this);
 
 			this.toolbar.Buttons.Insert(this.baseIndex + index, item);
+			// Under Mono, Insert leaves the button without its toolbar (no layout, no clicks); the
+			// indexer attaches it.
+			this.toolbar.Buttons[this.baseIndex + index] = item;
 			++this.count;
 
 			return item;
