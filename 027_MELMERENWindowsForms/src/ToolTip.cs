@@ -885,11 +885,13 @@ namespace MELMEREN.Windows.Forms
 				SetStyle(ControlStyles.ContainerControl | ControlStyles.Selectable, false);
 				UpdateStyles();
 
+				// Set before the font, whose change makes the handle: under Mono, ShowInTaskbar set
+				// on a made handle shows the still hidden window.
+				this.ShowInTaskbar = false;
 				this.BackColor = SystemColors.Info;
 				this.Font = Control.DefaultFont;
 				this.ForeColor = SystemColors.InfoText;
 				this.FormBorderStyle = FormBorderStyle.None;
-				this.ShowInTaskbar = false;
 				this.ResizeRedraw = true;
 			}
 			#endregion
