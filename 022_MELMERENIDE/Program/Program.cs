@@ -32,9 +32,11 @@ namespace MELMEREN.IDE
 
 			XSplashLauncher splash = new XSplashLauncher(Application.ProductName);
 			splash.Launch();
+			splash.WaitUntilDrawn();
 
 			RegisterServices();
 			StandardWorkspace mainWindow = CreateMainWindow();
+			splash.Release();
 			splash.Terminate(mainWindow);
 
 			Application.Run(mainWindow);
