@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -71,6 +73,11 @@ namespace MELMEREN.IDE
 			// The IDE's hub registers itself with its documents, code navigator, compiler error
 			// controller and debugger.
 			new IDEBackground();
+
+			// The editors' static constructors add their options pages, which View > Options shows
+			// before any editor is made.
+			RuntimeHelpers.RunClassConstructor(typeof(MELMEREN.IDE.TextEditor.TextEditorBase).TypeHandle);
+			RuntimeHelpers.RunClassConstructor(typeof(MELMEREN.Baltie4.Editor.BaltieEditorControl).TypeHandle);
 		}
 
 		/// <summary>
@@ -85,7 +92,10 @@ namespace MELMEREN.IDE
 				(IUICommandContainerService)services[typeof(IUICommandContainerService)],
 				(IMenuIconService)services[typeof(IMenuIconService)]);
 			((IDEBackground)services[typeof(IIDEBackground)]).MainWindow = mainWindow;
-			services.AddService(new IDEApplicationService(mainWindow, Application.ProductName, null, null));
+			// The help lies beside the program, under the names the 2D tiles editor's help has; where
+			// it cannot be shown, the help viewer says so.
+			services.AddService(new IDEApplicationService(mainWindow, Application.ProductName,
+				new Uri(Path.Combine(Application.StartupPath, "help.chm")), new Uri(Path.Combine(Application.StartupPath, "help.index"))));
 			services.AddService(new StatusBarServiceAdapter(mainWindow));
 			return mainWindow;
 		}
