@@ -188,7 +188,7 @@ namespace MELMEREN.Baltie
 
 		#region Component Designer
 
-		/// <summary>Ends the animation thread and disposes the panel.</summary>
+		/// <summary>Ends the animation threads and disposes the panel.</summary>
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
@@ -201,19 +201,11 @@ namespace MELMEREN.Baltie
 
 				if (this.animationThread != null)
 				{
-					Thread thread = this.animationThread.Thread;
-					try
-					{
-						if (thread.IsAlive && this.animationThread.IsStarted)
-						{
-							this.animationThread.Abort(0);
-						}
-					}
-					catch (ThreadStateException exc)
-					{
-						ErrorReportingLogger.ReportNonfatalException(exc);
-					}
-					this.animationThread.Remove();
+					// All animation threads end, the program's and those it started, before the
+					// panel disposes its world: a Baltie walking on one holds its own lock while it
+					// waits for the world's, which the world's disposal holds while it waits for
+					// the Baltie's.
+					XSpace.XSpace.AbortAllAnimationThreads();
 					this.animationThread = null;
 				}
 

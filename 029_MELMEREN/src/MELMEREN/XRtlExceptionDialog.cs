@@ -125,6 +125,11 @@ namespace MELMEREN
 		/// </summary>
 		public DialogResult ShowDialog(IWin32Window owner, Exception exception, bool wait)
 		{
+			// A thread stopped on request (its window closed) did not fail: nothing is shown.
+			if (exception is ThreadAbortException || exception is MELMEREN.XUtility.XThreadAbortException)
+			{
+				return DialogResult.None;
+			}
 			SetException(exception);
 			if (!wait) {
 				Thread thread = new Thread(delegate() {
