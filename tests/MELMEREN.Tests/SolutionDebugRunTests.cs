@@ -197,7 +197,7 @@ namespace MELMEREN.Tests
 				IBreakpoint breakpoint = CorDebuggerBreakpoint.FromCodeLocation(new Editor(), 4, 0);
 				debugger.Breakpoints.Add(breakpoint);
 				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
-				Assert.Equal("Location info: 5, 1", row.Text);
+				Assert.Equal("Line 5, column 1", row.Text);
 				Assert.True(row.Checked);
 
 				// Delete in the list removes the selected breakpoint from the debugger.
@@ -243,7 +243,7 @@ namespace MELMEREN.Tests
 				Assert.Same(editor, breakpoint.DocumentEditor);
 				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
 				// The breakpoint starts after the line's indent: line 3, column 2.
-				Assert.Equal("Location info: 3, 2", row.Text);
+				Assert.Equal("Line 3, column 2", row.Text);
 				Assert.True(row.Checked);
 
 				onMouseClick.Invoke(control, new object[] { click });
