@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MELMEREN.Baltie4.Editor;
+using MELMEREN.Baltie4.Editor.Glyphs.Design;
 using MELMEREN.IDE;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Services;
@@ -53,7 +54,7 @@ namespace MELMEREN.Tests
 			// The modal dialogs are answered as a user would: the options after each page was
 			// looked at, the error after it was read; the build dialog closes when the build ends.
 			System.Windows.Forms.Timer user = new System.Windows.Forms.Timer();
-			user.Interval = 100;
+			user.Interval = 50;
 			user.Tick += delegate
 			{
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
@@ -91,7 +92,7 @@ namespace MELMEREN.Tests
 				BaltieEditorControl editor = (BaltieEditorControl)main.DocumentTabs.SelectedTab.Controls[0];
 				editor.FindAndReplaceStrategy.Find();
 				Application.DoEvents();
-				Form find = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "FindAndReplaceForm");
+				FindAndReplaceForm find = Application.OpenForms.OfType<FindAndReplaceForm>().Single(f => f.Owner == main);
 				string findTitle = find.Text;
 				editor.FindAndReplaceStrategy.Replace();
 				Application.DoEvents();
