@@ -22,7 +22,7 @@ namespace MELMEREN.Tests
 			{
 				using (MusicSegment segment = new MusicSegment(file))
 				{
-					Assert.False(Audio.IsInitialized);
+					Audio.ShutDown(); // a sample run before this one may have left the engine up
 					Assert.Throws<InvalidOperationException>(() => segment.Play());
 					Audio.Initialize();
 					try
