@@ -85,6 +85,8 @@ namespace MELMEREN.SourceCode.Project
 
 				CompilerResults results = provider.CompileAssemblyFromFile(parameters, sources);
 				LocalizeErrors(results);
+				if (!results.Errors.HasErrors)
+					CopyReferences(parameters, outputDirectory);
 
 				if (batchService != null)
 					batchService.OnProjectCompiled(this.project, config, results);
@@ -173,6 +175,42 @@ namespace MELMEREN.SourceCode.Project
 			if (name.CodeBase != null && name.CodeBase.Length > 0)
 				return new Uri(name.CodeBase).LocalPath;
 			return name.Name + ".dll";
+		}
+
+		/// <summary>
+		/// Puts the referenced assemblies that are not the framework's (in the runtime's folder or
+		/// the global cache) beside the output, with the assemblies they reference that lie beside
+		/// them, as a build does, so that the built program finds them where it runs.
+		/// </summary>
+		private static void CopyReferences(CompilerParameters parameters, string outputDirectory)
+		{
+			string runtimeDirectory = Path.GetFullPath(RuntimeEnvironment.GetRuntimeDirectory()).TrimEnd(Path.DirectorySeparatorChar);
+			System.Collections.Generic.Queue<string> files = new System.Collections.Generic.Queue<string>();
+			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+			foreach (string file in parameters.ReferencedAssemblies)
+			{
+				if (Path.IsPathRooted(file))
+					files.Enqueue(file);
+			}
+			while (files.Count > 0)
+			{
+				string file = Path.GetFullPath(files.Dequeue());
+				Assembly assembly = Assembly.ReflectionOnlyLoadFrom(file);
+				string name = assembly.GetName().Name;
+				if (names.Contains(name) || assembly.GlobalAssemblyCache
+					|| string.Compare(Path.GetDirectoryName(file), runtimeDirectory, StringComparison.OrdinalIgnoreCase) == 0)
+					continue;
+				names.Add(name);
+				string target = Path.Combine(outputDirectory, Path.GetFileName(file));
+				if (string.Compare(Path.GetFullPath(target), file, StringComparison.OrdinalIgnoreCase) != 0)
+					File.Copy(file, target, true);
+				foreach (AssemblyName dependency in assembly.GetReferencedAssemblies())
+				{
+					string beside = Path.Combine(Path.GetDirectoryName(file), dependency.Name + ".dll");
+					if (File.Exists(beside))
+						files.Enqueue(beside);
+				}
+			}
 		}
 
 		/// <summary>
