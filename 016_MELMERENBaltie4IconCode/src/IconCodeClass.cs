@@ -249,6 +249,11 @@ namespace MELMEREN.Baltie4.IconCode
 
 		public virtual void PerformGeneration(IContainerGenerator containerGenerator, GeneratorWriter writer, IGenerator generator, ParserErrorHandler parserErrorHandler)
 		{
+			// The characters the icons use are fields of the class, which InitializeBalties sets.
+			foreach (AbstractCharacter character in characters)
+				if (character.Occurrence > 0)
+					writer.WriteLine("private " + character.CharacterCodeType + " " + character.GenerateVariableName(false) + ";");
+
 			// A program with no icons generates nothing, not even the blank line.
 			if (iconContent.Icons.Count == 0)
 				return;

@@ -66,6 +66,13 @@ namespace MELMEREN.Baltie4.IconCode
 		#endregion
 
 
+		/// <summary>
+		/// The counters of the counted cycles being generated, innermost last: each entry holds
+		/// the names of the iteration variable and of the final value. They belong to the run, so
+		/// runs of one parser on several threads (the build, the background check) keep their own.
+		/// </summary>
+		internal readonly System.Collections.Generic.List<string[]> CountedCycles = new System.Collections.Generic.List<string[]>();
+
 		#region Public services
 
 		public GenerationText GetText()

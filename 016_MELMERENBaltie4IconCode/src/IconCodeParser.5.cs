@@ -104,16 +104,6 @@ namespace MELMEREN.Baltie4.IconCode
 			return byName;
 		}
 
-		/// <summary>
-		/// The counters of the counted cycles being generated, innermost last: each entry holds
-		/// the names of the iteration variable and of the final value.
-		/// </summary>
-		private readonly List<string[]> countedCycles = new List<string[]>();
-
-		/// <summary>
-		/// The run the counters belong to; a new run starts with none.
-		/// </summary>
-		private Parser.ParseRun countedCyclesRun;
 		#endregion
 
 		#region ReduceAction
@@ -125,12 +115,6 @@ namespace MELMEREN.Baltie4.IconCode
 				base.ReduceAction(run, rule, lhsSymbol);
 				return;
 			}
-			if (this.countedCyclesRun != run)
-			{
-				this.countedCycles.Clear();
-				this.countedCyclesRun = run;
-			}
-
 			int count = rule.RhsCount;
 			ParseSymbol[] rhs = new ParseSymbol[count];
 			for (int i = 0; i < count; i++)
@@ -211,7 +195,7 @@ namespace MELMEREN.Baltie4.IconCode
 				case RuleConstants.COUNTED_CYCLE_ITERATION_VARIABLE_INFINITE:
 					// Reduced before the body: the counters of the cycle are named here, so the
 					// counter icons inside the body can refer to them.
-					this.countedCycles.Add(new string[] {
+					run.CountedCycles.Add(new string[] {
 						"I" + run.IssueIndex().ToString(CultureInfo.InvariantCulture),
 						"I" + run.IssueIndex().ToString(CultureInfo.InvariantCulture) });
 					return null;
@@ -220,7 +204,7 @@ namespace MELMEREN.Baltie4.IconCode
 				{
 					// EXPRESSION COUNTEDCYCLE COUNTED_CYCLE_ITERATION_VARIABLE_FINITE BODY:
 					// for (int I1 = 0, I2 = count ; I1 < I2 ; I1++) body
-					string[] counter = PopCountedCycle();
+					string[] counter = PopCountedCycle(run);
 					return new GenerationText(rhs[1].Data,
 						"for (int ", counter[0], " = 0, ", counter[1], " = ", Text(run, rhs[0]), " ; ",
 						counter[0], " < ", counter[1], " ; ", counter[0], "++)", Text(run, rhs[3]));
@@ -228,7 +212,7 @@ namespace MELMEREN.Baltie4.IconCode
 
 				case RuleConstants.STATEMENT_COMMON1_INFINITY_COUNTEDCYCLE:
 				{
-					string[] counter = PopCountedCycle();
+					string[] counter = PopCountedCycle(run);
 					return new GenerationText(rhs[1].Data,
 						"for (int ", counter[0], " = 0 ; ; ", counter[0], "++)", Text(run, rhs[3]));
 				}
@@ -275,6 +259,10 @@ namespace MELMEREN.Baltie4.IconCode
 
 				case RuleConstants.SWITCH_LABEL_DEFAULT:
 					return new GenerationText(rhs[0].Data, "default:", GeneratorWriter.NL);
+
+				case RuleConstants.BALTIE_EXPRESSION_TKNWAIT:
+				case RuleConstants.BALTIE_EXPRESSION_TKNWAITEXT_LPARAN_RPARAN:
+					return Wait(run, rhs);
 
 				case RuleConstants.PRIMARY_EXPRESSION_RANDOM:
 					return new GenerationText(rhs[0].Data, "RandomGenerator.Next()");
@@ -387,7 +375,8 @@ namespace MELMEREN.Baltie4.IconCode
 		/// <summary>
 		/// The call of a character's method: "baltie0.Go();" or "baltie0.Go(arguments);" as a
 		/// statement, without the ';' in an expression. The method has the name of the command's
-		/// type without "Baltie" and "Command"; the speed icon sets the character's Speed.
+		/// type without "Baltie" and "Command"; the speed icon sets the character's Speed, and the
+		/// say icon says its own text unless it has one in brackets.
 		/// </summary>
 		private GenerationText CharacterCall(IconCodeGenerateRun run, ParseSymbol[] rhs, ParseSymbol lhsSymbol, bool statement)
 		{
@@ -418,6 +407,9 @@ namespace MELMEREN.Baltie4.IconCode
 			GenerationText result = new GenerationText(command, variable, ".", method, "(");
 			if (arguments != null)
 				result.Add(arguments);
+			else if (command is BaltieSayCommand)
+				// The say icon's own text, when it has none in brackets.
+				result.Add("\"" + command.MakeGeneratedCodeSafeString(((BaltieSayCommand)command).Text.Value) + "\"");
 			result.Add(")" + end);
 			return result;
 		}
@@ -481,20 +473,50 @@ namespace MELMEREN.Baltie4.IconCode
 		private GenerationText CountedCycleCounter(IconCodeGenerateRun run, ParseSymbol symbol, ParseSymbol lhsSymbol)
 		{
 			IconCommand[] icons = (IconCommand[])symbol.Data;
-			int level = this.countedCycles.Count - icons.Length;
+			int level = run.CountedCycles.Count - icons.Length;
 			if (level < 0)
 			{
 				ReportError(run, new ParserError(InvalidArgument, symbol.Region, symbol.RegionStart, symbol.RegionEnd), true);
 				return new GenerationText(icons[0], String.Format(LocalizationManager.CurrentUICulture, ErrorText, InvalidArgument));
 			}
-			string[] counter = this.countedCycles[level];
+			string[] counter = run.CountedCycles[level];
 			return new GenerationText(icons[0], icons[0] is CountedCycleFinalValueCommand ? counter[1] : counter[0]);
 		}
 
-		private string[] PopCountedCycle()
+		/// <summary>
+		/// The wait icon, as its help names it: "this.Panel.WaitForKey(time)" waits for a key at
+		/// most its time in seconds (or the time in brackets), and with a '-' before the time
+		/// "this.Panel.WaitForKey(time, false)" waits that long without taking keys; no time or
+		/// "∞" waits without limit. A console program waits for a key through XConsoleUtility and
+		/// without taking keys through Thread.Sleep.
+		/// </summary>
+		private GenerationText Wait(IconCodeGenerateRun run, ParseSymbol[] rhs)
 		{
-			string[] counter = this.countedCycles[this.countedCycles.Count - 1];
-			this.countedCycles.RemoveAt(this.countedCycles.Count - 1);
+			WaitCommand command = (WaitCommand)rhs[0].Data;
+			bool console = command.CurrentTemplateCategory == "Console";
+			string forKey = console ? "MELMEREN.XUtility.XConsoleUtility.WaitForKey(" : "this.Panel.WaitForKey(";
+			if (rhs.Length == 4)
+				return new GenerationText(command, forKey, Text(run, rhs[2]), ")");
+
+			string time = command.Text.Value;
+			bool key = !time.StartsWith(IconCommand.NumberFormatInfo.NegativeSign, StringComparison.Ordinal);
+			if (!key)
+				time = time.Substring(IconCommand.NumberFormatInfo.NegativeSign.Length);
+			bool endless = time.Length == 0 || time == "∞";
+			if (endless)
+				time = "-1";
+			if (key)
+				return new GenerationText(command, forKey, time, ")");
+			if (!console)
+				return new GenerationText(command, "this.Panel.WaitForKey(", time, ", false)");
+			return new GenerationText(command, "System.Threading.Thread.Sleep(",
+				endless ? "System.Threading.Timeout.Infinite" : "(int)(" + time + " * 1000)", ")");
+		}
+
+		private static string[] PopCountedCycle(IconCodeGenerateRun run)
+		{
+			string[] counter = run.CountedCycles[run.CountedCycles.Count - 1];
+			run.CountedCycles.RemoveAt(run.CountedCycles.Count - 1);
 			return counter;
 		}
 		#endregion

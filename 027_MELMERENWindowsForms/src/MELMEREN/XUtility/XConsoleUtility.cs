@@ -116,16 +116,18 @@ namespace MELMEREN.XUtility
 				{
 					if (Console.IsInputRedirected)
 					{
-						// Read blocks, so a limited wait reads only what is already there.
+						// Read blocks, so a limited wait reads only what is already there; at the
+						// end of the input it waits out its time.
 						if (millisecondsTimeout == Timeout.Infinite || Console.In.Peek() != -1)
 						{
 							int c = Console.In.Read();
 							if (c != -1)
 								return SetLastKey(XKeyboardUtility.CharacterToKey((char)c), (char)c);
 						}
-						return SetLastKey(Keys.None, '\0');
+						if (millisecondsTimeout == Timeout.Infinite)
+							return SetLastKey(Keys.None, '\0');
 					}
-					if (millisecondsTimeout == Timeout.Infinite || Console.KeyAvailable)
+					else if (millisecondsTimeout == Timeout.Infinite || Console.KeyAvailable)
 					{
 						ConsoleKeyInfo info = Console.ReadKey(true);
 						return SetLastKey(ToKeys(info), info.KeyChar);
