@@ -72,6 +72,17 @@ namespace MELMEREN.IDE {
                     }
                 }
 
+                // A failed build says so in the debugger's output, with the compiler's messages.
+                if( project.LastBuildInfo != null && project.LastBuildInfo.Errors.HasErrors && ide.Debugger != null ) {
+                    foreach( MELMEREN.IDE.Debugger.IOutputListener listener in ide.Debugger.OutputListeners ) {
+                        foreach( CompilerError error in project.LastBuildInfo.Errors ) {
+                            if( !error.IsWarning ) {
+                                listener.OutputWriter.WriteLine( LocalizationManager.GetString( "MELMEREN.IDE.SolutionCompilerErrorController.BuildError", project.Name, error.ErrorText ) );
+                            }
+                        }
+                    }
+                }
+
                 // After new errors are shown, the tracker restarts so only later edits clear them.
                 if( removeCompilerErrorIsDirtyTracker != null ) {
                     removeCompilerErrorIsDirtyTracker.ResetTracker();

@@ -1,7 +1,9 @@
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
+using MELMEREN.Baltie4.IconCode;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
@@ -12,7 +14,8 @@ namespace MELMEREN.Tests
 {
 	// A project made in code (025's Project/Solution over the user-data model): saved to its XML
 	// project file and loaded back, built by Project.Build through ProjectBuildAdapter into an exe
-	// that Mono runs, and a compile error mapped back into the method text as the IDE does it.
+	// that Mono runs, a Baltie's say icon built into its call, and a compile error mapped back
+	// into the method text as the IDE does it.
 	public class ProjectBuildTests
 	{
 		// One item holding class Program with static void Main() { body }.
@@ -78,6 +81,32 @@ namespace MELMEREN.Tests
 			};
 			solution.SolutionBuild.Run();
 			Assert.Equal("hello from the project", output.Trim());
+		}
+
+		// A Baltie's say icon in the icon method of a new 3D project: the Baltie becomes a field of
+		// the form, the icon its Say call with the icon's text, and the program builds.
+		[Fact]
+		public void SayIconOfABaltieBecomesItsSayCallAndTheProgramBuilds()
+		{
+			Project project = TemplateManager.TemplateFromName("Baltie 3D Application").ProjectTemplate.FileTemplate.LoadTemplate();
+			IconCodeClass form = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
+			AbstractCharacter baltie = CharacterManager.CreateCharacter("Baltie3D", form, "baltie0", "Baltie");
+			form.Characters.Add(baltie);
+			BaltieSayCommand say = new BaltieSayCommand("Hello \"Baltie\"");
+			((IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons.AddRange(new IconCommand[] { say });
+			say.Character = baltie;
+
+			StringWriter source = new StringWriter();
+			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+			{
+				generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
+				generator.Finish();
+			}
+			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+			Assert.Contains("private MELMEREN.Baltie.Baltie baltie0;", lines);
+			Assert.Contains("this.baltie0.Say(\"Hello \\\"Baltie\\\"\");", lines);
+			Build(project, new Solution(null, "Say"));
+			Assert.False(project.LastBuildInfo.Errors.HasErrors);
 		}
 
 		[Fact]

@@ -3,6 +3,9 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using MELMEREN.Baltie4.Editor.Glyphs;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.IconCode;
 using MELMEREN.IDE;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Debugger;
@@ -19,134 +22,194 @@ using Xunit;
 namespace MELMEREN.Tests
 {
 	// Build → Start of the IDE's main window: the solution builds its start-up project and asks for
-	// debugging, SolutionDebugRunBinder starts the built program under CorDebugger, and what the
-	// program writes and its exit reach the window's output panel. The breakpoint list shows the debugger's
-	// breakpoints and removes them, and the main window's breakpoint panel lists those an editor's gutter toggles.
+	// debugging, SolutionDebugRunBinder starts the built program under CorDebugger (the stand-in the
+	// IDE itself references), and what the program writes and its exit reach the window's output
+	// panel; the debugger's windows open from the View menu. Build → Build project reports a compile
+	// error at its icon, and the icon editor's background check marks the icons of syntax errors.
+	// The breakpoint list shows the debugger's breakpoints and removes them, and the main window's
+	// breakpoint panel lists those an editor's gutter toggles.
 	public class SolutionDebugRunTests
 	{
-		private static Project MakeProject(string body)
+		// A new project of the template with the icons in its icon method, opened in the IDE's
+		// main window as File.New opens one: it becomes the IDE's solution, its icon program a
+		// document in the icon editor. Saved in a folder of its own, it is built into its bin folder.
+		private static BaltieEditorDocumentEditor Open(StandardWorkspace main, string template, string icons)
 		{
-			Project project = new Project(null, "Hello.proj");
-			project.Properties.AssemblyName = "Hello";
-			RootNamespace root = new RootNamespace((MELMEREN.SourceCode.UserData.DataObject)null);
-			project.ProjectItems.Add(new ProjectItem(project, root));
-			Class program = Class.CreateClass(root);
-			program.Name.Value = "Program";
-			root.Members.Add(program);
-			TextCode code = new TextCode(null, new MELMEREN.Threading.ReaderWriterLock());
-			code.Text = body;
-			program.Members.Add(new Method(program, "Main", LanguageManager.CSharpLanguage.BuiltinTypes.voidT,
-				MemberAccess.Public, MemberScope.Static, CodeLinkage.None, false, code));
-			project.Configurations.Add(new ProjectConfiguration("Debug", null, "bin", project));
-			project.Properties.OutputType = OutputType.Executable;
-			return project;
+			Project project = TemplateManager.TemplateFromName(template).ProjectTemplate.FileTemplate.LoadTemplate();
+			project.FullPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+			IconCodeClass program = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
+			IconMethod method = program.Members.Cast<object>().OfType<IconMethod>().Single();
+			((IconCode)method.Code.Value).Icons.AddRange(IconCode.FromSourceString(icons));
+			main.Show();
+			((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject = project;
+			IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
+			return ide.Documents.Cast<IDocument>().Single().Editors.Cast<object>().OfType<BaltieEditorDocumentEditor>().Single();
 		}
 
+		private static void Close(StandardWorkspace main)
+		{
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			if (projects.CurrentProject != null && System.IO.Directory.Exists(projects.CurrentProject.FullPath))
+				System.IO.Directory.Delete(projects.CurrentProject.FullPath, true);
+			projects.CloseProject();
+			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+			main.Dispose();
+		}
+
+		private static string WaitForOutput(StandardWorkspace main, string text)
+		{
+			DateTime end = DateTime.Now.AddSeconds(60);
+			while (!main.OutputPanel.FormatOutput().Contains(text) && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+			return main.OutputPanel.FormatOutput();
+		}
+
+		// Build → Start builds the icon program of a new console project (a counted loop writing
+		// its counter and waiting, the wait on the library's console utility) into a folder of its
+		// own with the library beside it, runs it under the debugger and its lines and exit code
+		// reach the output panel.
 		[Fact]
-		public void BuildStartRunsTheBuiltProgramAndItsOutputAndExitReachTheOutputPanel()
+		public void BuildStartRunsTheIconProgramAndItsOutputAndExitCodeReachTheOutputPanel()
 		{
 			IdeStartTests.RegisterOnce();
 			IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
 			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Program.CreateMainWindow();
-			string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
-			System.IO.Directory.CreateDirectory(directory);
 			try
 			{
-				// The debugger's output is handed to the main window's thread.
-				Assert.NotEqual(IntPtr.Zero, main.Handle);
-				Project project = MakeProject("System.Console.WriteLine(\"hello from the debuggee\");");
-				// A saved project: it is built into its bin folder and run from there.
-				project.FullPath = directory;
-				Solution solution = new Solution(null, "Hello");
-				solution.Projects.Add(project);
-				solution.StartUpProject = project;
-				ide.Solution = solution;
-
+				Open(main, "Console Application", "Number_Three,CountedCycle,Brace_Start,WriteLine,RoundBracket_Start,CountedCounter,RoundBracket_End,EOL,Wait_0.05,Brace_End");
 				commands.UICommands["Build.Start"].Execute();
+				Project project = ide.Solution.StartUpProject;
 				Assert.False(project.LastBuildInfo.Errors.HasErrors);
+				Assert.True(System.IO.File.Exists(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(project.Properties.BuildFileName), "MELMEREN.dll")));
 
-				// The debugger's events come from its own thread and are written on the window's.
-				DateTime end = DateTime.Now.AddSeconds(60);
-				while (!main.OutputPanel.FormatOutput().Contains("The program has exited") && DateTime.Now < end)
-				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(20);
-				}
-				string output = main.OutputPanel.FormatOutput();
-				Assert.StartsWith("hello from the debuggee", output);
-				Assert.Contains("The program has exited", output);
+				string output = WaitForOutput(main, "The program has exited");
+				Assert.StartsWith("0\n1\n2\n", output.Replace("\r", ""));
+				Assert.Contains("The program has exited: '[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] ', 0 (0x0)", output);
 				Assert.False(ide.Debugger.IsDebugging);
 			}
 			finally
 			{
-				ide.Solution = null;
-				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
-				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
-				main.Dispose();
-				System.IO.Directory.Delete(directory, true);
+				Close(main);
 			}
 		}
 
-		// The modules list shows the debuggee's main module with its address range, process and
-		// symbols, and Debugger → Stop ends the program.
+		// The debugger's windows open from the View menu on tabs of the main window; during a run
+		// of an icon program that loops and waits, the modules window lists the main module with
+		// its address range, process and symbols and the threads window the main thread, and
+		// Debugger → Stop ends the program.
 		[Fact]
-		public void ModulesListShowsTheMainModuleAndStopEndsTheProgram()
+		public void ViewMenuOpensTheDebuggerWindowsAndStopEndsTheProgram()
 		{
 			IdeStartTests.RegisterOnce();
 			IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
 			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Program.CreateMainWindow();
-			DebuggerModulesControl modules = new DebuggerModulesControl();
-			string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
-			System.IO.Directory.CreateDirectory(directory);
 			try
 			{
-				TabPage page = new TabPage("Modules");
-				page.Controls.Add(modules);
-				main.DocumentTabs.TabPages.Add(page);
-				Assert.NotEqual(IntPtr.Zero, main.Handle);
-				Assert.NotEqual(IntPtr.Zero, modules.Handle);
-				ListView list = modules.Controls.OfType<ListView>().Single();
-				Project project = MakeProject("System.Console.WriteLine(\"waiting\"); System.Threading.Thread.Sleep(60000);");
-				project.FullPath = directory;
-				Solution solution = new Solution(null, "Hello");
-				solution.Projects.Add(project);
-				solution.StartUpProject = project;
-				ide.Solution = solution;
-
+				Open(main, "Console Application", "Number_Two,Number_Zero,CountedCycle,Brace_Start,WriteLine,RoundBracket_Start,CountedCounter,RoundBracket_End,EOL,Wait_-1,Brace_End");
+				foreach (string name in new[] { "View.StackCallWindow", "View.WatchLocalsWindow", "View.WatchThisWindow", "View.ThreadsWindow", "View.ModulesWindow" })
+				{
+					commands.UICommands[name].Execute();
+					Assert.Equal(name, main.DocumentTabs.SelectedTab.Name);
+				}
 				commands.UICommands["Build.Start"].Execute();
+				WaitForOutput(main, "0");
+				ListView modules = main.DocumentTabs.SelectedTab.Controls[0].Controls.OfType<ListView>().Single();
 				DateTime end = DateTime.Now.AddSeconds(60);
-				while (list.Items.Count == 0 && DateTime.Now < end)
+				while (modules.Items.Count == 0 && DateTime.Now < end)
 				{
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(20);
 				}
-				ListViewItem row = Assert.Single(list.Items.Cast<ListViewItem>());
-				string exe = project.Properties.BuildFileName;
-				Assert.Equal("Hello.exe", row.Text);
+				ListViewItem row = Assert.Single(modules.Items.Cast<ListViewItem>());
+				string exe = ide.Solution.StartUpProject.Properties.BuildFileName;
+				Assert.Equal("ConsoleProject.exe", row.Text);
 				Assert.Equal("00000000-" + new System.IO.FileInfo(exe).Length.ToString("X8"), row.SubItems[1].Text);
 				Assert.Equal(exe, row.SubItems[2].Text);
-				Assert.Equal("[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] Hello", row.SubItems[5].Text);
+				Assert.Equal("[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] ConsoleProject", row.SubItems[5].Text);
 				Assert.Equal("No symbols loaded", row.SubItems[7].Text);
 
+				// Broken into, the threads window lists the main thread once the threads without
+				// debugging information are shown (as a double-click on their row does).
+				commands.UICommands["Build.BreakAll"].Execute();
+				DebuggerThreadViewControl threads = (DebuggerThreadViewControl)main.DocumentTabs.TabPages["View.ThreadsWindow"].Controls[0].Controls[0];
+				threads.ShowNonUserThreads = true;
+				ListViewItem thread = Assert.Single(threads.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>());
+				Assert.Equal(((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId.ToString(), thread.SubItems[1].Text);
+
 				commands.UICommands["Build.Stop"].Execute();
-				while (!main.OutputPanel.FormatOutput().Contains("The program has exited") && DateTime.Now < end)
-				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(20);
-				}
-				Assert.Contains("The program has exited", main.OutputPanel.FormatOutput());
+				Assert.Contains("The program has exited", WaitForOutput(main, "The program has exited"));
 				Assert.False(ide.Debugger.IsDebugging);
 			}
 			finally
 			{
-				ide.Solution = null;
-				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
-				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
-				modules.Dispose();
-				main.Dispose();
-				System.IO.Directory.Delete(directory, true);
+				Close(main);
+			}
+		}
+
+		// Build → Build project builds under the compile dialog; a call that does not compile (Pow
+		// with one argument) shows the compiler's message at its icon, and the failed build says so
+		// in the output panel.
+		[Fact]
+		public void CompileErrorShowsItsMessageAtItsIconAndInTheOutputPanel()
+		{
+			IdeStartTests.RegisterOnce();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				BaltieEditorDocumentEditor editor = Open(main, "Console Application", "WriteLine,RoundBracket_Start,Pow,RoundBracket_Start,Number_Two,RoundBracket_End,RoundBracket_End");
+				IconCommand pow = editor.BaltieEditorControl.Rows.Cast<GlyphCollection>().SelectMany(r => r.Cast<Glyph>())
+					.Select(g => g.IconCommand).Single(c => c is PrototypeCommand && ((PrototypeCommand)c).IconPrototype.PrototypeName == "Pow");
+				commands.UICommands["Build.BuildProject"].Execute();
+				DateTime end = DateTime.Now.AddSeconds(60);
+				while (!pow.HasError && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				System.CodeDom.Compiler.CompilerError error = Assert.Single(pow.Errors.Cast<System.CodeDom.Compiler.CompilerError>());
+				Assert.Contains("Pow", error.ErrorText);
+				Assert.Contains(error.ErrorText, editor.BaltieEditorControl.CommandToGlyph(pow).ToolTip);
+				Assert.Contains("ConsoleProject: build error: " + error.ErrorText, main.OutputPanel.FormatOutput());
+			}
+			finally
+			{
+				Close(main);
+			}
+		}
+
+		// The icon editor's background check: the code generated from the icons after each change
+		// is parsed, and a syntax error in it marks the icon it comes from (here C# written into a
+		// code icon) with the parser's message.
+		[Fact]
+		public void BackgroundCheckMarksTheIconOfASyntaxErrorInTheGeneratedCode()
+		{
+			IdeStartTests.RegisterOnce();
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				BaltieEditorDocumentEditor editor = Open(main, "Console Application", "Code_int x = ;");
+				IconCommand code = editor.BaltieEditorControl.Rows.Cast<GlyphCollection>().SelectMany(r => r.Cast<Glyph>())
+					.Select(g => g.IconCommand).OfType<InlineCodeCommand>().Single();
+				Func<MELMEREN.Baltie4.IconCode.SyntaxError[]> checks = () => code.SyntaxErrors.Cast<MELMEREN.Baltie4.IconCode.SyntaxError>()
+					.Where(e => e.ReporterIdentifier == editor).ToArray();
+				DateTime end = DateTime.Now.AddSeconds(30);
+				while (checks().Length == 0 && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				Assert.StartsWith("Unexpected input", Assert.Single(checks()).ErrorText);
+			}
+			finally
+			{
+				Close(main);
 			}
 		}
 

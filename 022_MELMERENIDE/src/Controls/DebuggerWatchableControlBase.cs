@@ -839,6 +839,22 @@ namespace MELMEREN.IDE.Controls
 	}
 
 
+	/// <summary>
+	/// The locals of the current stack frame.
+	/// </summary>
+	public class DebuggerWatchLocalsControl : DebuggerWatchableControlBase {
+
+		protected override void OnRebuildContent(bool highlight) {
+			if ((this.Debugger!=null)
+				&& (this.Debugger.CurrentStackFrame!=null)
+				&& !this.Debugger.IsDisposed)
+			{
+				RebuildContent (this.Debugger.CurrentStackFrame.Locals, highlight);
+			}
+		}
+	}
+
+
 	public class DebuggerWatchThisControl : DebuggerWatchableControlBase {
 
         public DebuggerWatchThisControl() : base()

@@ -36,7 +36,8 @@ namespace MELMEREN.IDE.Controls
 			new string[] { "File", "File.New", "File.Open", "File.OpenFile", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
-			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.Options" },
+			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.OutputWindow", "View.BreakpointsWindow", "View.StackCallWindow",
+				"View.ThreadsWindow", "View.ModulesWindow", "View.WatchLocalsWindow", "View.WatchThisWindow", "", "View.Options" },
 			new string[] { "Build", "Build.BuildProject", "", "Build.Start", "Build.StartWithoutDebugging" },
 			new string[] { "Debugger", "Build.BreakAll", "Build.Stop", "", "Build.StepIn", "Build.StepOver", "Build.StepOut" },
 			new string[] { "WWW", "WWW.SendFeedback" },
@@ -50,7 +51,21 @@ namespace MELMEREN.IDE.Controls
 		{
 			"File.New", "File.Open", "File.OpenFile", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
 			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
-			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
+			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut",
+			"View.OutputWindow", "View.BreakpointsWindow", "View.StackCallWindow", "View.ThreadsWindow", "View.ModulesWindow",
+			"View.WatchLocalsWindow", "View.WatchThisWindow"
+		};
+
+		/// <summary>
+		/// The debugger's windows the View menu opens on a tab of the document area, by command.
+		/// </summary>
+		private static readonly object[][] DebuggerWindows = new object[][]
+		{
+			new object[] { "View.StackCallWindow", typeof(DebuggerStackCallControlPanel) },
+			new object[] { "View.ThreadsWindow", typeof(DebuggerThreadControlPanel) },
+			new object[] { "View.ModulesWindow", typeof(DebuggerModulesControl) },
+			new object[] { "View.WatchLocalsWindow", typeof(DebuggerWatchLocalsControl) },
+			new object[] { "View.WatchThisWindow", typeof(DebuggerWatchThisControl) },
 		};
 
 		/// <summary>
@@ -220,6 +235,33 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("Build.StepIn", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepInto(); }));
 			actions.Add("Build.StepOver", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOver(); }));
 			actions.Add("Build.StepOut", new AutomaticStateAction(hasSolution, delegate { ide.Debugger.StepOut(); }));
+			actions.Add("View.OutputWindow", new ManualStateAction(delegate { outputPanel.Visible = true; outputPanel.Focus(); }));
+			actions.Add("View.BreakpointsWindow", new ManualStateAction(delegate { breakpointPanel.Visible = true; breakpointPanel.Focus(); }));
+			foreach (object[] window in DebuggerWindows)
+			{
+				string name = (string)window[0];
+				Type type = (Type)window[1];
+				actions.Add(name, new ManualStateAction(delegate { ShowDebuggerWindow(name, type); }));
+			}
+		}
+
+		/// <summary>
+		/// Selects the tab of the debugger's window of the command, made on first use.
+		/// </summary>
+		public Control ShowDebuggerWindow(string name, Type type)
+		{
+			TabPage page = documentTabs.TabPages[name];
+			if (page == null)
+			{
+				page = new TabPage(LocalizationManager.GetString("MELMEREN.IDE.Controls.StandardWorkspace." + name));
+				page.Name = name;
+				Control window = (Control)Activator.CreateInstance(type);
+				window.Dock = DockStyle.Fill;
+				page.Controls.Add(window);
+				documentTabs.TabPages.Add(page);
+			}
+			documentTabs.SelectedTab = page;
+			return page.Controls[0];
 		}
 
 		/// <summary>
@@ -328,7 +370,9 @@ namespace MELMEREN.IDE.Controls
 			System.Collections.ArrayList pages = new System.Collections.ArrayList(documentTabs.TabPages);
 			foreach (TabPage page in pages)
 			{
-				page.Dispose();
+				// The debugger's windows stay; they let go of the project themselves.
+				if (!page.Name.StartsWith("View.", StringComparison.Ordinal))
+					page.Dispose();
 			}
 		}
 

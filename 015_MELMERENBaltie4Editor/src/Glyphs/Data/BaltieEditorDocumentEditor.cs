@@ -1,12 +1,15 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Data;
 using MELMEREN.SourceCode.UserData;
 using MELMEREN.IDE.Services;
+using MELMEREN.IDE.CodeGeneration;
+using MELMEREN.Parser;
 
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.IDE.DocumentManagement;
@@ -16,7 +19,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 	//--------------------------------------------------------------------
 	// BaltieEditorDocumentEditor
 	// --------------------------------------------------------------------
-	public class BaltieEditorDocumentEditor : AbstractDocumentEditor
+	public class BaltieEditorDocumentEditor : AbstractDocumentEditor, ICodeErrorHighlighter
 	{
 
 		// Fields
@@ -34,6 +37,19 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		/// dispose can clear them all. Null after dispose.
 		/// </summary>
 		private ArrayList compilerErrorCommands;
+
+		/// <summary>
+		/// The background check of the code generated from the icons: the instant code service
+		/// generates it after each change, the syntax parser service parses it, and the errors of
+		/// both come to this editor as its highlighter.
+		/// </summary>
+		private InstantCodeService instantCodeService;
+		private CodeSyntaxParserService codeSyntaxParserService;
+
+		/// <summary>
+		/// Every icon command that carries a syntax error of the background check.
+		/// </summary>
+		private ArrayList syntaxErrorCommands = new ArrayList();
 
 		// Properties
 		public override bool ReadOnly
@@ -84,6 +100,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			compilerErrorCommands = new ArrayList();
 
 			this.iconCodeClass = iconCodeClass;
+
+			this.instantCodeService = new InstantCodeService(this.ProjectItem, this);
+			this.codeSyntaxParserService = new CodeSyntaxParserService(this.instantCodeService);
 		}
 
 		public override void NavigateTo(int line, int column)
@@ -166,6 +185,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// baltieEditorControl still being set, so it must stay before that field is nulled.
 			base.Dispose(disposing);
 			if (disposing) {
+				this.codeSyntaxParserService.Dispose();
+				this.instantCodeService.Dispose();
+				ClearSyntaxErrors();
 				ClearCompilerErrors();
 				this.baltieEditorControl.RemoveToolbar(this.adornmentToolbar);
 				// Removing a newly created delegate works because delegate removal compares target
@@ -192,6 +214,59 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			} finally {
 				baltieEditorControl.EndUpdate();
 			}
+		}
+
+		#region ICodeErrorHighlighter Members
+
+		/// <summary>
+		/// Called from the background jobs; the icons change on the editor's thread.
+		/// </summary>
+		public void Clear()
+		{
+			InvokeOnEditor(new System.Windows.Forms.MethodInvoker(ClearSyntaxErrors));
+		}
+
+		/// <summary>
+		/// Marks the icons that the errors' places in the generated code map to, with the errors'
+		/// texts. Errors found in code that has since been generated anew are left out; the new
+		/// code brings its own.
+		/// </summary>
+		public void ShowErrors(List<ParserError> errors, CodeLocation location, MELMEREN.SourceCode.Project.ProjectItem projectItem)
+		{
+			ParserError[] shown = errors.ToArray();
+			InvokeOnEditor(delegate {
+				if (baltieEditorControl == null || location == null || location != this.ProjectItem.LastCodeLocation) {
+					return;
+				}
+				foreach (ParserError error in shown) {
+					IconCommand[] iconCommands = GetIconCommandFromLocation(error.Region.Start.Line + 1, error.Region.Start.Character + 1, true, true);
+					if (iconCommands != null) {
+						foreach (IconCommand iconCommand in iconCommands) {
+							iconCommand.AddSyntaxError(new SyntaxError(this, error.ErrorText, error.Region.Start.Line,
+								error.Region.Start.Character, error.Region.End.Line, error.Region.End.Character));
+							syntaxErrorCommands.Add(iconCommand);
+						}
+					}
+				}
+			});
+		}
+
+		#endregion
+
+		private void InvokeOnEditor(System.Windows.Forms.MethodInvoker method)
+		{
+			BaltieEditorControl control = baltieEditorControl;
+			if (control != null && control.IsHandleCreated) {
+				control.BeginInvoke(method);
+			}
+		}
+
+		private void ClearSyntaxErrors()
+		{
+			foreach (IconCommand iconCommand in this.syntaxErrorCommands) {
+				iconCommand.ClearSyntaxErrors(this);
+			}
+			this.syntaxErrorCommands.Clear();
 		}
 
 		/// <summary>
