@@ -212,7 +212,7 @@ namespace MELMEREN.IDE.Controls
 		/// project, leaving the IDE, the open project's properties, switching to full screen, the
 		/// options, sending feedback, opening the application's help; building, running and
 		/// debugging the IDE's solution and the debugger's break, stop and steps (these while there
-		/// is a solution).
+		/// is a solution); showing the debugger's windows.
 		/// </summary>
 		private void RegisterDefaultActions()
 		{
@@ -248,7 +248,7 @@ namespace MELMEREN.IDE.Controls
 		/// <summary>
 		/// Selects the tab of the debugger's window of the command, made on first use.
 		/// </summary>
-		public Control ShowDebuggerWindow(string name, Type type)
+		private void ShowDebuggerWindow(string name, Type type)
 		{
 			TabPage page = documentTabs.TabPages[name];
 			if (page == null)
@@ -261,7 +261,6 @@ namespace MELMEREN.IDE.Controls
 				documentTabs.TabPages.Add(page);
 			}
 			documentTabs.SelectedTab = page;
-			return page.Controls[0];
 		}
 
 		/// <summary>

@@ -229,10 +229,14 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		/// <summary>
 		/// Marks the icons that the errors' places in the generated code map to, with the errors'
 		/// texts. Errors found in code that has since been generated anew are left out; the new
-		/// code brings its own.
+		/// code brings its own. The generator's own errors count icons, not places in the code;
+		/// they are left to the build, which reports them at their icons.
 		/// </summary>
 		public void ShowErrors(List<ParserError> errors, CodeLocation location, MELMEREN.SourceCode.Project.ProjectItem projectItem)
 		{
+			if (errors == instantCodeService.Errors) {
+				return;
+			}
 			ParserError[] shown = errors.ToArray();
 			InvokeOnEditor(delegate {
 				if (baltieEditorControl == null || location == null || location != this.ProjectItem.LastCodeLocation) {
