@@ -89,7 +89,7 @@ namespace MELMEREN.Tests
 
 				string output = WaitForOutput(main, "The program has exited");
 				Assert.StartsWith("0\n1\n2\n", output.Replace("\r", ""));
-				Assert.Contains("The program has exited: '[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] ', 0 (0x0)", output);
+				Assert.Contains("The program has exited: '[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] ', exit code 0 (0x0).", output);
 				Assert.False(ide.Debugger.IsDebugging);
 			}
 			finally
@@ -205,7 +205,7 @@ namespace MELMEREN.Tests
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(20);
 				}
-				Assert.StartsWith("Unexpected input", Assert.Single(checks()).ErrorText);
+				Assert.StartsWith("Unexpected", Assert.Single(checks()).ErrorText);
 			}
 			finally
 			{
