@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -283,6 +284,9 @@ namespace MELMEREN.IDE.Controls
 			documentTabs.SelectedTab = page;
 			control.CommandManager = new CommandManager();
 			control.LoadCode(RootNamespaceGlyphCodeProvider.CreateProvider(item.RootNamespace));
+			Control palette = CreatePalette(iconCodeClass.Template, control);
+			palette.Dock = DockStyle.Right;
+			page.Controls.Add(palette);
 			BaltieEditorDocumentEditor editor = new BaltieEditorDocumentEditor(document, control, iconCodeClass);
 			document.Editors.Add(editor);
 
@@ -292,6 +296,59 @@ namespace MELMEREN.IDE.Controls
 			commandService.SetOverrideActionProvider(iconProgramActions);
 			editor.Activate();
 			return editor;
+		}
+
+		/// <summary>
+		/// The icon palette beside the icon editor: a page for each command placement of the
+		/// template's table panel (those of the template, then the user's own of its category),
+		/// each a glyph table of the placement's commands, with its character commands from the
+		/// character offset on, as many to a line as it says. An icon dragged from a table goes
+		/// into the editor; the tables' context menu opens the table design form on the template.
+		/// </summary>
+		private TabControl CreatePalette(Template template, BaltieEditorControl editor)
+		{
+			TabControl palette = new TabControl();
+			ContextMenu menu = new ContextMenu();
+			menu.MenuItems.Add(LocalizationManager.GetString("MELMEREN.Baltie4.Editor.GlyphTableDesignForm.Text") + "...",
+				delegate { DesignPaletteTable((GlyphTableControl)menu.SourceControl, template); });
+			List<Template.CommandPlacementValue> placements = new List<Template.CommandPlacementValue>();
+			if (template.ProjectTemplate.TablePanel.CommandPlacement != null)
+				placements.AddRange(template.ProjectTemplate.TablePanel.CommandPlacement);
+			placements.AddRange(template.GetUserCommandPlacements());
+			int width = 0;
+			foreach (Template.CommandPlacementValue placement in placements)
+			{
+				List<IconCommand> commands = new List<IconCommand>(placement.Commands);
+				if (placement.CharacterCommandNames != null)
+					commands.InsertRange(Math.Min(placement.CharacterOffset, commands.Count), placement.CharacterCommands);
+				GlyphTableControl table = new GlyphTableControl();
+				table.AutoSize = false;
+				table.Dock = DockStyle.Fill;
+				table.SimpleDragDropController = editor.SimpleDragDropController;
+				table.ContextMenu = menu;
+				table.InitializeCells(commands.ToArray(), Math.Max(placement.CommandsPerLine, 1));
+				TabPage page = new TabPage(placement.Identifier);
+				page.Controls.Add(table);
+				palette.TabPages.Add(page);
+				width = Math.Max(width, table.GlyphsPerLine * table.EditorGridWidth);
+			}
+			palette.Width = width + 24;
+			return palette;
+		}
+
+		/// <summary>
+		/// Opens the table design form on the template and its category; on OK the palette's
+		/// table shows the designed commands.
+		/// </summary>
+		private void DesignPaletteTable(GlyphTableControl table, Template template)
+		{
+			using (GlyphTableDesignForm form = new GlyphTableDesignForm())
+			{
+				form.CurrentTemplate = template.Name;
+				form.CurrentCategory = template.Category;
+				if (form.ShowDialog(this) == DialogResult.OK && form.GlyphsPerLine > 0)
+					table.InitializeCells(form.Commands, form.GlyphsPerLine);
+			}
 		}
 
 		/// <summary>
