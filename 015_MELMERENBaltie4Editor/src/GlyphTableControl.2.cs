@@ -12,12 +12,13 @@ namespace MELMEREN.Baltie4.Editor
 
 		/// <summary>
 		/// Lays the glyphs out row by row, <paramref name="glyphsPerLine"/> to a row; a null entry
-		/// leaves its cell empty. The table keeps at least one (possibly empty) row, so
+		/// leaves its cell empty; a table with no glyphs may have none to a line (as it is cleared
+		/// when disposed). The table keeps at least one (possibly empty) row, so
 		/// <see cref="AddGlyph"/> always has a row to append to.
 		/// </summary>
 		public void InitializeCells(Glyph[] glyphs, int glyphsPerLine)
 		{
-			if (glyphsPerLine <= 0)
+			if (glyphsPerLine < 0 || (glyphsPerLine == 0 && glyphs != null && glyphs.Length > 0))
 				throw new ArgumentOutOfRangeException("glyphsPerLine", glyphsPerLine, string.Empty);
 			this.glyphsPerLine = glyphsPerLine;
 			highlightCell = null;

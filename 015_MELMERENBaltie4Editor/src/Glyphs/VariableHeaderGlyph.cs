@@ -367,12 +367,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 
         protected override Bitmap CreateBitmap()
         {
-            return this.fieldImageCreator.CreateBitmap();
+            return this.FieldImageCreator.CreateBitmap();
         }
 
         protected override object GetImageHashCode()
         {
-            return this.fieldImageCreator.GetImageHashCode();
+            return this.FieldImageCreator.GetImageHashCode();
         }
 
         #endregion Methods
