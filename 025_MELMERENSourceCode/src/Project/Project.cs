@@ -868,6 +868,11 @@ namespace MELMEREN.SourceCode.Project
 					project._setFileName(fileName);
 					project.isSaved=true;
 				}
+				// The saver leaves out an assembly name equal to the file's name without its
+				// extension, so a project read without one takes it from its file.
+				string assemblyName=(string)project.Properties["AssemblyName"].Value;
+				if (assemblyName==null || assemblyName.Length==0)
+					project.Properties.AssemblyName=System.IO.Path.GetFileNameWithoutExtension(fileName);
 				// Setting file name and path raises change notifications, so the dirty flag is
 				// cleared once loading is complete.
 				project.IsDirty=false;
@@ -1485,6 +1490,10 @@ namespace MELMEREN.SourceCode.Project
 		{
 			if (codePath==null)
 				throw new System.ArgumentNullException("codePath");
+
+			// Mono implements no code access security policy: there all code runs fully trusted.
+			if (System.Type.GetType("Mono.Runtime")!=null)
+				return true;
 
 			// A wildcard is appended so the URL evidence covers everything under the folder.
 			// "C:\out" becomes "C:\out\*", and "C:\out\" becomes "C:\out\*".
