@@ -104,8 +104,8 @@ namespace MELMEREN.Tests
 			Assert.Equal(RunPostBuildEvent.Always, other.Properties.RunPostBuildEvent);
 		}
 
-		// File.New loads the default template's project, which becomes the IDE's solution, and its
-		// icon program opens in the icon editor on a document tab; closing the project closes it.
+		// A new project from the default template becomes the IDE's solution, and its icon program
+		// opens in the icon editor on a document tab; closing the project closes it.
 		[Fact]
 		public void NewProjectOpensItsIconProgramInTheEditor()
 		{
@@ -117,7 +117,7 @@ namespace MELMEREN.Tests
 			{
 				// Shown as the IDE shows it: the editor lets go of its message filter through its window.
 				main.Show();
-				commands.UICommands["File.New"].Execute();
+				projects.CreateNewProject();
 				Project project = projects.CurrentProject;
 				Assert.Same(project, ide.Solution.StartUpProject);
 				IDocument document = Assert.Single(ide.Documents.Cast<IDocument>());
@@ -197,7 +197,7 @@ namespace MELMEREN.Tests
 						Assert.NotNull(commands.DefaultActions[name]);
 					}
 				}
-				Assert.Equal(new[] { "New project", "Open project...", "Open C# file...", "-", "Exit" },
+				Assert.Equal(new[] { "New project", "Open project...", "Open C# file...", "-", "Save project", "Save project as...", "-", "Exit" },
 					main.MainMenu.MenuItems[0].MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
 
 				IUICommand start = commands.UICommands["Build.Start"];

@@ -58,7 +58,7 @@ namespace MELMEREN.Tests
 				Assert.Same(main, ApplicationManager.ApplicationMainForm);
 				Assert.NotNull(XServiceManager.Services[typeof(IStatusBarService)]);
 				Assert.Equal(new[] { "File", "Edit", "View", "Build", "Debugger", "WWW", "Help" }, main.MainMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text.Replace("&", "")));
-				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[4];
+				MenuItem exit = main.MainMenu.MenuItems[0].MenuItems[7];
 				Assert.Equal("Exit", exit.Text.Replace("&", ""));
 				Assert.True(exit.Visible);
 				Assert.True(exit.Enabled);

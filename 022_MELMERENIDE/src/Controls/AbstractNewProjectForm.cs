@@ -62,8 +62,9 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// Counts only UNC roots ("\\\\server\\share") or drive roots like "C:\\" as absolute.
-		/// "C:foo" and "\\foo" count as relative. Invalid paths give false.
+		/// Counts only UNC roots ("\\\\server\\share"), drive roots like "C:\\" and, where the
+		/// separator is '/', the root "/" as absolute. "C:foo" and "\\foo" count as relative.
+		/// Invalid paths give false.
 		/// </summary>
 		protected bool IsPathAbsolute(string path)
 		{
@@ -71,7 +72,8 @@ namespace MELMEREN.IDE.Controls
 			try
 			{
 				path = Path.GetPathRoot(path);
-				result = (path.StartsWith("\\\\") || (path.Length == 3 && path.IndexOf(Path.VolumeSeparatorChar) == 1 && path.IndexOf(Path.DirectorySeparatorChar) == 2));
+				result = (path.StartsWith("\\\\") || (path.Length == 3 && path.IndexOf(Path.VolumeSeparatorChar) == 1 && path.IndexOf(Path.DirectorySeparatorChar) == 2)
+					|| (Path.DirectorySeparatorChar == '/' && path == "/"));
 			}
 			catch (Exception ex)
 			{

@@ -31,6 +31,8 @@ namespace MELMEREN.IDE.Controls
 		private MELMEREN.Windows.Forms.FolderBrowseDialog fbdBrowseLocation;
 		private MELMEREN.Windows.Forms.PathLabel plblCreateAt;
 		private System.Windows.Forms.CheckBox cbCreateDirectory;
+		private System.Windows.Forms.Label lblTemplate;
+		private System.Windows.Forms.ComboBox cbTemplate;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -48,12 +50,16 @@ namespace MELMEREN.IDE.Controls
 			//
 			InitializeComponent();
 			fbdBrowseLocation.BrowseFlags = (FolderBrowseFlags) 9;
+			foreach (MELMEREN.Baltie4.IconCode.Template template in MELMEREN.Baltie4.IconCode.TemplateManager.Templates)
+				cbTemplate.Items.Add(template.Name);
+			cbTemplate.SelectedIndex = 0;
 		}
 
 		protected override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged (e);
 
+			lblTemplate.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.NewProjectForm.lblTemplate.Text");
 			lblName.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.NewProjectForm.lblName.Text");
 			lblLocation.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.NewProjectForm.lblLocation.Text");
 			btnChooseLocation.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.NewProjectForm.btnChooseLocation.Text");
@@ -146,11 +152,30 @@ namespace MELMEREN.IDE.Controls
 			this.fbdBrowseLocation = new MELMEREN.Windows.Forms.FolderBrowseDialog();
 			this.plblCreateAt = new MELMEREN.Windows.Forms.PathLabel();
 			this.cbCreateDirectory = new System.Windows.Forms.CheckBox();
+			this.lblTemplate = new System.Windows.Forms.Label();
+			this.cbTemplate = new System.Windows.Forms.ComboBox();
 			this.SuspendLayout();
+			//
+			// lblTemplate
+			//
+			this.lblTemplate.Location = new System.Drawing.Point(8, 16);
+			this.lblTemplate.Name = "lblTemplate";
+			this.lblTemplate.Size = new System.Drawing.Size(100, 20);
+			this.lblTemplate.TabIndex = 9;
+			this.lblTemplate.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+			//
+			// cbTemplate
+			//
+			this.cbTemplate.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+			this.cbTemplate.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.cbTemplate.Location = new System.Drawing.Point(112, 16);
+			this.cbTemplate.Name = "cbTemplate";
+			this.cbTemplate.Size = new System.Drawing.Size(512, 21);
+			this.cbTemplate.TabIndex = 0;
 			//
 			// lblName
 			//
-			this.lblName.Location = new System.Drawing.Point(8, 16);
+			this.lblName.Location = new System.Drawing.Point(8, 48);
 			this.lblName.Name = "lblName";
 			this.lblName.Size = new System.Drawing.Size(100, 20);
 			this.lblName.TabIndex = 0;
@@ -158,7 +183,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// lblLocation
 			//
-			this.lblLocation.Location = new System.Drawing.Point(8, 48);
+			this.lblLocation.Location = new System.Drawing.Point(8, 80);
 			this.lblLocation.Name = "lblLocation";
 			this.lblLocation.Size = new System.Drawing.Size(100, 20);
 			this.lblLocation.TabIndex = 2;
@@ -167,7 +192,7 @@ namespace MELMEREN.IDE.Controls
 			// tboxName
 			//
 			this.tboxName.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
-			this.tboxName.Location = new System.Drawing.Point(112, 16);
+			this.tboxName.Location = new System.Drawing.Point(112, 48);
 			this.tboxName.Name = "tboxName";
 			this.tboxName.Size = new System.Drawing.Size(512, 20);
 			this.tboxName.TabIndex = 1;
@@ -178,7 +203,7 @@ namespace MELMEREN.IDE.Controls
 			// tboxLocation
 			//
 			this.tboxLocation.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
-			this.tboxLocation.Location = new System.Drawing.Point(112, 48);
+			this.tboxLocation.Location = new System.Drawing.Point(112, 80);
 			this.tboxLocation.Name = "tboxLocation";
 			this.tboxLocation.Size = new System.Drawing.Size(416, 20);
 			this.tboxLocation.TabIndex = 3;
@@ -189,7 +214,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			this.btnChooseLocation.Anchor = ((System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
 			this.btnChooseLocation.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.btnChooseLocation.Location = new System.Drawing.Point(536, 47);
+			this.btnChooseLocation.Location = new System.Drawing.Point(536, 79);
 			this.btnChooseLocation.Name = "btnChooseLocation";
 			this.btnChooseLocation.Size = new System.Drawing.Size(88, 23);
 			this.btnChooseLocation.TabIndex = 4;
@@ -200,7 +225,7 @@ namespace MELMEREN.IDE.Controls
 			this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.btnCancel.Location = new System.Drawing.Point(536, 156);
+			this.btnCancel.Location = new System.Drawing.Point(536, 188);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(88, 23);
 			this.btnCancel.TabIndex = 7;
@@ -211,7 +236,7 @@ namespace MELMEREN.IDE.Controls
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Enabled = false;
 			this.btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.btnOK.Location = new System.Drawing.Point(440, 156);
+			this.btnOK.Location = new System.Drawing.Point(440, 188);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
 			this.btnOK.Size = new System.Drawing.Size(88, 23);
@@ -226,7 +251,7 @@ namespace MELMEREN.IDE.Controls
 			// plblCreateAt
 			//
 			this.plblCreateAt.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
-			this.plblCreateAt.Location = new System.Drawing.Point(8, 120);
+			this.plblCreateAt.Location = new System.Drawing.Point(8, 152);
 			this.plblCreateAt.Name = "plblCreateAt";
 			this.plblCreateAt.Size = new System.Drawing.Size(616, 20);
 			this.plblCreateAt.TabIndex = 5;
@@ -237,7 +262,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			this.cbCreateDirectory.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
 			this.cbCreateDirectory.FlatStyle = System.Windows.Forms.FlatStyle.System;
-			this.cbCreateDirectory.Location = new System.Drawing.Point(112, 80);
+			this.cbCreateDirectory.Location = new System.Drawing.Point(112, 112);
 			this.cbCreateDirectory.Name = "cbCreateDirectory";
 			this.cbCreateDirectory.Size = new System.Drawing.Size(504, 24);
 			this.cbCreateDirectory.TabIndex = 8;
@@ -248,7 +273,7 @@ namespace MELMEREN.IDE.Controls
 			this.AcceptButton = this.btnOK;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.btnCancel;
-			this.ClientSize = new System.Drawing.Size(634, 192);
+			this.ClientSize = new System.Drawing.Size(634, 224);
 			this.Controls.Add(this.cbCreateDirectory);
 			this.Controls.Add(this.plblCreateAt);
 			this.Controls.Add(this.btnOK);
@@ -258,6 +283,8 @@ namespace MELMEREN.IDE.Controls
 			this.Controls.Add(this.tboxName);
 			this.Controls.Add(this.lblLocation);
 			this.Controls.Add(this.lblName);
+			this.Controls.Add(this.cbTemplate);
+			this.Controls.Add(this.lblTemplate);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -291,6 +318,21 @@ namespace MELMEREN.IDE.Controls
 				// Setting this replaces only the location text; the name and checkbox stay as they
 				// are.
 				tboxLocation.Text = value;
+			}
+		}
+
+		/// <summary>
+		/// The name of the template the project is made from, one of the template manager's.
+		/// </summary>
+		public string TemplateName
+		{
+			get
+			{
+				return (string)cbTemplate.SelectedItem;
+			}
+			set
+			{
+				cbTemplate.SelectedItem = value;
 			}
 		}
 

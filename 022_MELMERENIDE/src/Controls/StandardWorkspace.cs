@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -9,6 +10,7 @@ using MELMEREN.Baltie4.IconCode;
 using MELMEREN.IDE.Actions;
 using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;
+using MELMEREN.IDE.Services.Implementations;
 using MELMEREN.IDE.TextEditor;
 using MELMEREN.Localization;
 using MELMEREN.Windows.Forms;
@@ -34,7 +36,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[][] MenuLayout = new string[][]
 		{
-			new string[] { "File", "File.New", "File.Open", "File.OpenFile", "", "File.Exit" },
+			new string[] { "File", "File.New", "File.Open", "File.OpenFile", "", "File.Save", "File.SaveAs", "", "File.Exit" },
 			new string[] { "Edit", "Edit.Undo", "Edit.Redo", "", "Edit.Cut", "Edit.Copy", "Edit.Paste", "Edit.Delete", "",
 				"Edit.SelectAll", "Edit.Deselect", "Edit.DeleteAll", "", "Edit.Find", "Edit.Replace", "", "Edit.Properties" },
 			new string[] { "View", "View.Fullscreen", "View.ObjectBrowser", "", "View.Options" },
@@ -49,7 +51,7 @@ namespace MELMEREN.IDE.Controls
 		/// </summary>
 		private static readonly string[] DefaultActionNames = new string[]
 		{
-			"File.New", "File.Open", "File.OpenFile", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
+			"File.New", "File.Open", "File.OpenFile", "File.Save", "File.SaveAs", "File.Exit", "Edit.Properties", "View.Fullscreen", "View.ObjectBrowser", "View.Options", "WWW.SendFeedback",
 			"Help.Help", "Build.BuildProject", "Build.Start", "Build.StartWithoutDebugging",
 			"Build.BreakAll", "Build.Stop", "Build.StepIn", "Build.StepOver", "Build.StepOut"
 		};
@@ -94,6 +96,7 @@ namespace MELMEREN.IDE.Controls
 			projectService = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
 			if (projectService == null) throw new InvalidOperationException("No project service is registered.");
 			projectService.ProjectChanged += new EventHandler(projectService_ProjectChanged);
+			projectService.ClosingProject += new CancelEventHandler(projectService_ClosingProject);
 			hasSolution.Value = ide.Solution != null;
 
 			SuspendLayout();
@@ -194,8 +197,8 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The actions the window runs itself: a new project from the default template, opening a
-		/// project, leaving the IDE, the open project's properties, switching to full screen, the
+		/// The actions the window runs itself: a new project from a template, opening a project,
+		/// saving it to its file or another, leaving the IDE, the open project's properties, switching to full screen, the
 		/// options, sending feedback, opening the application's help; building, running and
 		/// debugging the IDE's solution and the debugger's break, stop and steps (these while there
 		/// is a solution).
@@ -203,9 +206,11 @@ namespace MELMEREN.IDE.Controls
 		private void RegisterDefaultActions()
 		{
 			ActionContainer actions = commandService.DefaultActions;
-			actions.Add("File.New", new ManualStateAction(delegate { projectService.CreateNewProject(); }));
+			actions.Add("File.New", new ManualStateAction(new MethodInvoker(NewProject)));
 			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.OpenFile", new ManualStateAction(new MethodInvoker(OpenFile)));
+			actions.Add("File.Save", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProject(); }));
+			actions.Add("File.SaveAs", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProjectAs(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
@@ -242,6 +247,57 @@ namespace MELMEREN.IDE.Controls
 			{
 				form.ShowDialog(this);
 			}
+		}
+
+		/// <summary>
+		/// Asks for the template, name and location of a new project, makes the project from the
+		/// template and names its file after it in that location.
+		/// </summary>
+		private void NewProject()
+		{
+			using (NewProjectForm form = new NewProjectForm())
+			{
+				form.FileExtension = IconCodeProjectService.ProjectFileExtension;
+				form.TemplateName = projectService.DefaultTemplateName;
+				if (form.ShowDialog(this) == DialogResult.OK && projectService.CreateNewProject(form.TemplateName))
+				{
+					AbstractProjectServiceAdapter projects = (AbstractProjectServiceAdapter)projectService;
+					projects.UpdateProjectFileName(System.IO.Path.ChangeExtension(form.ProjectName, form.FileExtension), form.ProjectLocation, form.ProjectName);
+					projects.IsProjectDirty = false;
+					if (documentTabs.SelectedTab != null)
+						documentTabs.SelectedTab.Text = form.ProjectName;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Before the project closes (for a new one, another one opened, or with the window), a
+		/// changed project is offered to be saved; Cancel keeps it open.
+		/// </summary>
+		private void projectService_ClosingProject(object sender, CancelEventArgs e)
+		{
+			if (e.Cancel || !projectService.IsProjectDirty)
+				return;
+			switch (MessageBox.Show(this, LocalizationManager.GetString("MELMEREN.IDE.Controls.StandardWorkspace.SaveChanges", projectService.CurrentProject.Name),
+				ApplicationManager.ApplicationName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
+			{
+				case DialogResult.Yes:
+					e.Cancel = !projectService.SaveProject();
+					break;
+				case DialogResult.Cancel:
+					e.Cancel = true;
+					break;
+			}
+		}
+
+		/// <summary>
+		/// The open project closes with the window, a changed one offered to be saved first.
+		/// </summary>
+		protected override void OnClosing(CancelEventArgs e)
+		{
+			if (projectService.CurrentProject != null && !projectService.CloseProject())
+				e.Cancel = true;
+			base.OnClosing(e);
 		}
 
 		private void ide_SolutionChanged(object sender, EventArgs e)
@@ -476,6 +532,7 @@ namespace MELMEREN.IDE.Controls
 				}
 				ide.SolutionChanged -= new EventHandler(ide_SolutionChanged);
 				projectService.ProjectChanged -= new EventHandler(projectService_ProjectChanged);
+				projectService.ClosingProject -= new CancelEventHandler(projectService_ClosingProject);
 				hasSolution.Dispose();
 				menuBuilder.Dispose();
 				toolbarBuilder.Dispose();

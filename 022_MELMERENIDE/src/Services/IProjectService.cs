@@ -48,6 +48,19 @@ namespace MELMEREN.IDE.Services
 		bool LoadProject( TextReader reader );
 		#endregion // Loading project
 
+		#region Saving project
+		/// <summary>
+		/// This method saves the current project to its file, asking for a file
+		/// when the project has none yet.
+		/// </summary>
+		bool SaveProject( );
+
+		/// <summary>
+		/// This method asks for a file and saves the current project to it.
+		/// </summary>
+		bool SaveProjectAs( );
+		#endregion // Saving project
+
 		#region Closing tproject
 		/// <summary>
 		/// This method closes the current project if one exists.

@@ -249,6 +249,61 @@ namespace MELMEREN.IDE.Services.Implementations
 		}
 
 		/// <summary>
+		/// Saves the current project to its file; a project that has no file yet is saved as a
+		/// file the user chooses. False when the user cancels or the file cannot be written.
+		/// </summary>
+		public bool SaveProject()
+		{
+			CanBeProjectSaved();
+			if (project.FileName == null || project.FileName.Length == 0 || project.FullPath == null || project.FullPath.Length == 0)
+				return SaveProjectAs();
+			return SaveProject(project.FullName);
+		}
+
+		/// <summary>
+		/// Asks for a file of the project's type and saves the current project to it.
+		/// </summary>
+		public bool SaveProjectAs()
+		{
+			CanBeProjectSaved();
+			using (SaveFileDialog dialog = new SaveFileDialog())
+			{
+				dialog.Filter = SaveProjectFilter;
+				dialog.FileName = project.FileName;
+				if (new PersistFileDialog(DirectoryKey, "OpenDirectory").ShowDialog(dialog, ApplicationManager.ApplicationMainForm) == DialogResult.OK)
+					return SaveProject(dialog.FileName);
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Writes the project to the file in the saving encoding (UTF-8 where none is set); the
+		/// project as saved is the clean state and becomes the most recent one.
+		/// </summary>
+		private bool SaveProject(string fileName)
+		{
+			OnSavingProject(EventArgs.Empty);
+			try
+			{
+				project.SaveAs(fileName, savingEncoding);
+			}
+			catch (System.IO.IOException exc)
+			{
+				HandledExceptionForm.ShowHandledException(exc);
+				return false;
+			}
+			catch (UnauthorizedAccessException exc)
+			{
+				HandledExceptionForm.ShowHandledException(exc);
+				return false;
+			}
+			AddMostRecetlyLoadedProject(fileName);
+			OnSetLastCleanCommand();
+			OnUpdateFileResourceLocator(project.FileName, project.FullPath);
+			return true;
+		}
+
+		/// <summary>
 		/// When false, the load runs on the calling thread without the wait dialog.
 		/// </summary>
 		protected virtual bool LoadProjectInServiceThread

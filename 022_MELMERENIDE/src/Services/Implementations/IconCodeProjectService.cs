@@ -5,6 +5,7 @@ using MELMEREN.Localization;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.Windows.Forms;
 using MELMEREN.XUtility;
+using MELMEREN.XSpace;
 
 namespace MELMEREN.IDE.Services.Implementations
 {
@@ -18,8 +19,32 @@ namespace MELMEREN.IDE.Services.Implementations
 		private const string RecentProjectsValueName = "RecentProjects";
 		private const int RecentProjectsCount = 8;
 
+		/// <summary>
+		/// The extension of the project files, without its dot.
+		/// </summary>
+		public const string ProjectFileExtension = "melproj";
+
 		// The template TemplateManager starts with.
 		private string defaultTemplateName = TemplateManager.Baltie3DConjureApplicationTemplate;
+
+		/// <summary>
+		/// The icon code's elements are made known to the project loader before a project is read.
+		/// </summary>
+		protected override void LoadProjectThreadWork()
+		{
+			IconCode.Initialize();
+			base.LoadProjectThreadWork();
+		}
+
+		protected override string SaveProjectFilter
+		{
+			get { return GetSpecificString("ProjectFilter"); }
+		}
+
+		protected override string LoadProjectFilter
+		{
+			get { return GetSpecificString("ProjectFilter"); }
+		}
 
 		public Template CurrentTemplate
 		{
@@ -122,6 +147,17 @@ namespace MELMEREN.IDE.Services.Implementations
 					? ApplicationManager.ApplicationName
 					: CurrentProject.Name + " - " + ApplicationManager.ApplicationName;
 			}
+		}
+
+		/// <summary>
+		/// The project's scenes, tiles and models are looked up in its folder under its file's
+		/// name; the window's title follows the project's name.
+		/// </summary>
+		protected override void OnUpdateFileResourceLocator(string projectName, string projectFolder)
+		{
+			XFileResourceLocator.ProjectName = projectName == null ? null : System.IO.Path.GetFileNameWithoutExtension(projectName);
+			XFileResourceLocator.ProjectFolder = projectFolder;
+			OnUpdateName();
 		}
 
 		/// <summary>
