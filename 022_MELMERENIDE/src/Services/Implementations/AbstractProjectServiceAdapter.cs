@@ -405,6 +405,8 @@ namespace MELMEREN.IDE.Services.Implementations
 					}
 					this.CurrentProject = ((Project)tmpProject);
 					OnUpdateFileResourceLocator(((Project)tmpProject).Properties.FileName, fileName != null ? Path.GetDirectoryName(fileName) : null);
+					// The project as opened (its editors too) is the clean state.
+					OnSetLastCleanCommand();
 					TestRestriction();
 					return true;
 				}
@@ -549,6 +551,8 @@ namespace MELMEREN.IDE.Services.Implementations
 				if (this.CurrentProject != null)
 				{
 					OnUpdateFileResourceLocator(CurrentProject.Properties.FileName, null);
+					// The project as its template made it (its editors too) is the clean state.
+					OnSetLastCleanCommand();
 				}
 				return true;
 			}
