@@ -47,10 +47,12 @@ namespace MELMEREN.Tests
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			MakeProject("System.Console.WriteLine(\"hello\");").SaveAs(Path.Combine(folder, "Hello.proj"));
 			Project loaded = Project.LoadProject(Path.Combine(folder, "Hello.proj"));
-			// A project read through a text reader takes its encoding from it; saved as UTF-8 again.
-			loaded.SaveAs(Path.Combine(folder, "Again.proj"), Encoding.UTF8);
+			// A project read through a text reader takes its encoding from it; saved as UTF-8 again,
+			// under its name (the assembly name it takes from it is then left out again).
+			loaded.SaveAs(Path.Combine(folder, "Again", "Hello.proj"), Encoding.UTF8);
 
-			Assert.Equal(File.ReadAllText(Path.Combine(folder, "Hello.proj")), File.ReadAllText(Path.Combine(folder, "Again.proj")));
+			Assert.Equal("Hello", loaded.Name);
+			Assert.Equal(File.ReadAllText(Path.Combine(folder, "Hello.proj")), File.ReadAllText(Path.Combine(folder, "Again", "Hello.proj")));
 			Method main = (Method)((Class)loaded.ProjectItems[0].RootNamespace.Members[0]).Members[0];
 			Assert.Equal("System.Console.WriteLine(\"hello\");", ((TextCode)main.Code.Value).Text);
 			Directory.Delete(folder, true);

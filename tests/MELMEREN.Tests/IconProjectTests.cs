@@ -1,0 +1,203 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using MELMEREN.Baltie4.Editor;
+using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.Services;
+using MELMEREN.SourceCode.Project;
+using MELMEREN.Windows.Forms.UICommandManagement;
+using MELMEREN.XUtility;
+using Xunit;
+
+namespace MELMEREN.Tests
+{
+	// Icon projects in the IDE's main window: the palette beside the icon editor, File New, Save
+	// and Open, and the question before a changed project closes.
+	public class IconProjectTests
+	{
+		private const int WM_MOUSEMOVE = 0x200, WM_LBUTTONUP = 0x202;
+
+		private static IProjectService Projects
+		{
+			get { return (IProjectService)XServiceManager.Services[typeof(IProjectService)]; }
+		}
+
+		private static IconCollection Icons(Project project)
+		{
+			IconCodeClass form = ProjectItemUtility.GetIconCodeClass(project);
+			return ((IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons;
+		}
+
+		/// <summary>
+		/// Runs the action, answering the first dialog of the type name that opens meanwhile.
+		/// </summary>
+		private static void Answering(string dialog, Action<Form> answer, Action action)
+		{
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == dialog);
+					if (open == null)
+						return;
+					timer.Stop();
+					answer(open);
+				};
+				timer.Start();
+				action();
+			}
+		}
+
+		private static StandardWorkspace Start()
+		{
+			IdeStartTests.RegisterOnce();
+			StandardWorkspace main = Program.CreateMainWindow();
+			main.Show();
+			return main;
+		}
+
+		private static void Stop(StandardWorkspace main)
+		{
+			if (Projects.CurrentProject != null)
+				Projects.CurrentProject = null;
+			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+			main.Dispose();
+		}
+
+		[Fact]
+		public void IconDraggedFromThePaletteGoesIntoTheProgram()
+		{
+			StandardWorkspace main = Start();
+			try
+			{
+				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+				TabPage document = main.DocumentTabs.SelectedTab;
+				TabControl palette = document.Controls.OfType<TabControl>().Single();
+				Assert.Equal(new[] { "Baltie", "Control", "Numbers", "Operators", "Values" }, palette.TabPages.Cast<TabPage>().Select(p => p.Text));
+				palette.SelectedIndex = 2;
+				GlyphTableControl numbers = (GlyphTableControl)palette.SelectedTab.Controls[0];
+				Assert.Equal(11, numbers.GlyphsPerLine);
+				BaltieEditorControl editor = document.Controls.OfType<BaltieEditorControl>().Single();
+				IconCollection icons = Icons(Projects.CurrentProject);
+				int count = icons.Count;
+
+				// A press on the sixth number starts the drag; it is let go over the editor's
+				// second row, in front of the method's end.
+				Cursor.Position = new System.Drawing.Point(main.Right + 50, main.Bottom + 50);
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(numbers, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5 * numbers.EditorGridWidth + 5, 5, 0) });
+				System.Drawing.Point client = new System.Drawing.Point(editor.AutoScrollMargin.Width + 5, editor.EditorGridHeight * 3 / 2);
+				Cursor.Position = editor.PointToScreen(client);
+				IntPtr lParam = (IntPtr)((client.Y << 16) | client.X);
+				Message move = Message.Create(editor.Handle, WM_MOUSEMOVE, IntPtr.Zero, lParam);
+				((IMessageFilter)editor.DragDropEngine).PreFilterMessage(ref move);
+				Message up = Message.Create(editor.Handle, WM_LBUTTONUP, IntPtr.Zero, lParam);
+				((IMessageFilter)editor.DragDropEngine).PreFilterMessage(ref up);
+
+				Assert.Equal(count + 1, icons.Count);
+				NumeralCommand five = Assert.IsType<NumeralCommand>(icons.ToArray()[0]);
+				Assert.NotSame(numbers.Commands[5], five);
+				Assert.Equal(numbers.Commands[5].GetName(), five.GetName());
+				Assert.True(Projects.IsProjectDirty);
+			}
+			finally
+			{
+				Stop(main);
+			}
+		}
+
+		[Fact]
+		public void NewProjectSavedByFileSaveOpensWithTheSameProgram()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "IconProject" + Guid.NewGuid().ToString("N"));
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Start();
+			try
+			{
+				// File New: an empty name is refused; a template, a name and a folder of this
+				// system are taken.
+				bool refusedEmpty = false;
+				Answering("NewProjectForm", dialog =>
+				{
+					NewProjectForm form = (NewProjectForm)dialog;
+					form.TemplateName = TemplateManager.Baltie2DApplicationTemplate;
+					form.ProjectLocation = folder;
+					form.ProjectName = "";
+					refusedEmpty = !((Button)form.AcceptButton).Enabled;
+					form.ProjectName = "Pupil";
+					((Button)form.AcceptButton).PerformClick();
+				}, () => commands.UICommands["File.New"].Execute());
+				Assert.True(refusedEmpty);
+				Project project = Projects.CurrentProject;
+				Assert.Equal(TemplateManager.Baltie2DApplicationTemplate, ProjectItemUtility.GetIconCodeClass(project).TemplateName.Value);
+				Assert.Equal("Pupil", project.Name);
+				Assert.Equal("Pupil", main.DocumentTabs.SelectedTab.Text);
+				Assert.False(Projects.IsProjectDirty);
+
+				Icons(project).AddRange(IconCode.FromSourceString("Go,Number_Two,Literal"));
+				Assert.True(Projects.IsProjectDirty);
+				commands.UICommands["File.Save"].Execute();
+				string file = project.FullName;
+				Assert.StartsWith(folder, file);
+				Assert.True(File.Exists(file));
+				Assert.False(Projects.IsProjectDirty);
+
+				// Opened anew (File Open after its dialog), the program is the same; the loader
+				// reads a run of number icons as one number literal.
+				Projects.CurrentProject = null;
+				Assert.True(Projects.LoadProject(file));
+				Project opened = Projects.CurrentProject;
+				Assert.NotSame(project, opened);
+				Assert.Equal("Pupil", opened.Name);
+				IconCommand[] icons = Icons(opened).ToArray();
+				Assert.Equal(new[] { "Go", "Literal", "Literal" }, icons.Select(c => c.GetName()));
+				Assert.Equal("2", ((LiteralCommand)icons[1]).Text.Value);
+				Assert.False(Projects.IsProjectDirty);
+			}
+			finally
+			{
+				Stop(main);
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ChangedProjectIsOfferedToBeSavedBeforeTheWindowCloses()
+		{
+			StandardWorkspace main = Start();
+			try
+			{
+				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+				Project project = Projects.CurrentProject;
+				Icons(project).AddRange(IconCode.FromSourceString("Go"));
+
+				// Cancel keeps the window and the project; No closes both without saving.
+				bool asked = false;
+				Answering("MessageBoxForm", box => { asked = true; Click(box, "Cancel"); }, main.Close);
+				Assert.True(asked);
+				Assert.False(main.IsDisposed);
+				Assert.Same(project, Projects.CurrentProject);
+				Answering("MessageBoxForm", box => Click(box, "No"), main.Close);
+				Assert.True(main.IsDisposed);
+				Assert.Null(Projects.CurrentProject);
+				Assert.False(project.IsSaved);
+			}
+			finally
+			{
+				Stop(main);
+			}
+		}
+
+		private static void Click(Form box, string button)
+		{
+			box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == button).PerformClick();
+		}
+	}
+}
