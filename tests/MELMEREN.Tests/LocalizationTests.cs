@@ -76,6 +76,12 @@ namespace MELMEREN.Tests
 					{
 						form.Close();
 					}
+					else if (form is NewProjectForm)
+					{
+						((NewProjectForm)form).ProjectLocation = System.IO.Path.GetTempPath();
+						((NewProjectForm)form).ProjectName = "Keys" + System.Guid.NewGuid().ToString("N");
+						((Button)form.AcceptButton).PerformClick();
+					}
 				}
 			};
 			string notAProject = System.IO.Path.GetTempFileName();
@@ -112,6 +118,7 @@ namespace MELMEREN.Tests
 			{
 				Application.ThreadException -= record;
 				user.Dispose();
+				((MELMEREN.IDE.Services.Implementations.AbstractProjectServiceAdapter)projects).IsProjectDirty = false;
 				projects.CloseProject();
 				ide.Solution = null;
 				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);

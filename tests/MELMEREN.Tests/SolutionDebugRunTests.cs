@@ -51,6 +51,7 @@ namespace MELMEREN.Tests
 			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
 			if (projects.CurrentProject != null && System.IO.Directory.Exists(projects.CurrentProject.FullPath))
 				System.IO.Directory.Delete(projects.CurrentProject.FullPath, true);
+			((MELMEREN.IDE.Services.Implementations.AbstractProjectServiceAdapter)projects).IsProjectDirty = false; // no question about the changes
 			projects.CloseProject();
 			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
 			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
