@@ -55,6 +55,9 @@ namespace MELMEREN.IDE
 			// colours, fonts, image editor, project initializers) come from IDEBackground's static
 			// constructor.
 			IDEBackground.LoadServices();
+			// The reflected assemblies' cache joins the code completion's compilation unit chain,
+			// so completion finds the types of a project's references.
+			MELMEREN.SourceCode.ReflectedData.RootNamespaceCache.Initialize();
 			XServiceManager services = XServiceManager.Services;
 
 			// Services with no implementation of their own in the parts.

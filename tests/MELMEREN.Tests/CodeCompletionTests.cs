@@ -232,5 +232,72 @@ namespace MELMEREN.Tests
 			Assert.Contains("Jump", names);
 			Assert.DoesNotContain("Main", names);
 		}
+
+		[Fact]
+		public void AFileOpenedInTheIdeCompletesMembersOfAStringAndOfItsOwnClass()
+		{
+			// File > Open C# file...: the editor's member list after "s." and "own.", a pick from
+			// it, and Ctrl+Space completing the prefix "Subs".
+			IdeStartTests.RegisterOnce();
+			string path = Path.Combine(Path.GetTempPath(), "Completed" + System.Guid.NewGuid().ToString("N") + ".cs");
+			File.WriteAllText(path,
+				"using System;\nnamespace Demo\n{\n\tpublic class Program\n\t{\n\t\tpublic int score;\n\t\tpublic void Jump() { }\n" +
+				"\t\tpublic static void Main()\n\t\t{\n\t\t\tstring s = \"\";\n\t\t\ts.;\n\t\t\tProgram own = new Program();\n\t\t\town.;\n\t\t\ts.Subs;\n\t\t}\n\t}\n}\n");
+			MELMEREN.IDE.Controls.StandardWorkspace main = MELMEREN.IDE.Program.CreateMainWindow();
+			try
+			{
+				Assert.NotEqual(System.IntPtr.Zero, main.Handle);
+				MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = editor.TextCodeEditor;
+				bool parsed = false;
+				editor.SyntaxErrorsChanged += delegate { parsed = true; };
+				Pump(() => parsed);
+
+				MELMEREN.Windows.Forms.Editor.ListWindow list = ShowMemberList(control, new TextCoordinates(10, 5), false);
+				string[] names = list.Items.Cast<MELMEREN.Windows.Forms.Editor.IListWindowItem>().Select(i => i.Text).ToArray();
+				Assert.Contains("Length", names);
+				Assert.Contains("Substring", names);
+				Assert.DoesNotContain("Empty", names);
+				list.SelectedIndex = System.Array.IndexOf(names, "Substring");
+				list.KeyboardController.ProcessDown(control, System.Windows.Forms.Keys.Return, false);
+				Assert.Equal("\t\t\ts.Substring;", control.Document.Text.Lines[10].Contents);
+
+				names = ShowMemberList(control, new TextCoordinates(12, 7), false).Items.Cast<MELMEREN.Windows.Forms.Editor.IListWindowItem>().Select(i => i.Text).ToArray();
+				Assert.Contains("score", names);
+				Assert.Contains("Jump", names);
+				Assert.DoesNotContain("Main", names);
+				list.Cancel();
+
+				control.Controller.ProcessMovement(new TextCoordinates(13, 9), false, false);
+				control.ShowMemberList(true);
+				Pump(() => control.Document.Text.Lines[13].Contents.EndsWith("Substring;"));
+				Assert.Equal("\t\t\ts.Substring;", control.Document.Text.Lines[13].Contents);
+			}
+			finally
+			{
+				MELMEREN.XUtility.XServiceManager.Services.RemoveService((MELMEREN.XUtility.IXService)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.XUtility.IXApplicationService)]);
+				MELMEREN.XUtility.XServiceManager.Services.RemoveService((MELMEREN.XUtility.IXService)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Services.IStatusBarService)]);
+				main.Dispose();
+				File.Delete(path);
+			}
+		}
+
+		private static void Pump(System.Func<bool> done)
+		{
+			for (int i = 0; i < 400 && !done(); i++)
+			{
+				System.Windows.Forms.Application.DoEvents();
+				Thread.Sleep(25);
+			}
+		}
+
+		private static MELMEREN.Windows.Forms.Editor.ListWindow ShowMemberList(MELMEREN.IDE.TextEditor.TextCodeEditor control, TextCoordinates caret, bool completeWord)
+		{
+			control.Controller.ProcessMovement(caret, false, false);
+			control.ShowMemberList(completeWord);
+			System.Func<MELMEREN.Windows.Forms.Editor.ListWindow> list = () => System.Windows.Forms.Application.OpenForms.OfType<MELMEREN.Windows.Forms.Editor.ListWindow>().FirstOrDefault(w => w.Visible);
+			Pump(() => list() != null);
+			return list();
+		}
 	}
 }

@@ -7,7 +7,6 @@ namespace MELMEREN.IDE.TextEditor
     using MELMEREN.IDE.DocumentManagement;
     using MELMEREN.SourceCode.Project;
     using MELMEREN.SourceCode.UserData;
-    using MELMEREN.Threading;
 
     /// <summary>
     /// The document editor of a C# source file: the file's text is held in a TextCode, and a
@@ -28,12 +27,19 @@ namespace MELMEREN.IDE.TextEditor
                 throw new ArgumentNullException("fileName");
             }
 
-            TextCode textCode = new TextCode(null, new ReaderWriterLock());
+            // The file is the text of the root namespace of the one item of a project of its own,
+            // so code completion finds above it the project's references, mscorlib among them.
+            Project project = new Project(null, Path.GetFileNameWithoutExtension(fileName) + ".proj");
+            RootNamespace rootNamespace = new RootNamespace((DataObject)null);
+            ProjectItem projectItem = new ProjectItem(project, rootNamespace);
+            project.ProjectItems.Add(projectItem);
+            projectItem.Properties.BuildSourceFile = Path.GetFullPath(fileName);
+            DirectNamespaceContent content = new DirectNamespaceContent(rootNamespace, string.Empty);
+            rootNamespace.Members.Add(content);
+
+            TextCode textCode = (TextCode)content.DirectCodeValue.Value;
             // A file is parsed as a whole compilation unit, not as the statements of a body.
             textCode.Updater.Area = CodeCompletionArea.CompilationUnit;
-
-            ProjectItem projectItem = new ProjectItem(null);
-            projectItem.Properties.BuildSourceFile = Path.GetFullPath(fileName);
 
             IDocument document = new Document(projectItem);
             SourceFileDocumentEditor editor = new SourceFileDocumentEditor(document, textCode);

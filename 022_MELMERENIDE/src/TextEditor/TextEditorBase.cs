@@ -437,6 +437,7 @@ namespace MELMEREN.IDE.TextEditor
 					CodeCompletion.Resolver resolver=new CodeCompletion.Resolver(resolutionContext);
 					return resolver.SimpleName(true);
 				}
+				case CodeCompletion.TextEditor.CCActivePoint.MemberAccessInstance:
 				case CodeCompletion.TextEditor.CCActivePoint.MemberAccess:
 				{
 					CodeCompletion.ResolutionContext resolutionContext=new CodeCompletion.ResolutionContext(
