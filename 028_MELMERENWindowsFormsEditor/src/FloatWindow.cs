@@ -86,6 +86,18 @@ namespace MELMEREN.Windows.Forms.Editor
             base.OnVisibleChanged(e);
         }
 
+        /// <summary>
+        /// A child window takes no focus when it is shown. Mono gives the focus to every form it
+        /// shows, so the control that had the focus gets it back.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            Control focused = ( value && childWindow ) ? Control.FromHandle(NativeMethods.GetFocus()) : null;
+            base.SetVisibleCore(value);
+            if ( focused != null && focused.Focused == false )
+                focused.Focus();
+        }
+
         [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.LinkDemand, UnmanagedCode = true)]
         protected override void WndProc(ref Message m)
         {

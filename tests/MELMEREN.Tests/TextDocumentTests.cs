@@ -297,6 +297,25 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		[Fact]
+		public void TheMemberListLeavesTheFocusInTheEditorWhenItIsShown()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (ListWindow list = new ListWindow())
+			{
+				form.Controls.Add(editor);
+				form.Show();
+				editor.Focus();
+				Assert.True(editor.Focused);
+				list.Editor = editor;
+				list.Items.Add(new ListItem("Foo"));
+				list.Show();
+				Assert.True(list.Visible);
+				Assert.True(editor.Focused);
+			}
+		}
+
 		class Overload : IParameterListWindowItem
 		{
 			public void AppendText(StringBuilder output, int parameterIndex) { output.Append("M(int a, int b)"); }
