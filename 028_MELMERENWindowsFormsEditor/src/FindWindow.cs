@@ -360,9 +360,9 @@ namespace MELMEREN.Windows.Forms.Editor
 				if (value != editor)
 				{
 					#region Owner & Visibility
-					// Clears the owner before switching editors, so the window is never owned by
-					// the old editor's form while it is bound to the new one.
-					Owner = null;
+					// The owner is not cleared: Mono moves a form whose owner is cleared out of
+					// sight for good. It is replaced by the new editor's form below, so the window
+					// is never owned by the old editor's form while it is bound to the new one.
 					editor = value;
 					if (editor != null)
 					{

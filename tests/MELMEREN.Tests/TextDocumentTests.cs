@@ -192,6 +192,31 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// Ctrl+F after the find window's Close button shows it again: closing leaves the window
+		// its owner, since Mono no more shows a form whose owner was cleared.
+		[Fact]
+		public void TheFindWindowComesBackAfterItsCloseButton()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (FindWindow window = new FindWindow())
+			{
+				form.Controls.Add(editor);
+				form.Show();
+				window.FindOperator = DefaultFindController.DefaultFindOperator;
+				DefaultFindController find = new DefaultFindController(editor, window);
+				find.Find();
+				Assert.True(window.Visible);
+				((Button)window.CancelButton).PerformClick();
+				Assert.False(window.Visible);
+				Assert.Null(window.Editor);
+				Assert.Same(form, window.Owner);
+				find.Find();
+				Assert.True(window.Visible);
+				Assert.Same(editor, window.Editor);
+			}
+		}
+
 		[Fact]
 		public void ClipboardKeysOfTheEditorStayADemoLimitation()
 		{
