@@ -309,5 +309,52 @@ namespace MELMEREN.Tests
 				Assert.Equal(new[] { "Child", "ChildrenOf" }, found.Select(o => o.Name).OrderBy(n => n).ToArray());
 			});
 		}
+
+		// A constructor selected in the tree: its row shows the type's name and its parameters, and
+		// its page is asked for by its cref with no error.
+		[Fact]
+		public void AConstructorSelectedShowsItsRowAndNoError()
+		{
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				TreeItem constructor = ChildrenOf(Child(Child(mscorlib, "System.Collections"), "Stack")).Single(item => item.Cells[0].ToReadableString() == "Stack (int)");
+				Assert.Equal(CodeCompletionClassification.Constructor, ObjectOf(constructor).Classification);
+				browser.NavigatorControl.TreeView.FocusedItem = constructor;
+				Assert.Same(constructor, browser.NavigatorControl.TreeView.FocusedItem);
+				Assert.Equal("M:System.Collections.Stack.#ctor(System.Int32)", MELMEREN.CodeCompletion.XmlDoc.XmlCrefComposer.Instance.Compose(ObjectOf(constructor)));
+			});
+		}
+
+		// The search dialog searches every assembly of the browser: a member name found in a small
+		// library added to it and in the framework (String's IndexOf), with Mono alive after the
+		// framework's abstract reflection classes (Type, MethodInfo) were read.
+		[Fact]
+		public void TheSearchDialogListsTheHitsOfAMemberNameInEveryAssembly()
+		{
+			string dll = Path.Combine(Path.GetTempPath(), "ob-find-" + Guid.NewGuid().ToString("N") + ".dll");
+			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
+			parameters.OutputAssembly = dll;
+			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+				"namespace Lib { public class Words { public int IndexOf(string word) { return 0; } } }").Errors.HasErrors);
+			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
+			{
+				browser.CompilationUnits.Add(dll);
+				SearchDialog search = browser.SearchDialog;
+				search.Show();
+				try
+				{
+					search.Controls.Find("cbFind", true).Single().Text = "IndexOf";
+					((Button)search.Controls.Find("btnSearch", true).Single()).PerformClick();
+					ListView results = browser.SearchResultsListControl.Controls.OfType<ListView>().Single();
+					ListViewItem[] hits = results.Items.Cast<ListViewItem>().ToArray();
+					Assert.Contains(hits, item => item.Text == "IndexOf" && item.SubItems[1].Text == "Lib.Words");
+					Assert.Contains(hits, item => item.Text == "IndexOf" && item.SubItems[1].Text == "System.String");
+				}
+				finally
+				{
+					search.Close();
+				}
+			});
+		}
 	}
 }

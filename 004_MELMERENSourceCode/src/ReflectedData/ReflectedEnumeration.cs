@@ -613,6 +613,36 @@ namespace MELMEREN.SourceCode.ReflectedData {
     }
 
     /// <summary>
+    /// True when the abstract type leaves a method of the interface to an abstract method of a
+    /// base class that does not implement the interface (Type for _Type, MethodInfo for
+    /// _MethodInfo, DataServiceQuery for IQueryable): Mono's GetInterfaceMap crashes the process
+    /// on such a pair.
+    /// </summary>
+    private static bool LeavesToInheritedAbstract(Type type, Type interfaceType) {
+      if(!type.IsAbstract) {
+        return false;
+      }
+      foreach(MethodInfo interfaceMethod in interfaceType.GetMethods()) {
+        ParameterInfo[] parameters = interfaceMethod.GetParameters();
+        Type[] parameterTypes = new Type[parameters.Length];
+        for(int i = 0; i < parameters.Length; i++) {
+          parameterTypes[i] = parameters[i].ParameterType;
+        }
+        MethodInfo method;
+        try {
+          method = type.GetMethod(interfaceMethod.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, parameterTypes, null);
+        }
+        catch(AmbiguousMatchException) {
+          continue;
+        }
+        if(method != null && method.IsAbstract && method.DeclaringType != type && !interfaceType.IsAssignableFrom(method.DeclaringType)) {
+          return true;
+        }
+      }
+      return false;
+    }
+
+    /// <summary>
     /// Records, for each property, indexer, method and event declared here, which interface it
     /// implements. This runs after all members are added. Interfaces themselves have no interface
     /// map, so they are skipped.
@@ -628,8 +658,9 @@ namespace MELMEREN.SourceCode.ReflectedData {
         Type[] interfaces = this.systemType.GetInterfaces();
         for(int i = 0, count = interfaces.Length; i < count; i++) {
           Type aInterface = interfaces[i];
-          // Guards GetInterfaceMap against being asked for the type itself.
-          if(this.systemType != aInterface) {
+          // Guards GetInterfaceMap against being asked for the type itself, and for the pairs
+          // whose map crashes Mono.
+          if(this.systemType != aInterface && !LeavesToInheritedAbstract(this.systemType, aInterface)) {
             InterfaceMapping map = this.systemType.GetInterfaceMap(aInterface);
             if(map.TargetMethods != null && map.InterfaceMethods != null) {
               for(int j = 0, subCount = map.TargetMethods.Length; j < subCount; j++) {

@@ -255,7 +255,9 @@ namespace MELMEREN.CodeCompletion.XmlDoc {
             }
             Resolver resolver = new Resolver(new ResolutionContext(ccObject));
 
-            if (ccObject.ExplicitlyImplementedInterface != null) {
+            // Only the members that can implement an interface member are asked for one; the
+            // others (constructors, fields, operators) throw, as the resolver's lookup expects.
+            if (Utility.IsInterfaceImplementable(classification) && ccObject.ExplicitlyImplementedInterface != null) {
                 if (!TypeComposer.Instance_HashAt.ComposeType(sb, ccObject.ExplicitlyImplementedInterface, resolver, typeTypeParams, null)) {
                     throw new ArgumentException("Interface of '" + ccObject + "' does not resolve.", "ccObject");
                 }
