@@ -518,10 +518,12 @@ namespace MELMEREN.Win32
 
 				FontCacheItem f = new FontCacheItem();
 				size += 1;
-				f.Font = font;
+				// The cache keeps a copy of the font: its caller may dispose the font while the
+				// entry stays, and off Win32 the text is drawn with the font the handle wraps.
+				f.Font = (Font)font.Clone();
 				// ToHfont creates a new GDI font that this cache owns; it is freed with
 				// DeleteObject when the entry is evicted.
-				f.Handle = new HandleRef(font, font.ToHfont());
+				f.Handle = new HandleRef(f.Font, font.ToHfont());
 
 				if (fontCacheFirstItem == null)
 				{
