@@ -84,6 +84,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			compilerErrorCommands = new ArrayList();
 
 			this.iconCodeClass = iconCodeClass;
+			// The editor follows the icon editor settings committed on the options page.
+			PersistantBaltieEditorControlSettings.DefaultPersistantSettings.AddEditor(this.baltieEditorControl);
 		}
 
 		public override void NavigateTo(int line, int column)
@@ -166,6 +168,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// baltieEditorControl still being set, so it must stay before that field is nulled.
 			base.Dispose(disposing);
 			if (disposing) {
+				PersistantBaltieEditorControlSettings.DefaultPersistantSettings.RemoveEditor(this.baltieEditorControl);
 				ClearCompilerErrors();
 				this.baltieEditorControl.RemoveToolbar(this.adornmentToolbar);
 				// Removing a newly created delegate works because delegate removal compares target
