@@ -34,10 +34,11 @@ namespace MELMEREN.Windows.Forms.Editor
 		private readonly Timer caretTimer;
 
 		/// <summary>
-		/// The priorities of the editor's own keyboard controllers: below those of any controller
-		/// added by users of the editor, which are asked first.
+		/// The priorities of the editor's own keyboard controllers. A controller added above the
+		/// editor's typing is asked before it (a list window taking the arrows), one added below
+		/// after it, so that it sees the typed character in the document (the member list).
 		/// </summary>
-		private const int DefaultKeyboardControllerPriority = -100;
+		private const int DefaultKeyboardControllerPriority = 0;
 		private const int FindControllerPriority = -90;
 
 		/// <summary>
@@ -556,7 +557,7 @@ namespace MELMEREN.Windows.Forms.Editor
 		#region Keyboard controllers and mouse hooks
 		/// <summary>
 		/// Adds a keyboard controller. Controllers with a higher <paramref name="priority"/> are
-		/// asked first; the editor's own editing keys come last (priority -100).
+		/// asked first; the editor's own typing has priority 0.
 		/// </summary>
 		public void AddKeyboardController(IKeyboardController keyboardController, int priority)
 		{
@@ -659,8 +660,8 @@ namespace MELMEREN.Windows.Forms.Editor
 			if (e.Handled)
 				return;
 			Keys keyData = e.KeyData;
-			if (ProcessKeyboardControllers((kc, done) =>
-				kc.IsAwaited(this, keyData) ? kc.ProcessDown(this, keyData, done) : KeyboardProcessResult.NoAction))
+			// Every controller is asked, also about the keys it does not claim as input keys.
+			if (ProcessKeyboardControllers((kc, done) => kc.ProcessDown(this, keyData, done)))
 			{
 				e.Handled = true;
 				ScrollToCaret();
@@ -684,8 +685,7 @@ namespace MELMEREN.Windows.Forms.Editor
 				return;
 			char charCode = e.KeyChar;
 			Keys modifiers = ModifierKeys;
-			if (ProcessKeyboardControllers((kc, done) =>
-				kc.IsAwaited(this, charCode, modifiers) ? kc.ProcessChar(this, charCode, modifiers, done) : KeyboardProcessResult.NoAction))
+			if (ProcessKeyboardControllers((kc, done) => kc.ProcessChar(this, charCode, modifiers, done)))
 			{
 				e.Handled = true;
 				ScrollToCaret();

@@ -237,7 +237,7 @@ namespace MELMEREN.Tests
 		public void AFileOpenedInTheIdeCompletesMembersOfAStringAndOfItsOwnClass()
 		{
 			// File > Open C# file...: the editor's member list after "s." and "own.", a pick from
-			// it, and Ctrl+Space completing the prefix "Subs".
+			// it by typing its start, and Ctrl+Space completing the prefix "Subs".
 			IdeStartTests.RegisterOnce();
 			string path = Path.Combine(Path.GetTempPath(), "Completed" + System.Guid.NewGuid().ToString("N") + ".cs");
 			File.WriteAllText(path,
@@ -258,7 +258,11 @@ namespace MELMEREN.Tests
 				Assert.Contains("Length", names);
 				Assert.Contains("Substring", names);
 				Assert.DoesNotContain("Empty", names);
-				list.SelectedIndex = System.Array.IndexOf(names, "Substring");
+				// Typing "Su" after the dot selects the one member it starts.
+				System.Reflection.MethodInfo onKeyPress = typeof(System.Windows.Forms.Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+				foreach (char typed in "Su")
+					onKeyPress.Invoke(control, new object[] { new System.Windows.Forms.KeyPressEventArgs(typed) });
+				Assert.Equal("Substring", list.Items[list.SelectedIndex].Text);
 				list.KeyboardController.ProcessDown(control, System.Windows.Forms.Keys.Return, false);
 				Assert.Equal("\t\t\ts.Substring;", control.Document.Text.Lines[10].Contents);
 

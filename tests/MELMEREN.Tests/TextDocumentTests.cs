@@ -267,7 +267,7 @@ namespace MELMEREN.Tests
 			public bool IsAwaited(TextEditor editor, char charCode, Keys modifierKeys) { return charCode == 'x'; }
 			public KeyboardProcessResult ProcessDown(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
 			public KeyboardProcessResult ProcessUp(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
-			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed) { return KeyboardProcessResult.Dump; }
+			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed) { return charCode == 'x' ? KeyboardProcessResult.Dump : KeyboardProcessResult.NoAction; }
 			public void Dispose() {}
 		}
 
@@ -276,9 +276,39 @@ namespace MELMEREN.Tests
 		{
 			using (KeyedEditor editor = new KeyedEditor())
 			{
-				editor.AddKeyboardController(new SwallowX(), -10);
+				editor.AddKeyboardController(new SwallowX(), 10);
 				editor.Type("axb");
 				Assert.Equal(new[] { "ab" }, Lines(editor.Document));
+			}
+		}
+
+		// Records the document's line each time it is asked about a typed character.
+		class Follower : IKeyboardController
+		{
+			public readonly System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
+			public bool IsAwaited(TextEditor editor, Keys keyData) { return false; }
+			public bool IsAwaited(TextEditor editor, char charCode, Keys modifierKeys) { return false; }
+			public KeyboardProcessResult ProcessDown(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
+			public KeyboardProcessResult ProcessUp(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
+			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed)
+			{
+				Seen.Add(editor.Document.Text.Lines[0].Contents + (alreadyProcessed ? "" : "?"));
+				return KeyboardProcessResult.NoAction;
+			}
+			public void Dispose() {}
+		}
+
+		// A controller below the editor's typing (as the member list) is asked about every
+		// character, also one it does not claim, after the editor typed it.
+		[Fact]
+		public void AControllerBelowTheEditorsTypingSeesEachTypedCharacter()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				Follower follower = new Follower();
+				editor.AddKeyboardController(follower, -9);
+				editor.Type("ab");
+				Assert.Equal(new[] { "a", "ab" }, follower.Seen);
 			}
 		}
 
