@@ -192,6 +192,31 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// Ctrl+F after the find window's Close button shows it again: closing leaves the window
+		// its owner, since Mono no more shows a form whose owner was cleared.
+		[Fact]
+		public void TheFindWindowComesBackAfterItsCloseButton()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (FindWindow window = new FindWindow())
+			{
+				form.Controls.Add(editor);
+				form.Show();
+				window.FindOperator = DefaultFindController.DefaultFindOperator;
+				DefaultFindController find = new DefaultFindController(editor, window);
+				find.Find();
+				Assert.True(window.Visible);
+				((Button)window.CancelButton).PerformClick();
+				Assert.False(window.Visible);
+				Assert.Null(window.Editor);
+				Assert.Same(form, window.Owner);
+				find.Find();
+				Assert.True(window.Visible);
+				Assert.Same(editor, window.Editor);
+			}
+		}
+
 		[Fact]
 		public void ClipboardKeysOfTheEditorStayADemoLimitation()
 		{
@@ -242,7 +267,7 @@ namespace MELMEREN.Tests
 			public bool IsAwaited(TextEditor editor, char charCode, Keys modifierKeys) { return charCode == 'x'; }
 			public KeyboardProcessResult ProcessDown(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
 			public KeyboardProcessResult ProcessUp(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
-			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed) { return KeyboardProcessResult.Dump; }
+			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed) { return charCode == 'x' ? KeyboardProcessResult.Dump : KeyboardProcessResult.NoAction; }
 			public void Dispose() {}
 		}
 
@@ -251,9 +276,39 @@ namespace MELMEREN.Tests
 		{
 			using (KeyedEditor editor = new KeyedEditor())
 			{
-				editor.AddKeyboardController(new SwallowX(), -10);
+				editor.AddKeyboardController(new SwallowX(), 10);
 				editor.Type("axb");
 				Assert.Equal(new[] { "ab" }, Lines(editor.Document));
+			}
+		}
+
+		// Records the document's line each time it is asked about a typed character.
+		class Follower : IKeyboardController
+		{
+			public readonly System.Collections.Generic.List<string> Seen = new System.Collections.Generic.List<string>();
+			public bool IsAwaited(TextEditor editor, Keys keyData) { return false; }
+			public bool IsAwaited(TextEditor editor, char charCode, Keys modifierKeys) { return false; }
+			public KeyboardProcessResult ProcessDown(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
+			public KeyboardProcessResult ProcessUp(TextEditor editor, Keys keyData, bool alreadyProcessed) { return KeyboardProcessResult.NoAction; }
+			public KeyboardProcessResult ProcessChar(TextEditor editor, char charCode, Keys modifierKeys, bool alreadyProcessed)
+			{
+				Seen.Add(editor.Document.Text.Lines[0].Contents + (alreadyProcessed ? "" : "?"));
+				return KeyboardProcessResult.NoAction;
+			}
+			public void Dispose() {}
+		}
+
+		// A controller below the editor's typing (as the member list) is asked about every
+		// character, also one it does not claim, after the editor typed it.
+		[Fact]
+		public void AControllerBelowTheEditorsTypingSeesEachTypedCharacter()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				Follower follower = new Follower();
+				editor.AddKeyboardController(follower, -9);
+				editor.Type("ab");
+				Assert.Equal(new[] { "a", "ab" }, follower.Seen);
 			}
 		}
 
@@ -294,6 +349,25 @@ namespace MELMEREN.Tests
 				editor.Down(Keys.Return);
 				Assert.False(list.Visible);
 				Assert.Equal(new[] { "x.Foo" }, Lines(editor.Document));
+			}
+		}
+
+		[Fact]
+		public void TheMemberListLeavesTheFocusInTheEditorWhenItIsShown()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (ListWindow list = new ListWindow())
+			{
+				form.Controls.Add(editor);
+				form.Show();
+				editor.Focus();
+				Assert.True(editor.Focused);
+				list.Editor = editor;
+				list.Items.Add(new ListItem("Foo"));
+				list.Show();
+				Assert.True(list.Visible);
+				Assert.True(editor.Focused);
 			}
 		}
 

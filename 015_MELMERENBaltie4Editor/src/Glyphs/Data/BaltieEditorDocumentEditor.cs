@@ -103,6 +103,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 			this.instantCodeService = new InstantCodeService(this.ProjectItem, this);
 			this.codeSyntaxParserService = new CodeSyntaxParserService(this.instantCodeService);
+			// The editor follows the icon editor settings committed on the options page.
+			PersistantBaltieEditorControlSettings.DefaultPersistantSettings.AddEditor(this.baltieEditorControl);
 		}
 
 		public override void NavigateTo(int line, int column)
@@ -188,6 +190,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				this.codeSyntaxParserService.Dispose();
 				this.instantCodeService.Dispose();
 				ClearSyntaxErrors();
+				PersistantBaltieEditorControlSettings.DefaultPersistantSettings.RemoveEditor(this.baltieEditorControl);
 				ClearCompilerErrors();
 				this.baltieEditorControl.RemoveToolbar(this.adornmentToolbar);
 				// Removing a newly created delegate works because delegate removal compares target
