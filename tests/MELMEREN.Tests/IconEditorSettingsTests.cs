@@ -62,12 +62,11 @@ namespace MELMEREN.Tests
 		}
 
 		// The settings committed on the page reach the icon editor of the project opened with
-		// File > New: its zoom and its line numbers.
+		// the project service (as File > New does): its zoom and its line numbers.
 		[Fact]
 		public void CommittedSettingsReachTheOpenIconEditor()
 		{
 			IdeStartTests.RegisterOnce();
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Program.CreateMainWindow();
 			BaltieEditorControlSettings defaults = PersistantBaltieEditorControlSettings.DefaultPersistantSettings;
 			float zoom = defaults.Zoom;
@@ -75,7 +74,8 @@ namespace MELMEREN.Tests
 			try
 			{
 				main.Show();
-				commands.UICommands["File.New"].Execute();
+				IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+				projects.CreateNewProject();
 				IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
 				BaltieEditorControl editor = ide.Documents.Cast<IDocument>().SelectMany(d => d.Editors.Cast<object>()).OfType<BaltieEditorDocumentEditor>().Single().BaltieEditorControl;
 				using (BaltieEditorControlSettingsPage page = new BaltieEditorControlSettingsPage())
@@ -86,7 +86,8 @@ namespace MELMEREN.Tests
 				}
 				Assert.Equal(1.5f, editor.Zoom);
 				Assert.Equal(!lineNumbers, editor.LineNumberToolbar.Visible);
-				((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CloseProject();
+				((MELMEREN.IDE.Services.Implementations.AbstractProjectServiceAdapter)projects).IsProjectDirty = false;
+				projects.CloseProject();
 			}
 			finally
 			{
