@@ -133,6 +133,11 @@ namespace MELMEREN.Windows.Forms {
 		/// drag ended (ignore), the message is passed on unchanged.
 		/// </summary>
 		bool IMessageFilter.PreFilterMessage(ref Message m) {
+			// The filter leaves only when its posted removal runs; messages queued before that (the
+			// button-up of the click that dropped) belong to no drag and pass on untouched.
+			if (!inAction) {
+				return false;
+			}
 			bool ignore = false;
 			if (m.Msg >= (int) Win32.WM.MOUSEFIRST && m.Msg <= MouseLastMessage) {
 				// The target is refreshed before each mouse message, so every handler below sees
