@@ -3580,6 +3580,11 @@ namespace MELMEREN.Baltie4.Editor {
 			}
 
 			SpecialDragDropEffects effects = e.Effects;
+			// A right click that did not move ends the drag as ContextMenu: nothing was done, and
+			// the mouse-up opens the menu.
+			if(effects == SpecialDragDropEffects.ContextMenu) {
+				effects = SpecialDragDropEffects.None;
+			}
 			if(effects != SpecialDragDropEffects.None) {
 				// Any effect other than None suppresses the context menu until the next mouse
 				// down, so the mouse-up after a drop does not also open it.
@@ -3668,10 +3673,11 @@ namespace MELMEREN.Baltie4.Editor {
 						}
 					}
 					else {
-						if((effects == SpecialDragDropEffects.Move || effects == SpecialDragDropEffects.Copy) && !dragDropEngine.InCopyState) {
+						if((effects == SpecialDragDropEffects.Move || effects == SpecialDragDropEffects.Copy) && !exchange.InCopyState) {
 							this.RemoveGlyphs(dataLocal, effects != SpecialDragDropEffects.Move);
 						}
-						else {
+						// Delete, or a drop outside any editor, removes the glyphs.
+						else if(effects != SpecialDragDropEffects.Remove || !this.RemoveGlyphs(dataLocal)) {
 							if(dataLocal != null) {
 								foreach(Glyph instance in dataLocal) {
 									if(instance != null) {
