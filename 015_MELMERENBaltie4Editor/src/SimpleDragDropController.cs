@@ -50,11 +50,13 @@ namespace MELMEREN.Baltie4.Editor
 
 		/// <summary>
 		/// Starts the drag; returns at once, the drop arrives through the editor's drag engine.
+		/// Null glyphs (a glyph's CreateDragDropClone of something that is not draggable) start
+		/// nothing.
 		/// </summary>
 		public void DoDragDrop(Glyph[] glyphs, EventHandler contextMenuHandler)
 		{
 			if (glyphs == null)
-				throw new ArgumentNullException("glyphs");
+				return;
 			this.glyphs = glyphs;
 			this.contextMenuHandler = contextMenuHandler;
 			control.UndoRedoEngine.BeginUndoRedoOperation();
