@@ -7,12 +7,23 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		#region AssignCommand
 
 		/// <summary>
-		/// Makes the glyph show <paramref name="command"/>; called by the constructor. A glyph
-		/// that listens to its command overrides this to move its handlers to the new command.
+		/// Makes the glyph show <paramref name="command"/>; called by the constructor. The glyph
+		/// follows the command's changes (a value set, an undo, an error) and its join marks; a
+		/// glyph that listens to more overrides this to move its handlers to the new command.
 		/// </summary>
 		protected virtual void AssignCommand(IconCommand command)
 		{
+			if (iconCommand != null)
+			{
+				iconCommand.Changed -= new MELMEREN.SourceCode.ChangeEventHandler(OnCommandChanged);
+				iconCommand.JoinedChanged -= new System.EventHandler(OnJoinedChanged);
+			}
 			iconCommand = command;
+			if (iconCommand != null)
+			{
+				iconCommand.Changed += new MELMEREN.SourceCode.ChangeEventHandler(OnCommandChanged);
+				iconCommand.JoinedChanged += new System.EventHandler(OnJoinedChanged);
+			}
 		}
 
 		#endregion
