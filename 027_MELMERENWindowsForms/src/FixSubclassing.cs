@@ -51,7 +51,11 @@ namespace MELMEREN.Windows.Forms
 					break;
 				}
 				default:
-					base.WndProc(ref m);
+					// Mono hands each message to every window on the handle, the form's own first;
+					// the default procedure run again would, e.g., take the frame off the client
+					// area twice.
+					if (Win32.NativeMethods.IsWin32)
+						base.WndProc(ref m);
 					break;
 			}
 		}
