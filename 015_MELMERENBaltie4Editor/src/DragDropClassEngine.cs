@@ -17,7 +17,6 @@ namespace MELMEREN.Baltie4.Editor
 	internal class DragDropClassEngine : AbstractDragDropClassEngine
 	{
 		private bool forceBeginUpdate;
-		private bool inCopyState;
 
 		/// <summary>
 		/// Set by a drag that pastes; cleared when the drag ends.
@@ -51,14 +50,6 @@ namespace MELMEREN.Baltie4.Editor
 			set { forceBeginUpdate = value; }
 		}
 
-		/// <summary>
-		/// Gets whether the last drag ended as a copy, so the source keeps its glyphs.
-		/// </summary>
-		public bool InCopyState
-		{
-			get { return inCopyState; }
-		}
-
 		protected override DragDropEffects GetEffect(DragEventArgs e)
 		{
 			if (Editor.IsReadOnly || Editor.IsViewerMode)
@@ -69,7 +60,10 @@ namespace MELMEREN.Baltie4.Editor
 			GlyphExchange exchange = GlyphExchange.FromDataObject(e.Data, DataFormatName);
 			if (exchange == null || exchange.NewGlyphs == null || !CanDropCount(exchange.NewGlyphs))
 				return DragDropEffects.None;
-			if (exchange.AllowOnlyCopy || exchange.OldGlyphs == null)
+			// Glyphs of another editor come as a copy: the program keeps the icons dragged into
+			// the find dialog's boxes.
+			if (exchange.AllowOnlyCopy || exchange.OldGlyphs == null
+				|| exchange.OldGlyphs.Length > 0 && exchange.OldGlyphs[0].Editor != Editor)
 				effect = (e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy ? DragDropEffects.Copy : DragDropEffects.None;
 			if (effect != DragDropEffects.None)
 				exchange.InCopyState = effect == DragDropEffects.Copy;
@@ -94,7 +88,6 @@ namespace MELMEREN.Baltie4.Editor
 				if (e.Effect == DragDropEffects.None)
 					return;
 				GlyphExchange exchange = GlyphExchange.FromDataObject(e.Data, DataFormatName);
-				inCopyState = e.Effect == DragDropEffects.Copy;
 
 				Point pt = Editor.PointToClient(new Point(e.X, e.Y));
 				pt = Editor.ViewportToLogical(pt);
