@@ -262,7 +262,7 @@ namespace MELMEREN.IDE.Controls
 
 		/// <summary>
 		/// Opens the project's icon program in the icon editor on a new document tab and activates
-		/// it; the editor's undo and redo answer the Edit menu. Null when the project has no icon
+		/// it; the editor's own operations answer the Edit menu. Null when the project has no icon
 		/// program.
 		/// </summary>
 		public BaltieEditorDocumentEditor OpenIconProgram(MELMEREN.SourceCode.Project.Project project)
@@ -289,6 +289,14 @@ namespace MELMEREN.IDE.Controls
 			iconProgramActions = new ActionContainer();
 			iconProgramActions.Add("Edit.Undo", new CommandManagerUndoAction(control.CommandManager));
 			iconProgramActions.Add("Edit.Redo", new CommandManagerRedoAction(control.CommandManager));
+			iconProgramActions.Add("Edit.Cut", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Cut); }));
+			iconProgramActions.Add("Edit.Copy", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Copy); }));
+			iconProgramActions.Add("Edit.Paste", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Paste); }));
+			iconProgramActions.Add("Edit.Delete", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Delele); }));
+			iconProgramActions.Add("Edit.SelectAll", new ManualStateAction(new MethodInvoker(control.SelectAll)));
+			iconProgramActions.Add("Edit.Deselect", new ManualStateAction(new MethodInvoker(control.Deselect)));
+			iconProgramActions.Add("Edit.Find", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Find); }));
+			iconProgramActions.Add("Edit.Replace", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Replace); }));
 			commandService.SetOverrideActionProvider(iconProgramActions);
 			editor.Activate();
 			return editor;
