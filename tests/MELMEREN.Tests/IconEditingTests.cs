@@ -1,0 +1,476 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using MELMEREN.Baltie2D;
+using MELMEREN.Baltie4.Editor;
+using MELMEREN.Baltie4.Editor.Glyphs;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.Editor.Glyphs.Design;
+using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE;
+using MELMEREN.IDE.Controls;
+using MELMEREN.IDE.DocumentManagement;
+using MELMEREN.IDE.Services;
+using MELMEREN.IDE.Services.Implementations;
+using MELMEREN.ModelEditor;
+using MELMEREN.XSpace;
+using MELMEREN.XUtility;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace MELMEREN.Tests
+{
+	// Editing an icon program in the IDE: the Edit menu runs the icon editor's operations, and
+	// the faults of Delete, "Method call", undo of text edits, drags, context menus, the find
+	// dialog and the model and tile choosers behind literal icons stay mended.
+	public class IconEditingTests
+	{
+		private const int WM_MOUSEMOVE = 0x200, WM_LBUTTONUP = 0x202, WM_RBUTTONUP = 0x205, WM_KEYDOWN = 0x100;
+		private static readonly BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+		// Counts the demo notices the IDE would show in a message box.
+		private sealed class Notices : AbstractXService, IDemoUnavailableFunctionNotifierService, IDisposable
+		{
+			private readonly IXService shown = (IXService)XServiceManager.Services[typeof(IDemoUnavailableFunctionNotifierService)];
+			public int Count;
+
+			public Notices()
+			{
+				XServiceManager.Services.RemoveService(shown);
+				XServiceManager.Services.AddService(this);
+			}
+
+			public void ReportUnavailableFunction() { Count++; }
+			public void ReportUnavailableFunction(string message) { Count++; }
+
+			void IDisposable.Dispose()
+			{
+				XServiceManager.Services.RemoveService(this);
+				XServiceManager.Services.AddService(shown);
+			}
+		}
+
+		// The IDE's main window with a new project of the template open in the icon editor.
+		private sealed class Ide : IDisposable
+		{
+			public readonly StandardWorkspace Main = Program.CreateMainWindow();
+			public readonly BaltieEditorControl Editor;
+
+			public Ide(string template)
+			{
+				Main.Show();
+				((AbstractProjectServiceAdapter)XServiceManager.Services[typeof(IProjectService)]).CreateNewProject(template);
+				IDocument document = ((IDEBackground)XServiceManager.Services[typeof(IIDEBackground)]).Documents.Cast<IDocument>().Single();
+				Editor = ((BaltieEditorDocumentEditor)document.Editors.Cast<object>().Single()).BaltieEditorControl;
+				Application.DoEvents();
+			}
+
+			public void Execute(string command)
+			{
+				((IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)]).UICommands[command].Execute();
+			}
+
+			/// <summary>
+			/// Brings the glyphs into the method body's empty row, as the palette brings them.
+			/// </summary>
+			public void Insert(params IconCommand[] commands)
+			{
+				Cursor.Position = new Point(Main.Right + 50, Main.Bottom + 50);
+				Editor.SimpleDragDropController.DoDragDrop(Array.ConvertAll(commands, c => GlyphFactory.CreateInstance(c)));
+				Release(Editor, Editor, WM_LBUTTONUP, Cell(Editor, 0, 1));
+			}
+
+			public void Dispose()
+			{
+				((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CloseProject();
+				Main.Dispose();
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
+				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
+			}
+		}
+
+		// The icon editor alone in a window, showing the commands.
+		private sealed class Host : IDisposable
+		{
+			public readonly Form Form = new Form();
+			public readonly BaltieEditorControl Editor = new BaltieEditorControl();
+			public readonly IconCode Code = new IconCode(null);
+
+			public Host(params IconCommand[] commands)
+			{
+				foreach (IconCommand command in commands)
+					Code.Icons.Add(command);
+				Form.StartPosition = FormStartPosition.Manual;
+				Form.Bounds = new Rectangle(100, 100, 640, 480);
+				Editor.Dock = DockStyle.Fill;
+				Form.Controls.Add(Editor);
+				Form.Show();
+				Application.DoEvents();
+				Editor.CommandManager = new CommandManager();
+				Editor.LoadCode(IconCodeGlyphCodeProvider.CreateProvider(Code, false));
+			}
+
+			public void Dispose()
+			{
+				Form.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// Presses the button on the glyph: the editor takes it up for a drag.
+		/// </summary>
+		private static void Press(Glyph glyph, MouseButtons button)
+		{
+			BaltieEditorControl editor = glyph.Editor;
+			Point at = editor.LogicalToViewport(new Point(glyph.Bounds.X + 5, glyph.Bounds.Y + editor.EditorGridHeight / 2));
+			Cursor.Position = editor.PointToScreen(at);
+			typeof(Control).GetMethod("OnMouseDown", Private).Invoke(editor, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
+		}
+
+		/// <summary>
+		/// Moves the mouse to the client point of the target and sends the message there (a button
+		/// let go), both through the drag engine of the editor that started the drag.
+		/// </summary>
+		private static void Release(BaltieEditorControl source, Control target, int message, Point client)
+		{
+			Cursor.Position = target.PointToScreen(client);
+			IntPtr lParam = (IntPtr)((client.Y << 16) | client.X);
+			foreach (int msg in new[] { WM_MOUSEMOVE, message })
+			{
+				Message m = Message.Create(target.Handle, msg, IntPtr.Zero, lParam);
+				((IMessageFilter)source.DragDropEngine).PreFilterMessage(ref m);
+			}
+		}
+
+		/// <summary>
+		/// The client point of the grid cell (column, row) of the editor.
+		/// </summary>
+		private static Point Cell(BaltieEditorControl editor, int column, int row)
+		{
+			return new Point(editor.AutoScrollMargin.Width + column * editor.EditorGridWidth + 5, row * editor.EditorGridHeight + editor.EditorGridHeight / 2);
+		}
+
+		// The Edit menu of the IDE acts on the open icon program: select all and deselect, delete
+		// with its undo, find and replace; copy and cut stay a demo limit.
+		[Fact]
+		public void EditMenuRunsTheIconEditorsOperations()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			using (Notices notices = new Notices())
+			{
+				BaltieEditorControl editor = ide.Editor;
+				Glyph comment = editor.Rows[0][1];
+				Assert.IsType<TextCommentGlyph>(comment);
+
+				ide.Execute("Edit.SelectAll");
+				Assert.Equal(editor.GetGlyphs().Length, editor.GetSelectedGlyphs().Length);
+				ide.Execute("Edit.Deselect");
+				Assert.Empty(editor.GetSelectedGlyphs() ?? new Glyph[0]);
+
+				editor.SetSelection(comment, comment);
+				ide.Execute("Edit.Copy");
+				ide.Execute("Edit.Cut");
+				Assert.Equal(2, notices.Count);
+				Assert.Same(comment, editor.Rows[0][1]);
+
+				ide.Execute("Edit.Delete");
+				Assert.DoesNotContain(editor.GetGlyphs(), g => g is TextCommentGlyph);
+				ide.Execute("Edit.Undo");
+				Assert.Contains(editor.GetGlyphs(), g => g is TextCommentGlyph);
+
+				ide.Execute("Edit.Find");
+				FindAndReplaceForm find = Application.OpenForms.OfType<FindAndReplaceForm>().Single();
+				Assert.False(find.ReplaceMode);
+				ide.Execute("Edit.Replace");
+				Assert.True(find.ReplaceMode);
+				find.Close();
+			}
+		}
+
+		// A click takes an icon up; Delete then deletes it, and Undo brings it back.
+		[Fact]
+		public void DeleteKeyDeletesTheIconTakenUp()
+		{
+			IdeStartTests.RegisterOnce();
+			BaltieGoCommand go = new BaltieGoCommand();
+			BaltieTurnLeftCommand turn = new BaltieTurnLeftCommand();
+			using (Host host = new Host(go, turn, new EndOfLineCommand()))
+			{
+				BaltieEditorControl editor = host.Editor;
+				Press(editor.Rows[0][0], MouseButtons.Left);
+				Release(editor, editor, WM_LBUTTONUP, Cell(editor, 0, 0));
+				Assert.True(editor.DragDropEngine.IsActive);
+				Message delete = Message.Create(editor.Handle, WM_KEYDOWN, (IntPtr)(int)Keys.Delete, IntPtr.Zero);
+				((IMessageFilter)editor.DragDropEngine).PreFilterMessage(ref delete);
+
+				Assert.Equal(new IconCommand[] { turn }, host.Code.Icons.ToArray().Where(c => !(c is EndOfLineCommand)));
+				Assert.True(editor.CommandManager.Undo());
+				Assert.Same(go, host.Code.Icons.ToArray()[0]);
+				Assert.Same(go, editor.Rows[0][0].IconCommand);
+			}
+		}
+
+		// A method header that cannot be dragged out (the template's locked one) gives no call to
+		// drag: "Method call" starts nothing.
+		[Fact]
+		public void MethodCallOfALockedHeaderStartsNoDrag()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				SourceCodeMethodHeaderGlyph header = Assert.IsType<SourceCodeMethodHeaderGlyph>(ide.Editor.Rows[0][0]);
+				Assert.Null(header.CreateDragDropClone());
+				ide.Editor.SimpleDragDropController.DoDragDrop(header.CreateDragDropClone());
+				Assert.False(ide.Editor.DragDropEngine.IsActive);
+			}
+		}
+
+		// A text typed in the inline editor, undone and redone, is shown each time: the glyph
+		// takes the width of the text the command holds.
+		[Fact]
+		public void UndoAndRedoOfATextEditShowTheText()
+		{
+			IdeStartTests.RegisterOnce();
+			TextCommentCommand comment = new TextCommentCommand("a");
+			using (Host host = new Host(comment, new EndOfLineCommand()))
+			{
+				Glyph glyph = host.Editor.Rows[0][0];
+				double shortWidth = glyph.Width;
+				glyph.BeginEdit();
+				host.Editor.Controls.OfType<TextBoxEditor>().Single(c => c.Visible).Text = "a comment of many more words";
+				glyph.EndEdit(false);
+				double longWidth = glyph.Width;
+				Assert.True(longWidth > shortWidth);
+
+				Assert.True(host.Editor.CommandManager.Undo());
+				Assert.Equal("a", comment.Text.Value);
+				Assert.Equal(shortWidth, glyph.Width);
+				Assert.True(host.Editor.CommandManager.Redo());
+				Assert.Equal(longWidth, glyph.Width);
+			}
+		}
+
+		// The button-up that follows a drop (a message queued before the drag engine lets go of
+		// the messages) is no second drop: the moved icon stays where it was put, once.
+		[Fact]
+		public void MessagesAfterADropMakeNoSecondDrop()
+		{
+			IdeStartTests.RegisterOnce();
+			BaltieGoCommand go = new BaltieGoCommand();
+			BaltieTurnLeftCommand turn = new BaltieTurnLeftCommand();
+			BaltieTurnRightCommand right = new BaltieTurnRightCommand();
+			using (Host host = new Host(go, turn, new EndOfLineCommand(), right, new EndOfLineCommand()))
+			{
+				BaltieEditorControl editor = host.Editor;
+				Press(editor.Rows[0][0], MouseButtons.Left);
+				Release(editor, editor, WM_LBUTTONUP, Cell(editor, 1, 1));
+				Glyph moved = editor.Rows[1][1];
+				Assert.IsType<BaltieGoCommand>(moved.IconCommand);
+				Release(editor, editor, WM_LBUTTONUP, Cell(editor, 0, 0));
+
+				Assert.Same(moved, editor.Rows[1][1]);
+				Assert.Same(turn, editor.Rows[0][0].IconCommand);
+				Assert.Single(host.Code.Icons.ToArray(), c => c is BaltieGoCommand);
+			}
+		}
+
+		// Records the glyphs a context menu would be shown for.
+		private sealed class MenuRecorder : IContextMenuStrategy
+		{
+			public Glyph[] Glyphs;
+			public void ShowContextMenu(MouseEventArgs e, Glyph[] glyphs) { Glyphs = glyphs; }
+			public Glyph[] GetActualGlyphs() { return Glyphs; }
+			public MELMEREN.SourceCode.Memorizer Memorizer { get { return null; } }
+		}
+
+		// A right click on an icon (a press that takes it up for a copy, let go where it was)
+		// opens the icon's menu.
+		[Fact]
+		public void RightClickOnAnIconOpensItsMenu()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Host host = new Host(new BaltieGoCommand(), new BaltieTurnLeftCommand(), new EndOfLineCommand()))
+			{
+				BaltieEditorControl editor = host.Editor;
+				MenuRecorder menu = new MenuRecorder();
+				editor.ContextMenuStrategy = menu;
+				Glyph turn = editor.Rows[0][1];
+				Press(turn, MouseButtons.Right);
+				Point at = editor.PointToClient(Cursor.Position);
+				Release(editor, editor, WM_RBUTTONUP, at);
+				typeof(Control).GetMethod("OnMouseUp", Private).Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0) });
+
+				Assert.Equal(new[] { turn }, menu.Glyphs);
+				Assert.False(editor.DragDropEngine.IsActive);
+			}
+		}
+
+		private static T Field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); ; type = type.BaseType)
+			{
+				MemberInfo member = type.GetMember(name, Private | BindingFlags.Public).FirstOrDefault();
+				if (member is FieldInfo)
+					return (T)((FieldInfo)member).GetValue(owner);
+				if (member is PropertyInfo)
+					return (T)((PropertyInfo)member).GetValue(owner, null);
+			}
+		}
+
+		// The find dialog as the editor opens it, owned by the editor's window: in replace mode the
+		// text replace box lies below the text find box, not over it.
+		[Fact]
+		public void ReplaceModeLeavesTheTextFindBoxInSight()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Host host = new Host(new BaltieGoCommand(), new EndOfLineCommand()))
+			{
+				host.Editor.ProcessCommand(BaltieEditorControl.EditorCommand.Replace);
+				using (FindAndReplaceForm find = Application.OpenForms.OfType<FindAndReplaceForm>().Single())
+				{
+					Application.DoEvents();
+					Assert.True(find.ReplaceMode);
+					Assert.False(Field<Control>(find, "pnlTextReplace").Bounds.IntersectsWith(Field<Control>(find, "cbFindWhat").Bounds));
+				}
+			}
+		}
+
+		// An icon dragged from the program into the find dialog's icon box is copied there; the
+		// program keeps it.
+		[Fact]
+		public void IconDraggedIntoTheFindBoxStaysInTheProgram()
+		{
+			IdeStartTests.RegisterOnce();
+			BaltieGoCommand go = new BaltieGoCommand();
+			using (Host host = new Host(go, new BaltieTurnLeftCommand(), new EndOfLineCommand()))
+			{
+				host.Editor.ProcessCommand(BaltieEditorControl.EditorCommand.Find);
+				using (FindAndReplaceForm find = Application.OpenForms.OfType<FindAndReplaceForm>().Single())
+				{
+					Application.DoEvents();
+					BaltieEditorControl box = Field<BaltieEditorControl>(find, "becFindWhat");
+					Press(host.Editor.Rows[0][0], MouseButtons.Left);
+					Release(host.Editor, box, WM_LBUTTONUP, Cell(box, 0, 0));
+
+					Assert.Same(go, host.Code.Icons.ToArray()[0]);
+					Assert.Same(go, host.Editor.Rows[0][0].IconCommand);
+					Assert.IsType<BaltieGoCommand>(box.Rows[0][0].IconCommand);
+					Assert.NotSame(go, box.Rows[0][0].IconCommand);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Runs the action on the first open form of the type once the message loop shows it.
+		/// </summary>
+		private static Timer WhenOpen<T>(Action<T> action) where T : Form
+		{
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				if (form != null)
+				{
+					timer.Stop();
+					action(form);
+				}
+			};
+			timer.Start();
+			return timer;
+		}
+
+		/// <summary>
+		/// Brings Conjure ( literal ) into the program and gives the literal's glyph.
+		/// </summary>
+		private static LiteralGlyph Conjure(Ide ide, LiteralCommand literal)
+		{
+			ide.Insert(new BaltieConjureCommand(), new RoundBracketCommand(IconDirection.West), literal, new RoundBracketCommand(IconDirection.East));
+			return (LiteralGlyph)ide.Editor.CommandToGlyph(literal);
+		}
+
+		// A tile literal of a 2D program opens the tile viewer; the tile chosen there goes into it.
+		[Fact]
+		public void TileLiteralTakesTheTileChosenInTheTileViewer()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 2D Conjure Application"))
+			{
+				LiteralCommand literal = new LiteralCommand("0", "Tile");
+				LiteralGlyph glyph = Conjure(ide, literal);
+				Baltie2DTile chosen = null;
+				using (WhenOpen<Baltie2DTilesViewerForm>(viewer =>
+				{
+					// The pointer over the first tile selects it; Enter takes it.
+					Control tiles = Field<Control>(viewer, "baltie2DTilesViewerControl");
+					typeof(Control).GetMethod("OnMouseMove", Private).Invoke(tiles, new object[] { new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0) });
+					chosen = viewer.SelectedTile;
+					typeof(Control).GetMethod("OnKeyDown", Private).Invoke(viewer, new object[] { new KeyEventArgs(Keys.Return) });
+					if (viewer.Visible)
+						viewer.Close();
+				}))
+				{
+					glyph.BeginEdit();
+				}
+				Assert.NotNull(chosen);
+				Assert.Equal(chosen.BankIndex.ToString(), literal.Text.Value);
+				Assert.Equal(LiteralType.Int32, literal.ImplicitLiteralType.Value);
+			}
+		}
+
+		// A model literal of a 3D program opens the model chooser; its Edit opens the model editor
+		// on the model picked, whose save stays a demo limit, and the model picked goes into the
+		// literal.
+		[Fact]
+		public void ModelLiteralOpensTheModelEditorFromTheModelChooser()
+		{
+			IdeStartTests.RegisterOnce();
+			string folder = Path.Combine(Path.GetTempPath(), "icon-model-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string oldFolder = XFileResourceLocator.ProjectFolder;
+			try
+			{
+				new XScene().Save(Path.Combine(folder, "Group.sgpg"));
+				XFileResourceLocator.ProjectFolder = folder;
+				XModel group = XModel.Get("Group.sgpg");
+				using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+				using (Notices notices = new Notices())
+				{
+					LiteralCommand literal = new LiteralCommand("x", "Model");
+					Conjure(ide, literal).BeginEdit();
+					XModelViewerForm chooser = Application.OpenForms.OfType<XModelViewerForm>().Single();
+					chooser.SelectedModel = group;
+
+					XModel edited = null;
+					using (WhenOpen<ModelEditorForm>(editor =>
+					{
+						edited = editor.SelectedModel;
+						GroupModelEditorPanel panel = editor.Controls.OfType<TabControl>().Single().SelectedTab.Controls.OfType<GroupModelEditorPanel>().Single();
+						typeof(GroupModelEditorPanel).GetMethod("toolBarButtonClick", Private).Invoke(panel,
+							new object[] { null, new ToolBarButtonClickEventArgs(Field<ToolBarButton>(panel, "TbbSaveModel")) });
+						editor.Close();
+					}))
+					{
+						Field<Button>(chooser, "btnEdit").PerformClick();
+					}
+					ModelEditorApp.Dispose();
+					Assert.Same(group, edited);
+					Assert.Equal(1, notices.Count);
+
+					chooser.DialogResult = DialogResult.OK;
+					chooser.Close();
+					Assert.Equal(group.Name, literal.Text.Value);
+				}
+			}
+			finally
+			{
+				XFileResourceLocator.ProjectFolder = oldFolder;
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+}
