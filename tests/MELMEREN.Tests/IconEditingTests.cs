@@ -85,7 +85,9 @@ namespace MELMEREN.Tests
 
 			public void Dispose()
 			{
-				((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CloseProject();
+				AbstractProjectServiceAdapter projects = (AbstractProjectServiceAdapter)XServiceManager.Services[typeof(IProjectService)];
+				projects.IsProjectDirty = false; // no question about the changes
+				projects.CloseProject();
 				Main.Dispose();
 				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
 				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
@@ -435,11 +437,12 @@ namespace MELMEREN.Tests
 			try
 			{
 				new XScene().Save(Path.Combine(folder, "Group.sgpg"));
-				XFileResourceLocator.ProjectFolder = folder;
-				XModel group = XModel.Get("Group.sgpg");
 				using (Ide ide = new Ide("Baltie 3D Conjure Application"))
 				using (Notices notices = new Notices())
 				{
+					// The user's model lies in the project's folder, which the new project has set.
+					XFileResourceLocator.ProjectFolder = folder;
+					XModel group = XModel.Get("Group.sgpg");
 					LiteralCommand literal = new LiteralCommand("x", "Model");
 					Conjure(ide, literal).BeginEdit();
 					XModelViewerForm chooser = Application.OpenForms.OfType<XModelViewerForm>().Single();

@@ -26,6 +26,19 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			}
 		}
 
+		/// <summary>
+		/// A disposed glyph no longer follows its command.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && iconCommand != null)
+			{
+				iconCommand.Changed -= new MELMEREN.SourceCode.ChangeEventHandler(OnCommandChanged);
+				iconCommand.JoinedChanged -= new System.EventHandler(OnJoinedChanged);
+			}
+			base.Dispose(disposing);
+		}
+
 		#endregion
 
 		#region CommandManager
