@@ -51,7 +51,6 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					SyncObject.BeginAction(parentRegion);
 					info.BaltieEditorControl.ActiveGlyph = null;
 					info.BaltieEditorControl.InternalResetSelection();
-					info.CommandToGlyph.Clear();
 					parentRegion.RemoveAllGlyphs();
 				}
 				finally

@@ -182,18 +182,28 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 		internal override void RemoveAllGlyphs()
 		{
-			// With this region as the owner, Clear does not remove glyphs one by one through
-			// Members_Removed.
+			// With this region as the owner, neither Clear nor the removal of the rows below goes
+			// back through Members_Removed or RemoveGlyphCommand.
 			sync.BeginAction(this);
 
-			// One removal undo step is recorded per command before Clear, in collection order.
-			foreach (IconCommand ic in IconCode.Icons)
+			// One removal undo step is recorded per command before Clear, last first, so undo (the
+			// steps in the opposite order) puts each command back after its predecessor.
+			for (IconCommand ic = IconCode.Icons.LastCommand; ic != null; ic = ic.PreviosCommand)
 			{
+				CodeLoaderInfo.CommandToGlyph.Remove(ic);
 				CodeLoaderInfo.BaltieEditorControl.UndoRedoEngine.AddCommand(
 					new RemoveFromIconCollectionCommand(CodeLoaderInfo.BaltieEditorControl.CommandManager,
 					null, IconCode.Icons, ic));
 			}
 			IconCode.Icons.Clear();
+
+			// The region keeps its start row, emptied, as a region of no icons starts.
+			if (HasRows)
+			{
+				while (LastGlyphCollection != StartRow)
+					CodeLoaderInfo.RowCollection.Remove(LastGlyphCollection);
+				StartRow.Clear();
+			}
 
 			sync.EndAction();
 		}

@@ -193,6 +193,14 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
             }
         }
         /// <summary>
+        /// Deleting all icons keeps the method's header; the code below it is emptied.
+        /// </summary>
+        internal override void RemoveAllGlyphs() {
+            foreach (RowRegion region in ChildRegions) {
+                region.RemoveAllGlyphs();
+            }
+        }
+        /// <summary>
         /// A method row has no nested code regions of its own, so creating one is always refused
         /// here.
         /// </summary>
