@@ -193,6 +193,31 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// Edit > Delete all empties the program and keeps the template's method header; Undo
+		// brings the icons back in their order, on their rows.
+		[Fact]
+		public void DeleteAllKeepsTheHeaderAndUndoBringsTheIconsBack()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				BaltieEditorControl editor = ide.Editor;
+				ide.Insert(new BaltieGoCommand(), new BaltieTurnLeftCommand(), new EndOfLineCommand(), new BaltieGoCommand());
+				IconCode body = ((IconCodeRowRegion)editor.Rows[1].RowRegion).IconCode;
+				IconCommand[] icons = body.Icons.ToArray();
+				Glyph[] header = editor.Rows[0].ToArray();
+
+				ide.Execute("Edit.DeleteAll");
+				Assert.Empty(body.Icons.ToArray());
+				Assert.Equal(header, editor.GetGlyphs());
+				Assert.Same(header[0], editor.CommandToGlyph(header[0].IconCommand));
+
+				ide.Execute("Edit.Undo");
+				Assert.Equal(icons, body.Icons.ToArray());
+				Assert.Equal(icons, editor.Rows.Skip(1).SelectMany(row => row).Select(g => g.IconCommand));
+			}
+		}
+
 		// A click takes an icon up; Delete then deletes it, and Undo brings it back.
 		[Fact]
 		public void DeleteKeyDeletesTheIconTakenUp()

@@ -396,6 +396,7 @@ namespace MELMEREN.IDE.Controls
 			iconProgramActions.Add("Edit.Delete", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Delele); }));
 			iconProgramActions.Add("Edit.SelectAll", new ManualStateAction(new MethodInvoker(control.SelectAll)));
 			iconProgramActions.Add("Edit.Deselect", new ManualStateAction(new MethodInvoker(control.Deselect)));
+			iconProgramActions.Add("Edit.DeleteAll", new ManualStateAction(new MethodInvoker(control.RemoveAllGlyphs)));
 			iconProgramActions.Add("Edit.Find", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Find); }));
 			iconProgramActions.Add("Edit.Replace", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Replace); }));
 			commandService.SetOverrideActionProvider(iconProgramActions);
