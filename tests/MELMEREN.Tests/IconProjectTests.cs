@@ -169,6 +169,32 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void FileNewMakesAProjectOfTheEmptyTemplate()
+		{
+			// "C# Empty Application" makes a project of no items: it opens, with no icon program.
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Start();
+			try
+			{
+				Answering("NewProjectForm", dialog =>
+				{
+					NewProjectForm form = (NewProjectForm)dialog;
+					form.TemplateName = TemplateManager.CSharpEmptyApplication;
+					form.ProjectLocation = Path.GetTempPath();
+					form.ProjectName = "Empty";
+					((Button)form.AcceptButton).PerformClick();
+				}, () => commands.UICommands["File.New"].Execute());
+				Assert.Equal("Empty", Projects.CurrentProject.Name);
+				Assert.Equal(0, Projects.CurrentProject.ProjectItems.Count);
+				Assert.Equal(0, main.DocumentTabs.TabCount);
+			}
+			finally
+			{
+				Stop(main);
+			}
+		}
+
+		[Fact]
 		public void ChangedProjectIsOfferedToBeSavedBeforeTheWindowCloses()
 		{
 			StandardWorkspace main = Start();

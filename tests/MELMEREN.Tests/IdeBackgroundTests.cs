@@ -47,7 +47,6 @@ namespace MELMEREN.Tests
 		{
 			IDEBackground ide = Start();
 			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
-			Assert.Throws<InvalidProjectException>(() => projects.CurrentProject = new Project(null, "Empty"));
 			Assert.Null(ide.Solution);
 
 			Project project = new Project(null, "Pupil");

@@ -95,6 +95,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly IProjectService projectService;
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 		private ActionContainer iconProgramActions;
+		private TabPage iconProgramPage;
 
 		/// <summary>
 		/// Registers the window's own actions in the command service, then builds the menus and
@@ -305,10 +306,18 @@ namespace MELMEREN.IDE.Controls
 					AbstractProjectServiceAdapter projects = (AbstractProjectServiceAdapter)projectService;
 					projects.UpdateProjectFileName(System.IO.Path.ChangeExtension(form.ProjectName, form.FileExtension), form.ProjectLocation, form.ProjectName);
 					projects.IsProjectDirty = false;
-					if (documentTabs.SelectedTab != null)
-						documentTabs.SelectedTab.Text = form.ProjectName;
+					ShowProjectName();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The icon program's tab shows the project's name, as File New gave it.
+		/// </summary>
+		private void ShowProjectName()
+		{
+			if (iconProgramPage != null)
+				iconProgramPage.Text = projectService.CurrentProject.Name;
 		}
 
 		/// <summary>
@@ -374,7 +383,7 @@ namespace MELMEREN.IDE.Controls
 			Document document = new Document(item);
 			ide.Documents.Add(document);
 			BaltieEditorControl control = new BaltieEditorControl();
-			TabPage page = new TabPage(project.Name);
+			TabPage page = iconProgramPage = new TabPage(project.Name);
 			control.Dock = DockStyle.Fill;
 			page.Controls.Add(control);
 			documentTabs.TabPages.Add(page);
@@ -467,6 +476,7 @@ namespace MELMEREN.IDE.Controls
 				iconProgramActions.Dispose();
 				iconProgramActions = null;
 			}
+			iconProgramPage = null;
 			System.Collections.ArrayList documents = new System.Collections.ArrayList();
 			foreach (IDocument document in ide.Documents)
 			{

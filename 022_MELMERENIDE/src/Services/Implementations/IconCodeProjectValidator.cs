@@ -1,10 +1,10 @@
-using MELMEREN.Localization;
 using MELMEREN.SourceCode.Project;
 
 namespace MELMEREN.IDE.Services.Implementations
 {
 	/// <summary>
-	/// A project the IDE opens must hold at least one item: the editor opens the project's items.
+	/// The IDE opens any project it can read, one with no items too (as the template
+	/// "C# Empty Application" makes it); the editor opens the items that hold an icon program.
 	/// </summary>
 	public class IconCodeProjectValidator : ProjectValidator
 	{
@@ -14,10 +14,6 @@ namespace MELMEREN.IDE.Services.Implementations
 
 		protected override string ValidateImpl(ProjectValidatorEventArgs e)
 		{
-			if (e.Project.ProjectItems.Count == 0)
-			{
-				return LocalizationManager.GetString("MELMEREN.IDE.Services.Implementations.IconCodeProjectValidator.NoProjectItems");
-			}
 			return null;
 		}
 	}
