@@ -195,6 +195,36 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void SaveAsNamesTheProjectAfterItsNewFile()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "IconProject" + Guid.NewGuid().ToString("N"));
+			string file = Path.Combine(folder, "Other.melproj");
+			Directory.CreateDirectory(folder);
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Start();
+			try
+			{
+				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+				// The save dialog (Mono's own form) is given a file of another name.
+				Answering("DialogForm", dialog =>
+				{
+					dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+					dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+				}, () => commands.UICommands["File.SaveAs"].Execute());
+				Assert.True(File.Exists(file));
+				Assert.Equal(file, Projects.CurrentProject.FullName);
+				Assert.Equal("Other", Projects.CurrentProject.Name);
+				Assert.Equal("Other", main.DocumentTabs.SelectedTab.Text);
+				Assert.StartsWith("Other - ", main.Text);
+			}
+			finally
+			{
+				Stop(main);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void ChangedProjectIsOfferedToBeSavedBeforeTheWindowCloses()
 		{
 			StandardWorkspace main = Start();

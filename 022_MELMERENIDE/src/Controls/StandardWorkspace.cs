@@ -225,8 +225,8 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("File.New", new ManualStateAction(new MethodInvoker(NewProject)));
 			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.OpenFile", new ManualStateAction(new MethodInvoker(OpenFile)));
-			actions.Add("File.Save", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProject(); }));
-			actions.Add("File.SaveAs", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProjectAs(); }));
+			actions.Add("File.Save", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProject(); ShowProjectName(); }));
+			actions.Add("File.SaveAs", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProjectAs(); ShowProjectName(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
@@ -312,7 +312,8 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The icon program's tab shows the project's name, as File New gave it.
+		/// The icon program's tab shows the project's name, as File New gave it or Save as took it
+		/// from the file.
 		/// </summary>
 		private void ShowProjectName()
 		{

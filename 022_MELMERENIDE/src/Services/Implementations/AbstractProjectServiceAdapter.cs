@@ -261,7 +261,8 @@ namespace MELMEREN.IDE.Services.Implementations
 		}
 
 		/// <summary>
-		/// Asks for a file of the project's type and saves the current project to it.
+		/// Asks for a file of the project's type and saves the current project to it; the project
+		/// takes the file's name, as a new project takes that of its file.
 		/// </summary>
 		public bool SaveProjectAs()
 		{
@@ -271,7 +272,10 @@ namespace MELMEREN.IDE.Services.Implementations
 				dialog.Filter = SaveProjectFilter;
 				dialog.FileName = project.FileName;
 				if (new PersistFileDialog(DirectoryKey, "OpenDirectory").ShowDialog(dialog, ApplicationManager.ApplicationMainForm) == DialogResult.OK)
+				{
+					UpdateProjectFileName(Path.GetFileName(dialog.FileName), Path.GetDirectoryName(dialog.FileName), Path.GetFileNameWithoutExtension(dialog.FileName));
 					return SaveProject(dialog.FileName);
+				}
 			}
 			return false;
 		}
