@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -53,21 +55,73 @@ namespace MELMEREN.Tests
 			}
 		}
 
-		private static StandardWorkspace Start()
+		/// <summary>
+		/// The user settings keys the IDE's File New and Save change: the new-project dialog's
+		/// folder and layout, the project service's recent projects and Save as folder.
+		/// </summary>
+		internal static readonly string[] ProjectSettingsKeys = { typeof(NewProjectForm).FullName, typeof(MELMEREN.IDE.Services.Implementations.IconCodeProjectService).FullName };
+
+		/// <summary>
+		/// Takes down the keys' values (and those of their subkeys) and returns what puts them
+		/// back: the settings file is that of the machine's user, who should not find in it the
+		/// folders of a test.
+		/// </summary>
+		internal static Action KeepingUserSettings(params string[] keyNames)
+		{
+			Action restore = null;
+			foreach (string name in keyNames)
+				restore += Restoring(XUserSettings.OpenKey(name));
+			return restore;
+		}
+
+		private static Action Restoring(XUserSettings.Key key)
+		{
+			Dictionary<string, object> values = new Dictionary<string, object>(key.Values);
+			Dictionary<string, Action> subKeys = key.SubKeys.ToDictionary(k => k.Key, k => Restoring(k.Value));
+			return delegate
+			{
+				foreach (string name in key.Values.Keys.Union(values.Keys).ToArray())
+				{
+					object value;
+					values.TryGetValue(name, out value);
+					if (value is string[])
+					{
+						StringCollection items = new StringCollection();
+						items.AddRange((string[])value);
+						key.SetStringCollectionValue(name, items);
+					}
+					else
+						key.SetValue(name, (string)value);
+				}
+				foreach (string name in key.SubKeys.Keys.ToArray())
+				{
+					if (subKeys.ContainsKey(name))
+						subKeys[name]();
+					else
+						key.SubKeys.Remove(name);
+				}
+			};
+		}
+
+		private Action restoreSettings;
+
+		private StandardWorkspace Start()
 		{
 			IdeStartTests.RegisterOnce();
+			restoreSettings = KeepingUserSettings(ProjectSettingsKeys);
 			StandardWorkspace main = Program.CreateMainWindow();
 			main.Show();
 			return main;
 		}
 
-		private static void Stop(StandardWorkspace main)
+		private void Stop(StandardWorkspace main)
 		{
 			if (Projects.CurrentProject != null)
 				Projects.CurrentProject = null;
 			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
 			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
 			main.Dispose();
+			restoreSettings();
 		}
 
 		[Fact]

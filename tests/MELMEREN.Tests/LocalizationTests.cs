@@ -47,6 +47,7 @@ namespace MELMEREN.Tests
 			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
 			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Program.CreateMainWindow();
+			System.Action restoreSettings = IconProjectTests.KeepingUserSettings(IconProjectTests.ProjectSettingsKeys);
 			List<string> thrown = new List<string>();
 			List<string> titles = new List<string>();
 			List<string> pages = new List<string>();
@@ -125,6 +126,7 @@ namespace MELMEREN.Tests
 				XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
 				main.Dispose();
 				System.IO.File.Delete(notAProject);
+				restoreSettings();
 			}
 		}
 
