@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -53,21 +55,73 @@ namespace MELMEREN.Tests
 			}
 		}
 
-		private static StandardWorkspace Start()
+		/// <summary>
+		/// The user settings keys the IDE's File New and Save change: the new-project dialog's
+		/// folder and layout, the project service's recent projects and Save as folder.
+		/// </summary>
+		internal static readonly string[] ProjectSettingsKeys = { typeof(NewProjectForm).FullName, typeof(MELMEREN.IDE.Services.Implementations.IconCodeProjectService).FullName };
+
+		/// <summary>
+		/// Takes down the keys' values (and those of their subkeys) and returns what puts them
+		/// back: the settings file is that of the machine's user, who should not find in it the
+		/// folders of a test.
+		/// </summary>
+		internal static Action KeepingUserSettings(params string[] keyNames)
+		{
+			Action restore = null;
+			foreach (string name in keyNames)
+				restore += Restoring(XUserSettings.OpenKey(name));
+			return restore;
+		}
+
+		private static Action Restoring(XUserSettings.Key key)
+		{
+			Dictionary<string, object> values = new Dictionary<string, object>(key.Values);
+			Dictionary<string, Action> subKeys = key.SubKeys.ToDictionary(k => k.Key, k => Restoring(k.Value));
+			return delegate
+			{
+				foreach (string name in key.Values.Keys.Union(values.Keys).ToArray())
+				{
+					object value;
+					values.TryGetValue(name, out value);
+					if (value is string[])
+					{
+						StringCollection items = new StringCollection();
+						items.AddRange((string[])value);
+						key.SetStringCollectionValue(name, items);
+					}
+					else
+						key.SetValue(name, (string)value);
+				}
+				foreach (string name in key.SubKeys.Keys.ToArray())
+				{
+					if (subKeys.ContainsKey(name))
+						subKeys[name]();
+					else
+						key.SubKeys.Remove(name);
+				}
+			};
+		}
+
+		private Action restoreSettings;
+
+		private StandardWorkspace Start()
 		{
 			IdeStartTests.RegisterOnce();
+			restoreSettings = KeepingUserSettings(ProjectSettingsKeys);
 			StandardWorkspace main = Program.CreateMainWindow();
 			main.Show();
 			return main;
 		}
 
-		private static void Stop(StandardWorkspace main)
+		private void Stop(StandardWorkspace main)
 		{
 			if (Projects.CurrentProject != null)
 				Projects.CurrentProject = null;
 			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IXApplicationService)]);
 			XServiceManager.Services.RemoveService((IXService)XServiceManager.Services[typeof(IStatusBarService)]);
 			main.Dispose();
+			restoreSettings();
 		}
 
 		[Fact]
@@ -165,6 +219,62 @@ namespace MELMEREN.Tests
 				Stop(main);
 				if (Directory.Exists(folder))
 					Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void FileNewMakesAProjectOfTheEmptyTemplate()
+		{
+			// "C# Empty Application" makes a project of no items: it opens, with no icon program.
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Start();
+			try
+			{
+				Answering("NewProjectForm", dialog =>
+				{
+					NewProjectForm form = (NewProjectForm)dialog;
+					form.TemplateName = TemplateManager.CSharpEmptyApplication;
+					form.ProjectLocation = Path.GetTempPath();
+					form.ProjectName = "Empty";
+					((Button)form.AcceptButton).PerformClick();
+				}, () => commands.UICommands["File.New"].Execute());
+				Assert.Equal("Empty", Projects.CurrentProject.Name);
+				Assert.Equal(0, Projects.CurrentProject.ProjectItems.Count);
+				Assert.Equal(0, main.DocumentTabs.TabCount);
+			}
+			finally
+			{
+				Stop(main);
+			}
+		}
+
+		[Fact]
+		public void SaveAsNamesTheProjectAfterItsNewFile()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "IconProject" + Guid.NewGuid().ToString("N"));
+			string file = Path.Combine(folder, "Other.melproj");
+			Directory.CreateDirectory(folder);
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Start();
+			try
+			{
+				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+				// The save dialog (Mono's own form) is given a file of another name.
+				Answering("DialogForm", dialog =>
+				{
+					dialog.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+					dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+				}, () => commands.UICommands["File.SaveAs"].Execute());
+				Assert.True(File.Exists(file));
+				Assert.Equal(file, Projects.CurrentProject.FullName);
+				Assert.Equal("Other", Projects.CurrentProject.Name);
+				Assert.Equal("Other", main.DocumentTabs.SelectedTab.Text);
+				Assert.StartsWith("Other - ", main.Text);
+			}
+			finally
+			{
+				Stop(main);
+				Directory.Delete(folder, true);
 			}
 		}
 

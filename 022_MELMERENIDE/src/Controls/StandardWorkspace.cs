@@ -95,6 +95,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly IProjectService projectService;
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 		private ActionContainer iconProgramActions;
+		private TabPage iconProgramPage;
 
 		/// <summary>
 		/// Registers the window's own actions in the command service, then builds the menus and
@@ -224,8 +225,8 @@ namespace MELMEREN.IDE.Controls
 			actions.Add("File.New", new ManualStateAction(new MethodInvoker(NewProject)));
 			actions.Add("File.Open", new ManualStateAction(delegate { projectService.LoadProject(); }));
 			actions.Add("File.OpenFile", new ManualStateAction(new MethodInvoker(OpenFile)));
-			actions.Add("File.Save", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProject(); }));
-			actions.Add("File.SaveAs", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProjectAs(); }));
+			actions.Add("File.Save", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProject(); ShowProjectName(); }));
+			actions.Add("File.SaveAs", new AutomaticStateAction(hasSolution, delegate { projectService.SaveProjectAs(); ShowProjectName(); }));
 			actions.Add("File.Exit", new ManualStateAction(new MethodInvoker(Close)));
 			actions.Add("Edit.Properties", new AutomaticStateAction(hasSolution, new MethodInvoker(ShowProjectProperties)));
 			actions.Add("View.Fullscreen", new AutomaticStateAction(PrimitivePredicate.True, isFullScreen, new MethodInvoker(ToggleFullScreen)));
@@ -305,10 +306,19 @@ namespace MELMEREN.IDE.Controls
 					AbstractProjectServiceAdapter projects = (AbstractProjectServiceAdapter)projectService;
 					projects.UpdateProjectFileName(System.IO.Path.ChangeExtension(form.ProjectName, form.FileExtension), form.ProjectLocation, form.ProjectName);
 					projects.IsProjectDirty = false;
-					if (documentTabs.SelectedTab != null)
-						documentTabs.SelectedTab.Text = form.ProjectName;
+					ShowProjectName();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The icon program's tab shows the project's name, as File New gave it or Save as took it
+		/// from the file.
+		/// </summary>
+		private void ShowProjectName()
+		{
+			if (iconProgramPage != null)
+				iconProgramPage.Text = projectService.CurrentProject.Name;
 		}
 
 		/// <summary>
@@ -374,7 +384,7 @@ namespace MELMEREN.IDE.Controls
 			Document document = new Document(item);
 			ide.Documents.Add(document);
 			BaltieEditorControl control = new BaltieEditorControl();
-			TabPage page = new TabPage(project.Name);
+			TabPage page = iconProgramPage = new TabPage(project.Name);
 			control.Dock = DockStyle.Fill;
 			page.Controls.Add(control);
 			documentTabs.TabPages.Add(page);
@@ -468,6 +478,7 @@ namespace MELMEREN.IDE.Controls
 				iconProgramActions.Dispose();
 				iconProgramActions = null;
 			}
+			iconProgramPage = null;
 			System.Collections.ArrayList documents = new System.Collections.ArrayList();
 			foreach (IDocument document in ide.Documents)
 			{
