@@ -1825,7 +1825,9 @@ public sealed class XScreen : XDisposableObject {
 				// but only while fewer than ten recovery attempts have run. This keeps a dead
 				// device from causing an endless repaint loop.
 				if (CheckDevice()) {
-					
+					// A paint may come before the render thread's next frame: the deferred reset
+					// work (the state cache among it) runs first here too.
+					if(deviceNeedsReset) PerformDeviceReset();
 					control.Render();
 				} 
 				else if (tryCounter < 10) {
