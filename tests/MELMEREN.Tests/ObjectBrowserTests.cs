@@ -354,7 +354,10 @@ namespace MELMEREN.Tests
 				}
 				finally
 				{
+					// Closing only hides the dialog, and Mono does not dispose it with its owner;
+					// left open, it would cancel a later program's Application.Exit.
 					search.Close();
+					search.Dispose();
 				}
 			});
 		}
