@@ -196,11 +196,11 @@ namespace MELMEREN.CSharpParser.CodeCompletion
 					}
 				}
 
-				this.codeNode = this.parser.ResultCodeTree;
-
-				// copy errors if intendend
+				// tree and errors only of a whole run: a run stopped by a restart (an edit, or a
+				// Suspend for a lookup) left a partial tree, and the last whole one stays
 				if (!this.RestartSignalled)
 				{
+					this.codeNode = this.parser.ResultCodeTree;
 					this.errors = (ParserError[])this.errorsBuilder.ToArray(typeof(ParserError));
 				}
 			}
