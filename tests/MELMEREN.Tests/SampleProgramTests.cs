@@ -81,7 +81,9 @@ namespace MELMEREN.Tests
 				XRtlExceptionDialog.DefaultOptions = options;
 				// The program ends with Application.Exit on its animation thread, which under Mono
 				// posts the quit to the hidden parent window of the thread that made the first
-				// window, this one; it is taken here, or the next dialog's loop ends at once.
+				// window, this one, after it closed the window; it is taken here once that thread
+				// has ended, or the next dialog's loop ends at once.
+				for (int i = 0; i < 500 && XSpace.XSpace.AnimationThreadIsRunning; i++) Thread.Sleep(20);
 				Application.DoEvents();
 			}
 			Assert.Null(error);
