@@ -81,7 +81,7 @@ namespace MELMEREN.SourceCode.Project
 				string[] sources = GenerateSources(provider, tempDirectory, tempFiles, parameters, outputDirectory);
 
 				if (batchService != null)
-					batchService.SetStatus(this.project, 50f, this.project.Name);
+					batchService.SetStatus(this.project, 0.5f, this.project.Name);
 
 				CompilerResults results = provider.CompileAssemblyFromFile(parameters, sources);
 				LocalizeErrors(results);
