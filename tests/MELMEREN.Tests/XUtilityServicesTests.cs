@@ -16,16 +16,18 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void SettingIsWrittenToDiskAndReadBackAfterReload()
 		{
-			string keyName = "MELMEREN.Tests." + Guid.NewGuid().ToString("N");
+			// One key, rewritten by each run (the file is the machine user's), with a value new each run.
+			string keyName = "MELMEREN.Tests";
+			string fontName = "Courier " + Guid.NewGuid().ToString("N");
 			XUserSettings.Storage = XUserSettings.XStorageType.SettingsFile;
 			XUserSettings.Key key = XUserSettings.OpenKey(keyName).OpenSubKey(@"Documents\Behavior");
 			string changed = null;
 			key.KeyValueChanged += (sender, e) => changed = e.Name;
-			key.SetInt32Value("Interval", 250);
-			Assert.Equal("Interval", changed);
+			key.SetValue("FontName", fontName);
+			Assert.Equal("FontName", changed);
 			Assert.Same(key, XUserSettings.OpenKey(keyName).OpenSubKey("Documents").OpenSubKey("Behavior"));
 			key.SetBooleanValue("RemoveErrors", false);
-			key.SetValue("FontName", "Courier New");
+			key.SetInt32Value("Interval", 250);
 			var list = new StringCollection();
 			list.AddRange(new[] { "/usr/lib/a", "/usr/lib/b" });
 			key.SetStringCollectionValue("AssemblyDirectories", list);
@@ -44,7 +46,7 @@ namespace MELMEREN.Tests
 			Assert.NotSame(key, reloaded);
 			Assert.Equal(250, reloaded.GetInt32Value("Interval", 0));
 			Assert.False(reloaded.GetBooleanValue("RemoveErrors", true));
-			Assert.Equal("Courier New", reloaded.GetValue("FontName"));
+			Assert.Equal(fontName, reloaded.GetValue("FontName"));
 			Assert.Equal(new[] { "/usr/lib/a", "/usr/lib/b" }, reloaded.GetStringCollectionValue("AssemblyDirectories", null).Cast<string>());
 			Assert.Equal(7, reloaded.GetInt32Value("Missing", 7));
 		}
