@@ -174,12 +174,15 @@ namespace MELMEREN.Tests
 			StandardWorkspace main = Start();
 			try
 			{
-				// File New: an empty name is refused; a template, a name and a folder of this
-				// system are taken.
+				// File New: a new user is offered the projects folder under the home folder; an
+				// empty name is refused; a template, a name and a folder of this system are taken.
+				XUserSettings.OpenKey(typeof(NewProjectForm).FullName).SetValue("DefaultDirectory", "");
+				string offered = null;
 				bool refusedEmpty = false;
 				Answering("NewProjectForm", dialog =>
 				{
 					NewProjectForm form = (NewProjectForm)dialog;
+					offered = form.ProjectLocation;
 					form.TemplateName = TemplateManager.Baltie2DApplicationTemplate;
 					form.ProjectLocation = folder;
 					form.ProjectName = "";
@@ -187,6 +190,7 @@ namespace MELMEREN.Tests
 					form.ProjectName = "Pupil";
 					((Button)form.AcceptButton).PerformClick();
 				}, () => commands.UICommands["File.New"].Execute());
+				Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MELMEREN", "Projects"), offered);
 				Assert.True(refusedEmpty);
 				Project project = Projects.CurrentProject;
 				Assert.Equal(TemplateManager.Baltie2DApplicationTemplate, ProjectItemUtility.GetIconCodeClass(project).TemplateName.Value);

@@ -78,11 +78,11 @@ namespace MELMEREN.IDE.Controls
 
 			string directory = key.GetValue("DefaultDirectory");
 			// An empty saved value is treated like a missing one and falls back to MyProjectsDir
-			// under the user's documents folder.
+			// under the user's documents folder (its backslashes made this system's separator).
 			if(directory == null || directory.Length == 0)
 				directory = System.IO.Path.Combine(
 					Environment.GetFolderPath (Environment.SpecialFolder.Personal),
-					MyProjectsDir
+					MyProjectsDir.Replace('\\', System.IO.Path.DirectorySeparatorChar)
 					);
 			tboxLocation.Text = directory;
 
