@@ -105,7 +105,7 @@ namespace MELMEREN.GAC.Fusion.FusionApi
 		AssemblyCacheUninstallDisposition UninstallAssembly(
 			uint flags,
 			[MarshalAs(UnmanagedType.LPWStr)] string assemblyName,
-			[In] InstallReference refData);
+			[In] ref FUSION_INSTALL_REFERENCE refData);
 
 		void QueryAssemblyInfo(
 			QueryAssemblyInfoFlags flags,
@@ -124,7 +124,7 @@ namespace MELMEREN.GAC.Fusion.FusionApi
 		void InstallAssembly(
 			uint flags, 
 			[MarshalAs(UnmanagedType.LPWStr)] string pszManifestFilePath, 
-			[In] InstallReference refData);
+			[In] ref FUSION_INSTALL_REFERENCE refData);
 	}
 
 	[ComImport]
