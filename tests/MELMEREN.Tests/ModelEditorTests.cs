@@ -158,16 +158,15 @@ namespace MELMEREN.Tests
 			XModelViewerForm form = Application.OpenForms.OfType<XModelViewerForm>().Single();
 			form.SelectedModel = model;
 			Assert.Same(model, viewer.SelectedModel);
-			form.DialogResult = DialogResult.OK;
-			form.Close();
+			// The window is not modal: its buttons close it themselves.
+			((Button)form.AcceptButton).PerformClick();
 			Assert.Equal(1, deactivated);
 			Assert.Same(model, viewer.SelectedModel);
 
 			viewer.ActivateViewer(null, XModelFilter.Mesh);
 			form = Application.OpenForms.OfType<XModelViewerForm>().Single();
 			form.SelectedModel = model;
-			form.DialogResult = DialogResult.Cancel;
-			form.Close();
+			((Button)form.CancelButton).PerformClick();
 			Assert.Equal(2, deactivated);
 			Assert.Null(viewer.SelectedModel);
 		}

@@ -187,6 +187,18 @@ namespace MELMEREN.XSpace
 			}
 		}
 
+		// The window is not modal, so its buttons' DialogResult alone does not close it: OK picks
+		// the selected model as a double click does, Cancel closes picking none.
+		private void btnOKClick(object sender, EventArgs e)
+		{
+			listModelsDoubleClick(sender, e);
+		}
+
+		private void btnCancelClick(object sender, EventArgs e)
+		{
+			Close();
+		}
+
 		private void btnEditClick(object sender, EventArgs e)
 		{
 			if (SelectedModel != null)
@@ -248,6 +260,7 @@ namespace MELMEREN.XSpace
 			this.btnOK.Name = "btnOK";
 			this.btnOK.TabIndex = 2;
 			this.btnOK.Text = "OK";
+			this.btnOK.Click += new System.EventHandler(this.btnOKClick);
 			// 
 			// btnCancel
 			// 
@@ -257,6 +270,7 @@ namespace MELMEREN.XSpace
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.TabIndex = 3;
 			this.btnCancel.Text = "Cancel";
+			this.btnCancel.Click += new System.EventHandler(this.btnCancelClick);
 			// 
 			// XModelViewerForm
 			// 
