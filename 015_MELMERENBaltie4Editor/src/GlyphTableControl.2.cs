@@ -12,14 +12,17 @@ namespace MELMEREN.Baltie4.Editor
 
 		/// <summary>
 		/// Lays the glyphs out row by row, <paramref name="glyphsPerLine"/> to a row; a null entry
-		/// leaves its cell empty; a table with no glyphs may have none to a line (as it is cleared
-		/// when disposed). The table keeps at least one (possibly empty) row, so
-		/// <see cref="AddGlyph"/> always has a row to append to.
+		/// leaves its cell empty. A table with no glyphs may have none to a line (as it is cleared
+		/// when disposed); glyphs given none to a line (a table never given a number, as the
+		/// selected command's) go one to a line. The table keeps at least one (possibly empty)
+		/// row, so <see cref="AddGlyph"/> always has a row to append to.
 		/// </summary>
 		public void InitializeCells(Glyph[] glyphs, int glyphsPerLine)
 		{
-			if (glyphsPerLine < 0 || (glyphsPerLine == 0 && glyphs != null && glyphs.Length > 0))
+			if (glyphsPerLine < 0)
 				throw new ArgumentOutOfRangeException("glyphsPerLine", glyphsPerLine, string.Empty);
+			if (glyphsPerLine == 0 && glyphs != null && glyphs.Length > 0)
+				glyphsPerLine = 1;
 			this.glyphsPerLine = glyphsPerLine;
 			highlightCell = null;
 			dragCell = null;
