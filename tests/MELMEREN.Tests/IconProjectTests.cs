@@ -166,6 +166,65 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The palette's context menu opens the table design form; an available icon pressed there
+		// shows as the selected command. (Refresh lists them with no profile chosen; a profile
+		// asks for its template file.)
+		[Fact]
+		public void IconPressedInTheTableDesignFormIsTheSelectedCommand()
+		{
+			StandardWorkspace main = Start();
+			try
+			{
+				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+				TabControl palette = main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single();
+				IconCommand pressed = null;
+				IconCommand[] shown = null;
+				Exception error = null;
+				Answering("GlyphTableDesignForm", dialog =>
+				{
+					try
+					{
+						((Button)dialog.Controls.Find("btnRefresh", true).Single()).PerformClick();
+						Func<string, GlyphTableControl> table = name => (GlyphTableControl)typeof(GlyphTableDesignForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+						pressed = table("commandsTableControl").Commands[0];
+						typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+							.Invoke(table("commandsTableControl"), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+						shown = table("selectedCommandTableControl").Commands;
+					}
+					catch (Exception e)
+					{
+						error = e;
+					}
+					dialog.Close();
+				}, () => palette.SelectedTab.Controls[0].ContextMenu.MenuItems[0].PerformClick());
+				Assert.Null(error);
+				Assert.Same(pressed, Assert.Single(shown));
+			}
+			finally
+			{
+				Stop(main);
+			}
+		}
+
+		// A new project's page shows over a debugger window's page that was selected before.
+		[Fact]
+		public void NewProjectPageIsShownOverADebuggerWindow()
+		{
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Start();
+			try
+			{
+				commands.UICommands["View.ThreadsWindow"].Execute();
+				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+				Assert.True(main.DocumentTabs.SelectedTab.Visible);
+				Assert.False(main.DocumentTabs.TabPages["View.ThreadsWindow"].Visible);
+			}
+			finally
+			{
+				Stop(main);
+			}
+		}
+
 		[Fact]
 		public void NewProjectSavedByFileSaveOpensWithTheSameProgram()
 		{

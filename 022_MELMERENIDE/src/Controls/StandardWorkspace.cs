@@ -502,9 +502,13 @@ namespace MELMEREN.IDE.Controls
 			System.Collections.ArrayList pages = new System.Collections.ArrayList(documentTabs.TabPages);
 			foreach (TabPage page in pages)
 			{
-				// The debugger's windows stay; they let go of the project themselves.
+				// The debugger's windows stay; they let go of the project themselves. Mono's tab
+				// control leaves shown the page it deselects for none, and would draw it over the
+				// next page selected, so they are hidden.
 				if (!page.Name.StartsWith("View.", StringComparison.Ordinal))
 					page.Dispose();
+				else
+					page.Hide();
 			}
 		}
 
