@@ -357,8 +357,8 @@ namespace MELMEREN.Baltie4.IconCode
 			}
 			if (symbol.Symbol.Equals(GetSymbol(SymbolConstants.ERROR2)) || symbol.Symbol.Equals(GetSymbol(SymbolConstants.ERROR)))
 			{
-				// The parser has reported this syntax error already; the output only marks it.
-				return new GenerationText(symbol.Data, String.Format(LocalizationManager.CurrentUICulture, ErrorText, String.Empty));
+				// The syntax error the parser reported: its message goes into the output's #error.
+				return GetErrorGT(symbol.Data as ComplexPhraseBuilder, false);
 			}
 			if (symbol.Symbol.Type != SymbolType.Terminal)
 				return null;

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using MELMEREN.Baltie4.Editor.Glyphs;
 using MELMEREN.Baltie4.Editor.Glyphs.Data;
+using MELMEREN.Baltie4.Editor.Glyphs.Design;
 using MELMEREN.Baltie4.IconCode;
 using MELMEREN.IDE;
 using MELMEREN.IDE.Controls;
@@ -25,7 +26,8 @@ namespace MELMEREN.Tests
 	// debugging, SolutionDebugRunBinder starts the built program under CorDebugger (the stand-in the
 	// IDE itself references), and what the program writes and its exit reach the window's output
 	// panel; the debugger's windows open from the View menu. Build → Build project reports a compile
-	// error at its icon, and the icon editor's background check marks the icons of syntax errors.
+	// error at its icon and a syntax error with the parser's message, and builds the call an icon's
+	// overload chooser makes; the icon editor's background check marks the icons of syntax errors.
 	// The breakpoint list shows the debugger's breakpoints and removes them, and the main window's
 	// breakpoint panel lists those an editor's gutter toggles.
 	public class SolutionDebugRunTests
@@ -178,6 +180,65 @@ namespace MELMEREN.Tests
 				Assert.Contains("Pow", error.ErrorText);
 				Assert.Contains(error.ErrorText, editor.BaltieEditorControl.CommandToGlyph(pow).ToolTip);
 				Assert.Contains("ConsoleProject: build error: " + error.ErrorText, main.OutputPanel.FormatOutput());
+			}
+			finally
+			{
+				Close(main);
+			}
+		}
+
+		// A syntax error (a counted cycle with nothing to repeat) builds into an #error whose build
+		// line in the output panel carries the parser's message.
+		[Fact]
+		public void SyntaxErrorBuildsIntoTheParsersMessageInTheOutputPanel()
+		{
+			IdeStartTests.RegisterOnce();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				Open(main, "Console Application", "Number_Three,CountedCycle");
+				commands.UICommands["Build.BuildProject"].Execute();
+				Assert.Contains("ConsoleProject: build error: #error: 'Unexpected end of input", WaitForOutput(main, "build error"));
+			}
+			finally
+			{
+				Close(main);
+			}
+		}
+
+		// The overload chooser that a Wait icon opens for editing (its double-click): WaitForKey(double
+		// secondTimeout), taken with OK, puts its call after the icon, Wait ( 0 ), and the program builds.
+		[Fact]
+		public void OverloadChosenForAWaitIconBecomesItsCallInBracketsAndTheProgramBuilds()
+		{
+			IdeStartTests.RegisterOnce();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
+			StandardWorkspace main = Program.CreateMainWindow();
+			try
+			{
+				BaltieEditorDocumentEditor editor = Open(main, "Console Application", "Wait");
+				editor.BaltieEditorControl.Rows.Cast<GlyphCollection>().SelectMany(r => r.Cast<Glyph>()).Single(g => g.IconCommand is WaitCommand).BeginEdit();
+				DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
+				for (int i = 0; i < chooser.HelpProvider.OverloadCount && !(chooser.HelpProvider.CurrentCCObject.FormalParameters.Count == 1
+					&& chooser.HelpProvider.CurrentCCObject.FormalParameters[0].Name == "secondTimeout"); i++)
+					chooser.RotateNext();
+				chooser.Commit(false);
+
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				IconCommand[] icons = ((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons.ToArray();
+				Assert.Equal(new[] { "Wait", "RoundBracket", "Literal", "RoundBracket" }, icons.Select(c => c.GetName()));
+				Assert.Equal(IconDirection.Start, ((ParenthesisCommand)icons[1]).IconDirection.Value);
+				Assert.Equal("0", ((LiteralCommand)icons[2]).Text.Value);
+				Assert.Equal(IconDirection.End, ((ParenthesisCommand)icons[3]).IconDirection.Value);
+				commands.UICommands["Build.BuildProject"].Execute();
+				DateTime end = DateTime.Now.AddSeconds(60);
+				while (project.LastBuildInfo == null && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				Assert.False(project.LastBuildInfo.Errors.HasErrors, main.OutputPanel.FormatOutput());
 			}
 			finally
 			{

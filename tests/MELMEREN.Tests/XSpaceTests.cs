@@ -42,6 +42,23 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// Sample 009 conjures the user's own group model "posteů.sgpg": a blank one ships beside its
+		// program, and the group-model loader reads it. (The program's folder here is the test
+		// runner's, so 009's is given as the folder searched first.)
+		[Fact]
+		public void GroupModelOfSample009IsFoundBesideItsProgramAndLoads()
+		{
+			string oldFolder = XFileResourceLocator.ProjectFolder;
+			try {
+				XFileResourceLocator.ProjectFolder = Path.Combine(Path.GetDirectoryName(typeof(XSpaceTests).Assembly.Location),
+					"..", "..", "..", "..", "009_BaltieProject", "bin", "Debug");
+				XSceneModel bed = Assert.IsType<XSceneModel>(XModel.Get("posteů.sgpg"));
+				Assert.NotNull(bed.Scene);
+			} finally {
+				XFileResourceLocator.ProjectFolder = oldFolder;
+			}
+		}
+
 		[Fact]
 		public void TurnedSpriteStepsAlongItsNewHeading()
 		{

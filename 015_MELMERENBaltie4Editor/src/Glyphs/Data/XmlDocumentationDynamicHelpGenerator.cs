@@ -454,11 +454,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					return new Glyph[]
 					{
 						GlyphFactory.CreateInstance(new PointCommand()),
-						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right)),
+						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left)),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
 						GlyphFactory.CreateInstance(new CommaCommand()),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
-						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left))
+						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right))
 					};
 				}
 				else if(typeResolution!=null && Utility.TypeEquals(resolutionMicrosoftDirectXVector3, typeResolution))
@@ -467,13 +467,13 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					return new Glyph[]
 					{
 						GlyphFactory.CreateInstance(new Vector3Command()),
-						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right)),
+						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left)),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
 						GlyphFactory.CreateInstance(new CommaCommand()),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
 						GlyphFactory.CreateInstance(new CommaCommand()),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
-						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left))
+						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right))
 					};
 				}
 
@@ -483,7 +483,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					return new Glyph[]
 					{
 						GlyphFactory.CreateInstance(new RectangleCommand()),
-						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right)),
+						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left)),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
 						GlyphFactory.CreateInstance(new CommaCommand()),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
@@ -491,7 +491,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
 						GlyphFactory.CreateInstance(new CommaCommand()),
 						GlyphFactory.CreateInstance(new LiteralCommand("0",LiteralType.Integer,LiteralType.Integer)),
-						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left))
+						GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right))
 					};
 				}
 				else if(Utility.TypeEquals(resolutionSystemDrawingColor , typeResolution))
@@ -738,7 +738,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					for(int i=0;i<iFeldIndex;i++)
 					{
 						if(i==0)
-							gs.Add(GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right)));
+							gs.Add(GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left)));
 						else
 							gs.Add(GlyphFactory.CreateInstance(new CommaCommand()));
 
@@ -747,7 +747,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					// Brackets are emitted only for a non-empty parameter list, so a parameterless
 					// member yields no icons.
 					if(iFeldIndex>0)
-						gs.Add(GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left)));
+						gs.Add(GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right)));
 				}
 			}
 			return gs.ToArray();
@@ -799,7 +799,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 						// if no params given: insert brackets...
 						if(exprParamCount==0 && formalParamCount!=0 && (expr.Region.HasCommands==false || DefaultCommandVisitor.Instance.IsOpenRoundBracketCommand(expr.Region.StartCommand)==false) )
-							currentGlyphCollection.Insert(insertionPos++,new RoundBracketCommand(IconDirection.Right));
+							currentGlyphCollection.Insert(insertionPos++,new RoundBracketCommand(IconDirection.Left));
 
 						// align existing and formal parameters
 						for(int i=0;i<maxCommonParamCount;i++)
@@ -909,7 +909,15 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 						}
 						// if no params given: insert brackets...
 						if(exprParamCount==0 && formalParamCount!=0 && (expr.Region.HasCommands==false || DefaultCommandVisitor.Instance.IsCloseRoundBracketCommand(expr.Region.EndCommand)==false) )
-							currentGlyphCollection.Insert(insertionPos++,new RoundBracketCommand(IconDirection.Left));
+							currentGlyphCollection.Insert(insertionPos++,new RoundBracketCommand(IconDirection.Right));
+						// An extendable icon takes the bracketed arguments as its own in its
+						// extended form only (as BaltieConjureGlyph.SetModel makes it).
+						IExtendableCommand extendable=glyph.IconCommand as IExtendableCommand;
+						if(formalParamCount!=0 && extendable!=null && !extendable.IsExtended.Value)
+						{
+							bec.UndoRedoEngine.AddCommand(new ValueChangeCommand(bec.UndoRedoEngine.CommandManager,null,extendable.IsExtended,false,true));
+							extendable.IsExtended.Value=true;
+						}
 					}
 					else
 					{
