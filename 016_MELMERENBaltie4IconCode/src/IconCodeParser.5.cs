@@ -376,7 +376,8 @@ namespace MELMEREN.Baltie4.IconCode
 		/// The call of a character's method: "baltie0.Go();" or "baltie0.Go(arguments);" as a
 		/// statement, without the ';' in an expression. The method has the name of the command's
 		/// type without "Baltie" and "Command"; the speed icon sets the character's Speed, and the
-		/// say icon says its own text unless it has one in brackets.
+		/// say icon says its own text and a model icon names its model, unless they have them in
+		/// brackets.
 		/// </summary>
 		private GenerationText CharacterCall(IconCodeGenerateRun run, ParseSymbol[] rhs, ParseSymbol lhsSymbol, bool statement)
 		{
@@ -410,6 +411,9 @@ namespace MELMEREN.Baltie4.IconCode
 			else if (command is BaltieSayCommand)
 				// The say icon's own text, when it has none in brackets.
 				result.Add("\"" + command.MakeGeneratedCodeSafeString(((BaltieSayCommand)command).Text.Value) + "\"");
+			else if (command is BaltieModelCommand)
+				// The model the icon names (in 2D the tile's number).
+				result.Add(((BaltieModelCommand)command).GenerateModelName);
 			result.Add(")" + end);
 			return result;
 		}

@@ -16,6 +16,9 @@ using MELMEREN.IDE.DocumentManagement;
 using MELMEREN.IDE.Services;
 using MELMEREN.IDE.Services.Implementations;
 using MELMEREN.ModelEditor;
+using MELMEREN.SourceCode;
+using MELMEREN.SourceCode.Languages;
+using MELMEREN.SourceCode.Project;
 using MELMEREN.XSpace;
 using MELMEREN.XUtility;
 using Xunit;
@@ -389,6 +392,77 @@ namespace MELMEREN.Tests
 					Assert.NotSame(go, box.Rows[0][0].IconCommand);
 				}
 			}
+		}
+
+		// A Conjure dropped alone into a new 3D Conjure program asks for its model in the model
+		// chooser and takes the model picked; 3 ⟳ Go, Turn right, Go, the Conjure and Wait become
+		// the calls of the template's Baltie and the program builds.
+		[Fact]
+		public void ConjureDroppedAloneTakesTheModelChosenAndTheBaltiesProgramBuilds()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				BaltieConjureCommand conjure = new BaltieConjureCommand();
+				ide.Insert(conjure);
+				XModelViewerForm chooser = Application.OpenForms.OfType<XModelViewerForm>().Single();
+				chooser.SelectedModel = XModel.Get("MELMEREN.93.sgpm");
+				chooser.DialogResult = DialogResult.OK;
+				chooser.Close();
+				Assert.Equal("MELMEREN.93.sgpm", conjure.ModelName.Value);
+
+				string[] lines = Build(conjure, "Number_Three,CountedCycle,Go,TurnRight,Go", "Wait");
+				Assert.Contains("this.baltie0 = this.Baltie;", lines);
+				Assert.Contains("for (int I1 = 0, I2 = 3 ; I1 < I2 ; I1++)", lines);
+				Assert.Contains("this.baltie0.TurnRight();", lines);
+				Assert.Contains("this.baltie0.Conjure(\"MELMEREN.93.sgpm\");", lines);
+			}
+		}
+
+		// In a 2D Conjure program the tile viewer gives the dropped Conjure its tile.
+		[Fact]
+		public void ConjureDroppedAloneInA2DProgramTakesTheTileChosen()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 2D Conjure Application"))
+			{
+				BaltieConjureCommand conjure = new BaltieConjureCommand();
+				Baltie2DTile chosen = null;
+				using (WhenOpen<Baltie2DTilesViewerForm>(viewer =>
+				{
+					Control tiles = Field<Control>(viewer, "baltie2DTilesViewerControl");
+					typeof(Control).GetMethod("OnMouseMove", Private).Invoke(tiles, new object[] { new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0) });
+					chosen = viewer.SelectedTile;
+					typeof(Control).GetMethod("OnKeyDown", Private).Invoke(viewer, new object[] { new KeyEventArgs(Keys.Return) });
+				}))
+				{
+					ide.Insert(conjure);
+				}
+				Assert.Equal(chosen.BankIndex.ToString(), conjure.ModelName.Value);
+				Assert.Contains("this.baltie0.Conjure(" + chosen.BankIndex + ");", Build(conjure, "Go,Go", null));
+			}
+		}
+
+		/// <summary>
+		/// Puts the icons before and after the command, and builds the project: the lines of its
+		/// generated code.
+		/// </summary>
+		private static string[] Build(IconCommand command, string before, string after)
+		{
+			IconCollection icons = command.IconCode.Icons;
+			foreach (IconCommand icon in IconCode.FromSourceString(before))
+				icons.InsertBefore(command, icon);
+			icons.AddRange(IconCode.FromSourceString(after));
+			Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+			StringWriter source = new StringWriter();
+			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+			{
+				generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
+				generator.Finish();
+			}
+			project.Solution.SolutionBuild.Build(project, true);
+			Assert.False(project.LastBuildInfo.Errors.HasErrors, string.Join("; ", project.LastBuildInfo.Errors.Cast<object>()));
+			return source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
 		}
 
 		/// <summary>

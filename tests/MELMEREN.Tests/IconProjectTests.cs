@@ -216,6 +216,8 @@ namespace MELMEREN.Tests
 				IconCommand[] icons = Icons(opened).ToArray();
 				Assert.Equal(new[] { "Go", "Literal", "Literal" }, icons.Select(c => c.GetName()));
 				Assert.Equal("2", ((LiteralCommand)icons[1]).Text.Value);
+				// The template's Baltie, the new project's character, is saved and the Go is its.
+				Assert.Same(ProjectItemUtility.GetIconCodeClass(opened).Characters[0], ((CharacterCommand)icons[0]).Character);
 				Assert.False(Projects.IsProjectDirty);
 			}
 			finally

@@ -4,10 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE.Services;
+using MELMEREN.IDE.Services.Implementations;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Languages;
 using MELMEREN.SourceCode.Project;
 using MELMEREN.SourceCode.UserData;
+using MELMEREN.XUtility;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -85,30 +88,39 @@ namespace MELMEREN.Tests
 			Assert.Equal("hello from the project", output.Trim());
 		}
 
-		// A Baltie's say icon in the icon method of a new 3D project: the Baltie becomes a field of
-		// the form, the icon its Say call with the icon's text, and the program builds.
+		// A Baltie's say icon in the icon method of a new 3D project as File New makes it: the
+		// Baltie of the template is a field of the form, set to the form's Baltie, the icon its
+		// Say call with the icon's text, and the program builds.
 		[Fact]
 		public void SayIconOfABaltieBecomesItsSayCallAndTheProgramBuilds()
 		{
-			Project project = TemplateManager.TemplateFromName("Baltie 3D Application").ProjectTemplate.FileTemplate.LoadTemplate();
-			IconCodeClass form = (IconCodeClass)((NestedNamespace)project.ProjectItems[0].RootNamespace.Members[0]).Members[0];
-			AbstractCharacter baltie = CharacterManager.CreateCharacter("Baltie3D", form, "baltie0", "Baltie");
-			form.Characters.Add(baltie);
-			BaltieSayCommand say = new BaltieSayCommand("Hello \"Baltie\"");
-			((IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons.AddRange(new IconCommand[] { say });
-			say.Character = baltie;
-
-			StringWriter source = new StringWriter();
-			using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+			IdeStartTests.RegisterOnce();
+			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
+			projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+			Project project = projects.CurrentProject;
+			try
 			{
-				generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
-				generator.Finish();
+				IconCodeClass form = ProjectItemUtility.GetIconCodeClass(project);
+				((IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons.AddRange(new IconCommand[] { new BaltieSayCommand("Ahoj \"Baltie\"") });
+
+				StringWriter source = new StringWriter();
+				using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+				{
+					generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
+					generator.Finish();
+				}
+				string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
+				Assert.Contains("private MELMEREN.Baltie.Baltie baltie0;", lines);
+				Assert.Contains("this.baltie0 = this.Baltie;", lines);
+				Assert.Contains("this.baltie0.Say(\"Ahoj \\\"Baltie\\\"\");", lines);
+				project.Solution.SolutionBuild.Build(project, true);
+				Assert.False(project.LastBuildInfo.Errors.HasErrors);
 			}
-			string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
-			Assert.Contains("private MELMEREN.Baltie.Baltie baltie0;", lines);
-			Assert.Contains("this.baltie0.Say(\"Hello \\\"Baltie\\\"\");", lines);
-			Build(project, new Solution(null, "Say"));
-			Assert.False(project.LastBuildInfo.Errors.HasErrors);
+			finally
+			{
+				((AbstractProjectServiceAdapter)projects).IsProjectDirty = false; // no question about the changes
+				projects.CloseProject();
+			}
 		}
 
 		[Fact]

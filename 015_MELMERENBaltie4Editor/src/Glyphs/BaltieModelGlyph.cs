@@ -1,5 +1,6 @@
 using System;
 using MELMEREN.Baltie4.IconCode;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
 
 namespace MELMEREN.Baltie4.Editor.Glyphs
 {
@@ -41,10 +42,27 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		}
 
 		/// <summary>
-		/// Takes the model chosen for the command.
+		/// Dropped alone with no model yet (from the palette), the command asks for its model: the
+		/// tile viewer in a 2D program, the model chooser in the others hands it to
+		/// <see cref="SetModel"/>, with null when none was chosen.
+		/// </summary>
+		protected internal override void AfterDragDrop(AfterDragDropEventArgs args)
+		{
+			base.AfterDragDrop(args);
+			if (firstTime && !BaltieModelCommand.IsExtended.Value && args.Glyphs.Length == 1)
+			{
+				IModelViewer viewer = IconCommand.CurrentTemplateCategory == "2D" ? (IModelViewer)Conjure2DTileProvider.Instance : Conjure3DXModelProvider.Instance;
+				viewer.Activate(Editor.SimpleDragDropController, new ModelViewerCallback(SetModel), false);
+			}
+		}
+
+		/// <summary>
+		/// Takes the model chosen for the command; none chosen leaves it without one.
 		/// </summary>
 		protected virtual void SetModel(string modelName)
 		{
+			if (modelName == null)
+				return;
 			firstTime = false;
 			ModelName = modelName;
 			RemeasureGlyph();

@@ -180,13 +180,15 @@ namespace MELMEREN.SourceCode.Project
 		/// <summary>
 		/// Puts the referenced assemblies that are not the framework's (in the runtime's folder or
 		/// the global cache) beside the output, with the assemblies they reference that lie beside
-		/// them, as a build does, so that the built program finds them where it runs.
+		/// them and the files of the folders beside them, as a build does, so that the built
+		/// program finds them where it runs.
 		/// </summary>
 		private static void CopyReferences(CompilerParameters parameters, string outputDirectory)
 		{
 			string runtimeDirectory = Path.GetFullPath(RuntimeEnvironment.GetRuntimeDirectory()).TrimEnd(Path.DirectorySeparatorChar);
 			System.Collections.Generic.Queue<string> files = new System.Collections.Generic.Queue<string>();
 			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+			System.Collections.Generic.List<string> folders = new System.Collections.Generic.List<string>();
 			foreach (string file in parameters.ReferencedAssemblies)
 			{
 				if (Path.IsPathRooted(file))
@@ -203,7 +205,19 @@ namespace MELMEREN.SourceCode.Project
 				names.Add(name);
 				string target = Path.Combine(outputDirectory, Path.GetFileName(file));
 				if (string.Compare(Path.GetFullPath(target), file, StringComparison.OrdinalIgnoreCase) != 0)
+				{
 					File.Copy(file, target, true);
+					// The files installed in the folders beside it (the library's shared models
+					// and tiles) go with it, as its own build puts them beside its programs.
+					string source = Path.GetDirectoryName(file);
+					foreach (string folder in folders.Contains(source) ? new string[0] : Directory.GetDirectories(source))
+					{
+						string targetFolder = Directory.CreateDirectory(Path.Combine(outputDirectory, Path.GetFileName(folder))).FullName;
+						foreach (string data in Directory.GetFiles(folder))
+							File.Copy(data, Path.Combine(targetFolder, Path.GetFileName(data)), true);
+					}
+					folders.Add(source);
+				}
 				foreach (AssemblyName dependency in assembly.GetReferencedAssemblies())
 				{
 					string beside = Path.Combine(Path.GetDirectoryName(file), dependency.Name + ".dll");

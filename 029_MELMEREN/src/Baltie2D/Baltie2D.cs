@@ -280,6 +280,16 @@ namespace MELMEREN.Baltie2D
 		}
 
 		/// <summary>
+		/// Conjures the tile of number <paramref name="tile"/> onto the field in front of the Baltie
+		/// (the Conjure icon with its tile).
+		/// </summary>
+		public void Conjure(int tile)
+		{
+			Point front = GetFrontField();
+			Conjure(tile, front.X, front.Y);
+		}
+
+		/// <summary>
 		/// Waits the time of one action at the current speed: 800 ms at speed 0, halved every
 		/// three units (100 ms at speed 9); above <see cref="MaxSpeed"/> nothing is waited.
 		/// </summary>

@@ -91,6 +91,19 @@ namespace MELMEREN.IDE.Services.Implementations
 			return template.ProjectTemplate.FileTemplate.LoadTemplate();
 		}
 
+		/// <summary>
+		/// The icon class of a template that supports characters gets the template's default
+		/// character as its first one: the program's own Baltie, whose icons the palette holds.
+		/// </summary>
+		protected override void InitializeTemplateProject(Project project)
+		{
+			IconCodeClass iconClass = ProjectItemUtility.GetIconCodeClass(project);
+			if (iconClass != null && CurrentTemplate.ProjectTemplate.SupportsCharacters)
+			{
+				iconClass.Characters.Add(CharacterManager.CreateCharacter(CurrentTemplate.ProjectTemplate.DefaultCharacter, iconClass, "baltie0", string.Empty));
+			}
+		}
+
 		protected override ProjectValidator CreateProjectValidator(Project project)
 		{
 			return new IconCodeProjectValidator(project);
