@@ -72,6 +72,9 @@ namespace MELMEREN.Baltie4.Editor
 			try
 			{
 				IDataObject o = Clipboard.GetDataObject();
+				// An empty clipboard gives no data object (under Mono): nothing to paste.
+				if (o == null)
+					return false;
 				// Internal data counts only if it can actually be read back, not merely if the
 				// format is advertised.
 				if (o.GetDataPresent("Baltie4EditorInternalExchange_1.1"))
@@ -123,6 +126,9 @@ namespace MELMEREN.Baltie4.Editor
 				HandledExceptionForm.ShowHandledException(ex);
 				return;
 			}
+			// An empty clipboard gives no data object (under Mono): nothing to paste.
+			if (o == null)
+				return;
 			
 			// Each recognised format is handled in turn, so clipboard data offering several
 			// formats starts one drag per format found.

@@ -193,6 +193,98 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The Edit menu offers Paste, as it opens, while the clipboard holds something to paste;
+		// Paste with nothing on it does nothing.
+		[Fact]
+		public void EditMenuOffersPasteWhileTheClipboardHoldsSomething()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				MenuItem edit = ide.Main.MainMenu.MenuItems[1];
+				MELMEREN.Windows.Forms.UICommandManagement.IAction paste = ((IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)]).UICommands["Edit.Paste"];
+				Clipboard.Clear();
+				typeof(MenuItem).GetMethod("OnPopup", Private).Invoke(edit, new object[] { EventArgs.Empty });
+				Assert.Equal(MELMEREN.Windows.Forms.UICommandManagement.ActionState.Disabled, paste.State);
+				int count = ide.Editor.GetGlyphs().Length;
+				ide.Execute("Edit.Paste");
+				Assert.Equal(count, ide.Editor.GetGlyphs().Length);
+
+				Clipboard.SetText("Go");
+				typeof(MenuItem).GetMethod("OnPopup", Private).Invoke(edit, new object[] { EventArgs.Empty });
+				Assert.Equal(MELMEREN.Windows.Forms.UICommandManagement.ActionState.Enabled, paste.State);
+				Clipboard.Clear();
+			}
+		}
+
+		/// <summary>
+		/// The keys pressed in the control, as the window takes its commands' keys before the
+		/// control sees them; true when a command took them.
+		/// </summary>
+		private static bool Press(Control control, Keys keys)
+		{
+			Message m = Message.Create(control.Handle, WM_KEYDOWN, (IntPtr)(int)(keys & Keys.KeyCode), IntPtr.Zero);
+			return (bool)typeof(Control).GetMethod("ProcessCmdKey", Private).Invoke(control, new object[] { m, keys });
+		}
+
+		// Ctrl+Z and Ctrl+Y, the Edit menu's keys, reach the undo and redo of the editor that has
+		// the focus: the icon editor's, and a C# file's once a press.
+		[Fact]
+		public void EditKeysReachTheActiveEditorsUndo()
+		{
+			IdeStartTests.RegisterOnce();
+			string path = Path.Combine(Path.GetTempPath(), "Keys" + Guid.NewGuid().ToString("N") + ".cs");
+			File.WriteAllText(path, "class A\n{\n}\n");
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				ide.Insert(new BaltieGoCommand());
+				IconCode body = ((IconCodeRowRegion)ide.Editor.Rows[1].RowRegion).IconCode;
+				Assert.True(Press(ide.Editor, Keys.Control | Keys.Z));
+				Assert.DoesNotContain(body.Icons.ToArray(), c => c is BaltieGoCommand);
+				Assert.True(Press(ide.Editor, Keys.Control | Keys.Y));
+				Assert.Contains(body.Icons.ToArray(), c => c is BaltieGoCommand);
+
+				MELMEREN.IDE.TextEditor.TextCodeEditor text = ide.Main.OpenDocument(path).TextCodeEditor;
+				text.Focus();
+				MELMEREN.SourceCode.TextCoordinates at = new MELMEREN.SourceCode.TextCoordinates(0, 7);
+				text.Controller.ProcessText(at, at, " : B");
+				at = new MELMEREN.SourceCode.TextCoordinates(0, 0);
+				text.Controller.ProcessText(at, at, "public ");
+				Assert.True(Press(text, Keys.Control | Keys.Z));
+				Assert.Equal("class A : B", text.Document.Text.Lines[0].Contents);
+			}
+			File.Delete(path);
+		}
+
+		// A comment in the code, opened for editing, keeps the typing while the tooltip of the
+		// icon under the pointer shows: the tooltip's window does not take the focus.
+		[Fact]
+		public void CommentBeingEditedKeepsTheFocusWhileATooltipShows()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				BaltieEditorControl editor = ide.Editor;
+				ide.Insert(new TextCommentCommand("a"));
+				Glyph comment = editor.Rows[1][0];
+				comment.BeginEdit();
+				TextBoxEditor box = editor.Controls.OfType<TextBoxEditor>().Single(c => c.Visible);
+				Assert.True(box.ContainsFocus);
+
+				Glyph header = editor.Rows[0][0];
+				Cursor.Position = editor.PointToScreen(editor.LogicalToViewport(new Point(header.Bounds.X + 5, header.Bounds.Y + 5)));
+				editor.HoverGlyph = header;
+				for (int i = 0; i < 20; i++)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(50);
+				}
+				Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Visible && f.GetType().Name == "ToolTipWindow");
+				Assert.True(box.ContainsFocus);
+				comment.EndEdit(true);
+			}
+		}
+
 		// Edit > Delete all empties the program and keeps the template's method header; Undo
 		// brings the icons back in their order, on their rows.
 		[Fact]

@@ -80,6 +80,16 @@ namespace MELMEREN.IDE.Controls
 			"", "Build.StepIn", "Build.StepOver", "Build.StepOut", "", "View.Fullscreen"
 		};
 
+		/// <summary>
+		/// The keys of the commands, as the library's editors give them (StructureControl's edit
+		/// commands, the icon editor's find and replace); the active editor's actions answer them.
+		/// </summary>
+		private static readonly Dictionary<string, Shortcut> Shortcuts = new Dictionary<string, Shortcut>
+		{
+			{ "Edit.Undo", Shortcut.CtrlZ }, { "Edit.Redo", Shortcut.CtrlY }, { "Edit.Cut", Shortcut.CtrlX }, { "Edit.Copy", Shortcut.CtrlC },
+			{ "Edit.Paste", Shortcut.CtrlV }, { "Edit.Find", Shortcut.CtrlF }, { "Edit.Replace", Shortcut.CtrlH },
+		};
+
 		private readonly IUICommandContainerService commandService;
 		private readonly MainMenu mainMenu;
 		private readonly MenuExtender menuExtender;
@@ -96,6 +106,7 @@ namespace MELMEREN.IDE.Controls
 		private readonly PrimitivePredicate hasSolution = new PrimitivePredicate(false);
 		private ActionContainer iconProgramActions;
 		private TabPage iconProgramPage;
+		private MethodInvoker showPasteState;
 
 		/// <summary>
 		/// Registers the window's own actions in the command service, then builds the menus and
@@ -168,6 +179,8 @@ namespace MELMEREN.IDE.Controls
 				menus.Add(new MenuTemplateSubmenu(LocalizationManager.GetString("MELMEREN.IDE.Controls.StandardWorkspace.Menu." + menu[0]), items));
 			}
 			menuBuilder = new MenuBuilder(mainMenu, 0, menuExtender, menuIcons.Icons.NameMap, menus);
+			// The Edit menu offers the icon editor's Paste as its context menu does, as it opens.
+			mainMenu.MenuItems[1].Popup += delegate { if (showPasteState != null) showPasteState(); };
 
 			MenuTemplate buttons = new MenuTemplate();
 			foreach (string name in ToolbarLayout)
@@ -402,7 +415,11 @@ namespace MELMEREN.IDE.Controls
 			iconProgramActions.Add("Edit.Redo", new CommandManagerRedoAction(control.CommandManager));
 			iconProgramActions.Add("Edit.Cut", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Cut); }));
 			iconProgramActions.Add("Edit.Copy", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Copy); }));
-			iconProgramActions.Add("Edit.Paste", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Paste); }));
+			ManualStateAction paste = new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Paste); });
+			iconProgramActions.Add("Edit.Paste", paste);
+			// Paste is offered while the clipboard holds something to paste.
+			showPasteState = delegate { paste.State = control.ClipboardEngine.CanPaste() ? ActionState.Enabled : ActionState.Disabled; };
+			showPasteState();
 			iconProgramActions.Add("Edit.Delete", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Delele); }));
 			iconProgramActions.Add("Edit.SelectAll", new ManualStateAction(new MethodInvoker(control.SelectAll)));
 			iconProgramActions.Add("Edit.Deselect", new ManualStateAction(new MethodInvoker(control.Deselect)));
@@ -410,6 +427,8 @@ namespace MELMEREN.IDE.Controls
 			iconProgramActions.Add("Edit.Find", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Find); }));
 			iconProgramActions.Add("Edit.Replace", new ManualStateAction(delegate { control.ProcessCommand(BaltieEditorControl.EditorCommand.Replace); }));
 			commandService.SetOverrideActionProvider(iconProgramActions);
+			// Given the focus again (after a C# file's editor), the editor's actions answer again.
+			control.Enter += delegate { if (iconProgramActions != null) commandService.SetOverrideActionProvider(iconProgramActions); };
 			editor.Activate();
 			return editor;
 		}
@@ -477,6 +496,7 @@ namespace MELMEREN.IDE.Controls
 				commandService.ResetOverrideActionProvider();
 				iconProgramActions.Dispose();
 				iconProgramActions = null;
+				showPasteState = null;
 			}
 			iconProgramPage = null;
 			System.Collections.ArrayList documents = new System.Collections.ArrayList();
@@ -562,8 +582,8 @@ namespace MELMEREN.IDE.Controls
 		}
 
 		/// <summary>
-		/// The command of a name, created on first use with its localized caption and its icon and
-		/// bound to the service's action of the same name.
+		/// The command of a name, created on first use with its localized caption, its key and its
+		/// icon and bound to the service's action of the same name.
 		/// </summary>
 		private MenuTemplateItem CreateItem(string name)
 		{
@@ -575,7 +595,9 @@ namespace MELMEREN.IDE.Controls
 			IUICommand command = commands[name];
 			if (command == null)
 			{
-				command = new LocalizedDefaultUICommand(new LocalizedString("MELMEREN.IDE.Controls.StandardWorkspace." + name), name, Shortcut.None, commandService.Actions[name]);
+				Shortcut shortcut;
+				Shortcuts.TryGetValue(name, out shortcut);
+				command = new LocalizedDefaultUICommand(new LocalizedString("MELMEREN.IDE.Controls.StandardWorkspace." + name), name, shortcut, commandService.Actions[name]);
 				commands.Add(name, command);
 			}
 			return new MenuTemplateCommand(command);

@@ -766,7 +766,13 @@ namespace MELMEREN.Win32 {
 				control.BringToFront();
 			}
 			if ((flags & SWP.SHOWWINDOW) != 0) {
+				// A form shown takes the focus (Mono's Form); with NOACTIVATE (a tooltip) the
+				// focus goes back to where it was, so typing goes on there.
+				IntPtr focus = (flags & SWP.NOACTIVATE) != 0 ? GetFocus() : IntPtr.Zero;
 				control.Visible = true;
+				if (focus != IntPtr.Zero && GetFocus() != focus) {
+					CallXplatUI("SetFocus", focus);
+				}
 			} else if ((flags & SWP.HIDEWINDOW) != 0) {
 				control.Visible = false;
 			}
