@@ -87,7 +87,8 @@ namespace MELMEREN.CodeCompletion
 		RootNamespace = CompilationUnit,
 		InstanceConstructor = Constructor,
 		Operator = SymbolOperator,
-		OperatorSpecificTypesCombination = SymbolOperator,
+		// The parameter tip's layout of a constructor: its declaring type's name and parameters.
+		OperatorSpecificTypesCombination = Constructor,
 		ConversionOperator = CastOperator,
 		DelegateDeclaration = Delegate,
 		// The root of a compilation unit or assembly, the namespace without a name.

@@ -286,6 +286,75 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		[Fact]
+		public void ParameterInfoInACallOfAFileOpenedInTheIdeShowsItsOverloadsAndClosesOutsideIt()
+		{
+			// File > Open C# file..., Ctrl+Shift+Space inside "sizes.Add(": the editor's call finder
+			// parses the file to the caret (on a thread of its own first, in and out of the call, so
+			// a parse that never ends fails the test), the tip shows List<int>.Add and typing in the
+			// call keeps it; leaving the call closes it. A constructor call shows the constructors.
+			IdeStartTests.RegisterOnce();
+			string path = Path.Combine(Path.GetTempPath(), "Called" + System.Guid.NewGuid().ToString("N") + ".cs");
+			File.WriteAllText(path, "using System.Collections.Generic;\nclass ShapeCounter { string s; List<int> sizes = new List<int>(); void AddShape(int size) { sizes.Add(size); } }\n");
+			MELMEREN.IDE.Controls.StandardWorkspace main = MELMEREN.IDE.Program.CreateMainWindow();
+			try
+			{
+				Assert.NotEqual(System.IntPtr.Zero, main.Handle);
+				MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = editor.TextCodeEditor;
+				bool parsed = false;
+				editor.SyntaxErrorsChanged += delegate { parsed = true; };
+				Pump(() => parsed);
+
+				TextCoordinates inCall = new TextCoordinates(1, 102), outside = new TextCoordinates(1, 110);
+				ICCConnection connection = control.CCConnectionProvider.GetConnection(inCall);
+				CCActivePoint[] points = new CCActivePoint[2];
+				Thread finder = new Thread(() =>
+				{
+					TextCoordinates start, end, parStart, parEnd;
+					TypeExpression called;
+					int index;
+					connection.GetTextInfoParameters(inCall, out points[0], out start, out end, out called, out index, out parStart, out parEnd);
+					connection.GetTextInfoParameters(outside, out points[1], out start, out end, out called, out index, out parStart, out parEnd);
+				});
+				finder.IsBackground = true;
+				finder.Start();
+				Assert.True(finder.Join(20000), "the call finder's parse does not end");
+				Assert.Equal(new[] { CCActivePoint.ParameterListMethod, CCActivePoint.None }, points);
+
+				control.Controller.ProcessMovement(inCall, false, false);
+				control.ShowParameterList();
+				System.Func<MELMEREN.Windows.Forms.Editor.ParameterListWindow> tip = () => System.Windows.Forms.Application.OpenForms.OfType<MELMEREN.Windows.Forms.Editor.ParameterListWindow>().FirstOrDefault(w => w.Visible);
+				System.Func<string[]> overloads = () => tip().Items.Cast<MELMEREN.Windows.Forms.Editor.IParameterListWindowItem>().Select(item =>
+				{
+					System.Text.StringBuilder header = new System.Text.StringBuilder();
+					item.AppendText(header, 0);
+					return MELMEREN.Windows.Forms.MarkupStringParser.RemoveMarkers(header.ToString());
+				}).ToArray();
+				Pump(() => tip() != null);
+				Assert.Equal(new[] { "void List<int>.Add (int item)" }, overloads());
+				System.Reflection.MethodInfo onKeyPress = typeof(System.Windows.Forms.Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+				onKeyPress.Invoke(control, new object[] { new System.Windows.Forms.KeyPressEventArgs('0') });
+				Assert.NotNull(tip());
+				control.Controller.ProcessMovement(outside, false, false);
+				Pump(() => tip() == null);
+				Assert.Null(tip());
+
+				// In "new List<int>(" the tip lists the constructors.
+				control.Controller.ProcessMovement(new TextCoordinates(1, 63), false, false);
+				control.ShowParameterList();
+				Pump(() => tip() != null);
+				Assert.Contains("List<int>.List (int capacity)", overloads());
+			}
+			finally
+			{
+				MELMEREN.XUtility.XServiceManager.Services.RemoveService((MELMEREN.XUtility.IXService)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.XUtility.IXApplicationService)]);
+				MELMEREN.XUtility.XServiceManager.Services.RemoveService((MELMEREN.XUtility.IXService)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Services.IStatusBarService)]);
+				main.Dispose();
+				File.Delete(path);
+			}
+		}
+
 		private static void Pump(System.Func<bool> done)
 		{
 			for (int i = 0; i < 400 && !done(); i++)

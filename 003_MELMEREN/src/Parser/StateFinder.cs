@@ -22,10 +22,9 @@ namespace MELMEREN.Parser
             /// </summary>
             Terminate,
             /// <summary>
-            ///  Make the symbol the end of the input and let the parser finish on it, so the
-            ///  reductions and pops that close the open constructs still take place.
+            ///  Stop parsing at the symbol on top (the name the call finder uses).
             /// </summary>
-            EndOnTop,
+            EndOnTop = Terminate,
             /// <summary>
             ///  Stop parsing (the name the finders of the language parsers use).
             /// </summary>
@@ -228,10 +227,6 @@ namespace MELMEREN.Parser
                     if (symbol.Symbol.Type != SymbolType.End)
                         symbol.Symbol = new TypeOverridingSymbol(symbol.Symbol, SymbolType.End);
                     run.Parser.Terminate = true;
-                    break;
-                case HandleStateAction.EndOnTop:
-                    if (symbol.Symbol.Type != SymbolType.End)
-                        symbol.Symbol = new TypeOverridingSymbol(symbol.Symbol, SymbolType.End);
                     break;
                 default:
                     break;

@@ -430,8 +430,8 @@ namespace MELMEREN.IDE.TextEditor
 
         case CodeCompletionClassification.OperatorSpecificTypesCombination:
           {
-            // Same active-parameter rule as for methods; an operator combination is shown under
-            // the declaring type's name rather than its own.
+            // Same active-parameter rule as for methods; a constructor is shown under the declaring
+            // type's name.
             bool activeFormalParameter =
               formalParameterIndex < 0 || 
               !(resolutionItem.Object.FormalParameters.Count > formalParameterIndex);

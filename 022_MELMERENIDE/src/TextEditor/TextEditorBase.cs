@@ -533,7 +533,7 @@ namespace MELMEREN.IDE.TextEditor
 			}
 			
 			switch (activePoint) {
-				case CodeCompletion.TextEditor.CCActivePoint.ObjectCreationParameters:
+				case CodeCompletion.TextEditor.CCActivePoint.MethodParameters:
 				{
 					CodeCompletion.ResolutionContext resolutionContext=new CodeCompletion.ResolutionContext(
 						context,
@@ -555,7 +555,7 @@ namespace MELMEREN.IDE.TextEditor
 						new CodeCompletion.Resolver(resolutionContext).ListIndexers(baseResolution.Representant)
 					);
 				}
-				case CodeCompletion.TextEditor.CCActivePoint.MethodParameters:
+				case CodeCompletion.TextEditor.CCActivePoint.ObjectCreationParameters:
 				{
 					CodeCompletion.ResolutionContext resolutionContext=new CodeCompletion.ResolutionContext(
 						context,
