@@ -665,8 +665,10 @@ namespace MELMEREN.Windows.Forms
 						activeForm = Form.ActiveForm;
 
 					// Ownership is set only when neither window is already in the other's parent
-					// or owner chain, since WinForms refuses cyclic ownership.
-					if (ttBase != null && !ttBase.IsDisposed && activeForm != null 
+					// or owner chain, since WinForms refuses cyclic ownership. Off Win32 it is not
+					// set: Mono moves a form whose owner is cleared (as hiding does) out of sight for
+					// good.
+					if (NativeMethods.IsWin32 && ttBase != null && !ttBase.IsDisposed && activeForm != null 
 						&& CheckParentingCycle(ttBase, activeForm) && CheckParentingCycle(activeForm, ttBase))
 					{
 						ttBase.Owner = activeForm;

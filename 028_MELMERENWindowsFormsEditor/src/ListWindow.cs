@@ -95,7 +95,7 @@ namespace MELMEREN.Windows.Forms.Editor
         private readonly PrivateKeyboardController keyboardController;
         private readonly PrivateMouseHook mouseHook;
         private readonly Timer descriptionTimer;
-        private readonly System.Windows.Forms.ToolTip descriptionToolTip;
+        private readonly ToolTip descriptionToolTip;
         private TextEditor editor;
         private TextCoordinates anchorCoordinates;
         #endregion
@@ -126,7 +126,11 @@ namespace MELMEREN.Windows.Forms.Editor
             descriptionTimer = new Timer();
             descriptionTimer.Interval = 500;
             descriptionTimer.Tick += descriptionTimer_Tick;
-            descriptionToolTip = new System.Windows.Forms.ToolTip();
+            // The library's tooltip draws the description's markup; it shows at once where it is
+            // put, as the timer above gives the delay.
+            descriptionToolTip = new ToolTip();
+            descriptionToolTip.AutomaticDelay = 0;
+            descriptionToolTip.TrackingActivated = true;
         }
 
         protected override void Dispose(bool disposing)
@@ -267,7 +271,7 @@ namespace MELMEREN.Windows.Forms.Editor
         public void Cancel()
         {
             descriptionTimer.Stop();
-            descriptionToolTip.Hide(this);
+            descriptionToolTip.SetToolTip(listBox, string.Empty);
             Hide();
         }
 
@@ -379,7 +383,7 @@ namespace MELMEREN.Windows.Forms.Editor
             if (!Visible)
             {
                 descriptionTimer.Stop();
-                descriptionToolTip.Hide(this);
+                descriptionToolTip.SetToolTip(listBox, string.Empty);
             }
             base.OnVisibleChanged(e);
         }
@@ -418,7 +422,7 @@ namespace MELMEREN.Windows.Forms.Editor
         private void listBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             descriptionTimer.Stop();
-            descriptionToolTip.Hide(this);
+            descriptionToolTip.SetToolTip(listBox, string.Empty);
             if (Visible && SelectedIndex >= 0)
                 descriptionTimer.Start();
         }
@@ -440,7 +444,8 @@ namespace MELMEREN.Windows.Forms.Editor
             if (string.IsNullOrEmpty(description))
                 return;
             Rectangle itemBounds = listBox.GetItemRectangle(index);
-            descriptionToolTip.Show(description, this, ClientSize.Width + 2, itemBounds.Top);
+            descriptionToolTip.TrackingPosition = PointToScreen(new Point(ClientSize.Width + 2, itemBounds.Top));
+            descriptionToolTip.SetToolTip(listBox, description);
         }
         #endregion
 

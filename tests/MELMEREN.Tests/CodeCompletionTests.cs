@@ -237,7 +237,8 @@ namespace MELMEREN.Tests
 		public void AFileOpenedInTheIdeCompletesMembersOfAStringAndOfItsOwnClass()
 		{
 			// File > Open C# file...: the editor's member list after "s." and "own.", a pick from
-			// it by typing its start, and Ctrl+Space completing the prefix "Subs".
+			// it by typing its start (its description beside it), and Ctrl+Space completing the
+			// prefix "Subs".
 			IdeStartTests.RegisterOnce();
 			string path = Path.Combine(Path.GetTempPath(), "Completed" + System.Guid.NewGuid().ToString("N") + ".cs");
 			File.WriteAllText(path,
@@ -263,7 +264,12 @@ namespace MELMEREN.Tests
 				foreach (char typed in "Su")
 					onKeyPress.Invoke(control, new object[] { new System.Windows.Forms.KeyPressEventArgs(typed) });
 				Assert.Equal("Substring", list.Items[list.SelectedIndex].Text);
+				// Its description shows in the library's tooltip, which draws the marks of its text.
+				System.Func<System.Windows.Forms.Form> description = () => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.GetType().DeclaringType == typeof(MELMEREN.Windows.Forms.ToolTip));
+				Pump(() => description() != null);
+				Assert.StartsWith("string String.Substring (int startIndex)", MELMEREN.Windows.Forms.MarkupStringParser.RemoveMarkers(description().Text));
 				list.KeyboardController.ProcessDown(control, System.Windows.Forms.Keys.Return, false);
+				Assert.Null(description());
 				Assert.Equal("\t\t\ts.Substring;", control.Document.Text.Lines[10].Contents);
 
 				names = ShowMemberList(control, new TextCoordinates(12, 7), false).Items.Cast<MELMEREN.Windows.Forms.Editor.IListWindowItem>().Select(i => i.Text).ToArray();

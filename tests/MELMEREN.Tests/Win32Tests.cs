@@ -143,6 +143,26 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The library's tooltip shows its window so; Mono would give the window the focus, and
+		// typing would stop in the editor under the member list's description.
+		[Fact]
+		public void AWindowShownWithoutActivationLeavesTheFocusWhereItWas()
+		{
+			using (Form form = new Form())
+			using (Form shown = new Form())
+			{
+				TextBox box = new TextBox();
+				form.Controls.Add(box);
+				form.Show();
+				box.Focus();
+				Assert.True(box.Focused);
+				NativeMethods.SetWindowPos(new System.Runtime.InteropServices.HandleRef(shown, shown.Handle), NativeMethods.HWND.TOP, 10, 10, 0, 0,
+					NativeMethods.SWP.NOSIZE | NativeMethods.SWP.NOACTIVATE | NativeMethods.SWP.SHOWWINDOW);
+				Assert.True(shown.Visible);
+				Assert.True(box.Focused);
+			}
+		}
+
 		private class RecordingControl : Control
 		{
 			public int LastMessage;

@@ -766,7 +766,13 @@ namespace MELMEREN.Win32 {
 				control.BringToFront();
 			}
 			if ((flags & SWP.SHOWWINDOW) != 0) {
+				// Mono gives the focus to every form it shows; without activation the control that
+				// had the focus gets it back.
+				Control focused = (flags & SWP.NOACTIVATE) != 0 ? Control.FromHandle(GetFocus()) : null;
 				control.Visible = true;
+				if (focused != null && !focused.Focused) {
+					focused.Focus();
+				}
 			} else if ((flags & SWP.HIDEWINDOW) != 0) {
 				control.Visible = false;
 			}
