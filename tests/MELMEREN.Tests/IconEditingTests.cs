@@ -277,12 +277,13 @@ namespace MELMEREN.Tests
 				Glyph header = editor.Rows[0][0];
 				Cursor.Position = editor.PointToScreen(editor.LogicalToViewport(new Point(header.Bounds.X + 5, header.Bounds.Y + 5)));
 				editor.HoverGlyph = header;
-				for (int i = 0; i < 20; i++)
+				Func<bool> shown = () => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.GetType().Name == "ToolTipWindow");
+				for (int i = 0; i < 200 && !shown(); i++)
 				{
 					Application.DoEvents();
 					System.Threading.Thread.Sleep(50);
 				}
-				Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Visible && f.GetType().Name == "ToolTipWindow");
+				Assert.True(shown());
 				Assert.True(box.ContainsFocus);
 				comment.EndEdit(true);
 			}
