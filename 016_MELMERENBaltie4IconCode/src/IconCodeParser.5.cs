@@ -374,10 +374,10 @@ namespace MELMEREN.Baltie4.IconCode
 
 		/// <summary>
 		/// The call of a character's method: "baltie0.Go();" or "baltie0.Go(arguments);" as a
-		/// statement, without the ';' in an expression. The method has the name of the command's
-		/// type without "Baltie" and "Command"; the speed icon sets the character's Speed, and the
-		/// say icon says its own text and a model icon names its model, unless they have them in
-		/// brackets.
+		/// statement, without the ';' in an expression. The method is the one the command's help
+		/// names, else the name of its type without "Baltie" and "Command"; the speed icon sets the
+		/// character's Speed, the cloudlet icons its UsingCloudlet, and the say icon says its own
+		/// text and a model icon names its model, unless they have them in brackets.
 		/// </summary>
 		private GenerationText CharacterCall(IconCodeGenerateRun run, ParseSymbol[] rhs, ParseSymbol lhsSymbol, bool statement)
 		{
@@ -398,8 +398,25 @@ namespace MELMEREN.Baltie4.IconCode
 				return new GenerationText(command, variable, ".Speed = ", arguments != null ? (object)arguments :
 					(speed == "∞" ? "double.PositiveInfinity" : speed), end);
 			}
+			if (command is BaltieWithCloudletCommand || command is BaltieWithoutCloudletCommand)
+			{
+				// The cloudlet icons switch the character's cloudlet on and off; with a value in
+				// brackets, as it says.
+				bool with = command is BaltieWithCloudletCommand;
+				if (arguments != null)
+					return new GenerationText(command, variable, ".UsingCloudlet = ", with ? "(" : "!(", arguments, ")", end);
+				return new GenerationText(command, variable, ".UsingCloudlet = ", with ? "true" : "false", end);
+			}
 
+			// The method the icon's help names ("this.baltie0.GoUp"); an icon without such help
+			// has the method of its type's name, the unconjure-last icon the removal of the last
+			// model conjured in front (in 2D of the front field's one tile).
+			HelpResolverStrategy[] help = command.DynamicHelp;
 			string method = command.GetType().Name;
+			if (help != null && help[0] is HelpResolverStrategyStaticMethod)
+				method = help[0].Param.Substring(help[0].Param.LastIndexOf('.') + 1);
+			else if (command is BaltieUnconjureLastModelCommand)
+				method = command.CurrentTemplateCategory == "2D" ? "Unconjure" : "UnconjureLastObjectFromFrontCube";
 			if (method.StartsWith("Baltie", StringComparison.Ordinal))
 				method = method.Substring("Baltie".Length);
 			if (method.EndsWith("Command", StringComparison.Ordinal))

@@ -88,20 +88,27 @@ namespace MELMEREN.Tests
 			Assert.Equal("hello from the project", output.Trim());
 		}
 
-		// A Baltie's say icon in the icon method of a new 3D project as File New makes it: the
+		// A Baltie's say icon in the icon method of a new 3D (2D) project as File New makes it: the
 		// Baltie of the template is a field of the form, set to the form's Baltie, the icon its
-		// Say call with the icon's text, and the program builds.
-		[Fact]
-		public void SayIconOfABaltieBecomesItsSayCallAndTheProgramBuilds()
+		// Say call with the icon's text; after it each other Baltie icon of the template's palette
+		// (the model icon has tests of its own), and the program builds.
+		[Theory]
+		[InlineData(TemplateManager.Baltie3DApplicationTemplate, "MELMEREN.Baltie.Baltie")]
+		[InlineData(TemplateManager.Baltie2DApplicationTemplate, "MELMEREN.Baltie2D.Baltie2D")]
+		public void SayIconOfABaltieBecomesItsSayCallAndTheProgramBuilds(string template, string baltie)
 		{
 			IdeStartTests.RegisterOnce();
 			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
-			projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
+			projects.CreateNewProject(template);
 			Project project = projects.CurrentProject;
 			try
 			{
 				IconCodeClass form = ProjectItemUtility.GetIconCodeClass(project);
-				((IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons.AddRange(new IconCommand[] { new BaltieSayCommand("Ahoj \"Baltie\"") });
+				IconCollection icons = ((IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons;
+				icons.Add(new BaltieSayCommand("Ahoj \"Baltie\""));
+				foreach (IconCommand icon in form.Template.ProjectTemplate.TablePanel.CommandPlacement[0].CharacterCommands)
+					if (!(icon is BaltieModelCommand))
+						icons.Add(icon.Clone());
 
 				StringWriter source = new StringWriter();
 				using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
@@ -110,11 +117,11 @@ namespace MELMEREN.Tests
 					generator.Finish();
 				}
 				string[] lines = source.ToString().Split('\n').Select(l => l.Trim()).ToArray();
-				Assert.Contains("private MELMEREN.Baltie.Baltie baltie0;", lines);
+				Assert.Contains("private " + baltie + " baltie0;", lines);
 				Assert.Contains("this.baltie0 = this.Baltie;", lines);
 				Assert.Contains("this.baltie0.Say(\"Ahoj \\\"Baltie\\\"\");", lines);
 				project.Solution.SolutionBuild.Build(project, true);
-				Assert.False(project.LastBuildInfo.Errors.HasErrors);
+				Assert.False(project.LastBuildInfo.Errors.HasErrors, string.Join("; ", project.LastBuildInfo.Errors.Cast<object>()));
 			}
 			finally
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Speech.Synthesis;
 using System.Threading;
 using MELMEREN.XSpace;
 using MELMEREN.DirectX.DirectMusic;
@@ -31,6 +32,8 @@ namespace MELMEREN.Baltie2D
 		private int fieldX, fieldY;
 		private Baltie2DDirection direction = Baltie2DDirection.East;
 		private double speed = DefaultSpeed;
+		private bool usingCloudlet = true;
+		private SpeechSynthesizer speaker;
 		private Baltie2DSounds sounds;
 		private static Baltie2DSounds defaultSounds;
 
@@ -123,6 +126,13 @@ namespace MELMEREN.Baltie2D
 					throw new ArgumentOutOfRangeException("value", value, string.Empty);
 				speed = value;
 			}
+		}
+
+		/// <summary>Whether a conjuring shows the cloudlet (its sound); true for a new Baltie.</summary>
+		public bool UsingCloudlet
+		{
+			get { return usingCloudlet; }
+			set { usingCloudlet = value; }
 		}
 
 		/// <summary>The colour of the coat.</summary>
@@ -267,6 +277,14 @@ namespace MELMEREN.Baltie2D
 			Pause();
 		}
 
+		/// <summary>Hides the Baltie.</summary>
+		public void Hide()
+		{
+			Visible = false;
+			PlaySound(Baltie2DSound.Hide);
+			Pause();
+		}
+
 		/// <summary>
 		/// Conjures the tile of number <paramref name="tile"/> onto field (x, y) of the area.
 		/// </summary>
@@ -275,7 +293,7 @@ namespace MELMEREN.Baltie2D
 			if (area == null)
 				throw new InvalidOperationException();
 			area.SetTile(x, y, area.TilesBank[tile]);
-			PlaySound(Baltie2DSound.Conjure);
+			PlaySound(usingCloudlet ? Baltie2DSound.Conjure : Baltie2DSound.ConjureWithoutCloudlet);
 			Pause();
 		}
 
@@ -287,6 +305,29 @@ namespace MELMEREN.Baltie2D
 		{
 			Point front = GetFrontField();
 			Conjure(tile, front.X, front.Y);
+		}
+
+		/// <summary>
+		/// Empties the field in front of the Baltie (a field holds one tile, the last conjured
+		/// there).
+		/// </summary>
+		public void Unconjure()
+		{
+			Point front = GetFrontField();
+			if (area == null)
+				throw new InvalidOperationException();
+			area.SetTile(front.X, front.Y, Baltie2DTile.None);
+			Pause();
+		}
+
+		/// <summary>Says the text through the speech synthesizer.</summary>
+		public void Say(object text)
+		{
+			if (text == null)
+				return;
+			if (speaker == null)
+				speaker = new SpeechSynthesizer();
+			speaker.Speak(text.ToString());
 		}
 
 		/// <summary>
