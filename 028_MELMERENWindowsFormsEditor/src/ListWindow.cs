@@ -127,10 +127,11 @@ namespace MELMEREN.Windows.Forms.Editor
             descriptionTimer.Interval = 500;
             descriptionTimer.Tick += descriptionTimer_Tick;
             // The library's tooltip draws the description's markup; it shows at once where it is
-            // put, as the timer above gives the delay.
+            // put, as the timer above gives the delay, and always, as the list never holds the focus.
             descriptionToolTip = new ToolTip();
             descriptionToolTip.AutomaticDelay = 0;
             descriptionToolTip.TrackingActivated = true;
+            descriptionToolTip.ShowAlways = true;
         }
 
         protected override void Dispose(bool disposing)

@@ -254,6 +254,7 @@ namespace MELMEREN.Tests
 				editor.SyntaxErrorsChanged += delegate { parsed = true; };
 				Pump(() => parsed);
 
+				RenewToolTipWindows();
 				MELMEREN.Windows.Forms.Editor.ListWindow list = ShowMemberList(control, new TextCoordinates(10, 5), false);
 				string[] names = list.Items.Cast<MELMEREN.Windows.Forms.Editor.IListWindowItem>().Select(i => i.Text).ToArray();
 				Assert.Contains("Length", names);
@@ -359,6 +360,15 @@ namespace MELMEREN.Tests
 				main.Dispose();
 				File.Delete(path);
 			}
+		}
+
+		// An earlier test's program that ended with Application.Exit closed, under Mono, every form
+		// of the process, the library tooltip's windows too (made once a process); they are made again.
+		internal static void RenewToolTipWindows()
+		{
+			System.Reflection.FieldInfo window = typeof(MELMEREN.Windows.Forms.ToolTip).GetField("toolTipWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+			if (((System.Windows.Forms.Form)window.GetValue(null)).IsDisposed)
+				typeof(MELMEREN.Windows.Forms.ToolTip).TypeInitializer.Invoke(null, null);
 		}
 
 		private static void Pump(System.Func<bool> done)

@@ -276,6 +276,7 @@ namespace MELMEREN.Tests
 
 				Glyph header = editor.Rows[0][0];
 				Cursor.Position = editor.PointToScreen(editor.LogicalToViewport(new Point(header.Bounds.X + 5, header.Bounds.Y + 5)));
+				CodeCompletionTests.RenewToolTipWindows();
 				editor.HoverGlyph = header;
 				Func<bool> shown = () => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.GetType().Name == "ToolTipWindow");
 				for (int i = 0; i < 200 && !shown(); i++)
