@@ -248,11 +248,7 @@ namespace MELMEREN.Tests
 			try
 			{
 				Assert.NotEqual(System.IntPtr.Zero, main.Handle);
-				MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
-				MELMEREN.IDE.TextEditor.TextCodeEditor control = editor.TextCodeEditor;
-				bool parsed = false;
-				editor.SyntaxErrorsChanged += delegate { parsed = true; };
-				Pump(() => parsed);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = OpenParsed(main, path);
 
 				RenewToolTipWindows();
 				MELMEREN.Windows.Forms.Editor.ListWindow list = ShowMemberList(control, new TextCoordinates(10, 5), false);
@@ -307,11 +303,7 @@ namespace MELMEREN.Tests
 			try
 			{
 				Assert.NotEqual(System.IntPtr.Zero, main.Handle);
-				MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
-				MELMEREN.IDE.TextEditor.TextCodeEditor control = editor.TextCodeEditor;
-				bool parsed = false;
-				editor.SyntaxErrorsChanged += delegate { parsed = true; };
-				Pump(() => parsed);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = OpenParsed(main, path);
 
 				TextCoordinates inCall = new TextCoordinates(1, 102), outside = new TextCoordinates(1, 110);
 				ICCConnection connection = control.CCConnectionProvider.GetConnection(inCall);
@@ -369,6 +361,16 @@ namespace MELMEREN.Tests
 			System.Reflection.FieldInfo window = typeof(MELMEREN.Windows.Forms.ToolTip).GetField("toolTipWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 			if (((System.Windows.Forms.Form)window.GetValue(null)).IsDisposed)
 				typeof(MELMEREN.Windows.Forms.ToolTip).TypeInitializer.Invoke(null, null);
+		}
+
+		// File > Open C# file...: the file's editor once its first parse is done.
+		private static MELMEREN.IDE.TextEditor.TextCodeEditor OpenParsed(MELMEREN.IDE.Controls.StandardWorkspace main, string path)
+		{
+			MELMEREN.IDE.TextEditor.SourceFileDocumentEditor editor = main.OpenDocument(path);
+			bool parsed = false;
+			editor.SyntaxErrorsChanged += delegate { parsed = true; };
+			Pump(() => parsed);
+			return editor.TextCodeEditor;
 		}
 
 		private static void Pump(System.Func<bool> done)

@@ -501,8 +501,7 @@ namespace MELMEREN.Tests
 				ide.Insert(conjure);
 				XModelViewerForm chooser = Application.OpenForms.OfType<XModelViewerForm>().Single();
 				chooser.SelectedModel = XModel.Get("MELMEREN.93.sgpm");
-				chooser.DialogResult = DialogResult.OK;
-				chooser.Close();
+				((Button)chooser.AcceptButton).PerformClick();
 				Assert.Equal("MELMEREN.93.sgpm", conjure.ModelName.Value);
 
 				string[] lines = Build(conjure, "Number_Three,CountedCycle,Go,TurnRight,Go", "Wait");

@@ -210,13 +210,16 @@ namespace MELMEREN.SourceCode.Project
 					// The files installed in the folders beside it (the library's shared models
 					// and tiles) go with it, as its own build puts them beside its programs.
 					string source = Path.GetDirectoryName(file);
-					foreach (string folder in folders.Contains(source) ? new string[0] : Directory.GetDirectories(source))
+					if (!folders.Contains(source))
 					{
-						string targetFolder = Directory.CreateDirectory(Path.Combine(outputDirectory, Path.GetFileName(folder))).FullName;
-						foreach (string data in Directory.GetFiles(folder))
-							File.Copy(data, Path.Combine(targetFolder, Path.GetFileName(data)), true);
+						folders.Add(source);
+						foreach (string folder in Directory.GetDirectories(source))
+						{
+							string targetFolder = Directory.CreateDirectory(Path.Combine(outputDirectory, Path.GetFileName(folder))).FullName;
+							foreach (string data in Directory.GetFiles(folder))
+								File.Copy(data, Path.Combine(targetFolder, Path.GetFileName(data)), true);
+						}
 					}
-					folders.Add(source);
 				}
 				foreach (AssemblyName dependency in assembly.GetReferencedAssemblies())
 				{
