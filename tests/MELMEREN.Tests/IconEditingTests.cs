@@ -536,6 +536,22 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// With the model chooser cancelled, the Conjure's select-model prompt comes in brackets;
+		// its tooltip (the editor's and the status bar's text) names it.
+		[Fact]
+		public void ConjureWithTheModelChooserCancelledShowsThePromptsTooltip()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				BaltieConjureCommand conjure = new BaltieConjureCommand();
+				ide.Insert(conjure);
+				Field<Button>(Application.OpenForms.OfType<XModelViewerForm>().Single(), "btnCancel").PerformClick();
+				PrototypeCommand prompt = conjure.IconCode.Icons.ToArray().OfType<PrototypeCommand>().Single();
+				Assert.Contains("Select model", ide.Editor.CommandToGlyph(prompt).ToolTip);
+			}
+		}
+
 		/// <summary>
 		/// Puts the icons before and after the command, and builds the project: the lines of its
 		/// generated code.
