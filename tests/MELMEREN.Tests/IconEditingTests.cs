@@ -28,7 +28,8 @@ namespace MELMEREN.Tests
 {
 	// Editing an icon program in the IDE: the Edit menu runs the icon editor's operations, and
 	// the faults of Delete, "Method call", undo of text edits, drags, context menus, the find
-	// dialog and the model and tile choosers behind literal icons stay mended.
+	// dialog and the model and tile choosers behind literal icons stay mended; a Conjure program
+	// ends after its last icon.
 	public class IconEditingTests
 	{
 		private const int WM_MOUSEMOVE = 0x200, WM_LBUTTONUP = 0x202, WM_RBUTTONUP = 0x205, WM_KEYDOWN = 0x100;
@@ -533,6 +534,32 @@ namespace MELMEREN.Tests
 				}
 				Assert.Equal(chosen.BankIndex.ToString(), conjure.ModelName.Value);
 				Assert.Contains("this.baltie0.Conjure(" + chosen.BankIndex + ");", Build(conjure, "Go,Go", null));
+			}
+		}
+
+		// A 3D Conjure program as File New makes it, with Show, Go and a Wait, ends after its last
+		// icon: Build → Start runs it to its end, and it exits with code 0.
+		[Fact]
+		public void ConjureProgramEndsAfterItsLastIconWithExitCodeZero()
+		{
+			IdeStartTests.RegisterOnce();
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			try
+			{
+				using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+				{
+					// The folder File New is given, where the program is built.
+					Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+					project.FullPath = folder;
+					((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Icons.AddRange(IconCode.FromSourceString("Show,Go,Wait_0.05"));
+					ide.Execute("Build.Start");
+					Assert.Contains("exit code 0 (0x0).", SolutionDebugRunTests.WaitForOutput(ide.Main, "The program has exited"));
+				}
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
 			}
 		}
 

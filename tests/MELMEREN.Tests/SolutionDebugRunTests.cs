@@ -60,7 +60,7 @@ namespace MELMEREN.Tests
 			main.Dispose();
 		}
 
-		private static string WaitForOutput(StandardWorkspace main, string text)
+		internal static string WaitForOutput(StandardWorkspace main, string text)
 		{
 			DateTime end = DateTime.Now.AddSeconds(60);
 			while (!main.OutputPanel.FormatOutput().Contains(text) && DateTime.Now < end)
