@@ -29,7 +29,7 @@ namespace MELMEREN.Tests
 	// Editing an icon program in the IDE: the Edit menu runs the icon editor's operations, and
 	// the faults of Delete, "Method call", undo of text edits, drags, context menus, the find
 	// dialog and the model and tile choosers behind literal icons stay mended; a Conjure program
-	// ends after its last icon.
+	// shows its Baltie and ends after its last icon.
 	public class IconEditingTests
 	{
 		private const int WM_MOUSEMOVE = 0x200, WM_LBUTTONUP = 0x202, WM_RBUTTONUP = 0x205, WM_KEYDOWN = 0x100;
@@ -534,6 +534,21 @@ namespace MELMEREN.Tests
 				}
 				Assert.Equal(chosen.BankIndex.ToString(), conjure.ModelName.Value);
 				Assert.Contains("this.baltie0.Conjure(" + chosen.BankIndex + ");", Build(conjure, "Go,Go", null));
+			}
+		}
+
+		// The Conjure palette offers Show as the full ones do: taken from it into a new 3D Conjure
+		// program, it becomes the Show call that makes the program's Baltie visible.
+		[Fact]
+		public void ShowFromTheConjurePaletteShowsTheProgramsBaltie()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				GlyphTableControl baltie = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
+				IconCommand show = baltie.Commands.Single(c => c is BaltieShowCommand).Clone();
+				ide.Insert(show);
+				Assert.Contains("this.baltie0.Show();", Build(show, null, null));
 			}
 		}
 
