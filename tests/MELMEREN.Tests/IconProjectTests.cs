@@ -210,8 +210,8 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void NewProjectPageIsShownOverADebuggerWindow()
 		{
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Start();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			try
 			{
 				commands.UICommands["View.ThreadsWindow"].Execute();
