@@ -210,8 +210,8 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void NewProjectPageIsShownOverADebuggerWindow()
 		{
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Start();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			try
 			{
 				commands.UICommands["View.ThreadsWindow"].Execute();
@@ -229,8 +229,8 @@ namespace MELMEREN.Tests
 		public void NewProjectSavedByFileSaveOpensWithTheSameProgram()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "IconProject" + Guid.NewGuid().ToString("N"));
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Start();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			try
 			{
 				// File New: a new user is offered the projects folder under the home folder; an
@@ -291,8 +291,8 @@ namespace MELMEREN.Tests
 		public void FileNewMakesAProjectOfTheEmptyTemplate()
 		{
 			// "C# Empty Application" makes a project of no items: it opens, with no icon program.
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Start();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			try
 			{
 				Answering("NewProjectForm", dialog =>
@@ -319,8 +319,8 @@ namespace MELMEREN.Tests
 			string folder = Path.Combine(Path.GetTempPath(), "IconProject" + Guid.NewGuid().ToString("N"));
 			string file = Path.Combine(folder, "Other.melproj");
 			Directory.CreateDirectory(folder);
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			StandardWorkspace main = Start();
+			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
 			try
 			{
 				Projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
