@@ -512,6 +512,25 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The overload chooser of a Wait icon in a 3D Conjure program shows the overload's header
+		// and its documentation, read from the library's XML documentation file beside it.
+		[Fact]
+		public void WaitIconsChooserShowsTheOverloadsHeaderAndDocumentation()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				WaitCommand wait = new WaitCommand();
+				ide.Insert(wait);
+				Glyph glyph = ide.Editor.CommandToGlyph(wait);
+				glyph.BeginEdit();
+				DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
+				Assert.Contains("WaitForKey", chooser.HelpProvider.Documentation);
+				Assert.Contains("等待按键", chooser.HelpProvider.Documentation); // the summary of XViewportInputPanel.WaitForKey
+				glyph.EndEdit(true);
+			}
+		}
+
 		// In a 2D Conjure program the tile viewer gives the dropped Conjure its tile.
 		[Fact]
 		public void ConjureDroppedAloneInA2DProgramTakesTheTileChosen()
