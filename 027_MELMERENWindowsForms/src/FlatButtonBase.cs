@@ -294,6 +294,10 @@ namespace MELMEREN.Windows.Forms
 
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
+			// Mono's ButtonBase.OnMouseUp raises Click itself while the button holds the mouse,
+			// whatever StandardClick says; letting the mouse go first leaves the one click to the
+			// test below.
+			Capture = false;
 			base.OnMouseUp (e);
 
 			// Needs a press that began here (ownClick) and a release still over the button;
