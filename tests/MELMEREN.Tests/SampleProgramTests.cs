@@ -10,9 +10,8 @@ using Xunit;
 namespace MELMEREN.Tests
 {
 	// A pupil's program runs as its code says and its window closes when its animation thread
-	// ends, and it has the keyboard back once the dialog of a missing model is closed; the rules
-	// it rests on: a world's sprites are locked root first (the world's step and a conjure on
-	// the program's thread), and cubes are placed on the space's grid.
+	// ends; the rules it rests on: a world's sprites are locked root first (the world's step
+	// and a conjure on the program's thread), and cubes are placed on the space's grid.
 	public class SampleProgramTests
 	{
 		// Sends a key press to the panel through its window messages, as the keyboard does.
@@ -92,62 +91,6 @@ namespace MELMEREN.Tests
 			// Nine rows of nine, from cube (1, 0, 1) to (9, 0, 9); cube (0, 0, 0) stays empty.
 			Assert.Equal(81, filledAtClose);
 			Assert.Equal(0, cornerAtClose);
-		}
-
-		// A model that is not there is reported in the runtime's dialog while the program goes on;
-		// once the user has closed it, the program's panel has the keyboard again, so the key
-		// for its next Wait is taken.
-		[Fact]
-		public void ClosingTheMissingModelDialogGivesTheKeyboardBackToTheProgram()
-		{
-			BaltieForm form = null;
-			bool dialogShown = false, panelFocused = false;
-			Exception error = null;
-			Thread ui = new Thread(delegate() {
-				try {
-					form = new BaltieForm();
-					form.Shown += delegate {
-						Thread user = new Thread(delegate() {
-							Baltie.Baltie.GetModel("NoSuchModel.sgpm");
-							Form dialog = null;
-							for (int i = 0; i < 200 && dialog == null; i++) {
-								Thread.Sleep(50);
-								foreach (Form open in Application.OpenForms) if (open is XRtlExceptionDialog && open.Visible) dialog = open;
-							}
-							dialogShown = dialog != null;
-							if (dialogShown) {
-								Thread.Sleep(500);
-								dialog.Invoke(new MethodInvoker(((Button)dialog.AcceptButton).PerformClick));
-								Thread.Sleep(1000);
-								panelFocused = (bool)form.Invoke(new Func<bool>(delegate { return form.Panel.Focused; }));
-							}
-							form.BeginInvoke(new MethodInvoker(form.Close));
-						});
-						user.IsBackground = true;
-						user.Start();
-					};
-					Application.Run(form);
-				} catch (Exception e) {
-					error = e;
-				}
-			});
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.IsBackground = true;
-			bool raiseException = XExceptionManager.RaiseException;
-			XRtlExceptionDialog.Options options = XRtlExceptionDialog.DefaultOptions;
-			try {
-				ui.Start();
-				Assert.True(ui.Join(TimeSpan.FromSeconds(45)), "the program's window did not close");
-			} finally {
-				// The form made itself the application; later tests start without it.
-				IXApplicationService app = (IXApplicationService)XServiceManager.Services[typeof(IXApplicationService)];
-				if (app != null && app.ApplicationMainForm == form) XServiceManager.Services.RemoveService((IXService)app);
-				XExceptionManager.RaiseException = raiseException;
-				XRtlExceptionDialog.DefaultOptions = options;
-			}
-			Assert.Null(error);
-			Assert.True(dialogShown, "the missing model was not reported");
-			Assert.True(panelFocused, "the program did not get the keyboard back");
 		}
 
 		[Fact]

@@ -132,14 +132,10 @@ namespace MELMEREN
 			}
 			SetException(exception);
 			if (!wait) {
-				// The dialog is modeless: under Mono a modal one disables every window of the
-				// program, and one that Application.Exit closes from another thread can wait for
-				// ever for its window to be hidden, so the program does not end.
 				Form mainForm = MELMEREN.Windows.Forms.ApplicationManager.ApplicationMainForm;
-				okButton.Click += delegate { Close(); };
 				Thread thread = new Thread(delegate() {
 					using (this) {
-						Application.Run(this);
+						base.ShowDialog();
 					}
 					// Under Mono no window has the keyboard when the dialog has closed: the
 					// program's window takes it back, so its keys are taken again.
