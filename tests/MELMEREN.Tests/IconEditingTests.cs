@@ -532,6 +532,38 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The overload chooser of the palette's Say icon in a new 3D program (its double-click, once
+		// the editor's background parse has taken the icon in): the runtime Baltie's Say(object
+		// text), taken with OK, puts its brackets after the icon and marks it extended; with the text
+		// "Ahoj" between them the program builds with its call.
+		[Fact]
+		public void OverloadChosenForASayIconTakesItsTextInBracketsAndTheProgramBuilds()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				GlyphTableControl baltie = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
+				BaltieSayCommand say = (BaltieSayCommand)baltie.Commands.Single(c => c is BaltieSayCommand).Clone();
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				bool parsed = false;
+				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
+				ide.Insert(say);
+				for (DateTime end = DateTime.Now.AddSeconds(60); !parsed && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+					Application.DoEvents();
+				ide.Editor.CommandToGlyph(say).BeginEdit();
+				DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
+				Assert.Equal(1, chooser.HelpProvider.OverloadCount);
+				Assert.Equal("text", chooser.HelpProvider.CurrentCCObject.FormalParameters[0].Name);
+				chooser.Commit(false);
+				IconCommand[] icons = say.IconCode.Icons.ToArray();
+				say.IconCode.Icons.InsertBefore(icons[icons.Length - 1], new LiteralCommand("Ahoj", string.Empty));
+
+				Assert.Equal(new[] { "Say", "RoundBracket", "Literal", "RoundBracket" }, say.IconCode.Icons.ToArray().Select(c => c.GetName()));
+				Assert.True(say.IsExtended.Value);
+				Assert.Contains("this.baltie0.Say(\"Ahoj\");", Build(say, null, null));
+			}
+		}
+
 		// In a 2D Conjure program the tile viewer gives the dropped Conjure its tile.
 		[Fact]
 		public void ConjureDroppedAloneInA2DProgramTakesTheTileChosen()

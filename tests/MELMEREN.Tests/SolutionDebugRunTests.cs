@@ -246,68 +246,6 @@ namespace MELMEREN.Tests
 			}
 		}
 
-		// The overload chooser of a Say icon of the Baltie in a new 3D project as File New makes it
-		// (its double-click, once the icon editor's background parse has taken the icon in): the
-		// runtime Baltie's Say(object text), taken with OK, puts its brackets after the icon and
-		// marks it extended; with the text "Ahoj" between them the program builds with its call.
-		[Fact]
-		public void OverloadChosenForASayIconOfTheBaltieTakesItsTextInBracketsAndTheProgramBuilds()
-		{
-			IdeStartTests.RegisterOnce();
-			IUICommandContainerService commands = (IUICommandContainerService)XServiceManager.Services[typeof(IUICommandContainerService)];
-			IProjectService projects = (IProjectService)XServiceManager.Services[typeof(IProjectService)];
-			StandardWorkspace main = Program.CreateMainWindow();
-			try
-			{
-				main.Show();
-				projects.CreateNewProject(TemplateManager.Baltie3DApplicationTemplate);
-				Project project = projects.CurrentProject;
-				project.FullPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
-				IconCodeClass form = ProjectItemUtility.GetIconCodeClass(project);
-				IconCode code = (IconCode)form.Members.Cast<object>().OfType<IconMethod>().Single().Code.Value;
-				bool parsed = false;
-				code.Updater.Updated += delegate { parsed = true; };
-				code.Icons.Add(form.Template.ProjectTemplate.TablePanel.CommandPlacement[0].CharacterCommands.Cast<IconCommand>().OfType<BaltieSayCommand>().Single().Clone());
-				DateTime end = DateTime.Now.AddSeconds(60);
-				while (!parsed && DateTime.Now < end)
-				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(20);
-				}
-				IIDEBackground ide = (IIDEBackground)XServiceManager.Services[typeof(IIDEBackground)];
-				Glyph say = ide.Documents.Cast<IDocument>().Single().Editors.Cast<object>().OfType<BaltieEditorDocumentEditor>().Single()
-					.BaltieEditorControl.Rows.Cast<GlyphCollection>().SelectMany(r => r.Cast<Glyph>()).Single(g => g.IconCommand is BaltieSayCommand);
-				say.BeginEdit();
-				DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
-				Assert.Equal(1, chooser.HelpProvider.OverloadCount);
-				Assert.Equal("text", chooser.HelpProvider.CurrentCCObject.FormalParameters[0].Name);
-				chooser.Commit(false);
-				say.GlyphCollection.Insert(say.Index + 2, new LiteralCommand("Ahoj", string.Empty));
-
-				Assert.Equal(new[] { "Say", "RoundBracket", "Literal", "RoundBracket" }, code.Icons.ToArray().Select(c => c.GetName()));
-				Assert.True(((BaltieSayCommand)say.IconCommand).IsExtended.Value);
-				System.IO.StringWriter source = new System.IO.StringWriter();
-				using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
-				{
-					generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
-					generator.Finish();
-				}
-				Assert.Contains("this.baltie0.Say(\"Ahoj\");", source.ToString().Split('\n').Select(l => l.Trim()));
-				commands.UICommands["Build.BuildProject"].Execute();
-				end = DateTime.Now.AddSeconds(60);
-				while (project.LastBuildInfo == null && DateTime.Now < end)
-				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(20);
-				}
-				Assert.False(project.LastBuildInfo.Errors.HasErrors, main.OutputPanel.FormatOutput());
-			}
-			finally
-			{
-				Close(main);
-			}
-		}
-
 		// The icon editor's background check: the code generated from the icons after each change
 		// is parsed, and a syntax error in it marks the icon it comes from (here C# written into a
 		// code icon) with the parser's message.
