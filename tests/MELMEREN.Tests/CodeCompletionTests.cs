@@ -354,6 +354,46 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		[Fact]
+		public void CtrlSpaceOnABareNameInAMethodOffersTheClassesMembersAndAfterNewTypesOnly()
+		{
+			// File > Open C# file...: in a method body "nu" lists the class's fields and methods
+			// beside the types and Ctrl+Space completes it; after "new Li" only types are listed.
+			IdeStartTests.RegisterOnce();
+			string path = Path.Combine(Path.GetTempPath(), "Named" + System.Guid.NewGuid().ToString("N") + ".cs");
+			File.WriteAllText(path, "using System.Collections.Generic;\nclass Shapes { List<int> numbers = new List<int>(); string name = \"x\"; void Run() { nu } }\n");
+			MELMEREN.IDE.Controls.StandardWorkspace main = MELMEREN.IDE.Program.CreateMainWindow();
+			try
+			{
+				Assert.NotEqual(System.IntPtr.Zero, main.Handle);
+				MELMEREN.IDE.TextEditor.TextCodeEditor control = OpenParsed(main, path);
+
+				RenewToolTipWindows();
+				MELMEREN.Windows.Forms.Editor.ListWindow list = ShowMemberList(control, new TextCoordinates(1, 86), false);
+				string[] names = list.Items.Cast<MELMEREN.Windows.Forms.Editor.IListWindowItem>().Select(i => i.Text).ToArray();
+				Assert.Contains("numbers", names);
+				Assert.Contains("name", names);
+				Assert.Contains("Run", names);
+				Assert.Contains("List", names);
+				list.Cancel();
+				control.Controller.ProcessMovement(new TextCoordinates(1, 86), false, false);
+				control.ShowMemberList(true);
+				Pump(() => control.Document.Text.Lines[1].Contents.EndsWith("{ numbers } }"));
+				Assert.EndsWith("void Run() { numbers } }", control.Document.Text.Lines[1].Contents);
+
+				names = ShowMemberList(control, new TextCoordinates(1, 41), false).Items.Cast<MELMEREN.Windows.Forms.Editor.IListWindowItem>().Select(i => i.Text).ToArray();
+				Assert.Contains("List", names);
+				Assert.DoesNotContain("numbers", names);
+			}
+			finally
+			{
+				MELMEREN.XUtility.XServiceManager.Services.RemoveService((MELMEREN.XUtility.IXService)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.XUtility.IXApplicationService)]);
+				MELMEREN.XUtility.XServiceManager.Services.RemoveService((MELMEREN.XUtility.IXService)MELMEREN.XUtility.XServiceManager.Services[typeof(MELMEREN.IDE.Services.IStatusBarService)]);
+				main.Dispose();
+				File.Delete(path);
+			}
+		}
+
 		// An earlier test's program that ended with Application.Exit closed, under Mono, every form
 		// of the process, the library tooltip's windows too (made once a process); they are made again.
 		internal static void RenewToolTipWindows()

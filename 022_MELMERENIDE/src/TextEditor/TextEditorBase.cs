@@ -425,7 +425,7 @@ namespace MELMEREN.IDE.TextEditor
 						new CodeCompletion.FixedTextLocation(parentTextLocation, textCoords)
 					);
 					CodeCompletion.Resolver resolver=new CodeCompletion.Resolver(resolutionContext);
-					return resolver.SimpleName(true);
+					return resolver.SimpleName(false);
 				}
 				case CodeCompletion.TextEditor.CCActivePoint.SimpleNameWithGenerics:
 				{
