@@ -267,6 +267,13 @@ namespace MELMEREN.Baltie4.IconCode
 				case RuleConstants.PRIMARY_EXPRESSION_RANDOM:
 					return new GenerationText(rhs[0].Data, "RandomGenerator.Next()");
 
+				case RuleConstants.BALTIE_EXPRESSION_COLOR:
+					// The icon's own colour; with its arguments in brackets, the FromArgb its help names.
+					return new GenerationText(rhs[0].Data, FormatColor(((ColorCommand)rhs[0].Data).Color.Value));
+
+				case RuleConstants.BALTIE_EXPRESSION_COLOREXT_LPARAN_RPARAN:
+					return new GenerationText(rhs[0].Data, "System.Drawing.Color.FromArgb(", Text(run, rhs[2]), ")");
+
 				case RuleConstants.ARGUMENT_LIST:
 					// The arguments and the commas between them stay items of their own, so the
 					// call pattern of a functional icon can place each argument.

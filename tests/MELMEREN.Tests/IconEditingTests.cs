@@ -564,6 +564,24 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The Values page's Color icon in brackets after a Say (extended, as its overload chooser
+		// marks it) in a new 3D program: the program builds, saying the icon's colour.
+		[Fact]
+		public void ColorFromThePaletteBuildsAsItsColourWhereAColourIsTaken()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				IconCommand[] palette = ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>()
+					.SelectMany(p => ((GlyphTableControl)p.Controls[0]).Commands).ToArray();
+				BaltieSayCommand say = (BaltieSayCommand)palette.Single(c => c is BaltieSayCommand).Clone();
+				ColorCommand color = (ColorCommand)palette.Single(c => c is ColorCommand).Clone();
+				say.IsExtended.Value = true;
+				ide.Insert(say, new RoundBracketCommand(IconDirection.West), color, new RoundBracketCommand(IconDirection.East));
+				Assert.Contains("this.baltie0.Say(System.Drawing.Color.FromArgb(255,255,255));", Build(say, null, null)); // the palette's white
+			}
+		}
+
 		// In a 2D Conjure program the tile viewer gives the dropped Conjure its tile.
 		[Fact]
 		public void ConjureDroppedAloneInA2DProgramTakesTheTileChosen()
