@@ -776,5 +776,62 @@ namespace MELMEREN.Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		/// <summary>
+		/// Clicks the button as the mouse does.
+		/// </summary>
+		private static void Click(object owner, string button)
+		{
+			typeof(Control).GetMethod("OnClick", Private).Invoke(Field<Control>(owner, button), new object[] { EventArgs.Empty });
+		}
+
+		// The type editor of the method header of a new 3D program: int chosen with its button is
+		// the method's type after OK, in the generated C#.
+		[Fact]
+		public void TypeChosenWithItsButtonIsTheMethodsTypeAfterOK()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				ide.Editor.Rows[0][0].BeginEdit();
+				FieldEditorControl field = Field<FieldEditorControl>(Application.OpenForms.OfType<FieldEditor>().Single(f => f.Visible), "fieldEditorControl");
+				Click(Field<TypeEditorControl>(field, "typeEditorControl1"), "btnTypeInt");
+				Click(field, "btnOK");
+
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				StringWriter source = new StringWriter();
+				using (IGenerator generator = LanguageManager.CSharpLanguage.CreateGenerator(source))
+				{
+					generator.GenerateRootNamespace(project.ProjectItems[0].RootNamespace);
+					generator.Finish();
+				}
+				Assert.Contains("int MainAnimationThread()", source.ToString());
+			}
+		}
+
+		// A literal's editor shows its number pad as it opens; 4, 2 on the pad and OK make it 42.
+		[Fact]
+		public void LiteralsNumberPadShowsAsItOpensAndEntersANumber()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				LiteralCommand literal = new LiteralCommand(string.Empty);
+				ide.Insert(literal);
+				Glyph glyph = ide.Editor.CommandToGlyph(literal);
+				glyph.BeginEdit();
+				Application.DoEvents();
+				TextBoxEditorWithNumericKeyboard box = ide.Editor.Controls.OfType<TextBoxEditorWithNumericKeyboard>().Single(c => c.Visible);
+				Control pad = Field<Control>(box, "numericKeyboardControl");
+				foreach (string button in new[] { "btnFour", "btnTwo", "btnOK" })
+				{
+					// The button lies in the editor's bounds, where the mouse reaches it.
+					Control key = Field<Control>(pad, button);
+					Assert.True(box.ClientRectangle.Contains(box.RectangleToClient(key.RectangleToScreen(key.ClientRectangle))), button);
+					Click(pad, button);
+				}
+				Assert.StartsWith("Literal: 42 (Int)", glyph.ToolTip);
+			}
+		}
 	}
 }

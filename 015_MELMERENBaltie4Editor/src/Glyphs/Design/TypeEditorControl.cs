@@ -156,6 +156,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		
 		/// <summary>
 		/// Hiding the void button also changes how "void" is resolved in GetOwnedFlatButton.
+		/// Kept in its own field: the button's Visible reads false while the control is hidden.
 		/// </summary>
 		[Category("Appearance")]
 		[DefaultValue(true)]
@@ -163,16 +164,14 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		{
 			get
 			{
-				return this.btnTypeVoid.Visible;
+				return showVoidType;
 			}
 			set
 			{
-				if(this.btnTypeVoid.Visible != value)
-				{
-					this.btnTypeVoid.Visible = value;
-				}
+				this.btnTypeVoid.Visible = showVoidType = value;
 			}
 		}
+		private bool showVoidType = true;
 
 		[Category("Appearance")]
 		[DefaultValue(true)]

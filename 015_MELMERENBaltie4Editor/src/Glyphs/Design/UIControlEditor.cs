@@ -41,16 +41,17 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		}
 
 		/// <summary>
-		/// Puts the control on the editor at the place the glyph asks for, shows it and gives it
-		/// the focus.
+		/// Puts the control on the editor at the place the glyph asks for, before the control
+		/// takes the glyph's value and sizes itself for it (the number pad below a literal), then
+		/// shows it and gives it the focus.
 		/// </summary>
 		public override void EditValue(Glyph glyph)
 		{
 			Control control = (Control)editorControl;
 			if (control.Parent != Parent)
 				Parent.Controls.Add(control);
-			editorControl.EditValue(glyph);
 			control.Bounds = glyph.CalcGlyphEditorBounds(editorControl);
+			editorControl.EditValue(glyph);
 			control.Visible = true;
 			control.BringToFront();
 			control.Focus();
