@@ -814,6 +814,9 @@ namespace MELMEREN.Tests
 				ide.Editor.Rows[0][0].BeginEdit();
 				FieldEditorControl field = Field<FieldEditorControl>(Application.OpenForms.OfType<FieldEditor>().Single(f => f.Visible), "fieldEditorControl");
 				Click(Field<TypeEditorControl>(field, "typeEditorControl1"), "btnTypeInt");
+				// The type box's check runs 200 ms after its change, while the editor is still open.
+				for (DateTime end = DateTime.Now.AddMilliseconds(400); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+					Application.DoEvents();
 				Click(field, "btnOK");
 
 				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
