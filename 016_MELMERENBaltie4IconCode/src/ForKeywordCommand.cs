@@ -8,7 +8,7 @@ namespace MELMEREN.Baltie4.IconCode
 	/// For icon (the C# for loop), offered only in templates that report a programming category.
 	/// </summary>
 	[Serializable]
-	public class ForKeywordCommand : MacroCommand
+	public class ForKeywordCommand : IconCommand
 	{
 		/// <inheritdoc />
 		protected ForKeywordCommand(XmlLoaderInfo info)

@@ -390,10 +390,13 @@ namespace MELMEREN.Baltie4.IconCode
 			string end = statement ? ";" : String.Empty;
 			if (command is BaltieSpeedCommand)
 			{
-				// The icon's own speed ("∞" is the highest one) or the speed in brackets; in an
-				// expression the character's current speed.
+				// The icon's own speed ("∞" is the highest one) or the speed in brackets, which a 3D
+				// Baltie takes through SetSpeed (its Speed is an int); in an expression the
+				// character's current speed.
 				if (!statement)
 					return new GenerationText(command, variable, ".Speed");
+				if (arguments != null && command.CurrentTemplateCategory != "2D")
+					return new GenerationText(command, variable, ".SetSpeed(", arguments, ")", end);
 				string speed = ((BaltieSpeedCommand)command).Text.Value;
 				return new GenerationText(command, variable, ".Speed = ", arguments != null ? (object)arguments :
 					(speed == "∞" ? "double.PositiveInfinity" : speed), end);

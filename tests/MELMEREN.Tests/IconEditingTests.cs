@@ -564,6 +564,51 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The Control page of a new 3D program's palette holds the semicolon For needs: with it,
+		// For ( ; ; ) Go builds as C#'s for loop.
+		[Fact]
+		public void ForWithThePalettesSemicolonBuildsAsAForLoop()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				GlyphTableControl control = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[1].Controls[0];
+				IconCommand semicolon = control.Commands.Single(c => c is SemiCommaCommand).Clone();
+				ide.Insert(semicolon);
+				string[] lines = Build(semicolon, "For,RoundBracket_Start", "Semicomma,RoundBracket_End,Go");
+				Assert.Contains("for (;;)", lines);
+			}
+		}
+
+		// The Speed icon's chooser offers the Baltie's SetSpeed(float) beside its Speed; each,
+		// taken with OK, builds: SetSpeed with the speed it puts in brackets after the icon, Speed
+		// again with the icon's own speed.
+		[Fact]
+		public void EachOverloadChosenForASpeedIconBuilds()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				GlyphTableControl baltie = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
+				BaltieSpeedCommand speed = (BaltieSpeedCommand)baltie.Commands.Single(c => c is BaltieSpeedCommand).Clone();
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				bool parsed = false;
+				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
+				ide.Insert(speed);
+				foreach (string call in new[] { "this.baltie0.SetSpeed(0f);", "this.baltie0.Speed = 5;" })
+				{
+					for (DateTime end = DateTime.Now.AddSeconds(60); !parsed && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+						Application.DoEvents();
+					parsed = false;
+					ide.Editor.CommandToGlyph(speed).BeginEdit();
+					DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
+					chooser.HelpProvider.CurrentOverload = call.Contains("SetSpeed") ? 1 : 0;
+					chooser.Commit(false);
+					Assert.Contains(call, Build(speed, null, null));
+				}
+			}
+		}
+
 		// In a 2D Conjure program the tile viewer gives the dropped Conjure its tile.
 		[Fact]
 		public void ConjureDroppedAloneInA2DProgramTakesTheTileChosen()

@@ -923,6 +923,13 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 					{
 						// remove params, if there are any parameters we have to remove
 						RemoveCommands(expr.Region.Commands,null);
+						// A property takes no brackets: an extended icon is its own value again.
+						IExtendableCommand extendable=glyph.IconCommand as IExtendableCommand;
+						if(extendable!=null && extendable.IsExtended.Value)
+						{
+							bec.UndoRedoEngine.AddCommand(new ValueChangeCommand(bec.UndoRedoEngine.CommandManager,null,extendable.IsExtended,true,false));
+							extendable.IsExtended.Value=false;
+						}
 					}
 				}
 				finally
