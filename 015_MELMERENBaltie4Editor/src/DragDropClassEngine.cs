@@ -88,6 +88,14 @@ namespace MELMEREN.Baltie4.Editor
 				if (e.Effect == DragDropEffects.None)
 					return;
 				GlyphExchange exchange = GlyphExchange.FromDataObject(e.Data, DataFormatName);
+				// Each dropped glyph learns how it comes (a variable header copied from the
+				// palette without Ctrl becomes a call of the variable).
+				foreach (Glyph glyph in exchange.NewGlyphs)
+				{
+					ValidateDragDropTypeEventArgs args = new ValidateDragDropTypeEventArgs(Editor, e);
+					args.OutputGlyph = glyph;
+					glyph.ValidateDragDropType(args);
+				}
 
 				Point pt = Editor.PointToClient(new Point(e.X, e.Y));
 				pt = Editor.ViewportToLogical(pt);

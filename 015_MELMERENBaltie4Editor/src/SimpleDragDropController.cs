@@ -77,6 +77,13 @@ namespace MELMEREN.Baltie4.Editor
 						if (glyph != null && glyph.Editor != null)
 							glyph.AfterDragDrop(args);
 					}
+					// A glyph brought from a table (the palette) finishes its own insert: a new
+					// declaration's name, a pair of brackets; one brought alone opens its editor.
+					foreach (Glyph glyph in glyphs)
+					{
+						if (glyph != null && glyph.Editor != null)
+							glyph.AfterInsertedFromTable(glyphs.Length == 1, true, glyphs);
+					}
 				}
 				else if (e.Effects == SpecialDragDropEffects.ContextMenu && contextMenuHandler != null)
 				{

@@ -87,6 +87,15 @@ namespace MELMEREN.Tests
 				Release(Editor, Editor, WM_LBUTTONUP, Cell(Editor, 0, 1));
 			}
 
+			/// <summary>
+			/// A copy of the palette's icon of the type, as the palette hands it out.
+			/// </summary>
+			public IconCommand Palette<T>() where T : IconCommand
+			{
+				TabControl pages = Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single();
+				return pages.TabPages.Cast<TabPage>().SelectMany(p => ((GlyphTableControl)p.Controls[0]).Commands).First(c => c is T).Clone();
+			}
+
 			public void Dispose()
 			{
 				AbstractProjectServiceAdapter projects = (AbstractProjectServiceAdapter)XServiceManager.Services[typeof(IProjectService)];
@@ -642,6 +651,69 @@ namespace MELMEREN.Tests
 			{
 				if (Directory.Exists(folder))
 					Directory.Delete(folder, true);
+			}
+		}
+
+		/// <summary>
+		/// Runs the action with Ctrl held, as Mono's X11 keyboard keeps it for Control.ModifierKeys.
+		/// </summary>
+		private static void WithCtrl(Action action)
+		{
+			object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			byte[] keys = Field<byte[]>(keyboard, "key_state_table");
+			keys[(int)Keys.ControlKey] = 0x80;
+			try { action(); }
+			finally { keys[(int)Keys.ControlKey] = 0; }
+		}
+
+		// The palette's Variable dropped with Ctrl held stays a declaration and opens the field
+		// editor on it; named "steps" there, set to 3 with Equals and counted in a cycle of Go, the
+		// program builds with its declaration.
+		[Fact]
+		public void VariableDeclaredFromThePaletteIsNamedSetAndUsed()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				VariableHeaderCommand header = (VariableHeaderCommand)ide.Palette<VariableHeaderCommand>();
+				WithCtrl(() => ide.Insert(header));
+				FieldEditor editor = Application.OpenForms.OfType<FieldEditor>().Single(f => f.Visible);
+				Field<TextBox>(Field<Control>(editor, "fieldEditorControl"), "tbName").Text = "steps";
+				for (DateTime end = DateTime.Now.AddSeconds(0.5); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+					Application.DoEvents(); // the editor checks the type shown, as while the pupil types
+				ide.Editor.CommandToGlyph(header).EndEdit(false);
+
+				IconCollection icons = header.IconCode.Icons;
+				icons.AddRange(IconCode.FromSourceString("Equals,Number_Three,EOL"));
+				icons.Add(VariableCallCommand.FromVariableHeaderCommand(header));
+				string[] lines = Build(header, null, "CountedCycle,Go");
+				Assert.Contains("int steps = 3;", lines);
+				Assert.Contains("for (int I1 = 0, I2 = steps ; I1 < I2 ; I1++)", lines);
+			}
+		}
+
+		// The palette's Brace and Round bracket each come as an opening and a closing one: with a
+		// condition between the brackets and a Go between the braces, after an If, the program
+		// builds.
+		[Fact]
+		public void BracketAndBraceFromThePaletteComeAsPairsAndAnIfOfThemBuilds()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				IconCommand bracket = ide.Palette<RoundBracketCommand>();
+				ide.Insert(ide.Palette<BraceCommand>());
+				ide.Insert(bracket);
+				IconCollection icons = bracket.IconCode.Icons;
+				ParenthesisCommand[] pairs = icons.ToArray().OfType<ParenthesisCommand>().ToArray();
+				Assert.Equal(new[] { IconDirection.Start, IconDirection.End, IconDirection.Start, IconDirection.End }, pairs.Select(c => c.IconDirection.Value).ToArray());
+				foreach (IconCommand icon in IconCode.FromSourceString("Number_Two,OpSymbol_GreaterThan,Number_One"))
+					icons.InsertBefore(pairs[1], icon);
+				icons.InsertBefore(pairs[3], new BaltieGoCommand());
+
+				string[] lines = Build(bracket, "If", null);
+				Assert.Contains("if (2 > 1)", lines);
+				Assert.Contains("this.baltie0.Go();", lines);
 			}
 		}
 

@@ -42,18 +42,19 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		}
 
 		/// <summary>
-		/// Dropped alone with no model yet (from the palette), the command asks for its model: the
-		/// tile viewer in a 2D program, the model chooser in the others hands it to
-		/// <see cref="SetModel"/>, with null when none was chosen.
+		/// Inserted alone with no model yet (from the palette), the command asks for its model in
+		/// place of another editor: the tile viewer in a 2D program, the model chooser in the
+		/// others hands it to <see cref="SetModel"/>, with null when none was chosen.
 		/// </summary>
-		protected internal override void AfterDragDrop(AfterDragDropEventArgs args)
+		public override void AfterInsertedFromTable(bool focus, bool persistant, Glyph[] glyphs)
 		{
-			base.AfterDragDrop(args);
-			if (firstTime && !BaltieModelCommand.IsExtended.Value && args.Glyphs.Length == 1)
+			if (firstTime && !BaltieModelCommand.IsExtended.Value && glyphs.Length == 1)
 			{
 				IModelViewer viewer = IconCommand.CurrentTemplateCategory == "2D" ? (IModelViewer)Conjure2DTileProvider.Instance : Conjure3DXModelProvider.Instance;
 				viewer.Activate(Editor.SimpleDragDropController, new ModelViewerCallback(SetModel), false);
 			}
+			else
+				base.AfterInsertedFromTable(focus, persistant, glyphs);
 		}
 
 		/// <summary>

@@ -3,6 +3,7 @@ using System;
 using System.Drawing;
 using MELMEREN.XUtility;
 using MELMEREN.Baltie4.IconCode;
+using MELMEREN.Baltie4.Editor.Glyphs.Data;
 using MELMEREN.IDE.Services;
 #endregion
 
@@ -50,6 +51,20 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				if(this.IconDirection != IconDirection.Down)
 					return 527;
 				return 526;
+			}
+		}
+
+		/// <summary>
+		/// A pair inserted from the table becomes an opening bracket followed directly by a new
+		/// closing one, as <see cref="BraceGlyph"/> does.
+		/// </summary>
+		public override void AfterInsertedFromTable(bool focus, bool persistant, Glyph[] glyphs)
+		{
+			base.AfterInsertedFromTable(focus, persistant, glyphs);
+			if(this.IconDirection == IconDirection.StartEnd && this.GlyphCollection != null)
+			{
+				this.IconDirection = IconDirection.Start;
+				this.GlyphCollection.Insert(this.Index + 1, GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.End)));
 			}
 		}
 
