@@ -551,8 +551,7 @@ namespace MELMEREN.Tests
 			IdeStartTests.RegisterOnce();
 			using (Ide ide = new Ide("Baltie 3D Application"))
 			{
-				GlyphTableControl baltie = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
-				BaltieSayCommand say = (BaltieSayCommand)baltie.Commands.Single(c => c is BaltieSayCommand).Clone();
+				BaltieSayCommand say = (BaltieSayCommand)ide.Palette<BaltieSayCommand>();
 				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
 				bool parsed = false;
 				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
@@ -581,10 +580,8 @@ namespace MELMEREN.Tests
 			IdeStartTests.RegisterOnce();
 			using (Ide ide = new Ide("Baltie 3D Application"))
 			{
-				IconCommand[] palette = ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>()
-					.SelectMany(p => ((GlyphTableControl)p.Controls[0]).Commands).ToArray();
-				BaltieSayCommand say = (BaltieSayCommand)palette.Single(c => c is BaltieSayCommand).Clone();
-				ColorCommand color = (ColorCommand)palette.Single(c => c is ColorCommand).Clone();
+				BaltieSayCommand say = (BaltieSayCommand)ide.Palette<BaltieSayCommand>();
+				IconCommand color = ide.Palette<ColorCommand>();
 				say.IsExtended.Value = true;
 				ide.Insert(say, new RoundBracketCommand(IconDirection.West), color, new RoundBracketCommand(IconDirection.East));
 				Assert.Contains("this.baltie0.Say(System.Drawing.Color.FromArgb(255,255,255));", Build(say, null, null)); // the palette's white
@@ -599,8 +596,7 @@ namespace MELMEREN.Tests
 			IdeStartTests.RegisterOnce();
 			using (Ide ide = new Ide("Baltie 3D Application"))
 			{
-				GlyphTableControl control = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[1].Controls[0];
-				IconCommand semicolon = control.Commands.Single(c => c is SemiCommaCommand).Clone();
+				IconCommand semicolon = ide.Palette<SemiCommaCommand>();
 				ide.Insert(semicolon);
 				string[] lines = Build(semicolon, "For,RoundBracket_Start", "Semicomma,RoundBracket_End,Go");
 				Assert.Contains("for (;;)", lines);
@@ -616,8 +612,7 @@ namespace MELMEREN.Tests
 			IdeStartTests.RegisterOnce();
 			using (Ide ide = new Ide("Baltie 3D Application"))
 			{
-				GlyphTableControl baltie = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
-				BaltieSpeedCommand speed = (BaltieSpeedCommand)baltie.Commands.Single(c => c is BaltieSpeedCommand).Clone();
+				BaltieSpeedCommand speed = (BaltieSpeedCommand)ide.Palette<BaltieSpeedCommand>();
 				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
 				bool parsed = false;
 				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
@@ -684,8 +679,7 @@ namespace MELMEREN.Tests
 			IdeStartTests.RegisterOnce();
 			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
 			{
-				GlyphTableControl baltie = (GlyphTableControl)ide.Main.DocumentTabs.SelectedTab.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
-				IconCommand show = baltie.Commands.Single(c => c is BaltieShowCommand).Clone();
+				IconCommand show = ide.Palette<BaltieShowCommand>();
 				ide.Insert(show);
 				Assert.Contains("this.baltie0.Show();", Build(show, null, null));
 			}
