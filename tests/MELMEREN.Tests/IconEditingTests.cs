@@ -62,6 +62,7 @@ namespace MELMEREN.Tests
 		{
 			public readonly StandardWorkspace Main = Program.CreateMainWindow();
 			public readonly BaltieEditorControl Editor;
+			private bool parsed;
 
 			public Ide(string template)
 			{
@@ -69,7 +70,22 @@ namespace MELMEREN.Tests
 				((AbstractProjectServiceAdapter)XServiceManager.Services[typeof(IProjectService)]).CreateNewProject(template);
 				IDocument document = ((IDEBackground)XServiceManager.Services[typeof(IIDEBackground)]).Documents.Cast<IDocument>().Single();
 				Editor = ((BaltieEditorDocumentEditor)document.Editors.Cast<object>().Single()).BaltieEditorControl;
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
 				Application.DoEvents();
+			}
+
+			/// <summary>
+			/// Opens the icon's overload chooser, as its double-click does, once the editor's
+			/// background parse has taken in the last change (before it the chooser finds no overloads).
+			/// </summary>
+			public DynamicHelpEditorControl Chooser(IconCommand command)
+			{
+				for (DateTime end = DateTime.Now.AddSeconds(60); !parsed && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+					Application.DoEvents();
+				parsed = false;
+				Editor.CommandToGlyph(command).BeginEdit();
+				return Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
 			}
 
 			public void Execute(string command)
@@ -82,6 +98,7 @@ namespace MELMEREN.Tests
 			/// </summary>
 			public void Insert(params IconCommand[] commands)
 			{
+				parsed = false;
 				Cursor.Position = new Point(Main.Right + 50, Main.Bottom + 50);
 				Editor.SimpleDragDropController.DoDragDrop(Array.ConvertAll(commands, c => GlyphFactory.CreateInstance(c)));
 				Release(Editor, Editor, WM_LBUTTONUP, Cell(Editor, 0, 1));
@@ -552,14 +569,8 @@ namespace MELMEREN.Tests
 			using (Ide ide = new Ide("Baltie 3D Application"))
 			{
 				BaltieSayCommand say = (BaltieSayCommand)ide.Palette<BaltieSayCommand>();
-				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
-				bool parsed = false;
-				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
 				ide.Insert(say);
-				for (DateTime end = DateTime.Now.AddSeconds(60); !parsed && DateTime.Now < end; System.Threading.Thread.Sleep(20))
-					Application.DoEvents();
-				ide.Editor.CommandToGlyph(say).BeginEdit();
-				DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
+				DynamicHelpEditorControl chooser = ide.Chooser(say);
 				Assert.Equal(1, chooser.HelpProvider.OverloadCount);
 				Assert.Equal("text", chooser.HelpProvider.CurrentCCObject.FormalParameters[0].Name);
 				chooser.Commit(false);
@@ -613,17 +624,10 @@ namespace MELMEREN.Tests
 			using (Ide ide = new Ide("Baltie 3D Application"))
 			{
 				BaltieSpeedCommand speed = (BaltieSpeedCommand)ide.Palette<BaltieSpeedCommand>();
-				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
-				bool parsed = false;
-				((IconCode)ProjectItemUtility.GetIconCodeClass(project).Members.Cast<object>().OfType<IconMethod>().Single().Code.Value).Updater.Updated += delegate { parsed = true; };
 				ide.Insert(speed);
 				foreach (string call in new[] { "this.baltie0.SetSpeed(0f);", "this.baltie0.Speed = 5;" })
 				{
-					for (DateTime end = DateTime.Now.AddSeconds(60); !parsed && DateTime.Now < end; System.Threading.Thread.Sleep(20))
-						Application.DoEvents();
-					parsed = false;
-					ide.Editor.CommandToGlyph(speed).BeginEdit();
-					DynamicHelpEditorControl chooser = Application.OpenForms.OfType<DynamicHelpEditor>().Single(f => f.Visible).Controls.OfType<DynamicHelpEditorControl>().Single();
+					DynamicHelpEditorControl chooser = ide.Chooser(speed);
 					chooser.HelpProvider.CurrentOverload = call.Contains("SetSpeed") ? 1 : 0;
 					chooser.Commit(false);
 					Assert.Contains(call, Build(speed, null, null));
