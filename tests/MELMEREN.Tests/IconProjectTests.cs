@@ -134,6 +134,8 @@ namespace MELMEREN.Tests
 				TabPage document = main.DocumentTabs.SelectedTab;
 				TabControl palette = document.Controls.OfType<TabControl>().Single();
 				Assert.Equal(new[] { "Baltie", "Control", "Numbers", "Operators", "Values" }, palette.TabPages.Cast<TabPage>().Select(p => p.Text));
+				// A variable is called from its declaration, so the Values page holds no nameless call.
+				Assert.DoesNotContain(((GlyphTableControl)palette.TabPages[4].Controls[0]).Commands, c => c is VariableCallCommand);
 				palette.SelectedIndex = 2;
 				GlyphTableControl numbers = (GlyphTableControl)palette.SelectedTab.Controls[0];
 				Assert.Equal(11, numbers.GlyphsPerLine);
