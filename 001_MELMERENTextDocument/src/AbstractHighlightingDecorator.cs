@@ -195,6 +195,7 @@ namespace MELMEREN.TextDocument
 					{
 						newCount -= count;
 						PlaceGap(gapStart, newCount);
+						Array.Clear(data, gapStart, newCount);
 						gapStart += newCount;
 						gapLength -= newCount;
 					}

@@ -161,6 +161,30 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// After an edit, the editor shows a longer document: each line is coloured from its own
+		// words, not from those of another line.
+		[Fact]
+		public void EachLineKeepsItsOwnHighlightingWhenTheEditorShowsALongerDocument()
+		{
+			using (KeyedEditor editor = new KeyedEditor())
+			{
+				editor.HighlightingDecorator = new DefaultHighlightingDecorator(new CSharpHighlightingProvider());
+				editor.Document.Load("a\nb\nc");
+				editor.Controller.ProcessMovement(At(0, 1), false, false);
+				editor.Down(Keys.Return);
+				Document longer = new Document();
+				longer.Load("a\nb\ncc\nd\neeee\nf");
+				editor.Document = longer;
+
+				IHighlightedLineCollection lines = editor.HighlightingDecorator.Lines;
+				for (int i = 0; i < 6; i++)
+				{
+					IHighlightedWord last = lines[i][lines[i].Count - 1];
+					Assert.Equal(longer.Text.Lines[i].Length, last.Index + last.Length);
+				}
+			}
+		}
+
 		// The find window's operator finds the next match after the caret and replaces whole
 		// words in the matching case only.
 		[Fact]
