@@ -118,7 +118,7 @@ namespace MELMEREN.TextDocument {
 											// selection. Folds that also end after the selection
 											// end are skipped below.
 											int idx = folds.StartIndex.FindNearest(start, true);
-											int endIdx = folds.EndIndex.FindNearest(end, false);
+											int endIdx = folds.StartIndex.FindNearest(end, false);
 											while (idx < endIdx) {
 												var fold = folds.StartIndex[idx++] as FoldMarker;
 												using (fold.SyncLock.AcquireReader()) {
