@@ -249,7 +249,7 @@ namespace MELMEREN.TextDocument
 					textCoords.Line = lines.Count - 1;
 					// With an empty document Count is 0, the line becomes -1 and the check below
 					// returns Zero.
-					textCoords.Character = textCoords.Line < lines.Count ?
+					textCoords.Character = textCoords.Line >= 0 ?
 						lines[ textCoords.Line ].Length :
 						0;
 				}
