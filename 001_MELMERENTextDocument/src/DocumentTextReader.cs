@@ -81,7 +81,6 @@ namespace MELMEREN.TextDocument {
 			// returned for it.
 			if (newLinePatternIndex < this.newLinePattern.Length) {
 				this.newLinePatternIndex = this.newLinePattern.Length;
-				startCoords = new TextCoordinates(startCoords.Line + 1, 0);
 				return string.Empty;
 			}
 			using (text.SyncLock.AcquireReader()) {
@@ -159,7 +158,9 @@ namespace MELMEREN.TextDocument {
 					startCoords = new TextCoordinates(startCoords.Line + 1, 0);
 					// After a full line, a line break is queued before the next line. For example,
 					// "ab" and "cd" read as "ab", then the pattern, then "cd".
-					this.newLinePatternIndex = 0;
+					if (startCoords.Line < lines.Count) {
+						this.newLinePatternIndex = 0;
+					}
 				}
 			}
 			return initialCount - count;
@@ -194,10 +195,12 @@ namespace MELMEREN.TextDocument {
 						}
 						return c;
 					}
-					// At the end of a line, the reader moves to the next line and queues the
-					// break, then loops to return its first character.
+					// At the end of a line, the reader moves to the next line and, if there is
+					// one, queues the break, then loops to return its first character.
 					startCoords = new TextCoordinates(startCoords.Line + 1, 0);
-					this.newLinePatternIndex = 0;
+					if (startCoords.Line < lines.Count) {
+						this.newLinePatternIndex = 0;
+					}
 				}
 			}
 		}

@@ -97,6 +97,27 @@ namespace MELMEREN.Tests
 			Assert.Equal(8 - 3, document.FoldingManager.FoldedLineCount);
 		}
 
+		// The document read through a TextReader, whole, by characters or a line after a block
+		// read, gives its text as it is: no line is skipped and no break follows the last line.
+		[Fact]
+		public void TheDocumentReaderGivesTheTextAsItIs()
+		{
+			Document document = new Document();
+			document.Load("ab\ncd");
+			Assert.Equal("ab\ncd", new DocumentTextReader(document.Text, "\n").ReadToEnd());
+
+			DocumentTextReader reader = new DocumentTextReader(document.Text, "\n");
+			StringBuilder read = new StringBuilder();
+			for (int c; (c = reader.Read()) >= 0; )
+				read.Append((char)c);
+			Assert.Equal("ab\ncd", read.ToString());
+
+			reader = new DocumentTextReader(document.Text, "\n");
+			Assert.Equal(2, reader.Read(new char[2], 0, 2));
+			Assert.Equal("", reader.ReadLine());
+			Assert.Equal("cd", reader.ReadLine());
+		}
+
 		// The editor control with its keys reachable from the test.
 		class KeyedEditor : TextEditor
 		{
