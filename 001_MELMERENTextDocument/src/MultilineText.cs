@@ -33,6 +33,7 @@ namespace MELMEREN.TextDocument
 				throw new ArgumentNullException( "lineDelimiterService" );
 
 			this.textBuffer = textBuffer;
+			this.lineDelimiterService = lineDelimiterService;
 			// The tracker shares the buffer lock and gets this object as factory, so each line is
 			// a MultilineTextLine.
 			lineTracker = new LineTracker( SyncLock, this, lineDelimiterService );
@@ -62,9 +63,9 @@ namespace MELMEREN.TextDocument
 		public ITextLineCollection Lines => this;
 
 		/// <summary>
-		/// This always returns the environment service, not the one given to the constructor.
+		/// This returns the service given to the constructor, the one the line tracker uses.
 		/// </summary>
-		public ILineDelimiterService LineDelimiterFinder => EnvironmentLineDelimiterService.Instance;
+		public ILineDelimiterService LineDelimiterFinder => lineDelimiterService;
 
 		/// <exception cref="ArgumentOutOfRangeException">is thrown, if the coordinates are outside the document.</exception>
 		public string Substring( TextCoordinates start, TextCoordinates end )
@@ -179,6 +180,7 @@ namespace MELMEREN.TextDocument
 
 		private readonly ITextBufferController textBuffer;
 		private readonly LineTracker lineTracker;
+		private readonly ILineDelimiterService lineDelimiterService;
 
 
 		private void textBuffer_Changing( object sender, TextBufferChangeEventArgs e )
