@@ -38,7 +38,7 @@ public class FAState {
     /// <summary>
     /// Represents a table of edges.
     /// </summary>
-    private FastArray<CacheItem>[] table;
+    private volatile FastArray<CacheItem>[] table;
 
     /// <summary>
     /// Represents an array of edge for brute-force search.
@@ -71,7 +71,7 @@ public class FAState {
             // Zero characters give a zero size; the indexer checks tableSize before it computes a
             // modulo.
             tableSize *= 5;
-            table = new FastArray<CacheItem>[tableSize];
+            FastArray<CacheItem>[] newTable = new FastArray<CacheItem>[tableSize];
             for(int i = 0, n = edges.Length; i < n; i++) {
                 string characters = edges[i].Characters;
                 for(int j = 0, m = characters.Length; j < m; j++) {
@@ -91,9 +91,9 @@ public class FAState {
                     // The char is promoted to int, so the largest product, 65535 * 257, still fits
                     // without overflow. For example 'A' (65) gives 16705 % 60 = 25.
                     int index = (ch * prime) % tableSize;
-                    FastArray<CacheItem> edgeList = table[index];
+                    FastArray<CacheItem> edgeList = newTable[index];
                     if(edgeList == null) {
-                        edgeList = table[index] = new FastArray<CacheItem>(4);
+                        edgeList = newTable[index] = new FastArray<CacheItem>(4);
                     }
 
                     CacheItem item = new CacheItem(ch, edges[i]);
@@ -104,6 +104,7 @@ public class FAState {
                     }
                 }
             }
+            table = newTable;
         }
     }
 
