@@ -57,6 +57,7 @@ namespace MELMEREN.Parser
             do
             {
                 symbol = sourceTokenizer.Get();
+                if (symbol == null) return null;
 
                 switch (symbol.Symbol.Type)
                 {

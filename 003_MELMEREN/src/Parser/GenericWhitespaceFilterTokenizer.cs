@@ -3,8 +3,8 @@ using System;
 namespace MELMEREN.Parser
 {
     /// <summary>
-    /// Skips whitespace tokens from the source. Unlike the comment filter, a null from the source
-    /// is not handled here.
+    /// Skips whitespace tokens from the source. Like the comment filter, a null from the source
+    /// is passed on.
     /// </summary>
     public class GenericWhitespaceFilterTokenizer : Tokenizer
     {
@@ -33,7 +33,7 @@ namespace MELMEREN.Parser
             do
             {
                 ret = sourceTokenizer.Get();
-            } while (ret.Symbol.Type == SymbolType.Whitespace);
+            } while (ret != null && ret.Symbol.Type == SymbolType.Whitespace);
             return ret;
         }
     }
