@@ -452,9 +452,17 @@ public class Grammar {
                     buffer = new byte[n * sizeof(ushort) * 2 * 2];
                 }
 
-                // The byte count Read returns is not checked, so a short read would leave stale
-                // buffer bytes.
-                reader.Read(buffer, 0, n * sizeof(ushort) * 2);
+                // Read may return fewer bytes than requested, so it is repeated until all entries
+                // are filled.
+                int total = n * sizeof(ushort) * 2;
+                for(int read = 0; read < total; ) {
+                    int got = reader.Read(buffer, read, total - read);
+                    if(got <= 0) {
+                        throw new EndOfStreamException();
+                    }
+
+                    read += got;
+                }
                 LRStateListHolder[] list = new LRStateListHolder[n];
                 for(int i = 0; i < n; i++) {
                     // Decoded little-endian, the same byte order BinaryReader uses.
