@@ -32,8 +32,8 @@ namespace MELMEREN.SourceCode
 			{
 				IHasFieldModifier i = ( IHasFieldModifier ) value ; 
 				// Example: flags with bits 1|4 and a modifier value of 4 give a nonzero AND, so
-				// the result equals the negation of filter.
-				return ( ( ( i.Modifier.Value & flags ) != 0 ) ^ filter ) ;
+				// the result equals filter.
+				return ( ( ( i.Modifier.Value & flags ) != 0 ) == filter ) ;
 			}
 
 			return filterNonHasFieldModifier ; 

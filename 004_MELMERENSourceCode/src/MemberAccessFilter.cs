@@ -29,14 +29,14 @@ namespace MELMEREN.SourceCode
         /// <returns>IsFiltered?</returns>
 		public bool IsFiltered ( object value )
 		{
-			// The same XOR rule as FieldModifierFilter applies: filter true drops matching access,
+			// The same rule as FieldModifierFilter applies: filter true drops matching access,
 			// false keeps only matching access.
 			if ( value is IHasMemberAccess ) 
 			{
 				IHasMemberAccess i = ( IHasMemberAccess ) value ; 
 				// A flags value of zero never matches, so every element with access is then
 				// filtered exactly when filter is false.
-				return ( ( ( i.Access.Value & flags ) != 0 ) ^ filter ) ;
+				return ( ( ( i.Access.Value & flags ) != 0 ) == filter ) ;
 			}
 
 			return filterNonHasMemberAccess ; 
