@@ -155,12 +155,13 @@ namespace MELMEREN.SourceCode
 				}
 				else
 				{
-					// On its own line the brace takes the style offset as indent. The matching
-					// close macro subtracts that same offset, so open and close must use the same
-					// style to keep the indent balanced.
+					// On its own line the brace takes the style offset as indent. The offset is
+					// removed again after the brace, so the body is one level in from the base,
+					// as the close macro expects.
 					writer.Indent += GetIndent( style );
 					writer.WriteLine();
 					writer.WriteLine( writer.Language.CreateFormatter().FormatOpenScope( scopeType ), true );
+					writer.Indent -= GetIndent( style );
 					writer.Indent ++;
 				}
 			}
@@ -784,8 +785,15 @@ namespace MELMEREN.SourceCode
 		}
 		
 		[CLSCompliant(false)]
-		public GeneratorWriter( MELMEREN.SourceCode.Languages.ILanguage language, Stream outStream, ICodeStyleService codeStyle ): this( language, new StreamWriter(outStream), codeStyle )
+		public GeneratorWriter( MELMEREN.SourceCode.Languages.ILanguage language, Stream outStream, ICodeStyleService codeStyle ): this( language, CreateStreamWriter(outStream), codeStyle )
 		{
+		}
+
+		private static StreamWriter CreateStreamWriter( Stream outStream )
+		{
+			StreamWriter writer = new StreamWriter( outStream );
+			writer.AutoFlush = true;
+			return writer;
 		}
 
 		[CLSCompliant(false)]
