@@ -664,8 +664,8 @@ namespace MELMEREN.SourceCode.Languages
             if( value.GetType().IsArray )
             {
                 // GetElementType returns a Type, so this binds to the Type overload. An array
-                // counts as formattable when its element type does.
-                if( CanFormatValue( value.GetType().GetElementType() ) )
+                // counts as formattable when its element type does and is not itself an array.
+                if( !value.GetType().GetElementType().IsArray && CanFormatValue( value.GetType().GetElementType() ) )
                 {
                     return true;
                 }
@@ -746,7 +746,7 @@ namespace MELMEREN.SourceCode.Languages
 
             if( type.IsArray )
             {
-                if( CanFormatValue( type.GetElementType() ) )
+                if( !type.GetElementType().IsArray && CanFormatValue( type.GetElementType() ) )
                 {
                     return true;
                 }
