@@ -1100,7 +1100,8 @@ namespace MELMEREN.SourceCode.Languages
             if(doc.Parameters != null)
             {
                 foreach(IXmlParameterInfo parameter in doc.Parameters)
-                    GenerateXmlElement("param", "name=\"" + parameter.Name + "\"", parameter.Description.Text, false, writeComment);
+                    if(parameter.Description.Text != null)
+                        GenerateXmlElement("param", "name=\"" + parameter.Name + "\"", parameter.Description.Text, false, writeComment);
             }
             if(doc.Returns != null && doc.Returns.Text != null)
                 GenerateXmlElement("returns", null, doc.Returns.Text, false, writeComment);
