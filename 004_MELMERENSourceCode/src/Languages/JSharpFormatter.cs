@@ -295,7 +295,7 @@ namespace MELMEREN.SourceCode.Languages
 					return string.Empty;
 
 				case CodeLinkage.OverrideSealed:
-					return "abstract ";
+					return "final ";
 
 				case CodeLinkage.Virtual:
 					return "virtual ";
@@ -408,7 +408,7 @@ namespace MELMEREN.SourceCode.Languages
 		/// </summary>
 		public string FormatValue(string value)
 		{
-			return "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+			return "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t").Replace("\0", "\\000") + "\"";
 		}
 		public string FormatValue(bool value)
 		{
@@ -583,7 +583,7 @@ namespace MELMEREN.SourceCode.Languages
         return "float.NegativeInfinity";
       if (Single.IsPositiveInfinity(value))
         return "float.PositiveInfinity";
-      return value.ToString(numberFormatInfo);
+      return value.ToString(numberFormatInfo) + "f";
     }
 
     public string FormatValue(byte value, bool hexadecimal)
