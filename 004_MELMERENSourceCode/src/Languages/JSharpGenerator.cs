@@ -178,6 +178,7 @@ namespace MELMEREN.SourceCode.Languages
 		public override void GenerateClass(IContainerGenerator containerGenerator, IClass typeDecl)
 		{
 			writer.BeginObject(typeDecl);
+			GenerateAttributes(typeDecl);
 			GenerateAccessModifierValue(typeDecl.Access);
 			GenerateHidingAllowed(typeDecl.IsHiding);
 			// Each class gets its own container for its members, flushed inside the braces, so
@@ -856,6 +857,9 @@ namespace MELMEREN.SourceCode.Languages
 			writer.BeginObject(typeDecl);
 			writer.Write("/** @attribute");
 			GenerateAttributeTargetValue(typeDecl.Target);
+			// A target is written as ".target " and already ends with a space.
+			if (typeDecl.Target.Value == MELMEREN.CodeCompletion.AttributeTarget.Default)
+				writer.Write(" ");
 			string typeName = MELMEREN.CodeCompletion.Utility.Format(typeDecl.AttributeType.Value);
 			const string suffix = "Attribute";
 			// A trailing "Attribute" is dropped from the type name, so "ObsoleteAttribute" is
