@@ -63,9 +63,9 @@ namespace MELMEREN.SourceCode.Languages
 
 		public string FormatValue(string value)
 		{
-			// Backslashes are doubled before quotes are escaped, so the quote escape's own
-			// backslash is not doubled again; for example a"b becomes "a\"b".
-			return "\"" + value.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+			// Quotes are escaped by doubling them and backslashes are kept as they are; for
+			// example a"b becomes "a""b".
+			return "\"" + value.Replace("\"", "\"\"") + "\"";
 		}
 
 		public string FormatValue(bool value)
@@ -126,34 +126,34 @@ namespace MELMEREN.SourceCode.Languages
 
 		public string FormatValue(short value, bool hexadecimal)
 		{
-			// Hexadecimal output uses lower-case digits with a "0x" prefix; negative values print
-			// their two's-complement form, for example -1 as short gives "0xffff".
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			// Hexadecimal output uses lower-case digits with a "&H" prefix; negative values print
+			// their two's-complement form, for example -1 as short gives "&Hffff".
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(int value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(long value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(ushort value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(uint value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(ulong value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(double value)
@@ -205,12 +205,12 @@ namespace MELMEREN.SourceCode.Languages
 
 		public string FormatValue(byte value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		public string FormatValue(sbyte value, bool hexadecimal)
 		{
-			return hexadecimal ? "0x"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
+			return hexadecimal ? "&H"+value.ToString("x", numberFormatInfo) : value.ToString(numberFormatInfo);
 		}
 
 		/// <summary>
@@ -352,7 +352,7 @@ namespace MELMEREN.SourceCode.Languages
 				case CodeLinkage.Override :
 					return "Overrides ";
 				case CodeLinkage.OverrideSealed :
-					return "Overrides MustOverride ";								
+					return "NotOverridable Overrides ";								
 				case CodeLinkage.Virtual :
 					return "Overridable ";
 				default :
@@ -572,9 +572,9 @@ namespace MELMEREN.SourceCode.Languages
 						first = true;
 					INamedParameter	pPar = pars[i];
 					result.Append(pPar.MemberName.Value);
-					// Named arguments are written as name=value, or "name= value" when spaces are
+					// Named arguments are written as name:=value, or "name:= value" when spaces are
 					// requested.
-					result.Append(spaceSeparation ? "= " : "=");
+					result.Append(spaceSeparation ? ":= " : ":=");
 					result.Append(pPar.Expression.Value);
 				}
 			}
