@@ -174,6 +174,7 @@ namespace MELMEREN.SourceCode.Languages
 		public override void GenerateClass(IContainerGenerator containerGenerator, IClass typeDecl)
 		{
 			writer.BeginObject(typeDecl);
+			GenerateAttributes(typeDecl);
 
 			GenerateAccessModifierValue(typeDecl.Access);
 			
@@ -192,10 +193,15 @@ namespace MELMEREN.SourceCode.Languages
 					GenerateStringValue(typeDecl.Name);
 					if (typeDecl.BaseType.IsAssigned || typeDecl.ImplementedInterfaces.Count > 0)
 					{
-						writer.Write(" Implements ");
-						GenerateTypeReference(typeDecl.BaseType, string.Empty);
+						if (typeDecl.BaseType.IsAssigned)
+						{
+							writer.Write(" Inherits ");
+							GenerateTypeReference(typeDecl.BaseType, string.Empty);
+						}
+						if (typeDecl.ImplementedInterfaces.Count > 0)
+							writer.Write(" Implements ");
 
-						var first = typeDecl.BaseType.IsAssigned;
+						var first = false;
 						foreach (ITypeReference implementedInterface in typeDecl.ImplementedInterfaces)
 						{
 							if (first)
@@ -618,15 +624,14 @@ namespace MELMEREN.SourceCode.Languages
 				GenerateInstance(typeDecl.Scope);
 				GenerateVirtualityModifierValue(typeDecl.Linkage);
 
-				if (isInterfaceImpl )
-					GenerateTypeReference(typeDecl.ExplicitInterface, ".");
-
 				if (typeDecl.GetAccessor.IsDeclared.Value && !typeDecl.SetAccessor.IsDeclared.Value)
 					writer.Write("ReadOnly ");
 				else if (!typeDecl.GetAccessor.IsDeclared.Value && typeDecl.SetAccessor.IsDeclared.Value)
 					writer.Write("WriteOnly ");
 
 				writer.Write("Property ");
+				if (isInterfaceImpl )
+					GenerateTypeReference(typeDecl.ExplicitInterface, ".");
 				GenerateStringValue(typeDecl.Name);
 				writer.Write("()");
 				writer.Write(" As ");
