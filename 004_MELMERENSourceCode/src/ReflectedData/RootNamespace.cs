@@ -962,6 +962,8 @@ namespace MELMEREN.SourceCode.ReflectedData
 
 				lock(this)
 				{
+					__DemandDocs();
+
 					// Only one file is kept per culture. Adding again replaces the path and drops
 					// the loaded table, so the next lookup reloads it.
 					XmlDocFile oFile=(XmlDocFile)xmlFiles[cultureInfo];
@@ -971,8 +973,6 @@ namespace MELMEREN.SourceCode.ReflectedData
 					}
 					else
 					{
-						if(oFile.Hashtable!=null)
-							oFile.Hashtable.Clear();
 						oFile.Hashtable=null;
 						oFile.CultureInfo=cultureInfo;
 						oFile.FileName=fileName;
