@@ -75,7 +75,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 
 		/// <summary>
 		/// Global cache of one declaration per System.Type. It holds entries for the process
-		/// lifetime, and every lookup and add here is unsynchronized.
+		/// lifetime, and every lookup and add here is done under a lock on the table.
 		/// </summary>
 		private static Dictionary<System.Type, TypeDeclaration> typeTable =
 			new Dictionary<System.Type, TypeDeclaration>( 2048 );
@@ -91,18 +91,24 @@ namespace MELMEREN.SourceCode.ReflectedData
 
 			while ( true )
 			{
-				if ( typeTable.TryGetValue( type, out result ) )
+				lock ( typeTable )
 				{
-					// ah-ha, it WAS in the cache.
-					return result;
+					if ( typeTable.TryGetValue( type, out result ) )
+					{
+						// ah-ha, it WAS in the cache.
+						return result;
+					}
 				}
 
 				RootNamespaceCache.InternalGetRootNamespace( type.Assembly );
 
-				if ( typeTable.TryGetValue( type, out result ) )
+				lock ( typeTable )
 				{
-					// ah-ha, it WAS in the cache.
-					return result;
+					if ( typeTable.TryGetValue( type, out result ) )
+					{
+						// ah-ha, it WAS in the cache.
+						return result;
+					}
 				}
 
 				// nope, we would have to load the assembly, this is slow business...
@@ -143,7 +149,11 @@ namespace MELMEREN.SourceCode.ReflectedData
 
 			TypeDeclaration result;
 
-			if ( !typeTable.TryGetValue( type, out result ) )
+			bool found;
+			lock ( typeTable )
+				found = typeTable.TryGetValue( type, out result );
+
+			if ( !found )
 				result = InternalCreateTypeDeclaration( parentEntity, type, name,
 					obfuscated );
 
@@ -169,8 +179,16 @@ namespace MELMEREN.SourceCode.ReflectedData
 			else
 				result = new Class( parentEntity, type, name, obfuscated );
 
-			// Dictionary.Add throws if the type is already present.
-			typeTable.Add( type, result );
+			// Dictionary.Add throws if the type is already present, so an entry that another
+			// thread added first is returned instead.
+			lock ( typeTable )
+			{
+				TypeDeclaration existing;
+				if ( typeTable.TryGetValue( type, out existing ) )
+					return existing;
+
+				typeTable.Add( type, result );
+			}
 
 			return result;
 		}
