@@ -52,9 +52,9 @@ namespace MELMEREN.SourceCode.ReflectedData
 
 		void IReferenceCollection.CopyTo(IReference[] array, int index)
 		{
-			// The interface CopyTo is read-only as well, while the public overload taking
-			// Reference[] copies normally.
-			throw this.BuildReadOnlyException();
+			// Copying only reads the collection, so the interface CopyTo copies like the public
+			// overload taking Reference[].
+			this.InnerList.CopyTo(array, index);
 		}
 
 		public void CopyTo(Reference[] array, int index)
