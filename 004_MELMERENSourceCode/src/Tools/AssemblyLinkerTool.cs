@@ -97,13 +97,14 @@ namespace MELMEREN.SourceCode.Tools
 
 			foreach (AssemblyLinkerToolOptions.ResourceEntry entry in options.GetResourceFiles)
 			{
-				arguments.Append(FormatToolOption("embedresource", entry.FullName, entry.Alias));
+				string resourceOption = FormatToolOption("embedresource", entry.FullName, entry.Alias);
 				// This appends a third field to the quoted embedresource value, giving
 				// "file","alias",private.
 				if (entry.IsPrivate)
 				{
-					arguments.Append(",private ");
+					resourceOption = resourceOption.TrimEnd() + ",private ";
 				}
+				arguments.Append(resourceOption);
 			}
 
 			// don't show the banner
