@@ -40,7 +40,7 @@ namespace MELMEREN.SourceCode.XmlDoc {
                 if(name.LastIndexOf(')') != -1) {
                     // Cuts from the last '(' to the end; "N.T.Run(System.Int32)" becomes
                     // "N.T.Run".
-                    name = name.Remove(name.LastIndexOf('('), name.Length - name.LastIndexOf(')') + 1);
+                    name = name.Remove(name.LastIndexOf('('), name.Length - name.LastIndexOf('('));
                 }
 
                 // A constructor ID names the type, so "N.T.#ctor" becomes "N.T".
