@@ -413,7 +413,10 @@ public sealed class LocalizationManager
 			{
 				currentCulture = value;
 				// Only the calling thread's UI culture is changed; other threads keep theirs.
-				Thread.CurrentThread.CurrentUICulture = value;
+				if (value != null)
+				{
+					Thread.CurrentThread.CurrentUICulture = value;
+				}
 				if (LocalizationManager.CurrentUICultureChanged != null)
 				{
 					LocalizationManager.CurrentUICultureChanged(typeof(LocalizationManager), EventArgs.Empty);
