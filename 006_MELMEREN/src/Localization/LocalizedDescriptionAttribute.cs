@@ -15,6 +15,7 @@ namespace MELMEREN.Localization
         /// </summary>
         ulong usedVersion;
         static ulong currentVersion;
+        readonly string descriptionKey;
         
         static LocalizedDescriptionAttribute()
         {
@@ -29,6 +30,7 @@ namespace MELMEREN.Localization
 		/// <param name="description">Description of an attribute.</param>
 		public LocalizedDescriptionAttribute(string description) : base(description)
 		{
+            descriptionKey = description;
         }
 
         /// <summary>
@@ -43,9 +45,9 @@ namespace MELMEREN.Localization
                 if (currentVersion != usedVersion)
                 {
                     usedVersion = currentVersion;
-                    // The lookup key is whatever the base Description currently holds, and the
+                    // The lookup key is the description passed to the constructor, and the
                     // result replaces DescriptionValue.
-                    DescriptionValue = LocalizationManager.GetString(base.Description, false);
+                    DescriptionValue = LocalizationManager.GetString(descriptionKey, false);
                 }
 
                 return base.Description;
