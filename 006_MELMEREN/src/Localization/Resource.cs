@@ -22,7 +22,7 @@ public class Resource
 	public void AddRevision()
 	{
 		Version version = Version;
-		Version = new Version(version.Major, version.Minor, (version.Revision < 0) ? 0 : (version.Revision + 1));
+		Version = new Version(version.Major, version.Minor, (version.Build < 0) ? 0 : version.Build, (version.Revision < 0) ? 0 : (version.Revision + 1));
 	}
 
 	public Resource Clone()
