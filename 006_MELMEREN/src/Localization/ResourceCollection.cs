@@ -102,7 +102,7 @@ public class ResourceCollection : CollectionBase
 	{
 		Resource resource = (Resource)value;
 		resource.resources = null;
-		if (table != null)
+		if (table != null && object.ReferenceEquals(table[resource.Name], resource))
 		{
 			table.Remove(resource.Name);
 		}
