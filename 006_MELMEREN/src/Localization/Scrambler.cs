@@ -200,6 +200,7 @@ namespace MELMEREN.Localization
                 // Check the brace skip mode
                 else if (skipBraces && ch == '{')
                 {
+                    result.Append(ch);
                     isInSkipBraces = true;
                     while (isInSkipBraces)
                     {
@@ -208,6 +209,7 @@ namespace MELMEREN.Localization
                             break;
                         bufferWidth += 1 + expansion;
                         ch = input[counter];
+                        result.Append(ch);
                         if (ch == '}')
                             isInSkipBraces = false;
                     }
