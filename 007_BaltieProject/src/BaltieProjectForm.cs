@@ -176,10 +176,10 @@ namespace BaltieProject
     private void _AnimationThread32(IXThread thisThread)
     { for (int I1 = 0, I2 = 3 ; I1 < I2 ; I1++)                   // 0   , 3   , 1
         stulB5() ;
-      baltie3.Go() ;
-      baltie3.TurnLeft() ;
-      baltie3.Go() ;
-      baltie3.TurnLeft() ;
+      baltie5.Go() ;
+      baltie5.TurnLeft() ;
+      baltie5.Go() ;
+      baltie5.TurnLeft() ;
       for (int I1 = 0, I2 = 6 ; I1 < I2 ; I1++)                   // 0   , 6   , 1
         stulB5() ;
     }
