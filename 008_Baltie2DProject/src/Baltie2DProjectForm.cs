@@ -128,16 +128,16 @@ namespace Baltie2DProject
 				// The snowball flies from x 468 to x 78, starting at height 145 and ending at the
 				// random height y.
 				BaltieArea.AnimationTable.AddAnimation(14001, 468f, 145f, 78f, y);
-				BaltieArea.AnimationTable[0].Start();
+				BaltieArea.AnimationTable[2 * i].Start();
 				// Waits 200.0 / 100 = 2.0 before hiding the snowball.
 				Panel.WaitForKey(200.0 / 100);
-				BaltieArea.AnimationTable[0].Sprite.Visible = false;
+				BaltieArea.AnimationTable[2 * i].Sprite.Visible = false;
 
                 nahodab();
 				BaltieArea.AnimationTable.AddAnimation(14001, 78f, 145f, 468f, y2);
-				BaltieArea.AnimationTable[1].Start();
+				BaltieArea.AnimationTable[2 * i + 1].Start();
 				Panel.WaitForKey(200.0 / 100);
-				BaltieArea.AnimationTable[1].Sprite.Visible = false;
+				BaltieArea.AnimationTable[2 * i + 1].Sprite.Visible = false;
 
                 i++;
             }
