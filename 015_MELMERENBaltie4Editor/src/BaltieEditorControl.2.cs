@@ -843,7 +843,7 @@ namespace MELMEREN.Baltie4.Editor {
 					if(count <= index) {
 						index = 0;
 						rowIndex++;
-						if(rowIndex <= this.Rows.Count) {
+						if(rowIndex >= this.Rows.Count) {
 							break;
 						}
 						count = this.Rows[rowIndex].Count;
@@ -3553,7 +3553,7 @@ namespace MELMEREN.Baltie4.Editor {
 
 		private void TimerElapsedImpl() {
 			Point local = this.timerPt;
-			local = this.LogicalToViewport(local);
+			local = this.ViewportToLogical(local);
 			this.ActiveGlyph = this.HitTest(local);
 		}
 
