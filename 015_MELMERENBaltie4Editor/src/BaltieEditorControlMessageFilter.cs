@@ -67,8 +67,12 @@ namespace MELMEREN.Baltie4.Editor
 			{
 				// Removal is posted instead of done at once, since this may run inside
 				// PreFilterMessage while the filter list is being walked; without a live handle
-				// the filter stays registered.
+				// the filter is removed at once.
 				control.BeginInvoke ( new MethodInvoker ( _RemoveFilter ) ) ;
+			}
+			else
+			{
+				_RemoveFilter () ;
 			}
 		}
 
