@@ -38,6 +38,10 @@ namespace MELMEREN.Baltie4.Editor
 		/// drag starts.
 		/// </summary>
 		Glyph[] glyphs;
+		/// <summary>
+		/// Set by Copy when writing to the clipboard fails, so Cut keeps the glyphs.
+		/// </summary>
+		private bool clipboardWriteFailed;
 
 		public ClipboardEngine(BaltieEditorControl editor)
 		{
@@ -337,6 +341,7 @@ namespace MELMEREN.Baltie4.Editor
 					}
 					catch (Exception ex) 
 					{
+						clipboardWriteFailed = true;
 						HandledExceptionForm.ShowHandledException(ex);
 					}
 				}
@@ -357,8 +362,10 @@ namespace MELMEREN.Baltie4.Editor
 		public void Cut(Glyph[] glyphs) 
 		{
 			// Copy runs before delete so the glyphs are still whole when serialised.
+			clipboardWriteFailed = false;
 			Copy(glyphs);
-			Delete(glyphs);		
+			if (!clipboardWriteFailed)
+				Delete(glyphs);		
 		}
 
 		public void Cut() 
