@@ -62,7 +62,7 @@ public class ColorChoiceControl : System.Windows.Forms.UserControl
 
 		// Runs after SetChosenColor has rebuilt the glyph, so the command's own BaltieColor flag
 		// overrides the default-palette detection.
-		if (chosenColorTableControl.GetGlyphAt(5, 5) is ColorGlyph colorGlyph)
+		if (colorCommand != null && chosenColorTableControl.GetGlyphAt(5, 5) is ColorGlyph colorGlyph)
 		{
 			colorGlyph.BaltieColor = colorCommand.BaltieColor;
 		}
