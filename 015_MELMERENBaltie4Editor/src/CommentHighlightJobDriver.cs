@@ -86,9 +86,10 @@ namespace MELMEREN.Baltie4.Editor
 		private void SetInCommentedGlyph(Glyph glyph, bool value)
 		{
 			if (value != glyph.IsCommented) {
-				// Reads RedrawController without a null check, so a glyph whose commented state
-				// changes fails in the glyph-list mode and the failure is logged by CalcGlyph.
-				RedrawController.UnionBounds(glyph);
+				// In the glyph-list mode there is no redraw controller, so no bounds are collected.
+				if (redrawController != null) {
+					redrawController.UnionBounds(glyph);
+				}
 				if (glyph.IsCommented) {
 					glyph.StateInternal ^= DrawGlyphState.Commented;
 				} else {
