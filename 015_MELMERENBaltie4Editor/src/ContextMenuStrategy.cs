@@ -324,7 +324,7 @@ namespace MELMEREN.Baltie4.Editor
        // evaluates to false. The effect is that a single non-removable glyph disables cut and
        // delete for the whole selection.
        if(!glyph.CanRemove)
-        this.cut.Enabled = delete.Enabled = !glyph.CanRemove && !Control.IsViewerMode && !Control.IsReadOnly;
+        this.cut.Enabled = delete.Enabled = glyph.CanRemove && !Control.IsViewerMode && !Control.IsReadOnly;
       }
      }
 
