@@ -125,15 +125,15 @@ namespace MELMEREN.Baltie4.Editor
                 if (!File.Exists(strings))
                 {
                     // If the file is missing, the user is asked for it. Cancelling leaves the rest
-                    // of OnLoad undone: no prototype data is shown and backupGlyphImage stays
-                    // null.
+                    // of OnLoad undone: no prototype data is shown, backupGlyphImage stays
+                    // null and OK is disabled.
                     System.Windows.Forms.FileDialog fd = new SaveFileDialog();
                     fd.Title = "Choose file with english tooltips (strings.xml).";
                     if (fd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         strings = fd.FileName;
                     }
-                    else { return; }
+                    else { btnOK.Enabled = false; return; }
                 }
 
                 string stringsCz = Application.StartupPath + TooltipsPath + "strings.cs-CZ.xml";
@@ -145,7 +145,7 @@ namespace MELMEREN.Baltie4.Editor
                     {
                         stringsCz = fd.FileName;
                     }
-                    else { return; }
+                    else { btnOK.Enabled = false; return; }
                 }
 
                 XmlDocument doc = new XmlDocument();
@@ -285,6 +285,11 @@ namespace MELMEREN.Baltie4.Editor
             {
                 System.Windows.Forms.MessageBox.Show("Image for icon not set.");
                 return; 
+            }
+            if (newCommand && !isGroupCommand && !Enum.TryParse(tbPrototypeType.Text, out MELMEREN.Baltie4.IconCode.PrototypeType _))
+            {
+                System.Windows.Forms.MessageBox.Show("Prototype type is not valid.");
+                return;
             }
             // If any tooltip is empty, the tooltip files are skipped but prototypes and the
             // picture are still saved.
@@ -507,9 +512,9 @@ namespace MELMEREN.Baltie4.Editor
 
                         doc.GetElementsByTagName("FakeUnionPrototypes")[0].AppendChild(fIP);
                     }
-                    // MaxImageIndex in the file is raised only above both the runtime maximum and
-                    // the fixed floor of 1015. This branch also updates the runtime value.
-                    if(glyphImageIndex > IconPrototypeManager.MaxImageIndex && glyphImageIndex > 1015)
+                    // MaxImageIndex in the file is raised only when the index reaches the runtime
+                    // maximum and exceeds the fixed floor of 1015. This branch also updates the runtime value.
+                    if(glyphImageIndex >= IconPrototypeManager.MaxImageIndex && glyphImageIndex > 1015)
                     {
                         doc.GetElementsByTagName("Prototypes")[0].Attributes["MaxImageIndex"].Value = glyphImageIndex.ToString();
                         IconPrototypeManager.MaxImageIndex = glyphImageIndex;
@@ -588,7 +593,7 @@ namespace MELMEREN.Baltie4.Editor
                 }
                 // For plain commands the floor is 1010, and only the file attribute changes here.
                 // The runtime maximum is left as it is.
-                if (glyphImageIndex > IconPrototypeManager.MaxImageIndex && glyphImageIndex > 1010)
+                if (glyphImageIndex >= IconPrototypeManager.MaxImageIndex && glyphImageIndex > 1010)
                 {
                     doc.GetElementsByTagName("Prototypes")[0].Attributes["MaxImageIndex"].Value = glyphImageIndex.ToString();
                 }
@@ -623,7 +628,7 @@ namespace MELMEREN.Baltie4.Editor
                         prot.ImageIndex = glyphImageIndex;
                         prot.PrototypeName = CommnandName;
                         // Enum.Parse throws if the text is not exactly a PrototypeType member
-                        // name, and this happens after the XML files have already been saved.
+                        // name, so btnOK checks the text before any file is saved.
                         prot.PrototypeType = (MELMEREN.Baltie4.IconCode.PrototypeType)Enum.Parse(typeof(MELMEREN.Baltie4.IconCode.PrototypeType), tbPrototypeType.Text);
 
                         prot.ReturnType = tbReturnType.Text;
