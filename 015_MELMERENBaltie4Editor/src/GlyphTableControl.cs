@@ -959,7 +959,7 @@ namespace MELMEREN.Baltie4.Editor
 					// F6 is always marked handled, even when help navigation is off or there is no
 					// glyph, so it never reaches the base handling.
 					case Keys.F6: // help
-						if (navigateToHelp && this.HighlightCell != null && this.HighlightCell.Glyph != null)
+						if (navigateToHelp && this.HighlightCell != null && this.HighlightCell.Glyph != null && this.SimpleDragDropController != null)
 						{
 							new SearchExamplesEngine(this.SimpleDragDropController.Control.ClipboardEngine).SearchFor(this.HighlightCell.Glyph.IconCommand, this);
 						}
@@ -1692,8 +1692,8 @@ namespace MELMEREN.Baltie4.Editor
 			if (this.DragCell != null)
 			{
 				GlyphExchange ext = GlyphExchange.FromDataObject(e.DataObject, engine.DataFormatName);
-				// Cells are swapped unless this was a plain copy of copy-only data. A move writes
-				// only the target. Other effects also put the target's glyph, or a clone of
+				// Cells are swapped unless this was a plain copy of copy-only data. A copy writes
+				// only the target. A move also puts the target's glyph, or a clone of
 				// MoveSubstitutionGlyph, into the source cell.
 				if (e.Effects != SpecialDragDropEffects.Copy || ext == null || !ext.AllowOnlyCopy)
 				{
@@ -1708,7 +1708,7 @@ namespace MELMEREN.Baltie4.Editor
 					{
 						dst = moveSubstitutionGlyph.Clone();
 					}
-					if (e.Effects != SpecialDragDropEffects.Move && IsValid(DragCell.X, DragCell.Y)) 
+					if (e.Effects == SpecialDragDropEffects.Move && IsValid(DragCell.X, DragCell.Y)) 
 						SetGlyphAt(dst, DragCell.X, DragCell.Y);
 					if (DragCellTarget != null)
 					{
