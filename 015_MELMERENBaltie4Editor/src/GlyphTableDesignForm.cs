@@ -457,9 +457,8 @@ namespace MELMEREN.Baltie4.Editor
                             {
                                 // Shifts each neighbour one cell toward the source, walking from
                                 // the source toward the target, and then places the dragged glyph
-                                // at the target. An empty cell stops the shift early, so the
-                                // dragged glyph is placed at the target even if not every cell in
-                                // between was moved.
+                                // at the target. An empty cell is shifted like any other, so every
+                                // cell in between is moved.
                                 while ((mouseX != targetX) || (mouseY != targetY))
                                 {
                                     if (moveLastToFirst)
@@ -482,7 +481,6 @@ namespace MELMEREN.Baltie4.Editor
                                     }
 
                                     Glyph next = GetGlyphAt(offsetX * EditorGridWidth + AutoScrollPosition.X + 1, offsetY * EditorGridHeight + AutoScrollPosition.Y + 1);
-                                    if (next == null) break;
                                     SetGlyphAt(next, mouseX, mouseY);
                                     mouseX = offsetX;
                                     mouseY = offsetY;
@@ -546,10 +544,9 @@ namespace MELMEREN.Baltie4.Editor
                     for (int i = 0; i < Commands.Length; i++)
                     {
                         // Walks the grid by pixel position in row-major order, 5 pixels into each
-                        // cell. An empty cell steps the index back, so the loop only counts
-                        // occupied cells toward Commands.Length. This relies on there being at
-                        // least that many occupied cells, or the loop never ends. Every glyph
-                        // whose name matches the clicked one gets marked as Selected.
+                        // cell. Commands has an entry for every cell, empty ones included, so an
+                        // empty cell is just skipped. Every glyph whose name matches the clicked
+                        // one gets marked as Selected.
                         Glyph temp = GetGlyphAt((i % GlyphsPerLine) * EditorGridWidth + 5, (i / GlyphsPerLine) * EditorGridHeight + 5);
                         if (temp != null)
                         {
@@ -559,10 +556,6 @@ namespace MELMEREN.Baltie4.Editor
                                 // flag is clear, so it can never remove selection.
                                 if ((temp.state & DrawGlyphState.Selected) == 0)temp.state ^= DrawGlyphState.Selected;
                             }
-                        }
-                        else
-                        {
-                            i--;
                         }
                     }
                 }
@@ -615,6 +608,8 @@ namespace MELMEREN.Baltie4.Editor
                     else
                         DragDropEngine.DoDragDrop(ge.GetDataObject(engine.DataFormatName), DragDropEffects.Move, DragDropFinishedFunc);
                 }
+                else
+                    Mode = EditMode.Selection;
             }
 		}
 
@@ -704,11 +699,11 @@ namespace MELMEREN.Baltie4.Editor
 		/// Adds one entry per command placement of every template that has a table panel placement
 		/// and matches the current category. A null category matches all templates. The placement
 		/// named "Release" of the current template is chosen, and only when nothing is selected
-		/// yet. Items are never cleared here, so each call appends to the list.
+		/// yet. Items are cleared first, so each call rebuilds the list.
 		/// </summary>
 		private void UpdateComboBox()
 		{
-			
+			cbProfiles.Items.Clear();
 			foreach(Template template in TemplateManager.Templates)
 			{
 				if ((template != null) &&
@@ -1643,10 +1638,6 @@ namespace MELMEREN.Baltie4.Editor
                                 if (allow == true) temp.IsCommented=false;
                             }
                         }
-                        else
-                        {
-                            j--;
-                        }
                     }                   
                     listGroupsTableControl.Refresh();
                 }
@@ -1741,8 +1732,8 @@ namespace MELMEREN.Baltie4.Editor
 
         /// <summary>
         /// Marks as commented each group in the list that also appears in the design table, and
-        /// clears the mark on the others. It uses the same row-major pixel walk as above, with the
-        /// same need for enough occupied cells.
+        /// clears the mark on the others. It uses the same row-major pixel walk as above, skipping
+        /// empty cells.
         /// </summary>
         private void CommentUsedIcons()
         {
@@ -1778,10 +1769,6 @@ namespace MELMEREN.Baltie4.Editor
                     if (comment== true) temp.IsCommented = true;
                     else temp.IsCommented = false;
                 }
-                else
-                {
-                    j--;
-                }                
             }
             
         }

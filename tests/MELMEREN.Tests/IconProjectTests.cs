@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using MELMEREN.Baltie4.Editor;
 using MELMEREN.Baltie4.IconCode;
@@ -11,6 +12,7 @@ using MELMEREN.IDE;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Services;
 using MELMEREN.SourceCode.Project;
+using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.UICommandManagement;
 using MELMEREN.XUtility;
 using Xunit;
@@ -205,6 +207,24 @@ namespace MELMEREN.Tests
 			finally
 			{
 				Stop(main);
+			}
+		}
+
+		// A group pressed in the table design form's list marks every group of its name, also past
+		// an empty cell of the list.
+		[Fact]
+		public void GroupPressedInTheTableDesignFormIsMarkedPastAnEmptyCell()
+		{
+			IdeStartTests.RegisterOnce();
+			GraphicsTheme.Initialize();
+			using (GlyphTableDesignForm form = new GlyphTableDesignForm())
+			{
+				GlyphTableControl list = (GlyphTableControl)typeof(GlyphTableDesignForm).GetField("listGroupsTableControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+				list.InitializeCells(new IconCommand[] { new BaltieGoCommand(), null, new BaltieGoCommand() }, 3);
+				list.GlyphClicked = list.GetCellInfoAtCoordinate(0, 0).Glyph;
+				MethodInfo finished = list.GetType().GetMethod("DragDropFinishedFunc", BindingFlags.Instance | BindingFlags.NonPublic);
+				Assert.True(Task.Run(() => finished.Invoke(list, new object[] { new DragDropFinishedArgs(null, SpecialDragDropEffects.Cancel) })).Wait(10000));
+				Assert.True(list.GetCellInfoAtCoordinate(2, 0).Glyph.IsSelected);
 			}
 		}
 
