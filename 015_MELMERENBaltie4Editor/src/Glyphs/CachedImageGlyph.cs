@@ -63,10 +63,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs {
 				Bitmap img = null;
 				// After a reload request the cached entry is skipped, and the new bitmap below
 				// overwrites it for the whole type.
-				if(!forceReload || image == null)
+				if(!forceReload)
 					img = (Bitmap)imagesByClassHash[hashCode];
 				if(img == null)
 					img = CreateBitmap();
+				forceReload = false;
 				imagesByClassHash[hashCode] = img;
 				return img;
 			}
