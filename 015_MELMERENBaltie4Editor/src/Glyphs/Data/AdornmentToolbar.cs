@@ -403,7 +403,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
         AbstractAdornment adornment = (AbstractAdornment)adornments.GetByIndex (i); 
         if (adornment.GlyphCollection == glyphCollection) 
         {
-          if (adornment.GetType ().IsSubclassOf (adornmentType) || adornment.GetType () == adornmentType || adornmentType == null) 
+          if (adornmentType == null || adornment.GetType ().IsSubclassOf (adornmentType) || adornment.GetType () == adornmentType) 
           {
             return true;
           }
