@@ -180,6 +180,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			loaded = true;
 			// Raising commiting here also silences the CommitChanges at the end of ResetDefaults,
 			// so defaults and loaded values reach editors together in a single commit below.
+			bool wasReadOnly = readOnly;
+			readOnly = false;
 			commiting++;
 			try
 			{
@@ -189,6 +191,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			finally
 			{
 				commiting--;
+				readOnly = wasReadOnly;
 			}
 			CommitChanges();
 		}
@@ -357,6 +360,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// Checked before anything is changed, so a read-only target throws with no values
 			// altered.
 			settings._CheckIsReadOnly();
+			if(!settings.loaded)
+				settings.LoadSettings();
 
 			// The target's setters still check read-only and would each push to its editors;
 			// raising its counter batches them into the one commit in the finally block.
