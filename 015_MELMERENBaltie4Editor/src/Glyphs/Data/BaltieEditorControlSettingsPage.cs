@@ -175,8 +175,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 			this.gbPreview.Controls.Add(this.baltieEditorControl);
 
-			// TextChanged and Validated go through the same handler as ValueChanged, so the
-			// preview follows typed text as well as the spin buttons.
+			// TextChanged marks the page dirty, and Validated goes through the same handler as
+			// ValueChanged, so the preview follows committed typed text as well as the spin buttons.
 			this.nudZoom.TextChanged+= new EventHandler(nudZoom_TextChanged);
 			this.nudZoom.Validated += new EventHandler(nudZoom_Validated);
 
@@ -253,6 +253,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			PersistantBaltieEditorControlSettings.DefaultPersistantSettings.CopyTo(this.settings);
 
 			this.cbStickCommands.Checked = this.settings.StickCommands;
+			this.cbDoNotShowGraphicCursor.Checked = this.settings.DoNotUseGraphicCursors;
 			this.cbShowLineNumbers.Checked = this.settings.ShowLineNumbers;
 			this.cbAlwaysShowCharacterIndicies.Checked = this.settings.AlwaysShowCharacterIndicies;
 			this.cbColoringParenthesises.Checked = this.settings.ParenhesisesColoring;
@@ -628,8 +629,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		}
 
 		/// <summary>
-		/// Converts the percentage back to a factor, e.g. 150 becomes 1.5f. Because TextChanged and
-		/// Validated also call this handler, it can run several times for a single edit.
+		/// Converts the percentage back to a factor, e.g. 150 becomes 1.5f. Because Validated also
+		/// calls this handler, it can run several times for a single edit.
 		/// </summary>
 		private void nudZoom_ValueChanged(object sender, EventArgs e)
 		{
@@ -651,7 +652,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 		private void nudZoom_TextChanged(object sender, EventArgs e)
 		{
-			this.nudZoom_ValueChanged(sender, e);
+			IsDirty = true;
 		}
 
 		private void nudZoom_Validated(object sender, EventArgs e)
