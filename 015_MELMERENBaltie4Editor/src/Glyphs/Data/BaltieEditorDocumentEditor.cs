@@ -519,7 +519,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 								return GetExpressionIcons(parentMethod.IconMethodHeader.Icons.FirstCommand, expression);
 							}
 						}
-						return GetExpressionIcons(GetFirstValidIcon(icons), expression);
+						IconCommand firstIcon = GetFirstValidIcon(icons);
+						if (firstIcon == null) {
+							return null;
+						}
+						return GetExpressionIcons(firstIcon, expression);
 					}
 				}
 				if (responsible is IconCommand) {
