@@ -170,12 +170,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 					// search for children
 					int endrow = startrow + 1 ;
-					// The block covers the member's start row and every following row owned by one
-					// of its descendants.
+					// The block covers the member's start row and every following row owned by it
+					// or one of its descendants.
 					while(endrow < CodeLoaderInfo.RowCollection.Count)
 					{
 						GlyphCollection col0 = CodeLoaderInfo.RowCollection[endrow] ;
-						if(col0.RowRegion == null || !col0.RowRegion.IsParent ( memberRegion ))
+						if(col0.RowRegion == null || !(col0.RowRegion.IsParent ( memberRegion ) || col0.RowRegion == memberRegion))
 						{
 							break ;
 						}
