@@ -191,11 +191,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             editorLine,
             EditorColumn);
 
-          breakpoint.Changed += new ChangeEventHandler(breakpoint_Changed);
-          debugger.Breakpoints.Add(breakpoint);
-
           if (breakpoint != null)
+          {
+            breakpoint.Changed += new ChangeEventHandler(breakpoint_Changed);
+            debugger.Breakpoints.Add(breakpoint);
             debugger.Breakpoints.Removed += new CollectionChangeHandler (Breakpoints_Removed);
+          }
         }
       }
     }
@@ -268,7 +269,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
         AdornmentToolbar != null && AdornmentToolbar.BaltieEditorControl != null)
       {
         int row = breakpoint.EditorLine;
-        if (row <= AdornmentToolbar.BaltieEditorControl.Rows.Count)
+        if (row < AdornmentToolbar.BaltieEditorControl.Rows.Count)
         {
           GlyphCollection collection = AdornmentToolbar.BaltieEditorControl.Rows[row];
           bool needCreate = !AdornmentToolbar.Adornments.Contains(collection, typeof(DebuggerBreakpointAdornment));
