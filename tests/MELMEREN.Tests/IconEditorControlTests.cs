@@ -211,5 +211,44 @@ namespace MELMEREN.Tests
 				Assert.Equal(1, host.Editor.SelectionLength);
 			}
 		}
+
+		// Searches the editor's texts, as the find and replace form asks in its text mode.
+		private sealed class FindText : IFindAndReplaceProvider
+		{
+			public BaltieEditorControl BaltieEditorControl { get; set; }
+			public FindAndReplaceType FindAndReplaceType { get { return FindAndReplaceType.Strings; } }
+			public string FindWhatString { get; set; }
+			public Glyph[] FindWhatGlyphs { get { return null; } }
+			public string ReplaceWithString { get; set; }
+			public bool MatchIconTypeOnly { get { return false; } }
+			public Glyph[] ReplaceWithGlyphs { get { return null; } }
+			public bool ReplaceMode { get; set; }
+			public bool MatchCase { get { return false; } }
+			public bool MatchWholeWord { get { return false; } }
+			public bool ReverseDirection { get { return false; } }
+			public Point CurrentCoordinates { get; set; }
+		}
+
+		[Fact]
+		public void ReplaceGoesOnRightAfterTheReplacedText()
+		{
+			TextCommentCommand first = new TextCommentCommand("oldold"), second = new TextCommentCommand("old");
+			using (Host host = new Host(first, new EndOfLineCommand(), second, new EndOfLineCommand()))
+			{
+				FindText what = new FindText { BaltieEditorControl = host.Editor, FindWhatString = "old", ReplaceWithString = "new" };
+				FindAndReplaceEngine engine = new FindAndReplaceEngine();
+				// The form starts each search text afresh.
+				engine.CancelStopCoordinates(what);
+				engine.Find(what);
+				engine.Replace(what);
+				// The next "old" is the one that follows the replaced one in the same icon.
+				Assert.Equal("newold", first.Text.Value);
+				Assert.Same(host.Editor.Rows[0][0], host.Editor.SelectionStart);
+				engine.Replace(what);
+				Assert.Equal("newnew", first.Text.Value);
+				Assert.Same(host.Editor.Rows[1][0], host.Editor.SelectionStart);
+				Assert.Equal("old", second.Text.Value);
+			}
+		}
 	}
 }

@@ -761,9 +761,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                                 provider.BaltieEditorControl.SetSelection(result, false);
                                 if (startIndex != -1)
                                 {
-                                    // Together with the increment that follows, the search resumes
+                                    // ReplaceFunction leaves the index on the last inserted character,
+                                    // so together with the increment that follows, the search resumes
                                     // just after the inserted text.
-                                    startIndex = startIndex + length - 2;
 
                                 }
                             }
@@ -801,7 +801,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
                         if (startIndex != -1)
                         {
-                            startIndex = startIndex + result2.SelectionLength - 2;
+                            startIndex = result2.SelectionIndex + provider.ReplaceWithString.Length - 1;
                         }
                     }
                 }
@@ -835,7 +835,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                                     provider.BaltieEditorControl.UndoRedoEngine.EndUndoRedoOperation();
                                     provider.BaltieEditorControl.EndUpdate();
 
-                                } while (innerLevel-- >= 0);
+                                } while (--innerLevel >= 0);
 
                                 // Lets the editor repaint after EndUpdate before the modal message
                                 // box blocks.
@@ -889,7 +889,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                         provider.BaltieEditorControl.UndoRedoEngine.EndUndoRedoOperation();
                         provider.BaltieEditorControl.EndUpdate();
 
-                    } while (innerLevel-- >= 0);
+                    } while (--innerLevel >= 0);
                 }
             }
         }
@@ -926,7 +926,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             this.justReached = false;
             this.skipReplacement = false;
             this.startCoordinates = Point.Empty;
-            this.startIndex = 0;
+            this.startIndex = -1;
             this.stopCoordinates = Point.Empty;
         }
     }
