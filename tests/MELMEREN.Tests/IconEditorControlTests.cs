@@ -177,6 +177,20 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		[Fact]
+		public void RowsBelowANewRowTakeTheirNewIndices()
+		{
+			using (Host host = new Host(new BaltieGoCommand(), new EndOfLineCommand(), new BaltieGoCommand(),
+				new EndOfLineCommand(), new BaltieGoCommand(), new EndOfLineCommand()))
+			{
+				GlyphCollection[] rows = new System.Collections.Generic.List<GlyphCollection>(host.Editor.Rows).ToArray();
+				Assert.Equal(rows.Length - 1, rows[rows.Length - 1].Row);
+				host.Editor.AddNewRow(1, false, false);
+				for (int i = 1; i < rows.Length; i++)
+					Assert.Equal(i + 1, rows[i].Row);
+			}
+		}
+
 		// Searches the editor for a sequence of glyphs, as the find and replace form asks.
 		private sealed class FindGlyphs : IFindAndReplaceProvider
 		{

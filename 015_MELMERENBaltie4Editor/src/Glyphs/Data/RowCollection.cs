@@ -32,7 +32,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
         /// <summary>
         /// Marks the cached row indices from position 'from' onward as stale. The loop stops at the
-        /// first row already at -1, because every later row is assumed to be stale too.
+        /// first row after 'from' already at -1, because every later row is assumed to be stale too.
         /// </summary>
         internal void InvalidateIndicies(int from)
         {
@@ -47,7 +47,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             {
                 GlyphCollection item = list[i];
 
-                if (item.rowId == -1)
+                if (item.rowId == -1 && i > from)
                     break;
                 else
                     item.rowId = -1;
@@ -298,9 +298,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             if (removed != null)
                 this.Removed += removed;
 
-            // Raised with a null argument even when no handlers are attached, so Inserted must be
-            // non-null at this point or the call throws.
-            Inserted(this, null);
+            // Raised with a null argument when handlers are attached.
+            if (Inserted != null)
+                Inserted(this, null);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                     RowRegion reg2 = value.RowRegion;
                     if (reg2 != null)
                         if (reg != reg2)
-                            if (reg.RegionOnNextRow == reg2)
+                            if (reg != null && reg.RegionOnNextRow == reg2)
                                 reg2.StartRow = value;
                 }
                 else
