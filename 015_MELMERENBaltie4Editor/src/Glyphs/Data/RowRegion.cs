@@ -341,7 +341,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 						// When the previous region's last row belongs to someone else, such as its
 						// own child or an unrelated region, the new row is inserted at that row's
 						// index instead of after it.
-						if(prevCollection.RowRegion != prev
+						if(prevCollection == null)
+						{
+							col = StartRow != null ? AddNewLine ( StartRow.Row ) : null ;
+						}
+						else if(prevCollection.RowRegion != prev
 							|| prevCollection.RowRegion.IsParent ( prev ))
 						{
 							col = AddNewLine ( prevCollection.Row ) ;						
