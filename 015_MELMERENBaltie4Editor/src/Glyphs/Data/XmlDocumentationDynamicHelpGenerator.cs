@@ -823,7 +823,10 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 											string localizedName=MELMEREN.SourceCode.Localization.Localization.GetLocalizedParameterName(formalParameter.Name);
 											if(pc.Comment.Text.Value==localizedName)
 											{
-												// do nothing, name is already correct!
+												// name is already correct: only move past the argument
+												previousCommand=expr.Expressions[i].Region.EndCommand;
+												currentGlyph=bec.CommandToGlyph(previousCommand);
+												insertionPos=currentGlyph.Index+1;
 												continue;
 											}
 											else
