@@ -305,7 +305,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                                         if (item is HelpResolverStrategyMethod || item is HelpResolverStrategyProperty) {
                                             expr = BuildTypeExpressionAST(currentPrefixExpr, item.Param);
                                         } else {
-                                            expr = BuildTypeExpressionAST(currentPrefixExpr, item.Param);
+                                            expr = BuildTypeExpressionAST(null, item.Param);
                                         }
                                     } else {
                                         expr = BuildTypeExpressionAST(currentPrefixExpr, item.Param);
