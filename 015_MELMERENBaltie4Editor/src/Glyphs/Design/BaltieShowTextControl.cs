@@ -326,9 +326,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 					lblFontView.Text = fontDialog.Font.Name;
 					lblFontView.Font = fontDialog.Font;
 				}
-                if (form is ModalFormEditor)
+                if (this.ParentForm is ModalFormEditor)
                 {
-                    ((ModalFormEditor)form).SuspendAutoHide = false;
+                    ((ModalFormEditor)this.ParentForm).SuspendAutoHide = false;
                 }
 			}
 			catch(System.Threading.ThreadAbortException)
@@ -380,9 +380,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			{
 				form = form.Owner;
 			}
-			if (form is ModalFormEditor)
+			if (this.ParentForm is ModalFormEditor)
 			{
-				((ModalFormEditor)form).SuspendAutoHide = false;
+				((ModalFormEditor)this.ParentForm).SuspendAutoHide = false;
 			}
 		}
 	}
