@@ -43,9 +43,10 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		/// <summary>Resets the value of the edited glyph.</summary>
 		public override void ResetValue()
 		{
-			// This loads the command's two alignment values into the radio buttons. The multiline
-			// check box is not touched here.
+			// This loads the command's two alignment values into the radio buttons and its
+			// multiline value into the check box.
 			this.drawTextFormatControl.LineAlignment = DrawTextFormatCommand.LineAlignment.Value;
+			this.drawTextFormatControl.Multiline = DrawTextFormatCommand.Multiline.Value;
 			this.drawTextFormatControl.Alignment = DrawTextFormatCommand.Alignment.Value;
 		}
 
