@@ -575,6 +575,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
     private void OnShowUsage(object sender, EventArgs e)
     {
       Form parentForm = this.ParentForm;
+      Form popupForm = parentForm;
       // Auto-hide is suspended while the example search runs, so the popup stays open. It is
       // restored afterwards.
       if (parentForm is ModalFormEditor)
@@ -591,9 +592,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
       {
         new Data.SearchExamplesEngine(glyph.Editor.ClipboardEngine).SearchFor(glyph.IconCommand, parentForm);
       }
-      if (parentForm is ModalFormEditor)
+      if (popupForm is ModalFormEditor)
       {
-        ((ModalFormEditor)parentForm).SuspendAutoHide = false;
+        ((ModalFormEditor)popupForm).SuspendAutoHide = false;
       }
     }
 
