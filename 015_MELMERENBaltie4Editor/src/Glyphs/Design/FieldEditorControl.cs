@@ -1069,10 +1069,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
         {
             IIconCodeProjectService icps = (IIconCodeProjectService)XServiceManager.Services[typeof(IIconCodeProjectService)];
             // The predefined-types menu is static and rebuilt only when the project's current
-            // template changes, so it is shared by all instances.
-            if (tempTemplate != icps.CurrentTemplate)
+            // template or the owning panel changes, so it is shared by all instances.
+            if (tempTemplate != icps.CurrentTemplate || tempOwner != this)
             {
                 tempTemplate = icps.CurrentTemplate;
+                tempOwner = this;
                 tempMenu = new ContextMenu();
                 PredefinedTypeMenuBuilder pass = new PredefinedTypeMenuBuilder(tempMenu, new PredefinedTypeMenuItemClicked(predefinedTypes_Clicked));
             }
@@ -1124,6 +1125,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		#region Static Member Variables
 		static ContextMenu tempMenu;
 		static Template tempTemplate;
+		static FieldEditorControl tempOwner;
 		#endregion
 	}
 }
