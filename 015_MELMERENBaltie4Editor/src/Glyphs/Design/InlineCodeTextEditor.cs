@@ -233,6 +233,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 				((InlineCodeGlyph)EditingGlyph).RemoveGlyphsBeforeIfNotModified = -1;
 			}
+			showmember = false;
 		}
 		#endregion
 
