@@ -945,6 +945,25 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// A Wait icon's overload chooser, a popup, once closed leaves the editor's scrolling
+		// alone: a long program scrolls down without an error.
+		[Fact]
+		public void ProgramScrollsAfterAPopupEditorClosed()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Conjure Application"))
+			{
+				WaitCommand wait = new WaitCommand();
+				ide.Insert(new IconCommand[] { wait }.Concat(Enumerable.Range(0, 80).Select(i => new EndOfLineCommand())).ToArray());
+				Glyph glyph = ide.Editor.CommandToGlyph(wait);
+				glyph.BeginEdit();
+				Assert.Single(Application.OpenForms.OfType<DynamicHelpEditor>(), f => f.Visible);
+				glyph.EndEdit(true);
+				ide.Editor.AutoScrollPosition = new Point(0, 20 * ide.Editor.EditorGridHeight);
+				Assert.NotEqual(0, ide.Editor.AutoScrollPosition.Y);
+			}
+		}
+
 		// A literal's editor shows its number pad as it opens; 4, 2 on the pad and OK make it 42.
 		[Fact]
 		public void LiteralsNumberPadShowsAsItOpensAndEntersANumber()

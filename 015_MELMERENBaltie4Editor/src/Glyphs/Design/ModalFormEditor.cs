@@ -104,6 +104,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		/// </summary>
 		protected virtual void EditorOnAutoScrollPositionChanged(object sender, EventArgs e)
 		{
+			if (this.EditingGlyph==null)
+				return;
 			Point glyphPoint=this.EditingGlyph.CalcGlyphEditorBounds(this).Location;
 			float addon=glyphPoint.Y % (Editor.EditorGridHeight * Editor.Zoom);
 			if (addon>Editor.EditorGridHeight * Editor.Zoom/2f)
