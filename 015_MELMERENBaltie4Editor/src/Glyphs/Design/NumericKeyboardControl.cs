@@ -33,7 +33,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		private bool enablePlusMinus;
 		private bool allowEmpty;
 		private bool enableZero;
-		private int digits;
+		private int digits = 1;
 		/// <summary> 
 		/// Required designer variable.
 		/// </summary>
