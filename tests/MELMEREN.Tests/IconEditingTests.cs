@@ -988,5 +988,27 @@ namespace MELMEREN.Tests
 				Assert.StartsWith("Literal: 42 (Int)", glyph.ToolTip);
 			}
 		}
+
+		// A digit typed on the pad over part of a literal's number takes the place of that part:
+		// 9 over the "34" of 12345 makes it 1295.
+		[Fact]
+		public void DigitOnTheNumberPadReplacesThePartOfTheNumberSelected()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				LiteralCommand literal = new LiteralCommand("12345");
+				ide.Insert(literal);
+				ide.Editor.CommandToGlyph(literal).BeginEdit();
+				Application.DoEvents();
+				TextBoxEditorWithNumericKeyboard box = ide.Editor.Controls.OfType<TextBoxEditorWithNumericKeyboard>().Single(c => c.Visible);
+				box.SelectionStart = 2;
+				box.SelectionLength = 2;
+				Control pad = Field<Control>(box, "numericKeyboardControl");
+				Click(pad, "btnNine");
+				Click(pad, "btnOK");
+				Assert.Equal("1295", literal.Text.Value);
+			}
+		}
 	}
 }

@@ -21,7 +21,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
       int s = this.TextBoxEditor.SelectionStart;
       if (this.TextBoxEditor.SelectionLength > 0)
       {
-        s -= TextBoxEditor.SelectionLength;
+        s = this.TextBoxEditor.SelectionStart;
         if (s < 0)
         {
           s = 0;
