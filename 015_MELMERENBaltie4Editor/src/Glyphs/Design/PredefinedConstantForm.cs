@@ -284,7 +284,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			// Guards against -1 and against indices beyond pages while tabs are being added.
-			if(this.tabControl1.SelectedIndex>=0 && this.tabControl1.SelectedIndex<this.tabControl1.TabPages.Count)
+			if(this.tabControl1.SelectedIndex>=0 && this.tabControl1.SelectedIndex<this.pages.Length)
 				this.CurrentCategory=this.pages[this.tabControl1.SelectedIndex];
 		}
 
@@ -308,7 +308,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 				GlyphTableControl.CellInfo selectedCell=this.glyphTableControl1.ContextCell;
 				if(selectedCell==null)
 					selectedCell=this.finalDragContextCell;
-				if(selectedCell==null)
+				if(selectedCell==null || selectedCell.Glyph==null)
 					return null;
 				// Every glyph in the table comes from a VariableCallCommand, so these casts assume
 				// only such glyphs are ever put into the cells.
@@ -575,7 +575,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 		private void cmiFindUsage_Click(object sender, System.EventArgs e)
 		{
-			if(glyphTableControl1.ContextCell!=null)
+			if(glyphTableControl1.ContextCell!=null && glyphTableControl1.ContextCell.Glyph!=null)
 			{
 				// Search reuses the clipboard engine of the editor control that owns the drag
 				// controller.
@@ -586,7 +586,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 		private void cmiHelp_Click(object sender, System.EventArgs e)
 		{
-			if(glyphTableControl1.ContextCell!=null)
+			if(glyphTableControl1.ContextCell!=null && glyphTableControl1.ContextCell.Glyph!=null)
 				ApplicationManager.ShowHelp(glyphTableControl1.ContextCell.Glyph.IconCommand.HelpKeyword);
 		}
 	}
