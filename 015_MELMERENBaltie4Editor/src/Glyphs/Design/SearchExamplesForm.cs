@@ -48,7 +48,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 					if (image == null && ImagePreview != null)
 					{
 						using (Stream s = new MemoryStream(ImagePreview))
-							image = new Bitmap(s);
+						using (Bitmap b = new Bitmap(s))
+							image = new Bitmap(b);
 						ImagePreview = null;
 					}
 					return image;
@@ -730,6 +731,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		{
 			// Cloned so the sort below does not reorder the fragment's own array. Known category
 			// names are replaced by their localized text and unknown ones pass through unchanged.
+			if (f.SupportedCategories == null)
+				return string.Empty;
 			string[] values = (string[])f.SupportedCategories.Clone();
 			for (int i = 0; i < values.Length; i++)
 			{
