@@ -31,8 +31,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 		#region Properties
 		/// <summary>
-		/// Reads the picker, not the preview. "Default color" changes only the preview, so this
-		/// value does not follow it.
+		/// Reads the picker, not the preview. "Default color" sets the picker as well, so this
+		/// value follows it.
 		/// </summary>
 		public Color Color
 		{
@@ -213,6 +213,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 		private void btnDefaultColor_Click( object sender, System.EventArgs e )
 		{
+			colorPickerControl1.SelectedColor = Baltie2D.Baltie2D.BaltieBitmapCoatColor;
 			baltiePanel1.Baltie.Color = Baltie2D.Baltie2D.BaltieBitmapCoatColor; 
 		}
 
