@@ -298,7 +298,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 		private void btnUserDefined_Click(object sender, System.EventArgs e)
 		{
-			Form parentForm=ParentForm;
+			Form popupForm=ParentForm;
+			Form parentForm=popupForm;
 
 			// Stops the popup from ending the glyph edit while focus is in the modal dialog. Every
 			// path through this method turns it back off.
@@ -320,8 +321,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 				if (form.ShowDialog(parentForm)==DialogResult.OK)
 				{
 					// Auto-hide is turned back on before Closed is raised, so the popup can close.
-					if (parentForm is ModalFormEditor)
-						((ModalFormEditor)parentForm).SuspendAutoHide=false;
+					if (popupForm is ModalFormEditor)
+						((ModalFormEditor)popupForm).SuspendAutoHide=false;
 
 					OnClosed(EventArgs.Empty);
 
@@ -486,8 +487,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			}
 
 			// Also covers a cancelled dialog, which skips the reset inside the OK branch.
-			if (parentForm is ModalFormEditor)
-				((ModalFormEditor)parentForm).SuspendAutoHide=false;
+			if (popupForm is ModalFormEditor)
+				((ModalFormEditor)popupForm).SuspendAutoHide=false;
 		}
 	}
 }
