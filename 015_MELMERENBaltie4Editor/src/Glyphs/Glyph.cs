@@ -1260,7 +1260,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 					menu.ContextMenu.MenuItems.Add(0, miConvertToExtendedVersion);
 					menu.SetImageIndex(miConvertToExtendedVersion, "Edit.ConvertToExtendedVersion");
                     
-					miConvertToExtendedVersion.Enabled = !Editor.IsReadOnly && !Editor.IsViewerMode;
+					miConvertToExtendedVersion.Enabled = Editor != null && !Editor.IsReadOnly && !Editor.IsViewerMode;
 				}
 			}
 
@@ -1269,7 +1269,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				// Edit is offered for a single selection, or for the active glyph in a
 				// multi-selection. The glyph is stored in the menu memorizer, which is how the
 				// static OnEditGlyph handler finds it again.
-				if (glyphs.Length == 1 || this == Editor.ActiveGlyph)
+				if (glyphs.Length == 1 || (Editor != null && this == Editor.ActiveGlyph))
 				{
 					if (!menu.ContextMenu.MenuItems.Contains(miEditGlyph))
 					{
@@ -1291,7 +1291,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		protected virtual void OnPrepareEditMenuItem(MenuItem item)
 		{
 			miEditGlyph.Text = LocalizationManager.GetString("MELMEREN.Baltie4.Editor.Glyphs.Glyph.EditGlyph");
-			miEditGlyph.Enabled = !Editor.IsReadOnly && !Editor.IsViewerMode;
+			miEditGlyph.Enabled = Editor != null && !Editor.IsReadOnly && !Editor.IsViewerMode;
 			miEditGlyph.DefaultItem = true;
 		}
 
