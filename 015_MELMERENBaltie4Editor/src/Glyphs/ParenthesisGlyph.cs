@@ -104,11 +104,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 
 		/// <summary>
 		/// Image cache key; with index 4 and schema 2 the key is 2004. This stays unique while
-		/// indices are below 1000.
+		/// indices are below 1000. An open-and-close glyph shares its index with the closing one
+		/// but draws both halves, so it has keys of its own.
 		/// </summary>
 		protected override object GetImageHashCode()
 		{
-			return this.ImageIndex + this.colorSchema * 1000;
+			return this.ImageIndex + this.colorSchema * 1000 + (this.IconDirection == IconDirection.OpenClose ? 1000000 : 0);
 		}
 
 		protected override void DrawImage(MELMEREN.Baltie4.Editor.Glyphs.Data.DrawGlyphEventArgs e)
@@ -151,7 +152,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			using(Graphics g = Graphics.FromImage(bmp)) 
 			{
 				g.Clear(Color.Transparent);
-				this.ColorizeParenthesis(g, this.colorSchema, false, new Rectangle(0, 0, bmp.Width, bmp.Height));
+				this.ColorizeParenthesis(g, this.colorSchema, this.IconDirection == IconDirection.OpenClose, new Rectangle(0, 0, bmp.Width, bmp.Height));
 			}
 
 			return bmp;
