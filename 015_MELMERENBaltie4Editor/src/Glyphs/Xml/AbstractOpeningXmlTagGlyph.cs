@@ -64,8 +64,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Xml {
 			base.OnBuildContextMenu(menu, glyphs);
 			if (glyphs != null && glyphs[0] == this) {
 				XmlAttributeInfo[] attributes = this.AbstractOpeningXmlTagCommand.SupportedAttributes;
-				Array.Sort<XmlAttributeInfo>(attributes, new XmlAttributeInfoComparer());
 				if (attributes != null && attributes.Length > 0) {
+					Array.Sort<XmlAttributeInfo>(attributes, new XmlAttributeInfoComparer());
 					MenuItem addAttribute = new MenuItem(LocalizationManager.GetString("MELMEREN.Baltie4.Editor.Glyphs.Xml.AbstractOpeningXmlTagGlyph.AddAttribute"));
 					foreach (XmlAttributeInfo info in attributes) {
 						if (AbstractOpeningXmlTagGlyph.oldMenuItems == null) {
@@ -211,14 +211,18 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Xml {
 				parenthesisCommand.IsClosing.Value = this.IconCommand is AbstractEmptyXmlTagCommand;
 				parenthesisCommand.ParenthesisOwner.Value = this.AbstractXmlTagCommand.TagName;
 				newGlyphs.Add(GlyphFactory.CreateInstance(parenthesisCommand));
-				this.Editor.UndoRedoEngine.BeginUndoRedoOperation();
+				if (this.Editor.UndoRedoEngine != null) {
+					this.Editor.UndoRedoEngine.BeginUndoRedoOperation();
+				}
 				this.GlyphCollection.InsertRange(this.Index + 1, newGlyphs.ToArray());
-				if (this.Editor.CommandManager != null) {
+				if (this.Editor.CommandManager != null && this.Editor.UndoRedoEngine != null) {
 					this.Editor.UndoRedoEngine.AddCommand(new MELMEREN.IDE.ValueChangeCommand(this.Editor.CommandManager, "", this.AbstractOpeningXmlTagCommand.IsExtended, true));
 				}
 				this.AbstractOpeningXmlTagCommand.IsExtended.Value = true;
 				Editor.ResetSelection();
-				this.Editor.UndoRedoEngine.EndUndoRedoOperation();
+				if (this.Editor.UndoRedoEngine != null) {
+					this.Editor.UndoRedoEngine.EndUndoRedoOperation();
+				}
 			}
 		}
 	}
