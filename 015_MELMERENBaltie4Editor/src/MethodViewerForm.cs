@@ -935,7 +935,7 @@ namespace MELMEREN.Baltie4.Editor
     /// </summary>
     private void miEditMethod_Click(object sender, System.EventArgs e)
     {
-      if (IsValidIconMethod(false))
+      if (IsValidIconMethod(true))
       {
         IconMethod iconMethod = ((ObjectWrapper)this.lbHelpersWindow.Items[this.lbHelpersWindow.SelectedRow]).CcObject[0] as IconMethod;
         MELMEREN.Baltie4.IconCode.IconCommand cmd = iconMethod.IconMethodHeader.Icons.FirstCommand;
