@@ -349,7 +349,7 @@ namespace MELMEREN.Baltie4.IconCode
                                             // After a line comment, the remaining icons up to and
                                             // including the end-of-line icon are reset and not
                                             // joined.
-                                            while (icnCounter < block[1] && !DefaultCommandVisitor.Instance.IsEndOfLineCommand(cmd))
+                                            while (icnCounter < block[1] && !DefaultCommandVisitor.Instance.IsEndOfLineCommand(cur))
                                             {
                                                 icnCounter++;
 
