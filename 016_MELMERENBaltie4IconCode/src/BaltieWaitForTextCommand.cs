@@ -86,7 +86,7 @@ namespace MELMEREN.Baltie4.IconCode
         {
             lock (this)
             {
-                if (characterCollections == null || ((IList)characterCollections).Contains(this.ForCharacter.Characters))
+                if (characterCollections == null || (this.ForCharacter != null && ((IList)characterCollections).Contains(this.ForCharacter.Characters)))
                 {
                     table.Add(ForCharacter, "WaitFor");
                 }
