@@ -123,9 +123,9 @@ namespace MELMEREN.Baltie4.IconCode
 		{
 			lock(this)
 			{
-				// A null collection filter means every character is reported. This dereferences
-				// Character, so it expects a character to be set.
-				if(characterCollections == null || ((IList)characterCollections).Contains(this.Character.Characters))
+				// A null collection filter means every reference is reported, a missing character
+				// as null. A filter is matched only by a set character.
+				if(characterCollections == null || (this.Character != null && ((IList)characterCollections).Contains(this.Character.Characters)))
 					table.Add(this.Character, null);
 			}
 		}
