@@ -87,7 +87,7 @@ namespace MELMEREN.Baltie4.IconCode
 					new DateTimeFormatInfo("h", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.HourSmall")),
 					new DateTimeFormatInfo("a", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.HalfOfDay")),
 					new DateTimeFormatInfo("/", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.DayCountFrom")),
-					new DateTimeFormatInfo(",", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.TimeFromMidnight")),
+					new DateTimeFormatInfo(":", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.TimeFromMidnight")),
 					new DateTimeFormatInfo("l", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.IsLeapYear")),
 					new DateTimeFormatInfo("ti", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.Ticks")),
 					new DateTimeFormatInfo("u", LocalizationManager.GetString("MELMEREN.Baltie4.IconCode.DateTimePropertyEnum.UniversalTime")),
