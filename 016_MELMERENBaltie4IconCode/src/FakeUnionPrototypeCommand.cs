@@ -101,6 +101,7 @@ namespace MELMEREN.Baltie4.IconCode
                 throw new ApplicationException(
                     String.Format(CultureInfo.InvariantCulture, "Cannot locate fake union prototype '{0}'.", info.LocalName));
             }
+            SetTypes(prototype.Commands);
         }
 
         #endregion
