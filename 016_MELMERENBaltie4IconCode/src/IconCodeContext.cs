@@ -160,9 +160,9 @@ namespace MELMEREN.Baltie4.IconCode
         /// </summary>
         public void ResetSteps()
         {
-            // Copies the lookahead into currentCommand, so both positions point at the same
+            // Copies currentCommand into the lookahead, so both positions point at the same
             // command again.
-            currentCommand = temporaryCommand;
+            temporaryCommand = currentCommand;
         }
 
         public void GenerateCurrent(GeneratorWriter writer)
