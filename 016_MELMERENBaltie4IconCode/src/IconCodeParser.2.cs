@@ -91,28 +91,28 @@ namespace MELMEREN.Baltie4.IconCode
 					value = "{0}.Date";
 					break;
 				case DateTimePropertyEnum.AddYear:
-					if (!hasArguments) return null; value = "{0}.AddYear({1,})";
+					if (!hasArguments) return null; value = "{0}.AddYears({1,})";
 					break;
 				case DateTimePropertyEnum.AddMonth:
-					if (!hasArguments) return null; value = "{0}.AddMonth({1,})";
+					if (!hasArguments) return null; value = "{0}.AddMonths({1,})";
 					break;
 				case DateTimePropertyEnum.AddDay:
-					if (!hasArguments) return null; value = "{0}.AddDay({1,})";
+					if (!hasArguments) return null; value = "{0}.AddDays({1,})";
 					break;
 				case DateTimePropertyEnum.AddHour:
-					if (!hasArguments) return null; value = "{0}.AddHour({1,})";
+					if (!hasArguments) return null; value = "{0}.AddHours({1,})";
 					break;
 				case DateTimePropertyEnum.AddMinute:
-					if (!hasArguments) return null; value = "{0}.AddMinute({1,})";
+					if (!hasArguments) return null; value = "{0}.AddMinutes({1,})";
 					break;
 				case DateTimePropertyEnum.AddSecond:
-					if (!hasArguments) return null; value = "{0}.AddSecond({1,})";
+					if (!hasArguments) return null; value = "{0}.AddSeconds({1,})";
 					break;
 				case DateTimePropertyEnum.AddMilisecond:
-					if (!hasArguments) return null; value = "{0}.AddMilisecond({1,})";
+					if (!hasArguments) return null; value = "{0}.AddMilliseconds({1,})";
 					break;
 				case DateTimePropertyEnum.HalfOfDay:
-					value = "(({0}.Hour > 11)";
+					value = "(({0}.Hour > 11) ? 1 : 0)";
 					break;
 				case DateTimePropertyEnum.GetCreationTime:
 					if (!hasArguments) return null; value = "System.IO.File.GetCreationTime({0})";
@@ -164,6 +164,7 @@ namespace MELMEREN.Baltie4.IconCode
 			{
 				case DateTimePropertyEnum.CompleteDateTime:
 				case DateTimePropertyEnum.UtcNow:
+				case DateTimePropertyEnum.UniversalTime:
 				case DateTimePropertyEnum.Date:
 				case DateTimePropertyEnum.AddYear:
 				case DateTimePropertyEnum.AddMonth:
