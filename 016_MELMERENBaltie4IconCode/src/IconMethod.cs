@@ -249,10 +249,10 @@ namespace MELMEREN.Baltie4.IconCode
 			formalParameters.SetFlag(IsGeneratedFlagObject, true);
 			
 			this.interfaceType = new TypeReference(this, (MELMEREN.CodeCompletion.ITypeLiteral)null);
-			// This line runs before code is assigned, so the ExternBooleanValue here receives
-			// this.code while it is still null, unlike in the loading constructor.
-			this.isExtern = new ExternBooleanValue( this, this.code );
+			// code is assigned before this line, so the ExternBooleanValue here receives
+			// the assigned this.code, as in the loading constructor.
 			this.code = new CodeValue(this, code);
+			this.isExtern = new ExternBooleanValue( this, this.code );
 
 			this.iconMethodHeader = new IconMethodHeader( this );
 			this.headerLocked = new BooleanValue( this, false );
