@@ -117,9 +117,9 @@ namespace MELMEREN.Baltie4.IconCode
         {
             base.Initialize(info);
 
-            // Text is assigned during base initialization, so hooking it has to wait until here;
-            // the Updated handler is not attached on this path.
+            // Text is assigned during base initialization, so hooking it has to wait until here.
             text.ValueChanged += text_ValueChanged;
+            this.updater.Updated += this.updater_Updated;
             this.updater.Source = this;
         }
 
