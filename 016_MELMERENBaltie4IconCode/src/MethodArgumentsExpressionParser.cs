@@ -26,7 +26,7 @@ namespace MELMEREN.Baltie4.IconCode
 			{
 				if (visitor.IsOpenParenthesisCommand(cmd))
 					SkipParenthesis(ref cmd, (ParenthesisCommand)cmd);
-				if (visitor.IsCloseParenthesisCommand(cmd))
+				else if (visitor.IsCloseParenthesisCommand(cmd))
 				{
 					System.Diagnostics.Debug.Assert(cmd == null || parCmd.GetType() == cmd.GetType());
 					return;
