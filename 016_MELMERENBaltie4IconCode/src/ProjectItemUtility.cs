@@ -21,7 +21,7 @@ namespace MELMEREN.Baltie4.IconCode
 		{
 			// Returns null when there is no project service.
 			IProjectService projectService = (IProjectService) XServiceManager.Services.GetService(typeof(IProjectService));
-			if (projectService == null)
+			if (projectService == null || projectService.CurrentProject == null)
 				return null;
 			
 			return GetIconCodeClass(projectService.CurrentProject);
