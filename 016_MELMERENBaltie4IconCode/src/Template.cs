@@ -593,7 +593,7 @@ namespace MELMEREN.Baltie4.IconCode
 				{
 					if (characterCommands == null)
 					{
-						string[] classes = CharacterCommandNames.Split(',');
+						string[] classes = CharacterCommandNames == null ? new string[0] : CharacterCommandNames.Split(',');
 						CharacterCommandNames = string.Empty;
 
 						List<IconCommand> ics = new List<IconCommand>();
@@ -801,6 +801,7 @@ namespace MELMEREN.Baltie4.IconCode
 			/// </summary>
 			public string[] Split(string value)
 			{
+				if (value == null) return new string[0];
 				List<string> compound = new List<string>(value.Split(';'));
 				for (int i = 0; i < compound.Count; )
 				{
@@ -821,9 +822,9 @@ namespace MELMEREN.Baltie4.IconCode
 				{
 					// The prefix before the last '.' is compared first. Only on a tie is the rest
 					// compared, including the dot, so all types of one namespace stay together.
-					int xi = x.LastIndexOf('.');
+					int xi = Math.Max(x.LastIndexOf('.'), 0);
 					string nx = x.Substring(0, xi);
-					int yi = y.LastIndexOf('.');
+					int yi = Math.Max(y.LastIndexOf('.'), 0);
 					string ny = y.Substring(0, yi);
 
 					int itr = string.Compare(nx, ny);
