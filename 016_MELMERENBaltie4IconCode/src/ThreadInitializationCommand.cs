@@ -102,6 +102,7 @@ namespace MELMEREN.Baltie4.IconCode
                     e.Writer.EndObject();
                     // Lets a long generation be aborted for each emitted icon.
                     context.CheckAbort();
+                    context.MoveNext();
 
                 } while (braceLevel > 0 && context.Current != null);
             }
