@@ -360,6 +360,7 @@ namespace MELMEREN.Baltie4.IconCode
 
 			public IEnumerator GetEnumerator()
 			{
+				enumerator.Reset();
 				return this;
 			}
 

@@ -83,6 +83,18 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void ConstantIconOffersTheSameConstantsEachTimeItIsAsked()
+		{
+			VariableCallCommand constant = new VariableCallCommand();
+			constant.Modifier = MELMEREN.SourceCode.FieldModifier.Constant;
+			int first = 0, second = 0;
+			foreach (object item in ((ICommandsProvider)constant).Commands) first++;
+			foreach (object item in ((ICommandsProvider)constant).Commands) second++;
+			Assert.NotEqual(0, first);
+			Assert.Equal(first, second);
+		}
+
+		[Fact]
 		public void TheEditorsNamesOfDirectionsAndLiteralTypesAreTheSavedValues()
 		{
 			// 015 names the sides of a pair by how they are drawn; the icon code saves Start/End.
