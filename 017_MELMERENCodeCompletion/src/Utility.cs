@@ -759,10 +759,17 @@ namespace MELMEREN.CodeCompletion
 				for (int i = 0; i < count; i++)
 				{
 					// Each type parameter is looked up by name in the map of its own side and
-					// compared in that map's value scope. With type parameters present, both maps
-					// are dereferenced without a null check.
-					ITypeLiteral type1Param = map1[typeParameters1[i].Name];
-					ITypeLiteral type2Param = map2[typeParameters2[i].Name];
+					// compared in that map's value scope.
+					ITypeLiteral type1Param = map1 != null ? map1[typeParameters1[i].Name] : null;
+					ITypeLiteral type2Param = map2 != null ? map2[typeParameters2[i].Name] : null;
+
+					// Unbound parameters of the same declaration match each other by position.
+					if (type1Param == null || type2Param == null)
+					{
+						if (type1Param != type2Param)
+							return false;
+						continue;
+					}
 
 					if (!TypeEquals(type1Param, map1.ValueMap, map1.ValueContext, type2Param, map2.ValueMap, map2.ValueContext, comparer))
 						return false;
@@ -864,6 +871,11 @@ namespace MELMEREN.CodeCompletion
 					return literal;
 
 				case TypeLiteralCategory.Name:
+					TypeSubstitutionMap valueMap = map;
+					ITypeLiteral substituted = SubstituteTypeLiteral(literal, ref valueMap);
+					if (!ReferenceEquals(substituted, literal))
+						return valueMap != null ? ExpandTypeParameters(substituted, valueMap) : substituted;
+
 					GeneralName name = literal.Name;
 					GeneralName expandedName = ExpandTypeParameters(name, map);
 					if (!ReferenceEquals(expandedName, name))
