@@ -550,7 +550,6 @@ namespace MELMEREN.CodeCompletion.XmlDoc {
                                     expectedMembers = ExpectedMembers.Property;
                                 } else {
                                     expectedMembers = ExpectedMembers.Indexer;
-                                    item = string.Empty;
                                 }
                                 break;
                             case 'M':
@@ -571,6 +570,9 @@ namespace MELMEREN.CodeCompletion.XmlDoc {
                             throw new System.ArgumentException(string.Empty, "cref");
                         }
                         item = item.Substring(i + 1);
+                        if (expectedMembers == ExpectedMembers.Indexer) {
+                            item = string.Empty;
+                        }
                     }
 
                     i = item.IndexOf('`');
