@@ -279,7 +279,7 @@ namespace MELMEREN.Debugging {
     if (this.rootScope==null) {
      this.module.Debugger.safeDispatcher.Invoke(
       delegate {
-       if (!IsDisposed) {
+       if (!IsDisposed && this.isuMethod!=null) {
         ISymUnmanagedScope scope;
         try {
          scope=this.isuMethod.GetRootScope();
