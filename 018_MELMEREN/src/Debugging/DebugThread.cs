@@ -335,12 +335,11 @@ namespace MELMEREN.Debugging
             // These checks run before creating an eval, because a suspended, sleeping or
             // unsafe-point thread cannot run the call.
             if (DebugState == DebugThreadDebugState.Suspended) return new DebugValueResult(DebugValueStatus.ErrorSuspended);
-            switch (icdThread.GetUserState()) {
-                case CorDebugUserState.USER_WAIT_SLEEP_JOIN:
-                    return new DebugValueResult(DebugValueStatus.ErrorWaitSleepJoin);
-                case CorDebugUserState.USER_UNSAFE_POINT:
-                    return new DebugValueResult(DebugValueStatus.ErrorUnsafePoint);
-            }
+            CorDebugUserState userState = icdThread.GetUserState();
+            if ((userState & CorDebugUserState.USER_WAIT_SLEEP_JOIN) != 0)
+                return new DebugValueResult(DebugValueStatus.ErrorWaitSleepJoin);
+            if ((userState & CorDebugUserState.USER_UNSAFE_POINT) != 0)
+                return new DebugValueResult(DebugValueStatus.ErrorUnsafePoint);
 
             ICorDebugEval eval = GetEval();
             if (eval == null) return new DebugValueResult(DebugValueStatus.Error);
