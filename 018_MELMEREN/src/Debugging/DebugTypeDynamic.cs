@@ -38,7 +38,7 @@ namespace MELMEREN.Debugging
                 LoadGenericArguments();
                 // Count reflects the cached wrappers, which LoadGenericArguments only grows, never
                 // shrinks.
-                return (uint)genericArguments.Length;
+                return genericArguments == null ? 0u : (uint)genericArguments.Length;
             }
         }
 
