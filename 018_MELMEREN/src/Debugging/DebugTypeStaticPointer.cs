@@ -69,8 +69,9 @@ namespace MELMEREN.Debugging
 			{
 				if (this.IsDisposed) throw new ObjectDisposedException(this.GetType().FullName);
 
-				// Class is always null here, so this line throws NullReferenceException.
-				var cls = this.Class;
+				// The pointer itself has no class; take the app domain from the pointed-to type, or
+				// from the runtime library when that is a pointer too.
+				var cls = this.type.Class ?? this.debugger.GetClassFromRTL("System.Object");
 				var icdAppDomain = cls.icdClass.GetModule().GetAssembly().GetAppDomain();
 
 				return ((ICorDebugAppDomain2)icdAppDomain).GetArrayOrPointerType(
