@@ -992,8 +992,8 @@ namespace MELMEREN.Debugging
                     {
                         return null;
                     }
-                    // The array's exact type is returned here, not the element type taken from it.
-                    ICorDebugType icdType = ((ICorDebugValue2)icdValue).GetExactType();
+                    // The element type is taken from the array's exact type.
+                    ICorDebugType icdType = ((ICorDebugValue2)icdValue).GetExactType().GetFirstTypeParameter();
                     return icdType;
                 }
             }
