@@ -152,7 +152,11 @@ namespace MELMEREN.Debugging
                             call = queue[0];
                             queue.RemoveAt(0);
                             call.Execute();
-                            call.WaitForComplete();
+                            try {
+                                call.WaitForComplete();
+                            } catch {
+                                // A failure belongs to whoever queued that call, not to this caller.
+                            }
                         }
                     }
                 }
@@ -318,6 +322,7 @@ namespace MELMEREN.Debugging
                         Monitor.Wait(isCompleteLock);
                     }
                 }
+                if (exception != null) throw exception;
                 return result;
             }
         }
