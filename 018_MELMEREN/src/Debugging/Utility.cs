@@ -432,15 +432,18 @@ namespace MELMEREN.Debugging
                                 out pdwImplFlags            // [OUT] Put CorMethodImplFlags here.
                             );
 
-                        object localMembers;
+                        ThisModifier localMembers;
                         ITypeLiteral typeLiteral;
+                        int tmp;
+                        object tmp2;
 
                         unsafe
                         {
                             new CorBlobParserType<object, object, object, object>(
                                     new CorBlobReader(ppvSigBlob, pcbSigBlob),
                                     mdImport, null, null
-                                ).ParseFieldSigBlob(out localMembers, out typeLiteral);
+                                ).ParseMethodSigBlob(out localMembers,
+                                    out tmp, out typeLiteral, out tmp2, out tmp);
                         }
 
                         return typeLiteral;
