@@ -1113,7 +1113,7 @@ namespace MELMEREN.CSharpParser
 				lhsSymbol.Data = OnTypeReference(FindComplexTypeBaseOnTheStack(run.Stack, rule.RhsCount), (int)run.Stack[rule, 0].Data);
 				break;
 			case RuleConstants.RANK_SPECIFIERS2: // rank_specifiers ::= rank_specifiers rank_specifier 
-				lhsSymbol.Data = OnTypeReference(run.Stack[rule, 1].Data, (int)run.Stack[rule, 0].Data);
+				lhsSymbol.Data = OnTypeReference(run.Stack[rule, 0].Data, (int)run.Stack[rule, 1].Data);
 				break;
 			case RuleConstants.RANK_SPECIFIER_LBRACKET_RBRACKET:
 				lhsSymbol.Data = (int)run.Stack[rule, 1].Data;

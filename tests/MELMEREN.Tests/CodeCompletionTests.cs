@@ -149,6 +149,14 @@ namespace MELMEREN.Tests
 
 			Assert.Same(DefaultTypeLiteralError.Instance, TypeLiteralBuilder.Parse("int["));
 		}
+
+		[Fact]
+		public void JaggedArrayFieldIsParsedWithItsType()
+		{
+			ExtensionCodeNode root = Parse("class Grid\n{\n\tint[][] cells;\n}\n");
+			ICodeCompletionObject grid = List(c => root.ListTypes("Grid", c)).Single();
+			Assert.Equal("int[][]", List(c => grid.Container.ListNontypeMembers("cells", c)).Single().Type.Format());
+		}
 	
 		[Fact]
 		public void CompletionAfterAStringLocalOfAMethodOffersStringsInstanceMembers()
