@@ -774,7 +774,18 @@ namespace MELMEREN.CSharpParser
 						index++;
 				}
 				else
-					r.Append(TranslateRawCharacter(literal, ref index));
+				{
+					int start = index;
+					try
+					{
+						r.Append(TranslateRawCharacter(literal, ref index));
+					}
+					catch (OverflowException)
+					{
+						// An escape beyond the basic plane is appended as a surrogate pair.
+						r.Append(char.ConvertFromUtf32(Convert.ToInt32(literal.Substring(start + 2, index - start - 2), 16)));
+					}
+				}
 			} // while
 			
 			return r.ToString();
@@ -1048,21 +1059,20 @@ namespace MELMEREN.CSharpParser
 					currentLocation = sourceTokenizer.CurrentLocation;
 					currentPosition = sourceTokenizer.CurrentPosition;
 					lookaheadSymbol = null;
-					Debug.Assert(token != null);
-					
-					return token;
 				}
-				
-				token = sourceTokenizer.Get();
-				currentLocation = sourceTokenizer.CurrentLocation;
-				currentPosition = sourceTokenizer.CurrentPosition;
+				else
+				{
+					token = sourceTokenizer.Get();
+					currentLocation = sourceTokenizer.CurrentLocation;
+					currentPosition = sourceTokenizer.CurrentPosition;
+				}
 				
 				// Only a plain ">" triggers a lookahead read. The split into "GT before GT" or "GT
 				// before GTEQ" gives the grammar a way to tell a shift operator from the ends of
 				// nested generic lists.
 				if (token.Symbol.Equals(Symbol_GT))
 				{
-					// The lookahead token is kept unchanged and handed out by the next Get call.
+					// The lookahead token is handed out and checked the same way by the next Get call.
 					// Meanwhile CurrentLocation and CurrentPosition keep pointing after the ">"
 					// token and not after the lookahead, so callers never see the read-ahead.
 					lookaheadSymbol = sourceTokenizer.Get();
