@@ -81,9 +81,14 @@ namespace MELMEREN.CSharpParser
       /// </summary>
       private void TraceArgumentEnd(Parser.Parser.ParseRun run, Rule rule)
       {
+        this.TraceArgumentEnd(run, rule, 1);
+      }
+
+      private void TraceArgumentEnd(Parser.Parser.ParseRun run, Rule rule, int symbolIndex)
+      {
         if (this.argEndFound)
           return;
-        ParseLocation start = run.Stack[rule, 1].Region.Start;
+        ParseLocation start = run.Stack[rule, symbolIndex].Region.Start;
         if (start >= this.finder.currentParameterEnd)
         {
           this.finder.currentParameterEnd = start;
@@ -151,7 +156,7 @@ namespace MELMEREN.CSharpParser
                   this.finder.resultLocationEnd = stackSymbol.Region.Start;
                   this.callEndFound = true;
                 }
-                this.TraceArgumentEnd(run, rule);
+                this.TraceArgumentEnd(run, rule, 2);
                 break;
             }
             if (this.argEndFound && this.callEndFound)
