@@ -305,7 +305,8 @@ namespace MELMEREN.CSharpParser
             if (stmtList == null)
             {
                 stmtList = new List<CodeStatement>();
-                stmtList.Add((CodeStatement)stmts);
+                if (stmts != null)
+                    stmtList.Add((CodeStatement)stmts);
             }
 
             if (stmts2 != null)
@@ -1254,8 +1255,8 @@ namespace MELMEREN.CSharpParser
                     break;
 
                 case RuleConstants.TYPEOF_EXPRESSION_TYPEOF_LPARAN_RPARAN2: // void type.  AST
-                    // typeof(void) is represented by a null type.
-                    lhsSymbol.Data = new ExprRec(GetValueResolution(SystemTypeObject), new CodeTypeOfExpression((Type)null));
+                    // typeof(void) is represented by System.Void.
+                    lhsSymbol.Data = new ExprRec(GetValueResolution(SystemTypeObject), new CodeTypeOfExpression(typeof(void)));
                     break;
 
                 case RuleConstants.TYPEOF_EXPRESSION_TYPEOF_LPARAN_ERROR_RPARAN:
@@ -1318,7 +1319,7 @@ namespace MELMEREN.CSharpParser
 
                 case RuleConstants.UNARY_EXPRESSION_EXCLAM:
                     {
-                        ParseSymbol baseSym = run.Stack[rule, 0];
+                        ParseSymbol baseSym = run.Stack[rule, 1];
 
                         ExprRec baseRec = (ExprRec)baseSym.Data;
 
@@ -1540,8 +1541,11 @@ namespace MELMEREN.CSharpParser
 
                             // += is only accepted when the left side resolved to an event
                             // reference. Anything else yields no expression.
-                            if ((eventRef = ((ExprRec)run.Stack[rule, 0].Data).CodeExpression as CodeEventReferenceExpression) != null)
-                                lhsSymbol.Data = new ExprRec(DefaultResolutions.EmptyObjectResolution, new CodeAttachEventExpression(eventRef.TargetObject, eventRef.EventName, ((ExprRec)run.Stack[rule, 2].Data).CodeExpression));
+                            ExprRec leftRec = (ExprRec)run.Stack[rule, 0].Data;
+                            ExprRec rightRec = (ExprRec)run.Stack[rule, 2].Data;
+
+                            if (leftRec != null && rightRec != null && (eventRef = leftRec.CodeExpression as CodeEventReferenceExpression) != null)
+                                lhsSymbol.Data = new ExprRec(DefaultResolutions.EmptyObjectResolution, new CodeAttachEventExpression(eventRef.TargetObject, eventRef.EventName, rightRec.CodeExpression));
                             else
                                 lhsSymbol.Data = null;
                         }
@@ -1673,7 +1677,7 @@ namespace MELMEREN.CSharpParser
 
                         CodeStatement stmt = expr as CodeStatement; // AST
 
-                        if (stmt == null)
+                        if (stmt == null && expr != null)
                         {
                             // A declaration initializer can carry several declarators. Only one is
                             // accepted, and an empty list gives no init statement.
@@ -2666,7 +2670,9 @@ namespace MELMEREN.CSharpParser
                 return null;
             }
 
-            CodeArrayCreateExpression expr = new CodeArrayCreateExpression(createType, new CodeExpression[0]);
+            CodeArrayCreateExpression expr = dimSizes.Count == 1
+                ? new CodeArrayCreateExpression(createType, dimSizes[0].CodeExpression)
+                : new CodeArrayCreateExpression(createType, new CodeExpression[0]);
             return new ExprRec(DefaultResolutions.EmptyObjectResolution, expr);
         }
 
