@@ -127,7 +127,7 @@ namespace MELMEREN.CSharpParser
                   end.RegionEnd,
                   c==2
                 );
-                activePoint = ActivePoint.MemberAccessType;
+                activePoint = ActivePoint.MemberAccessGeneral;
                 break;
               }
             }
