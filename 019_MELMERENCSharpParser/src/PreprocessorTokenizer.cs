@@ -26,7 +26,8 @@ public class PreprocessorTokenizer : Tokenizer
 
 	/// <summary>
 	/// The low four bits hold the expected closing directive, and WithinDisabled marks a block
-	/// opened inside skipped input.
+	/// opened inside skipped input. BranchTaken marks a conditional block in which a branch has
+	/// already been taken.
 	/// </summary>
 	[Flags]
 	enum PreprocessorState
@@ -37,6 +38,7 @@ public class PreprocessorTokenizer : Tokenizer
 		ExpectedEndifRegion			= 3,
 		ExpectedMask				= 0x0f,
 		WithinDisabled				= 0x10,
+		BranchTaken					= 0x20,
 	}
 
 	[Conditional("DEBUG")]
@@ -170,6 +172,12 @@ public class PreprocessorTokenizer : Tokenizer
 		preprocessorStack.Push(ignoreInput ? (state | PreprocessorState.WithinDisabled) : state);
 	}
 
+	bool CurrentBranchTaken()
+	{
+		return preprocessorStack != null && preprocessorStack.Count > 0 &&
+			(((PreprocessorState) preprocessorStack.Peek()) & PreprocessorState.BranchTaken) != 0;
+	}
+
 	bool LeavePreprocessorState(PreprocessorState state)
 	{
 		if (preprocessorStack == null || preprocessorStack.Count == 0)
@@ -214,20 +222,21 @@ public class PreprocessorTokenizer : Tokenizer
 					ParsePPIf(ref symbol, out result);
 					// Push before changing ignoreInput so the saved entry holds the outer state,
 					// not the branch result.
-					EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion);
-					ignoreInput = !result;
+					EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion | (result ? PreprocessorState.BranchTaken : (PreprocessorState) 0));
+					ignoreInput = ignoreInput || !result;
 					break;
 				}
 				case "elif":
 				{
+					bool taken = CurrentBranchTaken();
 					if (LeavePreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion))
 					{
 						bool result;
 						ParsePPElif(ref symbol, out result);
 						// The matching Leave above has already restored the outer state, so this
 						// push records it again for the next branch.
-						EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion);
-						ignoreInput = !result;
+						EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion | ((taken || result) ? PreprocessorState.BranchTaken : (PreprocessorState) 0));
+						ignoreInput = ignoreInput || taken || !result;
 					}
 					else
 					{
@@ -237,14 +246,14 @@ public class PreprocessorTokenizer : Tokenizer
 				}
 				case "else":
 				{
-					// Captured before Leave restores the outer state; the else branch takes the
-					// opposite of the branch that ran just before it.
-					bool old = ignoreInput;
+					// Captured before Leave pops the block; the else branch runs only when no
+					// earlier branch was taken.
+					bool taken = CurrentBranchTaken();
 					if (LeavePreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion))
 					{
 						ParsePPElse(ref symbol);
 						EnterPreprocessorState(PreprocessorState.ExpectedEndifRegion);
-						ignoreInput = !old;
+						ignoreInput = ignoreInput || taken;
 					}
 					else
 					{
@@ -366,13 +375,19 @@ public class PreprocessorTokenizer : Tokenizer
 	void ParsePPError(ref ParseSymbol symbol)
 	{
 		string message = ParsePPMessage(ref symbol);
-		OnPreprocessorMessage(message, PreprocessorMessageType.Error);
+		if (!ignoreInput)
+		{
+			OnPreprocessorMessage(message, PreprocessorMessageType.Error);
+		}
 	}
 
 	void ParsePPWarning(ref ParseSymbol symbol)
 	{
 		string message = ParsePPMessage(ref symbol);
-		OnPreprocessorMessage(message, PreprocessorMessageType.Warning);
+		if (!ignoreInput)
+		{
+			OnPreprocessorMessage(message, PreprocessorMessageType.Warning);
+		}
 	}
 
 	void ParsePPPragma(ref ParseSymbol symbol)
@@ -575,7 +590,8 @@ public class PreprocessorTokenizer : Tokenizer
 		ppValid = true;
 		if (symbol != null)
 		{
-			if (symbol.Symbol.Type != SymbolType.LineComment)
+			if (symbol.Symbol.Type != SymbolType.LineComment && symbol.Symbol.Type != SymbolType.WhiteSpace &&
+				symbol.Symbol.Type != SymbolType.EOF)
 			{
 				ReportPPError(LocalizationManager.GetString("MELMEREN.CSharpParser.CSharpParser.PPExpectedEOLOrLineComment"), symbol);
 			}
@@ -627,6 +643,11 @@ public class PreprocessorTokenizer : Tokenizer
 		{
 			StringBuilder builder = new StringBuilder();
 			string data = (string) symbol.Data;
+			if (symbol.Symbol.Type == SymbolType.EOF ||
+				(symbol.Symbol.Type == SymbolType.WhiteSpace && CSharpNewLineCharacterFinder.Instance.FindNewLineCharacter(data) >= 0))
+			{
+				return String.Empty;
+			}
 			while (true)
 			{
 				// The message begins with the current token's text and keeps the inner spacing up

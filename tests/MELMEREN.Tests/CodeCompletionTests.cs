@@ -157,6 +157,21 @@ namespace MELMEREN.Tests
 			ICodeCompletionObject grid = List(c => root.ListTypes("Grid", c)).Single();
 			Assert.Equal("int[][]", List(c => grid.Container.ListNontypeMembers("cells", c)).Single().Type.Format());
 		}
+
+		[Fact]
+		public void RegionsAndConditionalsKeepExactlyTheMembersCompiled()
+		{
+			// The line after #endregion stays; nested or later true branches of a skipped or taken
+			// #if do not come in.
+			ExtensionCodeNode root = Parse(
+				"class Box\n{\n" +
+				"#region Fields\n\tint a;\n#endregion\n\tint b;\n" +
+				"#if false\n#if true\n\tint hidden;\n#endif\n#else\n\tint c;\n#endif\n" +
+				"#if true\n\tint d;\n#elif true\n\tint e;\n#endif\n" +
+				"}\n");
+			ICodeCompletionObject box = List(c => root.ListTypes("Box", c)).Single();
+			Assert.Equal(new[] { "a", "b", "c", "d" }, List(c => box.Container.ListNontypeMembers(null, c)).Select(m => m.Name).ToArray());
+		}
 	
 		[Fact]
 		public void CompletionAfterAStringLocalOfAMethodOffersStringsInstanceMembers()
