@@ -31,10 +31,13 @@ namespace MELMEREN.GAC
     
     /// <summary>Flags wether the full cache already has been filled with all GAC items.</summary>
     private bool fullCacheDone;
+
+    /// <summary>Holds the simple names whose locations have already been scanned.</summary>
+    private readonly Hashtable scannedNames = new Hashtable(StringComparer.InvariantCultureIgnoreCase);
     
     /// <summary>Stores all assemblies in persistant cache indexed by simple name.
     /// Holdes alll assemblies stored in the cache. Initialized with an empty map.</summary>
-    private static Hashtable persistantAssemblyNameCache;
+    private Hashtable persistantAssemblyNameCache;
 
     /// <summary>Flags wether the persistant chache already has been loaded.</summary>
     private bool cacheLoaded;
@@ -259,8 +262,8 @@ namespace MELMEREN.GAC
           }
           catch (System.Security.SecurityException)
           {
-            // A denied subkey stops the remaining subkeys as well, and so does a subkey without a
-            // default value at the check below. Subkeys that were already added stay added.
+            // A denied subkey stops the remaining subkeys as well. Subkeys that were already added
+            // stay added.
             return false;
           }
           
@@ -270,7 +273,7 @@ namespace MELMEREN.GAC
             object val = node.GetValue (null);
 
             if (val == null)
-              return false;
+              continue;
 
             AddAssemblyLocation (val.ToString(), depth);
           }
@@ -517,6 +520,7 @@ namespace MELMEREN.GAC
           this.assemblyNameCache.Clear();
           this.fullCacheDone = false;
         }
+        this.scannedNames.Clear();
       }
     }
 
@@ -527,9 +531,7 @@ namespace MELMEREN.GAC
       {
         lock (this.SyncRoot)
         {
-          // The persistent table is static and shared by both instances. Whichever instance
-          // touches it first loads only its own cache file into it, and the other instance's file
-          // is never read.
+          // Each instance has its own persistent table and loads only its own cache file into it.
           if (persistantAssemblyNameCache == null)
           {
             persistantAssemblyNameCache = new Hashtable(512, StringComparer.InvariantCultureIgnoreCase);
@@ -596,7 +598,7 @@ namespace MELMEREN.GAC
           // Resolve and save all entries.
           foreach (AssemblyName an in this) // getting down the complete path can take a while
           {
-            if (AssemblyNameCache[an.Name] == null)
+            if (!this.IsCached(an))
             {
               CacheUp(an);
             }
@@ -614,23 +616,45 @@ namespace MELMEREN.GAC
       lock (this.SyncRoot)
       {
 
-        // A name is scanned only once per cache lifetime. This also holds if the earlier scan
-        // found just some versions, for example after CacheUp(AssemblyName) added a single entry.
-        if (AssemblyNameCache[assemblyName] != null)
+        // A name is scanned only once per cache lifetime. Entries added singly by
+        // CacheUp(AssemblyName) do not count as a scan.
+        if (this.scannedNames[assemblyName] != null)
         {
           return;
         }
+        this.scannedNames[assemblyName] = assemblyName;
 
         long t1d = DateTime.Now.Ticks;
 
         AssemblyLocationsAssemblyEnumerator cacheEnumerator = new AssemblyLocationsAssemblyEnumerator(this, assemblyName);
         while (cacheEnumerator.MoveNext())
         {
-          CacheUp(cacheEnumerator.Current);
+          if (!this.IsCached(cacheEnumerator.Current))
+          {
+            CacheUp(cacheEnumerator.Current);
+          }
         }
 
         long t2d = DateTime.Now.Ticks;
       }
+    }
+
+    /// <summary>Tests wether an assembly from the same file is already in the runtime cache.</summary>
+    private bool IsCached(AssemblyName an)
+    {
+      List<AssemblyName> list = (List<AssemblyName>) this.AssemblyNameCache[an.Name];
+      if (list == null)
+      {
+        return false;
+      }
+      foreach (AssemblyName cached in list)
+      {
+        if (string.Equals(cached.CodeBase, an.CodeBase, StringComparison.OrdinalIgnoreCase))
+        {
+          return true;
+        }
+      }
+      return false;
     }
 
     /// <summary>Flushes the caches. Looks into all existing <see cref="AssemblyLocations"/>.</summary>
@@ -691,9 +715,9 @@ namespace MELMEREN.GAC
                 an.CodeBase = tok[1];
                 an.Version = new Version(tok[2]);
                 
-                // Re-enters PersistantAssemblyNameCache while it is still being built; the static
-                // field is already assigned at that point, so this returns the same table and does
-                // not load again.
+                // Re-enters PersistantAssemblyNameCache while it is still being built; the field is
+                // already assigned at that point, so this returns the same table and does not load
+                // again.
                 List<AssemblyName> al = (List<AssemblyName>) this.PersistantAssemblyNameCache[an.Name];
                 if (al == null)
                 {
@@ -834,8 +858,8 @@ namespace MELMEREN.GAC
             }
         }
 
-        // Scans the locations only when the runtime cache has no entry for this name yet; after
-        // that the list is reused until a new location is added.
+        // Scans the locations only when this name has not been scanned yet; after that the list
+        // is reused until a new location is added.
         this.CacheUp(name);
 
         List<AssemblyName> list = (List<AssemblyName>) AssemblyNameCache[name];
