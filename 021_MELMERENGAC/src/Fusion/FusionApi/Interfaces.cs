@@ -177,6 +177,7 @@ namespace MELMEREN.GAC.Fusion.FusionApi
 			IntPtr pvProperty,
 			uint cbProperty);
 
+		[PreserveSig]
 		int GetProperty(
 			ASM_NAME PropertyId,
 			IntPtr pvProperty,
@@ -188,6 +189,7 @@ namespace MELMEREN.GAC.Fusion.FusionApi
 		/// </summary>
 		void Finalize();
 
+		[PreserveSig]
 		int GetDisplayName(
 			[MarshalAs(UnmanagedType.LPWStr)] StringBuilder pDisplayName,
 			ref uint pccDisplayName,
