@@ -194,7 +194,22 @@ namespace MELMEREN.IDE
 		/// </summary>
 		protected void InternalCallRoutine()
 		{
-			ParserThreadRoutine();
+			try
+			{
+				JobRun();
+			}
+			catch(ThreadAbortException)
+			{
+			}
+			catch(ThreadInterruptedException)
+			{
+			}
+			catch(Exception e)
+			{
+				ErrorReportingLogger.ReportNonfatalException(e);
+			}
+
+			JobDone();
 		}
 
 		private void ParserThreadRoutine()
@@ -203,12 +218,14 @@ namespace MELMEREN.IDE
 			// output.
 			Thread.CurrentThread.CurrentUICulture = LocalizationManager.CurrentUICulture;
  
-			while(true)
+			while(!IsDisposed)
 			{
 				// Signalled only while the worker is idle; Wait polls this event to know the
 				// previous run is over.
 				syncReady.Set();
 				syncStarter.WaitOne();
+				if (IsDisposed)
+					break;
 				// Reset before signalling the starter so that once Start returns, Wait blocks
 				// until JobDone has finished and the loop sets this event again.
 				syncReady.Reset();
@@ -278,6 +295,8 @@ namespace MELMEREN.IDE
 					// Marked disposed even if Shutdown throws, so polling loops in Wait and Start
 					// exit.
 					disposed = true;
+					if (disposing)
+						syncStarter.Set();
 				}
 			}
 		}

@@ -140,6 +140,35 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		private sealed class CountingJob : BackgroundJobDriver
+		{
+			public int Runs;
+
+			protected override void OnWaiting() { }
+			protected override void SignalTermination() { }
+			protected override void JobInit() { }
+			protected override void JobRun() { Runs++; }
+			protected override void JobDone() { }
+			public void Run() { Start(); Join(); }
+			public void RunHere() { InternalCallRoutine(); }
+			public System.Threading.Thread Worker { get { return JobThread; } }
+		}
+
+		// A job runs on its worker or, forced, on the caller's thread and returns; disposing it
+		// ends the worker.
+		[Fact]
+		public void BackgroundJobRunsAndItsWorkerEndsOnDispose()
+		{
+			CountingJob job = new CountingJob();
+			job.Run();
+			System.Threading.Thread caller = new System.Threading.Thread(job.RunHere) { IsBackground = true };
+			caller.Start();
+			Assert.True(caller.Join(5000));
+			Assert.Equal(2, job.Runs);
+			job.Dispose();
+			Assert.True(job.Worker.Join(5000));
+		}
+
 		private sealed class CountingPage : SettingsPageControl
 		{
 			public int Commits;
