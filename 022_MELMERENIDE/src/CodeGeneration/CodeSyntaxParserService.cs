@@ -96,6 +96,7 @@ namespace MELMEREN.IDE.CodeGeneration
 		{
 			private CSharpParser.CSharpParser parser;
 			private Tokenizer input;
+			private string text;
 			private CodeLocation location;
 			private CodeLocation currentLocation;
 			private CodeSyntaxParserService parentService;
@@ -121,6 +122,7 @@ namespace MELMEREN.IDE.CodeGeneration
 				lock (this)
 				{
 					this.input = input;
+					this.text = t;
 					this.location = location;
 
 					Start();
@@ -135,6 +137,8 @@ namespace MELMEREN.IDE.CodeGeneration
 				{
 					lock (this)
 					{
+						if (text != null)
+							input = new CSharpTokenizer(new ScannerReader(new StringReader(text)));
 						Start();
 					}
 				}
