@@ -48,6 +48,7 @@ namespace MELMEREN.IDE.CodeGeneration
                 // time.
                 timer.AutoReset = false;
                 timer.Interval = InstantCodeProperties.DefaultInterval;
+                TimerInternal = InstantCodeProperties.TimerInternal;
 
                 ICodeStyleService codeStyleService = (ICodeStyleService)XServiceManager.Services[typeof(ICodeStyleService)];
                 codeStyleService.CodeStyleChanged += new EventHandler(service_CodeStyleChanged);
@@ -274,10 +275,11 @@ namespace MELMEREN.IDE.CodeGeneration
                         // failures only schedule a retry.
                         if (exceptionMaxLimit <= exceptionCount)
                         {
-                            // Invoke blocks the job thread until the active form has handled the
-                            // error.
-                            if (Form.ActiveForm != null)
-                                Form.ActiveForm.Invoke(new ShowErrorInvoker(ShowError), new object[] { ex });
+                            // BeginInvoke posts the error to the active form without blocking the
+                            // job thread.
+                            Form activeForm = Form.ActiveForm;
+                            if (activeForm != null)
+                                activeForm.BeginInvoke(new ShowErrorInvoker(ShowError), new object[] { ex });
                             exceptionCount = 0;
                         }
                         else
