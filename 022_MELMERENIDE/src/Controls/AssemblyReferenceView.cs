@@ -61,9 +61,9 @@ namespace MELMEREN.IDE.Controls
 		
 		public void AddAssemblyName(AssemblyName name)
 		{
-			// Duplicates are skipped; AssemblyName does not override Equals, so Contains matches
-			// only the same instance, not an equal name.
-			if (asmNames.Contains(name))
+			// Duplicates are skipped; AssemblyName does not override Equals, so names are
+			// compared by FullName rather than by instance.
+			if (asmNames.Exists(delegate(AssemblyName n) { return n.FullName == name.FullName; }))
 				return;
 			// BeginUpdate and EndUpdate nest, so a caller's outer BeginUpdate still defers
 			// repainting across many adds.
