@@ -287,12 +287,13 @@ namespace MELMEREN.IDE.Controls
 				if (dlgAdd.ShowDialog(this) == DialogResult.OK)
 				{
 					IReference[] addedReferences = dlgAdd.SelectedReferences;
-					// A null selection adds nothing, yet the event below still fires and then
-					// throws because the event args reject null.
+					// A null selection adds nothing and raises no event, because the event args
+					// reject null.
 					if (addedReferences != null)
 						foreach(IReference r in addedReferences)
 							references.Add(r);
-					FireReferencesAdded(new AssemblyReferencesEventArgs(addedReferences));
+					if (addedReferences != null)
+						FireReferencesAdded(new AssemblyReferencesEventArgs(addedReferences));
 
 					RepopulateList();
 				}
