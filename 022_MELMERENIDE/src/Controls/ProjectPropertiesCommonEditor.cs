@@ -636,7 +636,15 @@ namespace MELMEREN.IDE.Controls
 			// Cached on the combined path, so the icon file is reopened only when the project
 			// folder or icon text changes, not on every repaint; a failed load is also cached as
 			// null until the path changes.
-			string fileName = Path.Combine(projectFullPath, this.tbApplicationIcon.Text);
+			string fileName;
+			try
+			{
+				fileName = Path.Combine(projectFullPath, this.tbApplicationIcon.Text);
+			}
+			catch (ArgumentException)
+			{
+				fileName = String.Empty;
+			}
 			
 			// check whether to load the icon
 			if (fileName != this.oldFileName)
