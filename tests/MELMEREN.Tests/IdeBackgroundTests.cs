@@ -176,6 +176,27 @@ namespace MELMEREN.Tests
 			protected internal override void OnCommit() { Commits++; }
 		}
 
+		// A hidden page gets no node in the options tree, and the visible pages after it still do.
+		[Fact]
+		public void SettingsTreeShowsTheVisiblePagesAfterAHiddenOne()
+		{
+			Start();
+			using (SettingsControl control = new SettingsControl())
+			{
+				SettingsPageControl hidden = new SettingsPageControl();
+				hidden.PageVisible = false;
+				SettingsPageControl group = new SettingsPageControl();
+				SettingsPageControl hiddenChild = new SettingsPageControl();
+				hiddenChild.PageVisible = false;
+				group.SettingsPageCollection.Add(hiddenChild);
+				group.SettingsPageCollection.Add(new SettingsPageControl());
+				control.SettingsPageCollection.Add(hidden);
+				control.SettingsPageCollection.Add(group);
+				TreeView tree = (TreeView)typeof(SettingsControl).GetField("treeView1", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);
+				Assert.Equal(1, Assert.Single(tree.Nodes.Cast<TreeNode>()).Nodes.Count);
+			}
+		}
+
 		// The options dialog shows the environment pages, commits the changed ones on OK and
 		// leaves them to their group.
 		[Fact]

@@ -433,22 +433,22 @@ namespace MELMEREN.IDE.Controls
 			PageTreeNode node = new PageTreeNode(page, page.PageName, classBrowserIconService.EmptyIndex, classBrowserIconService.EmptyIndex);
 			
 			// A container with no node is the top-level page, so the new node goes to the tree
-			// root.
+			// root. Hidden pages before it have no node, so the index is capped at the node count.
 			if (containerNode != null) {
-				containerNode.Nodes.Insert(index, node);
+				containerNode.Nodes.Insert(Math.Min(index, containerNode.Nodes.Count), node);
 			} else {
-				treeView1.Nodes.Insert(index, node);
+				treeView1.Nodes.Insert(Math.Min(index, treeView1.Nodes.Count), node);
 			}
 
-			int visibleIndex = 0;
+			int subIndex = 0;
 			
 			foreach (SettingsPageControl subpage in page.SettingsPageCollection) {
 				if(subpage.PageVisible){
-					// Children are numbered by visible position only, so hidden subpages leave no
-					// gaps in the tree. Note that each call reads collection[visibleIndex] itself
-					// rather than the subpage in hand.
-					InsertPage(visibleIndex++, page.SettingsPageCollection, page);
+					// Children are numbered by their position in the collection. Note that each
+					// call reads collection[subIndex] itself rather than the subpage in hand.
+					InsertPage(subIndex, page.SettingsPageCollection, page);
 				}
+				subIndex++;
 			}
 		}
 
