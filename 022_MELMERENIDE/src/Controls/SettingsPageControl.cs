@@ -25,7 +25,8 @@ namespace MELMEREN.IDE.Controls
 			if (disposing)
 			{
 				// reset fields
-				collection.Clear();
+				if (null != collection)
+					collection.Clear();
 				collection = null;
 				parentPage = null;
 				isDirty = false;
