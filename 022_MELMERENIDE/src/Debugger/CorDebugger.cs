@@ -542,7 +542,7 @@ namespace MELMEREN.IDE.Debugger
         {
             CheckIsDisposed();
 
-            bool isDirtyTracked = this.solutionIsDirtyTracker.IsDirtyTracked;
+            bool isDirtyTracked = this.solutionIsDirtyTracker != null && this.solutionIsDirtyTracker.IsDirtyTracked;
             return true;
         }
 
