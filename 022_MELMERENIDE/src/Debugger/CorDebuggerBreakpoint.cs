@@ -175,7 +175,7 @@ namespace MELMEREN.IDE.Debugger
 				{
 					// The first sequence point matching line y decides the result. If none
 					// matches, debugMethod stays set, the while loop ends, and y is returned.
-					if(methodSP.LineNum[i] >= y && methodSP.LineNumEnd[i] <= y)
+					if(methodSP.LineNum[i] <= y && methodSP.LineNumEnd[i] >= y)
 					{
 						return (int)methodSP.LineNum[i];
 					}
