@@ -151,6 +151,8 @@ namespace MELMEREN.IDE.Debugger {
                             this.controller.CorDebuggerImpl.LoadDebugDocument -= new MELMEREN.Debugging.LoadDebugDocumentEventHandler(CorDebuggerImpl_LoadDebugDocument);
                             this.controller.CorDebuggerImpl.BreakpointHit -= new MELMEREN.Debugging.BreakpointEventHandler(CorDebuggerImpl_BreakpointHit);
                             this.controller.CorDebugger.Starting -= Debugger_Stating;
+                            ((BreakpointCollection) this.controller.CorDebugger.Breakpoints).Inserted -= new CollectionChangeHandler(CorDebuggerBreakpointController_Inserted);
+                            ((BreakpointCollection) this.controller.CorDebugger.Breakpoints).Removed -= new CollectionChangeHandler(CorDebuggerBreakpointController_Removed);
 
                             lock (this.controller.CorDebugger.Breakpoints.SyncRoot) {
                                 foreach (CorDebuggerBreakpoint breakpoint in this.controller.CorDebugger.Breakpoints) {
