@@ -764,7 +764,7 @@ namespace MELMEREN.IDE.Debugger
 				
 				// ToString is evaluated only when the thread still has a live frame. Otherwise the
 				// message is used instead.
-				if (!args.Thread.IsDisposing && !args.Thread.IsDisposed && !args.Thread.CurrentFrame.IsNull)
+				if (value != null && !args.Thread.IsDisposing && !args.Thread.IsDisposed && !args.Thread.CurrentFrame.IsNull)
 				{
 					DebugValueResult strVal = value.EvaluateToString(args.Thread.CurrentFrame);
 					
