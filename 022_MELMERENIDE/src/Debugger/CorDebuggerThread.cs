@@ -223,6 +223,8 @@ namespace MELMEREN.IDE.Debugger
 						corDebuggerStackFrame.Refresh();
 					else
 						break;
+					if (!stackFramesHasDebugInfo && currentStackFrames[index].HasDebugInfo)
+						stackFramesHasDebugInfo = true;
 					++index;
 				}
 
