@@ -268,7 +268,7 @@ namespace MELMEREN.IDE.Debugger
             public override string GetValueToString()
             {
                 string message;
-                if (FormatValueResultKind(this.ValueExpression.resultKind, out message))
+                if (this.ValueExpression != null && FormatValueResultKind(this.ValueExpression.resultKind, out message))
                     return message;
                 return Error_CannotObtainValue;
             }
