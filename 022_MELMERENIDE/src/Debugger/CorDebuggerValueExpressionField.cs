@@ -62,7 +62,7 @@ namespace MELMEREN.IDE.Debugger
             if (disposed)
                 throw new ObjectDisposedException("this");
 
-            if (obj == null)
+            if (obj == null || debugField == null)
             {
                 resultKind = DebugValueStatus.Undefined;
                 return null;
