@@ -85,11 +85,13 @@ namespace MELMEREN.IDE.Debugger {
 			// Append message to the list of messages to write.
 			// Start output writer if idle.
 			bool writerIdle = true;
+			int queuedCount = 0;
 			OutputItem item = new OutputItem();
 			item.Message = message;
 			item.Filter = filter;
 			lock( writeLock ) {
 				outputList.Add( item );
+				queuedCount = outputList.Count;
 				if( processing ) 
 					writerIdle = false;
 			}
@@ -100,7 +102,7 @@ namespace MELMEREN.IDE.Debugger {
 				if( window.IsHandleCreated && !window.IsDisposed ) {
 					if( window.InvokeRequired ) {
 						// ignore, if already queued (into the MainWindow message queue) for output writing
-						if( outputList.Count == 1 )
+						if( queuedCount == 1 )
 							window.BeginInvoke( new MethodInvoker( __WriteToListeners ) );
 					} else {
 						__WriteToListeners();
@@ -172,6 +174,10 @@ namespace MELMEREN.IDE.Debugger {
 			} catch( XThreadAbortException ) {
 				throw;
 			} catch( System.Exception ex ) {
+				lock( writeLock ) {
+					outputList.Clear();
+					processing = false;
+				}
 				ErrorReportingLogger.ReportNonfatalException( ex );
 			}
 		}
