@@ -42,9 +42,9 @@ namespace MELMEREN.IDE.GraphAlgorithms.AutoLayout
 				foreach (DictionaryEntry de in edgeTable)
 				{
 					ForceBasedPlacementAlgorithm.EdgeInfo ei = (ForceBasedPlacementAlgorithm.EdgeInfo)de.Value;
-					// Lengths are saved for all edges before any force is applied, so every edge
-					// sees the same snapshot this iteration.
-					ei.SavedLength = ei.Start.CalcDistance(ei.End);
+					// Every edge's rest length is set to k before any force is applied, so each
+					// edge pulls or pushes its ends towards that length this iteration.
+					ei.SavedLength = k;
 				}
 				foreach (DictionaryEntry de in edgeTable)
 				{
@@ -59,8 +59,9 @@ namespace MELMEREN.IDE.GraphAlgorithms.AutoLayout
 						{
 							d = DefaultMinDistance;
 						}
-						// With SavedLength equal to the current distance d, f is 0; e.g. 30 and 20
-						// give 10/60, about 0.17.
+						// An edge longer than SavedLength gets a negative f that pulls its ends
+						// together, a shorter one pushes them apart; e.g. 30 and 20 give 10/60,
+						// about 0.17.
 						float f = (ei.SavedLength - d) / (3 * d);
 						end.ApplyForce(start, f);
 						start.ApplyForce(end, f);
