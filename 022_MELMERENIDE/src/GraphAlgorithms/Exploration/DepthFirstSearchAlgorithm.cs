@@ -40,6 +40,7 @@ namespace MELMEREN.IDE.GraphAlgorithms.Exploration
                 // closed.
                 if (item.IsOpen) {
                     item.state = 2;
+                    OnNodeClosed(new NodeEventArgs(item));
                     continue;
                 }
                 if (item.IsClosed) {
