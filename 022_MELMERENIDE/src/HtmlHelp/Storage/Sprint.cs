@@ -45,11 +45,11 @@ namespace MELMEREN.IDE.HtmlHelp.Storage
 		/// on failure.
 		/// </summary>
 		[PreserveSig]
-		int ReadAt(long ulOffset,out IntPtr pv,			
-			[In] int cb);
+		int ReadAt(long ulOffset,IntPtr pv,			
+			[In] int cb, out int pcbRead);
 		[PreserveSig]
 		int WriteAt(long ulOffset,
-			IntPtr pv, int cb);
+			IntPtr pv, int cb, out int pcbWritten);
 		void Flush();
 		void SetSize(long cb);
 		void LockRegion(long libOffset,long cb,int dwLockType);
