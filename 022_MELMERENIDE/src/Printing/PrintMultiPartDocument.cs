@@ -42,7 +42,7 @@ namespace MELMEREN.IDE.Printing {
 					
 				PrintPageEventArgs pd = new PrintPageEventArgs (e.Graphics, bounds, e.PageBounds, e.PageSettings);
 
-				header.headerMargin = pd.PageSettings.Margins;
+				header.headerMargin = (Margins) pd.PageSettings.Margins.Clone();
 				header.headerBoundsMargin = new Rectangle(header.headerMargin.Left, 
 					header.headerMargin.Top, 
 					e.PageBounds.Width - (header.headerMargin.Left + header.headerMargin.Right), 
@@ -134,7 +134,7 @@ namespace MELMEREN.IDE.Printing {
 				// ToPage is 1-based and inclusive, so the index must stay below it.
 				e.HasMorePages=e.HasMorePages && currentPrintingPage<e.PageSettings.PrinterSettings.ToPage;
 		   }
-		   if (e.HasMorePages && currentPartId + 1 < parts.Count && currentPrintingPage == parts[currentPartId + 1].InternalStartPageNumber) currentPartId++;
+		   while (e.HasMorePages && currentPartId + 1 < parts.Count && currentPrintingPage == parts[currentPartId + 1].InternalStartPageNumber) currentPartId++;
 
 		   // Collated: after the last page the whole range starts over until Copies runs out.
 		   // Example: 2 copies of 3 pages prints 1,2,3,1,2,3.
