@@ -47,6 +47,29 @@ namespace MELMEREN.Tests
 			Assert.True(((IMenuIconService)XServiceManager.Services[typeof(IMenuIconService)]).Icons.GetImageIndex("File.Exit") > 0);
 		}
 
+		// A code style change keeps the indent size stored meanwhile, which the service reads back.
+		[Fact]
+		public void CodeStyleChangeKeepsTheOtherStoredSettings()
+		{
+			RegisterOnce();
+			MELMEREN.SourceCode.ICodeStyleService style = (MELMEREN.SourceCode.ICodeStyleService)XServiceManager.Services[typeof(MELMEREN.SourceCode.ICodeStyleService)];
+			XUserSettings.Key key = ((IPropertyService)XServiceManager.Services[typeof(IPropertyService)]).RootKey.OpenSubKey("CodeStyleService");
+			int indent = style.IndentSize;
+			bool together = style.BracesLayout.PlaceEmptyTogether;
+			try
+			{
+				key.SetInt32Value("IndentSize", indent + 3);
+				style.BracesLayout.PlaceEmptyTogether = !together;
+				Assert.Equal(indent + 3, key.GetInt32Value("IndentSize", 0));
+				Assert.Equal(indent + 3, style.IndentSize);
+			}
+			finally
+			{
+				style.BracesLayout.PlaceEmptyTogether = together;
+				style.IndentSize = indent;
+			}
+		}
+
 		[Fact]
 		public void MainWindowBuildsItsMenusFromTheCommandNames()
 		{

@@ -54,6 +54,7 @@ namespace MELMEREN.IDE.Services
 			get	{ Check(); return parenthesisLayoutStyleOther; }
 			set 
 			{ 
+				Check();
 				if (value != parenthesisLayoutStyleOther)
 				{
 					parenthesisLayoutStyleOther = value;
@@ -78,13 +79,11 @@ namespace MELMEREN.IDE.Services
 			}
 		}
 		/// <summary>
-		/// Listeners are told before the values are written, and every setting is written again,
+		/// Listeners are told after the values are written, and every setting is written again,
 		/// not just the one that changed.
 		/// </summary>
 		private void Update()
 		{
-			if (CodeStyleChanged != null)
-				CodeStyleChanged(this, EventArgs.Empty);
 			key.SetInt32Value("IndentSize", indentSize);
 			key.SetBooleanValue("PlaceEmptyTogether", placeEmptyTogether);
 			key.SetInt32Value("ParenthesisLayoutStyleMemberDeclaration", (int)parenthesisLayoutStyleMemberDeclaration);
@@ -93,6 +92,8 @@ namespace MELMEREN.IDE.Services
 			// The fields now match what was stored, so no reload is needed, even if
 			// KeyValueChanged cleared the flag while the values were written.
 			loaded = true;
+			if (CodeStyleChanged != null)
+				CodeStyleChanged(this, EventArgs.Empty);
 		}
 
 		public bool PlaceEmptyTogether
@@ -104,6 +105,7 @@ namespace MELMEREN.IDE.Services
 			}
 			set 
 			{
+				Check();
 				if (value != placeEmptyTogether)
 				{
 					placeEmptyTogether = value;
@@ -117,6 +119,7 @@ namespace MELMEREN.IDE.Services
 			get	{ Check(); return parenthesisLayoutStyleTypeAndNamespaceDeclaration; }
 			set 
 			{ 
+				Check();
 				if (value != parenthesisLayoutStyleTypeAndNamespaceDeclaration)
 				{
 					parenthesisLayoutStyleTypeAndNamespaceDeclaration = value;
@@ -130,6 +133,7 @@ namespace MELMEREN.IDE.Services
 			get	{ Check(); return parenthesisLayoutStyleMemberDeclaration; }
 			set 
 			{ 
+				Check();
 				if (value != parenthesisLayoutStyleMemberDeclaration)
 				{
 					parenthesisLayoutStyleMemberDeclaration = value;
@@ -140,11 +144,11 @@ namespace MELMEREN.IDE.Services
 
 		public int IndentSize
 		{
-			// Unlike the other getters this one does not call Check, so it can return a value that
-			// has not been loaded yet.
-			get { return indentSize; }
+			// Like the other getters this one calls Check, so it returns the stored value.
+			get { Check(); return indentSize; }
 			set
 			{
+				Check();
 				if (value != indentSize)
 				{
 					indentSize = value;
