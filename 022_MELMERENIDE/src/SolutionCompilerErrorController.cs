@@ -97,10 +97,9 @@ namespace MELMEREN.IDE {
                 if( ide.MainWindow.IsHandleCreated && !ide.MainWindow.IsDisposed ) {
                     // Waits until the previous marshalled call has taken its project out of the
                     // shared field, so one project is never overwritten by another.
-                    while( this.sender != null ) {
+                    while( Interlocked.CompareExchange( ref this.sender, sender, null ) != null ) {
                         Thread.Sleep( 200 );
                     }
-                    this.sender = sender;
                     ide.MainWindow.BeginInvoke( new EventHandler( OnBuildInfoAvailable ), new object[] { sender, e } );
                 }
             }
