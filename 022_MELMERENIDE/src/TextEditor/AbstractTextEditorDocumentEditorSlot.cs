@@ -47,6 +47,7 @@ namespace MELMEREN.IDE.TextEditor {
 		protected override void Dispose(bool disposing) {
 			if(disposing) {
 				this.gutterBar.TextEditor.RemoveKeyboardController(this.keyboardController);
+				textEditor_Controller_DocumentChanging(this,EventArgs.Empty);
 				this.gutterBar.Paint-=new TextPointGutterBarPaintEventHandler(gutterBar_Paint);
 				this.gutterBar.MouseClick-=new GutterBarMouseEventHandler(gutterBar_MouseClick);
 				this.gutterBar.TextEditor.Controller.DocumentChanging-=new EventHandler(textEditor_Controller_DocumentChanging);
