@@ -268,6 +268,7 @@ namespace MELMEREN.IDE.TextEditor {
 					te.AutoListMembers=autoListMembers;
 					te.AutoListParameters=autoListParameters;
 					te.AutoListDelay=autoListDelay;
+					te.CCAdvancedMemberList=showAdvancedMembers;
 				}
 			}
 		}
