@@ -172,9 +172,10 @@ namespace MELMEREN.IDE.Utilities
 			string filePathRoot = Path.GetPathRoot(filePath).ToUpper();
 
 			int index = filePathRoot.IndexOf(':');
-			// A root without a drive colon is reported as local without a WMI query.
+			// A root without a drive colon is reported without a WMI query: a UNC share as not
+			// local, any other root as local.
 			if (index < 0)
-				return true;
+				return !filePathRoot.StartsWith(@"\\", StringComparison.Ordinal);
 
 			// Win32_LogicalDisk names have the form "C:", so only the drive letter and colon are
 			// kept.
