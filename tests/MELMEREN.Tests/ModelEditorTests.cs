@@ -81,6 +81,7 @@ namespace MELMEREN.Tests
 				File.WriteAllText(Path.Combine(folder, "Plain.sgpm"), "xof 0303txt 0032\nMesh Plain {\n" + Triangle + "}\n");
 				File.WriteAllText(Path.Combine(folder, "Framed.sgpm"), "xof 0303txt 0032\nFrame Body {\n Frame Arm {\n  Mesh ArmMesh {\n" + Triangle + "  }\n }\n}\nFrame Leg {\n Mesh LegMesh {\n" + Triangle + " }\n}\n" +
 					"AnimationSet Wave {\n Animation {\n  { Arm }\n  AnimationKey {\n   2;\n   2;\n   0;3;0.0,0.0,0.0;;,\n   4800;3;0.0,1.0,0.0;;;\n  }\n }\n}\n");
+				File.WriteAllText(Path.Combine(folder, "Still.sgpm"), "xof 0303txt 0032\nFrame Body {\n Mesh BodyMesh {\n" + Triangle + " }\n}\nFrame Leg {\n Mesh LegMesh {\n" + Triangle + " }\n}\n");
 				XFileResourceLocator.ProjectFolder = folder;
 
 				using (ModelEditorForm form = new ModelEditorForm())
@@ -96,6 +97,11 @@ namespace MELMEREN.Tests
 					TreeView bones = Controls(Panel<AnimModelEditorPanel>(form)).OfType<TreeView>().Single();
 					Assert.Equal("Framed.sgpm", bones.Nodes[0].Text);
 					Assert.NotEmpty(bones.Nodes[0].Nodes);
+
+					// A frame tree without animations is an animated model too, with no animation to show.
+					form.SelectedModel = XModel.Get("Still.sgpm");
+					Assert.Equal(2, form.TabControlSelectedIndex);
+					Assert.Equal("Still.sgpm", bones.Nodes[0].Text);
 				}
 			}
 			finally

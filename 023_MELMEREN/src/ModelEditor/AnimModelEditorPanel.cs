@@ -504,9 +504,6 @@ namespace MELMEREN.ModelEditor
 				buttons == MouseButtons.Left ||
 				buttons == MouseButtons.Right)
 			{
-				// Any move with a button held marks the gesture as a drag, which overrides the 5
-				// pixel tolerance above.
-				MouseMoved = true;
 				if (parentForm.ShiftKey || buttons == MouseButtons.Right) 
 				{
 					// Zoom is exponential in vertical drag: each pixel multiplies the distance by
@@ -766,13 +763,14 @@ namespace MELMEREN.ModelEditor
 				buttonStartStop.ToolTip = LocalizationManager.GetString(
 					"MELMEREN.ModelEditor.Animation.Pause");
 
-				buttonStartStop.Enabled = ModelSprite != null;
+				buttonStartStop.Enabled = AnimationMeshSprite != null;
 
 				trackBar.Visible = false;
 
-				// AnimationMeshSprite is null for a non-animated model, so this check runs after a
-				// cast that can already fail.
-				if (this.AnimationMeshSprite.Animations != null 
+				// AnimationMeshSprite is null for a non-animated model, so it is checked before
+				// its animations are read.
+				if (this.AnimationMeshSprite != null
+					&& this.AnimationMeshSprite.Animations != null 
 					&& this.AnimationMeshSprite.Animations.Length > 0)
 				{
 					animPeriod = (double) this.AnimationMeshSprite.Animations[0].Period;
@@ -868,12 +866,12 @@ namespace MELMEREN.ModelEditor
 				this.animationInfoControl.Visible = 
 					(this.AnimationMeshSprite != null);
 			}
-			if (this.AnimationMeshSprite != null)
+			if (this.AnimationMeshSprite != null && this.comboAnimations.SelectedIndex >= 0)
 			{
 				// Wraps the elapsed time into one period so the label shows the position within
 				// the current cycle rather than total time played. Indexes Animations with the
 				// combo's SelectedIndex, so a sprite with no animations or an unselected combo
-				// (index -1) cannot reach this line safely.
+				// (index -1) skips this block.
 				this.animationInfoControl.AnimationTime = FormatTime( 
 					this.AnimationMeshSprite.AnimationTime % 
 					this.AnimationMeshSprite.Animations[
@@ -923,9 +921,8 @@ namespace MELMEREN.ModelEditor
 
 				// Maps the current time onto the 0..Maximum track range when pausing, so the
 				// slider starts where playback stopped. Example: period 2.0, time 5.0 gives 5.0 %
-				// 2.0 = 1.0, then 1.0 / 2.0 * 200 = 100. With animPeriod 0 the modulo and division
-				// give NaN.
-				this.trackBar.Value = 
+				// 2.0 = 1.0, then 1.0 / 2.0 * 200 = 100. With animPeriod 0 the slider is set to 0.
+				this.trackBar.Value = animPeriod <= 0 ? 0 :
 					(int) ((AnimationMeshSprite.AnimationTime % 
 					animPeriod) / animPeriod * trackBar.Maximum);
 				trackBar.Visible = true;

@@ -909,8 +909,6 @@ namespace MELMEREN.ModelEditor
 				(mB == MouseButtons.Left || mB == MouseButtons.Right) &&
 				(this.parentForm.ShiftKey || this.parentForm.AltKey || AimedSprite == null)))
 			{
-				this.MouseMoved = true;
-
 				// Handle camera zooming
 				if(this.parentForm.ShiftKey ||
 					(mB == MouseButtons.Right && this.SelectedSprite == null))
