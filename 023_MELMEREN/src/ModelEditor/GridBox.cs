@@ -312,25 +312,17 @@ namespace MELMEREN.ModelEditor
 		{
 			lock (SyncRoot)
 			{
-                // Unlike the array overload this does not call Create, so buffers keep their
-                // previous size and only the eight corners are rewritten.
-                Segments = segments;
-				empty = box.IsEmpty;
+                // Passes the eight corners to the array overload, which sizes the buffers for
+                // the segment count and writes the grid vertices.
+				Vector3[] vertices = null;
 
-				if (!empty)
+				if (!box.IsEmpty)
 				{
-					CustomVertex.PositionOnly[] buffer = 
-						(CustomVertex.PositionOnly[]) vertexBuffer.Lock (0, LockFlags.None);
-					try
-					{
-						for (int i = 0; i < 8; ++i)
-							buffer[i].Position = box.GetVertex (i);
-					}
-					finally
-					{
-						vertexBuffer.Unlock ();
-					}
+					vertices = new Vector3[8];
+					for (int i = 0; i < 8; ++i)
+						vertices[i] = box.GetVertex (i);
 				}
+				SetVertices (vertices, segments);
 			}
 		}
 
@@ -440,6 +432,8 @@ namespace MELMEREN.ModelEditor
 			lock (SyncRoot)
 			{
 				GridBox copy = (GridBox) this.MemberwiseClone ();
+				copy.vertexBuffer = null;
+				copy.indexBuffer = null;
 				copy.SetVertices (this.GetVertices (), segments);
 				return copy;
 			}
