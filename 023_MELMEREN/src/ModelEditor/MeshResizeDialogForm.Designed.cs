@@ -341,8 +341,8 @@ namespace MELMEREN.ModelEditor
 		}
 
 		/// <summary>
-		/// Called after both dependent fields are written, so the equality guards in the handlers
-		/// stop the events those writes raise from recomputing the factor.
+		/// Called after both dependent fields are written to record the accepted values; the
+		/// handlers set them before each write so the equality guards stop the raised events.
 		/// </summary>
 		private void RemeberLastValues()
 		{
@@ -384,15 +384,18 @@ namespace MELMEREN.ModelEditor
 			// here once the values match the remembered ones.
 			if (numWidth.Value == lastWidth) return;
 			// Example: original width 2, typed 3, factor 1.5; height 0.4 becomes 0.6.
-			if (WillBeMeshGreaterThanOneMM ((float) numWidth.Value / mesh.BoundingVolume.Size.X))
+			if (mesh.BoundingVolume.Size.X != 0 && WillBeMeshGreaterThanOneMM ((float) numWidth.Value / mesh.BoundingVolume.Size.X))
 			{
 				scaling = (float) numWidth.Value / mesh.BoundingVolume.Size.X;
+				lastWidth = numWidth.Value;
 				
 				decimal f = (decimal) (mesh.BoundingVolume.Size.Y * scaling);
-				numHeight.Value = ApplyBorders (f, numHeight.Minimum, numHeight.Maximum);
+				lastHeight = ApplyBorders (f, numHeight.Minimum, numHeight.Maximum);
+				numHeight.Value = lastHeight;
 
 				f = (decimal) (mesh.BoundingVolume.Size.Z * scaling);
-				numDepth.Value = ApplyBorders (f, numDepth.Minimum, numDepth.Maximum);
+				lastDepth = ApplyBorders (f, numDepth.Minimum, numDepth.Maximum);
+				numDepth.Value = lastDepth;
 
 				RemeberLastValues ();
 			}
@@ -403,15 +406,18 @@ namespace MELMEREN.ModelEditor
 		private void numHeightChanged()
 		{
 			if (numHeight.Value == lastHeight) return;
-			if (WillBeMeshGreaterThanOneMM ((float) numHeight.Value / mesh.BoundingVolume.Size.Y))
+			if (mesh.BoundingVolume.Size.Y != 0 && WillBeMeshGreaterThanOneMM ((float) numHeight.Value / mesh.BoundingVolume.Size.Y))
 			{
 				scaling = (float) numHeight.Value / mesh.BoundingVolume.Size.Y;
+				lastHeight = numHeight.Value;
 				
 				decimal f = (decimal) (mesh.BoundingVolume.Size.X * scaling);
-				numWidth.Value = ApplyBorders (f, numWidth.Minimum, numWidth.Maximum);
+				lastWidth = ApplyBorders (f, numWidth.Minimum, numWidth.Maximum);
+				numWidth.Value = lastWidth;
 
 				f = (decimal) (mesh.BoundingVolume.Size.Z * scaling);
-				numDepth.Value = ApplyBorders (f, numDepth.Minimum, numDepth.Maximum);
+				lastDepth = ApplyBorders (f, numDepth.Minimum, numDepth.Maximum);
+				numDepth.Value = lastDepth;
 
 				RemeberLastValues ();
 			}
@@ -422,15 +428,18 @@ namespace MELMEREN.ModelEditor
 		private void numDepthChanged()
 		{
 			if (numDepth.Value == lastDepth) return;
-			if (WillBeMeshGreaterThanOneMM ((float) numDepth.Value / mesh.BoundingVolume.Size.Z))
+			if (mesh.BoundingVolume.Size.Z != 0 && WillBeMeshGreaterThanOneMM ((float) numDepth.Value / mesh.BoundingVolume.Size.Z))
 			{
 				scaling = (float) numDepth.Value / mesh.BoundingVolume.Size.Z;
+				lastDepth = numDepth.Value;
 				
 				decimal f = (decimal) (mesh.BoundingVolume.Size.X * scaling);
-				numWidth.Value = ApplyBorders (f, numWidth.Minimum, numWidth.Maximum);
+				lastWidth = ApplyBorders (f, numWidth.Minimum, numWidth.Maximum);
+				numWidth.Value = lastWidth;
 
 				f = (decimal) (mesh.BoundingVolume.Size.Y * scaling);
-				numHeight.Value = ApplyBorders (f, numHeight.Minimum, numHeight.Maximum);
+				lastHeight = ApplyBorders (f, numHeight.Minimum, numHeight.Maximum);
+				numHeight.Value = lastHeight;
 
 				RemeberLastValues ();
 			}
