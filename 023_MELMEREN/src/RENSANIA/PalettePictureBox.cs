@@ -166,6 +166,8 @@ namespace RENSANIA
 			{
 				// Rounds the client height down to a multiple of six so each of the six hue bands
 				// gets the same whole number of rows, e.g. a client height of 200 becomes 198.
+				if (this.ClientSize.Height < 6 || this.ClientSize.Width <= 0)
+					return;
 				this.Height = this.Height - this.ClientSize.Height + (this.ClientSize.Height / 6) * 6;
 				Image = new Bitmap(this.ClientSize.Width, this.ClientSize.Height);
 				Graphics g = Graphics.FromImage(Image);
