@@ -222,6 +222,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 						loadNextTimeMode = DisplayModes.Members;
 					}
 					loadNextTime = target;
+					loadedCodeObject = target;
 				}
 			}
 		}
