@@ -310,7 +310,17 @@ namespace MELMEREN.ObjectBrowser.Controls
 			}
 			set
 			{
+				if(_settings!=null)
+				{
+					_settings.VisibilityChanged -= new EventHandler(_settings_VisibilityChanged);
+					_settings.FlattenNamespaceChanged -= new EventHandler(_settings_FlattenNamespaceChanged);
+				}
 				_settings= value;
+				if(_settings!=null)
+				{
+					_settings.VisibilityChanged += new EventHandler(_settings_VisibilityChanged);
+					_settings.FlattenNamespaceChanged += new EventHandler(_settings_FlattenNamespaceChanged);
+				}
 			}
 		}
 		
