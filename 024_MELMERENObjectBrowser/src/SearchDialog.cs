@@ -280,7 +280,8 @@ namespace MELMEREN.ObjectBrowser {
 			if (parts.Length > 0) {
 				try {
 					// The container listing can only narrow by name on a case-sensitive exact
-					// match, and then only by the last part. In every other mode each name is
+					// match, and then only non-type members by the last part: namespaces and
+					// types are descended whatever their names. In every other mode each name is
 					// listed and filtered by SubjectPart.Test.
 					string nameFilter = ((this.options.MatchCase) && (this.options.MatchMode == MatchModes.Exact) ? parts[parts.Length - 1].Fragment : null);
 					var result = new TraverseResult(this, parts, nameFilter);
@@ -292,9 +293,9 @@ namespace MELMEREN.ObjectBrowser {
 
 						var ccObject = this.compilationUnits[i];
 						var container = ccObject.Container;
-						container.ListNamespaces(nameFilter, result);
+						container.ListNamespaces(null, result);
 
-						container.ListTypes(nameFilter, result);
+						container.ListTypes(null, result);
 					}
 				} catch (StopException) {
 				}
@@ -386,8 +387,8 @@ namespace MELMEREN.ObjectBrowser {
 					// descends into their namespaces and types.
 					case CodeCompletionClassification.Other:
 						container = ccObject.Container;
-						container.ListNamespaces(this.nameFilter, this);
-						container.ListTypes(this.nameFilter, this);
+						container.ListNamespaces(null, this);
+						container.ListTypes(null, this);
 						break;
 
 					case CodeCompletionClassification.Namespace:
@@ -395,8 +396,8 @@ namespace MELMEREN.ObjectBrowser {
 							this.searcher.options.CallBack(ccObject);
 
 						container = ccObject.Container;
-						container.ListNamespaces(this.nameFilter, this);
-						container.ListTypes(this.nameFilter, this);
+						container.ListNamespaces(null, this);
+						container.ListTypes(null, this);
 						break;
 
 					case CodeCompletionClassification.Class:
@@ -407,7 +408,7 @@ namespace MELMEREN.ObjectBrowser {
 						// Classes and structs can hold nested types as well as members, so both
 						// are listed.
 						container = ccObject.Container;
-						container.ListTypes(this.nameFilter, this);
+						container.ListTypes(null, this);
 						container.ListNontypeMembers(this.nameFilter, this);
 						break;
 

@@ -306,6 +306,11 @@ namespace MELMEREN.Tests
 				Assert.Equal(CodeCompletionClassification.EnumMember, second.Classification);
 				Assert.Equal(5, Convert.ToInt32(((MELMEREN.SourceCode.ReflectedData.EnumerationMember)second.UnderlyingObject).NativeValue));
 
+				// A case-sensitive exact search still walks the namespaces and types of other names.
+				found.Clear();
+				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.Exact, true, found.Add), lib).Search("GenericHolder.Kind.Second");
+				Assert.Equal("Second", Assert.Single(found).Name);
+
 				found.Clear();
 				new Searcher(new Searcher.Options(MELMEREN.Documentation.MatchModes.StartsWith, true, found.Add), lib).Search("Holder.Child");
 				Assert.Equal(new[] { "Child", "ChildrenOf" }, found.Select(o => o.Name).OrderBy(n => n).ToArray());
