@@ -223,6 +223,10 @@ namespace MELMEREN.Tests
 				TreeItem count = members.Single(item => ObjectOf(item).Name == "Count");
 				Assert.Equal(CodeCompletionClassification.Property, ObjectOf(count).Classification);
 				Assert.Contains(members, item => ObjectOf(item).Classification == CodeCompletionClassification.Constructor);
+
+				// An interface, which has no base type, lists the interfaces it extends under its bases.
+				TreeItem bases = ChildrenOf(Child(collections, "IList")).OfType<TreeItemBasesAndInterfaces>().Single();
+				Assert.Contains(ChildrenOf(bases), item => ObjectOf(item).Name == "ICollection");
 			});
 		}
 

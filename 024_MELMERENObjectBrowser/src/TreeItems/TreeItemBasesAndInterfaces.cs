@@ -98,8 +98,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
     Resolver resolver = new Resolver(new ResolutionContext(parentObject));
     ITypeLiteral bt = parentBaseTypes.BaseType;
 
-    // Interfaces are listed only when a base type literal exists. A type with interfaces but no
-    // base type literal shows none of them.
+    // Interfaces are listed whether or not a base type literal exists.
     if (bt != null)
     {
      // A preresolved resolution is used when present, so the resolver runs only for literals
@@ -115,10 +114,11 @@ namespace MELMEREN.ObjectBrowser.TreeItems
      {
       this.Items.Add(TypeDeclarationTreeItem.Create(resolution, flags));
      }
+    }
 
      foreach (ITypeLiteral iface in parentBaseTypes.Interfaces)
      {
-      resolution = iface.PreresolvedResolution;
+      ICodeCompletionObjectResolution resolution = iface.PreresolvedResolution;
       if (resolution == null)
       {
        resolution = resolver.ResolveTypeLiteral(iface);
@@ -129,7 +129,6 @@ namespace MELMEREN.ObjectBrowser.TreeItems
        this.Items.Add(TypeDeclarationTreeItem.Create(resolution, flags));
       }
      }
-    }
    }
   }
 
