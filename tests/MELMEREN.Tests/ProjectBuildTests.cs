@@ -130,6 +130,14 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The debugger passes each module name it shows through every project of the solution,
+		// built or not.
+		[Fact]
+		public void ModuleNameIsKeptByAProjectNotYetBuilt()
+		{
+			Assert.Equal("Other.exe", MakeProject("").InternalSecureOutputFile("Other.exe"));
+		}
+
 		[Fact]
 		public void CompileErrorComesBackAtItsLineOfTheMethodText()
 		{

@@ -170,6 +170,7 @@ namespace MELMEREN.SourceCode.Project
 			this._setFileName(name);
 			this.Properties.AssemblyName=System.IO.Path.GetFileNameWithoutExtension(name);
 			this.languageName=new StringValue(this, DefaultLanguage.Name);
+			this.language=DefaultLanguage;
 
 			// Initialize satellites.
 			this.satellites=SatelliteManager.CreateManager(this);
@@ -1627,14 +1628,13 @@ namespace MELMEREN.SourceCode.Project
 
 		public string InternalSecureOutputFile(string outputFile, string unnamedValue)
 		{
-			// The adapter field is used directly here and is not created on demand as
-			// ProjectBuildAdapterImpl does.
-			return projectBuildAdapter.SecureOutputFile(outputFile, unnamedValue);
+			// The adapter is obtained through ProjectBuildAdapterImpl, which creates it on demand.
+			return ProjectBuildAdapterImpl.SecureOutputFile(outputFile, unnamedValue);
 		}
 
 		public string InternalSecureOutputFile(string outputFile)
 		{
-			return projectBuildAdapter.SecureOutputFile(outputFile, string.Empty);
+			return ProjectBuildAdapterImpl.SecureOutputFile(outputFile, string.Empty);
 		}
 
 		/// <summary>

@@ -17,7 +17,7 @@ namespace MELMEREN.SourceCode.Project
 
 		public bool IsBuiltToTemporaryLocation
 		{
-			get { return (bool)this["IsBuiltToTemporaryLocation"].Value; }
+			get { return true.Equals(this["IsBuiltToTemporaryLocation"].Value); }
 			set { this["IsBuiltToTemporaryLocation"].Value = value; }
 		}
 
