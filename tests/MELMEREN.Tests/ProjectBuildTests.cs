@@ -138,6 +138,18 @@ namespace MELMEREN.Tests
 			Assert.Equal("Other.exe", MakeProject("").InternalSecureOutputFile("Other.exe"));
 		}
 
+		// A build writes an item's embedded content to a file; a project file may hold it as XML.
+		[Fact]
+		public void EmbeddedXmlContentIsWrittenToItsFile()
+		{
+			Project project = Project.LoadProjectFromXml("<MELMERENProject SchemaVersion=\"4.15\"><Project Guid=\"{0}\"><ProjectItem>" +
+				"<EmbeddedContent Type=\"xml\"><Data><Item /></Data></EmbeddedContent></ProjectItem></Project></MELMERENProject>");
+			string file = Path.GetTempFileName();
+			project.ProjectItems[0].EmbeddedContent.SaveAsFile(file);
+			Assert.Equal("<Data><Item /></Data>", File.ReadAllText(file));
+			File.Delete(file);
+		}
+
 		[Fact]
 		public void CompileErrorComesBackAtItsLineOfTheMethodText()
 		{

@@ -57,7 +57,7 @@ namespace MELMEREN.SourceCode.Project
 
 		public void SaveAsFile(string fileName)
 		{
-			if (xmlElement != null)
+			if (xmlElement != null || data is XmlElement)
 			{
 				// FileMode.Create truncates any existing file.
 				using (FileStream fs = new FileStream(fileName, FileMode.Create))
@@ -65,9 +65,9 @@ namespace MELMEREN.SourceCode.Project
 					using (TextWriter writer = new StreamWriter(fs))
 					{
 						XmlWriter xmlWriter = new XmlTextWriter(writer);
-						xmlElement.WriteContentTo(xmlWriter);
-						// After one export the XML element is cleared, so saving a second time
-						// takes the later branches.
+						(xmlElement ?? (XmlElement)data).WriteContentTo(xmlWriter);
+						// After one export the XML element field is cleared; an element held in
+						// data is still exported on later saves.
 						xmlElement = null;
 					}
 				}
