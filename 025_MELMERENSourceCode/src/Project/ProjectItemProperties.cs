@@ -76,7 +76,7 @@ namespace MELMEREN.SourceCode.Project
 		{
 			get
 			{
-				if (Owner is ProjectItem)
+				if (Owner is ProjectItem && ((ProjectItem)Owner).Project != null)
 				{
 					// A relative VirtualPath is resolved against the project folder. For example,
 					// "src/a.cs" in "C:\p" gives "C:\p\src".
