@@ -231,8 +231,8 @@ namespace MELMEREN.SourceCode.UserData
 			
 			if (index < _gabBeginOffset)
 			{
-				MoveArray(index, _gabBeginOffset - index, delta);
 				MoveArray(_gabEndOffset, _count + oldGapLength - _gabEndOffset, delta - oldGapLength);
+				MoveArray(index, _gabBeginOffset - index, delta);
 			}
 			else
 			{
@@ -278,7 +278,7 @@ namespace MELMEREN.SourceCode.UserData
 
 		public virtual int Add(object value)
 		{
-			if (_count == _array.Length)
+			if (_count + GabLength == _array.Length)
 				EnsureCapacity(_count + 1);
 			_version++;
 			if (_count == _gabBeginOffset)
@@ -420,7 +420,7 @@ namespace MELMEREN.SourceCode.UserData
 			// (==), not Equals.
 			for (int i = 0; i < _array.Length; ++i)
 			{
-				if (i == _gabBeginOffset)
+				if (i == _gabBeginOffset && GabLength > 0)
 				{
 					i += GabLength - 1;
 					continue;
@@ -489,17 +489,18 @@ namespace MELMEREN.SourceCode.UserData
 		public virtual void RemoveAt(int index)
 		{
 			_version++;
-			_count--;
 			
-			if (_gabBeginOffset == index - 1)
+			if (_gabBeginOffset == index + 1)
 			{
-				PlaceGab(--_gabBeginOffset);
-				_array[_gabEndOffset] = null;
+				_count--;
+				_array[--_gabBeginOffset] = null;
+				PlaceGab(_gabBeginOffset);
 
 				return;
 			}
 			PlaceGab(index);
 			_array[_gabEndOffset++] = null;
+			_count--;
 		}
 
 		private void CheckEnumVersion(int value)
