@@ -93,13 +93,14 @@ namespace MELMEREN.SourceCode.UserData {
 		}
 
 		public override void Close() {
+			this.textCode.Changed -= new ChangeEventHandler(TextCode_Changed);
 			reader.Close();
 		}
 
 		#region private value
 
 		/// <summary>
-		/// After construction any change to the text code throws InvalidOperationException here, as
+		/// Until the reader is closed, any change to the text code throws InvalidOperationException here, as
 		/// the buffered text would no longer match it.
 		/// </summary>
 		private void TextCode_Changed(object sender, ChangeEventArgs e) {
@@ -257,7 +258,7 @@ namespace MELMEREN.SourceCode.UserData {
 							// is flushed.
 							if (iter > 0)
 								this.FlushCode(this.Substring(lstCdInx, iter - lstCdInx));
-							if (iter == this.DescStart) {
+							if (iter == this.DescStart && !(iter + 3 < source.Length && source[iter + 3] == '/')) {
 								commentType = CommentType.Description;
 								++iter;
 							}else {
@@ -272,10 +273,14 @@ namespace MELMEREN.SourceCode.UserData {
 						}else if (iter == this.Descrip) {		//处理文档结尾
 							this.FlushCode(this.Substring(lstCdInx, iter - lstCdInx));
 							this.FlushDescription(this.Substring(iter + 3));
+							if(finalEnd)
+								this.FlushReaderEnd();
 							return this.GetBuffer();
 						}else if (iter == this.CmntLine) {		//处理行尾注释
 							this.FlushCode(this.Substring(lstCdInx, iter - lstCdInx));
 							this.FlushLineComment(this.Substring(iter + 2));
+							if(finalEnd)
+								this.FlushReaderEnd();
 							return this.GetBuffer();
 						}
 					}
