@@ -126,7 +126,7 @@ namespace MELMEREN.SourceCode.UserData
     /// Creates a new <see cref="Class"/> instance.
     /// </summary>
     public Class(LanguageEntity owner) :
-      this(null, System.String.Empty, ClassStereotype.Class, MemberAccess.Public,
+      this(owner, System.String.Empty, ClassStereotype.Class, MemberAccess.Public,
       false, null, ClassInheritance.None)
     {
     }
