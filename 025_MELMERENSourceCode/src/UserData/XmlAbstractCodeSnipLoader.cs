@@ -11,6 +11,7 @@ namespace MELMEREN.SourceCode.UserData {
   public abstract class XmlAbstractCodeSnipLoader : XmlAbstractLoader {
     Version schemaVersion;
     string toolId;
+    bool rootIsEmpty;
 
     public XmlAbstractCodeSnipLoader(IXmlSerializationInfo info, TextReader reader)
       : base(info, reader) {
@@ -49,6 +50,7 @@ namespace MELMEREN.SourceCode.UserData {
     }
 
     public void Start() {
+      rootIsEmpty = reader.IsEmptyElement;
       reader.ReadStartElement(RootXmlTag);
     }
 
@@ -57,7 +59,8 @@ namespace MELMEREN.SourceCode.UserData {
     /// read.
     /// </summary>
     public override void Finish() {
-      reader.ReadEndElement();
+      if (!rootIsEmpty)
+        reader.ReadEndElement();
       base.Finish();
     }
 
