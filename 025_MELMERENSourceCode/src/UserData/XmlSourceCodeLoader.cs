@@ -180,7 +180,7 @@ namespace MELMEREN.SourceCode.UserData
 				loader.AddFixup(new CollectionFixupRecord(coll, atIndex, itemRefID));
 				return;
 			}
-			CollectionFixupRecord.Fixup(coll, atIndex, itemObj);
+			CollectionFixupRecord.Fixup(coll, Math.Min(atIndex, coll.Count), itemObj);
 		}
 
 		/// <summary>
