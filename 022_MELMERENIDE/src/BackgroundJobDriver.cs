@@ -232,22 +232,7 @@ namespace MELMEREN.IDE
 				syncStarted.Set();
 				// A failing JobRun is logged and JobDone still runs, so the worker goes back to
 				// waiting instead of ending.
-				try
-				{
-					JobRun();
-				}
-				catch(ThreadAbortException)
-				{
-				}
-				catch(ThreadInterruptedException)
-				{
-				}
-				catch(Exception e)
-				{
-					ErrorReportingLogger.ReportNonfatalException(e);
-				}
-
-				JobDone();
+				InternalCallRoutine();
 			}
 		}
 
