@@ -191,15 +191,16 @@ namespace MELMEREN.Tests
 			}
 		}
 
-		// Searches the editor for a sequence of glyphs, as the find and replace form asks.
+		// Searches the editor for a sequence of glyphs, or for a text once FindWhatString is set, as
+		// the find and replace form asks.
 		private sealed class FindGlyphs : IFindAndReplaceProvider
 		{
 			public BaltieEditorControl BaltieEditorControl { get; set; }
-			public FindAndReplaceType FindAndReplaceType { get { return FindAndReplaceType.Glyphs; } }
-			public string FindWhatString { get { return null; } }
+			public FindAndReplaceType FindAndReplaceType { get { return FindWhatString == null ? FindAndReplaceType.Glyphs : FindAndReplaceType.Strings; } }
+			public string FindWhatString { get; set; }
 			public Glyph[] FindWhatGlyphs { get; set; }
-			public string ReplaceWithString { get { return null; } }
-			public bool MatchIconTypeOnly { get { return true; } }
+			public string ReplaceWithString { get; set; }
+			public bool MatchIconTypeOnly { get { return FindWhatString == null; } }
 			public Glyph[] ReplaceWithGlyphs { get { return null; } }
 			public bool ReplaceMode { get; set; }
 			public bool MatchCase { get { return false; } }
@@ -226,30 +227,13 @@ namespace MELMEREN.Tests
 			}
 		}
 
-		// Searches the editor's texts, as the find and replace form asks in its text mode.
-		private sealed class FindText : IFindAndReplaceProvider
-		{
-			public BaltieEditorControl BaltieEditorControl { get; set; }
-			public FindAndReplaceType FindAndReplaceType { get { return FindAndReplaceType.Strings; } }
-			public string FindWhatString { get; set; }
-			public Glyph[] FindWhatGlyphs { get { return null; } }
-			public string ReplaceWithString { get; set; }
-			public bool MatchIconTypeOnly { get { return false; } }
-			public Glyph[] ReplaceWithGlyphs { get { return null; } }
-			public bool ReplaceMode { get; set; }
-			public bool MatchCase { get { return false; } }
-			public bool MatchWholeWord { get { return false; } }
-			public bool ReverseDirection { get { return false; } }
-			public Point CurrentCoordinates { get; set; }
-		}
-
 		[Fact]
 		public void ReplaceGoesOnRightAfterTheReplacedText()
 		{
 			TextCommentCommand first = new TextCommentCommand("oldold"), second = new TextCommentCommand("old");
 			using (Host host = new Host(first, new EndOfLineCommand(), second, new EndOfLineCommand()))
 			{
-				FindText what = new FindText { BaltieEditorControl = host.Editor, FindWhatString = "old", ReplaceWithString = "new" };
+				FindGlyphs what = new FindGlyphs { BaltieEditorControl = host.Editor, FindWhatString = "old", ReplaceWithString = "new" };
 				FindAndReplaceEngine engine = new FindAndReplaceEngine();
 				// The form starts each search text afresh.
 				engine.CancelStopCoordinates(what);
