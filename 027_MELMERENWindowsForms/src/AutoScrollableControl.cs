@@ -431,7 +431,7 @@ namespace MELMEREN.Windows.Forms
             {
                 return;
             }
-            base.OnVScroll(cmd, pos, track_pos);
+            base.OnHScroll(cmd, pos, track_pos);
             Point position;
             switch (cmd)
             {
