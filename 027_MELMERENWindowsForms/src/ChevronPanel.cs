@@ -263,16 +263,17 @@ namespace MELMEREN.Windows.Forms
 			{
 				if(Enabled)
 					e.DrawBackground();
-				if(Enabled)
+				int imageWidth = control.Image != null ? control.Image.Width : 0;
+				if(Enabled && control.Image != null)
 					e.Graphics.DrawImage(control.Image,e.Bounds.X,e.Bounds.Y);
-				else
+				else if(control.Image != null)
 					ControlPaint.DrawImageDisabled(e.Graphics,control.Image,e.Bounds.X,e.Bounds.Y,e.BackColor);
 
 				Rectangle bounds = e.Bounds;
 				// Text starts 10 pixels past the image; the measure handler adds the same gap so
 				// width matches.
-				bounds.X += 10 + control.Image.Width;
-				bounds.Width -= 10 + control.Image.Width;
+				bounds.X += 10 + imageWidth;
+				bounds.Width -= 10 + imageWidth;
 
 				string text = InternalText;
 				// Only the first line is drawn, matching the single-line measurement.
@@ -297,9 +298,10 @@ namespace MELMEREN.Windows.Forms
 				if(index != -1)
 					text = text.Substring(0,index);
 				Size size = Utilities.GDIMeasureText(e.Graphics,control.Font,text,Size.Empty,Utilities.DrawTextFlags.DT_SINGLELINE);
-				// Item height follows the image only, so a font taller than the image is clipped.
-				e.ItemHeight = control.Image.Height;
-				e.ItemWidth  = control.Image.Width + 10 + size.Width;
+				// Item height follows the image where there is one, so a font taller than the image is
+				// clipped.
+				e.ItemHeight = control.Image != null ? control.Image.Height : size.Height;
+				e.ItemWidth  = (control.Image != null ? control.Image.Width : 0) + 10 + size.Width;
 			}
 
 			private void ChevronMenuItem_Click(object sender, EventArgs e)
