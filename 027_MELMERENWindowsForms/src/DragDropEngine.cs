@@ -678,8 +678,10 @@ namespace MELMEREN.Windows.Forms {
 						Application.AddMessageFilter(this);
 					}
 				}
-			} catch {
+			} catch (Exception ex) {
 				RemoveFilter();
+				CloseDragDrop();
+				Application.OnThreadException(ex);
 				return false;
 			}
 			return true;
