@@ -401,6 +401,11 @@ namespace MELMEREN.Windows.Forms
 			{
 				((HeaderCell)value).SetHeaderControl(null);
 
+				if (index < this.Count)
+				{
+					this[index].RelocateRightSiblings();
+				}
+
 				base.OnRemoveComplete (index, value);
 			}
 		}

@@ -62,5 +62,27 @@ namespace MELMEREN.Tests
 				Assert.Equal("a much longer text than before", cell.Text);
 			}
 		}
+
+		[Fact]
+		public void RemovingACellMovesTheCellsToItsRightOntoItsPlace()
+		{
+			using (Form form = new Form())
+			{
+				HeaderControl header = new HeaderControl();
+				header.Size = new Size(400, 40);
+				form.Controls.Add(header);
+				StringHeaderCell first = new StringHeaderCell("abc", true);
+				StringHeaderCell second = new StringHeaderCell("a longer text", true);
+				StringHeaderCell third = new StringHeaderCell("xyz", true);
+				header.Cells.Add(first);
+				header.Cells.Add(second);
+				header.Cells.Add(third);
+				form.Show();
+				Assert.Equal(second.Bounds.Right, third.Location.X);
+
+				header.Cells.Remove(second);
+				Assert.Equal(first.Bounds.Right, third.Location.X);
+			}
+		}
 	}
 }
