@@ -103,9 +103,10 @@ namespace MELMEREN.Windows.Forms
 				{
 					Size s = ImageList.ImageSize;
 
-					// The ImageList branch runs whenever a list is set, even when ImageIndex is
-					// -1.
-					ImageList.Draw(e.Graphics, (Width - s.Width) / 2 + d, (Height - s.Height) / 2 + d, ImageIndex);
+					// The ImageList branch runs whenever a list is set; nothing is drawn when
+					// ImageIndex is -1.
+					if (ImageIndex >= 0)
+						ImageList.Draw(e.Graphics, (Width - s.Width) / 2 + d, (Height - s.Height) / 2 + d, ImageIndex);
 				}
 				else if (Image != null)
 				{
@@ -126,7 +127,8 @@ namespace MELMEREN.Windows.Forms
 				{
 					Size s = ImageList.ImageSize;
 
-					ControlPaint.DrawImageDisabled(e.Graphics, ImageList.Images[ImageIndex], (Width - s.Width) / 2, (Height - s.Height) / 2, BackColor);
+					if (ImageIndex >= 0)
+						ControlPaint.DrawImageDisabled(e.Graphics, ImageList.Images[ImageIndex], (Width - s.Width) / 2, (Height - s.Height) / 2, BackColor);
 				}
 				else if (Image != null)
 				{
