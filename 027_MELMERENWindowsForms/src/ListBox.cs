@@ -124,6 +124,7 @@ namespace MELMEREN.Windows.Forms
 				listBox.SelectedIndex = -1;
 				listBox.FocusedIndex = -1;
 				this.itemDataCache.Clear();
+				listBox.ContentSize = Size.Empty;
 				listBox.Invalidate();
 			}
 			protected override void OnInsertComplete(int index, object value)
@@ -167,6 +168,11 @@ namespace MELMEREN.Windows.Forms
 					int c = Count;
 					if (sel >= c)
 						listBox.SelectedIndex = c - 1;
+					else if (sel == index)
+					{
+						listBox.selectedSubIndex = 0;
+						listBox.OnSelectedIndexChanged(EventArgs.Empty);
+					}
 				}
 
 				if ((sel = listBox.FocusedIndex) > index)
@@ -890,7 +896,7 @@ namespace MELMEREN.Windows.Forms
 				{
 					// A stale index past the end can remain briefly after removals, so the whole
 					// control is repainted instead of asking for a rectangle that would throw.
-					if (selectedIndex >= items.Count)
+					if (selectedIndex >= items.Count || selectedSubIndex >= items.itemDataCache[selectedIndex].SubItemSizes.Length)
 						Invalidate();
 					else
 						Invalidate(GetItemRectangle(selectedIndex, selectedSubIndex));
@@ -977,7 +983,7 @@ namespace MELMEREN.Windows.Forms
 
 				if (focusedIndex >= 0)
 				{
-					if (focusedIndex >= items.Count)
+					if (focusedIndex >= items.Count || focusedSubIndex >= items.itemDataCache[focusedIndex].SubItemSizes.Length)
 						Invalidate();
 					else
 						Invalidate(GetItemRectangle(focusedIndex, focusedSubIndex));

@@ -477,5 +477,26 @@ namespace MELMEREN.Tests
 				Assert.False(editor.UIPredicates["Controller.NotReadOnly"].Value);
 			}
 		}
+
+		[Fact]
+		public void AClearedMemberListScrollsOnlyOverItsNewItems()
+		{
+			using (ListWindow list = new ListWindow())
+			{
+				list.Items.Add(new ListItem("Bar"));
+				list.Items.Add(new ListItem("Foo"));
+				list.Show();
+				MELMEREN.Windows.Forms.ListBox box = (MELMEREN.Windows.Forms.ListBox)list.Controls[0];
+				Size twoItems = box.AutoScrollMaximum;
+
+				// The list is cleared and filled again for each completion.
+				for (int i = 0; i < 20; i++)
+					list.Items.Add(new ListItem("Item" + i));
+				list.Items.Clear();
+				list.Items.Add(new ListItem("Bar"));
+				list.Items.Add(new ListItem("Foo"));
+				Assert.Equal(twoItems.Height, box.AutoScrollMaximum.Height);
+			}
+		}
 	}
 }
