@@ -191,7 +191,7 @@ namespace MELMEREN.Windows.Forms
 
                 if (s.Length > 2)
                 {
-                  tmp = s[2].Trim();
+                  tmp = string.Join(",", s, 2, s.Length - 2).Trim();
                   if (tmp.Length > 0)
                     fontStyle = (FontStyle)FontStyleConverter.ConvertFromInvariantString(tmp);
                 }
