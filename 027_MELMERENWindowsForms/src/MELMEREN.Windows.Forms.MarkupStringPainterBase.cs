@@ -720,7 +720,7 @@ namespace MELMEREN.Windows.Forms
       // holds no text.
       current.Append(current.MeasureOnly ? null :
         new NewLinePainter(lineSeparator, current.Font, current.Color),
-        TextWordPainter.Measure(current, current.Position, lineSeparator), true);
+        NewLinePainter.Measure(current, current.Position, lineSeparator), true);
 
       ((PainterInstance)instance).NewLine(relativeLineSpacing);
     }

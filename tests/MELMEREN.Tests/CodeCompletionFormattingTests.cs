@@ -1,7 +1,9 @@
+using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Xml;
 using MELMEREN.IDE.TextEditor;
+using MELMEREN.Windows.Forms;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -38,6 +40,21 @@ namespace MELMEREN.Tests
 			sb.Length = 0;
 			CodeCompletionUIFormatting.FormatXmlDocParam(sb, Reader(), "*", false);
 			Assert.Equal(@"\style:Bold\x:\style:Regular\ The first.\nl\\style:Bold\y:\style:Regular\ The second.", sb.ToString());
+		}
+
+		[Fact]
+		public void ANewLineMarkerOfTheTextTakesNoWidthWhereTheWindowMeasuresIt()
+		{
+			MarkupStringPainter painter = new MarkupStringPainter();
+			using (Bitmap bitmap = new Bitmap(200, 50))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 10f))
+			{
+				Size oneLine = painter.Measure(g, "Adds", font, Color.Black, Point.Empty, new Size(1000, 1000), StringAlignment.Near);
+				Size twoLines = painter.Measure(g, @"Adds\nl\x", font, Color.Black, Point.Empty, new Size(1000, 1000), StringAlignment.Near);
+				Assert.Equal(oneLine.Width, twoLines.Width);
+				Assert.True(twoLines.Height > oneLine.Height);
+			}
 		}
 	}
 }
