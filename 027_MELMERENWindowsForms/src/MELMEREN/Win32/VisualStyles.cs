@@ -248,7 +248,7 @@ namespace MELMEREN.Win32
 			IntPtr hdc = graphics.GetHdc();
 			NativeMethods.RECT rect = new NativeMethods.RECT(rectangle);
 
-			const uint flags = 8192;
+			const uint flags = 8192 | 15;
 			// The same RECT is passed as both the destination and the content rectangle, so any
 			// content rectangle the call writes back lands in rect, which is then discarded.
 			IntPtr result = drawThemeEdge(handle, hdc, iPartId, iStateId, 
