@@ -263,13 +263,14 @@ namespace MELMEREN.Windows.Forms
 					case ContentAlignment.MiddleCenter:
 					case ContentAlignment.BottomCenter:
 						// Centred text example: a 100-pixel client width and 60-pixel text give X
-						// = 20. If the text is wider than the client area, X becomes negative.
-						textPos.X = (ClientWidth - measuredTextSize.Width) / 2;
+						// = 20 plus the left margin. If the text is wider than the client area, X
+						// can become negative.
+						textPos.X = (ClientWidth - measuredTextSize.Width) / 2 + marginTopLeft.X;
 						break;
 					case ContentAlignment.TopRight:
 					case ContentAlignment.MiddleRight:
 					case ContentAlignment.BottomRight:
-						textPos.X = ClientWidth - measuredTextSize.Width;
+						textPos.X = ClientWidth - measuredTextSize.Width + marginTopLeft.X;
 						break;
 				}
 
@@ -283,12 +284,12 @@ namespace MELMEREN.Windows.Forms
 					case ContentAlignment.MiddleLeft:
 					case ContentAlignment.MiddleCenter:
 					case ContentAlignment.MiddleRight:
-						textPos.Y = (ClientHeight - measuredTextSize.Height) / 2;
+						textPos.Y = (ClientHeight - measuredTextSize.Height) / 2 + marginTopLeft.Y;
 						break;
 					case ContentAlignment.BottomLeft:
 					case ContentAlignment.BottomCenter:
 					case ContentAlignment.BottomRight:
-						textPos.Y = ClientHeight - measuredTextSize.Height;
+						textPos.Y = ClientHeight - measuredTextSize.Height + marginTopLeft.Y;
 						break;
 				}
 
