@@ -183,5 +183,58 @@ namespace MELMEREN.Tests
 			Assert.Equal(2, global.Executed);
 		}
 #pragma warning restore 612, 618
+
+		static MenuTemplateCommand Command(string caption)
+		{
+			return new MenuTemplateCommand(new LocalizedDefaultUICommand(caption, new ManualStateAction(delegate { })));
+		}
+
+		static string Shown(Menu menu)
+		{
+			string result = "";
+			foreach (MenuItem item in menu.MenuItems)
+				result += item.Visible ? " " + item.Text : "";
+			return result.Trim();
+		}
+
+		// Entries added to or taken from a built template, before, between and after its nested
+		// groups, show up and go away at their own place in the menu.
+		[Fact]
+		public void TemplateChangesAroundNestedGroupsLandInPlace()
+		{
+			using (ContextMenu menu = new ContextMenu())
+			{
+				MenuTemplate group = new MenuTemplate(Command("x"), Command("y"));
+				MenuTemplate template = new MenuTemplate(Command("a"), group, Command("b"), Command("c"));
+				new MenuBuilder(menu, 0, template);
+
+				template.Insert(3, Command("n"));
+				Assert.Equal("a x y b n c", Shown(menu));
+				template.Insert(0, new MenuTemplate(Command("p")));
+				template.Insert(0, Command("z"));
+				Assert.Equal("z p a x y b n c", Shown(menu));
+
+				template.RemoveAt(1);
+				group.Add(Command("w"));
+				Assert.Equal("z a x y w b n c", Shown(menu));
+				template.RemoveAt(2);
+				template.Add(Command("end"));
+				Assert.Equal("z a b n c end", Shown(menu));
+			}
+		}
+
+		// A group shown again keeps a separator that stands between two of its shown items.
+		[Fact]
+		public void AGroupShownAgainKeepsTheSeparatorBetweenItsItems()
+		{
+			PrimitivePredicate shown = new PrimitivePredicate(false);
+			using (ContextMenu menu = new ContextMenu())
+			{
+				new MenuBuilder(menu, 0, new MenuTemplate(new MenuTemplate(shown, Command("x"), MenuTemplateSeparator.DefaultInstance, Command("y"))));
+				Assert.Equal("", Shown(menu));
+				shown.Value = true;
+				Assert.Equal("x - y", Shown(menu));
+			}
+		}
 	}
 }

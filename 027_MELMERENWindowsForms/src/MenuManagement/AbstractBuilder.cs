@@ -905,6 +905,7 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 							}
 							else
 							{
+								subGroup.nextGroup = this.subGroups;
 								this.subGroups = subGroup;
 							}
 							prevRecord = subGroup;
@@ -944,12 +945,9 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 			/// </summary>
 			private void FixupGroupIndices(AbstractGroup prevRecord, int diff)
 			{
-				if (prevRecord != null)
+				for (prevRecord = prevRecord != null ? prevRecord.nextGroup : subGroups; prevRecord != null; prevRecord = prevRecord.nextGroup)
 				{
-					while ((prevRecord = prevRecord.nextGroup) != null)
-					{
-						prevRecord.baseIndex += diff;
-					}
+					prevRecord.baseIndex += diff;
 				}
 				for (AbstractGroup group = this; group != null; group = group.parentGroup)
 				{
@@ -1012,9 +1010,12 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 							}
 							backwardSeparator = new HostCollectionController.SeparatorInfo(item, backwardSeparator.IsBounding);
 						}
-						else if (backwardSeparator.Item != null && item.Visible)
+						else if (item.Visible)
 						{
-							backwardSeparator.Item.Visible = !backwardSeparator.IsBounding;
+							if (backwardSeparator.Item != null)
+							{
+								backwardSeparator.Item.Visible = !backwardSeparator.IsBounding;
+							}
 							backwardSeparator = new HostCollectionController.SeparatorInfo(null, false);
 						}
 							
@@ -1046,9 +1047,10 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 				while (nextGroup != null && templateFrom > nextGroup.baseIndex)
 				{
 					index         = nextGroup.baseIndex + nextGroup.flatCount;
-					templateFrom -= nextGroup.baseIndex - nextGroup.flatCount - 1;
+					templateFrom += nextGroup.flatCount - 1;
 					groupAnchor   = nextGroup;
-					groupPrevLocalIndex = templateFrom;
+					groupPrevLocalIndex = index;
+					nextGroup     = nextGroup.nextGroup;
 				}
 				index += templateFrom - groupPrevLocalIndex;
 
@@ -1160,15 +1162,22 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 				// When the removed template entry is a sub-group, its whole flatCount range of
 				// host items goes away and the group is unlinked and shut down. Otherwise a single
 				// item is removed.
-				if (groupAnchor != null && groupAnchor.nextGroup != null && groupAnchor.nextGroup.baseIndex == groupLocalIndex)
+				AbstractGroup group2 = groupAnchor != null ? groupAnchor.nextGroup : subGroups;
+				if (group2 != null && group2.baseIndex == groupLocalIndex)
 				{
 					// Zap a whole group if it is being removed.
-					AbstractGroup group2 = groupAnchor.nextGroup;
-					groupAnchor.nextGroup = group2.nextGroup;
+					if (groupAnchor != null)
+					{
+						groupAnchor.nextGroup = group2.nextGroup;
+					}
+					else
+					{
+						subGroups = group2.nextGroup;
+					}
 					int count = group2.flatCount;
 					group2.Shutdown();
 					controller.Remove(index, count);
-					FixupGroupIndices(groupAnchor, -count);
+					FixupGroupIndices(group2, -count);
 				}
 				else
 				{
