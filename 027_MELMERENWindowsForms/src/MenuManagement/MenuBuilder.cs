@@ -600,6 +600,7 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 					templateBuilder = null;
 				}
 				submenuTemplate = null;
+				RegisterOnPopup(false);
 				if (itemCollection != null)
 				{
 					itemCollection.Clear();
@@ -631,6 +632,11 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 				else if (oldIconNameToIndex != owner.menuBuilder.iconNameToIndex)
 				{
 					UpdateIcon();
+				}
+
+				if (itemCollection != null)
+				{
+					itemCollection.ResetExtenderAndIcons(oldExtender, oldIconNameToIndex);
 				}
 			}
 
