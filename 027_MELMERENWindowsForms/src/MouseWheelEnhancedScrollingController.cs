@@ -58,6 +58,7 @@ namespace MELMEREN.Windows.Forms {
 						OnAttachEvents();
 					}
 					else {
+						TerminateScrolling();
 						OnDettachEvents();
 					}
 					this.OnEnabledChanged(EventArgs.Empty);
@@ -178,13 +179,13 @@ namespace MELMEREN.Windows.Forms {
 			}
 		}
 		/// <summary>
-		/// Created on first use and given the component's container, so it is disposed along with
-		/// it.
+		/// Created on first use and given the component's container when there is one, so it is
+		/// disposed along with it.
 		/// </summary>
 		private Timer Timer {
 			get {
 				if (timer == null) {
-					timer = new Timer(this.Container);
+					timer = this.Container != null ? new Timer(this.Container) : new Timer();
 					timer.Interval = DefaultInterval;
 					timer.Tick += new EventHandler(timer_Tick);
 				}

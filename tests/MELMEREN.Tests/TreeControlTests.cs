@@ -236,5 +236,24 @@ namespace MELMEREN.Tests
 				Assert.Equal("x - y", Shown(menu));
 			}
 		}
+
+		// Switching middle-button scrolling off while it scrolls ends the scroll: the marker goes
+		// and the mouse is let go.
+		[Fact]
+		public void TurningWheelScrollingOffEndsAScrollUnderWay()
+		{
+			using (Form form = new Form())
+			{
+				TreeControl tree = ShowTree(form);
+				for (int i = 0; i < 50; i++)
+					tree.Items.Add(Item("row " + i));
+				Invoke(tree, "OnMouseDown", new MouseEventArgs(MouseButtons.Middle, 1, 50, 50, 0));
+				Assert.Equal(2, form.Controls.Count);
+
+				tree.IsMouseWheelEnhancedScrollingEnabled = false;
+				Assert.Single(form.Controls);
+				Assert.False(tree.Capture);
+			}
+		}
 	}
 }
