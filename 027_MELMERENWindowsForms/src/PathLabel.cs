@@ -116,9 +116,9 @@ namespace MELMEREN.Windows.Forms
 
 		protected override void OnResize( EventArgs e )
 		{
-			// Width changed, so the shortened path is stale; Windows Forms repaints on resize, so
-			// no Invalidate is needed here.
+			// Width changed, so the shortened path is stale and the whole label must be repainted.
 			displayText = null ;
+			Invalidate() ;
 			
 			base.OnResize( e ) ;
 		}
