@@ -56,7 +56,7 @@ namespace MELMEREN.Windows.Forms
                 this.Icon = applicationIcon;
         }
 
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         [Category("Appearance")]
         public bool IsFullScreen
         {
@@ -221,6 +221,7 @@ namespace MELMEREN.Windows.Forms
             {
                 OnSaveState(XUserSettings.OpenKey(settingsKey));
             }
+            base.OnClosed(e);
         }
 
         protected virtual void OnLoadState(XUserSettings.Key key)

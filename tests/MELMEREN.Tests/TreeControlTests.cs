@@ -255,5 +255,19 @@ namespace MELMEREN.Tests
 				Assert.False(tree.Capture);
 			}
 		}
+
+		// A remembered form still tells its Closed subscribers that it closed.
+		[Fact]
+		public void APersistFormRaisesClosed()
+		{
+			int closed = 0;
+			using (PersistForm form = new PersistForm())
+			{
+				form.Closed += delegate { closed++; };
+				form.Show();
+				form.Close();
+			}
+			Assert.Equal(1, closed);
+		}
 	}
 }
