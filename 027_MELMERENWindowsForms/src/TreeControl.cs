@@ -70,7 +70,7 @@ namespace MELMEREN.Windows.Forms
 
 		/// <summary>
 		/// The editor may refuse to close, in which case it stays registered. The cell is still
-		/// re-measured and the control repainted. The result is always true as written.
+		/// re-measured and the control repainted. The result is true only when no editor remains open.
 		/// </summary>
 		public bool CloseInplaceEdit(bool discard, bool forced)
 		{
@@ -92,7 +92,7 @@ namespace MELMEREN.Windows.Forms
 					Invalidate(false);
 				}
 			}
-			return true;
+			return inplaceEditor == null;
 		}
 
 		[Category("Appearance")]

@@ -237,6 +237,44 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		class StubbornEditor : TreeCell.IInplaceEditor
+		{
+			public TreeCell Cell { get; private set; }
+			public void Initialize(TreeCell cell) { Cell = cell; }
+			public bool OnClosing(bool discard, bool forced) { return forced; }
+			public void Dispose() { }
+		}
+
+		class EditedCell : TextCell
+		{
+			public EditedCell(string text) : base(text) { }
+			protected override TreeCell.IInplaceEditor CreateInplaceEditor() { return new StubbornEditor(); }
+		}
+
+		// While an inplace editor refuses to close, a click elsewhere in the tree is not taken.
+		[Fact]
+		public void AClickLeavesTheRowsAloneWhileTheEditorStaysOpen()
+		{
+			using (Form form = new Form())
+			{
+				TreeControl tree = ShowTree(form);
+				TreeItem edited = new TreeItem(), other = Item("other");
+				edited.Cells.Add(new EditedCell("edited"));
+				tree.Items.Add(edited);
+				tree.Items.Add(other);
+				tree.FocusedItem = edited;
+				edited.Cells[0].StartInplaceEdit();
+
+				MouseEventArgs onOther = new MouseEventArgs(MouseButtons.Left, 1, 20, tree.TreeHeader.Bottom + edited.ItemHeight + other.ItemHeight / 2, 0);
+				Invoke(tree, "OnMouseDown", onOther);
+				Assert.Same(edited, tree.FocusedItem);
+
+				Assert.True(tree.CloseInplaceEdit(false, true));
+				Invoke(tree, "OnMouseDown", onOther);
+				Assert.Same(other, tree.FocusedItem);
+			}
+		}
+
 		// Switching middle-button scrolling off while it scrolls ends the scroll: the marker goes
 		// and the mouse is let go.
 		[Fact]
