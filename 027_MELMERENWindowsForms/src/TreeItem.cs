@@ -836,7 +836,10 @@ namespace MELMEREN.Windows.Forms
 				TreeControl tc = TreeControl;
 				if ( itemVisible && tc != null )
 				{
-					tc.FocusedItem = this;
+					if ( value )
+						tc.FocusedItem = this;
+					else if ( tc.FocusedItem == this )
+						tc.FocusedItem = null;
 				}
 			}
 		}
