@@ -512,7 +512,7 @@ namespace MELMEREN.Windows.Forms.TreeManagement
                 NodeMapRecord nodeMap,
                 bool justAdded)
             {
-                if (!this.IsParentHidden)
+                if (!this.IsHidden)
                 {
                     if (navigatorNode.Visible)
                     {
