@@ -220,6 +220,9 @@ namespace MELMEREN.Windows.Forms.Editor {
 								if (except) {
 									i++;
 								}
+								if (end == i) {
+									continue;
+								}
 								part = Regex.Escape(pattern.Substring(i, end - i));
 								part = string.Format(CultureInfo.InvariantCulture, except ? "[^{0}]" : "[{0}]", part);
 								i = end;
@@ -265,6 +268,9 @@ namespace MELMEREN.Windows.Forms.Editor {
 								bool except = pattern[i] == '!';
 								if (except) {
 									i++;
+								}
+								if (end == i) {
+									continue;
 								}
 								part = Regex.Escape(pattern.Substring(i, end - i));
 								part = string.Format(CultureInfo.InvariantCulture, except ? "[^{0}]" : "[{0}]", part);
@@ -572,8 +578,8 @@ namespace MELMEREN.Windows.Forms.Editor {
 							? testCoords > stopCoordsAnchor.Coordinates
 							: testCoords < stopCoordsAnchor.Coordinates;
 						controller.Selection.Deselect();
-						// Each pass resumes at the cursor after the inserted text, so replacement
-						// text is never searched again.
+						// Each pass resumes beyond the inserted text in the search direction, so
+						// replacement text is never searched again.
 						while (this.Search(regex, lines, ref stopAtStart, testCoords, stopCoordsAnchor.Coordinates, true, out testCoords, out Match match)) {
 							controller.ProcessText(testCoords, new TextCoordinates(testCoords.Line, testCoords.Character + match.Length),
 								this.GetReplaceWith(match, replaceWith));
@@ -581,6 +587,11 @@ namespace MELMEREN.Windows.Forms.Editor {
 							testCoords = controller.TextCursor.Coordinates;
 							controller.Selection.Select(start, testCoords);
 							controller.ScrollToCursor();
+							if (this.searchUp) {
+								testCoords = match.Length == 0 ? new TextCoordinates(start.Line, start.Character - 1) : start;
+							} else if (match.Length == 0) {
+								testCoords = new TextCoordinates(testCoords.Line, testCoords.Character + 1);
+							}
 						}
 						this.CancelStopCoordinates();
 						return;

@@ -498,5 +498,43 @@ namespace MELMEREN.Tests
 				Assert.Equal(twoItems.Height, box.AutoScrollMaximum.Height);
 			}
 		}
+
+		static void ReplaceAll(FindWindow window, KeyedEditor editor, string text, FindMethod method, string findWhat, string replaceWith, bool searchUp)
+		{
+			editor.Document.Load(text);
+			window.Method = method;
+			window.FindWhat = findWhat;
+			window.ReplaceWith = replaceWith;
+			window.SearchUp = searchUp;
+			editor.Controller.ProcessMovement(At(0, searchUp ? text.Length : 0), false, false);
+			DefaultFindController.DefaultFindOperator.ReplaceAll(window, editor);
+		}
+
+		// Replace All goes once over the text: an empty match moves on a character, and searching
+		// up from the end goes on before the text just put in, even where it holds the pattern.
+		// An empty bracket pair is searched for as it stands.
+		[Fact]
+		public void ReplaceAllEndsAfterEveryMatchAndTakesEmptyBracketsAsTheyStand()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (FindWindow window = new FindWindow())
+			{
+				form.Controls.Add(editor);
+				window.FindOperator = DefaultFindController.DefaultFindOperator;
+				window.Editor = editor;
+				window.MatchCase = true;
+
+				ReplaceAll(window, editor, "abc", FindMethod.RegularExpressions, "b*", "-", false);
+				Assert.Equal(new[] { "-a--c-" }, Lines(editor.Document));
+				ReplaceAll(window, editor, "a x a", FindMethod.Exact, "a", "aa", true);
+				Assert.Equal(new[] { "aa x aa" }, Lines(editor.Document));
+
+				ReplaceAll(window, editor, "x[]y [!]", FindMethod.RegularExpressions, "[]", "r", false);
+				Assert.Equal(new[] { "xry [!]" }, Lines(editor.Document));
+				ReplaceAll(window, editor, "x[]y [!]", FindMethod.Wildcards, "[!]", "w", false);
+				Assert.Equal(new[] { "x[]y w" }, Lines(editor.Document));
+			}
+		}
 	}
 }
