@@ -1446,7 +1446,7 @@ namespace MELMEREN.Windows.Forms.Editor
 						result = new TextCoordinates(result.Line + end.Line - start.Line, 0);
 						scan = new LineX(index - end.Line, 0.0f);
 						ITextLine el = lines[end.Line];
-						return AddLineToCoordinates(el, end.Line, 0, el.Length, noExceed,
+						return AddLineToCoordinates(el, end.Line, 0, end.Character, noExceed,
 							ref scan, stopX, wrapX, snapToMiddle, ref result);
 					}
 					else
@@ -1910,8 +1910,7 @@ namespace MELMEREN.Windows.Forms.Editor
 							{
 								if (index > 0)
 								{
-									--index;
-									for (; index > 0 && Compare(orderSet[index], marker) == 0; --index) ;
+									for (; index > 0 && Compare(orderSet[index - 1], marker) == 0; --index) ;
 								}
 							}
 						}
