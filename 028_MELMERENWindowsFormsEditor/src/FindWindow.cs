@@ -298,7 +298,8 @@ namespace MELMEREN.Windows.Forms.Editor
 			#endregion
 
 
-			cboxMethod.SelectedIndex = 0;
+			if (cboxMethod.SelectedIndex < 0)
+				cboxMethod.SelectedIndex = 0;
 		}
 
 

@@ -536,5 +536,22 @@ namespace MELMEREN.Tests
 				Assert.Equal(new[] { "x[]y w" }, Lines(editor.Document));
 			}
 		}
+
+		// A method chosen before the find window first opens stays chosen.
+		[Fact]
+		public void AMethodChosenBeforeTheFindWindowOpensStaysChosen()
+		{
+			using (Form form = new Form())
+			using (KeyedEditor editor = new KeyedEditor())
+			using (FindWindow window = new FindWindow())
+			{
+				form.Controls.Add(editor);
+				form.Show();
+				window.Method = FindMethod.Wildcards;
+				window.Editor = editor;
+				Assert.True(window.Visible);
+				Assert.Equal(FindMethod.Wildcards, window.Method);
+			}
+		}
 	}
 }
