@@ -426,8 +426,8 @@ namespace MELMEREN.Windows.Forms.Editor {
 
                 int charactersFitted;
                 string measuredText = text.Substring(scanIndex, scanLength);
-                // charactersFitted may be smaller than the run when the width runs out. atWidth
-                // then drops to zero or below, and the loop ends.
+                // charactersFitted may be smaller than the run when the width runs out, and the
+                // loop then ends.
                 float measuredWidth = MeasureString(measuredText, font, left, top, atWidth, out charactersFitted);
 
                 index += charactersFitted;
@@ -435,6 +435,9 @@ namespace MELMEREN.Windows.Forms.Editor {
                 atWidth -= measuredWidth;
 
                 scanIndex += scanLength;
+                if(charactersFitted < scanLength) {
+                    break;
+                }
             }
 
             // When snapping, the next character counts as hit if at least half of its width lies
