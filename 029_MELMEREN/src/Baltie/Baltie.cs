@@ -4407,7 +4407,7 @@ namespace MELMEREN.Baltie
 		{
 			lock (SyncRoot)
 			{
-				reader.ReadStartElement("Baltie");
+				reader.MoveToContent();
 				Vector3Int relpos = Vector3Int.Empty;
 				relpos.X = XmlConvert.ToInt32(reader.GetAttribute("X"));
 				relpos.Y = XmlConvert.ToInt32(reader.GetAttribute("Y"));
@@ -4422,10 +4422,16 @@ namespace MELMEREN.Baltie
 				SpeedD = XmlConvert.ToDouble(reader.GetAttribute("Speed"));
 				IsSuperSpeedy = XmlConvert.ToBoolean(reader.GetAttribute("SuperSpeed"));
 				TypeConverter converter = TypeDescriptor.GetConverter(typeof(Color));
-				Color = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("Color"));
+				ColorOfCoat = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("ColorOfCoat"));
+				ColorOfCap = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("ColorOfCap"));
+				ColorOfCapStar = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("ColorOfCapStar"));
+				ColorOfEyeball = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("ColorOfEyeball"));
+				ColorOfIris = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("ColorOfIris"));
+				ColorOfSkin = (Color)converter.ConvertFromInvariantString(reader.GetAttribute("ColorOfSkin"));
 				Visible = XmlConvert.ToBoolean(reader.GetAttribute("Visible"));
 				UsingCloudlet = XmlConvert.ToBoolean(reader.GetAttribute("Cloudlet"));
 				SoundsEnabled = XmlConvert.ToBoolean(reader.GetAttribute("Sound"));
+				reader.ReadStartElement("Baltie");
 			}
 		}
 
