@@ -675,8 +675,9 @@ namespace MELMEREN.Baltie
 
             bsp.AttachScene(newscene);
             // The first loaded figure, or a new one if the file has none, is added first so that
-            // it becomes the current figure; Add also creates the default figure before any of
-            // these.
+            // it becomes the current figure; it stands in for the default figure, so Add creates
+            // no other one.
+            bsp.defaultBaltieCreated = true;
             bsp.Add(convertedList.Count > 0 ? convertedList[0] : new Baltie());
 
             for (int i = 1; i < convertedList.Count; ++i)
