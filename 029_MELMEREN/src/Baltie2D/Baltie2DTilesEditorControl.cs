@@ -438,9 +438,12 @@ namespace MELMEREN.Baltie2D
 		private void UpdateSmallButtons()
 		{
 			// Enabled-Disabled
-			this.btnCut.Enabled = !this.OriginalTile.Tiles.IsReadOnly;
-			// Paste needs a writable collection and something already copied.
-			this.btnPaste.Enabled = !this.OriginalTile.Tiles.IsReadOnly && clipboard != null;
+			if (this.OriginalTile != null)
+			{
+				this.btnCut.Enabled = !this.OriginalTile.Tiles.IsReadOnly;
+				// Paste needs a writable collection and something already copied.
+				this.btnPaste.Enabled = !this.OriginalTile.Tiles.IsReadOnly && clipboard != null;
+			}
 
 			// Visible
 			this.pnlClipboardButtons.SuspendLayout();
