@@ -223,6 +223,7 @@ namespace MELMEREN.Baltie2D
 		/// </summary>
 		void SetSelectedTileRelative(int x, int y)
 		{
+			if (tiles == null) return;
 			SetSelectedTile(SelectedTileX + x, SelectedTileY + y);
 			Point p = PointToScreen(Point.Empty);
 			p.X += (int) ((SelectedTileX + .5f) * tiles.TileWidth);
