@@ -48,8 +48,8 @@ namespace MELMEREN.XSpace
 					{
 						context.NumberOfRenderedVertices += count;
 						// A line strip of count vertices holds count-1 segments; the primitive
-						// count passed here is count.
-						device.DrawPrimitives(PrimitiveType.LineStrip, 0, count);
+						// count passed here is count-1.
+						device.DrawPrimitives(PrimitiveType.LineStrip, 0, count - 1);
 					}
 					catch (Exception f)
 					{
