@@ -92,5 +92,16 @@ namespace MELMEREN.Tests
 				XSpriteAnimator.TransformMatrix = old;
 			}
 		}
+
+		// A playback that fails, here on an animation index past the model's last, gives the
+		// sprite its own animation back.
+		[Fact]
+		public void AFailedPlaybackLeavesTheSpritesAutoAnimationOn()
+		{
+			XAnimationMeshSprite baltie = (XAnimationMeshSprite)new MELMEREN.Baltie.Baltie().Sprite;
+			XAnimationMeshSprite sprite = new XAnimationMeshSprite(baltie.Mesh);
+			Assert.Throws<ArgumentOutOfRangeException>(() => sprite.PlayAnimation(sprite.AnimationCount, 0.0, 1.0, 1.0));
+			Assert.True(sprite.AutoAnimation);
+		}
 	}
 }

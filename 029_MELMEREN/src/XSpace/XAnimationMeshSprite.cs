@@ -242,7 +242,10 @@ namespace MELMEREN.XSpace {
 			lock(SyncRoot) {
 				if(controller != null) {
 					ResetTime();
-					UpdateFromAnimationMesh();
+					lock(mesh) {
+						controller.AdvanceTime(0.0, null);
+						UpdateFromAnimationMesh();
+					}
 				}
 			}
 		}
@@ -381,6 +384,7 @@ namespace MELMEREN.XSpace {
 						sprite.AutoAnimation = false;
 					}
 
+				try {
 				bool inverse = false;
 				// A negative duration plays backward from fromPos, e.g. fromPos 2 with duration -2
 				// goes from 2 down to 0.
@@ -441,8 +445,12 @@ namespace MELMEREN.XSpace {
 						info.ElapsedTime = 0.0;
 						handler(info);
 					}
-					
-					if(sprite != null)  sprite.AutoAnimation = got;
+				}
+				} finally {
+					if(sprite != null)
+						lock(lk) {
+							sprite.AutoAnimation = got;
+						}
 				}
 			}
 		}
@@ -531,7 +539,7 @@ namespace MELMEREN.XSpace {
 				// own, so it does not share animation state with this sprite.
 				ret.SetupBonesInfo(ret);
 			
-				ret.SetupController(mesh.AnimationController);
+				if(mesh != null)  ret.SetupController(mesh.AnimationController);
 
 				return ret;
 			}
