@@ -103,5 +103,17 @@ namespace MELMEREN.Tests
 			Assert.Throws<ArgumentOutOfRangeException>(() => sprite.PlayAnimation(sprite.AnimationCount, 0.0, 1.0, 1.0));
 			Assert.True(sprite.AutoAnimation);
 		}
+
+		// An animation added without a key takes a key no other animation has, so the one added
+		// under key 1 stays.
+		[Fact]
+		public void AnAnimationAddedWithoutAKeyKeepsTheOneUnderKeyOne()
+		{
+			XAnimationTable table = new XAnimationTable(new XSprite());
+			XSimpleSpriteAnimator first = table.AddAnimation(1, new XSprite());
+			table.AddAnimation(new XSprite());
+			Assert.Same(first, table[1]);
+			Assert.Equal(2, table.Count);
+		}
 	}
 }

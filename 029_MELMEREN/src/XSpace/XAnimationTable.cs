@@ -665,10 +665,14 @@ namespace MELMEREN.XSpace {
 		}
 
 		/// <summary>
-		/// The next key is the number of entries now in the table.
+		/// The next key is the first unused integer, starting from the number of entries now in the table.
 		/// </summary>
 		private int GetNextIndex() {
-			return this.animations.Count;
+			int index = this.animations.Count;
+			while(this.animations.ContainsKey(index)) {
+				index++;
+			}
+			return index;
 		}
 
 
