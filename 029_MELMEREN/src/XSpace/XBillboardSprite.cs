@@ -634,9 +634,9 @@ namespace MELMEREN.XSpace
                     {
                         colorFilter = value;
 
-                        // With no tiles there is no vertex buffer to update. The stored tint is
-                        // applied later, when the buffer is created.
-                        if (textureTiles == null)
+                        // With no tiles or no vertex buffer there is nothing to update. The stored
+                        // tint is applied later, when the buffer is created.
+                        if (textureTiles == null || vertexBuffer == null)
                             return;
 
                         int length = billboardVertices.Length;
