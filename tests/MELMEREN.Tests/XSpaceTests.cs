@@ -115,5 +115,16 @@ namespace MELMEREN.Tests
 			Assert.Same(first, table[1]);
 			Assert.Equal(2, table.Count);
 		}
+
+		// Two triangles of one slanted ramp, the second further along it: their normals differ only
+		// by rounding, and the triangles do not touch.
+		[Fact]
+		public void TrianglesOfOneRampThatLieApartDoNotCollide()
+		{
+			Vector3 a = new Vector3(2.4f, 0.1f, 1.2f), b = new Vector3(2.6f, 0.9f, 1.3f), c = new Vector3(3.2f, 2.9f, 0.7f);
+			Vector3 u = b - a, v = c - a;
+			Vector3[] further = { a + u * 3, a + u * 4.5f + v * 0.5f, a + u * 3.5f + v };
+			Assert.False(new XFaceCollisionSolver().TestCollision(new[] { a, b, c }, further));
+		}
 	}
 }

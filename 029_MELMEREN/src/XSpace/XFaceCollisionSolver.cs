@@ -65,7 +65,7 @@ namespace MELMEREN.XSpace
             /* degenerate check */
             Vector3 edgesCross;
             float face1Min, face1Max;
-            edgesCross = Vector3.Normalize(Vector3.Cross(face1Normal, face2Normal));
+            edgesCross = Vector3.Cross(face1Normal, face2Normal);
             // The threshold is the float machine epsilon. A cross product near zero means the
             // normals are parallel, so the faces are coplanar or lie in parallel planes and the
             // edge-edge axes are useless.
