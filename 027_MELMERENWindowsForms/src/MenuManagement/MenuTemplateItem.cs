@@ -843,9 +843,7 @@ namespace MELMEREN.Windows.Forms.MenuManagement {
     }
 
     public void CopyTo(Array array, int index) {
-      // The target must be a MenuTemplateItem[], because the cast throws for any other array type,
-      // even one that could hold the items.
-      items.CopyTo((MenuTemplateItem[])array, index);
+      ((System.Collections.ICollection)items).CopyTo(array, index);
     }
 
     public object SyncRoot {

@@ -1245,7 +1245,7 @@ namespace MELMEREN.Baltie
                 if (array == null) throw new ArgumentNullException("array");
 
                 lock (SyncRoot)
-                    list.CopyTo((Baltie[])array, index);
+                    ((ICollection)list).CopyTo(array, index);
             }
 
             public void CopyTo(BaltieCollection collection, int index)

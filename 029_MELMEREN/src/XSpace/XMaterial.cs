@@ -394,11 +394,15 @@ namespace MELMEREN.XSpace {
 
 		// SURFACE =================================================================================
 		public bool CompareSurfaceColors(XMaterial m) {
-			// Locks this material and then the other one; two threads comparing the same pair in
-			// opposite order may each wait for the other.
-			lock(SyncRoot) { lock(m) {
-				return (dxMaterial == m.dxMaterial);
-			} }
+			// Reads the other material under its own lock, then compares under this one; the two
+			// locks are never held together.
+			Material other;
+			lock(m) {
+				other = m.dxMaterial;
+			}
+			lock(SyncRoot) {
+				return (dxMaterial == other);
+			}
 		}
 		public void SetRenderSurfaceColor(XScreen screen, XDeviceCaps caps) {
 			if (screen == null) throw new ArgumentNullException("screen");
@@ -837,7 +841,8 @@ namespace MELMEREN.XSpace {
 
 		public void CopyTo(Array array, int index) {
 			lock(SyncRoot) {
-				list.CopyTo((XTextureLayer[])array, index);
+				XTextureLayer[] items = list.ToArray();
+				Array.Copy(items, 0, array, index, list.Count);
 			}
 		}
 
