@@ -80,7 +80,7 @@ namespace Microsoft.DirectX.Direct3D
 	public enum VertexFormats
 	{
 		Position = 0x2, Transformed = 0x4, Normal = 0x10, PositionNormal = 0x12, Diffuse = 0x40,
-		Texture1 = 0x100, Texture2 = 0x200,
+		Texture1 = 0x100, Texture2 = 0x200, TextureCountMask = 0xF00,
 	}
 
 	public enum PrimitiveType

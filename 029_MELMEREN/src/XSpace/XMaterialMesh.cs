@@ -1138,8 +1138,8 @@ namespace MELMEREN.XSpace
 					throw new ArgumentOutOfRangeException("textureLayer", textureLayer, RENSANIA.AssemblyResources.GetString(CultureInfo.CurrentUICulture, "Common.Positive0ValueError"));
 				}
 
-				// Layers run from 0 to 8. The index is added to Texture1 when the vertex format is
-				// built above.
+				// Layers run from 0 to 8. The texture count of the vertex format is set from the
+				// index below.
 				if (textureLayer > 8)
 				{
 					throw new ArgumentOutOfRangeException("textureLayer", textureLayer, string.Empty);
@@ -1167,17 +1167,18 @@ namespace MELMEREN.XSpace
                     }
 
                     //check current vertex format, if it has already layer created
-                    if (((int)this.mesh.VertexFormat & ((int)VertexFormats.Texture1 + textureLayer)) != ((int)VertexFormats.Texture1 + textureLayer))
+                    int neededTextureCount = (int)VertexFormats.Texture1 * (textureLayer + 1);
+                    if (((int)this.mesh.VertexFormat & (int)VertexFormats.TextureCountMask) < neededTextureCount)
                     {
                         // ensure correct thread context
                         XSpace.DefaultScreen.CheckDevicePrepared();
-                        // The layer test compares the whole value Texture1 + textureLayer against
-                        // the vertex format, so any format whose bits already cover that value is
-                        // treated as having the layer. Otherwise the mesh is cloned with those
-                        // bits added, the old mesh is disposed and the clone goes through SetMesh,
+                        // The layer test compares the texture count of the vertex format with
+                        // textureLayer + 1, so any format with at least that many coordinate sets
+                        // is treated as having the layer. Otherwise the mesh is cloned with that
+                        // count, the old mesh is disposed and the clone goes through SetMesh,
                         // which keeps the subset materials and rebuilds the bounding volumes
                         // before normals are recomputed.
-                        Mesh newMesh = this.mesh.Clone(this.mesh.Options.Value, this.mesh.VertexFormat | (VertexFormats)((int)VertexFormats.Texture1 + textureLayer), XSpace.DefaultScreen.Device);
+                        Mesh newMesh = this.mesh.Clone(this.mesh.Options.Value, (this.mesh.VertexFormat & ~VertexFormats.TextureCountMask) | (VertexFormats)neededTextureCount, XSpace.DefaultScreen.Device);
                         this.mesh.Dispose();
                         this.SetMesh(newMesh);
                         this.ComputeNormals();
