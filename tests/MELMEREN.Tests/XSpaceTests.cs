@@ -126,5 +126,23 @@ namespace MELMEREN.Tests
 			Vector3[] further = { a + u * 3, a + u * 4.5f + v * 0.5f, a + u * 3.5f + v };
 			Assert.False(new XFaceCollisionSolver().TestCollision(new[] { a, b, c }, further));
 		}
+
+		// A model whose root frame carries an animation set is an animated model.
+		[Fact]
+		public void FramedModelWithAnAnimationMakesAnAnimatedSprite()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "xspace-model-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			string oldFolder = XFileResourceLocator.ProjectFolder;
+			try {
+				File.WriteAllText(Path.Combine(folder, "Waving.sgpm"), "xof 0303txt 0032\nFrame Body {\n Mesh BodyMesh {\n  3;\n  -0.5;0.0;0.0;,\n  0.5;0.0;0.0;,\n  0.0;1.0;0.0;;\n  1;\n  3;0,1,2;;\n }\n}\n" +
+					"AnimationSet Wave {\n Animation {\n  { Body }\n  AnimationKey {\n   2;\n   2;\n   0;3;0.0,0.0,0.0;;,\n   4800;3;0.0,1.0,0.0;;;\n  }\n }\n}\n");
+				XFileResourceLocator.ProjectFolder = folder;
+				Assert.IsType<XAnimationMeshSprite>(XModel.Get("Waving.sgpm").CreateSprite());
+			} finally {
+				XFileResourceLocator.ProjectFolder = oldFolder;
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }

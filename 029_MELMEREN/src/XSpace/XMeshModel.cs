@@ -196,7 +196,9 @@ namespace MELMEREN.XSpace
         {
             // Every top-level object is disposed as soon as its type has been checked. The scan
             // stops early once a frame is seen after an animation set has already been found.
-            for (int i = (int)xf.NumberChildren - 1; i > 0; i--)
+            // The frame at index 0 is the root that a simple mesh is wrapped in; it counts as a
+            // frame hierarchy only when the file has an animation set too.
+            for (int i = (int)xf.NumberChildren - 1; i >= 0; i--)
             {
                 using (XFileData xfd = xf.GetChild(i))
                 {
@@ -204,7 +206,7 @@ namespace MELMEREN.XSpace
                     {
                         hasAnimation = true;
                     }
-                    else if (xfd.Type == XFileGuid.Frame)
+                    else if (xfd.Type == XFileGuid.Frame && (i > 0 || hasAnimation))
                     {
                         hasFrames = true;
                         if (hasAnimation)
@@ -342,7 +344,7 @@ namespace MELMEREN.XSpace
             object myMesh = Mesh;//xmeshmodel may already have mesh created by preview or whatever.
             Trace.Assert(myMesh == null || myMesh is XAnimationMesh || myMesh is XMaterialMesh);
             XSprite sprite;            
-            if (mesh is XAnimationMesh)
+            if (myMesh is XAnimationMesh)
             {                
                 XAnimationMesh animMesh = (XAnimationMesh)myMesh;
                 sprite = new XAnimationMeshSprite(animMesh);                
