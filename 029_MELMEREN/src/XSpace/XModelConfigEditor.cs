@@ -52,7 +52,7 @@ namespace MELMEREN.XSpace
         {
             try
             {
-                result = Single.Parse(s, CultureInfo.CurrentUICulture);
+                result = Single.Parse(s, NumberStyles.Float, CultureInfo.CurrentUICulture);
                 return true;
             }
             catch (InvalidCastException) {}
