@@ -223,6 +223,7 @@ namespace MELMEREN.XSpace
 			// Reached only when v exceeds the last cumulative length, for example t > 1. The last
 			// point index with st = 1 makes __GetPoint return the final point.
 			cacheSegment = Count - 1;
+			cacheS0 = cacheS1;
 			segment = cacheSegment;
 			st = 1;
 		}
@@ -773,7 +774,7 @@ namespace MELMEREN.XSpace
 			float endAlpha;
 			SetCircleTransform(midpoint, startPoint, endPoint, out startAlpha, out endAlpha);
 			// The sweep can be negative, which runs the arc the other way.
-			deltaAlpha = endAlpha - startAlpha;
+			deltaAlpha = endAlpha;
 		}
 
 		#region IXPath Members
@@ -783,7 +784,7 @@ namespace MELMEREN.XSpace
 			lock(SyncRoot)
 			{
 				double alpha = startAlpha + deltaAlpha * t;
-				return Vector3.TransformCoordinate(new Vector3((float)(radius * Math.Cos(alpha)), (float)(radius * Math.Sin(alpha)), 0), circleTransform);
+				return Vector3.TransformCoordinate(new Vector3((float)(radius * Math.Cos(alpha)), (float)(radius * Math.Sin(alpha)), 0), Matrix.Invert(circleTransform));
 			}
 		}
 
@@ -792,7 +793,7 @@ namespace MELMEREN.XSpace
 			lock(SyncRoot)
 			{
 				double alpha = startAlpha + deltaAlpha * t;
-				return Vector3.TransformCoordinate(new Vector3((float)(-Math.Sin(alpha)), (float)Math.Cos(alpha), 0), circleTransformNT);
+				return Vector3.TransformCoordinate(new Vector3((float)(-Math.Sin(alpha)), (float)Math.Cos(alpha), 0) * (deltaAlpha < 0 ? -1f : 1f), Matrix.Invert(circleTransformNT));
 			}
 		}
 
@@ -803,7 +804,7 @@ namespace MELMEREN.XSpace
 			get
 			{
 				lock(SyncRoot)
-					return (float)(deltaAlpha * radius);
+					return (float)(Math.Abs(deltaAlpha) * radius);
 			}
 		}
 
