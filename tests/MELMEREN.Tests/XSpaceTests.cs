@@ -144,5 +144,25 @@ namespace MELMEREN.Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		// A group saved with a sprite left at its defaults (written as an empty element) loads back.
+		[Fact]
+		public void GroupWithAPlainSpriteLoadsBack()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "xscene-" + Guid.NewGuid().ToString("N") + ".sgpg");
+			try {
+				XScene scene = new XScene();
+				XSprite moved = new XSprite();
+				moved.SetPosition(1, 2, 3);
+				scene.RootSprite.Add(moved);
+				scene.RootSprite.Add(new XSprite());
+				scene.Save(file);
+				XScene loaded = XScene.FromFile(file);
+				Assert.Equal(2, loaded.RootSprite.Sprites.Count);
+				Near(new Vector3(1, 2, 3), loaded.RootSprite.Sprites[0].Position);
+			} finally {
+				File.Delete(file);
+			}
+		}
 	}
 }

@@ -443,6 +443,7 @@ namespace MELMEREN.XSpace
             else
                 throw new XmlException(); // Parser should throw the error
             sprite.Name = name;
+            bool isEmptyElement = r.IsEmptyElement;
             // Child elements must appear in the order Position, Orientation, Scale,
             // PivotLocalPosition, AutoRotation, then Subsprites, because each reader only checks
             // the current element.
@@ -487,7 +488,7 @@ namespace MELMEREN.XSpace
                 if (r.NodeType == XmlNodeType.EndElement)
                     r.ReadEndElement();
             }
-            if (r.NodeType == XmlNodeType.EndElement)
+            if (!isEmptyElement && r.NodeType == XmlNodeType.EndElement)
                 r.ReadEndElement();
             return sprite;
         }
