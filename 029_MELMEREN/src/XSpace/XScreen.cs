@@ -814,9 +814,9 @@ public sealed class XScreen : XDisposableObject {
 			multiSampleQuality = levels2 - 1;
 		}
 		
-		// When four samples are supported, two samples are tried as well and replace them when
-		// both formats accept that too.
-		if((int)multiSample != 0) {
+		// When four samples are not supported, two samples are tried instead and used when
+		// both formats accept them.
+		if((int)multiSample == 0) {
 			// check configuration again with the lower sample count
 			const MultiSampleType minMultiSample = MultiSampleType.TwoSamples;
 			if (Manager.CheckDeviceMultiSampleType(adapter, deviceType, backBufferFormat, 
@@ -1220,62 +1220,66 @@ public sealed class XScreen : XDisposableObject {
 	
 	internal void SwitchWindowedDevice() {
 		XSpace.BeginPause();
-		lock(SyncRoot) {
-			try {
-				StartCSF(true);
-				// Already windowed: the finally releases the writer lock and nothing changes.
-				if(!fullScreen) return;
-				// update setup before device reset
-				fullScreen = false;
-				fullScreenControl = null;
-				// set PresentParameters
-				presentParameters.Windowed = true;
-				presentParameters.FullScreenRefreshRateInHz = 0;
-				presentParameters.PresentFlag = PresentFlag.None;
+		try {
+			lock(SyncRoot) {
+				try {
+					StartCSF(true);
+					// Already windowed: the finally releases the writer lock and nothing changes.
+					if(!fullScreen) return;
+					// update setup before device reset
+					fullScreen = false;
+					fullScreenControl = null;
+					// set PresentParameters
+					presentParameters.Windowed = true;
+					presentParameters.FullScreenRefreshRateInHz = 0;
+					presentParameters.PresentFlag = PresentFlag.None;
 
-				// reset device to the windowed size
-				while(true) {
-					try {
-						ResizeDevice();
-						break;
-					}
-					catch(XThreadAbortException) {
-						throw;
-					}
-					catch(ThreadAbortException) {
-						throw;
-					}
-					catch(ThreadInterruptedException) {
-						throw;
-					}
-					catch(Exception ex) {
-						ErrorReportingLogger.ReportNonfatalException(ex);
+					// reset device to the windowed size
+					while(true) {
 						try {
-							device.TestCooperativeLevel();
+							ResizeDevice();
+							break;
 						}
-						catch(DeviceNotResetException) {
-							continue;
+						catch(XThreadAbortException) {
+							throw;
 						}
-						break;
+						catch(ThreadAbortException) {
+							throw;
+						}
+						catch(ThreadInterruptedException) {
+							throw;
+						}
+						catch(Exception ex) {
+							ErrorReportingLogger.ReportNonfatalException(ex);
+							try {
+								device.TestCooperativeLevel();
+							}
+							catch(DeviceNotResetException) {
+								continue;
+							}
+							break;
+						}
 					}
+					fullScreenForm.Menu = fullScreenFormMenu;
+					fullScreenFormMenu = null;
+					fullScreenForm.FormBorderStyle = fullScreenFormBorder;
+					fullScreenForm.WindowState = System.Windows.Forms.FormWindowState.Normal;
+					// Sending the form back and then bringing it to the front re-raises it after
+					// leaving full screen.
+					fullScreenForm.SendToBack();
+					fullScreenForm.BringToFront();
+					fullScreenForm.Location = fullScreenFormLocation;
+					fullScreenForm.ClientSize = fullScreenFormSize;
+					fullScreenForm = null;
 				}
-				fullScreenForm.Menu = fullScreenFormMenu;
-				fullScreenFormMenu = null;
-				fullScreenForm.FormBorderStyle = fullScreenFormBorder;
-				fullScreenForm.WindowState = System.Windows.Forms.FormWindowState.Normal;
-				// Sending the form back and then bringing it to the front re-raises it after
-				// leaving full screen.
-				fullScreenForm.SendToBack();
-				fullScreenForm.BringToFront();
-				fullScreenForm.Location = fullScreenFormLocation;
-				fullScreenForm.ClientSize = fullScreenFormSize;
-				fullScreenForm = null;
-			}
-			finally {
-				EndCSF(true);
+				finally {
+					EndCSF(true);
+				}
 			}
 		}
-		XSpace.EndPause();
+		finally {
+			XSpace.EndPause();
+		}
 	}
 	
 	/// <summary>
