@@ -164,5 +164,20 @@ namespace MELMEREN.Tests
 				File.Delete(file);
 			}
 		}
+
+		// With both "from the current position" switches on, a new start or end is taken and the
+		// animator does not call itself without end.
+		[Fact]
+		public void AnimatorWithBothCurrentPositionSwitchesTakesANewEnd()
+		{
+			XSimpleSpriteAnimator animator = new XSimpleSpriteAnimator();
+			animator.Sprite = new XSprite();
+			animator.Sprite.SetPosition(1, 0, 0);
+			animator.MoveCurrentPositionToEndPosition = true;
+			animator.MoveCurrentPositionToStartPosition = true;
+			animator.EndPosition = new Vector3(4, 0, 0);
+			Near(new Vector3(1, 0, 0), animator.StartPosition);
+			Near(new Vector3(4, 0, 0), animator.EndPosition);
+		}
 	}
 }

@@ -216,12 +216,11 @@ namespace MELMEREN.XSpace
 			{
 				lock (SyncRoot)
 				{
-					// Reassigning EndPosition to itself runs its setter, which, when
-					// MoveCurrentPositionToStartPosition is also true, re-enters StartPosition
-					// with the current position before this value is stored.
+					// The end point is written back directly so that the EndPosition setter,
+					// which may assign StartPosition again, is not entered from here.
 					if (MoveCurrentPositionToEndPosition)
 					{
-						EndPosition = EndPosition;
+						linePath[1] = EndPosition;
 					}
 
 					linePath[0] = value;
