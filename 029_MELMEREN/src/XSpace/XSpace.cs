@@ -3027,9 +3027,9 @@ namespace MELMEREN.XSpace
                             // 2 adds s, s+2, s+3.
                             for (int triangle = 1; triangle + 1 < vertexCount; triangle++)
                             {
-                                // Each case picks a different vertex order for the triangle at
-                                // that position in the polygon. Only the first four triangles of a
-                                // polygon, up to six vertices, have a case.
+                                // Each case adds the triangle at that position in the polygon,
+                                // fanned around the first vertex. Triangles after the fourth use
+                                // the last case.
                                 switch (triangle - 1)
                                 {
                                     case 0:
@@ -3045,14 +3045,15 @@ namespace MELMEREN.XSpace
                                         break;
 
                                     case 2:
+                                        faceIndices.Add(vertexStart);
                                         faceIndices.Add(vertexStart + triangle);
-                                        faceIndices.Add(vertexStart + triangle - 1);
                                         faceIndices.Add(vertexStart + triangle + 1);
                                         break;
 
                                     case 3:
+                                    default:
+                                        faceIndices.Add(vertexStart);
                                         faceIndices.Add(vertexStart + triangle);
-                                        faceIndices.Add(vertexStart + triangle - 2);
                                         faceIndices.Add(vertexStart + triangle + 1);
                                         break;
                                 }
@@ -3142,9 +3143,10 @@ namespace MELMEREN.XSpace
                                 switch (keyword)
                                 {
                                     case "newmtl":
-                                        // newmtl selects only materials already created by usemtl.
+                                        // newmtl selects a material already created by usemtl, or a
+                                        // spare one when no usemtl names it.
                                         // The following Ka/Kd/Ks lines apply to that material.
-                                        currentMaterial = (XMaterial)materialNames[string.Join(" ", args, argIndex + 1, args.Length - argIndex - 1)];
+                                        currentMaterial = (XMaterial)materialNames[string.Join(" ", args, argIndex + 1, args.Length - argIndex - 1)] ?? new XMaterial();
                                         break;
 
                                     case "Ka":
@@ -3340,7 +3342,7 @@ namespace MELMEREN.XSpace
                 stream.Dispose();
                 faceIndices.Clear(false);
                 int[] attributeBuffer = mesh.LockAttributeBufferArray(LockFlags.None);
-                for (int index = 0; (index < faceMatOffsets.Count) && (attributeBuffer.Length < index); index++)
+                for (int index = 0; (index < faceMatOffsets.Count) && (index < attributeBuffer.Length); index++)
                 {
                     attributeBuffer[index] = faceMatOffsets[index];
                 }
