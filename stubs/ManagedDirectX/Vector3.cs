@@ -133,6 +133,13 @@ namespace Microsoft.DirectX
 			this = TransformCoordinate(this, sourceMatrix);
 		}
 
+		/// <summary>Transforms the direction (X, Y, Z, 0) by the matrix: its translation and w column do not apply.</summary>
+		public void TransformNormal(Matrix sourceMatrix)
+		{
+			Vector4 v = Vector4.Transform(new Vector4(X, Y, Z, 0), sourceMatrix);
+			this = new Vector3(v.X, v.Y, v.Z);
+		}
+
 		/// <summary>Maps a point in viewport (screen) coordinates back into object space.</summary>
 		public static Vector3 Unproject(Vector3 v, Viewport viewport, Matrix projection, Matrix view, Matrix world)
 		{

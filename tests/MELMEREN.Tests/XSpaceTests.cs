@@ -179,5 +179,16 @@ namespace MELMEREN.Tests
 			Near(new Vector3(1, 0, 0), animator.StartPosition);
 			Near(new Vector3(4, 0, 0), animator.EndPosition);
 		}
+
+		// A sprite turned to face straight backwards (as a path walked toward -Z turns it) gets a
+		// half turn, not an orientation of NaN that hides it.
+		[Fact]
+		public void SpritePointedBackwardsStepsBackwards()
+		{
+			XSprite sprite = new XSprite();
+			sprite.PointAtParentLocalDirection(new Vector3(0, 0, -1));
+			sprite.MoveLocalInDirection(new Vector3(0, 0, 1));
+			Near(new Vector3(0, 0, -1), sprite.Position);
+		}
 	}
 }

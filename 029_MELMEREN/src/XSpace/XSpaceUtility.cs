@@ -267,6 +267,13 @@ namespace MELMEREN.XSpace {
 			if (dot >= 1.0f) {
 				return Quaternion.Identity;
 			}
+			// Opposite vectors give no cross product axis, so a half turn is made about an axis
+			// at right angles to the source, built from the coordinate axis least aligned with it.
+			if (dot <= -1.0f) {
+				axis = Vector3.Cross(Math.Abs(source.X) < Math.Abs(source.Y) ? AxisX : AxisY, source);
+				axis.Normalize();
+				return new Quaternion(axis.X, axis.Y, axis.Z, 0.0f);
+			}
 			// s = 2cos(theta/2), because 1 + cos(theta) = 2cos^2(theta/2). Dividing the cross
 			// product, whose length is sin(theta), by s leaves sin(theta/2) along the axis. At 90
 			// degrees, dot = 0, s = sqrt(2), and w = s/2 is about 0.707.
@@ -631,9 +638,9 @@ namespace MELMEREN.XSpace {
 							buf.Seek(curPos + vertexNormalOfs, System.IO.SeekOrigin.Begin);
 							long normPos = buf.Position;
 							Vector3 normal = GraphicsStreamUtility.ReadVector3(buf);
-							// TransformCoordinate divides by w. That is harmless here, because the
-							// normal matrix from an affine transform keeps w at one.
-							normal.TransformCoordinate(normalMatrix);
+							// TransformNormal uses only the 3x3 part, so the translation that the
+							// inverse transpose moves into the w column does not affect the normal.
+							normal.TransformNormal(normalMatrix);
 							// Renormalizing is needed because the inverse transpose of a scaled
 							// matrix changes vector length.
 							normal.Normalize();
@@ -1895,8 +1902,11 @@ namespace MELMEREN.XSpace {
 			}
 			// The colour is decoded from the copied buffer, which no longer depends on the locked
 			// memory.
-			result = GetColorFromByteArray(description.Format, buffer);
-			texture.UnlockRectangle(level);
+			try {
+				result = GetColorFromByteArray(description.Format, buffer);
+			} finally {
+				texture.UnlockRectangle(level);
+			}
 			return result;
 		}
 
