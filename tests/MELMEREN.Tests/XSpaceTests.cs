@@ -190,5 +190,19 @@ namespace MELMEREN.Tests
 			sprite.MoveLocalInDirection(new Vector3(0, 0, 1));
 			Near(new Vector3(0, 0, -1), sprite.Position);
 		}
+
+		// The terrain raises the grid point it is given, and reads heights up to its edge.
+		[Fact]
+		public void TerrainEditsTheGridPointItIsGiven()
+		{
+			XTerrain terrain = XTerrain.CreateRandomTerrain(4, 4);
+			float height = terrain.GetHeightAt(1, 2);
+			terrain.IncreaseAt(1, 2, 1f);
+			Assert.Equal(height + 1f, terrain.GetHeightAt(1, 2), 3);
+			// Between the last grid point and the edge the height is read, and edits go on.
+			terrain.GetHeightAt(3.5f, 2.5f);
+			terrain.SetHeightAt(2, 2, 7f);
+			Assert.Equal(7f, terrain.GetHeightAt(2, 2), 3);
+		}
 	}
 }

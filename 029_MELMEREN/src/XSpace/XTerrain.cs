@@ -548,8 +548,8 @@ namespace MELMEREN.XSpace
 				// Get closest
 				int minX = checked((int)Math.Floor((double)x));
 				int minZ = checked((int)Math.Floor((double)z));
-				int maxX = checked(minX + 1);
-				int maxZ = checked(minZ + 1);
+				int maxX = checked(Math.Min(minX + 1, this.width - 1));
+				int maxZ = checked(Math.Min(minZ + 1, this.length - 1));
 				double lowerDist = XMath.Distance(minX, minZ, x, z);
 				double reverseDist = XMath.Distance(maxX, maxZ, x, z);
 				double result = 0.0;
@@ -628,14 +628,14 @@ namespace MELMEREN.XSpace
 				checked
 				{
 					// Loops over a square of side 2*radius-1. The offset makes the square run from
-					// x-radius+2 to x+radius, so with radius 1 only the single point (x+1, z+1) is
+					// x-radius+1 to x+radius-1, so with radius 1 only the single point (x, z) is
 					// written. Points off the grid are skipped.
 					for (int rx = 0; rx < radius * 2 - 1; rx++)
 					{
 						for (int rz = 0; rz < radius * 2 - 1; rz++)
 						{
-							int rX = x - rx + radius;
-							int rZ = z - rz + radius;
+							int rX = x - rx + radius - 1;
+							int rZ = z - rz + radius - 1;
 							if (rX >= 0 && rX < this.width && rZ >= 0 && rZ < this.length)
 							{
 								lockedVertexs[GetLockedVertexPosition(rX, rZ)].Y = newHeight;
