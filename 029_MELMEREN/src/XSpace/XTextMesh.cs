@@ -352,6 +352,8 @@ namespace MELMEREN.XSpace
 			{
 				// The old mesh is disposed under its own lock before being replaced, so anything
 				// locking on it cannot use it half-disposed.
+				XSpace.DefaultScreen.CheckDevicePrepared();
+				Mesh newMesh = CreateMesh( XSpace.DefaultScreen, font, text, deviation, extrusion );
 				if ( Mesh != null && !Mesh.Disposed )
 				{
 					lock ( Mesh )
@@ -359,8 +361,7 @@ namespace MELMEREN.XSpace
 						Mesh.Dispose();
 					}
 				}
-				XSpace.DefaultScreen.CheckDevicePrepared();
-				SetMesh( CreateMesh( XSpace.DefaultScreen, font, text, deviation, extrusion ) );
+				SetMesh( newMesh );
 			}
 		}
 		/// <summary>
