@@ -565,8 +565,8 @@ namespace MELMEREN.XSpace
 					transform *= Microsoft.DirectX.Matrix.Translation(-0.5f, -0.5f, 0);
 
 					// Uses the reciprocal, so Scale 2 shows the texture twice as large. The Z
-					// factor is 0 because only two coordinates are transformed (Count2).
-					transform *= Microsoft.DirectX.Matrix.Scaling(1 / scale.X, 1 / scale.Y, 0);
+					// factor is 1 so row 3, which carries the offset translation (Count2), is kept.
+					transform *= Microsoft.DirectX.Matrix.Scaling(1 / scale.X, 1 / scale.Y, 1);
 
 					transform *= Microsoft.DirectX.Matrix.Translation(0.5f, 0.5f, 0);
 				}
@@ -735,9 +735,9 @@ namespace MELMEREN.XSpace
 					// Texture0 + i picks the transform slot for stage i.
 					device.SetTransform((Microsoft.DirectX.Direct3D.TransformType)((int)Microsoft.DirectX.Direct3D.TransformType.Texture0 + i), transform);
 
-					// Bump mapping is applied only when a non-identity transform is in effect.
-					bumpMapping.SetBumpMapping(screen, i, caps);
 				}
+
+				bumpMapping.SetBumpMapping(screen, i, caps);
 			}
 		}
 
