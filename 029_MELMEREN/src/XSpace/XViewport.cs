@@ -520,11 +520,11 @@ namespace MELMEREN.XSpace {
 					if (colors[2] == Color.Empty && panel != null)
 						backgroundColorVertices[2].Color = panel.BackColor.ToArgb();
 					else
-						backgroundColorVertices[3].Color = colors[2].ToArgb();
+						backgroundColorVertices[2].Color = colors[2].ToArgb();
 					if (colors[3] == Color.Empty && panel != null)
 						backgroundColorVertices[3].Color = panel.BackColor.ToArgb();
 					else
-						backgroundColorVertices[2].Color = colors[3].ToArgb();
+						backgroundColorVertices[3].Color = colors[3].ToArgb();
 					device.VertexFormat = CustomVertex.TransformedColored.Format;
 					device.DrawIndexedUserPrimitives(PrimitiveType.TriangleList, 0, 6, 2, backgroundIndices, true, backgroundColorVertices);
 				}
