@@ -33,9 +33,10 @@ namespace MELMEREN.XSpace {
         /// Calls base implementation and loads the settings for this model.
         /// </summary>
         protected override void LoadContent(System.Xml.XmlReader reader) {
-            // Fresh settings start at CounterClockwise, and the loop below ORs each parsed flag
-            // into it, so the default bit is always kept after a load.
+            // Fresh settings start at CounterClockwise, so the cull mode is cleared before the
+            // loop below ORs each parsed flag into it.
             settings = new XMeshModelCfgSettings();
+            settings.CullMode = (XMaterialCullMode)0;
 
             reader.ReadStartElement("ModelSettings");
             reader.ReadStartElement("CullMode");
