@@ -21,12 +21,11 @@ namespace MELMEREN.XSpace {
             System.Collections.CaseInsensitiveHashCodeProvider.DefaultInvariant;
 
         /// <summary>
-        /// The alias table uses the case-insensitive comparer, but the default hash provider hashes
-        /// case-sensitively, so two keys that differ only in case can land in different buckets and
-        /// a lookup may miss.
+        /// The alias table hashes and compares case-insensitively, so two keys that differ only in
+        /// case find the same entry.
         /// </summary>
         internal static System.Collections.Hashtable aliases =
-            new System.Collections.Hashtable(null, NameComparer);
+            new System.Collections.Hashtable(NameHash, NameComparer);
 
         internal static MELMEREN.XUtility.XObjectPool<string, XModel> pool =
             new MELMEREN.XUtility.XObjectPool<string, XModel>();
@@ -306,6 +305,9 @@ namespace MELMEREN.XSpace {
             };
             public int Compare(object x, object y) {
 
+                if (x == null || y == null) {
+                    return x == null ? (y == null ? 0 : 1) : -1;
+                }
                 XModel a = (XModel)x;
                 XModel b = (XModel)y;
 
@@ -349,14 +351,13 @@ namespace MELMEREN.XSpace {
                         return string.Compare(a.splitNames[i], b.splitNames[i], false, System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
-                // When all shared parts tie but the lengths differ, both branches return 1, so the
-                // result does not depend on which side is longer.
+                // When all shared parts tie but the lengths differ, the shorter name sorts first.
                 if (a.splitNames.Length != b.splitNames.Length) {
                     if (b.splitNames.Length == n) {
                         return 1;
                     }
                     else {
-                        return 1;
+                        return -1;
                     }
                 }
                 return 0;
@@ -457,12 +458,15 @@ namespace MELMEREN.XSpace {
             }
             XModel[] models = GetModels(regexPattern, extsReg);
             if (cleanSimpleMeshFilter) {
-                var list = new System.Collections.Generic.List<XMeshModel>(models.Length);
+                var list = new System.Collections.Generic.List<XModel>(models.Length);
                 for (int i = 0, n = models.Length; i < n; i++) {
-                    // This cast assumes that every model found by the mesh extensions is an
-                    // XMeshModel. A scene flag set along with a partial mesh flag would bring in
-                    // scene models that fail the cast.
-                    XMeshModel model = (XMeshModel)models[i];
+                    // Only XMeshModel entries are filtered here. Other entries, such as scene
+                    // models brought in by the scene flag, are kept as they are.
+                    XMeshModel model = models[i] as XMeshModel;
+                    if (model == null) {
+                        list.Add(models[i]);
+                        continue;
+                    }
                     // Models with frames count as animation meshes, and the rest count as simple
                     // meshes.
                     if (model.HasFrames) {
