@@ -3620,7 +3620,7 @@ namespace MELMEREN.TextDocument
 			}
 
 			// A reference comparison, so listeners hear only of a real switch.
-			if( (object)_undoRedoBuffer != (object)oldUndoRedoBuffer )
+			if(_undoRedoBuffer != oldUndoRedoBuffer )
 			{
 				// notify undo/redo buffer has been changed
 				FireUndoRedoBufferChanged( new UndoRedoBufferChangeArgs(

@@ -201,7 +201,7 @@ namespace MELMEREN.TextDocument
 			{
 				// This is a reference comparison, so only the very same line object that was
 				// acquired may be released, even if another line object is equal to it.
-				if ((object)acquiredLine != (object)line)
+				if (acquiredLine != line)
 				{
 					throw new InvalidOperationException();
 				}
