@@ -345,7 +345,7 @@ public class Grammar {
         private string GetString(int index) {
             // A negative index stands for the empty string; ReadInt16 in LoadFAEdges can produce
             // one.
-            return (index >= 0) ? stringList[(int) index] : "";
+            return (index >= 0) ? stringList[index] : "";
         }
 
         /// <summary>
@@ -367,7 +367,7 @@ public class Grammar {
             int count = reader.ReadUInt16();
             while(count-- > 0) {
                 ushort extra = reader.ReadUInt16();
-                Symbol nonTerminal = symbolList[(int) reader.ReadUInt16()];
+                Symbol nonTerminal = symbolList[reader.ReadUInt16()];
                 // C# evaluates arguments left to right, so extra is read first, then the
                 // nonterminal, then the last ushort. The field order comes from the stream.
                 ruleList.Add(new Rule(nonTerminal, extra, reader.ReadUInt16()));

@@ -39,7 +39,7 @@ namespace MELMEREN.Parser
 		/// <param name="initialCommitedLocation">The initial location of the input.</param>
 		/// <param name="initialCommitedPosition">The initial text position of the input.</param>
 		public AbstractScannerReader(ParseLocation initialCommitedLocation, int initialCommitedPosition)
-			: this((CharPump) null, 0, initialCommitedLocation, initialCommitedPosition, false)
+			: this(null, 0, initialCommitedLocation, initialCommitedPosition, false)
 		{
 		}
 

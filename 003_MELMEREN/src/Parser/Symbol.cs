@@ -58,10 +58,10 @@ namespace MELMEREN.Parser
         public static bool Equals(Symbol sym1, Symbol sym2)
         {
             // Checked before the null test, so two nulls compare equal.
-            if ((object)sym1 == (object)sym2) return true;
+            if (sym1 == sym2) return true;
             if (sym1 == null || sym2 == null) return false;
             // Aliases compare equal through their shared identity.
-            return (object)sym1.SymbolIdentity == (object)sym2.SymbolIdentity;
+            return sym1.SymbolIdentity == sym2.SymbolIdentity;
         }
 
         /// <summary>

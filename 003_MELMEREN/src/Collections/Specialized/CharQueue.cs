@@ -55,7 +55,7 @@ namespace MELMEREN.Collections.Specialized
 				{
 					// bounds check
 					if (charIndex >= bufferSize)
-						throw new ArgumentOutOfRangeException("charIndex", (object) charIndex, "Queue does not contain enough characters.");
+						throw new ArgumentOutOfRangeException("charIndex", charIndex, "Queue does not contain enough characters.");
 
 					// head is before the tail
 					if (bufferHead < bufferTail)
