@@ -88,7 +88,7 @@ namespace MELMEREN.SourceCode
 		[CLSCompliant(false)]
 		public AbstractGenerator(GeneratorWriter generatorWriter, ParserErrorHandler parserErrorHandler)
 		{
-			if ((object) generatorWriter== null)
+			if (generatorWriter== null)
 			{
 				throw new ArgumentNullException("generatorWriter");
 			}
@@ -135,7 +135,7 @@ namespace MELMEREN.SourceCode
 		[CLSCompliant(false)]
 		public AbstractGenerator(ILanguage language, TextWriter outStream, ParserErrorHandler parserErrorHandler)
 		{
-			if ((object) outStream== null)
+			if (outStream== null)
 			{
 				throw new ArgumentNullException("outStream");
 			}
@@ -216,7 +216,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateNestedNamespace(INestedNamespace ns)
 		{
-			if ((object) ns== null)
+			if (ns== null)
 			{
 				throw new ArgumentNullException("ns");
 			}
@@ -230,7 +230,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateTypeDeclaration(ITypeDeclaration typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -242,7 +242,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateClass(IClass typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -254,7 +254,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateConstructor(IConstructor typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -266,7 +266,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateOperator(IOperator typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -278,7 +278,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateDestructor(IDestructor typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -290,7 +290,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateDelegate(IDelegate typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -302,7 +302,7 @@ namespace MELMEREN.SourceCode
 		[CLSCompliant(false)]
 		public void GenerateEvent(IEvent typeDecl, bool interfaceOnly)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -314,7 +314,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateIndexer(IIndexer typeDecl, bool interfaceOnly)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -326,7 +326,7 @@ namespace MELMEREN.SourceCode
 		
 		public void GenerateProperty(IProperty typeDecl, bool interfaceOnly)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -338,7 +338,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateMethod(IMethod typeDecl, bool interfaceOnly)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -351,7 +351,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateField(IField typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -363,7 +363,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateDirectCode(IDirectContent directContent)
 		{
-			if ((object) directContent== null)
+			if (directContent== null)
 			{
 				throw new ArgumentNullException("directContent");
 			}
@@ -375,7 +375,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateEnumeration(IEnumeration typeDecl)
 		{
-			if ((object) typeDecl== null)
+			if (typeDecl== null)
 			{
 				throw new ArgumentNullException("typeDecl");
 			}
@@ -387,7 +387,7 @@ namespace MELMEREN.SourceCode
 
 		public void GenerateCodeValue(ICodeValue code, ScopeType scopeType)
 		{
-			if ((object) code== null)
+			if (code== null)
 			{
 				throw new ArgumentNullException("code");
 			}

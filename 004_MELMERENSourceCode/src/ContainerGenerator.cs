@@ -21,7 +21,7 @@ namespace MELMEREN.SourceCode
 		/// </summary>
 		public ContainerGenerator(GeneratorWriter writer)
 		{
-			if ((object) writer== null)
+			if (writer== null)
 			{
 				throw new ArgumentNullException("writer");
 			}
@@ -33,7 +33,7 @@ namespace MELMEREN.SourceCode
 		}
 		public void Flush(GeneratorWriter writer)
 		{
-			if ((object) writer== null)
+			if (writer== null)
 			{
 				throw new ArgumentNullException("writer");
 			}

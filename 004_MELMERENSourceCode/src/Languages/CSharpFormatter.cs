@@ -594,7 +594,7 @@ namespace MELMEREN.SourceCode.Languages
                     if( Char.IsSurrogate( value ) )
                         return "'\\u" + ( (int)value ).ToString( "X4" , numberFormatInfo ) + "'";
                     else
-                        return "'" + ( (char)value ).ToString( numberFormatInfo ) + "'";
+                        return "'" + value.ToString( numberFormatInfo ) + "'";
             }
         }
 

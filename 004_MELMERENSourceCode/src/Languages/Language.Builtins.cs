@@ -75,14 +75,14 @@ namespace MELMEREN.SourceCode.Languages
 			/// The reference serves as its own string value, and that value is the keyword, for
 			/// example "int".
 			/// </summary>
-			public IStringValue StringValue { get { return (IStringValue) this; } }
+			public IStringValue StringValue { get { return this; } }
 
 			public ICodeCompletionObjectResolution CodeCompletionResolve () {
 				return this.types.ResolveTypeName (this.builtinName);
 			}
 			
 			public ITypeLiteral Value {
-				get { return (ITypeLiteral) this; }
+				get { return this; }
 				set { throw this.BuildReadOnlyException (); }
 			}
 			

@@ -386,11 +386,11 @@ namespace MELMEREN.SourceCode.ReflectedData
             // Fixed parameters are listed before the params array.
             foreach (FormalParameter fp in fpl.FixedParameters)
                 if (nameFilter == null || nameFilter == fp.Name.Value)
-                    result.Add((ICodeCompletionObject) fp);
+                    result.Add(fp);
             FormalParameter fap = fpl.ArrayParameter;
             if (fap != null)
                 if (nameFilter == null || nameFilter == fap.Name.Value)
-                    result.Add((ICodeCompletionObject) fap);
+                    result.Add(fap);
         }
 
         #endregion

@@ -156,7 +156,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
         // A null filter lists all members. Otherwise only an exact, case-sensitive name match is
         // added.
         if(nameFilter == null || nameFilter == expr.Name.Value) {
-          result.Add((ICodeCompletionObject)expr);
+          result.Add(expr);
         }
       }
     }
@@ -209,7 +209,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
     ICodeCompletionObjectResolution ITypeLiteral.PreresolvedResolution {
       get {
         DefaultCodeCompletionObjectResolution result = new DefaultCodeCompletionObjectResolution();
-        result.Add((ICodeCompletionObject)this, TypeSubstitutionMap.EmptyMap);
+        result.Add(this, TypeSubstitutionMap.EmptyMap);
         return result;
       }
     }
@@ -537,7 +537,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
                     // becomes a Property.
                     this.members.Add(pi.GetIndexParameters().Length <= 0
                       ? new Property(this, pi, Obfuscated || ObfuscationDetector.Detect(pi.Name))
-                      : (TypeMember)new Indexer(this, pi, this.Obfuscated || ObfuscationDetector.Detect(pi.Name)));
+                      : new Indexer(this, pi, this.Obfuscated || ObfuscationDetector.Detect(pi.Name)));
                   }
                   catch(System.Security.SecurityException ex) {
                     XUtility.ErrorReportingLogger.ReportNonfatalException(ex);
@@ -838,7 +838,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
         }
         for(int i = 0, count = members.Count; i < count; i++) {
           ICodeCompletionObject member = members[i];
-          if(Utility.IsTypeDeclaration(((IHasCodeCompletionClassification)member).Classification)) {
+          if(Utility.IsTypeDeclaration(member.Classification)) {
             result.Add(member);
           }
         }
@@ -848,7 +848,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
         TypeMemberCollection members = this.Members;
         for(int i = 0, count = members.Count; i < count; i++) {
           ICodeCompletionObject member = members[i];
-          if(Utility.IsTypeDeclaration(((IHasCodeCompletionClassification)member).Classification)) {
+          if(Utility.IsTypeDeclaration(member.Classification)) {
             if((nameFilter == null) || (nameFilter == member.Name)) {
               result.Add(member);
             }
@@ -865,7 +865,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
         }
         for(int i = 0, count = members.Count; i < count; i++) {
           ICodeCompletionObject member = members[i];
-          if(Utility.IsNontypeMember(((IHasCodeCompletionClassification)member).Classification)) {
+          if(Utility.IsNontypeMember(member.Classification)) {
             result.Add(member);
           }
         }
@@ -875,7 +875,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
         TypeMemberCollection members = this.Members;
         for(int i = 0, count = members.Count; i < count; i++) {
           ICodeCompletionObject member = members[i];
-          if(Utility.IsNontypeMember(((IHasCodeCompletionClassification)member).Classification)) {
+          if(Utility.IsNontypeMember(member.Classification)) {
             if((nameFilter == null) || (nameFilter == member.Name)) {
               result.Add(member);
             }

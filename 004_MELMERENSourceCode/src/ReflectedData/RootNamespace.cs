@@ -530,10 +530,10 @@ namespace MELMEREN.SourceCode.ReflectedData
 				using(System.IO.FileStream fs=new System.IO.FileStream(fileName,System.IO.FileMode.Create,System.IO.FileAccess.Write))
 				{
 					System.IO.BinaryWriter writer=new System.IO.BinaryWriter(fs,System.Text.Encoding.UTF8);
-					writer.Write((byte)byte1);
-					writer.Write((byte)byte2);
-					writer.Write((byte)byte3);
-					writer.Write((byte)byte4);
+					writer.Write(byte1);
+					writer.Write(byte2);
+					writer.Write(byte3);
+					writer.Write(byte4);
 					WriteString(writer,FileName);
 					WriteInt32(writer,CultureInfo.LCID);
 					WriteInt64(writer,LastWriteTimeUtc.Ticks);

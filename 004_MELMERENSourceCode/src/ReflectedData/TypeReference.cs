@@ -111,7 +111,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 		public ICodeCompletionObjectResolution CodeCompletionResolve()
 		{
 			// The resolution is computed once and cached, including an empty result.
-			if ((object) resolution== null)
+			if (resolution== null)
 			{
 				resolution= PreresolvedResolutionProvider.Instance.Provide(type);
 			}
@@ -162,7 +162,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 									map= GetMap(type, typeParams, typeArgs, new ResolutionContext(typeDecl.CodeCompletionObject), out paramIndex);
 								}
 								DefaultCodeCompletionObjectResolution resolution= new  DefaultCodeCompletionObjectResolution();
-								resolution.Add((ICodeCompletionObject) typeDecl, map);
+								resolution.Add(typeDecl, map);
 								return resolution;
 							}
 						}
@@ -189,7 +189,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 					while (paramIndex< typeParams.Length && typeParams[paramIndex].DeclaringType.Equals(type))
 					{
 						bool argByRef;
-						map[typeParams[paramIndex].Name]= CodeCompletion.Utility.BuildTypeLiteral(typeArgs[paramIndex], (MELMEREN.CodeCompletion.IBuiltinTypes) null, out argByRef);
+						map[typeParams[paramIndex].Name]= CodeCompletion.Utility.BuildTypeLiteral(typeArgs[paramIndex], null, out argByRef);
 						paramIndex++;
 					}
 					return map;
@@ -231,7 +231,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 		{
 			// The literal is built lazily with the current language's builtin types, and this also
 			// sets byRef. Changing the language later does not rebuild it.
-			if ((object) typeLiteral== null && type!= null)
+			if (typeLiteral== null && type!= null)
 			{
 				typeLiteral= CodeCompletion.Utility.BuildTypeLiteral(type, LanguageManager.CurrentLanguage.BuiltinTypes, PreresolvedResolutionProvider.Instance, out byRef);
 			}
@@ -244,7 +244,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 		{
 			get {
 				ITypeLiteral value= Value;
-				if ((object) value== null)
+				if (value== null)
 				{
 					return string.Empty;
 				}

@@ -22,7 +22,7 @@ namespace MELMEREN.SourceCode.Tools
 		public void AddSource(string file)
 		{
 			// The cast picks the two-string overload.
-			AddSource(file, (string) null);
+			AddSource(file, null);
 		}
 
 		/// <summary>
