@@ -496,7 +496,7 @@ namespace MELMEREN.Baltie4.Editor {
 		/// <param name="rectangle">Rectangle in viewport coords</param>
 		/// <returns>Rectangle in logical coords.</returns>
 		public Rectangle ViewportToLogical(Rectangle rectangle) {
-			return new Rectangle(ViewportToLogical(rectangle.Location), new Size((int)((float)rectangle.Width/zoom), (int)((float)rectangle.Height/zoom)));
+			return new Rectangle(ViewportToLogical(rectangle.Location), new Size((int)(rectangle.Width/zoom), (int)(rectangle.Height/zoom)));
 		}
 
 		/// <summary>
@@ -4399,7 +4399,7 @@ namespace MELMEREN.Baltie4.Editor {
 					// not cut at the top. With grid 29 and zoom 1, Y 100 leaves 13 over and
 					// becomes 87. Y 110 leaves 23, more than half a row, so over turns into -6 and
 					// Y becomes 116.
-					float over = ((float)e.NewValue.Y) % (this.EditorGridHeight * this.zoom);
+					float over = e.NewValue.Y % (this.EditorGridHeight * this.zoom);
 					if(over > this.EditorGridHeight*zoom/2) {
 						over -= this.EditorGridHeight * zoom;
 					}

@@ -234,12 +234,12 @@ namespace MELMEREN.Baltie4.Editor
 			{
 				if(index == null)
 				{
-					this.menuExtender1.SetExtEnable((System.ComponentModel.Component) item, false);
+					this.menuExtender1.SetExtEnable(item, false);
 				}
 				else
 				{
-					this.menuExtender1.SetExtEnable((System.ComponentModel.IComponent) item, true);
-					this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) item, this.service.Icons.GetImageIndex(index));
+					this.menuExtender1.SetExtEnable(item, true);
+					this.menuExtender1.SetImageIndex(item, this.service.Icons.GetImageIndex(index));
 				}
 			}
 		}
@@ -279,31 +279,31 @@ namespace MELMEREN.Baltie4.Editor
 			{
 				this.menuExtender1.ImageList = this.service.Icons.ImageList;
 
-				this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.uncommentSelection, true);
-				this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.uncommentSelection, this.service.Icons.GetImageIndex("Edit.UncommentSelection"));
+				this.menuExtender1.SetExtEnable(uncommentSelection, true);
+				this.menuExtender1.SetImageIndex(uncommentSelection, this.service.Icons.GetImageIndex("Edit.UncommentSelection"));
 
-				this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.commentSelection, true);
-				this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.commentSelection, this.service.Icons.GetImageIndex("Edit.CommentSelection"));
+				this.menuExtender1.SetExtEnable(commentSelection, true);
+				this.menuExtender1.SetImageIndex(commentSelection, this.service.Icons.GetImageIndex("Edit.CommentSelection"));
 
-				this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.findAndReplace, this.service.Icons.GetImageIndex("Edit.Find"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.findAndReplace, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.find, this.service.Icons.GetImageIndex("Edit.Find"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.find, true);
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.replace, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.replace, this.service.Icons.GetImageIndex("Edit.Replace"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.delete, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.delete, this.service.Icons.GetImageIndex("Edit.Delete"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.cut, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.cut, this.service.Icons.GetImageIndex("Edit.Cut"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.copy, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.copy, this.service.Icons.GetImageIndex("Edit.Copy"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.paste, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.paste, this.service.Icons.GetImageIndex("Edit.Paste"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.help, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.help, this.service.Icons.GetImageIndex("Help.Help"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.showInOB, true);
-    this.menuExtender1.SetImageIndex((System.ComponentModel.IComponent) this.showInOB, this.service.Icons.GetImageIndex("View.ObjectBrowser"));
-    this.menuExtender1.SetExtEnable((System.ComponentModel.Component) this.findUsage, true);
+				this.menuExtender1.SetImageIndex(findAndReplace, this.service.Icons.GetImageIndex("Edit.Find"));
+    this.menuExtender1.SetExtEnable(findAndReplace, true);
+    this.menuExtender1.SetImageIndex(find, this.service.Icons.GetImageIndex("Edit.Find"));
+    this.menuExtender1.SetExtEnable(find, true);
+    this.menuExtender1.SetExtEnable(replace, true);
+    this.menuExtender1.SetImageIndex(replace, this.service.Icons.GetImageIndex("Edit.Replace"));
+    this.menuExtender1.SetExtEnable(delete, true);
+    this.menuExtender1.SetImageIndex(delete, this.service.Icons.GetImageIndex("Edit.Delete"));
+    this.menuExtender1.SetExtEnable(cut, true);
+    this.menuExtender1.SetImageIndex(cut, this.service.Icons.GetImageIndex("Edit.Cut"));
+    this.menuExtender1.SetExtEnable(copy, true);
+    this.menuExtender1.SetImageIndex(copy, this.service.Icons.GetImageIndex("Edit.Copy"));
+    this.menuExtender1.SetExtEnable(paste, true);
+    this.menuExtender1.SetImageIndex(paste, this.service.Icons.GetImageIndex("Edit.Paste"));
+    this.menuExtender1.SetExtEnable(help, true);
+    this.menuExtender1.SetImageIndex(help, this.service.Icons.GetImageIndex("Help.Help"));
+    this.menuExtender1.SetExtEnable(showInOB, true);
+    this.menuExtender1.SetImageIndex(showInOB, this.service.Icons.GetImageIndex("View.ObjectBrowser"));
+    this.menuExtender1.SetExtEnable(findUsage, true);
 			}
 
    // Cut and copy are marked as demo items whether or not the icon service exists.
@@ -406,7 +406,7 @@ namespace MELMEREN.Baltie4.Editor
     // Separators are skipped because the extender should not draw them.
     if(item.Text != "-")
     {
-     this.menuExtender1.SetExtEnable((System.ComponentModel.Component) item, true);
+     this.menuExtender1.SetExtEnable(item, true);
     }
    }
 

@@ -1331,9 +1331,9 @@ namespace MELMEREN.Baltie4.Editor
 					// The visible range is widened by one cell on each side so glyphs whose
 					// rounded edges reach into a neighbour are repainted too.
 					int startX = (int)Math.Floor((-AutoScrollPosition.X + g.ClipBounds.Left - 1) / EditorGridWidth) - 1;
-					int endX = (int)Math.Ceiling((-AutoScrollPosition.X + g.ClipBounds.Right + 1) / (float)EditorGridWidth) + 1;
+					int endX = (int)Math.Ceiling((-AutoScrollPosition.X + g.ClipBounds.Right + 1) / EditorGridWidth) + 1;
 					int startY = (int)Math.Floor((-this.AutoScrollPosition.Y + g.ClipBounds.Top - 1) / EditorGridHeight) - 1;
-					int endY = (int)Math.Ceiling((-this.AutoScrollPosition.Y + g.ClipBounds.Bottom + 1) / (float)EditorGridHeight) + 1;
+					int endY = (int)Math.Ceiling((-this.AutoScrollPosition.Y + g.ClipBounds.Bottom + 1) / EditorGridHeight) + 1;
 					if (endY > maxRowCount && maxRowCount >= 0)
 					{
 						endY = maxRowCount;

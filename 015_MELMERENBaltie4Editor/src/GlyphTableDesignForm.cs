@@ -1009,9 +1009,9 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // pnlDesignTableInner
             // 
-            this.pnlDesignTableInner.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.pnlDesignTableInner.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            | System.Windows.Forms.AnchorStyles.Right);
             this.pnlDesignTableInner.Location = new System.Drawing.Point(0, 24);
             this.pnlDesignTableInner.Name = "pnlDesignTableInner";
             this.pnlDesignTableInner.Size = new System.Drawing.Size(800, 300);
@@ -1019,7 +1019,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // pnlGroupDesignTableInner
             // 
-            this.pnlGroupDesignTableInner.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.pnlGroupDesignTableInner.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.pnlGroupDesignTableInner.Dock = System.Windows.Forms.DockStyle.Fill;
             this.pnlGroupDesignTableInner.AutoSize = true;
             this.pnlGroupDesignTableInner.Location = new System.Drawing.Point(340, 30);
@@ -1029,7 +1029,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // pnlCommandsDesignTableInner
             // 
-            this.pnlCommandsDesignTableInner.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.pnlCommandsDesignTableInner.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.pnlCommandsDesignTableInner.AutoSize = true;
             this.pnlCommandsDesignTableInner.Dock = System.Windows.Forms.DockStyle.Fill;
             this.pnlCommandsDesignTableInner.Location = new System.Drawing.Point(5, 32);
@@ -1039,7 +1039,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // pnlListGroupsDesignTableInner
             // 
-            this.pnlListGroupsDesignTableInner.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.pnlListGroupsDesignTableInner.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.pnlListGroupsDesignTableInner.AutoSize = false;
             this.pnlListGroupsDesignTableInner.Dock = System.Windows.Forms.DockStyle.Left;
             this.pnlListGroupsDesignTableInner.Location = new System.Drawing.Point(5, 5);
@@ -1049,7 +1049,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // pnlSelectedCommandDesignTableInner
             // 
-            this.pnlSelectedCommandDesignTableInner.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.pnlSelectedCommandDesignTableInner.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.pnlSelectedCommandDesignTableInner.Location = new System.Drawing.Point(0, 5);
             this.pnlSelectedCommandDesignTableInner.Name = "pnlSelectedCommandDesignTableInner";
             this.pnlSelectedCommandDesignTableInner.Size = new System.Drawing.Size(43, 33);
@@ -1077,7 +1077,7 @@ namespace MELMEREN.Baltie4.Editor
             this.pnlButtons.Controls.Add(this.btnTooltip);
             this.pnlButtons.Controls.Add(this.btnRefresh);
             this.pnlButtons.Controls.Add(this.btnGenerateXML);
-            this.pnlButtons.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.pnlButtons.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
             this.pnlButtons.Dock = System.Windows.Forms.DockStyle.Right;
             this.pnlButtons.Location = new System.Drawing.Point(700, 5);
             this.pnlButtons.Name = "pnlButtons";
@@ -1092,7 +1092,7 @@ namespace MELMEREN.Baltie4.Editor
             this.pnlProfNum.Controls.Add(this.lblProfiles);
             this.pnlProfNum.Controls.Add(this.nudNumberOfIcons);
             this.pnlProfNum.Controls.Add(this.cbProfiles);
-            this.pnlProfNum.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.pnlProfNum.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.pnlProfNum.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.pnlProfNum.Location = new System.Drawing.Point(0, 220);
             this.pnlProfNum.Name = "pnlProfNum";
@@ -1101,7 +1101,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnGenerateXML
             // 
-            this.btnGenerateXML.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnGenerateXML.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnGenerateXML.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnGenerateXML.Location = new System.Drawing.Point(70, 100);
             this.btnGenerateXML.Name = "btnGenerateXML";
@@ -1112,7 +1112,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnTooltip
             // 
-            this.btnTooltip.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnTooltip.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnTooltip.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnTooltip.Location = new System.Drawing.Point(0, 130);
             this.btnTooltip.Name = "btnTooltip";
@@ -1123,7 +1123,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnNewCommand
             // 
-            this.btnNewCommand.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnNewCommand.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnNewCommand.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnNewCommand.Location = new System.Drawing.Point(0, 160);
             this.btnNewCommand.Name = "btnNewCommand";
@@ -1134,7 +1134,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnRefresh
             // 
-            this.btnRefresh.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnRefresh.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnRefresh.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnRefresh.Location = new System.Drawing.Point(70, 70);
             this.btnRefresh.Name = "btnRefresh";
@@ -1145,7 +1145,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnSaveToTemplate
             // 
-            this.btnSaveToTemplate.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnSaveToTemplate.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnSaveToTemplate.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnSaveToTemplate.Location = new System.Drawing.Point(70, 40);
             this.btnSaveToTemplate.Name = "btnSaveToTemplate";
@@ -1156,7 +1156,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnSaveGroup
             // 
-            this.btnSaveGroup.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnSaveGroup.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnSaveGroup.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnSaveGroup.Location = new System.Drawing.Point(0, 40);
             this.btnSaveGroup.Name = "btnSaveGroup";
@@ -1167,7 +1167,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnNewGroup
             // 
-            this.btnNewGroup.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnNewGroup.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnNewGroup.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnNewGroup.Location = new System.Drawing.Point(0, 100);
             this.btnNewGroup.Name = "btnNewGroup";
@@ -1178,7 +1178,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // lblProfiles
             // 
-            this.lblProfiles.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.lblProfiles.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.lblProfiles.Location = new System.Drawing.Point(40, 0);
             this.lblProfiles.Name = "lblProfiles";
             this.lblProfiles.Size = new System.Drawing.Size(90, 24);
@@ -1188,7 +1188,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // cbProfiles
             // 
-            this.cbProfiles.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.cbProfiles.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.cbProfiles.Location = new System.Drawing.Point(135, 0);
             this.cbProfiles.Name = "cbProfiles";
             this.cbProfiles.Size = new System.Drawing.Size(200, 21);
@@ -1198,7 +1198,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // nudNumberOfIcons
             // 
-            this.nudNumberOfIcons.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.nudNumberOfIcons.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.nudNumberOfIcons.Location = new System.Drawing.Point(470, 0);
             this.nudNumberOfIcons.Maximum = new decimal(new int[] {
             30,
@@ -1222,7 +1222,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // lblNumberOfIcons
             // 
-            this.lblNumberOfIcons.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.lblNumberOfIcons.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.lblNumberOfIcons.Location = new System.Drawing.Point(346, 0);
             this.lblNumberOfIcons.Name = "lblNumberOfIcons";
             this.lblNumberOfIcons.Size = new System.Drawing.Size(120, 24);
@@ -1231,7 +1231,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // nudGroupRow
             // 
-            this.nudGroupRow.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.nudGroupRow.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.nudGroupRow.Location = new System.Drawing.Point(670, 0);
             this.nudGroupRow.Maximum = new decimal(new int[] {
             30,
@@ -1255,7 +1255,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // lblGroupRow
             // 
-            this.lblGroupRow.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.lblGroupRow.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.lblGroupRow.Location = new System.Drawing.Point(560, 0);
             this.lblGroupRow.Name = "lblGroupRow";
             this.lblGroupRow.Size = new System.Drawing.Size(110, 24);
@@ -1264,7 +1264,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnOK
             // 
-            this.btnOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnOK.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnOK.Location = new System.Drawing.Point(70, 160);
             this.btnOK.Name = "btnOK";
@@ -1275,7 +1275,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnLoad
             // 
-            this.btnLoad.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnLoad.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnLoad.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnLoad.Location = new System.Drawing.Point(140, 130);
             this.btnLoad.Name = "btnLoad";
@@ -1286,7 +1286,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnCancel
             // 
-            this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnCancel.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnCancel.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnCancel.Location = new System.Drawing.Point(140, 160);
@@ -1298,7 +1298,7 @@ namespace MELMEREN.Baltie4.Editor
             // 
             // btnSave
             // 
-            this.btnSave.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnSave.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
             this.btnSave.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnSave.Location = new System.Drawing.Point(70, 130);
             this.btnSave.Name = "btnSave";

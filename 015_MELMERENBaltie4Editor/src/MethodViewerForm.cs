@@ -43,7 +43,7 @@ namespace MELMEREN.Baltie4.Editor
       // 
       // btnCancel
       // 
-      this.btnCancel.Anchor = (((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right))));
+      this.btnCancel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
       this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
       this.btnCancel.Flat = false;
       this.btnCancel.Focusable = false;
@@ -53,9 +53,9 @@ namespace MELMEREN.Baltie4.Editor
       // 
       // lbHelpersWindow
       // 
-      this.lbHelpersWindow.Anchor = (((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+      this.lbHelpersWindow.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
         | System.Windows.Forms.AnchorStyles.Left)
-        | System.Windows.Forms.AnchorStyles.Right))));
+        | System.Windows.Forms.AnchorStyles.Right);
       this.lbHelpersWindow.AutoScroll = true;
       this.lbHelpersWindow.BackColor = System.Drawing.SystemColors.Control;
       this.lbHelpersWindow.BaltieEditorControl = null;
@@ -77,8 +77,8 @@ namespace MELMEREN.Baltie4.Editor
       // 
       // lblCount
       // 
-      this.lblCount.Anchor = (((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
-        | System.Windows.Forms.AnchorStyles.Right))));
+      this.lblCount.Anchor = ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
+        | System.Windows.Forms.AnchorStyles.Right);
       this.lblCount.FlatStyle = System.Windows.Forms.FlatStyle.System;
       this.lblCount.ImageAlign = ContentAlignment.MiddleLeft;
       this.lblCount.Location = new System.Drawing.Point(64, 392);
@@ -89,7 +89,7 @@ namespace MELMEREN.Baltie4.Editor
       // 
       // btnMethodHeader
       // 
-      this.btnMethodHeader.Anchor = (((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left))));
+      this.btnMethodHeader.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
       this.btnMethodHeader.CachedImageGlyph = null;
       this.btnMethodHeader.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
       this.btnMethodHeader.HelpKeyword = null;
@@ -101,7 +101,7 @@ namespace MELMEREN.Baltie4.Editor
       // 
       // cbSortByName
       // 
-      this.cbSortByName.Anchor = (((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right))));
+      this.cbSortByName.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
       this.cbSortByName.CheckAlign = ContentAlignment.MiddleRight;
       this.cbSortByName.FlatStyle = System.Windows.Forms.FlatStyle.System;
       this.cbSortByName.Location = new System.Drawing.Point(-16, 8);
@@ -172,7 +172,7 @@ namespace MELMEREN.Baltie4.Editor
 
             args.UpdateArgs(e.Graphics, callGlyph, bounds, this.BaltieEditorControl.Font, callGlyph.State | state, 0, 0);
             callGlyph.FirePaint(args);
-            ((Hashtable)widths)[e.Index] = callGlyph.GridWidth;
+            widths[e.Index] = callGlyph.GridWidth;
             bounds.X += callGlyph.GridWidth;
 
             if (ow.CcObject.Length > 1)
@@ -184,11 +184,11 @@ namespace MELMEREN.Baltie4.Editor
               string overloadCount = string.Format(LocalizationManager.CurrentUICulture, overloadCountLabel, ow.CcObject.Length);
               Size sz = Utilities.GDIMeasureText(e.Graphics, callGlyph.Font, overloadCount, Size.Empty, Utilities.DrawTextFlags.TopLeft | Utilities.DrawTextFlags.SingleLine | Utilities.DrawTextFlags.NoClipping);
               Utilities.GDIDrawText(e.Graphics, callGlyph.Font, overloadCount, new Rectangle(bounds.X, bounds.Y, sz.Width, bounds.Height), SystemColors.GrayText, Color.Transparent, Utilities.DrawTextFlags.VerticalCentring | Utilities.DrawTextFlags.PrefixOnly | Utilities.DrawTextFlags.SingleLine | Utilities.DrawTextFlags.TopLeft);
-              ((Hashtable)widths)[e.Index] = (int)((Hashtable)widths)[e.Index] + sz.Width + 30;
+              widths[e.Index] = (int)widths[e.Index] + sz.Width + 30;
             }
 
-            if ((int)((Hashtable)widths)[e.Index] > len)
-              len = (int)((Hashtable)widths)[e.Index];
+            if ((int)widths[e.Index] > len)
+              len = (int)widths[e.Index];
           }
         }
       }
@@ -282,7 +282,7 @@ namespace MELMEREN.Baltie4.Editor
             // The row comes from the vertical offset to the first item's rectangle divided by the
             // editor grid height, not by ItemHeight. For example, with a grid height of 29, a Y 60
             // pixels below the first item gives floor(60/29) = row 2.
-            int row = (int)(Math.Floor(((double)(e.Y - this.GetItemRectangle(0).Y)) / ((double)this.BaltieEditorControl.EditorGridHeight)));
+            int row = (int)(Math.Floor((e.Y - this.GetItemRectangle(0).Y) / ((double)this.BaltieEditorControl.EditorGridHeight)));
             if ((e.X >= 0) && (e.X <= this.ClientWidth) && (row < this.Items.Count) && (row >= 0))
             {
               this.SelectedRow = row;
@@ -460,7 +460,7 @@ namespace MELMEREN.Baltie4.Editor
       /// </summary>
       public void Add(CodeCompletion.ICodeCompletionObject ccObject)
       {
-        CodeCompletion.CodeCompletionClassification ccClassification = ((CodeCompletion.IHasCodeCompletionClassification)ccObject).Classification;
+        CodeCompletion.CodeCompletionClassification ccClassification = ccObject.Classification;
         if (ccClassification != CodeCompletion.CodeCompletionClassification.Method)
           return;
 
@@ -584,7 +584,7 @@ namespace MELMEREN.Baltie4.Editor
         {
           this.lbHelpersWindow.Items.Clear();
           CodeCompletion.ICodeCompletionObject ccObject = _class == null ? null : _class.CodeCompletionObject;
-          if (ccObject != null && CodeCompletion.Utility.IsTypeDeclaration(((CodeCompletion.IHasCodeCompletionClassification)ccObject).Classification))
+          if (ccObject != null && CodeCompletion.Utility.IsTypeDeclaration(ccObject.Classification))
           {
             CodeCompletion.ResolutionContext rctx = new CodeCompletion.ResolutionContext(ccObject);
             CodeCompletion.Resolver resolver = new CodeCompletion.Resolver(rctx);
@@ -791,7 +791,7 @@ namespace MELMEREN.Baltie4.Editor
         {
           if (ScrollToMethod())
           {
-            if (XMath.Distance((float)startX, (float)startY, (float)e.X, (float)e.Y) < 10)
+            if (XMath.Distance(startX, startY, e.X, e.Y) < 10)
               return;
           }
         }

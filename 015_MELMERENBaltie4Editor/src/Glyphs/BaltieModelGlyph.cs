@@ -50,7 +50,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		{
 			if (firstTime && !BaltieModelCommand.IsExtended.Value && glyphs.Length == 1)
 			{
-				IModelViewer viewer = IconCommand.CurrentTemplateCategory == "2D" ? (IModelViewer)Conjure2DTileProvider.Instance : Conjure3DXModelProvider.Instance;
+				IModelViewer viewer = IconCommand.CurrentTemplateCategory == "2D" ? Conjure2DTileProvider.Instance : Conjure3DXModelProvider.Instance;
 				viewer.Activate(Editor.SimpleDragDropController, new ModelViewerCallback(SetModel), false);
 			}
 			else

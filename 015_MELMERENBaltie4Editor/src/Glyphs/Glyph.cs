@@ -2063,7 +2063,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			}
 			set
 			{
-				if ((object)font != (object)value)
+				if (font != value)
 				{
 					font = value;
 					RemeasureGlyph();
@@ -2153,7 +2153,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			{
 				Point point = Bounds.Location;
 
-				return new PointF((float)point.X / (float)EditorGridWidth, (float)point.Y / (float)EditorGridHeight);
+				return new PointF(point.X / (float)EditorGridWidth, point.Y / (float)EditorGridHeight);
 			}
 		}
 

@@ -38,7 +38,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		{
 			if ( disposing )
 			{
-				((IDisposable) this.renderHighlighting).Dispose();
+renderHighlighting.Dispose();
 				this.renderDocument = null;
 				this.renderHighlighting = null;
 			}
@@ -338,7 +338,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			if ( gridCols == 0 )
 				return 1.0;
 			else
-				return (double)gridCols;
+				return gridCols;
 		}
 
 		private bool renderDocumentDirty = true;

@@ -77,7 +77,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 						methodRegion = (IconMethodRowRegion)rowRegion.ChildRegions[0];
 						// A class region's first child is taken as its method region; the target
 						// is the slot just after that method.
-						index = ((UD.Class)((ClassRowRegion)rowRegion).Class).Members.IndexOf(methodRegion.IconMethod) + 1; // Method + Name
+						index = ((ClassRowRegion)rowRegion).Class.Members.IndexOf(methodRegion.IconMethod) + 1; // Method + Name
 					}
 					else
 					{
@@ -85,7 +85,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 						methodRegion = (IconMethodRowRegion)rowRegion;
 						// A global method's owner is its class object; +1 targets the slot after
 						// this method.
-						index = ((IClass)((UD.DataObject)methodRegion.IconMethod).Owner).Members.IndexOf(methodRegion.IconMethod) + 1; // Global method -> method, method header, method name
+						index = ((IClass)methodRegion.IconMethod.Owner).Members.IndexOf(methodRegion.IconMethod) + 1; // Global method -> method, method header, method name
 
 						// What about last column?
 						if (!isLastRow && row.RowRegion == rowRegion)
@@ -99,7 +99,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 					}
 
 					// From new class
-					IClass newClass = (IClass)((UD.DataObject)method).Owner;
+					IClass newClass = (IClass)method.Owner;
 					int oldIndex = newClass.Members.IndexOf(method);
 
 					// Both indices are positions in the same Members list; when the target equals

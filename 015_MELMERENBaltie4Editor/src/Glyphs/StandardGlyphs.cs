@@ -100,7 +100,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			{
 				// The change is recorded for undo before the value is set, when both the command
 				// manager and undo engine exist.
-				keywordGlyph.Editor.UndoRedoEngine.AddCommand( new ValueChangeCommand( keywordGlyph.Editor.CommandManager, "", (IGeneralValue) keywordGlyph.InlineCodeCommand.Text, typeName ) );
+				keywordGlyph.Editor.UndoRedoEngine.AddCommand( new ValueChangeCommand( keywordGlyph.Editor.CommandManager, "", keywordGlyph.InlineCodeCommand.Text, typeName ) );
 			}
 
 			keywordGlyph.InlineCodeCommand.Text.Value = typeName;

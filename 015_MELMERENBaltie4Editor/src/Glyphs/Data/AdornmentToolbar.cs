@@ -286,7 +286,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
         // A drag starts once the pointer has moved more than 3 pixels from where it was pressed;
         // after that every move extends the selection.
-        if (selectionOk || XMath.Distance ((float)startPoint.X, (float)startPoint.Y, (float)e.X, (float)e.Y) > 3) 
+        if (selectionOk || XMath.Distance (startPoint.X, startPoint.Y, e.X, e.Y) > 3) 
         {
           SelectionTool (e.X, e.Y);
         }
@@ -327,7 +327,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
     {
       // A release after a drag ends the selection; otherwise it counts as a click that toggles the
       // breakpoint on that row.
-      if (selectionOk || XMath.Distance ((float)startPoint.X, (float)startPoint.Y, (float)e.X, (float)e.Y) > 3) 
+      if (selectionOk || XMath.Distance (startPoint.X, startPoint.Y, e.X, e.Y) > 3) 
       {
         SelectionTool(e.X, e.Y);
         BaltieEditorControl.ReleaseCaptureMouse(this);

@@ -154,7 +154,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			this.baltieEditorControl.AutoScroll = true;
 			this.baltieEditorControl.FakeRow = 0;
 			this.baltieEditorControl.FakeMarginWidth = 0;
-			this.baltieEditorControl.Font = XFontUtility.CreateFont("Tahoma", 9.75F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(238)));
+			this.baltieEditorControl.Font = XFontUtility.CreateFont("Tahoma", 9.75F, FontStyle.Bold, GraphicsUnit.Point, 238);
 			baltieEditorControl.FakeMarginHeight = 0;
 			baltieEditorControl.AutoScrollMargin = new System.Drawing.Size(0, 0);
 			baltieEditorControl.AutoScrollMarginPosition = new System.Drawing.Point(0, 0);
@@ -315,7 +315,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// 
 			// cpcForeColor
 			// 
-			this.cpcForeColor.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.cpcForeColor.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.cpcForeColor.ColorDialogOwner = null;
 			this.cpcForeColor.Flat = false;
 			this.cpcForeColor.Location = new System.Drawing.Point(170, 24);
@@ -326,7 +326,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// 
 			// lblBackColor
 			// 
-			this.lblBackColor.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.lblBackColor.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.lblBackColor.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.lblBackColor.Location = new System.Drawing.Point(66, 56);
 			this.lblBackColor.Name = "lblBackColor";
@@ -336,7 +336,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// 
 			// lblForeColor
 			// 
-			this.lblForeColor.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.lblForeColor.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.lblForeColor.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.lblForeColor.Location = new System.Drawing.Point(66, 24);
 			this.lblForeColor.Name = "lblForeColor";
@@ -354,7 +354,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// 
 			// cpcBackColor
 			// 
-			this.cpcBackColor.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.cpcBackColor.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.cpcBackColor.ColorDialogOwner = null;
 			this.cpcBackColor.Flat = false;
 			this.cpcBackColor.ForeColor = System.Drawing.Color.Black;
@@ -366,9 +366,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			// 
 			// gbPreview
 			// 
-			this.gbPreview.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+			this.gbPreview.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 				| System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right)));
+				| System.Windows.Forms.AnchorStyles.Right);
 			this.gbPreview.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.gbPreview.Location = new System.Drawing.Point(8, 136);
 			this.gbPreview.Name = "gbPreview";

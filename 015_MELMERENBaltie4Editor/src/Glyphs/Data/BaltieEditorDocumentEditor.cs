@@ -344,7 +344,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				totalWidth += g.Width;
 			}
 			// Hack
-			return (Glyph) glyphs[glyphs.Count - 1];
+			return glyphs[glyphs.Count - 1];
 		}
 
 		/// <summary>
@@ -454,19 +454,19 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			if (glyph != null) {
 				IconCommand iconCommand = glyph.IconCommand;
 				while (location == null) {
-					location = base.LocateObjectInTable(designMode, (object)iconCommand);
+					location = base.LocateObjectInTable(designMode, iconCommand);
 					// line and column are rewritten to the glyph that was located, or to the last
 					// command tried when the chain ends.
 					if (location != null || iconCommand.FollowingCommand == null) {
-						Glyph iconGlyph = this.BaltieEditorControl.CommandToGlyph((IconCommand)iconCommand);
+						Glyph iconGlyph = this.BaltieEditorControl.CommandToGlyph(iconCommand);
 						if (iconGlyph != null) {
 							line = iconGlyph.Line;
 							column = (int) iconGlyph.Position.X;
 						}
 					}
 					if (iconCommand.FollowingCommand == null) {
-						for (IChangeNotifier le = ((DataObject) iconCommand).Owner; le != null; le = le.Owner) {
-							location = base.LocateObjectInTable(designMode, (object)le);
+						for (IChangeNotifier le = iconCommand.Owner; le != null; le = le.Owner) {
+							location = base.LocateObjectInTable(designMode, le);
 							if (location != null) {
 								return new Point[] {new Point(location.EndLocation.Column, location.EndLocation.Line)};
 							}

@@ -162,7 +162,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 						// FakeUnionCommand entries are left out of the snippet, and the rest are
 						// cloned so the caller's commands are never re-parented.
 						if (cmd is FakeUnionCommand) continue;
-						newIconCode.Icons.Add((IconCommand) cmd.Clone());
+						newIconCode.Icons.Add(cmd.Clone());
 					}
 					frag.IconCode = newIconCode;
 					frag.Flags = flags;

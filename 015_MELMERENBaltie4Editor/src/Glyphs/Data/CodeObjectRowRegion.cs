@@ -32,7 +32,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				CodeObjectRowRegion prev = this ;
 				foreach ( CodeObjectRowRegion childRegion in ChildRegions )
 				{
-					int index0 = collection.IndexOf ( (IChangeNotifier)childRegion.CodeObject ) ;
+					int index0 = collection.IndexOf (childRegion.CodeObject ) ;
 					if(index0 > value)
 					{
 						return prev;

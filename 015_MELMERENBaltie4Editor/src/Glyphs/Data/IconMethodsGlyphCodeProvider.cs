@@ -94,7 +94,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				{
 					lastRow = rows[rows.Count - 1];
 					if (!(lastRow[lastRow.Count - 1] is EndOfLineGlyph))
-						lastRow.Add((IconCommand) new EndOfLineCommand());
+						lastRow.Add(new EndOfLineCommand());
 					rows.Add(new GlyphCollection());
 				}
 			}

@@ -91,7 +91,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                     }
                     iconIterator = iconIterator.PreviosCommand;
                 }
-                if (iconIterator == null) iconIterator = (icons as IconCollection).FirstCommand;
+                if (iconIterator == null) iconIterator = icons.FirstCommand;
                 // The opener replaces FirstGlyph only if it lies at or before the current first
                 // icon, so the selection never shrinks.
                 if (IsPrev(iconIterator, e.FirstGlyph.IconCommand))

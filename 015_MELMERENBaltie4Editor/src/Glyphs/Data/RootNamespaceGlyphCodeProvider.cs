@@ -88,7 +88,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				{
 					lastRow = rows[rows.Count - 1];
 					if (!(lastRow[lastRow.Count - 1] is EndOfLineGlyph))
-						lastRow.Add((IconCommand) new EndOfLineCommand());
+						lastRow.Add(new EndOfLineCommand());
 					rows.Add(new GlyphCollection());
 				}
 			}
@@ -123,7 +123,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			{
 				IconCodeClass iconClass = (IconCodeClass) td;
 				RowRegion classRowRegion = new ClassRowRegion(info, GetCurrentRow(rows), iconClass, SyncObject);
-				foreach (UD.TypeMember tm in ((UD.Class) iconClass).Members)
+				foreach (UD.TypeMember tm in iconClass.Members)
 				{
 					CreateTypeMemberRows(rows, tm, classRowRegion.ChildRegions);
 				}

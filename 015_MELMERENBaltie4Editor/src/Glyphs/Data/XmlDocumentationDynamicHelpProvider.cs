@@ -269,7 +269,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                     // model while it is being queried. The finally block resumes it on every exit
                     // path after this point.
                     if (iconCode.Updater != null)
-                        ((AbstractUpdater)iconCode.Updater).Suspend();
+                        iconCode.Updater.Suspend();
                     try {
                         TextCoordinates textCoordinates;
                         CodeNode updaterCN;
@@ -347,7 +347,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                         }
                     } finally {
                         if (iconCode.Updater != null)
-                            ((AbstractUpdater)iconCode.Updater).Resume();
+                            iconCode.Updater.Resume();
                     }
                 }
             }

@@ -40,7 +40,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 			// Charset 238 is passed with the font so the message box uses that character set
 			// rather than the default.
-			this.tbMessage.Font = XFontUtility.CreateFont("Tahoma", 9.75f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(238)));
+			this.tbMessage.Font = XFontUtility.CreateFont("Tahoma", 9.75f, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 238);
 		}
 
 		protected override void OnLocalizationChanged(System.EventArgs e)

@@ -47,8 +47,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			MELMEREN.IDE.Services.IResourceService resourceService = (MELMEREN.IDE.Services.IResourceService)MELMEREN.XUtility.XServiceManager.Services.GetService(typeof(MELMEREN.IDE.Services.IResourceService));
 			if (resourceService != null)
 			{
-				this.btnCancel.Image = (Image)resourceService.GetBitmap("MELMEREN.Baltie4.Editor.Images.CancelImage");
-				this.btnOK.Image = (Image)resourceService.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKImage");
+				this.btnCancel.Image = resourceService.GetBitmap("MELMEREN.Baltie4.Editor.Images.CancelImage");
+				this.btnOK.Image = resourceService.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKImage");
 			}
 
 			// pictureBox1_Paint draws the sample text with this font.
@@ -57,7 +57,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 				9.75f,
 				FontStyle.Bold,
 				GraphicsUnit.Point,
-				((Byte)(238)));
+238);
 		}
 
 		/// <summary>Called when the loaction has been changed.</summary>
@@ -123,7 +123,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// pictureBox1
 			// 
-			this.pictureBox1.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right)));
+			this.pictureBox1.Anchor = (((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right);
 			this.pictureBox1.BackColor = SystemColors.ControlText;
 			this.pictureBox1.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.FixedSingle | MELMEREN.Windows.Forms.BorderStyle.FixedDouble;
 			this.pictureBox1.Location = new Point(0, 64);
@@ -135,7 +135,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// gbAlignment
 			// 
-			this.gbAlignment.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+			this.gbAlignment.Anchor = (AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right;
 			this.gbAlignment.Controls.Add(this.rbLeft);
 			this.gbAlignment.Controls.Add(this.rbCenter);
 			this.gbAlignment.Controls.Add(this.rbRight);
@@ -149,7 +149,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbLeft
 			// 
-			this.rbLeft.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom));
+			this.rbLeft.Anchor = AnchorStyles.Top | AnchorStyles.Bottom;
 			this.rbLeft.Checked = true;
 			this.rbLeft.FlatStyle = FlatStyle.System;
 			this.rbLeft.Location = new Point(12, 24);
@@ -162,7 +162,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbCenter
 			// 
-			this.rbCenter.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom));
+			this.rbCenter.Anchor = AnchorStyles.Top | AnchorStyles.Bottom;
 			this.rbCenter.FlatStyle = FlatStyle.System;
 			this.rbCenter.Location = new Point(124, 24);
 			this.rbCenter.Name = "rbCenter";
@@ -173,7 +173,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbRight
 			// 
-			this.rbRight.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom));
+			this.rbRight.Anchor = AnchorStyles.Top | AnchorStyles.Bottom;
 			this.rbRight.FlatStyle = FlatStyle.System;
 			this.rbRight.Location = new Point(236, 24);
 			this.rbRight.Name = "rbRight";
@@ -184,7 +184,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// gbVerticalAlignment
 			// 
-			this.gbVerticalAlignment.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Right)));
+			this.gbVerticalAlignment.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Right);
 			this.gbVerticalAlignment.Controls.Add(this.rbBottom);
 			this.gbVerticalAlignment.Controls.Add(this.rbMiddle);
 			this.gbVerticalAlignment.Controls.Add(this.rbTop);
@@ -198,7 +198,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbBottom
 			// 
-			this.rbBottom.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+			this.rbBottom.Anchor = (AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right;
 			this.rbBottom.FlatStyle = FlatStyle.System;
 			this.rbBottom.Location = new Point(16, 72);
 			this.rbBottom.Name = "rbBottom";
@@ -209,7 +209,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbMiddle
 			// 
-			this.rbMiddle.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+			this.rbMiddle.Anchor = (AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right;
 			this.rbMiddle.FlatStyle = FlatStyle.System;
 			this.rbMiddle.Location = new Point(16, 48);
 			this.rbMiddle.Name = "rbMiddle";
@@ -220,7 +220,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbTop
 			// 
-			this.rbTop.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right));
+			this.rbTop.Anchor = (AnchorStyles.Top | AnchorStyles.Left) | AnchorStyles.Right;
 			this.rbTop.Checked = true;
 			this.rbTop.FlatStyle = FlatStyle.System;
 			this.rbTop.Location = new Point(16, 24);
@@ -233,7 +233,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnOK
 			// 
-			this.btnOK.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right));
+			this.btnOK.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			this.btnOK.Location = new Point(456, 128);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new Size(32, 25);
@@ -242,7 +242,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnCancel
 			// 
-			this.btnCancel.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right));
+			this.btnCancel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			this.btnCancel.Location = new Point(504, 128);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new Size(32, 25);

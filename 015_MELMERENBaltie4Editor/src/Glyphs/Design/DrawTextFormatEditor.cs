@@ -153,7 +153,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// baltieShowTextControl
 			// 
-			this.drawTextFormatControl.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right)));
+			this.drawTextFormatControl.Anchor = (((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right);
 			this.drawTextFormatControl.Location = new Point(8, 8);
 			this.drawTextFormatControl.Size = new Size(536, 168);
 			this.drawTextFormatControl.Name = "baltieShowTextControl";

@@ -42,12 +42,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			InitializeComponent();
 
       MELMEREN.IDE.Services.IResourceService resources = (MELMEREN.IDE.Services.IResourceService)XServiceManager.Services.GetService(typeof(MELMEREN.IDE.Services.IResourceService));
-      this.btnCancel.Image = (Bitmap)resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.CancelImage");
-      this.btnOK.Image = (Bitmap)resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKImage");
-      this.btnOKWithComment.Image = (Bitmap)resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKGrayImage");
-      this.btnShowInObjectBrowser.Image = (Bitmap)resources.GetBitmap("MELMEREN.Baltie4.Images.Help");
-			this.btnPrev.Image = (Bitmap)resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.DownArrow");
-			this.btnNext.Image = (Bitmap)resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.UpArrow");
+      this.btnCancel.Image = resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.CancelImage");
+      this.btnOK.Image = resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKImage");
+      this.btnOKWithComment.Image = resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKGrayImage");
+      this.btnShowInObjectBrowser.Image = resources.GetBitmap("MELMEREN.Baltie4.Images.Help");
+			this.btnPrev.Image = resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.DownArrow");
+			this.btnNext.Image = resources.GetBitmap("MELMEREN.Baltie4.Editor.Images.UpArrow");
 
 			// The wheat background is used only in normal contrast mode. High contrast keeps the
 			// system colors.
@@ -250,9 +250,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
             // 
             // lblDynamicHelp
             // 
-            this.lblDynamicHelp.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.lblDynamicHelp.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right));
+            | System.Windows.Forms.AnchorStyles.Right;
             this.lblDynamicHelp.IgnoreLeadingWhitespaces = true;
             this.lblDynamicHelp.Location = new System.Drawing.Point(96, 0);
             this.lblDynamicHelp.MarginBottomRight = new System.Drawing.Point(6, 6);
@@ -266,7 +266,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
             // 
             // btnCancel
             // 
-            this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnCancel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.btnCancel.Glyph = null;
             this.btnCancel.Location = new System.Drawing.Point(0, 112);
             this.btnCancel.Name = "btnCancel";
@@ -307,9 +307,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
             // 
             // lblDocumentationMissing
             // 
-            this.lblDocumentationMissing.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+            this.lblDocumentationMissing.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right));
+            | System.Windows.Forms.AnchorStyles.Right;
             this.lblDocumentationMissing.Location = new System.Drawing.Point(96, 8);
             this.lblDocumentationMissing.MarginBottomRight = new System.Drawing.Point(0, 0);
             this.lblDocumentationMissing.MarginTopLeft = new System.Drawing.Point(0, 0);
@@ -339,7 +339,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
             // 
             // btnShowInObjectBrowser
             // 
-            this.btnShowInObjectBrowser.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btnShowInObjectBrowser.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
             this.btnShowInObjectBrowser.Glyph = null;
             this.btnShowInObjectBrowser.Location = new System.Drawing.Point(40, 112);
             this.btnShowInObjectBrowser.Name = "btnShowInObjectBrowser";

@@ -204,8 +204,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbTextOnly
 			// 
-			this.rbTextOnly.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+			this.rbTextOnly.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.rbTextOnly.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.rbTextOnly.Location = new System.Drawing.Point(8, 8);
 			this.rbTextOnly.Name = "rbTextOnly";
@@ -216,8 +216,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// rbIconOnly
 			// 
-			this.rbIconOnly.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+			this.rbIconOnly.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.rbIconOnly.Checked = true;
 			this.rbIconOnly.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.rbIconOnly.Location = new System.Drawing.Point(8, 4);
@@ -230,7 +230,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// cbCaseInsensitive
 			// 
-			this.cbCaseInsensitive.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+			this.cbCaseInsensitive.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
 			this.cbCaseInsensitive.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.cbCaseInsensitive.Location = new System.Drawing.Point(8, 0);
 			this.cbCaseInsensitive.Name = "cbCaseInsensitive";
@@ -240,7 +240,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnFind
 			// 
-			this.btnFind.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
+			this.btnFind.Anchor = System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.btnFind.Enabled = false;
 			this.btnFind.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnFind.Location = new System.Drawing.Point(8, 58);
@@ -288,7 +288,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// cbUpward
 			// 
-			this.cbUpward.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+			this.cbUpward.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
 			this.cbUpward.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.cbUpward.Location = new System.Drawing.Point(208, 24);
 			this.cbUpward.Name = "cbUpward";
@@ -311,7 +311,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnReplaceAll
 			// 
-			this.btnReplaceAll.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
+			this.btnReplaceAll.Anchor = System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.btnReplaceAll.Enabled = false;
 			this.btnReplaceAll.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnReplaceAll.Location = new System.Drawing.Point(8, 152);
@@ -323,7 +323,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// cbMatchWholeWord
 			// 
-			this.cbMatchWholeWord.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+			this.cbMatchWholeWord.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
 			this.cbMatchWholeWord.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.cbMatchWholeWord.Location = new System.Drawing.Point(8, 24);
 			this.cbMatchWholeWord.Name = "cbMatchWholeWord";
@@ -333,8 +333,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// baltiePanelFindWhat
 			// 
-			this.baltiePanelFindWhat.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+			this.baltiePanelFindWhat.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.baltiePanelFindWhat.BackColor = System.Drawing.Color.Black;
 			this.baltiePanelFindWhat.Location = new System.Drawing.Point(80, 20);
 			this.baltiePanelFindWhat.Name = "baltiePanelFindWhat";
@@ -343,8 +343,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// baltiePanelReplaceWith
 			// 
-			this.baltiePanelReplaceWith.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+			this.baltiePanelReplaceWith.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.baltiePanelReplaceWith.BackColor = System.Drawing.Color.Black;
 			this.baltiePanelReplaceWith.Location = new System.Drawing.Point(80, 0);
 			this.baltiePanelReplaceWith.Name = "baltiePanelReplaceWith";
@@ -353,8 +353,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// cbReplaceWith
 			// 
-			this.cbReplaceWith.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+			this.cbReplaceWith.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.cbReplaceWith.Enabled = false;
 			this.cbReplaceWith.Location = new System.Drawing.Point(80, 1);
 			this.cbReplaceWith.Name = "cbReplaceWith";
@@ -365,8 +365,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// cbFindWhat
 			// 
-			this.cbFindWhat.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+			this.cbFindWhat.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.cbFindWhat.Enabled = false;
 			this.cbFindWhat.Location = new System.Drawing.Point(80, 32);
 			this.cbFindWhat.Name = "cbFindWhat";
@@ -420,7 +420,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// lblOccurrence
 			// 
-			this.lblOccurrence.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
+			this.lblOccurrence.Anchor = System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.lblOccurrence.Location = new System.Drawing.Point(8, 128);
 			this.lblOccurrence.Name = "lblOccurrence";
 			this.lblOccurrence.Size = new System.Drawing.Size(96, 16);
@@ -453,7 +453,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnClose
 			// 
-			this.btnClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnClose.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnClose.Location = new System.Drawing.Point(8, 232);

@@ -105,7 +105,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// pnlNumbersPreview
 			// 
 			this.pnlNumbersPreview.BackColor = System.Drawing.Color.Black;
-			this.pnlNumbersPreview.Font = MELMEREN.XUtility.XFontUtility.CreateFont( "Courier New", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(238)) );
+			this.pnlNumbersPreview.Font = MELMEREN.XUtility.XFontUtility.CreateFont( "Courier New", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 238);
 			this.pnlNumbersPreview.Location = new System.Drawing.Point( 8, 264 );
 			this.pnlNumbersPreview.Name = "pnlNumbersPreview";
 			this.pnlNumbersPreview.Size = new System.Drawing.Size( 320, 32 );

@@ -181,7 +181,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 				this.localizedName = localizedName;
 				this.OwnerDraw = true;
 
-				typeReference = new TypeReference((MELMEREN.SourceCode.UserData.DataObject)parent, this.typeName);
+				typeReference = new TypeReference(parent, this.typeName);
 			}
 
 			protected override void OnMeasureItem(MeasureItemEventArgs e)
@@ -222,7 +222,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 						MELMEREN.SourceCode.ReflectedData.TypeDeclaration p = resolution.Representant.Object.UnderlyingObject as MELMEREN.SourceCode.ReflectedData.TypeDeclaration;
 						if(p != null)
 						{
-							Type systype = ((MELMEREN.SourceCode.ReflectedData.TypeDeclaration)p).InternalSystemType;
+							Type systype = p.InternalSystemType;
 							if(systype != null)
 							{
 								itemBitmap = ToolboxBitmapAttribute.GetImageFromResource(systype, null, false);

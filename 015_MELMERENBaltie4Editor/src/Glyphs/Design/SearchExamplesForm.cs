@@ -386,9 +386,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// lblExamples
 			// 
-			this.lblExamples.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+			this.lblExamples.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
 			| System.Windows.Forms.AnchorStyles.Left)
-			| System.Windows.Forms.AnchorStyles.Right)));
+			| System.Windows.Forms.AnchorStyles.Right);
 			this.lblExamples.AutoScroll = true;
 			this.lblExamples.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.FixedSingle;
 			this.lblExamples.ItemHeight = 13;
@@ -402,9 +402,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// pnlBaltieEditor
 			// 
-			this.pnlBaltieEditor.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+			this.pnlBaltieEditor.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 			| System.Windows.Forms.AnchorStyles.Left) 
-			| System.Windows.Forms.AnchorStyles.Right)));
+			| System.Windows.Forms.AnchorStyles.Right);
 			this.pnlBaltieEditor.BackColor = System.Drawing.SystemColors.Control;
 			this.pnlBaltieEditor.Controls.Add(this.lblMessage);
 			this.pnlBaltieEditor.Controls.Add(this.lblDescription);
@@ -470,7 +470,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// llDidYouFindMistake
 			// 
-			this.llDidYouFindMistake.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left));
+			this.llDidYouFindMistake.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
 			this.llDidYouFindMistake.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.llDidYouFindMistake.Location = new System.Drawing.Point(128, 360);
 			this.llDidYouFindMistake.Name = "llDidYouFindMistake";
@@ -481,7 +481,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnCopy
 			// 
-			this.btnCopy.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left));
+			this.btnCopy.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
 			this.btnCopy.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCopy.Location = new System.Drawing.Point(0, 360);
 			this.btnCopy.Name = "btnCopy";
@@ -492,7 +492,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnExit
 			// 
-			this.btnExit.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.btnExit.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnExit.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnExit.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnExit.Location = new System.Drawing.Point(488, 360);
@@ -504,7 +504,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnStopSearching
 			// 
-			this.btnStopSearching.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.btnStopSearching.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnStopSearching.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnStopSearching.Location = new System.Drawing.Point(376, 360);
 			this.btnStopSearching.Name = "btnStopSearching";
@@ -558,7 +558,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// lblSearchIconText
 			// 
-			this.lblSearchIconText.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+			this.lblSearchIconText.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
 			this.lblSearchIconText.Location = new System.Drawing.Point(48, 8);
 			this.lblSearchIconText.Name = "lblSearchIconText";
 			this.lblSearchIconText.Size = new System.Drawing.Size(328, 40);
@@ -754,7 +754,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// The resource key depends on the count. Two categories use "lblExampleFor.ArgCount2"
 			// with both names as arguments. Sorting after localization orders the names by their
 			// displayed text.
-			return GetString("lblExampleFor.ArgCount" + values.Length.ToString(CultureInfo.InvariantCulture), (object[])values);
+			return GetString("lblExampleFor.ArgCount" + values.Length.ToString(CultureInfo.InvariantCulture), values);
 		}
 
 		private ItemObject CurrentItemObject

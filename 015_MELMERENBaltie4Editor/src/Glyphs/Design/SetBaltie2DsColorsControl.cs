@@ -51,8 +51,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// Without the resource service the buttons stay without images.
 			if (resSvc != null)
 			{
-				btnCancel.Image = (System.Drawing.Image)resSvc.GetBitmap("MELMEREN.Baltie4.Editor.Images.CancelImage");
-				btnOK.Image = (System.Drawing.Image)resSvc.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKImage");
+				btnCancel.Image = resSvc.GetBitmap("MELMEREN.Baltie4.Editor.Images.CancelImage");
+				btnOK.Image = resSvc.GetBitmap("MELMEREN.Baltie4.Editor.Images.OKImage");
 			}
 
 			btnDefaultColor.Text = Localization.LocalizationManager.GetString( "MELMEREN.Baltie4.Editor.Glyphs.Design.SetBaltie2DsColorsControl.btnDefaultColor.Text" );
@@ -120,7 +120,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			this.colorPickerControl1.Flat = false;
 			this.colorPickerControl1.Location = new System.Drawing.Point(168, 16);
 			this.colorPickerControl1.Name = "colorPickerControl1";
-			this.colorPickerControl1.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(0)), ((System.Byte)(0)), ((System.Byte)(192)));
+			this.colorPickerControl1.SelectedColor = System.Drawing.Color.FromArgb(0, 0, 192);
 			this.colorPickerControl1.Size = new System.Drawing.Size(88, 24);
 			this.colorPickerControl1.TabIndex = 0;
 			this.colorPickerControl1.SelectedColorChanged += new System.EventHandler(this.colorPickerControl1_Click);
@@ -137,7 +137,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnCancel
 			// 
-			this.btnCancel.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
+			this.btnCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnCancel.Location = new System.Drawing.Point(232, 104);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(32, 24);
@@ -146,7 +146,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 			// 
 			// btnOK
 			// 
-			this.btnOK.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
+			this.btnOK.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnOK.Location = new System.Drawing.Point(184, 104);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(32, 24);

@@ -272,9 +272,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.btnColor0 = new SetBaltie3DsColorsControl.ColorFlatButton();
 			this.SuspendLayout();
 			// viewportPanel
-			this.viewportPanel.Anchor = (System.Windows.Forms.AnchorStyles) (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+			this.viewportPanel.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
 						| System.Windows.Forms.AnchorStyles.Left)
-						| System.Windows.Forms.AnchorStyles.Right);
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.viewportPanel.BackColor = System.Drawing.Color.Black;
 			this.viewportPanel.CursorVisible = true;
 			this.viewportPanel.FullScreen = false;
@@ -285,9 +285,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.viewportPanel.Size = new System.Drawing.Size(274, 262);
 			this.viewportPanel.TabIndex = 0;
 			// controlBase1
-			this.controlBase1.Anchor = (System.Windows.Forms.AnchorStyles) (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+			this.controlBase1.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
 						| System.Windows.Forms.AnchorStyles.Left)
-						| System.Windows.Forms.AnchorStyles.Right);
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.controlBase1.BorderColor = System.Drawing.Color.Gray;
 			this.controlBase1.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.Client;
 			this.controlBase1.Location = new System.Drawing.Point(0, 0);
@@ -296,24 +296,24 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.controlBase1.TabIndex = 1;
 			this.controlBase1.Text = "controlBase1";
 			// btnCancel
-			this.btnCancel.Anchor = (System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Bottom
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.btnCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.btnCancel.Location = new System.Drawing.Point(488, 240);
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Size = new System.Drawing.Size(32, 24);
 			this.btnCancel.TabIndex = 2;
 			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
 			// btnOK
-			this.btnOK.Anchor = (System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Bottom
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.btnOK.Anchor = System.Windows.Forms.AnchorStyles.Bottom
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.btnOK.Location = new System.Drawing.Point(448, 240);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(32, 24);
 			this.btnOK.TabIndex = 3;
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
 			// lblColorOfCap
-			this.lblColorOfCap.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfCap.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfCap.Location = new System.Drawing.Point(296, 32);
 			this.lblColorOfCap.Name = "lblColorOfCap";
 			this.lblColorOfCap.Size = new System.Drawing.Size(120, 23);
@@ -321,8 +321,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.lblColorOfCap.Text = "Color of cap :";
 			this.lblColorOfCap.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// lblColorOfCapStar
-			this.lblColorOfCapStar.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfCapStar.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfCapStar.Location = new System.Drawing.Point(296, 56);
 			this.lblColorOfCapStar.Name = "lblColorOfCapStar";
 			this.lblColorOfCapStar.Size = new System.Drawing.Size(120, 23);
@@ -330,8 +330,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.lblColorOfCapStar.Text = "Color of cap star :";
 			this.lblColorOfCapStar.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// lblColorOfCoat
-			this.lblColorOfCoat.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfCoat.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfCoat.Location = new System.Drawing.Point(296, 80);
 			this.lblColorOfCoat.Name = "lblColorOfCoat";
 			this.lblColorOfCoat.Size = new System.Drawing.Size(120, 23);
@@ -339,8 +339,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.lblColorOfCoat.Text = "Color of coat :";
 			this.lblColorOfCoat.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// lblColorOfEyeball
-			this.lblColorOfEyeball.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfEyeball.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfEyeball.Location = new System.Drawing.Point(296, 104);
 			this.lblColorOfEyeball.Name = "lblColorOfEyeball";
 			this.lblColorOfEyeball.Size = new System.Drawing.Size(120, 23);
@@ -348,8 +348,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.lblColorOfEyeball.Text = "Color of eyeball :";
 			this.lblColorOfEyeball.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// lblColorOfEyebrow
-			this.lblColorOfEyebrow.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfEyebrow.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfEyebrow.Location = new System.Drawing.Point(296, 128);
 			this.lblColorOfEyebrow.Name = "lblColorOfEyebrow";
 			this.lblColorOfEyebrow.Size = new System.Drawing.Size(120, 23);
@@ -357,8 +357,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.lblColorOfEyebrow.Text = "Color of eyebrow :";
 			this.lblColorOfEyebrow.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// lblColorOfIris
-			this.lblColorOfIris.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfIris.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfIris.Location = new System.Drawing.Point(296, 152);
 			this.lblColorOfIris.Name = "lblColorOfIris";
 			this.lblColorOfIris.Size = new System.Drawing.Size(120, 23);
@@ -366,8 +366,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design {
 			this.lblColorOfIris.Text = "Color of iris :";
 			this.lblColorOfIris.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			// lblColorOfSkin
-			this.lblColorOfSkin.Anchor = (System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-						| System.Windows.Forms.AnchorStyles.Right);
+			this.lblColorOfSkin.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+						| System.Windows.Forms.AnchorStyles.Right;
 			this.lblColorOfSkin.Location = new System.Drawing.Point(296, 176);
 			this.lblColorOfSkin.Name = "lblColorOfSkin";
 			this.lblColorOfSkin.Size = new System.Drawing.Size(120, 23);
