@@ -889,7 +889,7 @@ namespace MELMEREN.Baltie4.IconCode
       {
         // Adds without the collection's usual checks, on the basis that the clones come from a
         // collection that already held them.
-        code.icons.FastAddWithNoCheck((IconCommand)ic.Clone());
+        code.icons.FastAddWithNoCheck(ic.Clone());
       }
       return code;
     }

@@ -17,7 +17,7 @@ namespace MELMEREN.Baltie4.IconCode
 		{
 			// The tokenizer reads the icons directly and is bound to the template, so the same
 			// icons can tokenize differently under another template.
-			IconCodeGenerateRun run= new IconCodeGenerateRun(code, this, generator, isClassContent, new BaltieTokenizer(base.Grammar, ((IconCode)code).Icons, template), base.CatchComments, DefaultInitConf);
+			IconCodeGenerateRun run= new IconCodeGenerateRun(code, this, generator, isClassContent, new BaltieTokenizer(base.Grammar, code.Icons, template), base.CatchComments, DefaultInitConf);
 			run.Start();
 			return run;
 		}

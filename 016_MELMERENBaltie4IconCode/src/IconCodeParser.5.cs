@@ -405,7 +405,7 @@ namespace MELMEREN.Baltie4.IconCode
 				if (arguments != null && command.CurrentTemplateCategory != "2D")
 					return new GenerationText(command, variable, ".SetSpeed(", arguments, ")", end);
 				string speed = ((BaltieSpeedCommand)command).Text.Value;
-				return new GenerationText(command, variable, ".Speed = ", arguments != null ? (object)arguments :
+				return new GenerationText(command, variable, ".Speed = ", arguments != null ? arguments :
 					(speed == "∞" ? "double.PositiveInfinity" : speed), end);
 			}
 			if (command is BaltieWithCloudletCommand || command is BaltieWithoutCloudletCommand)

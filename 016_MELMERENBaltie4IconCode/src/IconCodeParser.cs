@@ -181,7 +181,7 @@ namespace MELMEREN.Baltie4.IconCode
                         ReportError(run, new ParserError(InvalidCharacterOrTemplate, symbol.Region, symbol.RegionStart, symbol.RegionEnd), true);
 
                         errorGenText = new GenerationText(
-                            (object)null,
+                            null,
                             new GenerationText(
                                 responsibleObject,
                                 String.Format(LocalizationManager.CurrentUICulture, ErrorText, InvalidCharacterOrTemplate)),

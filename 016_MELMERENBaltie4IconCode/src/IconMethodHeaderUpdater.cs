@@ -429,7 +429,7 @@ namespace MELMEREN.Baltie4.IconCode
                             errorMessage = error_UnknownError;
                         }
 
-                        OnError(new IconCodeParserError(null, new ParserError(errorMessage, new ParseRegion(new ParseLocation((int)0, (int)0)), (errRange - firstRegion), (errRange - firstRegion + 1))));
+                        OnError(new IconCodeParserError(null, new ParserError(errorMessage, new ParseRegion(new ParseLocation(0, 0)), (errRange - firstRegion), (errRange - firstRegion + 1))));
                     }
                 }
 

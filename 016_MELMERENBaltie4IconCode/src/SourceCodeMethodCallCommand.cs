@@ -25,10 +25,10 @@ namespace MELMEREN.Baltie4.IconCode
             {
                 return null;
             }
-            IMethod method = ((LanguageEntity)IconCode).Parent as IMethod;
+            IMethod method = IconCode.Parent as IMethod;
             if (method != null)
             {
-                IClass owner = ((ICodeObject)method).Parent as IClass;
+                IClass owner = method.Parent as IClass;
                 if (owner != null)
                 {
                     foreach (ITypeMember member in owner.Members)

@@ -214,7 +214,7 @@ namespace MELMEREN.Baltie4.IconCode {
 
 			public void Add(ICodeCompletionObject ccObject) {
 				// The cast throws for objects that do not expose a classification.
-				CodeCompletionClassification classification = ((MELMEREN.CodeCompletion.IHasCodeCompletionClassification) ccObject).Classification;
+				CodeCompletionClassification classification = ccObject.Classification;
 				switch (classification) {
 					case CodeCompletionClassification.Variable:
 					case CodeCompletionClassification.Property:
