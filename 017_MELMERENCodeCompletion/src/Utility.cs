@@ -379,7 +379,7 @@ namespace MELMEREN.CodeCompletion
 			if (name1.Alias != name2.Alias)
 				return false;
 
-			return LexicallyEquals((QualName)name1, (QualName)name2, comparer);
+			return LexicallyEquals(name1, (QualName)name2, comparer);
 		}
 
 		public static bool LexicallyEquals(this SimpleName name1, SimpleName name2)
@@ -1119,7 +1119,7 @@ namespace MELMEREN.CodeCompletion
 
 					GeneralName name = new GeneralName(simpleName, qualName);
 					literal = preresolvedResolution != null
-						? (ITypeLiteral)(new DefaultTypeLiteralNamePreresolved(name, preresolvedResolution))
+						? new DefaultTypeLiteralNamePreresolved(name, preresolvedResolution)
 						: (ITypeLiteral)(new DefaultTypeLiteralName(name));
 				}
 			}
