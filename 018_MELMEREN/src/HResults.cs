@@ -113,7 +113,7 @@ namespace MELMEREN
         /// <summary>
         /// Severity bits 01 make this an informational status, neither an error nor a success.
         /// </summary>
-        public const int DBG_CONTROL_C = unchecked((int)0x40010005);
+        public const int DBG_CONTROL_C = unchecked(0x40010005);
         
         #endregion
     }

@@ -72,7 +72,7 @@ namespace MELMEREN.Debugging {
    // Without symbols, no method can be mapped to a source position.
    if (module.symReader==null) return null;
 
-   return (DebugMethod) module.Debugger.safeDispatcher.Invoke(
+   return module.Debugger.safeDispatcher.Invoke(
     delegate {
      if (IsDisposed) throw new ObjectDisposedException(this.GetType().FullName);
      if (module.IsDisposed) throw new ObjectDisposedException("module");
@@ -105,7 +105,7 @@ namespace MELMEREN.Debugging {
   /// Returns UInt32.MaxValue when the symbol store cannot find any line.
   /// </summary>
   public uint FindClosestSPLine(uint line) {
-   return (uint) module.Debugger.safeDispatcher.Invoke(
+   return module.Debugger.safeDispatcher.Invoke(
     () => {
      if (IsDisposed) throw new ObjectDisposedException(this.GetType().FullName);
 

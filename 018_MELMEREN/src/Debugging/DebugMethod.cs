@@ -110,7 +110,7 @@ namespace MELMEREN.Debugging {
   /// unaffected.
   /// </summary>
   internal static DebuggingFlags DebuggingFlagsFromMethod(DebugModule module, mdToken token) {
-   DebuggingFlags res=(DebuggingFlags) 0;
+   DebuggingFlags res=0;
 
    IMetaDataImport2 mdImport=module.mdImport;
    IntPtr unusedCustomValue;
@@ -188,7 +188,7 @@ namespace MELMEREN.Debugging {
 
    // Metadata reads run on the debugger's dispatcher; a method disposed before the delegate runs
    // yields null instead of throwing.
-   return (GeneralName) module.Debugger.safeDispatcher.Invoke(
+   return module.Debugger.safeDispatcher.Invoke(
     delegate {
      if (IsDisposed) return null;
      return Utility.BuildMemberName(
@@ -202,7 +202,7 @@ namespace MELMEREN.Debugging {
   public GeneralName GetName(ITypeLiteral[] genArgs) {
    if (IsDisposed) throw new ObjectDisposedException(this.GetType().FullName);
 
-   return (GeneralName) module.Debugger.safeDispatcher.Invoke(
+   return module.Debugger.safeDispatcher.Invoke(
     delegate {
      if (IsDisposed) return null;
      return Utility.BuildMemberName(
@@ -268,7 +268,7 @@ namespace MELMEREN.Debugging {
   public bool IsStatic {
    get {
     if (IsDisposed) throw new ObjectDisposedException(this.GetType().FullName);
-    return (this.attr&MethodAttributes.Static)!=(MethodAttributes) 0;
+    return (this.attr&MethodAttributes.Static)!=0;
    }
   }
 
@@ -380,7 +380,7 @@ namespace MELMEREN.Debugging {
     this.module.Debugger.safeDispatcher.Invoke(
      delegate {
       if (!IsDisposed) {
-       bool isStatic=(this.attr&MethodAttributes.Static)!=(MethodAttributes) 0;
+       bool isStatic=(this.attr&MethodAttributes.Static)!=0;
        IMetaDataImport2 mdImport=this.module.mdImport;
        IntPtr enum1=IntPtr.Zero;
        try {

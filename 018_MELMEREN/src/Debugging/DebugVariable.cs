@@ -80,7 +80,7 @@ namespace MELMEREN.Debugging {
 
    // The returned value is dynamic: the provider reads the argument again whenever the value is
    // needed.
-   return (DebugVariableValue) frame.debugger.safeDispatcher.Invoke(
+   return frame.debugger.safeDispatcher.Invoke(
     delegate {
      return new DebugVariableValue(this,
                                    new DebugValueResult(

@@ -152,7 +152,7 @@ namespace MELMEREN.Debugging
 				if (disposingItems)
 					throw new InvalidOperationException("Cannot insert element while disposing items.");
 
-				table.Add((TCom)elem.ComObject, elem);
+				table.Add(elem.ComObject, elem);
 			}
 		}
 
@@ -163,7 +163,7 @@ namespace MELMEREN.Debugging
 				if (disposingItems)
 					throw new InvalidOperationException("Cannot remove element while disposing items.");
 
-				table.Remove((TCom)elem.ComObject);
+				table.Remove(elem.ComObject);
 			}
 		}
 
