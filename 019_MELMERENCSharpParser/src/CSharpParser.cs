@@ -784,7 +784,7 @@ namespace MELMEREN.CSharpParser
 			case RuleConstants.TYPE_ARGUMENT_LIST_FAKE_IDENTIFIER: // fake_identifier ::= 
 				// The fake identifier gives open generic forms a name of empty string, so
 				// OnTypeNamePart always receives a string.
-				lhsSymbol.Data = (object)string.Empty;
+				lhsSymbol.Data = string.Empty;
 				break;
 			case RuleConstants.IDENTIFIER_WITH_TYPE_ARGS_IDENTIFIER:
 				lhsSymbol.Data = run.Stack[rule, 1].Data;
@@ -802,7 +802,7 @@ namespace MELMEREN.CSharpParser
 			case RuleConstants.TYPE_NAME: // type_name ::= namespace_name 
 				{
 					ParseSymbol lhs = run.Stack[rule, 0];
-					lhsSymbol.Data = OnTypeNameAppendResult((object)lhs.Data);
+					lhsSymbol.Data = OnTypeNameAppendResult(lhs.Data);
 				}
 				break;
 			case RuleConstants.LV_TYPE_OR_EXPRESSION_NAME0_DOT:
@@ -1124,7 +1124,7 @@ namespace MELMEREN.CSharpParser
 			case RuleConstants.DIM_SEPARATORS_COMMA: // dim_separators ::= ',' 
 				// A single comma means two dimensions, and each further comma adds one. For
 				// example, "[,,]" has rank 3, while "[]" gives rank 1 from the specifier rule.
-				lhsSymbol.Data = (int)2;
+				lhsSymbol.Data = 2;
 				break;
 			case RuleConstants.DIM_SEPARATORS_COMMA2: // dim_separators ::= dim_separators ',' 
 				lhsSymbol.Data = (int)run.Stack[rule, 0].Data + 1;
@@ -1190,7 +1190,7 @@ namespace MELMEREN.CSharpParser
 				}
 				break;
 			case RuleConstants.INDEXER_NAME_LIST_THIS: // indexer_name_list ::= 'this' 
-				lhsSymbol.Data = (object)null;
+				lhsSymbol.Data = null;
 				break;
 			case RuleConstants.COMMAS_COMMA: {// commas ::= commas ',' 
 					ParseSymbol src = run.Stack[rule, 0];
@@ -1198,7 +1198,7 @@ namespace MELMEREN.CSharpParser
 				}
 				break;
 			case RuleConstants.COMMAS: // commas ::= 
-				lhsSymbol.Data = (int)1;
+				lhsSymbol.Data = 1;
 				break;
 			case RuleConstants.GENERIC_DIMENSION_SPECIFIER_OPT: {
 					ParseSymbol lhs = run.Stack[rule, -1];

@@ -450,7 +450,7 @@ namespace MELMEREN.CSharpParser
 					if (l <= int.MaxValue && l >= int.MinValue && !ulSpec && !lSpec)
 						return (int)l;
 					if (l <= long.MaxValue && l >= long.MinValue && !ulSpec)
-						return (long)l;
+						return l;
 					
 					valid = false;
 					return null;

@@ -373,7 +373,7 @@ namespace MELMEREN.CSharpParser
             if (baseExpr.Resolution.Count == 0 || !baseExpr.Resolution.IsClassificationConsistent)
                 return null;
 
-            CodeCompletionClassification baseMemberClassification = ((IHasCodeCompletionClassification)baseExpr.Resolution.Representant.Object).Classification;
+            CodeCompletionClassification baseMemberClassification = baseExpr.Resolution.Representant.Object.Classification;
 
             switch (baseMemberClassification)
             {
@@ -502,7 +502,7 @@ namespace MELMEREN.CSharpParser
             if (methodsResolution.Count == 0 || !methodsResolution.IsClassificationConsistent)
                 return DefaultResolutions.EmptyObjectResolution;
 
-            CodeCompletionClassification rootClassification = ((IHasCodeCompletionClassification)methodsResolution.Representant.Object).Classification;
+            CodeCompletionClassification rootClassification = methodsResolution.Representant.Object.Classification;
 
             if (rootClassification == CodeCompletionClassification.Method || rootClassification == CodeCompletionClassification.Indexer)
                 return DefaultResolutions.EmptyObjectResolution;
@@ -1169,7 +1169,7 @@ namespace MELMEREN.CSharpParser
                                 // With a single argument that resolves to a method group, `new
                                 // T(m)` is read as delegate creation, split into target and method
                                 // name. Otherwise it is an ordinary object creation.
-                                if (resolution.IsClassificationConsistent && resolution.Count > 0 && ((IHasCodeCompletionClassification)resolution.Representant.Object).Classification == CodeCompletionClassification.Method)
+                                if (resolution.IsClassificationConsistent && resolution.Count > 0 && resolution.Representant.Object.Classification == CodeCompletionClassification.Method)
                                 {
                                     CodeMethodReferenceExpression methodRef;
 
@@ -1689,7 +1689,7 @@ namespace MELMEREN.CSharpParser
                                 stmt = null;
                             }
                             else
-                                stmt = list.Count == 1 ? (CodeStatement)list[0] : null;
+                                stmt = list.Count == 1 ? list[0] : null;
                         }
 
                         lhsSymbol.Data = stmt;

@@ -222,7 +222,7 @@ public class PreprocessorTokenizer : Tokenizer
 					ParsePPIf(ref symbol, out result);
 					// Push before changing ignoreInput so the saved entry holds the outer state,
 					// not the branch result.
-					EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion | (result ? PreprocessorState.BranchTaken : (PreprocessorState) 0));
+					EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion | (result ? PreprocessorState.BranchTaken : 0));
 					ignoreInput = ignoreInput || !result;
 					break;
 				}
@@ -235,7 +235,7 @@ public class PreprocessorTokenizer : Tokenizer
 						ParsePPElif(ref symbol, out result);
 						// The matching Leave above has already restored the outer state, so this
 						// push records it again for the next branch.
-						EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion | ((taken || result) ? PreprocessorState.BranchTaken : (PreprocessorState) 0));
+						EnterPreprocessorState(PreprocessorState.ExpectedElifElseEndifRegion | ((taken || result) ? PreprocessorState.BranchTaken : 0));
 						ignoreInput = ignoreInput || taken || !result;
 					}
 					else

@@ -219,8 +219,8 @@ namespace MELMEREN.CSharpParser.TextEditor
 				{
 					baseTypeExpression =
 						(baseTypeExpression == null)
-						? (TypeExpression)new SimpleNameTypeExpression(preSel, null)
-						: (TypeExpression)new MemberTypeExpression(baseTypeExpression, preSel, null);
+						? new SimpleNameTypeExpression(preSel, null)
+						: new MemberTypeExpression(baseTypeExpression, preSel, null);
 				}
 
 				currentParameterIndex = activePtFinder.ParameterIndex;
