@@ -28,7 +28,7 @@ namespace MELMEREN.DirectX.DirectMusic
       /// <summary>
       /// A Control serves as both the invoker and the window.
       /// </summary>
-      public SafeHandleRetriever(Control control) : this(control, (IWin32Window)control)
+      public SafeHandleRetriever(Control control) : this(control, control)
       {
       }
 
