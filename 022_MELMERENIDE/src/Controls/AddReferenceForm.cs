@@ -108,7 +108,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// assemblyReferenceView
 			//
-			this.assemblyReferenceView.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right));
+			this.assemblyReferenceView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			this.assemblyReferenceView.Location = new System.Drawing.Point(8, 8);
 			this.assemblyReferenceView.Name = "assemblyReferenceView";
 			this.assemblyReferenceView.Size = new System.Drawing.Size(512, 304);
@@ -118,7 +118,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnBrowse
 			//
-			this.btnBrowse.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Left));
+			this.btnBrowse.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
 			this.btnBrowse.FlatStyle = FlatStyle.System;
 			this.btnBrowse.Location = new System.Drawing.Point(8, 320);
 			this.btnBrowse.Name = "btnBrowse";
@@ -128,7 +128,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnOK
 			//
-			this.btnOK.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right));
+			this.btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnOK.FlatStyle = FlatStyle.System;
 			this.btnOK.Location = new System.Drawing.Point(360, 320);
 			this.btnOK.Name = "btnOK";
@@ -138,7 +138,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnCancel
 			//
-			this.btnCancel.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right));
+			this.btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnCancel.DialogResult = DialogResult.Cancel;
 			this.btnCancel.FlatStyle = FlatStyle.System;
 			this.btnCancel.Location = new System.Drawing.Point(448, 320);

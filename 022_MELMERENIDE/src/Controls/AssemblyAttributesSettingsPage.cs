@@ -410,7 +410,7 @@ namespace MELMEREN.IDE.Controls
 			{
 				foreach(IAttribute attribute in attributes)
 				{
-					item.RootNamespace.Attributes.Remove((IChangeNotifier)attribute);
+					item.RootNamespace.Attributes.Remove(attribute);
 				}
 			}
 

@@ -234,8 +234,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// btnSwitchTo
 			// 
-			this.btnSwitchTo.Anchor = (((System.Windows.Forms.AnchorStyles)
-				(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnSwitchTo.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnSwitchTo.Enabled = false;
 			this.btnSwitchTo.FlatStyle = FlatStyle.System;
 			this.btnSwitchTo.Location = new System.Drawing.Point(320, 120);
@@ -247,7 +246,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// btnCancel
 			// 
-			this.btnCancel.Anchor = (((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+			this.btnCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left;
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.FlatStyle = FlatStyle.System;
 			this.btnCancel.Location = new System.Drawing.Point(8, 122);
@@ -259,8 +258,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// btnKill
 			// 
-			this.btnKill.Anchor = (((System.Windows.Forms.AnchorStyles)
-				(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnKill.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnKill.Enabled = false;
 			this.btnKill.FlatStyle = FlatStyle.System;
 			this.btnKill.Location = new System.Drawing.Point(216, 120);

@@ -86,7 +86,7 @@ namespace MELMEREN.IDE.Controls
             // 
             // btnStorno
             // 
-            this.btnStorno.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnStorno.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.btnStorno.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnStorno.Location = new System.Drawing.Point(344, 88);
             this.btnStorno.Name = "btnStorno";
@@ -97,7 +97,7 @@ namespace MELMEREN.IDE.Controls
             // 
             // pbProgressBar
             // 
-            this.pbProgressBar.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+            this.pbProgressBar.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             this.pbProgressBar.Location = new System.Drawing.Point(16, 40);
             this.pbProgressBar.Name = "pbProgressBar";
             this.pbProgressBar.Size = new System.Drawing.Size(402, 24);
@@ -106,8 +106,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // lblCompiling
             // 
-            this.lblCompiling.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.lblCompiling.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
             this.lblCompiling.Location = new System.Drawing.Point(16, 16);
             this.lblCompiling.Name = "lblCompiling";
             this.lblCompiling.Size = new System.Drawing.Size(408, 16);

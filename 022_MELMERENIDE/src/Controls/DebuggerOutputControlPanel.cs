@@ -311,7 +311,7 @@ namespace MELMEREN.IDE.Controls
 			{
 				using (this.tbOutput.Document.SyncLock.AcquireReader())
 				{
-					using (((ISynchronized)this.tbOutput.Document.Text).SyncLock.AcquireReader())
+					using (tbOutput.Document.Text.SyncLock.AcquireReader())
 					{
 						return this.tbOutput.Document.Text.Contents;
 					}
@@ -380,7 +380,7 @@ namespace MELMEREN.IDE.Controls
 			this.tbOutput.BackColor = System.Drawing.Color.White;
 			this.tbOutput.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.None;
 			this.tbOutput.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.tbOutput.Font = MELMEREN.XUtility.XFontUtility.CreateFont("Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
+			this.tbOutput.Font = MELMEREN.XUtility.XFontUtility.CreateFont("Courier New", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 238);
 			this.tbOutput.GutterSeparatorSpace = 10;
 			this.tbOutput.Location = new System.Drawing.Point(0, 0);
 			this.tbOutput.Name = "tbOutput";

@@ -39,7 +39,7 @@ namespace MELMEREN.IDE.Controls
 			this.SuspendLayout();
 
 			// debuggerStackCall1
-			this.debuggerStackCall1.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
+			this.debuggerStackCall1.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right;
 			this.debuggerStackCall1.AutoScroll = true;
 			this.debuggerStackCall1.Location = new Point(0, 0);
 			this.debuggerStackCall1.Name = "debuggerStackCall1";

@@ -333,7 +333,7 @@ namespace MELMEREN.IDE.Controls
                 int val = this.errors.BinarySearch(new ErrorInfo(null, e.Y, false), new ScreenPositionComparer());
 
                 if (val > -1 && val < this.errors.Count) {
-                    this.HighlightErrorInfo = (ErrorInfo) this.errors[val];
+                    this.HighlightErrorInfo = this.errors[val];
                 } else {
                     this.HighlightErrorInfo = null;
                 }

@@ -86,7 +86,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// btn_OK
 			// 
-			this.btn_OK.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.btn_OK.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btn_OK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btn_OK.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btn_OK.Location = new System.Drawing.Point(384, 88);

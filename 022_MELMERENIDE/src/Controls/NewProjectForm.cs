@@ -166,7 +166,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// cbTemplate
 			//
-			this.cbTemplate.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+			this.cbTemplate.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right;
 			this.cbTemplate.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cbTemplate.Location = new System.Drawing.Point(112, 16);
 			this.cbTemplate.Name = "cbTemplate";
@@ -191,7 +191,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// tboxName
 			//
-			this.tboxName.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+			this.tboxName.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right;
 			this.tboxName.Location = new System.Drawing.Point(112, 48);
 			this.tboxName.Name = "tboxName";
 			this.tboxName.Size = new System.Drawing.Size(512, 20);
@@ -202,7 +202,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// tboxLocation
 			//
-			this.tboxLocation.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+			this.tboxLocation.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right;
 			this.tboxLocation.Location = new System.Drawing.Point(112, 80);
 			this.tboxLocation.Name = "tboxLocation";
 			this.tboxLocation.Size = new System.Drawing.Size(416, 20);
@@ -212,7 +212,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnChooseLocation
 			//
-			this.btnChooseLocation.Anchor = ((System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
+			this.btnChooseLocation.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
 			this.btnChooseLocation.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnChooseLocation.Location = new System.Drawing.Point(536, 79);
 			this.btnChooseLocation.Name = "btnChooseLocation";
@@ -222,7 +222,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnCancel
 			//
-			this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.btnCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnCancel.Location = new System.Drawing.Point(536, 188);
@@ -232,7 +232,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnOK
 			//
-			this.btnOK.Anchor = ((System.Windows.Forms.AnchorStyles) (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.btnOK.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Enabled = false;
 			this.btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
@@ -250,7 +250,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// plblCreateAt
 			//
-			this.plblCreateAt.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+			this.plblCreateAt.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right;
 			this.plblCreateAt.Location = new System.Drawing.Point(8, 152);
 			this.plblCreateAt.Name = "plblCreateAt";
 			this.plblCreateAt.Size = new System.Drawing.Size(616, 20);
@@ -260,7 +260,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// cbCreateDirectory
 			//
-			this.cbCreateDirectory.Anchor = ((System.Windows.Forms.AnchorStyles) ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+			this.cbCreateDirectory.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right;
 			this.cbCreateDirectory.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.cbCreateDirectory.Location = new System.Drawing.Point(112, 112);
 			this.cbCreateDirectory.Name = "cbCreateDirectory";

@@ -149,8 +149,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // gbProject
             // 
-            this.gbProject.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.gbProject.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.gbProject.Controls.Add(this.tbOutputFile);
             this.gbProject.Controls.Add(this.tbProjectFolder);
             this.gbProject.Controls.Add(this.lblProjectFile);
@@ -167,8 +167,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // tbOutputFile
             // 
-            this.tbOutputFile.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.tbOutputFile.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.tbOutputFile.Location = new System.Drawing.Point(120, 88);
             this.tbOutputFile.Name = "tbOutputFile";
             this.tbOutputFile.ReadOnly = true;
@@ -178,8 +178,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // tbProjectFolder
             // 
-            this.tbProjectFolder.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.tbProjectFolder.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.tbProjectFolder.Location = new System.Drawing.Point(120, 56);
             this.tbProjectFolder.Name = "tbProjectFolder";
             this.tbProjectFolder.ReadOnly = true;
@@ -216,8 +216,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // tbProjectFile
             // 
-            this.tbProjectFile.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.tbProjectFile.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.tbProjectFile.Location = new System.Drawing.Point(120, 24);
             this.tbProjectFile.Name = "tbProjectFile";
             this.tbProjectFile.ReadOnly = true;
@@ -227,8 +227,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // gbApplication
             // 
-            this.gbApplication.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.gbApplication.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.gbApplication.Controls.Add(this.pbApplicationIcon);
             this.gbApplication.Controls.Add(this.btnBrowse);
             this.gbApplication.Controls.Add(this.cbOutputType);
@@ -268,8 +268,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // cbOutputType
             // 
-            this.cbOutputType.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.cbOutputType.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.cbOutputType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbOutputType.Items.AddRange(new object[] {
                                                               "WinExe",
@@ -283,8 +283,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // tbApplicationIcon
             // 
-            this.tbApplicationIcon.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.tbApplicationIcon.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.tbApplicationIcon.Location = new System.Drawing.Point(120, 96);
             this.tbApplicationIcon.Name = "tbApplicationIcon";
             this.tbApplicationIcon.Size = new System.Drawing.Size(192, 20);
@@ -294,8 +294,8 @@ namespace MELMEREN.IDE.Controls
             // 
             // tbAssemblyName
             // 
-            this.tbAssemblyName.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.tbAssemblyName.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right);
             this.tbAssemblyName.Location = new System.Drawing.Point(120, 32);
             this.tbAssemblyName.Name = "tbAssemblyName";
             this.tbAssemblyName.Size = new System.Drawing.Size(192, 20);

@@ -283,7 +283,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnOK
 			//
-			this.btnOK.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right));
+			this.btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnOK.FlatStyle = FlatStyle.System;
 			this.btnOK.Location = new global::System.Drawing.Point(248, 128);
 			this.btnOK.Name = "btnOK";
@@ -293,7 +293,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// btnCancel
 			//
-			this.btnCancel.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right));
+			this.btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			this.btnCancel.DialogResult = DialogResult.Cancel;
 			this.btnCancel.FlatStyle = FlatStyle.System;
 			this.btnCancel.Location = new global::System.Drawing.Point(336, 128);
@@ -313,7 +313,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// cbEncodingsLoading
 			//
-			this.cbEncodingsLoading.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right));
+			this.cbEncodingsLoading.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			this.cbEncodingsLoading.DropDownStyle = ComboBoxStyle.DropDownList;
 			this.cbEncodingsLoading.Location = new global::System.Drawing.Point(8, 32);
 			this.cbEncodingsLoading.Name = "cbEncodingsLoading";
@@ -332,7 +332,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// cbEncodingsSaving
 			//
-			this.cbEncodingsSaving.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right));
+			this.cbEncodingsSaving.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			this.cbEncodingsSaving.DropDownStyle = ComboBoxStyle.DropDownList;
 			this.cbEncodingsSaving.Location = new global::System.Drawing.Point(8, 88);
 			this.cbEncodingsSaving.Name = "cbEncodingsSaving";

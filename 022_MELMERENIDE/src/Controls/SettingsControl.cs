@@ -254,7 +254,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// pnlSettingsPageContainer
 			//
-			pnlSettingsPageContainer.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
+			pnlSettingsPageContainer.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right;
 			pnlSettingsPageContainer.Location = new Point(208, 48);
 			pnlSettingsPageContainer.Name = "pnlSettingsPageContainer";
 			pnlSettingsPageContainer.Size = new Size(744, 576);
@@ -272,8 +272,8 @@ namespace MELMEREN.IDE.Controls
 			//
 			// lblCurrentPageName
 			//
-			lblCurrentPageName.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
-			lblCurrentPageName.Font = XFontUtility.CreateFont("Arial", 14.25f, FontStyle.Bold, GraphicsUnit.Point, ((Byte)(238)));
+			lblCurrentPageName.Anchor = ((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right;
+			lblCurrentPageName.Font = XFontUtility.CreateFont("Arial", 14.25f, FontStyle.Bold, GraphicsUnit.Point, 238);
 			lblCurrentPageName.Location = new Point(16, 8);
 			lblCurrentPageName.Name = "lblCurrentPageName";
 			lblCurrentPageName.Size = new Size(744, 24);
@@ -291,7 +291,7 @@ namespace MELMEREN.IDE.Controls
 			//
 			// treeView1
 			//
-			treeView1.Anchor = ((AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right)));
+			treeView1.Anchor = (((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right);
 			treeView1.HideSelection = false;
 			treeView1.ImageIndex = -1;
 			treeView1.Location = new Point(8, 8);

@@ -57,9 +57,9 @@ namespace MELMEREN.IDE.Controls {
             // 
             // lblExplanation
             // 
-            this.lblExplanation.Anchor = ( ( AnchorStyles ) ( ( AnchorStyles.Top | AnchorStyles.Left ) | AnchorStyles.Right ) );
+            this.lblExplanation.Anchor = (AnchorStyles.Top | AnchorStyles.Left ) | AnchorStyles.Right;
             this.lblExplanation.FlatStyle = System.Windows.Forms.FlatStyle.System;
-            this.lblExplanation.Font = MELMEREN.XUtility.XFontUtility.CreateFont( "Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ( ( System.Byte ) ( 238 ) ) );
+            this.lblExplanation.Font = MELMEREN.XUtility.XFontUtility.CreateFont( "Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 238);
             this.lblExplanation.Location = new System.Drawing.Point( 64, 24 );
             this.lblExplanation.Name = "lblExplanation";
             this.lblExplanation.Size = new System.Drawing.Size( 560, 28 );
@@ -75,7 +75,7 @@ namespace MELMEREN.IDE.Controls {
             // 
             // etchedControl1
             // 
-            this.etchedControl1.Anchor = ( ( AnchorStyles ) ( ( AnchorStyles.Top | AnchorStyles.Left ) | AnchorStyles.Right ) );
+            this.etchedControl1.Anchor = (AnchorStyles.Top | AnchorStyles.Left ) | AnchorStyles.Right;
             this.etchedControl1.EtchedStyle = MELMEREN.Windows.Forms.EtchedStyle.Horizontal;
             this.etchedControl1.Location = new System.Drawing.Point( 8, 56 );
             this.etchedControl1.Name = "etchedControl1";
@@ -111,7 +111,7 @@ namespace MELMEREN.IDE.Controls {
             // 
             // btnOK
             // 
-            this.btnOK.Anchor = ( ( AnchorStyles ) ( ( AnchorStyles.Bottom | AnchorStyles.Right ) ) );
+            this.btnOK.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
             this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.btnOK.Location = new System.Drawing.Point( 544, 197 );

@@ -200,8 +200,8 @@ namespace MELMEREN.IDE.Controls {
             // 
             // cbFontName
             // 
-            this.cbFontName.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.cbFontName.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.cbFontName.BackColor = System.Drawing.SystemColors.Window;
             this.cbFontName.ForeColor = System.Drawing.SystemColors.WindowText;
             this.cbFontName.Location = new System.Drawing.Point(8, 40);
@@ -213,8 +213,8 @@ namespace MELMEREN.IDE.Controls {
             // 
             // cboxVirtualSpace
             // 
-            this.cboxVirtualSpace.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.cboxVirtualSpace.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.cboxVirtualSpace.FlatStyle = System.Windows.Forms.FlatStyle.System;
             this.cboxVirtualSpace.Location = new System.Drawing.Point(16, 256);
             this.cboxVirtualSpace.Name = "cboxVirtualSpace";
@@ -234,8 +234,8 @@ namespace MELMEREN.IDE.Controls {
             // 
             // gbFont
             // 
-            this.gbFont.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.gbFont.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.gbFont.Controls.Add(this.cbFontSize);
             this.gbFont.Controls.Add(this.mlblFontSample);
             this.gbFont.Controls.Add(this.lblFontSample);
@@ -252,7 +252,7 @@ namespace MELMEREN.IDE.Controls {
             // 
             // cbFontSize
             // 
-            this.cbFontSize.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.cbFontSize.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
             this.cbFontSize.Items.AddRange(new object[] {
             "6",
             "7",
@@ -284,8 +284,8 @@ namespace MELMEREN.IDE.Controls {
             // 
             // mlblFontSample
             // 
-            this.mlblFontSample.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.mlblFontSample.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.mlblFontSample.BackColor = System.Drawing.SystemColors.Window;
             this.mlblFontSample.BorderColor = System.Drawing.SystemColors.ControlDarkDark;
             this.mlblFontSample.BorderStyle = MELMEREN.Windows.Forms.BorderStyle.FixedSingle;
@@ -300,8 +300,8 @@ namespace MELMEREN.IDE.Controls {
             // 
             // lblFontSample
             // 
-            this.lblFontSample.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.lblFontSample.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.lblFontSample.Location = new System.Drawing.Point(8, 64);
             this.lblFontSample.Name = "lblFontSample";
             this.lblFontSample.Size = new System.Drawing.Size(320, 23);
@@ -311,7 +311,7 @@ namespace MELMEREN.IDE.Controls {
             // 
             // lblFontSize
             // 
-            this.lblFontSize.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.lblFontSize.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
             this.lblFontSize.Location = new System.Drawing.Point(336, 16);
             this.lblFontSize.Name = "lblFontSize";
             this.lblFontSize.Size = new System.Drawing.Size(80, 23);
@@ -321,8 +321,8 @@ namespace MELMEREN.IDE.Controls {
             // 
             // lblFontName
             // 
-            this.lblFontName.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.lblFontName.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.lblFontName.Location = new System.Drawing.Point(8, 16);
             this.lblFontName.Name = "lblFontName";
             this.lblFontName.Size = new System.Drawing.Size(320, 23);

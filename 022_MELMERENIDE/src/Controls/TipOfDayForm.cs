@@ -28,7 +28,7 @@ namespace MELMEREN.IDE.Controls
 		internal TipOfDayForm()
 		{
 			InitializeComponent();
-			lblDidYouKnow.Font = XUtility.XFontUtility.CreateFont("Times New Roman", (float)15.75, FontStyle.Bold, GraphicsUnit.Point, ((byte)(238)));
+			lblDidYouKnow.Font = XUtility.XFontUtility.CreateFont("Times New Roman", (float)15.75, FontStyle.Bold, GraphicsUnit.Point, 238);
 			// Setting Checked may raise CheckedChanged, which writes the same value back to user
 			// settings.
 			cbShowNextTime.Checked = ShowTipsOnStartup;
@@ -172,7 +172,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// btnClose
 			// 
-			this.btnClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnClose.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnClose.Location = new System.Drawing.Point(296, 258);
@@ -184,7 +184,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// btnNextTip
 			// 
-			this.btnNextTip.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnNextTip.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.btnNextTip.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnNextTip.Location = new System.Drawing.Point(200, 258);
 			this.btnNextTip.Name = "btnNextTip";
@@ -195,9 +195,9 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// panel1
 			// 
-			this.panel1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+			this.panel1.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 				| System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right));
+				| System.Windows.Forms.AnchorStyles.Right;
 			this.panel1.BackColor = System.Drawing.SystemColors.Window;
 			this.panel1.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
 			this.panel1.Controls.Add(this.lblTip);
@@ -240,7 +240,7 @@ namespace MELMEREN.IDE.Controls
 			// 
 			// cbShowNextTime
 			// 
-			this.cbShowNextTime.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+			this.cbShowNextTime.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
 			this.cbShowNextTime.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.cbShowNextTime.Location = new System.Drawing.Point(8, 258);
 			this.cbShowNextTime.Name = "cbShowNextTime";

@@ -258,7 +258,7 @@ namespace MELMEREN.IDE.Debugger
 
 							#region Get editor coordinates based on file coordinates.
 							int line, column;
-							Point editorCoordinate = ((INavigatable)DocumentEditor).ConvertToLocalCoordinates(coordinate.Y, coordinate.X, false, out line, out column);
+							Point editorCoordinate = DocumentEditor.ConvertToLocalCoordinates(coordinate.Y, coordinate.X, false, out line, out column);
 							#endregion
 
 							if(editorCoordinate != new Point(-1, -1))

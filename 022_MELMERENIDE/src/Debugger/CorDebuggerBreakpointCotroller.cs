@@ -213,7 +213,7 @@ namespace MELMEREN.IDE.Debugger {
 						// Add throws ArgumentException on a duplicate, so membership is checked
 						// first.
 						if (allBreakpointsLastHit.Contains(breakpoint) == false) {
-							allBreakpointsLastHit.Add((IBreakpoint) breakpoint);
+							allBreakpointsLastHit.Add(breakpoint);
 						}
 					}
 

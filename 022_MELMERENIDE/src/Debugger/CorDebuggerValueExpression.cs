@@ -461,7 +461,7 @@ namespace MELMEREN.IDE.Debugger
                     SourceCode.Languages.LanguageManager.CurrentLanguage.BuiltinTypes.GetBuiltinTypeFromSystemType(stringType);
                 if (builtinType == null)
                     return stringType.FullName;
-                return MELMEREN.CodeCompletion.Utility.Format(((SourceCode.ITypeLiteralValue)builtinType).Value);
+                return MELMEREN.CodeCompletion.Utility.Format(builtinType.Value);
             }
         }
         // ==================================================

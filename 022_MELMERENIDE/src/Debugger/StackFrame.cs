@@ -179,7 +179,7 @@ namespace MELMEREN.IDE.Debugger
 				// stack; the check uses reference equality.
 				return debugger.CurrentStackFrames != null &&
 					debugger.CurrentStackFrames.Count > 0 &&
-					(object)debugger.CurrentStackFrames[debugger.CurrentStackFrames.Count - 1] == (object) this;
+debugger.CurrentStackFrames[debugger.CurrentStackFrames.Count - 1] == this;
 			}
 		}
 		public abstract IValueExpressionCollection Arguments
@@ -200,7 +200,7 @@ namespace MELMEREN.IDE.Debugger
 			{
 				if (disposed)
 					throw new ObjectDisposedException("this");
-				return (object) debugger.CurrentStackFrame == (object) this;
+				return debugger.CurrentStackFrame == this;
 			}
 		}
 		public abstract string FileName

@@ -179,7 +179,7 @@ namespace MELMEREN.IDE.Services
 			int offset = 0;
 			// This cast throws if the object does not also implement
 			// IHasCodeCompletionClassification.
-			CodeCompletionClassification cls = ((IHasCodeCompletionClassification)ccObject).Classification;
+			CodeCompletionClassification cls = ccObject.Classification;
 			CodeCompletionAdditionals additionals = ccObject.Additionals;
 
 			if (Utility.IsVisibilityProvided(cls) && !Utility.IsNamespace(cls))

@@ -86,13 +86,13 @@ namespace MELMEREN.IDE.TextEditor
 
 		public override void Activate()
 		{
-			TextEditorDocumentEditorSlot dv = (TextEditorDocumentEditorSlot) this.documentEditorSlot;
+			TextEditorDocumentEditorSlot dv = documentEditorSlot;
 			if (dv != null)
 			{
-				System.Windows.Forms.Form activeForm = ((GutterBar)dv.GutterBar).TextEditor.FindForm();
+				System.Windows.Forms.Form activeForm = dv.GutterBar.TextEditor.FindForm();
 				if (activeForm != null)
 					activeForm.Activate();
-				((GutterBar)dv.GutterBar).TextEditor.Focus();
+dv.GutterBar.TextEditor.Focus();
 			}
 		}
 
@@ -106,10 +106,10 @@ namespace MELMEREN.IDE.TextEditor
 				{
 					readOnly = value;
 
-					TextEditorDocumentEditorSlot dv = (TextEditorDocumentEditorSlot) this.documentEditorSlot;
+					TextEditorDocumentEditorSlot dv = documentEditorSlot;
 					if (dv != null)
 					{
-						((GutterBar)dv.GutterBar).TextEditor.ReadOnly = this.readOnly;
+dv.GutterBar.TextEditor.ReadOnly = this.readOnly;
 					}
 				}
 			}
@@ -117,7 +117,7 @@ namespace MELMEREN.IDE.TextEditor
 
 		public override void NavigateTo(int line, int column)
 		{
-			TextEditorDocumentEditorSlot dv = (TextEditorDocumentEditorSlot) this.documentEditorSlot;
+			TextEditorDocumentEditorSlot dv = documentEditorSlot;
 			if (dv != null)
 			{
 				dv.SetCursorCoordinates(new TextCoordinates(line, column));
@@ -260,8 +260,8 @@ namespace MELMEREN.IDE.TextEditor
 			// Readers are taken from document to text to lines, outer to inner; keep this order
 			// wherever these locks are nested.
 			using (this.TextDocument.SyncLock.AcquireReader())
-			using (((ISynchronized)this.TextDocument.Text).SyncLock.AcquireReader())
-			using (((ISynchronized)this.TextDocument.Text.Lines).SyncLock.AcquireReader())
+			using (TextDocument.Text.SyncLock.AcquireReader())
+			using (TextDocument.Text.Lines.SyncLock.AcquireReader())
 			{
 				ITextLineCollection lines = this.TextDocument.Text.Lines;
 
@@ -273,7 +273,7 @@ namespace MELMEREN.IDE.TextEditor
 					errorPos = new Location(errorPos.Column, count - 1);
 					outside = -1;
 				}
-				int length = (errorPos.Line < count ? lines[(int)errorPos.Line].Length : 0);
+				int length = (errorPos.Line < count ? lines[errorPos.Line].Length : 0);
 				if (errorPos.Column > length)				// falls die zurückgegebene Spalte außerhalb der Datei liegt
 				{
 					errorPos = new Location(length, errorPos.Line);

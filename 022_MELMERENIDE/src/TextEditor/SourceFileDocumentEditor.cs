@@ -30,7 +30,7 @@ namespace MELMEREN.IDE.TextEditor
             // The file is the text of the root namespace of the one item of a project of its own,
             // so code completion finds above it the project's references, mscorlib among them.
             Project project = new Project(null, Path.GetFileNameWithoutExtension(fileName) + ".proj");
-            RootNamespace rootNamespace = new RootNamespace((DataObject)null);
+            RootNamespace rootNamespace = new RootNamespace(null);
             ProjectItem projectItem = new ProjectItem(project, rootNamespace);
             project.ProjectItems.Add(projectItem);
             projectItem.Properties.BuildSourceFile = Path.GetFullPath(fileName);

@@ -59,7 +59,7 @@ namespace MELMEREN.IDE.GraphAlgorithms.AutoLayout
 			float offset = (float) (Math.PI * 2) / Graph.Nodes.Count;
 			for ( int i = 0; i < Graph.Nodes.Count; i++ )
 			{
-				IGraphNode node = (IGraphNode) Graph.Nodes[i];
+				IGraphNode node = Graph.Nodes[i];
 				// Nodes lie evenly on a circle of diameter L about the origin, starting at angle
 				// zero; four nodes land at 0, 90, 180 and 270 degrees.
 				provider[node] = new PointF((float) (rx * Math.Cos(a)), (float) (ry * Math.Sin(a)));

@@ -59,7 +59,7 @@ namespace MELMEREN.IDE.GraphAlgorithms.AutoLayout {
                 {
                     // The temperature follows a logistic fall-off that halves around iteration 40
                     // and never drops below the minimal temperature.
-                    float temperature	= CalcTemp( ( double ) n ) + Settings.MinimalTemperature;
+                    float temperature	= CalcTemp(n ) + Settings.MinimalTemperature;
                     Settings.Temperature        = temperature;
                     foreach( NodeInfo x in NodeInfos ) {
                         float delta = x.DeltaForce();

@@ -49,7 +49,7 @@ namespace MELMEREN.IDE.GraphAlgorithms.AutoLayout
 
             for (int i = 0; i < Graph.Nodes.Count; i++)
             {
-                IGraphNode node = (IGraphNode)Graph.Nodes[i];
+                IGraphNode node = Graph.Nodes[i];
                 provider[node] = new PointF((float)(rand.NextDouble() - .5d) * width, (float)(rand.NextDouble() - .5d) * height);
             }
 
