@@ -424,13 +424,13 @@ namespace MELMEREN.ModelEditor
 				GetManifestResourceStream 
 					("MELMEREN.ModelEditor.Images.PauseAnimation.png")));
 
-			buttonStartStop.Image = (Image) 
+			buttonStartStop.Image = 
 				this.service.Icons.GetBitmap("Animation.Pause");
 
 			//-------------------------------------------
 			// Устанавливаем значки правой панели с кнопками
 			this.ImgListToolBar.Images.Clear();
-			this.ImgListToolBar.Images.Add((Image) 
+			this.ImgListToolBar.Images.Add(
 				this.service.Icons.GetBitmap("File.Open"));
 
 			TbbOpenModel.ImageIndex = 0;
@@ -758,7 +758,7 @@ namespace MELMEREN.ModelEditor
 			{ 
 				base.CurrentModel = value;
 
-				buttonStartStop.Image = (Image ) 
+				buttonStartStop.Image = 
 					this.service.Icons.GetBitmap("Animation.Pause");
 				buttonStartStop.ToolTip = LocalizationManager.GetString(
 					"MELMEREN.ModelEditor.Animation.Pause");
@@ -773,7 +773,7 @@ namespace MELMEREN.ModelEditor
 					&& this.AnimationMeshSprite.Animations != null 
 					&& this.AnimationMeshSprite.Animations.Length > 0)
 				{
-					animPeriod = (double) this.AnimationMeshSprite.Animations[0].Period;
+					animPeriod = AnimationMeshSprite.Animations[0].Period;
 				}
 				else
 				{
@@ -914,7 +914,7 @@ namespace MELMEREN.ModelEditor
 				"MELMEREN.ModelEditor.Animation.Pause"))
 			{
 				this.AnimationMeshSprite.AnimationSpeed = 0;
-				this.buttonStartStop.Image = (Image) 
+				this.buttonStartStop.Image = 
 					this.service.Icons.GetBitmap("Animation.Start");
 				this.buttonStartStop.ToolTip = LocalizationManager.GetString(
 					"MELMEREN.ModelEditor.Animation.Start");
@@ -932,7 +932,7 @@ namespace MELMEREN.ModelEditor
 			{
 				this.AnimationMeshSprite.AnimationSpeed 
 					= 1;
-				this.buttonStartStop.Image = (Image) 
+				this.buttonStartStop.Image = 
 					this.service.Icons.GetBitmap("Animation.Pause");
 				this.buttonStartStop.ToolTip = LocalizationManager.GetString(
 					"MELMEREN.ModelEditor.Animation.Pause");

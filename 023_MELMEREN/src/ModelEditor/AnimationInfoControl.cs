@@ -150,7 +150,7 @@ namespace MELMEREN.ModelEditor
 			//
 			// lblAnimationTimeValue
 			//
-			this.lblAnimationTimeValue.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
+			this.lblAnimationTimeValue.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
 			this.lblAnimationTimeValue.Location = new System.Drawing.Point(185, 18);
 			this.lblAnimationTimeValue.Name = "lblAnimationTimeValue";
 			this.lblAnimationTimeValue.Size = new System.Drawing.Size(76, 18);
@@ -160,7 +160,7 @@ namespace MELMEREN.ModelEditor
 			//
 			// lblAnimationDurationValue
 			//
-			this.lblAnimationDurationValue.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
+			this.lblAnimationDurationValue.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
 			this.lblAnimationDurationValue.Location = new System.Drawing.Point(185, 36);
 			this.lblAnimationDurationValue.Name = "lblAnimationDurationValue";
 			this.lblAnimationDurationValue.Size = new System.Drawing.Size(76, 18);
@@ -170,7 +170,7 @@ namespace MELMEREN.ModelEditor
 			//
 			// lblAnimationIndexValue
 			//
-			this.lblAnimationIndexValue.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right));
+			this.lblAnimationIndexValue.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
 			this.lblAnimationIndexValue.Location = new System.Drawing.Point(185, 0);
 			this.lblAnimationIndexValue.Name = "lblAnimationIndexValue";
 			this.lblAnimationIndexValue.Size = new System.Drawing.Size(76, 18);

@@ -211,7 +211,7 @@ namespace MELMEREN.ModelEditor
 		{
 		}
 
-		public GridBox(XMaterial material) : this ((Vector3[])null, material)
+		public GridBox(XMaterial material) : this (null, material)
 		{
 		}
 

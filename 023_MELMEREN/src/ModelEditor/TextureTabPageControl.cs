@@ -253,8 +253,8 @@ namespace MELMEREN.ModelEditor
             // 
             // btnBrowse
             // 
-            this.btnBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnBrowse.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.btnBrowse.Location = new System.Drawing.Point(87, 3);
             this.btnBrowse.Name = "btnBrowse";
             this.btnBrowse.Size = new System.Drawing.Size(92, 23);
@@ -265,8 +265,8 @@ namespace MELMEREN.ModelEditor
             // 
             // btnEditTexture
             // 
-            this.btnEditTexture.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnEditTexture.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.btnEditTexture.Location = new System.Drawing.Point(87, 61);
             this.btnEditTexture.Name = "btnEditTexture";
             this.btnEditTexture.Size = new System.Drawing.Size(92, 23);
@@ -277,8 +277,8 @@ namespace MELMEREN.ModelEditor
             // 
             // btnRemoveTexture
             // 
-            this.btnRemoveTexture.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnRemoveTexture.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.btnRemoveTexture.Location = new System.Drawing.Point(87, 32);
             this.btnRemoveTexture.Name = "btnRemoveTexture";
             this.btnRemoveTexture.Size = new System.Drawing.Size(92, 23);
@@ -301,8 +301,8 @@ namespace MELMEREN.ModelEditor
             // 
             // rbMapping2
             // 
-            this.rbMapping2.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.rbMapping2.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.rbMapping2.Location = new System.Drawing.Point(27, 142);
             this.rbMapping2.Name = "rbMapping2";
             this.rbMapping2.Size = new System.Drawing.Size(154, 25);
@@ -314,8 +314,8 @@ namespace MELMEREN.ModelEditor
             // 
             // rbMapping5
             // 
-            this.rbMapping5.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.rbMapping5.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.rbMapping5.Location = new System.Drawing.Point(27, 217);
             this.rbMapping5.Name = "rbMapping5";
             this.rbMapping5.Size = new System.Drawing.Size(154, 25);
@@ -327,8 +327,8 @@ namespace MELMEREN.ModelEditor
             // 
             // rbMapping1
             // 
-            this.rbMapping1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.rbMapping1.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.rbMapping1.Location = new System.Drawing.Point(27, 117);
             this.rbMapping1.Name = "rbMapping1";
             this.rbMapping1.Size = new System.Drawing.Size(154, 25);
@@ -340,8 +340,8 @@ namespace MELMEREN.ModelEditor
             // 
             // rbMapping6
             // 
-            this.rbMapping6.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.rbMapping6.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.rbMapping6.Location = new System.Drawing.Point(27, 242);
             this.rbMapping6.Name = "rbMapping6";
             this.rbMapping6.Size = new System.Drawing.Size(154, 25);
@@ -353,8 +353,8 @@ namespace MELMEREN.ModelEditor
             // 
             // rbMapping3
             // 
-            this.rbMapping3.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.rbMapping3.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.rbMapping3.Location = new System.Drawing.Point(27, 167);
             this.rbMapping3.Name = "rbMapping3";
             this.rbMapping3.Size = new System.Drawing.Size(154, 25);
@@ -366,8 +366,8 @@ namespace MELMEREN.ModelEditor
             // 
             // rbMapping4
             // 
-            this.rbMapping4.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.rbMapping4.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.rbMapping4.Location = new System.Drawing.Point(27, 192);
             this.rbMapping4.Name = "rbMapping4";
             this.rbMapping4.Size = new System.Drawing.Size(154, 25);
@@ -379,8 +379,8 @@ namespace MELMEREN.ModelEditor
             // 
             // lblMappingText
             // 
-            this.lblMappingText.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
+            this.lblMappingText.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                        | System.Windows.Forms.AnchorStyles.Right);
             this.lblMappingText.Location = new System.Drawing.Point(15, 91);
             this.lblMappingText.Name = "lblMappingText";
             this.lblMappingText.Size = new System.Drawing.Size(169, 23);
@@ -390,7 +390,7 @@ namespace MELMEREN.ModelEditor
             // 
             // toolTip1
             // 
-            this.toolTip1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
+            this.toolTip1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 238);
             this.toolTip1.TrackingPosition = new System.Drawing.Point(0, 0);
             // 
             // TextureTabPageControl

@@ -39,7 +39,7 @@ namespace RENSANIA
 			else
 			{
 				color.H = l1 * 360;
-				color.L = (double)x / (double)(paletteWidth - 1);
+				color.L = x / (double)(paletteWidth - 1);
 				// Saturation peaks at 1 in the middle column and falls to 0 at both the black and
 				// the white edge, e.g. L = 0.75 gives S = 0.5.
 				if (color.L > 0.5d)
@@ -62,7 +62,7 @@ namespace RENSANIA
 				l1 = c.L;
 				// Gray colors are placed in the middle of the gray column, which lies to the right
 				// of the palette.
-				l2 = (double)(paletteWidth + grayColumnWidth / 2) / (double)(paletteWidth - 1);
+				l2 = (paletteWidth + grayColumnWidth / 2) / (double)(paletteWidth - 1);
 			}
 			else
 			{
