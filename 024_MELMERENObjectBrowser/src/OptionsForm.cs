@@ -111,7 +111,7 @@ namespace MELMEREN.ObjectBrowser
 			// 
 			// btnClose
 			// 
-			this.btnClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnClose.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnClose.ImeMode = System.Windows.Forms.ImeMode.NoControl;
 			this.btnClose.Location = new System.Drawing.Point(392, 304);
@@ -123,7 +123,7 @@ namespace MELMEREN.ObjectBrowser
 			// 
 			// btnStorno
 			// 
-			this.btnStorno.Anchor = ((System.Windows.Forms.AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+			this.btnStorno.Anchor = (AnchorStyles.Bottom | AnchorStyles.Right);
 			this.btnStorno.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnStorno.Location = new System.Drawing.Point(304, 304);
 			this.btnStorno.Name = "btnStorno";
@@ -143,7 +143,7 @@ namespace MELMEREN.ObjectBrowser
 			// 
 			// gbSDKDoc
 			// 
-			this.gbSDKDoc.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+			this.gbSDKDoc.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
 			this.gbSDKDoc.Controls.Add(this.sdkDocOptions1);
 			this.gbSDKDoc.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.gbSDKDoc.Location = new System.Drawing.Point(8, 96);
@@ -155,7 +155,7 @@ namespace MELMEREN.ObjectBrowser
 			// 
 			// gbVisibility
 			// 
-			this.gbVisibility.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+			this.gbVisibility.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
 			this.gbVisibility.Controls.Add(this.cbInternalProtected);
 			this.gbVisibility.Controls.Add(this.cbInternal);
 			this.gbVisibility.Controls.Add(this.cbProtected);

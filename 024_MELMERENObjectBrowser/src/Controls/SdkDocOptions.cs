@@ -136,8 +136,8 @@ namespace MELMEREN.ObjectBrowser.Controls
 				// 
 				// lblHlp
 				// 
-				this.lblHlp.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-					| System.Windows.Forms.AnchorStyles.Right)));
+				this.lblHlp.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+					| System.Windows.Forms.AnchorStyles.Right);
 				this.lblHlp.Location = new System.Drawing.Point(32, 48);
 				this.lblHlp.Name = "lblHlp";
 				this.lblHlp.Size = new System.Drawing.Size(392, 48);
@@ -145,8 +145,8 @@ namespace MELMEREN.ObjectBrowser.Controls
 				// 
 				// rbLocalDocumentation
 				// 
-				this.rbLocalDocumentation.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-					| System.Windows.Forms.AnchorStyles.Right)));
+				this.rbLocalDocumentation.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+					| System.Windows.Forms.AnchorStyles.Right);
 				this.rbLocalDocumentation.Checked = true;
 				this.rbLocalDocumentation.FlatStyle = System.Windows.Forms.FlatStyle.System;
 				this.rbLocalDocumentation.Location = new System.Drawing.Point(0, 0);
@@ -159,8 +159,8 @@ namespace MELMEREN.ObjectBrowser.Controls
 				// 
 				// rbWebDoc
 				// 
-				this.rbWebDoc.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-					| System.Windows.Forms.AnchorStyles.Right)));
+				this.rbWebDoc.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+					| System.Windows.Forms.AnchorStyles.Right);
 				this.rbWebDoc.FlatStyle = System.Windows.Forms.FlatStyle.System;
 				this.rbWebDoc.Location = new System.Drawing.Point(0, 96);
 				this.rbWebDoc.Name = "rbWebDoc";

@@ -49,8 +49,8 @@ namespace MELMEREN.ObjectBrowser.Controls
 			// marker, and any other root shows "<unknown>".
 			if (underlyingObject is MELMEREN.SourceCode.ReflectedData.RootNamespace)
 			{
-				SubItems.Add(((IHasName)((MELMEREN.SourceCode.ReflectedData.RootNamespace)
-					underlyingObject).Assembly).Name.Value);
+				SubItems.Add(((SourceCode.ReflectedData.RootNamespace)
+					underlyingObject).Assembly.Name.Value);
 			}
 			else if (underlyingObject is MELMEREN.SourceCode.UserData.RootNamespace)
 			{

@@ -216,7 +216,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
             bool wasElementStarted = true;
 
-            switch (((IHasCodeCompletionClassification) ccObject).Classification)
+            switch (ccObject.Classification)
             {
                 case CodeCompletionClassification.UnnamedRootNamespace:
                     WriteStartElement(wr, RootNamespaceElement, resolution, info.Mode, info.IsMain);
@@ -288,7 +288,7 @@ namespace MELMEREN.ObjectBrowser.Services
 #pragma warning disable IDE0059 // Unnecessary assignment of a value
             ICodeCompletionObject representant = resolution.Representant.Object;
             CodeCompletionClassification objectClassification =
-                ((IHasCodeCompletionClassification) representant).Classification;
+                representant.Classification;
             CodeCompletionAdditionals objectAdds = representant.Additionals;
 #pragma warning restore IDE0059 // Unnecessary assignment of a value
 
@@ -314,7 +314,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
                             foreach (ObjectResolutionItem item in resolution)
                             {
-                                WriteImplementedInterfaces(wr, item, (object) item == (object) baseTypeItem
+                                WriteImplementedInterfaces(wr, item, item ==baseTypeItem
                                                                          ? baseTypeResolution
                                                                          : null);
                             }
@@ -362,11 +362,11 @@ namespace MELMEREN.ObjectBrowser.Services
 
                                     if (declaringType != null &&
                                         Utility.IsClassOrStructTypeDeclaration(
-                                            ((IHasCodeCompletionClassification) declaringType).Classification))
+                                            declaringType.Classification))
                                     {
                                         wr.WriteStartElement(SummaryElement);
 
-                                        if (((IHasCodeCompletionClassification) declaringType).Classification ==
+                                        if (declaringType.Classification ==
                                             CodeCompletionClassification.Structure)
                                         {
                                             wr.WriteRaw(
@@ -400,7 +400,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
                                     if (declaringType != null &&
                                         Utility.IsClassOrStructTypeDeclaration(
-                                            ((IHasCodeCompletionClassification) declaringType).Classification))
+                                            declaringType.Classification))
                                     {
                                         wr.WriteStartElement(SummaryElement);
                                         wr.WriteRaw(
@@ -569,7 +569,7 @@ namespace MELMEREN.ObjectBrowser.Services
                         typeObject = representant.Parent;
 
                         if (typeObject != null &&
-                            !Utility.IsTypeDeclaration(((IHasCodeCompletionClassification) typeObject).Classification))
+                            !Utility.IsTypeDeclaration(typeObject.Classification))
                         {
                             typeObject = null;
                         }
@@ -653,13 +653,13 @@ namespace MELMEREN.ObjectBrowser.Services
 
                                 if (typeDecl != null &&
                                     Utility.IsClassOrStructTypeDeclaration(
-                                        ((IHasCodeCompletionClassification) typeDecl).Classification))
+                                        typeDecl.Classification))
                                 {
                                     wr.WriteStartElement(XmlDocElement);
                                     wr.WriteStartElement(SummaryElement);
 
                                     if (
-                                        ((IHasCodeCompletionClassification) typeDecl).Classification ==
+                                        typeDecl.Classification ==
                                         CodeCompletionClassification.Structure)
                                     {
                                         wr.WriteRaw(
@@ -694,7 +694,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
                                 if (typeDecl != null &&
                                     Utility.IsClassOrStructTypeDeclaration(
-                                        ((IHasCodeCompletionClassification) typeDecl).Classification))
+                                        typeDecl.Classification))
                                 {
                                     wr.WriteStartElement(XmlDocElement);
                                     wr.WriteStartElement(SummaryElement);
@@ -727,7 +727,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
         private void GenerateAttributes(ICodeCompletionObjectResolution resolution, XmlWriter wr)
         {
-            if (Utility.IsAttributed(((IHasCodeCompletionClassification) resolution.Representant.Object).Classification))
+            if (Utility.IsAttributed(resolution.Representant.Object.Classification))
             {
                 foreach (ObjectResolutionItem item in resolution)
                 {
@@ -744,7 +744,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
                 ICodeCompletionObject resolutionObject;
 
-                resolutionObject = ((IHasCodeCompletionClassification) ccObject).Classification ==
+                resolutionObject = ccObject.Classification ==
                                    CodeCompletionClassification.UnnamedRootNamespace
                                        ? ccObject
                                        : ccObject.Parent;
@@ -758,7 +758,7 @@ namespace MELMEREN.ObjectBrowser.Services
                 {
                     ObjectResolutionItem item = resolution.Representant;
 
-                    if (Utility.IsTypeDeclaration(((IHasCodeCompletionClassification) item.Object).Classification))
+                    if (Utility.IsTypeDeclaration(item.Object.Classification))
                     {
                         if (
                             Utility.LexicallyEquals(
@@ -886,7 +886,7 @@ namespace MELMEREN.ObjectBrowser.Services
                                                                         ICodeCompletionObjectResolution resolution,
                                                                         out ObjectResolutionItem outBaseTypeItem)
         {
-            if (((IHasCodeCompletionClassification) resolution.Representant.Object).Classification ==
+            if (resolution.Representant.Object.Classification ==
                 CodeCompletionClassification.Class)
             {
                 foreach (ObjectResolutionItem resolutionItem in resolution)
@@ -902,7 +902,7 @@ namespace MELMEREN.ObjectBrowser.Services
                         {
                             ICodeCompletionObject baseTypeObject = resolution.Representant.Object;
 
-                            if (((IHasCodeCompletionClassification) baseTypeObject).Classification ==
+                            if (baseTypeObject.Classification ==
                                 CodeCompletionClassification.Class)
                             {
                                 wr.WriteStartElement(BaseTypeElement);
@@ -973,7 +973,7 @@ namespace MELMEREN.ObjectBrowser.Services
             {
                 ICodeCompletionObject interfaceObject = resolution.Representant.Object;
 
-                if (((IHasCodeCompletionClassification) interfaceObject).Classification ==
+                if (interfaceObject.Classification ==
                     CodeCompletionClassification.Interface)
                 {
                     wr.WriteStartElement(ImplementsElement);
@@ -990,7 +990,7 @@ namespace MELMEREN.ObjectBrowser.Services
         {
             ICodeCompletionObject representant = resolution.Representant.Object;
             CodeCompletionClassification objectClassification =
-                ((IHasCodeCompletionClassification) representant).Classification;
+                representant.Classification;
             CodeCompletionAdditionals objectAdds = representant.Additionals;
 
 
@@ -1111,7 +1111,7 @@ namespace MELMEREN.ObjectBrowser.Services
                     default:
                         ICodeCompletionObject container = representant.Parent;
 
-                        if (container == null || ((IHasCodeCompletionClassification) container).Classification !=
+                        if (container == null || container.Classification !=
                             CodeCompletionClassification.Interface)
                         {
                             string access;
@@ -1400,7 +1400,7 @@ namespace MELMEREN.ObjectBrowser.Services
         {
             if (
                 !Utility.IsResolutionObject(
-                     ((IHasCodeCompletionClassification) resolutionObject).Classification))
+                     resolutionObject.Classification))
             {
                 resolutionObject = resolutionObject.Parent;
             }
@@ -1431,7 +1431,7 @@ namespace MELMEREN.ObjectBrowser.Services
         {
             if (
                 !Utility.IsResolutionObject(
-                     ((IHasCodeCompletionClassification) resolutionObject).Classification))
+                     resolutionObject.Classification))
             {
                 resolutionObject = resolutionObject.Parent;
             }
@@ -1450,7 +1450,7 @@ namespace MELMEREN.ObjectBrowser.Services
             {
                 ICodeCompletionObject ccObject = resolution.Representant.Object;
 
-                if (Utility.IsTypeDeclaration(((IHasCodeCompletionClassification) ccObject).Classification) &&
+                if (Utility.IsTypeDeclaration(ccObject.Classification) &&
                     (ccObject.Additionals &
                      CodeCompletionAdditionals.NotEvaluableReferencedDeclaration) ==
                     CodeCompletionAdditionals.NotEvaluableReferencedDeclaration)
@@ -1534,7 +1534,7 @@ namespace MELMEREN.ObjectBrowser.Services
 
             public void Add(ICodeCompletionObject ccObject)
             {
-                if (((IHasCodeCompletionClassification) ccObject).Classification ==
+                if (ccObject.Classification ==
                     CodeCompletionClassification.EnumerationMember)
                 {
                     wr.WriteStartElement("item");

@@ -121,7 +121,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
   {
    // The casts assume the tree's parent is a NavigatorControl; any other parent throws
    // InvalidCastException.
-   ObjectBrowserForm ow = ((NavigatorControl) ((NavigatorTree) this.TreeControl).Parent).ObjectBrowser;
+   ObjectBrowserForm ow = ((NavigatorControl)this.TreeControl.Parent).ObjectBrowser;
    if (ow != null)
    {
     ow.InfoControl.DisplayInfo(this.Resolution, mode);
@@ -264,7 +264,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 
       // change color of tree item based on flags
       // skip all our own reflector sources
-      if ((resObj.Additionals & (CodeCompletionAdditionals.HasError | CodeCompletionAdditionals.HasWarning)) == (CodeCompletionAdditionals)0 )
+      if ((resObj.Additionals & (CodeCompletionAdditionals.HasError | CodeCompletionAdditionals.HasWarning)) == 0)
       {
        TreeControl tc = this.Item.TreeControl;
        bool isFocused = (tc != null && tc.Focused);

@@ -103,8 +103,8 @@ namespace MELMEREN.ObjectBrowser.TreeItems
                 // Members are listed from the container of every object in the resolution, so a
                 // resolution with several objects adds each one's members.
                 foreach(ObjectResolutionItem item in Resolution) {
-                    ICodeCompletionContainer container = (ICodeCompletionContainer)item.Object.Container;
-                    container.ListNontypeMembers(null, (ICodeCompletionResult)result);
+                    ICodeCompletionContainer container = item.Object.Container;
+                    container.ListNontypeMembers(null, result);
                     }
             } //LoadItemsAtOnce
             #endregion

@@ -55,7 +55,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems {
 
 					// Only Operator and ConversionOperator are handled; any other classification
 					// reaches the throw below.
-					switch (((IHasCodeCompletionClassification)op).Classification) {
+					switch (op.Classification) {
 						case CodeCompletionClassification.Operator: {
 								OperatorSymbol opSym;
 								// "???" stands in for an operator name that GetOperator cannot map

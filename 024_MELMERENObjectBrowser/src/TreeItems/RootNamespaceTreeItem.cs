@@ -38,14 +38,14 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 			if (unObject is RootNamespace)
 			{
 				RootNamespace rns = (RootNamespace)unObject;
-				return fullName ? rns.Assembly.FullName.Value : ((IHasName)rns.Assembly).Name.Value;
+				return fullName ? rns.Assembly.FullName.Value : rns.Assembly.Name.Value;
 			}
 			if (unObject is SourceCode.UserData.RootNamespace)
 			{
 				SourceCode.UserData.RootNamespace rns = (SourceCode.UserData.RootNamespace)unObject;
 				return fullName ?
-					FileNameUtility.GetSafeProjectName(((ProjectItem)((SourceCode.UserData.DataObject)rns).Owner).Project.FullName) :
-					FileNameUtility.GetSafeProjectName(((ProjectItem)((SourceCode.UserData.DataObject)rns).Owner).Project.Name);
+					FileNameUtility.GetSafeProjectName(((ProjectItem)rns.Owner).Project.FullName) :
+					FileNameUtility.GetSafeProjectName(((ProjectItem)rns.Owner).Project.Name);
 			}
 			throw new InvalidOperationException("Unknown IRootNamespace type - " + unObject.GetType().FullName);
 		}
