@@ -33,7 +33,7 @@ namespace MELMEREN.SourceCode.UserData
             string fmtName = Utility.Format(name);
             foreach (IAttribute attr in this)
             {
-                string fmtAttrName = Utility.Format(((ITypeLiteralValue)attr.AttributeType).Value);
+                string fmtAttrName = Utility.Format(attr.AttributeType.Value);
                 if (fmtAttrName == fmtName)
                 {
                     return true;
@@ -69,7 +69,7 @@ namespace MELMEREN.SourceCode.UserData
                         if(attrTypeResolution.Count > 0 && attrTypeResolution.IsClassificationConsistent)
                         {
                             ObjectResolutionItem resItem = attrTypeResolution.Representant;
-                            if(Utility.IsTypeDeclaration(((IHasCodeCompletionClassification)resItem.Object).Classification))
+                            if(Utility.IsTypeDeclaration(resItem.Object.Classification))
                             {
                                 // further check if the names matches. 
                                 GeneralName candidateName; 
@@ -115,7 +115,7 @@ namespace MELMEREN.SourceCode.UserData
                 {
                     continue;
                 }
-                string fmtAttrName = Utility.Format(((ITypeLiteralValue)attr.AttributeType).Value);
+                string fmtAttrName = Utility.Format(attr.AttributeType.Value);
                 if (fmtAttrName == fmtName)
                 {
                     guard.Add(attr);

@@ -96,7 +96,7 @@ namespace MELMEREN.SourceCode.UserData
 			set	{
 				lock(this) {
 					// Compares references, so an equal but distinct Code still counts as a change.
-					if((object)value != (object)val) {
+					if(value != val) {
 						ValueChangeEventArgs args = new ValueChangeEventArgs(this, val, value);
 						if(val != null) {
 							// The old code is unhooked and unlinked before the swap so it stops

@@ -147,7 +147,7 @@ namespace MELMEREN.SourceCode.UserData {
                 if(value == null) throw new ArgumentNullException("AddAccessor");
                 // The casts to object force a reference comparison, even if Accessor overloads
                 // equality.
-                if(((object)value) != ((object)addAccessor)) {
+                if(value != addAccessor){
                     // Unlink before linking so the old accessor is detached from this event before
                     // the new one is attached; the change event fires only after the swap is
                     // complete.
@@ -163,7 +163,7 @@ namespace MELMEREN.SourceCode.UserData {
             get {return removeAccessor;}
             set {
                 if(value == null) throw new ArgumentNullException("RemoveAccessor");
-                if(((object)value) != ((object)removeAccessor)) {
+                if(value != removeAccessor){
                     UnlinkChildObject(this.removeAccessor);
                     this.removeAccessor = value;
                     LinkChildObject(this.removeAccessor);

@@ -41,7 +41,7 @@ namespace MELMEREN.SourceCode.UserData
 					throw new ArgumentOutOfRangeException("Parent object must implement ICustomClassGenerator.");
 				}
 
-				((ICustomClassGenerator)((GeneratedBody)graph).Owner.Owner.Owner).PerformGeneratedBodyGeneration((IMethod)((object)((GeneratedBody)graph).Owner.Owner as MethodBase), containerGenerator, writer, graph, parserErrorHandler);
+				((ICustomClassGenerator)((GeneratedBody)graph).Owner.Owner.Owner).PerformGeneratedBodyGeneration((object)((GeneratedBody)graph).Owner.Owner as MethodBase, containerGenerator, writer, graph, parserErrorHandler);
 
 				if(scopeType != ScopeType.None)
 				{

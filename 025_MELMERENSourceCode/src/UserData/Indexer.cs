@@ -146,29 +146,29 @@ namespace MELMEREN.SourceCode.UserData
 			if (indexer == null) throw new ArgumentNullException("codeObject");
 			// The cloned type replaces the one from the constructor and is linked as a child so
 			// changes in it reach this indexer.
-			LinkChildObject(this.type = TypeReference.CreateDeepClone(((IHasType)indexer).Type));
+			LinkChildObject(this.type = TypeReference.CreateDeepClone(indexer.Type));
 			// A source without a parameter list keeps the empty list from the constructor.
-			if (((IHasFormalParameterList)indexer).FormalParameters != null)
+			if (indexer.FormalParameters != null)
 			{
-				if (((IHasFormalParameterList)indexer).FormalParameters.ArrayParameter != null)
+				if (indexer.FormalParameters.ArrayParameter != null)
 				{
-					this.FormalParameters.ArrayParameter = ArrayFormalParameter.CreateDeepClone(((IHasFormalParameterList)indexer).FormalParameters.ArrayParameter);
+					this.FormalParameters.ArrayParameter = ArrayFormalParameter.CreateDeepClone(indexer.FormalParameters.ArrayParameter);
 				}
 				// Fixed parameters are appended in source order, so the clone keeps the same
 				// positions; they are added to the existing list, which is empty only on a fresh
 				// clone.
-				for (int i = 0; i < ((IHasFormalParameterList)indexer).FormalParameters.FixedParameters.Count; i++)
+				for (int i = 0; i < indexer.FormalParameters.FixedParameters.Count; i++)
 				{
 					this.FormalParameters.FixedParameters.Add(
 						FixedFormalParameter.CreateDeepClone(
-						((IHasFormalParameterList)indexer).FormalParameters.FixedParameters[i]));
+indexer.FormalParameters.FixedParameters[i]));
 				}
 			}
 			// Linkage and hiding are copied by value into the existing value objects rather than
 			// replaced, so their owner stays this indexer.
-			this.virtuality.Value = ((IHasLinkage)indexer).Linkage.Value;
-			this.hidingAllowed.Value = ((IHiding)indexer).IsHiding.Value;
-			LinkChildObject(this.interfaceType = TypeReference.CreateDeepClone(((IExplicitInterfaceImplementation)indexer).ExplicitInterface));
+			this.virtuality.Value = indexer.Linkage.Value;
+			this.hidingAllowed.Value = indexer.IsHiding.Value;
+			LinkChildObject(this.interfaceType = TypeReference.CreateDeepClone(indexer.ExplicitInterface));
 		}
 		ITypeReference IExplicitInterfaceImplementation.ExplicitInterface
 		{

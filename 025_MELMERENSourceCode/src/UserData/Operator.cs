@@ -37,7 +37,7 @@ namespace MELMEREN.SourceCode.UserData
 			IOperator op = codeObject as IOperator;
 			if (op == null) throw new ArgumentNullException("codeObject");
 			// Only the type is copied here; derived operators copy their own parameters and flags.
-			LinkChildObject(this.type = TypeReference.CreateDeepClone(((IHasType)op).Type));
+			LinkChildObject(this.type = TypeReference.CreateDeepClone(op.Type));
 		}
 				
 		ITypeReference IHasType.Type

@@ -500,7 +500,7 @@ namespace MELMEREN.SourceCode.UserData {
 		}
 		public EnumerationMember(LanguageEntity owner, string name): base(owner) {
 			this.name = new StringValue(this, name);
-			initialExpression = new StringValue(this, (string)null);
+			initialExpression = new StringValue(this, null);
 		}
 		public  static EnumerationMember CreateDeepClone(IEnumerationMember enumerationMember) {
 			if (enumerationMember == null)
@@ -646,7 +646,7 @@ namespace MELMEREN.SourceCode.UserData {
 		}
 		System.Xml.XmlReader MELMEREN.CodeCompletion.ICodeCompletionObject.XmlDocumentation {
 			get {
-				return CodeCompletionUtilities.GetXmlDocumentation(this as MELMEREN.CodeCompletion.ICodeCompletionObject);
+				return CodeCompletionUtilities.GetXmlDocumentation(this);
 			}
 		}
 		object MELMEREN.CodeCompletion.ICodeCompletionObject.UnderlyingObject {

@@ -54,9 +54,9 @@ namespace MELMEREN.SourceCode.UserData {
 			// Locks are taken from the document to its text to its lines, outer to inner. All are
 			// held while every line is read, so the lines read belong to one consistent state.
 			using(doc.SyncLock.AcquireReader())
-			using(((MELMEREN.TextDocument.ISynchronized)doc.Text).SyncLock.AcquireReader()) {
+			using(doc.Text.SyncLock.AcquireReader()) {
 				MELMEREN.TextDocument.ITextLineCollection lines = doc.Text.Lines;
-				using(((MELMEREN.TextDocument.ISynchronized)lines).SyncLock.AcquireReader()) {
+				using(lines.SyncLock.AcquireReader()) {
 					int i, c;
 					for (i = 0, c = lines.Count; i < c; ++i) {
 						// The last line is flagged so a filter can close open output there.
@@ -529,9 +529,9 @@ namespace MELMEREN.SourceCode.UserData {
 			if(codeObject == null)
 				throw new ArgumentNullException("codeObject");
 
-			if(((IHasAttributes)codeObject).Attributes != null)
-				for(int i = 0; i < ((IHasAttributes)codeObject).Attributes.Count; i ++)
-					this.Attributes.Add(Attribute.CreateDeepClone(((IHasAttributes)codeObject).Attributes[i]));
+			if(codeObject.Attributes != null)
+				for(int i = 0; i < codeObject.Attributes.Count; i ++)
+					this.Attributes.Add(Attribute.CreateDeepClone(codeObject.Attributes[i]));
 		}
 		#endregion
 
@@ -1047,7 +1047,7 @@ namespace MELMEREN.SourceCode.UserData {
 					DirectNamespaceContent i = (DirectNamespaceContent) member;
 					if (i.DirectCodeValue.Value is TextCode) {
 						TextCode tc = (TextCode) i.DirectCodeValue.Value;
-						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = (MELMEREN.CodeCompletion.ExtensionCodeNode) tc.Updater.CodeNode;
+						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = tc.Updater.CodeNode;
 						if(extNode != null)
 							extNode.ListUsingNamespaces(result);
 					}
@@ -1070,7 +1070,7 @@ namespace MELMEREN.SourceCode.UserData {
 					DirectNamespaceContent i = (DirectNamespaceContent) member;
 					if (i.DirectCodeValue.Value is TextCode) {
 						TextCode tc = (TextCode) i.DirectCodeValue.Value;
-						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = (MELMEREN.CodeCompletion.ExtensionCodeNode) tc.Updater.CodeNode;
+						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = tc.Updater.CodeNode;
 						if(extNode != null)
 							extNode.ListAliases(nameFilter, result);
 					}
@@ -1113,7 +1113,7 @@ namespace MELMEREN.SourceCode.UserData {
 					DirectNamespaceContent i = (DirectNamespaceContent) member;
 					if (i.DirectCodeValue.Value is TextCode) {
 						TextCode tc = (TextCode) i.DirectCodeValue.Value;
-						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = (MELMEREN.CodeCompletion.ExtensionCodeNode) tc.Updater.CodeNode;
+						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = tc.Updater.CodeNode;
 						if(extNode != null)
 							extNode.ListNamespaces(nameFilter, result);
 					}
@@ -1137,7 +1137,7 @@ namespace MELMEREN.SourceCode.UserData {
 					DirectNamespaceContent i = (DirectNamespaceContent) member;
 					if (i.DirectCodeValue.Value is TextCode) {
 						TextCode tc = (TextCode) i.DirectCodeValue.Value;
-						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = (MELMEREN.CodeCompletion.ExtensionCodeNode) tc.Updater.CodeNode;
+						MELMEREN.CodeCompletion.ExtensionCodeNode extNode = tc.Updater.CodeNode;
 						if(extNode != null)
 							extNode.ListTypes(nameFilter, result);
 					}
@@ -1166,12 +1166,12 @@ namespace MELMEREN.SourceCode.UserData {
 		}
 
 		INamespaceMember INamespaceMemberCollection.this[int index] { get { return (INamespaceMember)this.GetAt(index); } }
-		void INamespaceMemberCollection.CopyTo(INamespaceMember[] array, int index) { this.List.CopyTo((Array)array, index); }
+		void INamespaceMemberCollection.CopyTo(INamespaceMember[] array, int index) { this.List.CopyTo(array, index); }
 		int INamespaceMemberCollection.Add(INamespaceMember value) { return this.List.Add(value); }
 		void INamespaceMemberCollection.Remove(INamespaceMember value) { this.List.Remove(value); }
 		bool INamespaceMemberCollection.Contains(INamespaceMember value) { return this.List.Contains(value); }
 
-		public void CopyTo(NamespaceMember[] array, int index) { this.List.CopyTo((Array)array, index); }
+		public void CopyTo(NamespaceMember[] array, int index) { this.List.CopyTo(array, index); }
 		public int Add(NamespaceMember value) { return this.List.Add(value); }
 		public bool Contains(NamespaceMember value) { return this.List.Contains(value); }
 		public int IndexOf(NamespaceMember value) { return this.List.IndexOf(value); }

@@ -142,7 +142,7 @@ namespace MELMEREN.SourceCode.UserData
 				{
 					IUndoRedoBufferController undoController = document.UndoRedoBufferController;
 
-					using ((undoController == null) ? null : ((ISynchronized)undoController).SyncLock.AcquireWriter())
+					using ((undoController == null) ? null : undoController.SyncLock.AcquireWriter())
 					{
 						if (undoController != null)
 						{

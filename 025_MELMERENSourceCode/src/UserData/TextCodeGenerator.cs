@@ -41,7 +41,7 @@ namespace MELMEREN.SourceCode.UserData
 			// the text is streamed with Environment.NewLine line endings.
 			using(IDisposable syncRead = doc.SyncLock.AcquireReader())
 			{
-				using(IDisposable syncText = ((ISynchronized)doc.Text).SyncLock.AcquireReader())
+				using(IDisposable syncText = doc.Text.SyncLock.AcquireReader())
 				{
 					using(TextReader tr = new DocumentTextReader(doc.Text, Environment.NewLine))
 					{

@@ -138,7 +138,7 @@ namespace MELMEREN.SourceCode.UserData
             }
         }
 
-        public ICodeCompletionObject CodeCompletionObject { get { return (ICodeCompletionObject) this; } }
+        public ICodeCompletionObject CodeCompletionObject { get { return this; } }
         string ICodeCompletionObject.Name { get { return name.Value; } }
         protected override CodeCompletionAdditionals CodeCompletionAdditionals
         {

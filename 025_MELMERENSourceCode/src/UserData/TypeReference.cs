@@ -177,8 +177,8 @@ namespace MELMEREN.SourceCode.UserData {
         }
         if(resolution.Count == 0 ||
           !resolution.IsClassificationConsistent ||
-          !Utility.IsTypeDeclaration(((IHasCodeCompletionClassification)
-            resolution.Representant.Object).Classification)
+          !Utility.IsTypeDeclaration(
+            resolution.Representant.Object.Classification)
           ) {
           resolution = DefaultResolutions.EmptyObjectResolution;
         }
@@ -187,8 +187,8 @@ namespace MELMEREN.SourceCode.UserData {
         // changes.
         this.resolution = resolution.Count > 0 &&
           resolution.IsClassificationConsistent &&
-          Utility.IsTypeDeclaration(((IHasCodeCompletionClassification)
-            resolution.Representant.Object).Classification) ?
+          Utility.IsTypeDeclaration(
+            resolution.Representant.Object.Classification) ?
           resolution :
           DefaultResolutions.EmptyObjectResolution;
       }

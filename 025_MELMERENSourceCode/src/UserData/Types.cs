@@ -106,7 +106,7 @@ namespace MELMEREN.SourceCode.UserData
       this.inheritance.Value = cls.Inheritance.Value;
       // The deep-copied base type replaces the reference built by the constructor, so it has to be
       // linked as a child here. Otherwise it would have no owner.
-      this.LinkChildObject(this.baseType = TypeReference.CreateDeepClone(((IHasBaseType)cls).BaseType));
+      this.LinkChildObject(this.baseType = TypeReference.CreateDeepClone(cls.BaseType));
       for (int i = 0; i < cls.ImplementedInterfaces.Count; i++)
         this.implementedInterfaces.Add(TypeReference.CreateDeepClone(cls.ImplementedInterfaces[i]));
       for (int i = 0; i < cls.Members.Count; i++)
@@ -394,7 +394,7 @@ namespace MELMEREN.SourceCode.UserData
           TextCode tc = dce.DirectCodeValue.Value as TextCode;
           if (tc != null)
           {
-            ExtensionCodeNode cn = tc.Updater.CodeNode as ExtensionCodeNode;
+            ExtensionCodeNode cn = tc.Updater.CodeNode;
             if (cn != null)
             {
               cn.ListTypes(nameFilter, result);
@@ -420,7 +420,7 @@ namespace MELMEREN.SourceCode.UserData
           TextCode tc = dce.DirectCodeValue.Value as TextCode;
           if (tc != null)
           {
-            ExtensionCodeNode cn = tc.Updater.CodeNode as ExtensionCodeNode;
+            ExtensionCodeNode cn = tc.Updater.CodeNode;
             if (cn != null)
             {
               cn.ListNontypeMembers(nameFilter, result);

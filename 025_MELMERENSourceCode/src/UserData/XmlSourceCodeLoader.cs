@@ -739,7 +739,7 @@ namespace MELMEREN.SourceCode.UserData
 		public static object[] GetCustomAttributesInherit(ICustomAttributeProvider thisType, Type attributeType)
 		{
 			bool 	created;
-			return GetCustomAttributesInherit(thisType, attributeType, (IComparer) null, out created);
+			return GetCustomAttributesInherit(thisType, attributeType, null, out created);
 		}
 
 		public static object[] GetCustomAttributesInherit(ICustomAttributeProvider thisType, Type attributeType, IComparer comparer)

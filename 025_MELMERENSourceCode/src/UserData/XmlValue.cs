@@ -9,7 +9,7 @@ namespace MELMEREN.SourceCode.UserData {
 		}
 
 		public XmlValue( DataObject owner )
-			: base( owner, (string) null )
+			: base( owner, null )
 		{
 		}
 
