@@ -130,9 +130,9 @@ namespace MELMEREN.Windows.Forms
 			// 
 			// pnlEditor
 			// 
-			this.pnlEditor.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
+			this.pnlEditor.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
 				| System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right)));
+				| System.Windows.Forms.AnchorStyles.Right);
 			this.pnlEditor.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
 			this.pnlEditor.Location = new System.Drawing.Point(4, 0);
 			this.pnlEditor.Name = "pnlEditor";

@@ -50,7 +50,7 @@ namespace MELMEREN.Windows.Forms
 				}
 				finally
 				{
-					if (myVisRegion != null) ((IDisposable)myVisRegion).Dispose();
+					if (myVisRegion != null) myVisRegion.Dispose();
 				}
 				return res;
 			}
@@ -278,7 +278,7 @@ namespace MELMEREN.Windows.Forms
 		 */
 
 		// WmPaint message
-			if (m.Msg == (int)NativeMethods.WM_PAINT) 
+			if (m.Msg == NativeMethods.WM_PAINT) 
 			{				
 				try
 				{

@@ -455,7 +455,7 @@ namespace MELMEREN.Windows.Forms
 			button.FlatStyle = FlatStyle.System;
 
 			if (uacActive)
-				MELMEREN.Win32.NativeMethods.SendMessage(new HandleRef(button, button.Handle), 0x160Cu, (uint)0, uint.MaxValue);
+				MELMEREN.Win32.NativeMethods.SendMessage(new HandleRef(button, button.Handle), 0x160Cu, 0, uint.MaxValue);
 		}
 
 		#endregion

@@ -140,7 +140,7 @@ namespace MELMEREN.Windows.Forms
 		{
 			// The image list returns a copy of the stored image as a Bitmap, which is then resized
 			// if needed.
-			InternalAddImage(iconName, (Image)(Bitmap)imageList.Images[imageIndex]);
+			InternalAddImage(iconName, (Bitmap)imageList.Images[imageIndex]);
 		}
 
 		/// <summary>

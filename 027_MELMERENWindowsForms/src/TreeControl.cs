@@ -311,7 +311,7 @@ namespace MELMEREN.Windows.Forms
 			get {return focusedItem;}
 			set
 			{
-				if ((value == null || value.TreeControl == this) && (object)value != (object)focusedItem)
+				if ((value == null || value.TreeControl == this) && value != focusedItem)
 				{
 					InvalidateItem(focusedItem);
 					focusedItem = value;

@@ -209,9 +209,9 @@ namespace MELMEREN.Windows.Forms
 					ref rc,
 					IntPtr.Zero,
 					out r,
-					(AutoScrollChildrenControls ? ((uint)NativeMethods.SW_SCROLLCHILDREN) : ((uint)(0))) 
-					| ((uint)(NativeMethods.SW_INVALIDATE))
-					| ((uint)(NativeMethods.SW_ERASE)));
+					(AutoScrollChildrenControls ? NativeMethods.SW_SCROLLCHILDREN : ((uint)(0))) 
+					| NativeMethods.SW_INVALIDATE
+					| NativeMethods.SW_ERASE);
 				OnUserScroll(deltaX, deltaY);
 			}
 		}

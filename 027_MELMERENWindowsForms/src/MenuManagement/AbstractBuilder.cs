@@ -50,7 +50,7 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 			{
 				// Reference comparison, so any equality override on MenuTemplate is ignored.
 				// Setting the same template does not rebuild.
-				if ((object)value != (object)template)
+				if (value != template)
 				{
 					template = value;
 					ResetTopLevelGroup();
@@ -444,7 +444,7 @@ namespace MELMEREN.Windows.Forms.MenuManagement
 					get { return templateItem; }
 					set
 					{
-						if ((object)value != (object)templateItem)
+						if (value != templateItem)
 						{
 							Disconnect();
 							templateItem = value;

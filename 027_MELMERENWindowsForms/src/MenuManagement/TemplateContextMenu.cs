@@ -13,7 +13,7 @@ namespace MELMEREN.Windows.Forms.MenuManagement {
 			// A null provider leaves the menu without images or a name map rather than failing.
 			this.menuExtender.ImageList = (this.imageListProvider != null) ? this.imageListProvider.ImageList : null;
 			// The builder fills this menu itself from the template, starting at item index 0.
-			this.menuBuilder = new MenuBuilder((System.Windows.Forms.Menu)this, 0, this.menuExtender,
+			this.menuBuilder = new MenuBuilder(this, 0, this.menuExtender,
 				(this.imageListProvider != null) ? this.imageListProvider.NameMap : null, menuTemplate);
 		}
 

@@ -444,7 +444,7 @@ namespace MELMEREN.Windows.Forms.TreeManagement
 				}
 				// The object casts compare references, so a different instance with equal text
 				// still swaps the listener over.
-				if ((object)value != (object)caption)
+				if (value != caption)
 				{
 					// An equal delegate to the same method detaches the listener added earlier
 					// from the old caption before the new one is attached.

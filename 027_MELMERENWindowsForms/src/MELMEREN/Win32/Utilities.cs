@@ -145,7 +145,7 @@ namespace MELMEREN.Win32
 			// When the locked Graphics is passed, its held HDC is reused; calling GetHdc again on
 			// a Graphics whose HDC is already out would fail, so the lock path must not take a
 			// second one.
-			if((lockState != null) && ((object)lockState.Graphics == (object) graphics))
+			if((lockState != null) && (lockState.Graphics == graphics))
 			{
 				handleRef = lockState.HdcHandle;
 				// The locked state keeps the font selected after the call; the original font is
@@ -244,7 +244,7 @@ namespace MELMEREN.Win32
 				new NativeMethods.tagDRAWTEXTPARAMS(tablen,lmargin,rmargin);
 			NativeMethods.RECT rect = new NativeMethods.RECT(out_rect);
 			HandleRef handleRef;
-			if((lockState != null) && ((object)lockState.Graphics == (object) graphics))
+			if((lockState != null) && (lockState.Graphics == graphics))
 			{
 				handleRef = lockState.HdcHandle;
 				lockState.SelectFont(font);
@@ -374,7 +374,7 @@ namespace MELMEREN.Win32
 			{
 				lockState = new GDILockState(graphics);
 			}
-			else if((object)lockState.Graphics != (object) graphics) 
+			else if(lockState.Graphics != graphics) 
 			{
 				throw new InvalidOperationException(
 					"Only one graphics object can be lock !");
@@ -406,7 +406,7 @@ namespace MELMEREN.Win32
 			const uint MODIFY_ADD_MASK = 
 				(uint)(DrawTextFlags.DT_CALCRECT|DrawTextFlags.DT_MODIFYSTRING);
             
-			if((lockState != null) && ((object)lockState.Graphics == (object) graphics))
+			if((lockState != null) && (lockState.Graphics == graphics))
 			{
 				handleRef = lockState.HdcHandle;
 				lockState.SelectFont(font);
