@@ -56,10 +56,10 @@ namespace MELMEREN.Windows.Forms.Editor {
 						// selection, cursor, document, text. ShowWindow takes reader locks in the
 						// same order. Keep this order everywhere.
 						using (controller.SyncLock.AcquireWriter()) {
-							using (((ISynchronized) controller.Selection).SyncLock.AcquireWriter()) {
-								using (((ISynchronized) controller.TextCursor).SyncLock.AcquireWriter()) {
+							using (controller.Selection.SyncLock.AcquireWriter()) {
+								using (controller.TextCursor.SyncLock.AcquireWriter()) {
 									using (controller.Document.SyncLock.AcquireWriter()) {
-										using (((ISynchronized) controller.Document.Text).SyncLock.AcquireWriter()) {
+										using (controller.Document.Text.SyncLock.AcquireWriter()) {
 											this.DoOperation(editor, controller, window, Operation.FindNext);
 										}
 									}
@@ -86,10 +86,10 @@ namespace MELMEREN.Windows.Forms.Editor {
 					DocumentController controller = editor.Controller;
 					if (controller != null) {
 						using (controller.SyncLock.AcquireWriter()) {
-							using (((ISynchronized) controller.Selection).SyncLock.AcquireWriter()) {
-								using (((ISynchronized) controller.TextCursor).SyncLock.AcquireWriter()) {
+							using (controller.Selection.SyncLock.AcquireWriter()) {
+								using (controller.TextCursor.SyncLock.AcquireWriter()) {
 									using (controller.Document.SyncLock.AcquireWriter()) {
-										using (((ISynchronized) controller.Document.Text).SyncLock.AcquireWriter()) {
+										using (controller.Document.Text.SyncLock.AcquireWriter()) {
 											// ReadOnly is checked under the locks, so it cannot
 											// change between the check and the edit.
 											if (controller.ReadOnly) {
@@ -112,10 +112,10 @@ namespace MELMEREN.Windows.Forms.Editor {
 					DocumentController controller = editor.Controller;
 					if (controller != null) {
 						using (controller.SyncLock.AcquireWriter()) {
-							using (((ISynchronized) controller.Selection).SyncLock.AcquireWriter()) {
-								using (((ISynchronized) controller.TextCursor).SyncLock.AcquireWriter()) {
+							using (controller.Selection.SyncLock.AcquireWriter()) {
+								using (controller.TextCursor.SyncLock.AcquireWriter()) {
 									using (controller.Document.SyncLock.AcquireWriter()) {
-										using (((ISynchronized) controller.Document.Text).SyncLock.AcquireWriter()) {
+										using (controller.Document.Text.SyncLock.AcquireWriter()) {
 											if (controller.ReadOnly) {
 												XApplicationUtility.Beep();
 											} else {
@@ -809,9 +809,9 @@ namespace MELMEREN.Windows.Forms.Editor {
 						return;
 					}
 					ISelection selection = controller.Selection;
-					using (((ISynchronized) selection).SyncLock.AcquireReader()) {
+					using (selection.SyncLock.AcquireReader()) {
 						using (document.SyncLock.AcquireReader()) {
-							using (((ISynchronized) document.Text).SyncLock.AcquireReader()) {
+							using (document.Text.SyncLock.AcquireReader()) {
 								// With no selection, the word at the caret seeds FindWhat. A
 								// multi-line selection seeds an empty string.
 								if (selection.IsEmpty) {

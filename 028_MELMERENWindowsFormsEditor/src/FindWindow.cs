@@ -129,7 +129,7 @@ namespace MELMEREN.Windows.Forms.Editor
 			// 
 			// btnReplace
 			// 
-			this.btnReplace.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnReplace.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.btnReplace.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnReplace.Location = new System.Drawing.Point(333, 36);
 			this.btnReplace.Name = "btnReplace";
@@ -140,7 +140,7 @@ namespace MELMEREN.Windows.Forms.Editor
 			// 
 			// btnReplaceAll
 			// 
-			this.btnReplaceAll.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnReplaceAll.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.btnReplaceAll.Enabled = false;
 			this.btnReplaceAll.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnReplaceAll.Location = new System.Drawing.Point(333, 63);
@@ -153,8 +153,8 @@ namespace MELMEREN.Windows.Forms.Editor
 			// 
 			// tbReplaceWith
 			// 
-			this.tbReplaceWith.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right)));
+			this.tbReplaceWith.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right);
 			this.tbReplaceWith.Location = new System.Drawing.Point(132, 36);
 			this.tbReplaceWith.Name = "tbReplaceWith";
 			this.tbReplaceWith.Size = new System.Drawing.Size(192, 20);
@@ -184,7 +184,7 @@ namespace MELMEREN.Windows.Forms.Editor
 			// 
 			// btnClose
 			// 
-			this.btnClose.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnClose.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			this.btnClose.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnClose.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnClose.Location = new System.Drawing.Point(333, 63);
@@ -196,8 +196,8 @@ namespace MELMEREN.Windows.Forms.Editor
 			// 
 			// pnlOptions
 			// 
-			this.pnlOptions.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-				| System.Windows.Forms.AnchorStyles.Right)));
+			this.pnlOptions.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right);
 			this.pnlOptions.Controls.AddRange(new System.Windows.Forms.Control[] {
 																					 this.cboxMethod,
 																					 this.cbMethod,

@@ -292,10 +292,10 @@ namespace MELMEREN.Windows.Forms.Editor
                         TextCoordinates coords = controller.TextCursor.Coordinates;
                         Document        document = controller.Document;
                         using (document.SyncLock.AcquireWriter())
-                        using (((ISynchronized)document.Text).SyncLock.AcquireWriter())
+                        using (document.Text.SyncLock.AcquireWriter())
                         {
                             ITextLineCollection lines;
-                            using (((ISynchronized)(lines = document.Text.Lines)).SyncLock.AcquireWriter())
+                            using ((lines = document.Text.Lines).SyncLock.AcquireWriter())
                             {
                                 int lineCount = lines.Count;
                                 // A cursor line outside the current line list is possible after
@@ -305,7 +305,7 @@ namespace MELMEREN.Windows.Forms.Editor
                                 {
                                     string currentLine = lines[coords.Line].Contents;
                                     IMarkerSet markers;
-                                    using (((ISynchronized)(markers = document.Effects)).SyncLock.AcquireWriter())
+                                    using ((markers = document.Effects).SyncLock.AcquireWriter())
                                     {
                                         // Processing lefthand highlighting
                                         SearcherLeft leftSearcher = new SearcherLeft(lines, coords, currentLine);
