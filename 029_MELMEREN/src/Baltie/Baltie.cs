@@ -1417,7 +1417,7 @@ namespace MELMEREN.Baltie
 					// this.
 					IsSuperSpeedy = value > MaxSpeed;
 
-					int tempValue = (int)value;
+					int tempValue = value;
 
 					// Speed 0 keeps the timing of DefaultSpeed but sets verySlow, so each command
 					// first waits for a key in WaitForKeyIfIsVerySlow.

@@ -215,7 +215,7 @@ namespace MELMEREN.Baltie
                     throw new ArgumentException(AssemblyResources.GetString(CultureInfo.CurrentUICulture, "BaltieSpace.BaltieNotInSpace"), "baltie");
                 // Removing the current figure clears it and does not pick another one from the
                 // collection.
-                if ((object)this.baltie == (object)baltie)
+                if (this.baltie == baltie)
                     this.baltie = null;
                 balties.Remove(baltie);
             }
@@ -623,7 +623,7 @@ namespace MELMEREN.Baltie
 
             BaltieSpaceCube lastCube = BaltieSpaceCube.GetLastCube(sprite);
             // Reference comparison, so only this same space instance counts.
-            if (lastCube == null || (object)lastCube.Space != (object)this)
+            if (lastCube == null || lastCube.Space != this)
                 throw new InvalidOperationException(AssemblyResources.GetString(CultureInfo.CurrentUICulture, "Baltie.SpriteNotInSpace"));
             sprite.Remove();
             ((XSprite)this).Add(sprite);
@@ -1280,7 +1280,7 @@ namespace MELMEREN.Baltie
             public IEnumerator GetEnumerator()
             {
                 lock (SyncRoot)
-                    return (IEnumerator)list.GetEnumerator();
+                    return list.GetEnumerator();
             }
 
             #endregion

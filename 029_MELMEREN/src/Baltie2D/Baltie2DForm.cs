@@ -353,8 +353,8 @@ namespace MELMEREN.Baltie2D
                 {
                     lock (baltieArea.SyncRoot)
                     {
-                        float widthScale = (float)baltiePanel.Width / (float)baltieArea.Width;
-                        float heightScale = (float)baltiePanel.Height / (float)baltieArea.Height;
+                        float widthScale = baltiePanel.Width / (float)baltieArea.Width;
+                        float heightScale = baltiePanel.Height / (float)baltieArea.Height;
                         // Free scale stretches each axis independently to fill the panel, so
                         // aspect ratio is not kept.
                         if (this.freeScale)

@@ -837,7 +837,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// lblPositionY
 			// 
-			this.lblPositionY.Anchor = (System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.lblPositionY.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.lblPositionY.Location = new System.Drawing.Point(375, 336);
 			this.lblPositionY.Name = "lblPositionY";
 			this.lblPositionY.Size = new System.Drawing.Size(40, 32);
@@ -845,7 +845,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// lblPositionX
 			// 
-			this.lblPositionX.Anchor = (System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.lblPositionX.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.lblPositionX.Location = new System.Drawing.Point(335, 336);
 			this.lblPositionX.Name = "lblPositionX";
 			this.lblPositionX.Size = new System.Drawing.Size(40, 32);
@@ -853,7 +853,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnOK
 			// 
-			this.btnOK.Anchor = (System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
+			this.btnOK.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
 			this.btnOK.FlatStyle = System.Windows.Forms.FlatStyle.System;
 			this.btnOK.Location = new System.Drawing.Point(540, 344);
 			this.btnOK.Size = new System.Drawing.Size(btnOK.Size.Width - 20, btnOK.Size.Height);
@@ -911,7 +911,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnPrevPage
 			// 
-			this.btnPrevPage.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnPrevPage.Anchor = AnchorStyles.Bottom;
 			this.btnPrevPage.CausesValidation = false;
 			this.btnPrevPage.Location = new System.Drawing.Point(70, 336);
 			this.btnPrevPage.Name = "btnPrevPage";
@@ -921,7 +921,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnNextPage
 			// 
-			this.btnNextPage.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnNextPage.Anchor = AnchorStyles.Bottom;
 			this.btnNextPage.CausesValidation = false;
 			this.btnNextPage.Location = new System.Drawing.Point(125, 336);
 			this.btnNextPage.Name = "btnNextPage";
@@ -931,7 +931,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// pbHelp
 			// 
-			this.pbHelp.Anchor = (System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left));
+			this.pbHelp.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left);
 			this.pbHelp.Location = new System.Drawing.Point(32, 336);
 			this.pbHelp.Name = "pbHelp";
 			this.pbHelp.Size = new System.Drawing.Size(133, 29);
@@ -942,7 +942,7 @@ namespace MELMEREN.Baltie2D
 			// tabControl1
 			// 
 			this.tabControl1.Alignment = TabAlignment.Bottom;
-			this.tabControl1.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+			this.tabControl1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			this.tabControl1.CausesValidation = false;
 			this.tabControl1.DrawMode = TabDrawMode.OwnerDrawFixed;
 			this.tabControl1.ItemSize = new Size(24, 22);
@@ -968,7 +968,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnConjureMode
 			// 
-			this.btnConjureMode.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnConjureMode.Anchor = AnchorStyles.Bottom;
 			this.btnConjureMode.CausesValidation = false;
 			this.btnConjureMode.Location = new System.Drawing.Point(16, 336);
 			this.btnConjureMode.Name = "btnConjureMode";
@@ -978,7 +978,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnEditMode
 			// 
-			this.btnEditMode.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnEditMode.Anchor = AnchorStyles.Bottom;
 			this.btnEditMode.Location = new System.Drawing.Point(10, 336);
 			this.btnEditMode.Name = "btnEditMode";
 			this.btnEditMode.Size = new System.Drawing.Size(48, 32);
@@ -994,7 +994,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnInsertAsImage
 			// 
-			this.btnInsertAsImage.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnInsertAsImage.Anchor = AnchorStyles.Bottom;
 			this.btnInsertAsImage.Cursor = Cursors.Hand;
 			this.btnInsertAsImage.CausesValidation = false;
 			this.btnInsertAsImage.Location = new System.Drawing.Point(0, 0);
@@ -1005,7 +1005,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnInsertAsScene
 			// 
-			this.btnInsertAsScene.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnInsertAsScene.Anchor = AnchorStyles.Bottom;
 			this.btnInsertAsScene.Cursor = Cursors.Hand;
 			this.btnInsertAsScene.CausesValidation = false;
 			this.btnInsertAsScene.Location = new System.Drawing.Point(0, 0);
@@ -1016,7 +1016,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnBorderTile
 			// 
-			this.btnBorderTile.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnBorderTile.Anchor = AnchorStyles.Bottom;
 			this.btnBorderTile.CausesValidation = false;
 			this.btnBorderTile.Cursor = Cursors.Hand;
 			this.btnBorderTile.Location = new System.Drawing.Point(554, 336);
@@ -1027,7 +1027,7 @@ namespace MELMEREN.Baltie2D
 			// 
 			// btnNoneTile
 			// 
-			this.btnNoneTile.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Bottom);
+			this.btnNoneTile.Anchor = AnchorStyles.Bottom;
 			this.btnNoneTile.CausesValidation = false;
 			this.btnNoneTile.Cursor = Cursors.Hand;
 			this.btnNoneTile.Location = new System.Drawing.Point(515, 336);

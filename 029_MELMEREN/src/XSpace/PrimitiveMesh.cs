@@ -99,7 +99,7 @@ namespace MELMEREN.XSpace
 					vertex.Z = z;
 					// Tu runs from 1 at segment 0 down to 0 at the closing column, so the texture
 					// wraps once around the sweep.
-					vertex.Tu = 1.0f - (float) segment / (float) segments;
+					vertex.Tu = 1.0f -segment / (float) segments;
 					// Tv maps the profile height onto 0..1; a profile whose points all share one Y
 					// makes height zero and the division yields non-finite values.
 					vertex.Tv = (y - min) / height;

@@ -154,11 +154,11 @@ namespace MELMEREN.XSpace
 				// PingPong divides by frameCount minus 1 so the last frame is reached exactly at
 				// the end. Other loop modes divide by frameCount, giving each frame an equal
 				// share.
-				frameTime = (frameCount > 1) ? ((double)1 / (double)(frameCount - 1)) : 1.0;
+				frameTime = (frameCount > 1) ? (1 / (double)(frameCount - 1)) : 1.0;
 			}
 			else 
 			{
-				frameTime = (frameCount > 1) ? ((double)1 / (double)frameCount) : 1.0;
+				frameTime = (frameCount > 1) ? (1 / (double)frameCount) : 1.0;
 			}
 		}
 

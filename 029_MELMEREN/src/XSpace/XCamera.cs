@@ -627,7 +627,7 @@ namespace MELMEREN.XSpace
                     // An aspect ratio this wide or wider keeps the vertical field of view; a
                     // narrower one widens the vertical angle so that the horizontal extent stays
                     // the same as at fovAspectRatio.
-                    float newRatio = (float)width / (float)height;
+                    float newRatio = width / (float)height;
 
                     if (fovForced == true || newRatio >= fovAspectRatio)
                     {

@@ -23,7 +23,7 @@ namespace MELMEREN.XSpace
 		public XFaceHighlighterSpriteDecorator( string name, IXFaceArray faces, int faceIndex ) : this( name, faces, faceIndex, DefaultMaterial )
 		{
 		}
-		public XFaceHighlighterSpriteDecorator( string name ) : this( name, (IXFaceArray)null, 0 )
+		public XFaceHighlighterSpriteDecorator( string name ) : this( name, null, 0 )
 		{
 		}
 		#endregion

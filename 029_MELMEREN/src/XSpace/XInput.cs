@@ -591,7 +591,7 @@ namespace MELMEREN.XSpace
 
 							// ApplicationData carries the action's OID assigned in XInputAction,
 							// and that OID is how the record is traced back to its action object.
-							XInputAction action = XInputAction.FromApplicationData((int)state.ApplicationData);
+							XInputAction action = XInputAction.FromApplicationData(state.ApplicationData);
 							int data = state.Data;
 			
 							// The action updates its state and raises its own event and its map's

@@ -121,7 +121,7 @@ namespace MELMEREN.XSpace
 									count++;
 									if( index == count )
 									{
-										return (XLight)( this.rootSprite.Sprites.NoLock_GetAt( i ) as XLight );
+										return this.rootSprite.Sprites.NoLock_GetAt( i ) as XLight;
 									}
 								}
 							}

@@ -113,7 +113,7 @@ namespace MELMEREN.XSpace
                         {
                             this.maxAttributeId = range.AttributeId;
                         }
-                        this.subsets[i] = new XMaterialMeshSubset(this as XMaterialMesh, i, range, material);
+                        this.subsets[i] = new XMaterialMeshSubset(this, i, range, material);
                     }
                 }
                 else

@@ -198,7 +198,7 @@ namespace MELMEREN.XSpace
             // stops early once a frame is seen after an animation set has already been found.
             // The frame at index 0 is the root that a simple mesh is wrapped in; it counts as a
             // frame hierarchy only when the file has an animation set too.
-            for (int i = (int)xf.NumberChildren - 1; i >= 0; i--)
+            for (int i = xf.NumberChildren - 1; i >= 0; i--)
             {
                 using (XFileData xfd = xf.GetChild(i))
                 {

@@ -716,7 +716,7 @@ public sealed class XScreen : XDisposableObject {
 	/// </summary>
 	private static DepthFormat GetBestDepthFormat(int adapter, DeviceType deviceType, Format adapterFormat, 
 		Format bufferFormat, bool stencil) {
-		DepthFormat result = (DepthFormat)0;
+		DepthFormat result = 0;
 		// get depthstencil formats
 		foreach(DepthFormat format in new DepthFormat[] { 
 			DepthFormat.D24SingleS8, 
@@ -735,7 +735,7 @@ public sealed class XScreen : XDisposableObject {
 			}
 		}
 		// test result
-		if (stencil && (int)result != 0) return result;
+		if (stencil && result != 0) return result;
 		// get depth formats
 		foreach(DepthFormat format in new DepthFormat[] { 
 			DepthFormat.D32SingleLockable,
@@ -816,7 +816,7 @@ public sealed class XScreen : XDisposableObject {
 		
 		// When four samples are not supported, two samples are tried instead and used when
 		// both formats accept them.
-		if((int)multiSample == 0) {
+		if(multiSample == 0) {
 			// check configuration again with the lower sample count
 			const MultiSampleType minMultiSample = MultiSampleType.TwoSamples;
 			if (Manager.CheckDeviceMultiSampleType(adapter, deviceType, backBufferFormat, 

@@ -1967,7 +1967,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ObjectDisposedException("mesh");
             }
-            if ((IntPtr)mesh.UnmanagedComPointer == IntPtr.Zero)
+            if (mesh.UnmanagedComPointer == IntPtr.Zero)
             {
                 throw new ObjectDisposedException("mesh");
             }
@@ -2064,7 +2064,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ObjectDisposedException("mesh");
             }
-            if ((IntPtr)mesh.UnmanagedComPointer == IntPtr.Zero)
+            if (mesh.UnmanagedComPointer == IntPtr.Zero)
             {
                 throw new ObjectDisposedException("mesh");
             }
@@ -2106,7 +2106,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ObjectDisposedException("mesh");
             }
-            if ((IntPtr)mesh.UnmanagedComPointer == IntPtr.Zero)
+            if (mesh.UnmanagedComPointer == IntPtr.Zero)
             {
                 throw new ObjectDisposedException("mesh");
             }
@@ -2132,7 +2132,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ObjectDisposedException("mesh");
             }
-            if ((IntPtr)mesh.UnmanagedComPointer == IntPtr.Zero)
+            if (mesh.UnmanagedComPointer == IntPtr.Zero)
             {
                 throw new ObjectDisposedException("mesh");
             }
@@ -2179,7 +2179,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ObjectDisposedException("mesh");
             }
-            if ((IntPtr)mesh.UnmanagedComPointer == IntPtr.Zero)
+            if (mesh.UnmanagedComPointer == IntPtr.Zero)
             {
                 throw new ObjectDisposedException("mesh");
             }
@@ -2315,7 +2315,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ArgumentNullException("reader");
             }
-            return CreateMeshFromObj(reader, (string)null);
+            return CreateMeshFromObj(reader, null);
         }
 
         [EditorBrowsable(EditorBrowsableState.Advanced)]
@@ -2331,7 +2331,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ArgumentNullException("stream");
             }
-            return CreateMeshFromObj(stream, (string)null);
+            return CreateMeshFromObj(stream, null);
         }
 
         public static XMaterialMesh CreateMeshFromObj(Stream stream, string sourceDirectory)
@@ -2395,7 +2395,7 @@ namespace MELMEREN.XSpace
             BinaryReader reader = new BinaryReader(stream);
             try
             {
-                return CreateMeshFrom3ds(reader, (string)null);
+                return CreateMeshFrom3ds(reader, null);
             }
             finally
             {
@@ -2428,7 +2428,7 @@ namespace MELMEREN.XSpace
             {
                 throw new ArgumentNullException("reader");
             }
-            return CreateMeshFrom3ds(reader, (string)null);
+            return CreateMeshFrom3ds(reader, null);
         }
 
         [EditorBrowsable(EditorBrowsableState.Advanced)]
@@ -2529,7 +2529,7 @@ namespace MELMEREN.XSpace
             lock (deviceFont)
             {
                 __DisposeFontArgs args = (__DisposeFontArgs)info;
-                if (deviceFont.Disposed || (IntPtr)deviceFont.UnmanagedComPointer == IntPtr.Zero)
+                if (deviceFont.Disposed || deviceFont.UnmanagedComPointer == IntPtr.Zero)
                 {
                     if (!args.DisposedList.Contains(deviceFont))
                     {

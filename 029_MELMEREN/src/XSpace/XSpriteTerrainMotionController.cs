@@ -109,7 +109,7 @@ namespace MELMEREN.XSpace
 			if ((mode & XSpriteControllerMode.CollisionFreeMove) == 0) {
 				// Collisions with the terrain itself are ignored, otherwise standing on the ground
 				// would block every move.
-				if ((object)sender == (object)sprite && (object)collision != (object)terrain) {
+				if (sender == sprite && collision != terrain) {
 					sprite.Position = lastPosition;
 				}
 			}

@@ -1406,8 +1406,8 @@ namespace MELMEREN.XSpace
 							v.Nx = 0;
 							v.Ny = -1;
 							v.Nz = 0;
-							v.Tu2 = v.Tu1 = (float)j / (float)(verticesAlongWidth - 1);
-							v.Tv2 = v.Tv1 = (float)i / (float)(verticesAlongLength - 1);
+							v.Tu2 = v.Tu1 = j / (float)(verticesAlongWidth - 1);
+							v.Tv2 = v.Tv1 = i / (float)(verticesAlongLength - 1);
 
 							vertices[i * verticesAlongWidth + j] = v;
 						} // for (j...)

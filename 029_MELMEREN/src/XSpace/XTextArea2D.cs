@@ -168,8 +168,8 @@ namespace MELMEREN.XSpace
 				// размера строк, как показано ниже:
 				if (ResizeTextsOnSizeChanged)
 				{
-					float sizeRatioX = (float)textAreaSize.Width / (float)this.defaultSize.Width;
-					float sizeRatioY = (float)textAreaSize.Height / (float)this.defaultSize.Height;
+					float sizeRatioX = textAreaSize.Width / (float)this.defaultSize.Width;
+					float sizeRatioY = textAreaSize.Height / (float)this.defaultSize.Height;
 
 					// Each scaled call creates new GDI+ and DirectX fonts, which are handed to the
 					// sprite.
@@ -221,8 +221,8 @@ namespace MELMEREN.XSpace
 				// размера строк, как показано ниже:
 				if (ResizeTextsOnSizeChanged)
 				{
-					float sizeRatioX = (float)textAreaSize.Width / (float)this.defaultSize.Width;
-					float sizeRatioY = (float)textAreaSize.Height / (float)this.defaultSize.Height;
+					float sizeRatioX = textAreaSize.Width / (float)this.defaultSize.Width;
+					float sizeRatioY = textAreaSize.Height / (float)this.defaultSize.Height;
 
 					oldFont = new System.Drawing.Font(oldFont.FontFamily, oldFont.Size * sizeRatioY, oldFont.Style, oldFont.Unit, oldFont.GdiCharSet, oldFont.GdiVerticalFont);
 					font = new Font(font.Device, oldFont);
@@ -1675,8 +1675,8 @@ namespace MELMEREN.XSpace
 				// return in practice.
 				try
 				{
-					sizeRatioX = (float)newSize.Width / (float)oldSize.Width;
-					sizeRatioY = (float)newSize.Height / (float)oldSize.Height;
+					sizeRatioX = newSize.Width / (float)oldSize.Width;
+					sizeRatioY = newSize.Height / (float)oldSize.Height;
 				}
 				catch (Exception)
 				{

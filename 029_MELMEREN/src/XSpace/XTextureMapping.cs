@@ -316,7 +316,7 @@ namespace MELMEREN.XSpace
 			// x spreads the non-centre vertices over [0,1]: with vectorCount 9, vertex 1 gives 0
 			// and vertex 8 gives 1. A vectorCount of 1 never reaches here, since its only vertex
 			// takes the centre.
-			float u = 0.0f, v = 0.0f,x = (float)(vectorId - 1) / (float)(vectorCount - 1);
+			float u = 0.0f, v = 0.0f,x = (vectorId - 1) / (float)(vectorCount - 1);
 			float q = x;
 			int index = 0;
 			// Splits x into four quarter segments; q is the position within the current segment,

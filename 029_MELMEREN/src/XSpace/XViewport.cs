@@ -256,7 +256,7 @@ namespace MELMEREN.XSpace {
 						backgroundMaterial.TextureFiltering = XTextureFiltering.Anisotropic;
 						// The layer starts with no texture. The viewport's own texture is assigned
 						// to it at render time.
-						XTextureLayer l = new XTextureLayer((Texture)null);
+						XTextureLayer l = new XTextureLayer(null);
 						l.Operation = XTextureLayerOperation.ColorReplace;
 						backgroundMaterial.AddLayer(l);
 					}

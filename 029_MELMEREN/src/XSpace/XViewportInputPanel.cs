@@ -302,7 +302,7 @@ namespace MELMEREN.XSpace
 		{
 			if (bitmap == null) throw new ArgumentNullException("bitmap");
 			// The hot spot defaults to the centre, e.g. a 32x32 bitmap gets hot spot (16, 16).
-			SetCursor(bitmap, (int)(bitmap.Width / 2), (int)(bitmap.Height / 2));
+			SetCursor(bitmap, bitmap.Width / 2, bitmap.Height / 2);
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace MELMEREN.XSpace {
             // Fresh settings start at CounterClockwise, so the cull mode is cleared before the
             // loop below ORs each parsed flag into it.
             settings = new XMeshModelCfgSettings();
-            settings.CullMode = (XMaterialCullMode)0;
+            settings.CullMode = XMaterialCullMode.Unspecified;
 
             reader.ReadStartElement("ModelSettings");
             reader.ReadStartElement("CullMode");
