@@ -279,31 +279,31 @@ namespace MELMEREN.Baltie4.Editor
 			{
 				this.menuExtender1.ImageList = this.service.Icons.ImageList;
 
-				this.menuExtender1.SetExtEnable(uncommentSelection, true);
-				this.menuExtender1.SetImageIndex(uncommentSelection, this.service.Icons.GetImageIndex("Edit.UncommentSelection"));
+				this.menuExtender1.SetExtEnable(this.uncommentSelection, true);
+				this.menuExtender1.SetImageIndex(this.uncommentSelection, this.service.Icons.GetImageIndex("Edit.UncommentSelection"));
 
-				this.menuExtender1.SetExtEnable(commentSelection, true);
-				this.menuExtender1.SetImageIndex(commentSelection, this.service.Icons.GetImageIndex("Edit.CommentSelection"));
+				this.menuExtender1.SetExtEnable(this.commentSelection, true);
+				this.menuExtender1.SetImageIndex(this.commentSelection, this.service.Icons.GetImageIndex("Edit.CommentSelection"));
 
-				this.menuExtender1.SetImageIndex(findAndReplace, this.service.Icons.GetImageIndex("Edit.Find"));
-    this.menuExtender1.SetExtEnable(findAndReplace, true);
-    this.menuExtender1.SetImageIndex(find, this.service.Icons.GetImageIndex("Edit.Find"));
-    this.menuExtender1.SetExtEnable(find, true);
-    this.menuExtender1.SetExtEnable(replace, true);
-    this.menuExtender1.SetImageIndex(replace, this.service.Icons.GetImageIndex("Edit.Replace"));
-    this.menuExtender1.SetExtEnable(delete, true);
-    this.menuExtender1.SetImageIndex(delete, this.service.Icons.GetImageIndex("Edit.Delete"));
-    this.menuExtender1.SetExtEnable(cut, true);
-    this.menuExtender1.SetImageIndex(cut, this.service.Icons.GetImageIndex("Edit.Cut"));
-    this.menuExtender1.SetExtEnable(copy, true);
-    this.menuExtender1.SetImageIndex(copy, this.service.Icons.GetImageIndex("Edit.Copy"));
-    this.menuExtender1.SetExtEnable(paste, true);
-    this.menuExtender1.SetImageIndex(paste, this.service.Icons.GetImageIndex("Edit.Paste"));
-    this.menuExtender1.SetExtEnable(help, true);
-    this.menuExtender1.SetImageIndex(help, this.service.Icons.GetImageIndex("Help.Help"));
-    this.menuExtender1.SetExtEnable(showInOB, true);
-    this.menuExtender1.SetImageIndex(showInOB, this.service.Icons.GetImageIndex("View.ObjectBrowser"));
-    this.menuExtender1.SetExtEnable(findUsage, true);
+				this.menuExtender1.SetImageIndex(this.findAndReplace, this.service.Icons.GetImageIndex("Edit.Find"));
+    this.menuExtender1.SetExtEnable(this.findAndReplace, true);
+    this.menuExtender1.SetImageIndex(this.find, this.service.Icons.GetImageIndex("Edit.Find"));
+    this.menuExtender1.SetExtEnable(this.find, true);
+    this.menuExtender1.SetExtEnable(this.replace, true);
+    this.menuExtender1.SetImageIndex(this.replace, this.service.Icons.GetImageIndex("Edit.Replace"));
+    this.menuExtender1.SetExtEnable(this.delete, true);
+    this.menuExtender1.SetImageIndex(this.delete, this.service.Icons.GetImageIndex("Edit.Delete"));
+    this.menuExtender1.SetExtEnable(this.cut, true);
+    this.menuExtender1.SetImageIndex(this.cut, this.service.Icons.GetImageIndex("Edit.Cut"));
+    this.menuExtender1.SetExtEnable(this.copy, true);
+    this.menuExtender1.SetImageIndex(this.copy, this.service.Icons.GetImageIndex("Edit.Copy"));
+    this.menuExtender1.SetExtEnable(this.paste, true);
+    this.menuExtender1.SetImageIndex(this.paste, this.service.Icons.GetImageIndex("Edit.Paste"));
+    this.menuExtender1.SetExtEnable(this.help, true);
+    this.menuExtender1.SetImageIndex(this.help, this.service.Icons.GetImageIndex("Help.Help"));
+    this.menuExtender1.SetExtEnable(this.showInOB, true);
+    this.menuExtender1.SetImageIndex(this.showInOB, this.service.Icons.GetImageIndex("View.ObjectBrowser"));
+    this.menuExtender1.SetExtEnable(this.findUsage, true);
 			}
 
    // Cut and copy are marked as demo items whether or not the icon service exists.

@@ -134,8 +134,8 @@ namespace MELMEREN.Windows.Forms
 		static ImageUtility()
 		{
 			NativeMethods.MonochromeDIB8x8 dib = new NativeMethods.MonochromeDIB8x8(
-0x00, 0x00, 0x00, 0x00,
-0x00, 0x22, 0x55, 0x88);
+				0x00, 0x00, 0x00, 0x00,
+				0x00, 0x22, 0x55, 0x88);
 			WaveBrush = NativeMethods.CreateDIBPatternBrushPt(ref dib, 
 				(uint)NativeMethods.DIB.RGBColors);
 			WaveBitmap = NativeMethods.CreateBitmap(WaveBitmapWidth, WaveBitmapHeight, 1, 1,

@@ -38,7 +38,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 		{
 			if ( disposing )
 			{
-renderHighlighting.Dispose();
+				this.renderHighlighting.Dispose();
 				this.renderDocument = null;
 				this.renderHighlighting = null;
 			}

@@ -182,7 +182,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			lastSelectedGlyph=(LiteralGlyph)editor.ContextMenuStrategy.GetActualGlyphs()[0];
 
 			currentProvider=Conjure2DTileProvider.Instance;
-currentProvider.Activate(editor.SimpleDragDropController, new ModelViewerCallback(SetModelNameTile), false);
+			currentProvider.Activate(editor.SimpleDragDropController, new ModelViewerCallback(SetModelNameTile), false);
 		}
 
 		private static void OnChooseFile(object sender, EventArgs e)
@@ -230,7 +230,7 @@ currentProvider.Activate(editor.SimpleDragDropController, new ModelViewerCallbac
 			lastSelectedGlyph=(LiteralGlyph)editor.ContextMenuStrategy.GetActualGlyphs()[0];
 
 			currentProvider=Conjure3DXModelProvider.Instance;
-currentProvider.Activate(editor.SimpleDragDropController, new ModelViewerCallback(SetModelNameModel), false);
+			currentProvider.Activate(editor.SimpleDragDropController, new ModelViewerCallback(SetModelNameModel), false);
 		}
 
 		private static void OnShowAsLiteral(object sender, EventArgs e)
@@ -309,7 +309,7 @@ currentProvider.Activate(editor.SimpleDragDropController, new ModelViewerCallbac
 				// Returning true keeps the normal text editor from starting; the viewer callback
 				// ends editing instead.
 				glyph.OnBeginEditing();
-Provider.Activate(glyph.Editor.SimpleDragDropController, new ModelViewerCallback(SetModelName), false);
+				Provider.Activate(glyph.Editor.SimpleDragDropController, new ModelViewerCallback(SetModelName), false);
 
 				return true;
 			}

@@ -469,8 +469,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				if (this.Editor.IsUpdating)
 					this.Invalidate();
 				else
-					if (Editor.IsHandleCreated && Editor.InvokeRequired)
-Editor.BeginInvoke(new MethodInvoker(this.Invalidate));
+					if (this.Editor.IsHandleCreated && this.Editor.InvokeRequired)
+						this.Editor.BeginInvoke(new MethodInvoker(this.Invalidate));
 					else
 						this.Invalidate();
 			}

@@ -311,7 +311,7 @@ namespace MELMEREN.IDE.Controls
 			{
 				using (this.tbOutput.Document.SyncLock.AcquireReader())
 				{
-					using (tbOutput.Document.Text.SyncLock.AcquireReader())
+					using (this.tbOutput.Document.Text.SyncLock.AcquireReader())
 					{
 						return this.tbOutput.Document.Text.Contents;
 					}

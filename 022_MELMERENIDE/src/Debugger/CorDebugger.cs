@@ -1032,7 +1032,7 @@ namespace MELMEREN.IDE.Debugger
 			if (!initialized)
 			{
 				initialized = true;
-ideBackground.SolutionChanged += new EventHandler(ideBackground_SolutionChanged);
+				this.ideBackground.SolutionChanged += new EventHandler(ideBackground_SolutionChanged);
 				if (ideBackground.Solution != null)
 				{
 					this.solutionIsDirtyTracker = new SolutionIsDirtyTracker(this.ideBackground.Solution);

@@ -179,7 +179,7 @@ namespace MELMEREN.IDE.Debugger
 				// stack; the check uses reference equality.
 				return debugger.CurrentStackFrames != null &&
 					debugger.CurrentStackFrames.Count > 0 &&
-debugger.CurrentStackFrames[debugger.CurrentStackFrames.Count - 1] == this;
+					debugger.CurrentStackFrames[debugger.CurrentStackFrames.Count - 1] == this;
 			}
 		}
 		public abstract IValueExpressionCollection Arguments

@@ -49,7 +49,7 @@ namespace MELMEREN.IDE.TextEditor
 					errorManager = null;
 				}
 
-				TextEditorDocumentEditorSlot dv = documentEditorSlot;
+				TextEditorDocumentEditorSlot dv = this.documentEditorSlot;
 				if (dv != null)
 				{
 					// Unlinks the slot so it no longer refers to this disposed editor.
@@ -86,13 +86,13 @@ namespace MELMEREN.IDE.TextEditor
 
 		public override void Activate()
 		{
-			TextEditorDocumentEditorSlot dv = documentEditorSlot;
+			TextEditorDocumentEditorSlot dv = this.documentEditorSlot;
 			if (dv != null)
 			{
 				System.Windows.Forms.Form activeForm = dv.GutterBar.TextEditor.FindForm();
 				if (activeForm != null)
 					activeForm.Activate();
-dv.GutterBar.TextEditor.Focus();
+				dv.GutterBar.TextEditor.Focus();
 			}
 		}
 
@@ -106,10 +106,10 @@ dv.GutterBar.TextEditor.Focus();
 				{
 					readOnly = value;
 
-					TextEditorDocumentEditorSlot dv = documentEditorSlot;
+					TextEditorDocumentEditorSlot dv = this.documentEditorSlot;
 					if (dv != null)
 					{
-dv.GutterBar.TextEditor.ReadOnly = this.readOnly;
+						dv.GutterBar.TextEditor.ReadOnly = this.readOnly;
 					}
 				}
 			}
@@ -117,7 +117,7 @@ dv.GutterBar.TextEditor.ReadOnly = this.readOnly;
 
 		public override void NavigateTo(int line, int column)
 		{
-			TextEditorDocumentEditorSlot dv = documentEditorSlot;
+			TextEditorDocumentEditorSlot dv = this.documentEditorSlot;
 			if (dv != null)
 			{
 				dv.SetCursorCoordinates(new TextCoordinates(line, column));
@@ -260,8 +260,8 @@ dv.GutterBar.TextEditor.ReadOnly = this.readOnly;
 			// Readers are taken from document to text to lines, outer to inner; keep this order
 			// wherever these locks are nested.
 			using (this.TextDocument.SyncLock.AcquireReader())
-			using (TextDocument.Text.SyncLock.AcquireReader())
-			using (TextDocument.Text.Lines.SyncLock.AcquireReader())
+			using (this.TextDocument.Text.SyncLock.AcquireReader())
+			using (this.TextDocument.Text.Lines.SyncLock.AcquireReader())
 			{
 				ITextLineCollection lines = this.TextDocument.Text.Lines;
 

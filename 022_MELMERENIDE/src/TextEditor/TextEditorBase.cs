@@ -1158,7 +1158,7 @@ namespace MELMEREN.IDE.TextEditor
 
 				public override string Text {
 					get {
-						return resolutionItem.Object.Name;
+						return this.resolutionItem.Object.Name;
 					}
 				}
 
@@ -1166,7 +1166,7 @@ namespace MELMEREN.IDE.TextEditor
 					get {
 						StringBuilder builder=new StringBuilder();
 						CodeCompletionUIFormatting.FormatHeader(builder, this.resolutionItem, this.moreOverloadCount, -1, true, false);
-						using (System.Xml.XmlReader xmlDocumentationReader=resolutionItem.Object.XmlDocumentation) {
+						using (System.Xml.XmlReader xmlDocumentationReader=this.resolutionItem.Object.XmlDocumentation) {
 							CodeCompletionUIFormatting.FormatXmlDocSummary(builder, xmlDocumentationReader, true);
 						}
 						return builder.ToString();
@@ -1179,7 +1179,7 @@ namespace MELMEREN.IDE.TextEditor
 						// looked up.
 						if (this.displayImageIndex<0) {
 							IClassBrowserIconService classBrowserIconService=(IClassBrowserIconService)XServiceManager.Services.GetService(typeof(IClassBrowserIconService));
-							displayImageIndex=classBrowserIconService.GetIcon(resolutionItem.Object);
+							displayImageIndex=classBrowserIconService.GetIcon(this.resolutionItem.Object);
 						}
 						return displayImageIndex;
 					}
@@ -1188,9 +1188,9 @@ namespace MELMEREN.IDE.TextEditor
 				protected override string DisplayText {
 					get {
 						if (this.resolutionItem.Object.TypeParameters.Count>0) {
-							return resolutionItem.Object.Name+"<>";
+							return this.resolutionItem.Object.Name+"<>";
 						}
-						return resolutionItem.Object.Name;
+						return this.resolutionItem.Object.Name;
 					}
 				}
 			}
@@ -1501,14 +1501,14 @@ namespace MELMEREN.IDE.TextEditor
 				}
 
 				public void AppendDocumentationText(StringBuilder output, int parameterIndex) {
-					CodeCompletion.CodeCompletionClassification classification=resolutionItem.Object.Classification;
+					CodeCompletion.CodeCompletionClassification classification=this.resolutionItem.Object.Classification;
 					if (CodeCompletion.Utility.IsFormalParametrized(classification)) {
-						CodeCompletion.ICodeCompletionParameters formalParameters=resolutionItem.Object.FormalParameters;
+						CodeCompletion.ICodeCompletionParameters formalParameters=this.resolutionItem.Object.FormalParameters;
 						// An index outside the formal parameters, such as -1 or one past the last,
 						// is treated as "no current parameter", and only the method documentation
 						// is formatted.
 						CodeCompletion.ICodeCompletionObject formalParameter=(parameterIndex<0 || parameterIndex>=formalParameters.Count) ? null : formalParameters[parameterIndex];
-						using (System.Xml.XmlReader xmlDocumentationReader=resolutionItem.Object.XmlDocumentation) {
+						using (System.Xml.XmlReader xmlDocumentationReader=this.resolutionItem.Object.XmlDocumentation) {
 							CodeCompletionUIFormatting.FormatXmlMethodDoc(output, xmlDocumentationReader, (formalParameter==null) ? string.Empty : formalParameter.Name, true);
 						}
 					}

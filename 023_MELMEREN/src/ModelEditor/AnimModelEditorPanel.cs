@@ -773,7 +773,7 @@ namespace MELMEREN.ModelEditor
 					&& this.AnimationMeshSprite.Animations != null 
 					&& this.AnimationMeshSprite.Animations.Length > 0)
 				{
-					animPeriod = AnimationMeshSprite.Animations[0].Period;
+					animPeriod = this.AnimationMeshSprite.Animations[0].Period;
 				}
 				else
 				{

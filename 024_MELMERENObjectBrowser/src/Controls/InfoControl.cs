@@ -217,7 +217,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 					}
 					// для области имен отображаются её члены
 					if (Utility.IsNamespace(
-target.Classification))
+						target.Classification))
 					{
 						loadNextTimeMode = DisplayModes.Members;
 					}

@@ -161,7 +161,7 @@ namespace MELMEREN.SourceCode.UserData
 				{
 					this.FormalParameters.FixedParameters.Add(
 						FixedFormalParameter.CreateDeepClone(
-indexer.FormalParameters.FixedParameters[i]));
+						indexer.FormalParameters.FixedParameters[i]));
 				}
 			}
 			// Linkage and hiding are copied by value into the existing value objects rather than

@@ -216,7 +216,7 @@ namespace MELMEREN.SourceCode.UserData
 				// Maps the symbol to the standard .NET operator method name; Plus and Minus depend
 				// on arity, e.g. binary Minus gives "op_Subtraction" and unary Minus gives
 				// "op_UnaryNegation".
-				switch (oper.Value)
+				switch (this.oper.Value)
 				{
 					case OperatorSymbol.Plus:
 						return this.isBinary.Value ? "op_Addition" : "op_UnaryPlus";

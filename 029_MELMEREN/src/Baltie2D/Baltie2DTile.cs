@@ -383,7 +383,7 @@ namespace MELMEREN.Baltie2D
         }
         public decimal ToDecimal(IFormatProvider provider)
         {
-            return BankIndex;
+            return this.BankIndex;
         }
         public double ToDouble(IFormatProvider provider)
         {

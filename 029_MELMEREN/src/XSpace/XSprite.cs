@@ -287,7 +287,7 @@ namespace MELMEREN.XSpace
 
 			void ICollection.CopyTo(Array array, int index)
 			{
-ToArray().CopyTo(array, index);
+				ToArray().CopyTo(array, index);
 			}
 
 			#endregion

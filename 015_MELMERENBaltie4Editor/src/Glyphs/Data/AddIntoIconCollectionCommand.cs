@@ -99,7 +99,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		{
 			for (int i = 0; i < count; i++)
 			{
-collection.Remove(item[i]);
+				collection.Remove(item[i]);
 			}
 		}
 

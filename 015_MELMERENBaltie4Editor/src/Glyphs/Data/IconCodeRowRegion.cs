@@ -692,7 +692,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 						{
 							if (ShowSyntaxErrors)
 							{
-error.InlineCommand.AddSyntaxError(new SyntaxError(GetType(),
+								error.InlineCommand.AddSyntaxError(new SyntaxError(GetType(),
 									error.Error.ErrorText, error.Error.Region.Start.Line,
 									error.Error.Region.Start.Character, error.Error.Region.End.Line,
 									error.Error.Region.End.Character));

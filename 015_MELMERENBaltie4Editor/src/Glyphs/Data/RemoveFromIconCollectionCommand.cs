@@ -53,7 +53,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 		protected internal override void Perform()
 		{
 			prevItem = FindPrevious();
-collection.Remove(item);
+			collection.Remove(item);
 		}
 
 		protected internal override void Reverse()

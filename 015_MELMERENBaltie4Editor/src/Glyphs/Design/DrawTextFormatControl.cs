@@ -57,7 +57,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 				9.75f,
 				FontStyle.Bold,
 				GraphicsUnit.Point,
-238);
+				238);
 		}
 
 		/// <summary>Called when the loaction has been changed.</summary>

@@ -107,7 +107,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 
 			// The giving control (if there's one) becomes the focus and the editing glyph is remeasured
 
-			BaltieEditorControl editor = EditingGlyph.Editor;
+			BaltieEditorControl editor = this.EditingGlyph.Editor;
 
 			if (editor != null) {
 				Glyph editingGlyph = this.EditingGlyph;
