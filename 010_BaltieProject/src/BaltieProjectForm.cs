@@ -75,7 +75,7 @@ namespace BaltieProject
             // Baltik's extra forward step leaves the character.
             Baltik();
             Dům();
-            ((XViewportInputPanel)Panel).WaitForKey();
+            Panel.WaitForKey();
 		}
 
         private void Dům() {
@@ -229,12 +229,12 @@ namespace BaltieProject
             {
                 baltie0.GoUp();
                 baltie0.GoDown();
-                ((XViewportInputPanel)Panel).WaitForKey(0.05);
+                Panel.WaitForKey(0.05);
             }
 
             Panel.TextArea2D.AddText("Jupí, napadl sníh!!!",
             XFontUtility.CreateFont("Comic Sans MS", 26.25f, SFont.Bold), BColor.FromArgb(255, 255, 00), 500, 100);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             // Clear removes every text in the area, including the greeting added earlier, not just
             // this line.
             Panel.TextArea2D.Clear();
@@ -246,39 +246,39 @@ namespace BaltieProject
         /// </summary>
         private void Snehulak() {
             Panel.Primitives.AddSphere(20, 0, 0, 5, BColor.FromArgb(255, 255, 255), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
 
             Panel.Primitives.AddSphere(20, 7, 0, 3.5f, BColor.FromArgb(255, 255, 255), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             Panel.Primitives.AddSphere(20, 7, 4, 1.5f, BColor.FromArgb(255, 255, 255), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             Panel.Primitives.AddSphere(20, 7, -4, 1.5f, BColor.FromArgb(255, 255, 255), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             Panel.Primitives.AddSphere(20, 12, 0, 2, BColor.FromArgb(255, 255, 255), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
 
             Panel.Primitives.AddCylinder(18, 11.5f, 0, 0.5f, 0.5f, 1, 10, BColor.FromArgb(255, 128, 0), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
 
             // The brim and crown share x=20, y≈14, so together they form a hat on the head, whose
             // center is at y=12.
             Panel.Primitives.AddTorus(20, 13.5f, 0, 3, 1, 10, 10, BColor.FromArgb(0, 0, 255), true);
             Panel.Primitives.AddCylinder(20, 14.5f, 0, 2, 2, 3, 10, BColor.FromArgb(0, 0, 255), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
 
             // The small black spheres at z=0 are buttons and the pair at z=±1 are eyes. The wait
             // after each adds them one at a time.
             Panel.Primitives.AddSphere(15.2f, 0.2f, 0, 0.5f, BColor.FromArgb(0, 0, 0), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             Panel.Primitives.AddSphere(15.8f, 2.2f, 0, 0.5f, BColor.FromArgb(0, 0, 0), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
 
             Panel.Primitives.AddSphere(16.6f, 6.2f, 0, 0.3f, BColor.FromArgb(0, 0, 0), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             Panel.Primitives.AddSphere(16.6f, 8.2f, 0, 0.3f, BColor.FromArgb(0, 0, 0), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
             Panel.Primitives.AddSphere(18.2f, 12, 1, 0.2f, BColor.FromArgb(0, 0, 0), true);
-            ((XViewportInputPanel)Panel).WaitForKey(0.5);
+            Panel.WaitForKey(0.5);
 
             Panel.Primitives.AddSphere(18.2f, 12, -1, 0.2f, BColor.FromArgb(0, 0, 0), true);
         }
@@ -306,32 +306,32 @@ namespace BaltieProject
             // key press cuts the wait short.
             Panel.TextArea2D.AddText("Baltík sedl k notebooku a začal chatovat s kámošem Pepou!",
             XFontUtility.CreateFont("Comic Sans MS", 20.25f, SFont.Bold), BColor.FromArgb(255, 0, 0), 0.0f, 0.0f, true);
-            ((XViewportInputPanel)Panel).WaitForKey(5.0f);
+            Panel.WaitForKey(5.0f);
             Panel.TextArea2D.Clear();
 
             Panel.TextArea2D.AddText("Ahoj Pepíku, jak se máš???",
             XFontUtility.CreateFont("Comic Sans MS", 15.75f, SFont.Bold), BColor.FromArgb(128, 0, 128), 0.0f, 0.0f, true);
-            ((XViewportInputPanel)Panel).WaitForKey(2.0f);
+            Panel.WaitForKey(2.0f);
             Panel.TextArea2D.Clear();
 
             Panel.TextArea2D.AddText("Čauky Baltíku, mám se fajn, co ty???",
             XFontUtility.CreateFont("Comic Sans MS", 15.75f, SFont.Bold), BColor.FromArgb(0, 128, 0), 0.0f, 0.0f, true);
-            ((XViewportInputPanel)Panel).WaitForKey(2.0f);
+            Panel.WaitForKey(2.0f);
             Panel.TextArea2D.Clear();
 
             Panel.TextArea2D.AddText("Já se mám taky dobře, co plánuješ na Vánoce???",
             XFontUtility.CreateFont("Comic Sans MS", 15.75f, SFont.Bold), BColor.FromArgb(128, 0, 128), 0.0f, 0.0f, true);
-            ((XViewportInputPanel)Panel).WaitForKey(2.0f);
+            Panel.WaitForKey(2.0f);
             Panel.TextArea2D.Clear();
 
             Panel.TextArea2D.AddText("Uživatel Pepík007 je offline",
             XFontUtility.CreateFont("Comic Sans MS", 15.75f, SFont.Bold), BColor.FromArgb(0, 0, 0), 0.0f, 0.0f, true);
-            ((XViewportInputPanel)Panel).WaitForKey(2.0f);
+            Panel.WaitForKey(2.0f);
             Panel.TextArea2D.Clear();
 
             Panel.TextArea2D.AddText("No, tak nic, no,aspoň ses mohl rozloučit!!!",
             XFontUtility.CreateFont("Comic Sans MS", 15.75f, SFont.Bold), BColor.FromArgb(128, 0, 128), 0.0f, 0.0f, true);
-            ((XViewportInputPanel)Panel).WaitForKey(2.0f);
+            Panel.WaitForKey(2.0f);
             Panel.TextArea2D.Clear();
 
 

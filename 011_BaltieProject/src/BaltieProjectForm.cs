@@ -128,7 +128,7 @@ namespace BaltieProject
             new MELMEREN.XSpace.XAnimationThread(new XThreadStart(this._AnimationThread4)).Start();
             new MELMEREN.XSpace.XAnimationThread(new XThreadStart(this._AnimationThread5)).Start();
             new MELMEREN.XSpace.XAnimationThread(new XThreadStart(this._AnimationThread6)).Start();
-            (this.Panel as XViewportInputPanel).WaitForKey();
+            this.Panel.WaitForKey();
         }
         private void _AnimationThread1(IXThread thisThread)
         {

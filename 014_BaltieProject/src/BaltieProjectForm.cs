@@ -123,18 +123,18 @@ namespace BaltieProject {
             // view when the runners set off.
             Finish();
             BaltieSpace.AudioTable.AddAudio("Olympiada.wav");
-            ((XViewportInputPanel)Panel).WaitForKey(81.5, false);
+            Panel.WaitForKey(81.5, false);
             (new XAnimationThread(new XThreadStart(this._AnimationThread5))).Start();
             (new XAnimationThread(new XThreadStart(this._AnimationThread6))).Start();
             (new XAnimationThread(new XThreadStart(this._AnimationThread7))).Start();
             (new XAnimationThread(new XThreadStart(this._AnimationThread8))).Start();
             (new XAnimationThread(new XThreadStart(this._AnimationThread9))).Start();
             (new XAnimationThread(new XThreadStart(this._AnimationThread10))).Start();
-            ((XViewportInputPanel)Panel).WaitForKey(120);
+            Panel.WaitForKey(120);
             // The results heading appears after the fixed wait, not when the runner threads end. A
             // runner still moving at that point would post its name after the heading.
             Panel.TextArea2D.AddText("Výsledky pretekov:", new Font("Comic Sans MS", 24, FontStyle.Bold), Color.White, 200, 50);
-            ((XViewportInputPanel)Panel).WaitForKey(-1, false);
+            Panel.WaitForKey(-1, false);
         }
 
         private void _AnimationThread5(IXThread thisThread) {
