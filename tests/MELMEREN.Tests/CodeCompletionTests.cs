@@ -180,7 +180,7 @@ namespace MELMEREN.Tests
 			// text's updater parses it, the connection finds the caret's spot, and the members of
 			// the value before the dot come from the reflected mscorlib.
 			Project project = new Project(null, "Demo.proj");
-			RootNamespace root = new RootNamespace((DataObject)null);
+			RootNamespace root = new RootNamespace(null);
 			project.ProjectItems.Add(new ProjectItem(project, root));
 			Class program = Class.CreateClass(root);
 			root.Members.Add(program);
@@ -219,7 +219,7 @@ namespace MELMEREN.Tests
 			// The pupil's own class Program (user data, not reflected): its instance field and
 			// method are reached through a value of it, its static Main is not.
 			Project project = new Project(null, "Own.proj");
-			RootNamespace root = new RootNamespace((DataObject)null);
+			RootNamespace root = new RootNamespace(null);
 			project.ProjectItems.Add(new ProjectItem(project, root));
 			Class program = Class.CreateClass(root);
 			program.Name.Value = "Program";

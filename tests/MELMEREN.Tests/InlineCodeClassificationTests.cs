@@ -12,7 +12,7 @@ namespace MELMEREN.Tests
 	{
 		static string SymbolOf(string text)
 		{
-			IconCode code = new IconCode((MELMEREN.SourceCode.UserData.LanguageEntity)null);
+			IconCode code = new IconCode(null);
 			code.Icons.AddRange(new IconCommand[] { new InlineCodeCommand(text) });
 			BaltieTokenizer tokenizer = new BaltieTokenizer(IconCodeParserBase.IconCodeGrammar, code.Icons, null);
 			return tokenizer.Get().Symbol.Name;

@@ -25,7 +25,7 @@ namespace MELMEREN.Tests
 		static Project MakeProject(string body)
 		{
 			Project project = new Project(null, "Hello.proj");
-			RootNamespace root = new RootNamespace((DataObject)null);
+			RootNamespace root = new RootNamespace(null);
 			project.ProjectItems.Add(new ProjectItem(project, root));
 			Class program = Class.CreateClass(root);
 			program.Name.Value = "Program";

@@ -76,7 +76,7 @@ namespace MELMEREN.Tests
 			} finally {
 				// The form made itself the application; later tests start without it.
 				IXApplicationService app = (IXApplicationService)XServiceManager.Services[typeof(IXApplicationService)];
-				if (app != null && app.ApplicationMainForm == form) XServiceManager.Services.RemoveService((IXService)app);
+				if (app != null && app.ApplicationMainForm == form) XServiceManager.Services.RemoveService(app);
 				XExceptionManager.RaiseException = raiseException;
 				XRtlExceptionDialog.DefaultOptions = options;
 				// The program ends with Application.Exit on its animation thread, which under Mono
