@@ -2040,30 +2040,30 @@ namespace MELMEREN.ModelEditor
 					// to, so repeated move events do not pile up steps. The four yaw sectors map
 					// screen drag to the world axis that faces the camera. For example, at yaw 0,
 					// dX = 2 and a step of 1 give X = origPos.X - 2.
-					Microsoft.DirectX.Vector3 tmp = this.panel.SelectedSprite.Position,
-						tmpOr = this.panel.origPos;
+					Microsoft.DirectX.Vector3 newPosition = this.panel.SelectedSprite.Position,
+						startPosition = this.panel.origPos;
 					/// To look up/down  right correct now
 					if(panel.CamYaw < 45f || panel.CamYaw >= 315f)
 					{
-						tmp.X = tmpOr.X - dX * panel.stepSizeMov;
-						tmp.Z = tmpOr.Z + dY * panel.stepSizeMov;
+						newPosition.X = startPosition.X - dX * panel.stepSizeMov;
+						newPosition.Z = startPosition.Z + dY * panel.stepSizeMov;
 					}
 					if(panel.CamYaw >= 45f && panel.CamYaw < 135f)
 					{
-						tmp.X = tmpOr.X + dY * panel.stepSizeMov;
-						tmp.Z = tmpOr.Z + dX * panel.stepSizeMov;
+						newPosition.X = startPosition.X + dY * panel.stepSizeMov;
+						newPosition.Z = startPosition.Z + dX * panel.stepSizeMov;
 					}
 					if(panel.CamYaw >= 135f && panel.CamYaw < 225f)
 					{
-						tmp.X = tmpOr.X + dX * panel.stepSizeMov;
-						tmp.Z = tmpOr.Z - dY * panel.stepSizeMov;
+						newPosition.X = startPosition.X + dX * panel.stepSizeMov;
+						newPosition.Z = startPosition.Z - dY * panel.stepSizeMov;
 					}
 					if(panel.CamYaw >= 225f && panel.CamYaw < 315f)
 					{
-						tmp.X = tmpOr.X - dY * panel.stepSizeMov;
-						tmp.Z = tmpOr.Z - dX * panel.stepSizeMov;
+						newPosition.X = startPosition.X - dY * panel.stepSizeMov;
+						newPosition.Z = startPosition.Z - dX * panel.stepSizeMov;
 					}
-					this.panel.SelectedSprite.Position = tmp;
+					this.panel.SelectedSprite.Position = newPosition;
 					// Adjust maximum camera distance
 					this.panel.AdjustMaxCamDistance();
 					/// Notify that the model has been changed
@@ -2078,10 +2078,10 @@ namespace MELMEREN.ModelEditor
 				{
 					// X and Z are taken from the aimed sprite's current position; only Y is offset
 					// from origPos by the vertical steps.
-					Microsoft.DirectX.Vector3 tmp = this.panel.AimedSprite.Position,
-						tmpOr = this.panel.origPos;
-					tmp.Y = tmpOr.Y + dY * panel.stepSizeMov;
-					this.panel.SelectedSprite.Position = tmp;
+					Microsoft.DirectX.Vector3 newPosition = this.panel.AimedSprite.Position,
+						startPosition = this.panel.origPos;
+					newPosition.Y = startPosition.Y + dY * panel.stepSizeMov;
+					this.panel.SelectedSprite.Position = newPosition;
 
 					// Adjust maximum camera distance
 					this.panel.AdjustMaxCamDistance();
