@@ -724,11 +724,11 @@ public sealed class XScreen : XDisposableObject {
 			DepthFormat.D24X4S4, 
 			DepthFormat.D15S1})
 		{
-			int num;
+			int resultCode;
 			if (Manager.CheckDeviceFormat(adapter, deviceType, adapterFormat, 
-				Usage.DepthStencil, ResourceType.Surface, format, out num) && 
+				Usage.DepthStencil, ResourceType.Surface, format, out resultCode) && 
 				Manager.CheckDepthStencilMatch(adapter, deviceType, adapterFormat, 
-				bufferFormat, format, out num) && num == 0) 
+				bufferFormat, format, out resultCode) && resultCode == 0) 
 			{
 				result = format;
 				break;
@@ -744,12 +744,12 @@ public sealed class XScreen : XDisposableObject {
 			DepthFormat.D16Lockable,
 			DepthFormat.D16}) 
 		{
-			int num;
+			int resultCode;
 			Manager.CheckDepthStencilMatch(adapter, deviceType, 
-				adapterFormat, bufferFormat, format, out num);
+				adapterFormat, bufferFormat, format, out resultCode);
 			// Only the match result is checked here, not CheckDeviceFormat. When nothing matches,
 			// the return value is the zero format.
-			if(num == 0) {
+			if(resultCode == 0) {
 				result = format;
 				break;
 			}
@@ -1009,13 +1009,13 @@ public sealed class XScreen : XDisposableObject {
 							String pixelFormatError = AssemblyResources.GetString(CultureInfo.CurrentUICulture, "XScreen.CreateWDeviceError");
 							// check if the pixel format is wrong
 							try {
-								int num;
+								int resultCode;
 								// With a desktop of 3 bytes per pixel or more, while the hardware
 								// device accepts a 16-bit R5G6B5 windowed mode, the alternate
 								// message, which points at the pixel format, is shown instead.
 								if (XSpaceUtility.GetPixelByteSize(mode.Format) >= 3 && 
 									Manager.CheckDeviceType(adapter.Adapter, DeviceType.Hardware, 
-									Format.R5G6B5, Format.Unknown, true, out num)) 
+									Format.R5G6B5, Format.Unknown, true, out resultCode)) 
 								{
 									pixelFormatError = AssemblyResources.GetString(CultureInfo.CurrentUICulture, "XScreen.CreateWDeviceError2");
 								}
