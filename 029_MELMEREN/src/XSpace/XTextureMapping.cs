@@ -331,8 +331,8 @@ namespace MELMEREN.XSpace
 			// The first row of mapTable gives u's rule and the second row gives v's rule for each
 			// segment: 1 means fixed at 1, 2 means rising, 3 means falling, and any other value
 			// leaves the coordinate at 0.
-			byte flag1 = mapTable[index];
-			switch(flag1) 
+			byte uRule = mapTable[index];
+			switch(uRule) 
 			{
 				case 1:
 					u = 1.0f;
@@ -345,8 +345,8 @@ namespace MELMEREN.XSpace
 					break;
 			}
 
-			byte flag2 = mapTable[index + 4];
-			switch(flag2) 
+			byte vRule = mapTable[index + 4];
+			switch(vRule) 
 			{
 				case 1:
 					v = 1.0f;
