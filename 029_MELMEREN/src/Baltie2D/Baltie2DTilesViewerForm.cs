@@ -130,49 +130,49 @@ namespace MELMEREN.Baltie2D
 
 			// The same flag is passed by ref to every CreateFlatButton call. After each call it
 			// tells whether a tooltip should be skipped for that button.
-			bool dummy = false;
+			bool toolTipShown = false;
 			// CreateFlatButton returns the button to use from here on. The field is reassigned, so
 			// Click and Mouse handlers are attached only after this point.
-			btnConjureMode = XFormUtility.CreateFlatButton(btnConjureMode, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.ConjureMode"), ref dummy);
-			if(!dummy)
+			btnConjureMode = XFormUtility.CreateFlatButton(btnConjureMode, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.ConjureMode"), ref toolTipShown);
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnConjureMode, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.ConjureMode"));
-			btnEditMode = XFormUtility.CreateFlatButton(btnEditMode, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.EditMode"), ref dummy);
+			btnEditMode = XFormUtility.CreateFlatButton(btnEditMode, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.EditMode"), ref toolTipShown);
 			btnEditMode.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnEditMode, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.EditMode"));
-			btnPrevPage = XFormUtility.CreateFlatButton(btnPrevPage, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.PagePrev"), ref dummy);
+			btnPrevPage = XFormUtility.CreateFlatButton(btnPrevPage, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.PagePrev"), ref toolTipShown);
 			btnPrevPage.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnPrevPage, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.PagePrev"));
-			btnNextPage = XFormUtility.CreateFlatButton(btnNextPage, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.PageNext"), ref dummy);
+			btnNextPage = XFormUtility.CreateFlatButton(btnNextPage, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.PageNext"), ref toolTipShown);
 			btnNextPage.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnNextPage, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.PageNext"));
 
-			btnInsertAsScene = XFormUtility.CreateFlatButton(btnInsertAsScene, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.InsertAsScene"), ref dummy);
+			btnInsertAsScene = XFormUtility.CreateFlatButton(btnInsertAsScene, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.InsertAsScene"), ref toolTipShown);
 			btnInsertAsScene.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnInsertAsScene, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.InsertAsScene"));
 			btnInsertAsScene.MouseEnter += new EventHandler(btnInsertAsScene_MouseEnter);
 			btnInsertAsScene.MouseLeave += new EventHandler(btnInsertAsScene_MouseLeave);
 
-			btnInsertAsImage = XFormUtility.CreateFlatButton(btnInsertAsImage, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.InsertAsImage"), ref dummy);
+			btnInsertAsImage = XFormUtility.CreateFlatButton(btnInsertAsImage, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.InsertAsImage"), ref toolTipShown);
 			btnInsertAsImage.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnInsertAsImage, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.InsertAsImage"));
 			btnInsertAsImage.MouseEnter += new EventHandler(btnInsertAsImage_MouseEnter);
 			btnInsertAsImage.MouseLeave += new EventHandler(btnInsertAsImage_MouseLeave);
 
-			btnBorderTile = XFormUtility.CreateFlatButton(btnBorderTile, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.ImpassableTile"), ref dummy);
+			btnBorderTile = XFormUtility.CreateFlatButton(btnBorderTile, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.ImpassableTile"), ref toolTipShown);
 			btnBorderTile.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnBorderTile, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.ImpassableTile"));
 			btnBorderTile.MouseEnter += new EventHandler(btnBorderTile_MouseEnter);
 			btnBorderTile.MouseLeave += new EventHandler(btnBorderTile_MouseLeave);
 
-			btnNoneTile = XFormUtility.CreateFlatButton(btnNoneTile, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.NoneTile"), ref dummy);
+			btnNoneTile = XFormUtility.CreateFlatButton(btnNoneTile, false, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.NoneTile"), ref toolTipShown);
 			btnNoneTile.Visible = true;
-			if(!dummy)
+			if(!toolTipShown)
 				toolTip.SetToolTip(btnNoneTile, AssemblyResources.GetString(CultureInfo.CurrentUICulture, "TilesViewer.NoneTile"));
 			btnNoneTile.MouseEnter += new EventHandler(btnNoneTile_MouseEnter);
 			btnNoneTile.MouseLeave += new EventHandler(btnNoneTile_MouseLeave);
