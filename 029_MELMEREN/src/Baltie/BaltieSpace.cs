@@ -898,8 +898,7 @@ namespace MELMEREN.Baltie
                 // Any failure to load or play is traced and shown in a dialog, and null is
                 // returned; nothing is thrown to the caller.
                 DirectX.DirectMusic.MusicSegment sound = new DirectX.DirectMusic.MusicSegment(fileName);
-                DirectX.DirectMusic.MusicSegmentState playstate = sound.Play();
-                return playstate;
+                return sound.Play();
             }
             catch (Exception ex)
             {

@@ -198,8 +198,7 @@ namespace MELMEREN.XSpace
 		{
 			lock(SyncRoot)
 			{
-				object clone = this.MemberwiseClone();
-				return clone;
+				return this.MemberwiseClone();
 			}
 		}
 

@@ -336,8 +336,7 @@ namespace MELMEREN.XSpace
 		{
 			// Shallow copy: every field is copied as is, giving an independent instance that can
 			// be edited without affecting a shared preset.
-			XTextureLayerOperation clone = (XTextureLayerOperation)MemberwiseClone();
-			return clone;
+			return (XTextureLayerOperation)MemberwiseClone();
 		}
 
 	}

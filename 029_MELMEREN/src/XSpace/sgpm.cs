@@ -264,8 +264,7 @@ namespace MELMEREN.XSpace {
             if (loc.IsEmpty) {
                 return null;
             }
-            XModel model = __Get(loc);
-            return model;
+            return __Get(loc);
         }
 
         /// <summary>
