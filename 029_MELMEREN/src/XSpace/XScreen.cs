@@ -800,18 +800,18 @@ public sealed class XScreen : XDisposableObject {
 		multiSample = MultiSampleType.None;
 		multiSampleQuality = 0;
 		// initialize out vars
-		int levels1, levels2;
-		levels1 = levels2 = 0;
+		int resultCode, qualityLevels;
+		resultCode = qualityLevels = 0;
 		// check configuration
 		const MultiSampleType maxMultiSample = MultiSampleType.FourSamples;
 		if(Manager.CheckDeviceMultiSampleType(adapter, deviceType, backBufferFormat, 
-			windowed, maxMultiSample, out levels1, out levels2) && 
+			windowed, maxMultiSample, out resultCode, out qualityLevels) && 
 			Manager.CheckDeviceMultiSampleType(adapter, deviceType, autoDepthStencilFormat, 
-			windowed, maxMultiSample, out levels1, out levels2)) {
+			windowed, maxMultiSample, out resultCode, out qualityLevels)) {
 			multiSample = maxMultiSample;
 			// Quality levels are counted from zero, so the highest usable level is the count minus
 			// one. Three levels give a quality of 2.
-			multiSampleQuality = levels2 - 1;
+			multiSampleQuality = qualityLevels - 1;
 		}
 		
 		// When four samples are not supported, two samples are tried instead and used when
@@ -820,11 +820,11 @@ public sealed class XScreen : XDisposableObject {
 			// check configuration again with the lower sample count
 			const MultiSampleType minMultiSample = MultiSampleType.TwoSamples;
 			if (Manager.CheckDeviceMultiSampleType(adapter, deviceType, backBufferFormat, 
-				windowed, minMultiSample, out levels1, out levels2) &&
+				windowed, minMultiSample, out resultCode, out qualityLevels) &&
 				Manager.CheckDeviceMultiSampleType(adapter, deviceType, autoDepthStencilFormat, 
-				windowed, minMultiSample, out levels1, out levels2)) {
+				windowed, minMultiSample, out resultCode, out qualityLevels)) {
 				multiSample = minMultiSample;
-				multiSampleQuality = levels2 - 1;
+				multiSampleQuality = qualityLevels - 1;
 			}
 		}
 	}
