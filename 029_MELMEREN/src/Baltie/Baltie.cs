@@ -1616,20 +1616,20 @@ namespace MELMEREN.Baltie
 
 		void AnimationWalkHandler(XAnimationMeshSprite.AnimationHandlerInfo info)
 		{
-			AnimationWalkInfo info1 = (AnimationWalkInfo)info;
-			if (info1.Sprite == null)
-				Sprite.Position = info1.StartPos + info1.PosDelta * (float)info1.RelativeTime;
+			AnimationWalkInfo walkInfo = (AnimationWalkInfo)info;
+			if (walkInfo.Sprite == null)
+				Sprite.Position = walkInfo.StartPos + walkInfo.PosDelta * (float)walkInfo.RelativeTime;
 			else
-				info1.Sprite.Position = info1.StartPos + info1.PosDelta * (float)info1.RelativeTime;
+				walkInfo.Sprite.Position = walkInfo.StartPos + walkInfo.PosDelta * (float)walkInfo.RelativeTime;
 		}
 
 		void AnimationTurnHandler(XAnimationMeshSprite.AnimationHandlerInfo info)
 		{
-			AnimationTurnInfo info1 = (AnimationTurnInfo)info;
-			if (info1.Sprite == null)
-				__ThisSpriteSetOrientation(Sprite, info1.StartAngle + info1.AngleDelta * (float)info1.RelativeTime);
+			AnimationTurnInfo turnInfo = (AnimationTurnInfo)info;
+			if (turnInfo.Sprite == null)
+				__ThisSpriteSetOrientation(Sprite, turnInfo.StartAngle + turnInfo.AngleDelta * (float)turnInfo.RelativeTime);
 			else
-				__ThisSpriteSetOrientation(info1.Sprite, info1.StartAngle + info1.AngleDelta * (float)info1.RelativeTime);
+				__ThisSpriteSetOrientation(turnInfo.Sprite, turnInfo.StartAngle + turnInfo.AngleDelta * (float)turnInfo.RelativeTime);
 		}
 
 		void InitAnimationHandlers()
