@@ -626,11 +626,11 @@ namespace MELMEREN.XSpace
 			{
 				state.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Disable;
 
-				Microsoft.DirectX.Direct3D.TextureStateManager		state9;
+				Microsoft.DirectX.Direct3D.TextureStateManager		deviceState;
 				
-				state9					= device.TextureState[i];
+				deviceState					= device.TextureState[i];
 
-				state9.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Disable;
+				deviceState.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Disable;
 			}
 		}
 
@@ -700,15 +700,15 @@ namespace MELMEREN.XSpace
 
 				operation.SetRenderTextureOperation(screen, i, caps, state);
 
-				Microsoft.DirectX.Direct3D.TextureStateManager		state9;
+				Microsoft.DirectX.Direct3D.TextureStateManager		deviceState;
 				
-				state9					= device.TextureState[i];
+				deviceState					= device.TextureState[i];
 
 				if (state.TextureCoordinateIndex != coordinateIndex)
 				{
 					state.TextureCoordinateIndex	= coordinateIndex;
 
-					state9.TextureCoordinateIndex	= coordinateIndex;
+					deviceState.TextureCoordinateIndex	= coordinateIndex;
 				}
 
 				NeedValidTransform();
@@ -720,7 +720,7 @@ namespace MELMEREN.XSpace
 					{
 						state.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Disable;
 
-						state9.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Disable;
+						deviceState.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Disable;
 					}
 				}
 				else
@@ -729,7 +729,7 @@ namespace MELMEREN.XSpace
 					{
 						state.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Count2;
 
-						state9.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Count2;
+						deviceState.TextureTransform	= Microsoft.DirectX.Direct3D.TextureTransform.Count2;
 					}
 
 					// Texture0 + i picks the transform slot for stage i.
