@@ -3495,20 +3495,20 @@ namespace MELMEREN.XSpace
                 // because the 3DS data read here holds no normals.
                 mesh.ComputeNormals();
                 // At least one subset is created even when the file defines no material.
-                XMaterialMesh mesh2 = new XMaterialMesh(mesh, (this.materials.Count == 0) ? 1 : this.materials.Count);
-                for (int index = 0; index < mesh2.Subsets.Length; index++)
+                XMaterialMesh materialMesh = new XMaterialMesh(mesh, (this.materials.Count == 0) ? 1 : this.materials.Count);
+                for (int index = 0; index < materialMesh.Subsets.Length; index++)
                 {
                     // AttributeId is the index the MSH_MAT_GROUP handler stored, so it maps
                     // straight back into the materials list.
-                    if (mesh2.Subsets[index].AttributeId < this.materials.Count)
+                    if (materialMesh.Subsets[index].AttributeId < this.materials.Count)
                     {
-                        mesh2.Subsets[index].Material = this.materials[mesh2.Subsets[index].AttributeId];
+                        materialMesh.Subsets[index].Material = this.materials[materialMesh.Subsets[index].AttributeId];
                     }
                 }
                 // The MESH_MATRIX read last is applied to the whole mesh. With several objects,
                 // only the final matrix takes effect. Without the chunk it stays identity.
-                mesh2.Transform(this.meshTransform);
-                return mesh2;
+                materialMesh.Transform(this.meshTransform);
+                return materialMesh;
             }
             
             // Private long ReadChunk(BinaryReader r)
