@@ -265,29 +265,29 @@ namespace MELMEREN.ModelEditor
                                 // along X, three along Y, three along Z.
                                 int n = seg*9 + 8;
 
-                                float tmpV =  x_len * (seg+1);
+                                float offset =  x_len * (seg+1);
                                 buffer[n].Position = 
-                                    new Vector3(vertices[0].X + tmpV, vertices[0].Y, vertices[0].Z);
+                                    new Vector3(vertices[0].X + offset, vertices[0].Y, vertices[0].Z);
                                 buffer[n+1].Position =
-                                    new Vector3(vertices[4].X + tmpV, vertices[4].Y, vertices[4].Z);
+                                    new Vector3(vertices[4].X + offset, vertices[4].Y, vertices[4].Z);
                                 buffer[n+2].Position =
-                                    new Vector3(vertices[5].X + tmpV, vertices[5].Y, vertices[5].Z);
+                                    new Vector3(vertices[5].X + offset, vertices[5].Y, vertices[5].Z);
 
-                                tmpV = y_len * (seg+1);
+                                offset = y_len * (seg+1);
                                 buffer[n+3].Position =
-                                    new Vector3(vertices[5].X, vertices[5].Y + tmpV, vertices[5].Z);
+                                    new Vector3(vertices[5].X, vertices[5].Y + offset, vertices[5].Z);
                                 buffer[n+4].Position =
-                                    new Vector3(vertices[4].X, vertices[4].Y + tmpV, vertices[4].Z);
+                                    new Vector3(vertices[4].X, vertices[4].Y + offset, vertices[4].Z);
                                 buffer[n+5].Position =
-                                    new Vector3(vertices[7].X, vertices[7].Y + tmpV, vertices[7].Z);
+                                    new Vector3(vertices[7].X, vertices[7].Y + offset, vertices[7].Z);
 
-                                tmpV = z_len * (seg+1);
+                                offset = z_len * (seg+1);
                                 buffer[n+6].Position =
-                                    new Vector3(vertices[1].X, vertices[1].Y, vertices[1].Z + tmpV);
+                                    new Vector3(vertices[1].X, vertices[1].Y, vertices[1].Z + offset);
                                 buffer[n+7].Position =
-                                    new Vector3(vertices[5].X, vertices[5].Y, vertices[5].Z + tmpV);
+                                    new Vector3(vertices[5].X, vertices[5].Y, vertices[5].Z + offset);
                                 buffer[n+8].Position =
-                                    new Vector3(vertices[6].X, vertices[6].Y, vertices[6].Z + tmpV);
+                                    new Vector3(vertices[6].X, vertices[6].Y, vertices[6].Z + offset);
 
                                 numVertices += 9;
                             }
