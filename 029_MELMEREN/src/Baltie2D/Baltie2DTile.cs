@@ -20,9 +20,9 @@ namespace MELMEREN.Baltie2D
         /// instances taken from specialBank.
         /// </summary>
         public static readonly Baltie2DTile
-                        None = specialBank[0],
-                        Border = specialBank[-1],
-                        Impassable = specialBank[-2];
+                        None = specialBank[Baltie2DSpecialTiles.NoneNum],
+                        Border = specialBank[Baltie2DSpecialTiles.BorderNum],
+                        Impassable = specialBank[Baltie2DSpecialTiles.ImpassableNum];
         internal Baltie2DTiles tiles;
         internal int index;
         internal bool setTransparent;
@@ -251,7 +251,7 @@ namespace MELMEREN.Baltie2D
         {
             int i = this.BankIndex;
             // None, Border and Impassable have no image and are never transparent.
-            if (i == 0 || i == -1 || i == -2)
+            if (i == Baltie2DSpecialTiles.NoneNum || i == Baltie2DSpecialTiles.BorderNum || i == Baltie2DSpecialTiles.ImpassableNum)
                 return false;
             if (this.tiles is Baltie2DImageTiles)
             {
@@ -288,11 +288,11 @@ namespace MELMEREN.Baltie2D
                 // The special tiles are recognised by reference first, because their set is not a
                 // regular bank member.
                 if (object.ReferenceEquals(this, Baltie2DTile.Border))
-                    return -1;
+                    return Baltie2DSpecialTiles.BorderNum;
                 if (object.ReferenceEquals(this, Baltie2DTile.Impassable))
-                    return -2;
+                    return Baltie2DSpecialTiles.ImpassableNum;
                 if (object.ReferenceEquals(this, Baltie2DTile.None))
-                    return 0;
+                    return Baltie2DSpecialTiles.NoneNum;
                 Baltie2DTilesBank bank = Baltie2DTilesBank.Instance;
                 int offset = bank.GetTilesOffset(this.tiles);
                 // A set not registered in the bank gives a negative number, for example local
@@ -365,7 +365,7 @@ namespace MELMEREN.Baltie2D
         /// </summary>
         public bool ToBoolean(IFormatProvider provider)
         {
-            return this.BankIndex != 0;
+            return this.BankIndex != Baltie2DSpecialTiles.NoneNum;
         }
         public byte ToByte(IFormatProvider provider)
         {

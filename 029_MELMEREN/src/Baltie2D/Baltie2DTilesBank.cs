@@ -639,11 +639,11 @@ namespace MELMEREN.Baltie2D
 					Load();
 					// -1 and -2 are the only negative numbers with their own meaning. Every other
 					// negative number, like 0, maps to None.
-					if ( tile == -1 )
+					if ( tile == Baltie2DSpecialTiles.BorderNum )
 						return Baltie2DTile.Border;
-					else if ( tile == -2 )
+					else if ( tile == Baltie2DSpecialTiles.ImpassableNum )
 						return Baltie2DTile.Impassable;
-					else if ( tile == 0 )
+					else if ( tile == Baltie2DSpecialTiles.NoneNum )
 						return Baltie2DTile.None;
 					else if ( tile < 0 )
 						return Baltie2DTile.None;
