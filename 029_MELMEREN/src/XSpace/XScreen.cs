@@ -724,11 +724,11 @@ public sealed class XScreen : XDisposableObject {
 			DepthFormat.D24X4S4, 
 			DepthFormat.D15S1})
 		{
-			int num;
+			int resultCode;
 			if (Manager.CheckDeviceFormat(adapter, deviceType, adapterFormat, 
-				Usage.DepthStencil, ResourceType.Surface, format, out num) && 
+				Usage.DepthStencil, ResourceType.Surface, format, out resultCode) && 
 				Manager.CheckDepthStencilMatch(adapter, deviceType, adapterFormat, 
-				bufferFormat, format, out num) && num == 0) 
+				bufferFormat, format, out resultCode) && resultCode == 0) 
 			{
 				result = format;
 				break;
@@ -744,12 +744,12 @@ public sealed class XScreen : XDisposableObject {
 			DepthFormat.D16Lockable,
 			DepthFormat.D16}) 
 		{
-			int num;
+			int resultCode;
 			Manager.CheckDepthStencilMatch(adapter, deviceType, 
-				adapterFormat, bufferFormat, format, out num);
+				adapterFormat, bufferFormat, format, out resultCode);
 			// Only the match result is checked here, not CheckDeviceFormat. When nothing matches,
 			// the return value is the zero format.
-			if(num == 0) {
+			if(resultCode == 0) {
 				result = format;
 				break;
 			}
@@ -800,18 +800,18 @@ public sealed class XScreen : XDisposableObject {
 		multiSample = MultiSampleType.None;
 		multiSampleQuality = 0;
 		// initialize out vars
-		int levels1, levels2;
-		levels1 = levels2 = 0;
+		int resultCode, qualityLevels;
+		resultCode = qualityLevels = 0;
 		// check configuration
 		const MultiSampleType maxMultiSample = MultiSampleType.FourSamples;
 		if(Manager.CheckDeviceMultiSampleType(adapter, deviceType, backBufferFormat, 
-			windowed, maxMultiSample, out levels1, out levels2) && 
+			windowed, maxMultiSample, out resultCode, out qualityLevels) && 
 			Manager.CheckDeviceMultiSampleType(adapter, deviceType, autoDepthStencilFormat, 
-			windowed, maxMultiSample, out levels1, out levels2)) {
+			windowed, maxMultiSample, out resultCode, out qualityLevels)) {
 			multiSample = maxMultiSample;
 			// Quality levels are counted from zero, so the highest usable level is the count minus
 			// one. Three levels give a quality of 2.
-			multiSampleQuality = levels2 - 1;
+			multiSampleQuality = qualityLevels - 1;
 		}
 		
 		// When four samples are not supported, two samples are tried instead and used when
@@ -820,11 +820,11 @@ public sealed class XScreen : XDisposableObject {
 			// check configuration again with the lower sample count
 			const MultiSampleType minMultiSample = MultiSampleType.TwoSamples;
 			if (Manager.CheckDeviceMultiSampleType(adapter, deviceType, backBufferFormat, 
-				windowed, minMultiSample, out levels1, out levels2) &&
+				windowed, minMultiSample, out resultCode, out qualityLevels) &&
 				Manager.CheckDeviceMultiSampleType(adapter, deviceType, autoDepthStencilFormat, 
-				windowed, minMultiSample, out levels1, out levels2)) {
+				windowed, minMultiSample, out resultCode, out qualityLevels)) {
 				multiSample = minMultiSample;
-				multiSampleQuality = levels2 - 1;
+				multiSampleQuality = qualityLevels - 1;
 			}
 		}
 	}
@@ -1009,13 +1009,13 @@ public sealed class XScreen : XDisposableObject {
 							String pixelFormatError = AssemblyResources.GetString(CultureInfo.CurrentUICulture, "XScreen.CreateWDeviceError");
 							// check if the pixel format is wrong
 							try {
-								int num;
+								int resultCode;
 								// With a desktop of 3 bytes per pixel or more, while the hardware
 								// device accepts a 16-bit R5G6B5 windowed mode, the alternate
 								// message, which points at the pixel format, is shown instead.
 								if (XSpaceUtility.GetPixelByteSize(mode.Format) >= 3 && 
 									Manager.CheckDeviceType(adapter.Adapter, DeviceType.Hardware, 
-									Format.R5G6B5, Format.Unknown, true, out num)) 
+									Format.R5G6B5, Format.Unknown, true, out resultCode)) 
 								{
 									pixelFormatError = AssemblyResources.GetString(CultureInfo.CurrentUICulture, "XScreen.CreateWDeviceError2");
 								}
