@@ -243,8 +243,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
       // Maps the mouse Y to a row, taking the scroll margin into account; rows above the content
       // give a negative row, which is skipped below.
-      int yaa = e.Y - BaltieEditorControl.AutoScrollMarginPosition.Y;
-      int row = yaa / BaltieEditorControl.EditorGridHeight;
+      int contentY = e.Y - BaltieEditorControl.AutoScrollMarginPosition.Y;
+      int row = contentY / BaltieEditorControl.EditorGridHeight;
       // Starting row
       startLine = row;
 
@@ -337,8 +337,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
       }
       else 
       {
-        int yaa = e.Y - BaltieEditorControl.AutoScrollMarginPosition.Y;
-        int row = yaa / BaltieEditorControl.EditorGridHeight;
+        int contentY = e.Y - BaltieEditorControl.AutoScrollMarginPosition.Y;
+        int row = contentY / BaltieEditorControl.EditorGridHeight;
 
         // Shower breakpoint eller legger til nye.
         if (row >= 0 && BaltieEditorControl.Rows.Count > row)
