@@ -46,7 +46,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs {
                 var gcIndex = Index;
                 // The glyphs after the keyword are copied out before removal, so they can be put
                 // back after the closing brace.
-                var rrr = GlyphCollection.ToArray(Index + 1);
+                var followingGlyphs = GlyphCollection.ToArray(Index + 1);
                 GlyphCollection.RemoveRange(Index + 1);
                 GlyphCollection.Insert(gcIndex + 1, GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Left)));
                 GlyphCollection.Insert(gcIndex + 2, GlyphFactory.CreateInstance(new RoundBracketCommand(IconDirection.Right)));
@@ -61,7 +61,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs {
                 // moved glyphs from position 3 on.
                 gc.Indent = gcIndex;
                 gc.Insert(gc.Indent, GlyphFactory.CreateInstance(new BraceCommand(IconDirection.Right)));
-                gc.InsertRange(gcIndex + 1, rrr);
+                gc.InsertRange(gcIndex + 1, followingGlyphs);
             }
         }
 
