@@ -474,7 +474,7 @@ namespace MELMEREN.Baltie4.Editor
                     doc.XmlResolver = null;
                     doc.Load(filePath);
 
-                    bool odind = false;
+                    bool found = false;
                     XmlNodeList nodeList = doc.GetElementsByTagName("FakeUnion");
                     foreach (XmlNode curr in nodeList)
                     {
@@ -483,7 +483,7 @@ namespace MELMEREN.Baltie4.Editor
                         if (curr.Attributes["PrototypeName"] != null
                             && string.Compare(curr.Attributes["PrototypeName"].Value, tbName.Text, true, CultureInfo.InvariantCulture) == 0)
                         {
-                            odind = true;
+                            found = true;
                             // Only attributes already present on a matching node are overwritten.
                             // Missing ones are not added.
                             if (curr.Attributes["CommandNames"] != null)
@@ -497,7 +497,7 @@ namespace MELMEREN.Baltie4.Editor
                         }
                     }
 
-                    if (!odind)
+                    if (!found)
                     {
                         XmlElement fIP = doc.CreateElement("FakeUnion");
                         XmlAttribute attPrototypeName = doc.CreateAttribute("PrototypeName");
