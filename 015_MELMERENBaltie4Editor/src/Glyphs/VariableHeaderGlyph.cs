@@ -302,15 +302,15 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			Glyph variablecall = GlyphFactory.CreateInstance(VariableCallCommand.FromVariableHeaderCommand(((VariableHeaderGlyph) glyphs[0]).VariableHeaderCommand));
             // Every selected glyph after the header, such as brackets, is cloned behind the new
             // call so that the dragged result keeps them.
-            Glyph[] glyphz = new Glyph[glyphs.Length];
-            glyphz[0] = variablecall;
+            Glyph[] dragGlyphs = new Glyph[glyphs.Length];
+            dragGlyphs[0] = variablecall;
 
-            for (int i = 1; glyphz.Length > i; i++)
+            for (int i = 1; dragGlyphs.Length > i; i++)
             {
-                glyphz[i] = glyphs[i].Clone();
+                dragGlyphs[i] = glyphs[i].Clone();
             }
 
-            editor.SimpleDragDropController.DoDragDrop(glyphz);
+            editor.SimpleDragDropController.DoDragDrop(dragGlyphs);
         }
 
         #endregion
