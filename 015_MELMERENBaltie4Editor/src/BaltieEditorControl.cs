@@ -4076,12 +4076,12 @@ namespace MELMEREN.Baltie4.Editor {
 				// glyphs[k] is the original of clone k. For [A,B], where A gives two clones and B
 				// none, this returns [A1,A2] and leaves glyphs as [A,A]. Clones are never
 				// temporary.
-				Glyph[] pom = glyphs[i].CreateDragDropClone();
-				if(pom != null) {
-					for(int j = 0; j < pom.Length; j++) {
-						cloned.Add(pom[j]);
+				Glyph[] dragClones = glyphs[i].CreateDragDropClone();
+				if(dragClones != null) {
+					for(int j = 0; j < dragClones.Length; j++) {
+						cloned.Add(dragClones[j]);
 						newGlyphs.Add(glyphs[i]);
-						BaltieEditorControl.SetInActiveGlyph(pom[j], false);
+						BaltieEditorControl.SetInActiveGlyph(dragClones[j], false);
 					}
 				}
 			}
