@@ -61,11 +61,11 @@ namespace MELMEREN.Baltie4.Editor
 			bool canNotify = effects == SpecialDragDropEffects.Move || effects == SpecialDragDropEffects.Copy;
 			if (canNotify)
 			{
-				AfterDragDropEventArgs tmp = new AfterDragDropEventArgs(glyphs, effects);
+				AfterDragDropEventArgs args = new AfterDragDropEventArgs(glyphs, effects);
 				// Glyphs whose Editor is null are skipped, since they never landed in an editor.
 				foreach (Glyph g in glyphs)
 					if (g.Editor != null) 
-						g.AfterDragDrop(tmp);
+						g.AfterDragDrop(args);
 			}
 			// Closes the undo group opened in StartDragDrop, whatever the drag result.
 			editor.UndoRedoEngine.EndUndoRedoOperation();
@@ -375,12 +375,12 @@ namespace MELMEREN.Baltie4.Editor
 
 		public bool Delete(Glyph[] glyphs) 
 		{
-			bool flag = editor.RemoveGlyphs(glyphs);
+			bool removed = editor.RemoveGlyphs(glyphs);
 			// The selection is cleared only when something was removed.
-			if (flag) 
+			if (removed) 
 			{
 				editor.SetSelection(null,null);
-				return flag;			
+				return removed;			
 			}
 			return false;
 		}
