@@ -231,13 +231,13 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		bool MatchCommandName( IconCommand command, string text )
 		{
 			// Get the correct string to match.
-			string str1 = command.ToolTip;
-			string str2 = command.ToolTipDescription;
+			string toolTip = command.ToolTip;
+			string toolTipDescription = command.ToolTipDescription;
 
-			if ( str1 != null && Compare( str1, text ) )
+			if ( toolTip != null && Compare( toolTip, text ) )
 				return true;
 
-			if ( str2 != null && Compare( str2, text ) )
+			if ( toolTipDescription != null && Compare( toolTipDescription, text ) )
 				return true;
 
 			return false;
