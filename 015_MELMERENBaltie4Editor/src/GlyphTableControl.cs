@@ -130,8 +130,8 @@ namespace MELMEREN.Baltie4.Editor
 					// to None, so no placement follows.
 					if (e.Data.GetDataPresent(DataFormatName))
 					{
-						GlyphExchange obj = GlyphExchange.FromDataObject(e.Data, DataFormatName);
-						if (obj == null)
+						GlyphExchange exchange = GlyphExchange.FromDataObject(e.Data, DataFormatName);
+						if (exchange == null)
 						{
 							e.Effect = DragDropEffects.None;
 							return;
@@ -1106,9 +1106,9 @@ namespace MELMEREN.Baltie4.Editor
 				// is dragged so the table keeps its own glyph.
 				if (dragDropGroups || !(HighlightCell.Glyph is FakeUnionGlyph))
 				{
-					Glyph[] obj =  BaltieEditorControl.CreateGlyphsClone(new Glyph[]{HighlightCell.Glyph});
-					if (obj != null && obj.Length > 0)
-						this.SimpleDragDropController.DoDragDrop(obj[0], new EventHandler(_OnContextMenu));
+					Glyph[] clones =  BaltieEditorControl.CreateGlyphsClone(new Glyph[]{HighlightCell.Glyph});
+					if (clones != null && clones.Length > 0)
+						this.SimpleDragDropController.DoDragDrop(clones[0], new EventHandler(_OnContextMenu));
 				}
 			}
 		}
