@@ -1475,8 +1475,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				info.BrushOffset = (int)theRectangle.Top % EditorGridHeight;
 			}
 
-			bool lclr = false;
-			bool lcrr = false;
+			bool leftInset = false;
+			bool rightInset = false;
 
 			// A rounded left edge whose background bit is not set is drawn inset by half a pixel,
 			// leaving room for the edge lines drawn below. Otherwise the fill extends half a pixel
@@ -1485,9 +1485,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			bool lcr = ((state & DrawGlyphState.DrawLeftRound) != 0);
 			if (lcr == true)
 			{
-				lclr = (((state & DrawGlyphState.DrawLeftRoundBackground) != DrawGlyphState.DrawLeftRoundBackground));
+				leftInset = (((state & DrawGlyphState.DrawLeftRoundBackground) != DrawGlyphState.DrawLeftRoundBackground));
 			}
-			if (lclr == true)
+			if (leftInset == true)
 			{
 				
 
@@ -1506,9 +1506,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			bool rcr = ((state & DrawGlyphState.DrawRightRound) != 0);
 			if (rcr == true)
 			{
-				lcrr = (((state & DrawGlyphState.DrawRightRoundBackground) != DrawGlyphState.DrawRightRoundBackground));
+				rightInset = (((state & DrawGlyphState.DrawRightRoundBackground) != DrawGlyphState.DrawRightRoundBackground));
 			}
-			if (lcrr == true)
+			if (rightInset == true)
 			{
 				theRectangle.Width -= 0.5f;
 			}
@@ -1536,9 +1536,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			if (zoommed == false)
 			{
 				g.DrawLine(info.ColorPenC,
-					theRectangle.X + 1 - ((lclr == true) ? 0 : 1),
+					theRectangle.X + 1 - ((leftInset == true) ? 0 : 1),
 					theRectangle.Y,
-					theRectangle.Right - 2 + ((lcrr == true) ? 0 : 1),
+					theRectangle.Right - 2 + ((rightInset == true) ? 0 : 1),
 					theRectangle.Y
 					);
 
@@ -1562,16 +1562,16 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				}
 
 				g.DrawLine(info.ColorPenD,
-					theRectangle.Right - 3 + ((lcrr == true) ? 0 : 2),
+					theRectangle.Right - 3 + ((rightInset == true) ? 0 : 2),
 					theRectangle.Bottom - 2,
-					theRectangle.X + 1 - ((lclr == true) ? 0 : 1),
+					theRectangle.X + 1 - ((leftInset == true) ? 0 : 1),
 					theRectangle.Bottom - 2
 					);
 
 				g.DrawLine(info.ColorPenC,
-					theRectangle.Right - 2 + ((lcrr == true) ? 0 : 1),
+					theRectangle.Right - 2 + ((rightInset == true) ? 0 : 1),
 					theRectangle.Bottom - 1,
-					theRectangle.X + 1 - ((lclr == true) ? 0 : 1),
+					theRectangle.X + 1 - ((leftInset == true) ? 0 : 1),
 					theRectangle.Bottom - 1
 					);
 
@@ -1602,9 +1602,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			else
 			{
 				g.DrawLine(info.ColorPenC,
-					theRectangle.X + 1.5f - ((lclr == true) ? 0 : 1),
+					theRectangle.X + 1.5f - ((leftInset == true) ? 0 : 1),
 					theRectangle.Y + 0.5f,
-					theRectangle.Right - 1.5f + ((lcrr == true) ? 0 : 1),
+					theRectangle.Right - 1.5f + ((rightInset == true) ? 0 : 1),
 					theRectangle.Y + 0.5f
 					);
 
@@ -1626,16 +1626,16 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				}
 
 				g.DrawLine(info.ColorPenD,
-					theRectangle.Right - 2.5f + ((lcrr == true) ? 0 : 2),
+					theRectangle.Right - 2.5f + ((rightInset == true) ? 0 : 2),
 					theRectangle.Bottom - 1.5f,
-					theRectangle.X + 1.5f - ((lclr == true) ? 0 : 1),
+					theRectangle.X + 1.5f - ((leftInset == true) ? 0 : 1),
 					theRectangle.Bottom - 1.5f
 					);
 
 				g.DrawLine(info.ColorPenC,
-					theRectangle.Right - 1.5f + ((lcrr == true) ? 0 : 1),
+					theRectangle.Right - 1.5f + ((rightInset == true) ? 0 : 1),
 					theRectangle.Bottom - 0.5f,
-					theRectangle.X + 1.5f - ((lclr == true) ? 0 : 1),
+					theRectangle.X + 1.5f - ((leftInset == true) ? 0 : 1),
 					theRectangle.Bottom - 0.5f
 					);
 
