@@ -452,8 +452,8 @@ namespace MELMEREN.Baltie4.Editor
                             // Cell coordinates are turned into client pixels with the scroll
                             // offset and a 1-pixel nudge, so the hit test lands inside the cell
                             // and not on its edge.
-                            Glyph temp = GetGlyphAt(mouseX * EditorGridWidth + AutoScrollPosition.X + 1, mouseY * EditorGridHeight + AutoScrollPosition.Y + 1);
-                            if (temp != null)
+                            Glyph cellGlyph = GetGlyphAt(mouseX * EditorGridWidth + AutoScrollPosition.X + 1, mouseY * EditorGridHeight + AutoScrollPosition.Y + 1);
+                            if (cellGlyph != null)
                             {
                                 // Shifts each neighbour one cell toward the source, walking from
                                 // the source toward the target, and then places the dragged glyph
@@ -485,7 +485,7 @@ namespace MELMEREN.Baltie4.Editor
                                     mouseX = offsetX;
                                     mouseY = offsetY;
                                 }
-                                SetGlyphAt(temp, targetX, targetY);
+                                SetGlyphAt(cellGlyph, targetX, targetY);
                             }
                         }
                         else if (GlyphClicked != null && dragCellTarget==null)
@@ -547,14 +547,14 @@ namespace MELMEREN.Baltie4.Editor
                         // cell. Commands has an entry for every cell, empty ones included, so an
                         // empty cell is just skipped. Every glyph whose name matches the clicked
                         // one gets marked as Selected.
-                        Glyph temp = GetGlyphAt((i % GlyphsPerLine) * EditorGridWidth + 5, (i / GlyphsPerLine) * EditorGridHeight + 5);
-                        if (temp != null)
+                        Glyph cellGlyph = GetGlyphAt((i % GlyphsPerLine) * EditorGridWidth + 5, (i / GlyphsPerLine) * EditorGridHeight + 5);
+                        if (cellGlyph != null)
                         {
-                            if (temp.IconCommand.Matchs(GlyphClicked.IconCommand, ss))
+                            if (cellGlyph.IconCommand.Matchs(GlyphClicked.IconCommand, ss))
                             {
                                 // Only adds the Selected flag. The XOR is applied only when the
                                 // flag is clear, so it can never remove selection.
-                                if ((temp.state & DrawGlyphState.Selected) == 0)temp.state ^= DrawGlyphState.Selected;
+                                if ((cellGlyph.state & DrawGlyphState.Selected) == 0)cellGlyph.state ^= DrawGlyphState.Selected;
                             }
                         }
                     }
@@ -1618,10 +1618,10 @@ namespace MELMEREN.Baltie4.Editor
                             line++;
                         }
                         
-                        Glyph temp = listGroupsTableControl.GetGlyphAt((index) * listGroupsTableControl.EditorGridWidth + 5 , (line) * listGroupsTableControl.EditorGridHeight+ 5);
-                        if (temp != null)
+                        Glyph cellGlyph = listGroupsTableControl.GetGlyphAt((index) * listGroupsTableControl.EditorGridWidth + 5 , (line) * listGroupsTableControl.EditorGridHeight+ 5);
+                        if (cellGlyph != null)
                         {
-                            if (e.DraggedGlyph.IconCommand.Matchs(temp.IconCommand , ss))
+                            if (e.DraggedGlyph.IconCommand.Matchs(cellGlyph.IconCommand , ss))
                             {
                                 bool allow = true;
                                 foreach (IconCommand com in glyphTableControl.Commands)
@@ -1629,13 +1629,13 @@ namespace MELMEREN.Baltie4.Editor
                                     // The dragged command itself is left out by reference, so only
                                     // a second copy in the design table keeps the list entry
                                     // commented.
-                                    if ((com != null) && com.Matchs(temp.IconCommand, ss) && com != e.DraggedGlyph.IconCommand)
+                                    if ((com != null) && com.Matchs(cellGlyph.IconCommand, ss) && com != e.DraggedGlyph.IconCommand)
                                     {
                                         allow = false;
                                         break;
                                     }
                                 }
-                                if (allow == true) temp.IsCommented=false;
+                                if (allow == true) cellGlyph.IsCommented=false;
                             }
                         }
                     }                   
@@ -1754,20 +1754,20 @@ namespace MELMEREN.Baltie4.Editor
                     line++;
                 }
 
-                Glyph temp = listGroupsTableControl.GetGlyphAt((index) * listGroupsTableControl.EditorGridWidth + 5, (line) * listGroupsTableControl.EditorGridHeight + 5);
-                if (temp != null)
+                Glyph cellGlyph = listGroupsTableControl.GetGlyphAt((index) * listGroupsTableControl.EditorGridWidth + 5, (line) * listGroupsTableControl.EditorGridHeight + 5);
+                if (cellGlyph != null)
                 {
                     bool comment = false;
                     foreach (IconCommand com in glyphTableControl.Commands)
                     {
-                        if ((com != null) && com.Matchs(temp.IconCommand, ss))
+                        if ((com != null) && com.Matchs(cellGlyph.IconCommand, ss))
                         {
                             comment = true;
                             break;
                         }
                     }
-                    if (comment== true) temp.IsCommented = true;
-                    else temp.IsCommented = false;
+                    if (comment== true) cellGlyph.IsCommented = true;
+                    else cellGlyph.IsCommented = false;
                 }
             }
             
