@@ -185,8 +185,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 		public Glyph GetVirtualEndOfBlockGlyph ()
 		{
-			bool temp ;
-			return GetVirtualEndOfBlockGlyph ( out temp ) ;
+			bool isVirtual ;
+			return GetVirtualEndOfBlockGlyph ( out isVirtual ) ;
 		}
 
 		public Glyph GetVirtualEndOfBlockGlyph ( out bool isVirtual )
@@ -207,8 +207,8 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 		public Glyph GetVirtualEndOfLineGlyph ( GlyphCollection rowToCheck )
 		{
-			bool temp ;
-			return GetVirtualEndOfLineGlyph ( rowToCheck , out temp ) ;
+			bool isVirtual ;
+			return GetVirtualEndOfLineGlyph ( rowToCheck , out isVirtual ) ;
 		}
 
 
