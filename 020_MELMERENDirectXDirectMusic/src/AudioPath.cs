@@ -42,9 +42,7 @@ namespace MELMEREN.DirectX.DirectMusic
 		{
 			get
 			{
-				var result = this.enabled;
-
-				return result;
+				return this.enabled;
 			}
 		}
 
@@ -58,9 +56,7 @@ namespace MELMEREN.DirectX.DirectMusic
       {
          get
          {
-				var result = this.channelCount;
-
-				return result;
+				return this.channelCount;
          }
       }
 

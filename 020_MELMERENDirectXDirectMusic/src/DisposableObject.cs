@@ -29,8 +29,7 @@ namespace MELMEREN.DirectX.DirectMusic
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool result = disposed;
-                return result;
+                return disposed;
             }
         }
 

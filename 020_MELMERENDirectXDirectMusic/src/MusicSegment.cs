@@ -43,9 +43,7 @@ namespace MELMEREN.DirectX.DirectMusic
 		public virtual object Clone()
 		{
 			// Bar 0 starts the clone from the beginning of the segment.
-			object clonedSeg = this.Clone(0);
-
-			return clonedSeg;
+			return this.Clone(0);
 		}
 
       #endregion

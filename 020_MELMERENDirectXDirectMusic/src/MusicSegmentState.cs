@@ -33,9 +33,7 @@ namespace MELMEREN.DirectX.DirectMusic
       {
          get
          {
-            var result = segment;
-
-            return result;
+            return segment;
          }
       }
 
