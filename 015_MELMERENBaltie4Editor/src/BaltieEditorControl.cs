@@ -773,8 +773,7 @@ namespace MELMEREN.Baltie4.Editor {
 				glyphs.Add(glyph);
 			}
 
-			Glyph[] glyphArray = glyphs.ToArray();
-			return glyphArray;
+			return glyphs.ToArray();
 		}
 
 

@@ -233,9 +233,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 			{
 				isVirtual = false ;
 
-				Glyph ret = rowToCheck[rowToCheck.Count - 1] ;
-
-				return ret ;
+				return rowToCheck[rowToCheck.Count - 1] ;
 			}
 		}
 	

@@ -171,9 +171,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
                             new CodeCompletion.Resolver(
                             new CodeCompletion.ResolutionContext(obj,
                             new FixedTextLocation(iconCode.ParentTextLocation, coords)));
-                        var result = resolver.ResolveTypeLiteral(LanguageManager.CurrentLanguage.ParseType(control.tbType.Document.Text.Contents));
-
-                        return result;
+                        return resolver.ResolveTypeLiteral(LanguageManager.CurrentLanguage.ParseType(control.tbType.Document.Text.Contents));
 					}
 				}
 				return null;
