@@ -85,17 +85,17 @@ namespace MELMEREN.GAC
       
         try
         {
-          using (RegistryKey visauStudio = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio"))
+          using (RegistryKey visualStudio = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\VisualStudio"))
           {
-            if (visauStudio != null)
+            if (visualStudio != null)
             {
               // A subkey that cannot be read ends this loop, so Visual Studio subkeys that come
               // after it are skipped.
               try
               {
                 // Read the paths from the assembly subkeys. (VS is the standard dir)
-                foreach (string sub in visauStudio.GetSubKeyNames())
-                AddRegistryAssemblyFolders (visauStudio, string.Format (CultureInfo.InvariantCulture, @"{0}\AssemblyFolders", sub), 1);
+                foreach (string sub in visualStudio.GetSubKeyNames())
+                AddRegistryAssemblyFolders (visualStudio, string.Format (CultureInfo.InvariantCulture, @"{0}\AssemblyFolders", sub), 1);
               }
               catch
               {
