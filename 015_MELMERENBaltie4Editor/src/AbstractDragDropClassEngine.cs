@@ -110,7 +110,7 @@ namespace MELMEREN.Baltie4.Editor
 		{
 			if (e.Data == null || !e.Data.GetDataPresent(DataFormatName))
 				return DragDropEffects.None;
-			bool control = (e.KeyState & 8) == 8;
+			bool control = (e.KeyState & MELMEREN.Win32.NativeMethods.MK_CONTROL) == MELMEREN.Win32.NativeMethods.MK_CONTROL;
 			if ((e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move && !control)
 				return DragDropEffects.Move;
 			if ((e.AllowedEffect & DragDropEffects.Copy) == DragDropEffects.Copy)

@@ -237,7 +237,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			{
 				//true, если нажата клавиша Ctrl, иначе false
 				((VariableHeaderGlyph) args.OutputGlyph).supressChangingToCallVariable = 
-					((args.DragEventArgs.KeyState & 8) == 8);
+					((args.DragEventArgs.KeyState & NativeMethods.MK_CONTROL) == NativeMethods.MK_CONTROL);
 			}
 			else
 				((VariableHeaderGlyph) args.OutputGlyph).supressChangingToCallVariable = true;
