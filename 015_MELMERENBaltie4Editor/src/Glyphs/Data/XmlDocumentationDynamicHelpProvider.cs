@@ -119,7 +119,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             {
                 // Fallback when the arguments matched nothing: an overload marked with
                 // DefaultMethodAttribute wins outright. Otherwise the overload with the lowest
-                // CalcMagicNumber score is chosen.
+                // CalcOverloadScore score is chosen.
                 if (current == -1) {
                     int hdmCand = -1;
                     int cand = int.MaxValue;
@@ -134,10 +134,10 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
                             hdmCand = current;
                             break;
                         }
-                        int magicNumber = CalcMagicNumber(cc);
-                        if (magicNumber < cand) {
+                        int score = CalcOverloadScore(cc);
+                        if (score < cand) {
                             candIndex = current;
-                            cand = magicNumber;
+                            cand = score;
                         }
                         ++current;
                     }
@@ -171,7 +171,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
         /// primitives 4, and anything else 8. For example, (string, int) scores 2+3=5, (int) scores
         /// 4+3=7, and (object) scores 4+8=12.
         /// </summary>
-        private int CalcMagicNumber(ICodeCompletionObject cc)
+        private int CalcOverloadScore(ICodeCompletionObject cc)
         {
             if (!cc.Classification.IsFormalParametrized())
                 return -2;
@@ -186,22 +186,22 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             }
             for (int f1 = 0; f1 < pc; ++f1) {
                 ICodeCompletionObject parameterCC = parameters[f1];
-                ICodeCompletionObjectResolution res1 = parameterCC.Type.PreresolvedResolution;
-                if (res1 != null) {
-                    if (res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.stringT.CodeCompletionResolve())) {
+                ICodeCompletionObjectResolution parameterType = parameterCC.Type.PreresolvedResolution;
+                if (parameterType != null) {
+                    if (parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.stringT.CodeCompletionResolve())) {
                         res += 2;
                         continue;
-                    } else if (res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.intT.CodeCompletionResolve())) {
+                    } else if (parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.intT.CodeCompletionResolve())) {
                         res += 3;
                         continue;
-                    } else if (res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.boolT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.charT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.decimalT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.doubleT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.floatT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.longT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.uintT.CodeCompletionResolve())
-                        || res1.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.ulongT.CodeCompletionResolve())) {
+                    } else if (parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.boolT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.charT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.decimalT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.doubleT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.floatT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.longT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.uintT.CodeCompletionResolve())
+                        || parameterType.TypeEquals(LanguageManager.CurrentLanguage.BuiltinTypes.ulongT.CodeCompletionResolve())) {
                         res += 4;
                         continue;
                     }
