@@ -59,12 +59,12 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
                 {
                     // A change is recorded only when at least one of the three values differs.
                     // Closing with everything unchanged adds nothing to the undo history.
-                    bool equlas =
+                    bool unchanged =
                         this.drawTextFormatControl.LineAlignment == DrawTextFormatCommand.LineAlignment.Value
                         && this.drawTextFormatControl.Multiline == DrawTextFormatCommand.Multiline.Value
                         && this.drawTextFormatControl.Alignment == DrawTextFormatCommand.Alignment.Value;
 
-                    if (!equlas)
+                    if (!unchanged)
                     {
                         if (this.EditingGlyph.Editor.CommandManager != null)
                         {
