@@ -119,7 +119,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
             {
                 // Fallback when the arguments matched nothing: an overload marked with
                 // DefaultMethodAttribute wins outright. Otherwise the overload with the lowest
-                // CalcOverloadScore score is chosen.
+                // score (CalcOverloadScore) is chosen.
                 if (current == -1) {
                     int hdmCand = -1;
                     int cand = int.MaxValue;
