@@ -1,3 +1,0 @@
-namespace MELMEREN.TextDocument {
-	using MELMEREN.SourceCode;
-}

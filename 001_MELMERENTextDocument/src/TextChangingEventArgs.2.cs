@@ -1,4 +1,0 @@
-namespace MELMEREN.TextDocument {
-	using MELMEREN.SourceCode;
-
-}
