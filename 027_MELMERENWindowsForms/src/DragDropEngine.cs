@@ -9,8 +9,15 @@ namespace MELMEREN.Windows.Forms {
 	using AxHost = System.Windows.Forms.AxHost;
     using System.Threading;
 	using Timer=System.Timers.Timer;
+	using MELMEREN.XUtility;
 
+	/// <summary>
+	/// Event-style variant of the drag-drop finish notification.
+	/// </summary>
 	public delegate void DragDropFinishedHandler(object sender, DragDropFinishedArgs e);
+	/// <summary>
+	/// Callback form that receives the finish arguments without a sender.
+	/// </summary>
 	public delegate void DragDropFinishedCallback(DragDropFinishedArgs e);
 
     public class DragDropEngine : IMessageFilter {
