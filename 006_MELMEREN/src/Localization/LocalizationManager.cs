@@ -101,13 +101,13 @@ public sealed class LocalizationManager
 		value.Assembly = asm;
 		value.BasePrefix = string.Empty;
 		string[] manifestResourceNames = asm.GetManifestResourceNames();
-		foreach (string text in manifestResourceNames)
+		foreach (string resourceName in manifestResourceNames)
 		{
-			int num = text.IndexOf(DefaultStringsResourceName);
-			if (num >= 0)
+			int prefixLength = resourceName.IndexOf(DefaultStringsResourceName);
+			if (prefixLength >= 0)
 			{
 				// For example, "App.l10n.strings.resources" gives the prefix "App.".
-				value.BasePrefix = text.Substring(0, num);
+				value.BasePrefix = resourceName.Substring(0, prefixLength);
 				break;
 			}
 		}

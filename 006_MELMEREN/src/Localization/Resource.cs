@@ -66,23 +66,23 @@ public class Resource
 		{
 			return text;
 		}
-		int num = 0;
-		while (num != -1)
+		int start = 0;
+		while (start != -1)
 		{
-			num = text.IndexOf("{$", num);
-			if (num != -1)
+			start = text.IndexOf("{$", start);
+			if (start != -1)
 			{
-				int num2 = text.IndexOf('}', num);
-				if (num2 != -1)
+				int end = text.IndexOf('}', start);
+				if (end != -1)
 				{
-					if (text.Length > num2 + 1)
+					if (text.Length > end + 1)
 					{
-						text = text.Substring(0, num) + text.Substring(num2 + 1);
+						text = text.Substring(0, start) + text.Substring(end + 1);
 						continue;
 					}
-					return text.Substring(0, num);
+					return text.Substring(0, start);
 				}
-				return text.Substring(0, num);
+				return text.Substring(0, start);
 			}
 		}
 		return text;

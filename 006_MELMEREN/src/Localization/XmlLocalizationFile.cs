@@ -71,9 +71,9 @@ public class XmlLocalizationFile
 			{
 				xmlLocalizationFile.translation.Validate = GetBooleanValue(document.DocumentElement.Attributes["validate"].InnerText);
 			}
-			catch (Exception value)
+			catch (Exception ex)
 			{
-				Console.Write(value);
+				Console.Write(ex);
 				xmlLocalizationFile.translation.Validate = true;
 			}
 		}
@@ -87,9 +87,9 @@ public class XmlLocalizationFile
 			{
 				xmlLocalizationFile.translation.AutoFormat = GetBooleanValue(document.DocumentElement.Attributes["autoformat"].InnerText);
 			}
-			catch (Exception value2)
+			catch (Exception ex)
 			{
-				Console.Write(value2);
+				Console.Write(ex);
 				xmlLocalizationFile.translation.AutoFormat = false;
 			}
 		}
@@ -103,10 +103,10 @@ public class XmlLocalizationFile
 			{
 				xmlLocalizationFile.translation.IncludeInOutput = GetBooleanValue(document.DocumentElement.Attributes["includeinoutput"].InnerText);
 			}
-			catch (Exception value3)
+			catch (Exception ex)
 			{
 				// A malformed value leaves IncludeInOutput at its constructor default of true.
-				Console.Write(value3);
+				Console.Write(ex);
 			}
 		}
 		foreach (XmlNode childNode in document.DocumentElement.ChildNodes)
@@ -118,27 +118,27 @@ public class XmlLocalizationFile
 				continue;
 			}
 			XmlElement xmlElement = (XmlElement)childNode;
-			string text = null;
+			string name = null;
 			if (xmlElement.Attributes["name"] != null)
 			{
-				text = xmlElement.Attributes["name"].InnerText;
+				name = xmlElement.Attributes["name"].InnerText;
 			}
-			if (text == null)
+			if (name == null)
 			{
 				throw new LocalizationException("Invalid element");
 			}
 			// When a name repeats, the first entry wins and later ones are ignored.
-			if (!xmlLocalizationFile.Translation.Resources.ContainsResource(text))
+			if (!xmlLocalizationFile.Translation.Resources.ContainsResource(name))
 			{
 				if (xmlElement == null)
 				{
-					throw new LocalizationException("Invalid element: " + text);
+					throw new LocalizationException("Invalid element: " + name);
 				}
 				if (xmlElement.Attributes["version"] == null)
 				{
-					throw new LocalizationException("Invalid element: " + text);
+					throw new LocalizationException("Invalid element: " + name);
 				}
-				Resource resource = new Resource(text, xmlElement.InnerText, xmlElement.Attributes["version"].InnerText);
+				Resource resource = new Resource(name, xmlElement.InnerText, xmlElement.Attributes["version"].InnerText);
 				XmlAttribute xmlAttribute = xmlElement.Attributes["used"];
 				if (xmlAttribute != null)
 				{
