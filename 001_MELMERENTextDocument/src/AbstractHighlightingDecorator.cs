@@ -206,12 +206,12 @@ namespace MELMEREN.TextDocument
 						// and the rest is taken from just after the gap.
 						if (count > gapStart)
 						{
-							int tmp = gapStart;
-							int tmp2 = gapLength;
+							int oldGapStart = gapStart;
+							int oldGapLength = gapLength;
 							gapStart = 0;
 							gapLength += count;
-							Array.Clear(data, 0, tmp);
-							Array.Clear(data, tmp + tmp2, count - tmp);
+							Array.Clear(data, 0, oldGapStart);
+							Array.Clear(data, oldGapStart + oldGapLength, count - oldGapStart);
 						}
 						else
 						{
@@ -317,20 +317,20 @@ namespace MELMEREN.TextDocument
 
 					if (gapLength > 0)
 					{
-						int orgTmp = gapStart + gapLength, newTmp = atOffset + tmpGap;
+						int oldAfterGap = gapStart + gapLength, newAtOffset = atOffset + tmpGap;
 
 						if (atOffset < gapStart)
 						{
 							Array.Copy(data, 0, newData, 0, atOffset);
-							Array.Copy(data, atOffset, newData, newTmp, gapStart - atOffset);
-							Array.Copy(data, orgTmp, newData, tmpGap + gapStart, data.Length - orgTmp);
+							Array.Copy(data, atOffset, newData, newAtOffset, gapStart - atOffset);
+							Array.Copy(data, oldAfterGap, newData, tmpGap + gapStart, data.Length - oldAfterGap);
 						}
 						else
 						{
 							Array.Copy(data, 0, newData, 0, gapStart);
-							Array.Copy(data, orgTmp, newData, gapStart, atOffset - gapStart);
-							int tmpTmp = gapLength + atOffset;
-							Array.Copy(data, tmpTmp, newData, newTmp, data.Length - tmpTmp);
+							Array.Copy(data, oldAfterGap, newData, gapStart, atOffset - gapStart);
+							int oldAtOffset = gapLength + atOffset;
+							Array.Copy(data, oldAtOffset, newData, newAtOffset, data.Length - oldAtOffset);
 						}
 					}
 					else
