@@ -179,21 +179,21 @@ namespace MELMEREN.Windows.Forms
 
             if (s.Length > 0)
             {
-              string tmp = s[0].Trim();
-              if (tmp.Length > 0)
-                fontFamily = new FontFamily(tmp);
+              string field = s[0].Trim();
+              if (field.Length > 0)
+                fontFamily = new FontFamily(field);
 
               if (s.Length > 1)
               {
-                tmp = s[1].Trim();
-                if (tmp.Length > 0)
-                  emSize = float.Parse(tmp, CultureInfo.InvariantCulture);
+                field = s[1].Trim();
+                if (field.Length > 0)
+                  emSize = float.Parse(field, CultureInfo.InvariantCulture);
 
                 if (s.Length > 2)
                 {
-                  tmp = string.Join(",", s, 2, s.Length - 2).Trim();
-                  if (tmp.Length > 0)
-                    fontStyle = (FontStyle)FontStyleConverter.ConvertFromInvariantString(tmp);
+                  field = string.Join(",", s, 2, s.Length - 2).Trim();
+                  if (field.Length > 0)
+                    fontStyle = (FontStyle)FontStyleConverter.ConvertFromInvariantString(field);
                 }
               }
             }

@@ -303,12 +303,12 @@ namespace MELMEREN.Windows.Forms
           }
           else
           {
-            int tmpLength = markSeparatorIndex - markupIndex;
+            int nameLength = markSeparatorIndex - markupIndex;
             markupName = instance.Text.Substring(
-              markupIndex, tmpLength);
+              markupIndex, nameLength);
 
             markupArgs = instance.Text.Substring(
-              markSeparatorIndex + 1, markupLength - tmpLength - 1);
+              markSeparatorIndex + 1, markupLength - nameLength - 1);
           }
 
           this.OnMark(instance, markupName, markupArgs);
