@@ -346,7 +346,7 @@ namespace MELMEREN.Windows.Forms {
                 int num = m.Msg;
                 // Messages 0x1c and 0x1f lead to an auto-hide request, which does nothing unless a
                 // subclass overrides it.
-                if ( num == 0x1c || 0x1f == num ) {
+                if ( num == NativeMethods.WM_ACTIVATEAPP || 0x1f == num ) {
 					if(this.Visible) {
 						this.InvokeAutoHideRequest();
 					}

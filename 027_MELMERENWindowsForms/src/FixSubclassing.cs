@@ -31,7 +31,7 @@ namespace MELMEREN.Windows.Forms
 		{
 			switch (m.Msg)
 			{
-				case 0x0018: // WM_SHOWWINDOW
+				case Win32.NativeMethods.WM_SHOWWINDOW:
 				{
 					// wParam 0 means the window is being hidden; lParam 0 means a ShowWindow call
 					// caused it. Foreground is only handed over if this window holds it.

@@ -1141,7 +1141,7 @@ namespace MELMEREN.Windows.Forms
             {
                 switch (m.Msg)
                 {
-                    case 0x1C:  // WM_ACTIVATEAPP
+                    case MELMEREN.Win32.NativeMethods.WM_ACTIVATEAPP:
                         headerControl.CloseCellEditor(CellEditorCloseReason.Deactivation);
                         base.WndProc(ref m);
                         break;
