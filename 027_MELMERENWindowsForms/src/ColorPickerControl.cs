@@ -343,10 +343,10 @@ namespace MELMEREN.Windows.Forms {
             [EditorBrowsable( EditorBrowsableState.Advanced )]
             [SecurityPermissionAttribute( SecurityAction.LinkDemand )]
             protected override void WndProc( ref Message m ) {
-                int num = m.Msg;
+                int msg = m.Msg;
                 // Messages 0x1c and 0x1f lead to an auto-hide request, which does nothing unless a
                 // subclass overrides it.
-                if ( num == NativeMethods.WM_ACTIVATEAPP || 0x1f == num ) {
+                if ( msg == NativeMethods.WM_ACTIVATEAPP || 0x1f == msg ) {
 					if(this.Visible) {
 						this.InvokeAutoHideRequest();
 					}
