@@ -287,19 +287,19 @@ namespace MELMEREN.Windows.Forms
         {
             // The handler is copied to a local first, so a concurrent unsubscribe cannot null it
             // between the check and the call.
-            EventHandler temp = this.maxCountChanged;
-            if (temp != null)
+            EventHandler handler = this.maxCountChanged;
+            if (handler != null)
             {
-                temp(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
         private void FireItemsChanged()
         {
-            EventHandler temp = this.itemsChanged;
-            if (temp != null)
+            EventHandler handler = this.itemsChanged;
+            if (handler != null)
             {
-                temp(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
 
