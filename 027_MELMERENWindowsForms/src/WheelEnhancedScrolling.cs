@@ -20,7 +20,7 @@ namespace MELMEREN.Windows.Forms {
 		/// <summary>
 		/// Sets the scroll position; the meaning of the two flags is left to the implementation.
 		/// </summary>
-		void InternalSetAutoScrollPosition(Point point, bool v, bool v2);
+		void InternalSetAutoScrollPosition(Point point, bool canChangeNewValue, bool force);
 	}
 	public delegate void AutoScrollEventHandler( object sender, AutoScrollEventArgs e );
 	public delegate void AutoScrollConfirmationEventHandler( object sender, AutoScrollConfirmationEventArgs e );
