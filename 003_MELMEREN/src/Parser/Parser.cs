@@ -1441,9 +1441,9 @@ namespace MELMEREN.Parser
 					++index;
 					const int Factor = 2;
 					int baseSize = Factor * errorStackLayer.Length;
-					LRState[] na = new LRState[index > baseSize ? index : baseSize];
-					Array.Copy(errorStackLayer, na, errorStackLayer.Length);
-					errorStackLayer = na;
+					LRState[] grown = new LRState[index > baseSize ? index : baseSize];
+					Array.Copy(errorStackLayer, grown, errorStackLayer.Length);
+					errorStackLayer = grown;
 				}
 				errorStackLayer[index] = value;
 			}
