@@ -292,8 +292,8 @@ namespace MELMEREN.Windows.Forms
 		///    Updates the auto Scroll page.</summary>
 		protected virtual void UpdateAutoScrollPage() 
 		{
-			Size n;
-			n = AutoScrollClientRectangle.Size;
+			Size page;
+			page = AutoScrollClientRectangle.Size;
 			// With auto-hide on, the page is measured as if the visible bars were gone. If the
 			// content then fits, those bars can be hidden without losing any scroll range.
 			if (ScrollBars.AutoHide)
@@ -303,17 +303,17 @@ namespace MELMEREN.Windows.Forms
 				// large as the full area still counts as needing a bar.
 				max.Width+=1;
 				max.Height+=1;
-				bool hs = false;
-				bool vs = false;
+				bool horzVisible = false;
+				bool vertVisible = false;
 				if (ScrollBars.CurrentVertVisible) 
 				{
-					n.Width += SystemInformation.VerticalScrollBarWidth;
-					vs = true;
+					page.Width += SystemInformation.VerticalScrollBarWidth;
+					vertVisible = true;
 				}
 				if (ScrollBars.CurrentHorzVisible) 
 				{
-					n.Height += SystemInformation.HorizontalScrollBarHeight;
-					hs = true;
+					page.Height += SystemInformation.HorizontalScrollBarHeight;
+					horzVisible = true;
 				}
 				
 				
@@ -321,16 +321,16 @@ namespace MELMEREN.Windows.Forms
 				// client area and each slot without a visible bar is shrunk by that bar's
 				// thickness. Example: client 300x200 with no bars gives a 283x183 page when bars
 				// are 17 pixels.
-				if (n.Width < max.Width || n.Height < max.Height)
+				if (page.Width < max.Width || page.Height < max.Height)
 				{
-					n = AutoScrollClientRectangle.Size;
-					if (!vs)
-						n.Width -= SystemInformation.VerticalScrollBarWidth;
-					if (!hs)
-						n.Height -= SystemInformation.HorizontalScrollBarHeight;
+					page = AutoScrollClientRectangle.Size;
+					if (!vertVisible)
+						page.Width -= SystemInformation.VerticalScrollBarWidth;
+					if (!horzVisible)
+						page.Height -= SystemInformation.HorizontalScrollBarHeight;
 				}
 			}
-			AutoScrollPage = n;
+			AutoScrollPage = page;
 		}
 
         /// <summary>
