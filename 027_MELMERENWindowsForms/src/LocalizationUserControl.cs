@@ -17,8 +17,7 @@ namespace MELMEREN.Windows.Forms
             if (shortcut == Shortcut.None)
                 return string.Empty;
 
-            string text = " (" + shortcut.ToString().Replace("Ctrl", "Ctrl+").Replace("Shift", "Shift+").Replace("Alt", "Alt+") + ")";
-            return text;
+            return " (" + shortcut.ToString().Replace("Ctrl", "Ctrl+").Replace("Shift", "Shift+").Replace("Alt", "Alt+") + ")";
         }
 
         private EventHandler LocalizationChangedEvent;

@@ -1418,8 +1418,7 @@ namespace MELMEREN.Windows.Forms
 						// Children are searched with the indent grown by this item's visual
 						// indent. Once an item is tight, notTightNow becomes false for its whole
 						// subtree.
-						TreeCell curr = GetCellAt(item.Items, currentIndent + GetVisualIndent(item, notTightNow), item.TightIndent ? false : notTightNow, ref x, ref y, ref foundItem);
-						return curr;
+						return GetCellAt(item.Items, currentIndent + GetVisualIndent(item, notTightNow), item.TightIndent ? false : notTightNow, ref x, ref y, ref foundItem);
 					}
 					y -= item.Items.ContentHeight; // subtract height of child items
 				}

@@ -500,8 +500,7 @@ namespace MELMEREN.Parser
 		protected virtual bool StartAutomaton(Tokenizer input, LRState initState, Symbol stopSymbol, object parseRunArgs)
 		{
 			ParseRun run = CreateParseRun(input, initState, stopSymbol, parseRunArgs);
-			bool result = run.Start();
-			return result;
+			return run.Start();
 		}
 
 		/// <summary>
@@ -1550,8 +1549,7 @@ namespace MELMEREN.Parser
 
 			private ParseSymbol ReadFromTokenizer()
 			{
-				ParseSymbol symbol = input.Get();
-				return symbol;
+				return input.Get();
 			}
 
 			/// <summary>
@@ -1618,8 +1616,7 @@ namespace MELMEREN.Parser
 			/// </summary>
 			private ParseSymbol LoadNewToken()
 			{
-				ParseSymbol symbol = GetInputToken();
-				return symbol;
+				return GetInputToken();
 			}
 
 			/// <summary>Consumes a look-ahead symbol, unless it is the end symbol.</summary>
