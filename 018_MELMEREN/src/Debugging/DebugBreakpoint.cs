@@ -128,16 +128,16 @@ namespace MELMEREN.Debugging
 		
 		#region BreakpointRaised event
 		
-		private OnRaiseBreakpointHandler cc;
+		private OnRaiseBreakpointHandler breakpointRaised;
 		
 		public event OnRaiseBreakpointHandler BreakpointRaised
 		{
 			// Synchronized accessors lock the breakpoint object itself while the handler list is
 			// changed.
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			add { cc += value; }
+			add { breakpointRaised += value; }
 			[MethodImpl(MethodImplOptions.Synchronized)]
-			remove { cc -= value; }
+			remove { breakpointRaised -= value; }
 		}
 		
 		#endregion
@@ -215,8 +215,8 @@ namespace MELMEREN.Debugging
 			bool resp = filter.OnBreakpointRaised(debugger, thread, this);
 			// A local copy lets the event be unsubscribed meanwhile without leading to a null
 			// call.
-			OnRaiseBreakpointHandler cc = this.cc;
-			if (cc != null) cc(debugger, thread, this, ref resp);
+			OnRaiseBreakpointHandler breakpointRaised = this.breakpointRaised;
+			if (breakpointRaised != null) breakpointRaised(debugger, thread, this, ref resp);
 			return resp;
 		}
 		
