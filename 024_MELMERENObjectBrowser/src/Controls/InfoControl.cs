@@ -34,7 +34,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 		private readonly XslCompiledTransform xslOverview;
 		private readonly XslCompiledTransform xslOverloads;
 
-		private readonly ILanguage langage;
+		private readonly ILanguage language;
 		private readonly XsltArgumentList args;
 		private ObjectBrowserForm form;
 		private DisplayModes loadNextTimeMode;
@@ -80,7 +80,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 		/// </summary>
 		public InfoControl()
 		{
-			langage = LanguageManager.CurrentLanguage;
+			language = LanguageManager.CurrentLanguage;
 			args = new XsltArgumentList();
 			args.AddParam("TempResourcePath", 
 				string.Empty, 
@@ -423,7 +423,7 @@ namespace MELMEREN.ObjectBrowser.Controls
 					}
 					// отображение информации
 					htmlData = XSLT.TransformToString(
-						new XmlInfoGenerator(langage)
+						new XmlInfoGenerator(language)
 						.GetXmlInfo(ccObject,
 						loadNextTimeMode,
 						ObjectBrowser.NavigatorControl.TreeView.Settings),

@@ -23,7 +23,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 	/// </summary>
 	internal class RootNamespaceTreeItem : GeneralNamespaceTreeItem
 	{
-		private static readonly string hintNamePr;
+		private static readonly string hintNameAssembly;
 		private static readonly string hintNameNs;
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 
 		static RootNamespaceTreeItem()
 		{
-			hintNamePr = LocalizationManager.GetString("MELMEREN.ObjectBrowser.TreeItems.Hints.Assembly");
+			hintNameAssembly = LocalizationManager.GetString("MELMEREN.ObjectBrowser.TreeItems.Hints.Assembly");
 			hintNameNs = LocalizationManager.GetString("MELMEREN.ObjectBrowser.TreeItems.Hints.Namespace");
 		}
 
@@ -73,7 +73,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 			// Reflected root namespaces get the assembly hint, and anything else gets the
 			// namespace hint.
 			if (codeObject.UnderlyingObject is RootNamespace)
-				Cells.Add(new TreeCellHint(hintNamePr));
+				Cells.Add(new TreeCellHint(hintNameAssembly));
 			else
 				Cells.Add(new TreeCellHint(hintNameNs));
 			AddCrefCell();
