@@ -126,42 +126,42 @@ namespace MELMEREN.ObjectBrowser.Services
 
   protected static XmlDocument GetEmbeddedXmlFile(Assembly assembly, string name)
   {
-   Stream ss = assembly.GetManifestResourceStream(name);
+   Stream stream = assembly.GetManifestResourceStream(name);
    try
    {
-    XmlDocument tmp = new XmlDocument();
+    XmlDocument document = new XmlDocument();
     // A null resolver keeps the XML load from fetching external DTDs or entities.
-    tmp.XmlResolver = null;
-    tmp.Load(ss);
-    return tmp;
+    document.XmlResolver = null;
+    document.Load(stream);
+    return document;
    }
    finally
    {
-    ss.Close();
+    stream.Close();
    }
   }
 
   public static void SaveResourceToFile(Assembly assembly, string resourceName, string filename)
   {
-   Stream ss = assembly.GetManifestResourceStream(resourceName);
+   Stream stream = assembly.GetManifestResourceStream(resourceName);
    try
    {
-    if (ss == null)
+    if (stream == null)
     {
      throw new Exception("Can't load specified resource '" + resourceName + "' from '" + assembly.FullName + "'.");
     }
 
-    byte[] buffer = new byte[ss.Length];
+    byte[] buffer = new byte[stream.Length];
     // A single Read may return fewer bytes than requested; its result is not checked, so a short
     // read leaves the rest of the buffer zero.
-    ss.Read(buffer, 0, (int)ss.Length);
+    stream.Read(buffer, 0, (int)stream.Length);
 
     // FileMode.Create overwrites an existing file, so the CSS is rewritten on every call, unlike
     // the icons.
     FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None);
     try
     {
-     fs.Write(buffer, 0, (int)ss.Length);
+     fs.Write(buffer, 0, (int)stream.Length);
     }
     finally
     {
@@ -170,9 +170,9 @@ namespace MELMEREN.ObjectBrowser.Services
    }
    finally
    {
-    if (ss != null)
+    if (stream != null)
     {
-     ss.Close();
+     stream.Close();
     }
    }
   }
