@@ -699,12 +699,12 @@ namespace MELMEREN.IDE.TextEditor
 				if (this.ambiguity) {
 					CodeCompletion.ICodeCompletionObject ccObject=representant.Object;
 					ICollection values=this.list.Values;
-					CodeCompletion.ObjectResolutionItem[] tmp=new CodeCompletion.ObjectResolutionItem[values.Count];
-					values.CopyTo(tmp, 0);
+					CodeCompletion.ObjectResolutionItem[] items=new CodeCompletion.ObjectResolutionItem[values.Count];
+					values.CopyTo(items, 0);
 					windowItems.Add(new MemberListWindow.AmbiguityListItem(
 						ccObject.Name,
 						ccObject.TypeParameters.Count>0,
-						tmp
+						items
 					));
 				} else {
 					// The extra-overload count shown in the description is the number of distinct

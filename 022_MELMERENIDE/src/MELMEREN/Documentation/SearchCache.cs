@@ -182,13 +182,13 @@ namespace MELMEREN.Documentation
 			// candidates that also pass the full-name check, restored just below.
 			options.CallBack = null;
 
-			SearchResultsCollection temp = Search_LocalName(names[names.Length - 1], options);
+			SearchResultsCollection candidates = Search_LocalName(names[names.Length - 1], options);
 			
 			/* Now we need to verify results against full name. */
 			options.CallBack = callBack;
-			for (int i=0, count=temp.Count; i<count && Searching == true; i++)
+			for (int i=0, count=candidates.Count; i<count && Searching == true; i++)
 			{
-				ICodeObject codeObject = temp[i];
+				ICodeObject codeObject = candidates[i];
 				if (VerifyResult_FullName(codeObject, names, options))
 				{
 					results.Add(codeObject);
