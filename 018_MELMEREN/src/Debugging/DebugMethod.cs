@@ -406,7 +406,7 @@ namespace MELMEREN.Debugging {
           mdToken parToken=parsArr[i];
           #region IMetaDataImport2.GetParamProps parameters
           mdToken mdmndToken;
-          uint num;
+          uint sequence;
           uint szName;
           uint unused;
           ParameterAttributes parAttr;
@@ -415,7 +415,7 @@ namespace MELMEREN.Debugging {
           #endregion
           mdImport.GetParamProps(parToken,
                                  out mdmndToken,
-                                 out num,
+                                 out sequence,
                                  null, // no name
                                  0,
                                  out szName,
@@ -423,11 +423,11 @@ namespace MELMEREN.Debugging {
                                  out unused,
                                  out unusedNativePtr, out unusedValue);
           // Sequence number 0 is the return value row, not an argument, so it is skipped.
-          if (num!=0) {
+          if (sequence!=0) {
            StringBuilder sbName=new StringBuilder((int)szName);
            mdImport.GetParamProps(parToken,
                                   out mdmndToken,
-                                  out num,
+                                  out sequence,
                                   sbName, szName,
                                   out szName,
                                   out parAttr,
@@ -436,8 +436,8 @@ namespace MELMEREN.Debugging {
            // Instance sequence numbers already match argument indexes, with "this" at 0; static
            // ones are shifted down. Example: the first parameter of a static method has sequence 1
            // and argument index 0.
-           if (isStatic) --num;
-           parsEntries[j++]=new DebugVariableParameter(this, sbName.ToString(), num);
+           if (isStatic) --sequence;
+           parsEntries[j++]=new DebugVariableParameter(this, sbName.ToString(), sequence);
           }
          }
          // Trims slots left empty by skipped return value rows.
