@@ -970,80 +970,80 @@ namespace MELMEREN.IDE.Controls
                     menuExtender.ImageList = ((IMenuIconService) XServiceManager.Services[typeof (IMenuIconService)]).Icons.ImageList;
                     bool active = debugger.IsDebugging && debugger.IsStopped;
 
-                    MenuItem tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.miSwitchToFrame.ToolTip"),
+                    MenuItem menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.miSwitchToFrame.ToolTip"),
                                                 new EventHandler(lbStackCallView_DoubleClick));
                     // Switching is offered only for a selected real frame that is not already the
                     // current one.
-                    tmp.Enabled = active && lbStackCallView.SelectedIndex != -1 && (lbStackCallView.SelectedValue is DebugStackFrameListItem && !((DebugStackFrameListItem)lbStackCallView.SelectedValue).IsCurrentFrame);
-                    menuExtender.SetExtEnable(tmp, true);
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active && lbStackCallView.SelectedIndex != -1 && (lbStackCallView.SelectedValue is DebugStackFrameListItem && !((DebugStackFrameListItem)lbStackCallView.SelectedValue).IsCurrentFrame);
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menu.MenuItems.Add(menuItem);
                     menu.MenuItems.Add("-");
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowNonUserCode.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowNonUserCode.ToolTip"),
                                        new EventHandler(btnShowNonUserCode_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    tmp.Checked = ShowNonUserCode;
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuItem.Checked = ShowNonUserCode;
+                    menu.MenuItems.Add(menuItem);
                     menu.MenuItems.Add("-");
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowModuleName.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowModuleName.ToolTip"),
                                                new EventHandler(btnShowModuleName_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    tmp.Checked = ShowModuleNames;
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuItem.Checked = ShowModuleNames;
+                    menu.MenuItems.Add(menuItem);
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowLocation.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowLocation.ToolTip"),
                                                new EventHandler(btnShowLocation_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    tmp.Checked = ShowLineNumbers;
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuItem.Checked = ShowLineNumbers;
+                    menu.MenuItems.Add(menuItem);
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowOffset.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowOffset.ToolTip"),
                                                new EventHandler(btnShowOffset_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    tmp.Checked = ShowByteOffsets;
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuItem.Checked = ShowByteOffsets;
+                    menu.MenuItems.Add(menuItem);
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowParameterValues.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowParameterValues.ToolTip"),
                                                new EventHandler(btnShowParameterValues_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    tmp.Checked = ShowParameterValues;
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuItem.Checked = ShowParameterValues;
+                    menu.MenuItems.Add(menuItem);
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowParameterTypes.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowParameterTypes.ToolTip"),
                                                new EventHandler(btnShowParameterTypes_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    tmp.Checked = ShowParameterTypes;
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuItem.Checked = ShowParameterTypes;
+                    menu.MenuItems.Add(menuItem);
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowParameterNames.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.btnShowParameterNames.ToolTip"),
                                                new EventHandler(btnShowParameterNames_Click));
-                    tmp.Enabled = active;
-                    tmp.Checked = ShowParameters;
-                    menuExtender.SetExtEnable(tmp, true);
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuItem.Checked = ShowParameters;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menu.MenuItems.Add(menuItem);
 
                     menu.MenuItems.Add("-");
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.miCopyName.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.miCopyName.ToolTip"),
                                                 new EventHandler(miCopyName_Click));
-                    tmp.Enabled = active && lbStackCallView.SelectedIndex != -1;
-                    menuExtender.SetExtEnable(tmp, true);
-                    menuExtender.SetImageIndex(tmp, ((IMenuIconService)XServiceManager.Services[typeof(IMenuIconService)]).Icons.GetImageIndex("Edit.Copy"));
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active && lbStackCallView.SelectedIndex != -1;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menuExtender.SetImageIndex(menuItem, ((IMenuIconService)XServiceManager.Services[typeof(IMenuIconService)]).Icons.GetImageIndex("Edit.Copy"));
+                    menu.MenuItems.Add(menuItem);
 
 
-                    tmp = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.miCopyAll.ToolTip"),
+                    menuItem = new MenuItem(LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerStackCallControlPanel.miCopyAll.ToolTip"),
                                                 new EventHandler(miCopyAll_Click));
-                    tmp.Enabled = active;
-                    menuExtender.SetExtEnable(tmp, true);
-                    menu.MenuItems.Add(tmp);
+                    menuItem.Enabled = active;
+                    menuExtender.SetExtEnable(menuItem, true);
+                    menu.MenuItems.Add(menuItem);
 
                     menu.Show(lbStackCallView, new Point(e.X, e.Y));
                 }
