@@ -106,8 +106,8 @@ namespace MELMEREN.Debugging
 							{
 								// These two error codes are swallowed so deactivating a breakpoint
 								// does not throw; any other COM error propagates.
-								case unchecked((int)0x80131301): break;
-								case unchecked((int)0x80131302): break;
+								case HResults.CORDBG_E_PROCESS_TERMINATED: break;
+								case HResults.CORDBG_E_PROCESS_NOT_SYNCHRONIZED: break;
 								default: throw;
 							}
 						}

@@ -350,23 +350,23 @@ namespace MELMEREN.Debugging
                 // Known HRESULTs from CallParameterizedFunction are mapped to statuses; any other
                 // COM error is rethrown unchanged.
                 switch (comException.ErrorCode) {
-                    case unchecked((int)0x80131301):
-                    case unchecked((int)0x80131302):
+                    case HResults.CORDBG_E_PROCESS_TERMINATED:
+                    case HResults.CORDBG_E_PROCESS_NOT_SYNCHRONIZED:
                         return new DebugValueResult(DebugValueStatus.Error);
 
-                    case unchecked((int)0x80131313):
+                    case HResults.CORDBG_E_FUNC_EVAL_BAD_START_POINT:
                         return new DebugValueResult(DebugValueStatus.ErrorUnsafePoint);
 
-                    case unchecked((int)0x80131C23):
+                    case HResults.CORDBG_E_ILLEGAL_AT_GC_UNSAFE_POINT:
                         return new DebugValueResult(DebugValueStatus.ErrorUnsafePoint);
 
-                    case unchecked((int)0x80131C24):
+                    case HResults.CORDBG_E_ILLEGAL_IN_PROLOG:
                         return new DebugValueResult(DebugValueStatus.ErrorInProlog);
 
-                    case unchecked((int)0x80131C25):
+                    case HResults.CORDBG_E_ILLEGAL_IN_NATIVE_CODE:
                         return new DebugValueResult(DebugValueStatus.ErrorNativeCode);
 
-                    case unchecked((int)0x80131C26):
+                    case HResults.CORDBG_E_ILLEGAL_IN_OPTIMIZED_CODE:
                         return new DebugValueResult(DebugValueStatus.ErrorOptimizedCode);
 
                     default:
@@ -404,9 +404,9 @@ namespace MELMEREN.Debugging
                     // These HRESULTs mean the thread has no usable chain, so the frame becomes
                     // empty instead of failing.
                     switch (exception.ErrorCode) {
-                        case unchecked((int)0x80131301):
-                        case unchecked((int)0x80131302):
-                        case unchecked((int)0x8013132D):
+                        case HResults.CORDBG_E_PROCESS_TERMINATED:
+                        case HResults.CORDBG_E_PROCESS_NOT_SYNCHRONIZED:
+                        case HResults.CORDBG_E_BAD_THREAD_STATE:
                             return null;
                         default:
                             throw;
@@ -436,7 +436,7 @@ namespace MELMEREN.Debugging
                     switch (exception.ErrorCode) {
                         // This HRESULT yields a null thread object with status OK, which
                         // GetThreadObjectValue turns into null.
-                        case unchecked((int)0x8013132D):
+                        case HResults.CORDBG_E_BAD_THREAD_STATE:
                             return null;
                         default:
                             throw;
