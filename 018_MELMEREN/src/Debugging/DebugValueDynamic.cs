@@ -477,91 +477,74 @@ namespace MELMEREN.Debugging
             {
                 case CorElementType.Boolean:
                     {
-                        WrapperPrimitive<bool> wrapperPrimitive = new WrapperPrimitive<bool>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<bool>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.Char:
                     {
-                        WrapperPrimitive<Char> wrapperPrimitive = new WrapperPrimitive<Char>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<Char>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.I1:
                     {
-                        WrapperPrimitive<sbyte> wrapperPrimitive = new WrapperPrimitive<sbyte>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<sbyte>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.U1:
                     {
-                        WrapperPrimitive<byte> wrapperPrimitive = new WrapperPrimitive<byte>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<byte>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.I2:
                     {
-                        WrapperPrimitive<short> wrapperPrimitive = new WrapperPrimitive<short>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<short>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.U2:
                     {
-                        WrapperPrimitive<ushort> wrapperPrimitive = new WrapperPrimitive<ushort>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<ushort>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.I4:
                     {
-                        WrapperPrimitive<Int32> wrapperPrimitive = new WrapperPrimitive<Int32>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<Int32>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.U4:
                     {
-                        WrapperPrimitive<UInt32> wrapperPrimitive = new WrapperPrimitive<UInt32>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<UInt32>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.I8:
                     {
-                        WrapperPrimitive<Int64> wrapperPrimitive = new WrapperPrimitive<Int64>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<Int64>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.U8:
                     {
-                        WrapperPrimitive<UInt64> wrapperPrimitive = new WrapperPrimitive<UInt64>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<UInt64>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.I:
                     {
-                        WrapperPrimitive<IntPtr> wrapperPrimitive = new WrapperPrimitive<IntPtr>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<IntPtr>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.U:
                     {
-                        WrapperPrimitive<UIntPtr> wrapperPrimitive = new WrapperPrimitive<UIntPtr>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<UIntPtr>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.R4:
                     {
-                        WrapperPrimitive<Single> wrapperPrimitive = new WrapperPrimitive<Single>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<Single>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.R8:
                     {
-                        WrapperPrimitive<Double> wrapperPrimitive = new WrapperPrimitive<Double>(this, (ICorDebugGenericValue)icdValue);
-                        return wrapperPrimitive;
+                        return new WrapperPrimitive<Double>(this, (ICorDebugGenericValue)icdValue);
                     }
                 case CorElementType.String:
                     {
-                        WrapperString wrapperString = new WrapperString(this, (ICorDebugStringValue)icdValue);
-                        return wrapperString;
+                        return new WrapperString(this, (ICorDebugStringValue)icdValue);
                     }
                 case CorElementType.Array:
                 case CorElementType.SzArray:
                     {
-                        WrapperArray wrapperArray = new WrapperArray(this, (ICorDebugArrayValue)icdValue);
-                        return wrapperArray;
+                        return new WrapperArray(this, (ICorDebugArrayValue)icdValue);
                     }
                 case CorElementType.ValueType:
                 case CorElementType.Class:
                 case CorElementType.Object:
                     {
-                        WrapperObject wrapperObject = new WrapperObject(this, (ICorDebugObjectValue)icdValue);
-                        return wrapperObject;
+                        return new WrapperObject(this, (ICorDebugObjectValue)icdValue);
                     }
                 default:
                     // Any element type not listed here, such as pointers or function pointers,
@@ -993,8 +976,7 @@ namespace MELMEREN.Debugging
                         return null;
                     }
                     // The element type is taken from the array's exact type.
-                    ICorDebugType icdType = ((ICorDebugValue2)icdValue).GetExactType().GetFirstTypeParameter();
-                    return icdType;
+                    return ((ICorDebugValue2)icdValue).GetExactType().GetFirstTypeParameter();
                 }
             }
 
@@ -1358,8 +1340,7 @@ namespace MELMEREN.Debugging
                 {
                     return null;
                 }
-                ICorDebugType icdType = ((ICorDebugValue2)icdValue).GetExactType();
-                return icdType;
+                return ((ICorDebugValue2)icdValue).GetExactType();
             }
         }
 
