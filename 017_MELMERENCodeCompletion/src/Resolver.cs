@@ -1107,8 +1107,7 @@ container.ListNontypeMembers(String.Empty, constructorResult);
 }
 // --- Extern alias resolution ---
 private ICodeCompletionObjectResolution GetExternAliasCompilationUnit(string externAlias) {
-ICodeCompletionObjectResolution resolution = origins.ExternAliasResolution(this, externAlias);
-return resolution;
+return origins.ExternAliasResolution(this, externAlias);
 }
 // --- Namespace or type path stuff ---
 private NamespaceOrTypePath GetNamespaceOrTypePath(ObjectResolutionItem item) {
@@ -1121,8 +1120,7 @@ return NamespaceOrTypePath.CreateInternal(ccObject, ccObject.Location.Compilatio
 // This does not really belong here, but is put here to simplify the algorithms...
 private ICodeCompletionObjectResolution SystemObjectResolution {
 get {
-ICodeCompletionObjectResolution resolution = origins.SystemObjectResolution(this);
-return resolution;
+return origins.SystemObjectResolution(this);
 }
 }
 // -- Resolution result processing --

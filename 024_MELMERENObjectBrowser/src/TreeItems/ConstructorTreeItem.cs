@@ -100,8 +100,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
                String formalParameterList = formatter.FormatFormalParameterList(codeCompletionObject.FormalParameters, false, false, true);
 
                // For example, a parent "Foo" with the formatted list "int x" gives "Foo (int x)".
-               String retVal = String.Format(CultureInfo.InvariantCulture, "{0} ({1})", codeCompletionObjectParent.Name, formalParameterList);
-               return retVal;
+               return String.Format(CultureInfo.InvariantCulture, "{0} ({1})", codeCompletionObjectParent.Name, formalParameterList);
             }
 			}
 		}

@@ -118,8 +118,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 
                // For example, a parent named "Foo" gives "Foo ()", independent of the current
                // culture.
-               String retVal = String.Format(CultureInfo.InvariantCulture, "{0} ()", treeItem.SortString);
-               return retVal;
+               return String.Format(CultureInfo.InvariantCulture, "{0} ()", treeItem.SortString);
             }
          }
       }
