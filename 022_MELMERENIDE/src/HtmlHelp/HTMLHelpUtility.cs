@@ -114,8 +114,7 @@ namespace MELMEREN.IDE.HtmlHelp
 					// example, a/b/c.gif opens a, then b, then the stream c.gif.
 					for (int i = 0; i < patternParts.Length - 1; ++i)
 						actualStorage = storage.OpenSubStorage(actualStorage, patternParts[i]);
-					FileObject fileStream = storage.OpenUCOMStream(actualStorage, patternParts[patternParts.Length - 1]);
-					return fileStream;
+					return storage.OpenUCOMStream(actualStorage, patternParts[patternParts.Length - 1]);
 				}
 			}
 			catch (ThreadAbortException)
