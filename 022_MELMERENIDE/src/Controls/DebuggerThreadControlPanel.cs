@@ -1,13 +1,13 @@
-using libc = System;
-using libu = MELMEREN.Localization;
-using libw = MELMEREN.Windows.Forms;
+using System;
+using MELMEREN.Localization;
+using MELMEREN.Windows.Forms;
 
 namespace MELMEREN.IDE.Controls
 {
 	/// <summary>
 	/// Den <code>DebuggerThreadControlPanel</code> er en user control
 	/// </summary>
-	public class DebuggerThreadControlPanel : libw.UserControl
+	public class DebuggerThreadControlPanel : UserControl
 	{
 		#region Control Fields
 
@@ -35,11 +35,11 @@ namespace MELMEREN.IDE.Controls
 		/// designer default "Threads" set in InitializeComponent shows only until the first
 		/// localization change.
 		/// </summary>
-		protected internal override void OnLocalizationChanged(libc.EventArgs e)
+		protected internal override void OnLocalizationChanged(EventArgs e)
 		{
 			base.OnLocalizationChanged(e);
 
-			this.Text = libu.LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerThreadControlPanel.Text");
+			this.Text = LocalizationManager.GetString("MELMEREN.IDE.Controls.DebuggerThreadControlPanel.Text");
 		}
 
 		protected override void Dispose(bool disposing)
