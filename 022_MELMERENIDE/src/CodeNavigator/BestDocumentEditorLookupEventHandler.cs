@@ -1,5 +1,3 @@
-using Inv2 = MELMEREN.IDE.DocumentManagement;
-
 namespace MELMEREN.IDE.CodeNavigator
 {
     /// <summary>

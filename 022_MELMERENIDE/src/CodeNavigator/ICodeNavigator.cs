@@ -2,7 +2,6 @@ using System.Drawing;
 
 using MELMEREN.XUtility;
 using MELMEREN.SourceCode.Project;
-using Inv2 = MELMEREN.IDE.DocumentManagement;
 
 
 namespace MELMEREN.IDE.CodeNavigator
@@ -66,8 +65,8 @@ namespace MELMEREN.IDE.CodeNavigator
 		/// Picks the editor that shows the given location best when several are open for the same
 		/// file.
 		/// </summary>
-		Inv2.IDocumentEditor GetBestEditorForLocation(IBuildSourceFile projectItem, int line, int column, bool designMode);
-		Inv2.IDocumentEditor GetBestEditorForLocation(string filename, int line, int column);
+		MELMEREN.IDE.DocumentManagement.IDocumentEditor GetBestEditorForLocation(IBuildSourceFile projectItem, int line, int column, bool designMode);
+		MELMEREN.IDE.DocumentManagement.IDocumentEditor GetBestEditorForLocation(string filename, int line, int column);
 		/// <summary>
 		/// Tells whether a file name or a second item refers to the same build source file.
 		/// </summary>
