@@ -1,7 +1,6 @@
 using System;
 
 using Debug = System.Diagnostics.Debug;
-using DebugError = System.Diagnostics.Debug;
 
 namespace MELMEREN.MetadataApi
 {
