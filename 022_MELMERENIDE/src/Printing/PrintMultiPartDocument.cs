@@ -100,22 +100,22 @@ namespace MELMEREN.IDE.Printing {
 			e.PageBounds.Height - (header.headerMargin.Top + header.headerMargin.Bottom)
 			);
 
-			Rectangle bounds1	= new Rectangle (
+			Rectangle marginBounds	= new Rectangle (
 				e.PageSettings.Margins.Left,
 				e.PageSettings.Margins.Top,              
 				e.PageBounds.Width - (e.PageSettings.Margins.Left + e.PageSettings.Margins.Right),
 				e.PageBounds.Height - (e.PageSettings.Margins.Top + e.PageSettings.Margins.Bottom)
 				);
 			
-			PrintPageEventArgs pd1 = new PrintPageEventArgs (e.Graphics, bounds1, e.PageBounds, e.PageSettings);
+			PrintPageEventArgs partArgs = new PrintPageEventArgs (e.Graphics, marginBounds, e.PageBounds, e.PageSettings);
 			// The header and part see and may set Cancel through the copied args, which is then
 			// carried back.
-			pd1.Cancel = e.Cancel;
-			header.OnPrintHeader (this, pt, pd1);
+			partArgs.Cancel = e.Cancel;
+			header.OnPrintHeader (this, pt, partArgs);
 
 			// print the wanted page of the document
-			pt.OnPartPrint (currentPrintingPage - pt.InternalStartPageNumber, pd1);
-			e.Cancel = pd1.Cancel;
+			pt.OnPartPrint (currentPrintingPage - pt.InternalStartPageNumber, partArgs);
+			e.Cancel = partArgs.Cancel;
 
 		   // Uncollated: the same page is printed Copies times before moving on. Example: 2 copies
 		   // of 3 pages prints 1,1,2,2,3,3.
