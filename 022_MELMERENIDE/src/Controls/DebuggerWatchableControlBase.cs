@@ -553,9 +553,9 @@ namespace MELMEREN.IDE.Controls
 
 			protected override int GetContentHeight(Graphics g)
 			{
-				int hh = base.GetContentHeight(g);
+				int height = base.GetContentHeight(g);
 				// The height is at least 16 pixels so an icon fits, even with a smaller font.
-				return hh < 16 ? 16 : hh;
+				return height < 16 ? 16 : height;
 			}
 
 
