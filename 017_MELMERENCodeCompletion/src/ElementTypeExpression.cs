@@ -30,14 +30,14 @@ namespace MELMEREN.CodeCompletion
 			ICodeCompletionNameResolution po = expression.Resolve(resolutionContext);
 			if (po.Count == 0)
 				return DefaultResolutions.EmptyNameResolution;
-			ICodeCompletionObjectResolution index;
+			ICodeCompletionObjectResolution sourceResolution;
 			if (po.Count == 1)
-				index = po.Representant;
+				sourceResolution = po.Representant;
 			else
-				index = po[0];
+				sourceResolution = po[0];
 			
 			return new ObjectCodeCompletionNameResolution(
-				new Resolver(resolutionContext).ElementAccess(index, ResolveArguments(resolutionContext, arguments)));
+				new Resolver(resolutionContext).ElementAccess(sourceResolution, ResolveArguments(resolutionContext, arguments)));
 		}
 	}
 }
