@@ -21,8 +21,8 @@ namespace MELMEREN.IDE.HtmlHelp.Storage
 			if (storage == null)
 				throw new FileNotFoundException(workPath);
 			BaseUrl = workPath;
-			System.Runtime.InteropServices.ComTypes.STATSTG rc2 = new System.Runtime.InteropServices.ComTypes.STATSTG();
-			storage.Stat(out rc2, 1);
+			System.Runtime.InteropServices.ComTypes.STATSTG stat = new System.Runtime.InteropServices.ComTypes.STATSTG();
+			storage.Stat(out stat, 1);
 
 			// Enumeration is optional so callers can open the storage without walking its
 			// contents.
