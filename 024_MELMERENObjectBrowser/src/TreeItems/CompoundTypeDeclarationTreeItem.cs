@@ -89,7 +89,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 			}
 		}
 
-		private bool emptyness;
+		private bool hasChildren;
 		private bool emptynessLoaded;
 
 		public CompoundTypeDeclarationTreeItem(ICodeCompletionObjectResolution resolution)
@@ -110,7 +110,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 				{
 					if (emptynessLoaded)
 					{
-						return emptyness;
+						return hasChildren;
 					}
 
 					// The flag is set before the value is computed, so the value stored by the
@@ -125,13 +125,13 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 					// bases-and-interfaces node.
 					if (baseTypes.BaseType != null || baseTypes.Interfaces.Count > 0)
 					{
-						return emptyness = true;
+						return hasChildren = true;
 					}
 				}
 
 				// A node has children when the tester finds any type or non-type member in any of
 				// the merged containers.
-				return emptyness =
+				return hasChildren =
 					!new ContainerEmptynessTester(resolution).TestEmptyness();
 			}
 		}

@@ -74,7 +74,7 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 			}
 		}
 
-		private bool emptyness;
+		private bool hasChildren;
 		private bool emptynessLoaded;
 
 		public GeneralNamespaceTreeItem(ICodeCompletionObjectResolution resolution)
@@ -92,13 +92,13 @@ namespace MELMEREN.ObjectBrowser.TreeItems
 				{
 					if (emptynessLoaded)
 					{
-						return emptyness;
+						return hasChildren;
 					}
 
 					emptynessLoaded = true;
 				}
 
-				return emptyness = !new ContainerEmptynessTester(Resolution).
+				return hasChildren = !new ContainerEmptynessTester(Resolution).
 					TestEmptyness();
 			}
 		}
