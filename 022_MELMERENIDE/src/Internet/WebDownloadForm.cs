@@ -57,14 +57,14 @@ namespace MELMEREN.IDE.Internet
                 }
 
                 // Stops a running download so it cannot call back into a disposed form.
-                if (this.t != null)
+                if (this.workerThread != null)
                 {
-                    if (this.t.IsAlive)
+                    if (this.workerThread.IsAlive)
                     {
-                        this.t.Abort();
+                        this.workerThread.Abort();
                     }
 
-                    t = null;
+                    workerThread = null;
                 }
             }
             base.Dispose( disposing );
@@ -259,10 +259,10 @@ namespace MELMEREN.IDE.Internet
             this.dl.CompleteCallback += new DownloadCompleteHandler(DownloadCompleteCallback);
             this.dl.ProgressCallback += new DownloadProgressHandler(DownloadProgressCallback);
             this.dl.ErrorCallback += new EventHandler(dl_ErrorCallback);
-            this.t = new System.Threading.Thread(new System.Threading.ThreadStart(this.dl.Download));
+            this.workerThread = new System.Threading.Thread(new System.Threading.ThreadStart(this.dl.Download));
             // A background thread does not keep the process alive on exit.
-            this.t.IsBackground = true;
-            this.t.Start();
+            this.workerThread.IsBackground = true;
+            this.workerThread.Start();
         }
 
 
@@ -270,16 +270,16 @@ namespace MELMEREN.IDE.Internet
         private string fileName;
         private ICredentials credentials;
         private DownloadThread dl;
-        private System.Threading.Thread t;
+        private System.Threading.Thread workerThread;
 
         private void btnCancel_Click(object sender, System.EventArgs e)
         {
-            if (this.t != null && this.t.IsAlive)
+            if (this.workerThread != null && this.workerThread.IsAlive)
             {
                 // Join waits until the aborted thread has ended, so no callback arrives after the
                 // form closes.
-                this.t.Abort();
-                this.t.Join();
+                this.workerThread.Abort();
+                this.workerThread.Join();
             }
 
             // Abort tells the caller the download was cancelled, unlike the OK set on completion.
