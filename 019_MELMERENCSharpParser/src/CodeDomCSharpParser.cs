@@ -813,15 +813,15 @@ namespace MELMEREN.CSharpParser
 
                         // The runtime type of the translated value picks the literal's type, and
                         // anything that is not uint, long or ulong is treated as int.
-                        object foo = CSharpTokenizer.TranslateIntegerLiteral((string)run.Stack[rule, 0].Data);
+                        object literalValue = CSharpTokenizer.TranslateIntegerLiteral((string)run.Stack[rule, 0].Data);
 
                         ITypeLiteral resultType;
 
-                        if (foo is uint)
+                        if (literalValue is uint)
                             resultType = DefaultTypeLiteralBuiltin.UInt;
-                        else if (foo is long)
+                        else if (literalValue is long)
                             resultType = DefaultTypeLiteralBuiltin.Long;
-                        else if (foo is ulong)
+                        else if (literalValue is ulong)
                             resultType = DefaultTypeLiteralBuiltin.ULong;
                         else
                             resultType = DefaultTypeLiteralBuiltin.Int;
@@ -829,25 +829,25 @@ namespace MELMEREN.CSharpParser
                         #endregion
 
                         // AST
-                        lhsSymbol.Data = new ExprRec(GetValueResolution(resultType), new CodePrimitiveExpression(foo));
+                        lhsSymbol.Data = new ExprRec(GetValueResolution(resultType), new CodePrimitiveExpression(literalValue));
                     }
                     break;
 
                 case RuleConstants.LITERAL_REAL_LITERAL:
                     {
-                        object foo = CSharpTokenizer.TranslateRealLiteral((string)run.Stack[rule, 0].Data);
+                        object literalValue = CSharpTokenizer.TranslateRealLiteral((string)run.Stack[rule, 0].Data);
 
                         ITypeLiteral resultType;
 
-                        if (foo is float)
+                        if (literalValue is float)
                             resultType = DefaultTypeLiteralBuiltin.Float;
-                        else if (foo is decimal)
+                        else if (literalValue is decimal)
                             resultType = DefaultTypeLiteralBuiltin.Decimal;
                         else
                             resultType = DefaultTypeLiteralBuiltin.Double;
 
                         // AST
-                        lhsSymbol.Data = new ExprRec(GetValueResolution(resultType), new CodePrimitiveExpression(foo));
+                        lhsSymbol.Data = new ExprRec(GetValueResolution(resultType), new CodePrimitiveExpression(literalValue));
                     }
                     break;
 
@@ -2504,31 +2504,31 @@ namespace MELMEREN.CSharpParser
 
         protected override object OnTypeReference(PrimitiveType type)
         {
-            Type foo;
+            Type clrType;
 
             switch(type)
             {
-                case PrimitiveType.Bool: foo = typeof(bool); break;
-                case PrimitiveType.Byte: foo = typeof(byte); break;
-                case PrimitiveType.Char: foo = typeof(char); break;
-                case PrimitiveType.Decimal: foo = typeof(decimal); break;
-                case PrimitiveType.Double: foo = typeof(double); break;
-                case PrimitiveType.Float: foo = typeof(float); break;
-                case PrimitiveType.Int: foo = typeof(int); break;
-                case PrimitiveType.Long: foo = typeof(long); break;
-                case PrimitiveType.Object: foo = typeof(object); break;
-                case PrimitiveType.SByte: foo = typeof(sbyte); break;
-                case PrimitiveType.Short: foo = typeof(short); break;
-                case PrimitiveType.String: foo = typeof(string); break;
-                case PrimitiveType.UInt: foo = typeof(uint); break;
-                case PrimitiveType.ULong: foo = typeof(ulong); break;
-                case PrimitiveType.UShort: foo = typeof(ushort); break;
+                case PrimitiveType.Bool: clrType = typeof(bool); break;
+                case PrimitiveType.Byte: clrType = typeof(byte); break;
+                case PrimitiveType.Char: clrType = typeof(char); break;
+                case PrimitiveType.Decimal: clrType = typeof(decimal); break;
+                case PrimitiveType.Double: clrType = typeof(double); break;
+                case PrimitiveType.Float: clrType = typeof(float); break;
+                case PrimitiveType.Int: clrType = typeof(int); break;
+                case PrimitiveType.Long: clrType = typeof(long); break;
+                case PrimitiveType.Object: clrType = typeof(object); break;
+                case PrimitiveType.SByte: clrType = typeof(sbyte); break;
+                case PrimitiveType.Short: clrType = typeof(short); break;
+                case PrimitiveType.String: clrType = typeof(string); break;
+                case PrimitiveType.UInt: clrType = typeof(uint); break;
+                case PrimitiveType.ULong: clrType = typeof(ulong); break;
+                case PrimitiveType.UShort: clrType = typeof(ushort); break;
 
                 default:
                     return null;
             }
 
-            return new CodeTypeReference(foo);
+            return new CodeTypeReference(clrType);
         }
 
         protected override object OnTypeReference(object elementType, int dim)
