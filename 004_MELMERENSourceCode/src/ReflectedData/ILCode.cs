@@ -162,14 +162,14 @@ namespace MELMEREN.SourceCode.ReflectedData
             }
             else
             {
-                System.Type tmp = type;
+                System.Type elementType = type;
                 // Array, by-ref and pointer wrappers are peeled off so the class or valuetype
                 // keyword follows the element type.
-                while (tmp.IsArray || tmp.IsByRef || tmp.IsPointer)
-                    tmp = tmp.GetElementType();
-                if (tmp.IsClass || tmp.IsInterface)
+                while (elementType.IsArray || elementType.IsByRef || elementType.IsPointer)
+                    elementType = elementType.GetElementType();
+                if (elementType.IsClass || elementType.IsInterface)
                     sb.Append("class ");
-                if (tmp.IsValueType)
+                if (elementType.IsValueType)
                     sb.Append("valuetype ");
                 // A type from another assembly gets a bracketed assembly name, and nested types
                 // use '/' as IL does, giving for example "[mscorlib]System.Text.StringBuilder".

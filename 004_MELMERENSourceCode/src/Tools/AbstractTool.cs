@@ -46,21 +46,21 @@ namespace MELMEREN.SourceCode.Tools
             {
                 // The return value is discarded; only GetRuntimeDirectory below supplies the path.
                 RuntimeEnvironment.GetSystemVersion();
-                string tmp = RuntimeEnvironment.GetRuntimeDirectory();
+                string directory = RuntimeEnvironment.GetRuntimeDirectory();
                 // The trailing separator is removed first so GetDirectoryName returns the parent
                 // of the runtime folder instead of the folder itself.
-                if (tmp.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                if (directory.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {
-                    tmp = tmp.Substring(0, tmp.Length - 1);
+                    directory = directory.Substring(0, directory.Length - 1);
                 }
 
                 // For example, a runtime directory ending in "Framework\v4.0.30319\" becomes
                 // "Framework", and then "Framework\v3.5\".
-                tmp = Path.GetDirectoryName(tmp);
-                tmp = Path.Combine(tmp, "v3.5");
+                directory = Path.GetDirectoryName(directory);
+                directory = Path.Combine(directory, "v3.5");
                 // The trailing separator is required because ToolFullName appends the tool name by
                 // plain concatenation.
-                return tmp + Path.DirectorySeparatorChar;
+                return directory + Path.DirectorySeparatorChar;
             }
         }
 

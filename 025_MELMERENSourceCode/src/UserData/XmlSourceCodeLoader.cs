@@ -292,14 +292,14 @@ namespace MELMEREN.SourceCode.UserData
 						// consumes the element, so the id is taken from the node rather than from
 						// the reader.
 						XmlDocument docNode = new XmlDocument();
-						XmlElement tmp = (XmlElement)docNode.ReadNode(loader.Reader);
-						refIdStr = tmp.GetAttribute("id");
+						XmlElement element = (XmlElement)docNode.ReadNode(loader.Reader);
+						refIdStr = element.GetAttribute("id");
 						if (refIdStr != null && refIdStr.Length != 0)
 						{
 							RegisterObj(loader, newObject, refIdStr);
 						}
 
-						((IXmlCustomSerializer)newObject).Load(loader, tmp);
+						((IXmlCustomSerializer)newObject).Load(loader, element);
 						loader.Reader.MoveToContent();
 
 						return newObject;
@@ -790,10 +790,10 @@ namespace MELMEREN.SourceCode.UserData
 				// Grows the slot array by doubling it, for example through sizes 2, 4 and 8.
 				if (ci.Length + 1  > ci.RetrievedAttributes.Length)
 				{					
-					AttributeCacheItem[] tmp = (AttributeCacheItem[]) Array.CreateInstance(typeof(AttributeCacheItem), ((ci.Length == 0) ? 1 : ci.Length) * 2);
-					Array.Copy(ci.RetrievedAttributes, 0, tmp, 0, ci.Length);
+					AttributeCacheItem[] grownAttributes = (AttributeCacheItem[]) Array.CreateInstance(typeof(AttributeCacheItem), ((ci.Length == 0) ? 1 : ci.Length) * 2);
+					Array.Copy(ci.RetrievedAttributes, 0, grownAttributes, 0, ci.Length);
 
-					ci.RetrievedAttributes = tmp;
+					ci.RetrievedAttributes = grownAttributes;
 				}
 
 				aci = new AttributeCacheItem();	
