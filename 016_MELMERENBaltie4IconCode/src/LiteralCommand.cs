@@ -341,7 +341,7 @@ namespace MELMEREN.Baltie4.IconCode
 					bool isIntegerType;
 					string convertedString = MakeCultureIndependentNumber( text.Value );
 					bool parseSuccessfull;
-					object num = CSharpTokenizer.TranslateRealLiteral(
+					object literalValue = CSharpTokenizer.TranslateRealLiteral(
 						convertedString,
 						out isIntegerType,
 						out parseSuccessfull );
@@ -353,10 +353,10 @@ namespace MELMEREN.Baltie4.IconCode
 					// A float result converts directly. A double result whose text had no decimal
 					// point or exponent is refused, so plain integers such as "7" are not offered
 					// as float. Other results are accepted.
-					if( num is float ) { // if a literal is in float type, conversion to float is possible
+					if( literalValue is float ) { // if a literal is in float type, conversion to float is possible
 						return true;
 					}
-					else if( num is double ) {
+					else if( literalValue is double ) {
 						if( isIntegerType ) { // the value is double but there is no decimal point or exponent.
 							return false;
 						}
@@ -512,7 +512,7 @@ namespace MELMEREN.Baltie4.IconCode
 					bool isIntegerType;
 					string convertedString = MakeCultureIndependentNumber( text.Value );
 					bool parseSuccessfull;
-					object num = CSharpTokenizer.TranslateRealLiteral(
+					object literalValue = CSharpTokenizer.TranslateRealLiteral(
 						convertedString,
 						out isIntegerType,
 						out parseSuccessfull );
@@ -523,10 +523,10 @@ namespace MELMEREN.Baltie4.IconCode
 
 					// A double result converts directly. A float result whose text looked like an
 					// integer is refused, and other results are accepted.
-					if( num is double ) { // if a literal is in double type, conversion to double is possible
+					if( literalValue is double ) { // if a literal is in double type, conversion to double is possible
 						return true;
 					}
-					else if( num is float && isIntegerType ) {
+					else if( literalValue is float && isIntegerType ) {
 						return false;
 					}
 					return true;
@@ -610,7 +610,7 @@ namespace MELMEREN.Baltie4.IconCode
 							return;
 						}
 						else {
-							object num = CSharpTokenizer.TranslateRealLiteral(
+							object literalValue = CSharpTokenizer.TranslateRealLiteral(
 								convertedString,
 								out isIntegerType,
 								out parseSuccessful );
@@ -622,10 +622,10 @@ namespace MELMEREN.Baltie4.IconCode
 								if( convertedString != value ) {
 									Text.Value = convertedString;
 								}
-								if( num is double && isIntegerType != false && SupportsLiteralType( LiteralType.Double ) ) {
+								if( literalValue is double && isIntegerType != false && SupportsLiteralType( LiteralType.Double ) ) {
 									SetLiteralType( LiteralType.Double );
 								}
-								else if( num is float && isIntegerType != false && SupportsLiteralType( LiteralType.Single ) ) {
+								else if( literalValue is float && isIntegerType != false && SupportsLiteralType( LiteralType.Single ) ) {
 									SetLiteralType( LiteralType.Single );
 								}
 								else
