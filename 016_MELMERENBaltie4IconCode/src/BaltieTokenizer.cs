@@ -980,10 +980,10 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_NEW_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps2 = run.Stack[rule, 0];
+						ParseSymbol newStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialNewObject;
-						originLocations.Add(ps2.Region.Start);
-						originPositions.Add(ps2.RegionStart);
+						originLocations.Add(newStatement.Region.Start);
+						originPositions.Add(newStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						// The type text comes from TypeRef data, which the OnTypeReference
 						// overrides below always produce as a string.
@@ -994,10 +994,10 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_ERROR_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps2a = run.Stack[rule, 0];
+						ParseSymbol errorStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.Error;
-						originLocations.Add(ps2a.Region.Start);
-						originPositions.Add(ps2a.RegionStart);
+						originLocations.Add(errorStatement.Region.Start);
+						originPositions.Add(errorStatement.RegionStart);
 						valids.Add(false);
 						errorOccurred = false;
 						break;
@@ -1005,11 +1005,11 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF4: // single
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps3 = run.Stack[rule, 0];
-						memberAccessSyntaxValid = (ToExpressionClassification(ps3.Data) & ExpressionClassification.MemberAccessSyntaxValid) != 0;
+						ParseSymbol singleStatement = run.Stack[rule, 0];
+						memberAccessSyntaxValid = (ToExpressionClassification(singleStatement.Data) & ExpressionClassification.MemberAccessSyntaxValid) != 0;
 						inlineCodeClassification = InlineCodeParseClassification.SingleStatement;
-						originLocations.Add(ps3.Region.Start);
-						originPositions.Add(ps3.RegionStart);
+						originLocations.Add(singleStatement.Region.Start);
+						originPositions.Add(singleStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
@@ -1017,12 +1017,12 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF: // multiple
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps4 = run.Stack[rule, 0];
+						ParseSymbol statementList = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.MultipleStatements;
 						// The whole statement list is put at index 0, ahead of the per-statement
 						// entries the list rules added, and is always marked valid.
-						originLocations.Insert(0, ps4.Region.Start);
-						originPositions.Insert(0, ps4.RegionStart);
+						originLocations.Insert(0, statementList.Region.Start);
+						originPositions.Insert(0, statementList.RegionStart);
 						valids.Insert(0, true);
 						errorOccurred = false;
 						break;
@@ -1030,20 +1030,20 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_EXPLICIT_EOF3:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps5 = run.Stack[rule, 0];
+						ParseSymbol emptyStatement = run.Stack[rule, 0];
 						// An empty statement that carries a comment counts as a comment, and one
 						// without a comment counts as empty code.
-						inlineCodeClassification = ps5.Comment != null ? InlineCodeParseClassification.Comment : InlineCodeParseClassification.Empty;
+						inlineCodeClassification = emptyStatement.Comment != null ? InlineCodeParseClassification.Comment : InlineCodeParseClassification.Empty;
 						errorOccurred = false;
 						break;
 
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_WHILE_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps6 = run.Stack[rule, 0];
+						ParseSymbol whileStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialWhile;
-						originLocations.Add(ps6.Region.Start);
-						originPositions.Add(ps6.RegionStart);
+						originLocations.Add(whileStatement.Region.Start);
+						originPositions.Add(whileStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
@@ -1051,10 +1051,10 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_DO_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps7 = run.Stack[rule, 0];
+						ParseSymbol doStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialDo;
-						originLocations.Add(ps7.Region.Start);
-						originPositions.Add(ps7.RegionStart);
+						originLocations.Add(doStatement.Region.Start);
+						originPositions.Add(doStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
@@ -1062,10 +1062,10 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_IF_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps8 = run.Stack[rule, 0];
+						ParseSymbol ifStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialIf;
-						originLocations.Add(ps8.Region.Start);
-						originPositions.Add(ps8.RegionStart);
+						originLocations.Add(ifStatement.Region.Start);
+						originPositions.Add(ifStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
@@ -1073,10 +1073,10 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_ELSE_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps9 = run.Stack[rule, 0];
+						ParseSymbol elseStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialElse;
-						originLocations.Add(ps9.Region.Start);
-						originPositions.Add(ps9.RegionStart);
+						originLocations.Add(elseStatement.Region.Start);
+						originPositions.Add(elseStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
@@ -1084,40 +1084,40 @@ namespace MELMEREN.Baltie4.IconCode {
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_FOR_LPARAN_SEMI_SEMI_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps0 = run.Stack[rule, 0];
+						ParseSymbol forStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialFor;
-						originLocations.Add(ps0.Region.Start);
-						originPositions.Add(ps0.RegionStart);
+						originLocations.Add(forStatement.Region.Start);
+						originPositions.Add(forStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_FOREACH_LPARAN_IN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps0b = run.Stack[rule, 0];
+						ParseSymbol foreachStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialForeach;
-						originLocations.Add(ps0b.Region.Start);
-						originPositions.Add(ps0b.RegionStart);
+						originLocations.Add(foreachStatement.Region.Start);
+						originPositions.Add(foreachStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_LOCK_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps0c = run.Stack[rule, 0];
+						ParseSymbol lockStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialLock;
-						originLocations.Add(ps0c.Region.Start);
-						originPositions.Add(ps0c.RegionStart);
+						originLocations.Add(lockStatement.Region.Start);
+						originPositions.Add(lockStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
 					case MELMEREN.CSharpParser.RuleConstants.BALTIE_DIRECT_CODE0_USING_LPARAN_RPARAN_EXPLICIT_EOF:
 						if (!topLevelStatements)
 							return;
-						ParseSymbol ps0d = run.Stack[rule, 0];
+						ParseSymbol usingStatement = run.Stack[rule, 0];
 						inlineCodeClassification = InlineCodeParseClassification.PartialUsing;
-						originLocations.Add(ps0d.Region.Start);
-						originPositions.Add(ps0d.RegionStart);
+						originLocations.Add(usingStatement.Region.Start);
+						originPositions.Add(usingStatement.RegionStart);
 						valids.Add(!errorOccurred);
 						errorOccurred = false;
 						break;
