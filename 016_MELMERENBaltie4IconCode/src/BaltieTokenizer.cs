@@ -397,7 +397,7 @@ namespace MELMEREN.Baltie4.IconCode {
 							// Otherwise the number ends before the dot, and the dot is read as the
 							// next symbol.
 							if (p != null && p.Number.Value == Number.Dot) {
-								NumeralCommand num0 = p;
+								NumeralCommand dotCommand = p;
 								p = PeekNextCommand() as NumeralCommand;
 								if (p != null && p.Number.Value != Number.Dot) {
 									MoveToNextCommand();
@@ -406,13 +406,13 @@ namespace MELMEREN.Baltie4.IconCode {
 									// suffix. Integers and numbers with only an exponent get no
 									// suffix.
 									endsWith0 = true;
-									gt = new SourceCode.GenerationText(num0, gt);
+									gt = new SourceCode.GenerationText(dotCommand, gt);
 									ParseDecimal(ref gt, ref gtBottom, text);
 									p = currentCommand as NumeralCommand;
 								}
 							}
 							if (p != null && p.Number.Value == Number.Mantissa) {
-								NumeralCommand ememnum = p;
+								NumeralCommand mantissaCommand = p;
 								p = PeekNextCommand() as NumeralCommand;
 								// The mantissa icon starts an exponent only when a sign or a digit
 								// follows it. Otherwise it is left in place and ends the number.
@@ -445,7 +445,7 @@ namespace MELMEREN.Baltie4.IconCode {
 										}
 									}
 									if (exponentValid) {
-										gt = new SourceCode.GenerationText(ememnum, gt);
+										gt = new SourceCode.GenerationText(mantissaCommand, gt);
 										ParseDecimal(ref gt, ref gtBottom, text);
 										p = currentCommand as NumeralCommand;
 									} else {
