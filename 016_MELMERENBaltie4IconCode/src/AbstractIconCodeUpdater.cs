@@ -268,7 +268,7 @@ namespace MELMEREN.Baltie4.IconCode
                     Array.Sort(stickedRegions, StickedRegionsComparer.Instance);
 
                     //Current IconCommand
-                    IconCommand cur4;
+                    IconCommand outsideIcon;
 
                     //Block state
                     IEnumerator iter = iconCode.Icons.GetEnumerator();
@@ -290,8 +290,8 @@ namespace MELMEREN.Baltie4.IconCode
                                 {
                                     icnCounter++;
 
-                                    cur4 = (IconCommand)iter.Current;
-                                    cur4.ResetJoined();
+                                    outsideIcon = (IconCommand)iter.Current;
+                                    outsideIcon.ResetJoined();
                                 }
                                 else
                                     return;
@@ -397,8 +397,8 @@ namespace MELMEREN.Baltie4.IconCode
                     // Icons after the last region are reset.
                     while (iter.MoveNext())
                     {
-                        cur4 = (IconCommand)iter.Current;
-                        cur4.ResetJoined();
+                        outsideIcon = (IconCommand)iter.Current;
+                        outsideIcon.ResetJoined();
                     }
                 }
             }

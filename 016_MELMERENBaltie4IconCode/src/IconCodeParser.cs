@@ -418,12 +418,12 @@ namespace MELMEREN.Baltie4.IconCode
 					if (errorString == null) errorString = LocalizationManager.GetString(
 						"MELMEREN.Baltie4.IconCode.IconCodeParser.DimensionSizesIncomplete");
 
-					ParseSymbol symbol2 = (ParseSymbol)rankAST.DimensionDimSepSymbols[i];
+					ParseSymbol separatorSymbol = (ParseSymbol)rankAST.DimensionDimSepSymbols[i];
 					ReportError(run, new ParserError(
 						errorString,
-						symbol2.Region,
-						symbol2.RegionStart,
-						symbol2.RegionEnd), true);
+						separatorSymbol.Region,
+						separatorSymbol.RegionStart,
+						separatorSymbol.RegionEnd), true);
 
 					if (genRankAST != null) // generating code only
 					{

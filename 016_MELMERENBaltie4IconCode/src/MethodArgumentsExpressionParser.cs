@@ -139,16 +139,16 @@ namespace MELMEREN.Baltie4.IconCode
 						{
 							// "()" still produces one parameter expression with no commands, so
 							// callers see one empty argument rather than none.
-							IconCommandParameterExpression expr1 = new IconCommandParameterExpression();
-							expr1.Region.LeadingCommand = lastCommand;
-							expr.Expressions.Add(expr1);
+							IconCommandParameterExpression argument = new IconCommandParameterExpression();
+							argument.Region.LeadingCommand = lastCommand;
+							expr.Expressions.Add(argument);
 							state = -2;
 						}
 						else
 						{
-							IconCommandParameterExpression expr1 = ReadParameter(ref cmd);
-							expr1.Region.LeadingCommand = lastCommand;
-							expr.Expressions.Add(expr1);
+							IconCommandParameterExpression argument = ReadParameter(ref cmd);
+							argument.Region.LeadingCommand = lastCommand;
+							expr.Expressions.Add(argument);
 							// After ReadParameter, cmd is either a comma, which is consumed by the
 							// step below, or the closing bracket, which ends the call.
 							if (visitor.IsCloseRoundBracketCommand(cmd))
