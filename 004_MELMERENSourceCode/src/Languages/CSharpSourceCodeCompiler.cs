@@ -72,10 +72,8 @@ namespace MELMEREN.SourceCode.Languages
 			{
 				switches.Add(FormatCompilerOption("warnaserror"));
 			}
-			// switches2 refers to the same collection, so the main option is written a second
-			// time.
-			StringCollection switches2= switches;
-			switches2.Add(FormatCompilerOption("main", options.Main));
+			// "main" is added a second time here with the same value as above.
+			switches.Add(FormatCompilerOption("main", options.Main));
 			foreach (SourceCodeCompilerOptions.ResourceEntry resource in options.GetResourceFiles)
 			{
 				switches.Add(FormatCompilerOption("resource", resource.FullName, resource.Alias));
