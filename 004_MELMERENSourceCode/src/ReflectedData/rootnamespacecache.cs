@@ -14,7 +14,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 	public class RootNamespaceCache
 	{
 		private static Dictionary<string, RootNamespace> assemblies = new Dictionary<string, RootNamespace>(128);
-		private static Dictionary<string, RootNamespace> assemblies2 = new Dictionary<string, RootNamespace>(128);
+		private static Dictionary<string, RootNamespace> assembliesByFullName = new Dictionary<string, RootNamespace>(128);
 		private static Evidence evidence;
 
 		static RootNamespaceCache()
@@ -66,9 +66,9 @@ namespace MELMEREN.SourceCode.ReflectedData
 			}
 			if (fullName != null && fullName.Length > 0)
 			{
-				if (!assemblies2.ContainsKey(fullName))
+				if (!assembliesByFullName.ContainsKey(fullName))
 				{
-					assemblies2.Add(fullName, root);
+					assembliesByFullName.Add(fullName, root);
 				}
 			}
 		}
@@ -110,7 +110,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 			lock (typeof(RootNamespaceCache))
 			{
 				RootNamespace rootNamespace;
-				if (assemblies2.TryGetValue(assemblyName.FullName, out rootNamespace))
+				if (assembliesByFullName.TryGetValue(assemblyName.FullName, out rootNamespace))
 				{
 					return rootNamespace;
 				}
@@ -121,15 +121,15 @@ namespace MELMEREN.SourceCode.ReflectedData
 					{
 						assembly = LoadAssembly(assemblyName);
 					}
-					AssemblyName assemblyName2 = assembly.GetName();
-					if (assemblies2.TryGetValue(assemblyName2.FullName, out rootNamespace))
+					AssemblyName loadedAssemblyName = assembly.GetName();
+					if (assembliesByFullName.TryGetValue(loadedAssemblyName.FullName, out rootNamespace))
 					{
 						return rootNamespace;
 					}
 
 					rootNamespace = InternalGetRootNamespace(assembly);
 #if TRACE
-					System.Diagnostics.Trace.WriteLine(String.Format(CultureInfo.InvariantCulture, "GetRootNamespace OK: {0}, as version {1}, xml documentation: {2}", assemblyName.FullName, assemblyName2.Version, String.Join(", ", rootNamespace.DocumentationManager.FileNames)));
+					System.Diagnostics.Trace.WriteLine(String.Format(CultureInfo.InvariantCulture, "GetRootNamespace OK: {0}, as version {1}, xml documentation: {2}", assemblyName.FullName, loadedAssemblyName.Version, String.Join(", ", rootNamespace.DocumentationManager.FileNames)));
 #endif
 					return rootNamespace;
 				}
