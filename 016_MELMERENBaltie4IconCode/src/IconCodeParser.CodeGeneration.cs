@@ -356,13 +356,13 @@ namespace MELMEREN.Baltie4.IconCode
 
 					case SymbolType.Nonterminal:
 						it = null;
-						ArrayList stmtGT_1 = symbol.Data as ArrayList;
-						if (stmtGT_1 != null)
+						ArrayList statementTexts = symbol.Data as ArrayList;
+						if (statementTexts != null)
 						{
-							if (stmtGT_1.Count > 0)
+							if (statementTexts.Count > 0)
 							{
 								List<object> res = new List<object>();
-								foreach (GenerationText gt in stmtGT_1)
+								foreach (GenerationText gt in statementTexts)
 								{
 									gt.GetResponsibleObjects(res);
 								}
