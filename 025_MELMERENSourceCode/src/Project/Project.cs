@@ -1092,9 +1092,9 @@ namespace MELMEREN.SourceCode.Project
 
 		#region Building
 
-		private void BuildImpl2()
+		private void BackgroundBuildImpl()
 		{
-			BuildImpl(this.config2);
+			BuildImpl(this.backgroundBuildConfig);
 		}
 
 		/// <summary>
@@ -1126,9 +1126,9 @@ namespace MELMEREN.SourceCode.Project
 			else
 			{
 				// A ThreadStart cannot take arguments, so the configuration is passed to the build
-				// thread through the config2 field, and BuildImpl2 reads it there.
-				config2=config;
-				Thread thread=new Thread(new ThreadStart(this.BuildImpl2));
+				// thread through the backgroundBuildConfig field, and BackgroundBuildImpl reads it there.
+				backgroundBuildConfig=config;
+				Thread thread=new Thread(new ThreadStart(this.BackgroundBuildImpl));
 				thread.Name="Source code compiler";
 				thread.Priority=ThreadPriority.Highest;
 				thread.IsBackground=true;
@@ -1962,7 +1962,7 @@ namespace MELMEREN.SourceCode.Project
 		private static System.Type typeIProjectSaverToolInfo=typeof(IProjectSaverToolInfo);
 		private static System.Type typeProject=typeof(Project);
 		private static System.Type typeIBatchBuildUIProviderService=typeof(IBatchBuildUIProviderService);
-		private ProjectConfiguration config2;
+		private ProjectConfiguration backgroundBuildConfig;
 		private static ILanguage defaultLanguage=LanguageManager.CSharpLanguage;
 
 		internal ProjectItemCollection projectItems;
