@@ -361,9 +361,7 @@ namespace MELMEREN.SourceCode.UserData
 								{
 									if (attrValue != null)
 									{
-										string refID2 = attrValue;
-										
-										FixupField(loader, effectivePropObj, prop, null, refID2, attrName.IsReferenceOnly);
+										FixupField(loader, effectivePropObj, prop, null, attrValue, attrName.IsReferenceOnly);
 									}
 								}
 								else
