@@ -231,10 +231,10 @@ namespace MELMEREN.Baltie4.IconCode
 
         private void sourceSourceChanged(object sender, ChangeEventArgs e)
         {
-            IconCommandErrorArgs e2 = e as IconCommandErrorArgs;
+            IconCommandErrorArgs errorArgs = e as IconCommandErrorArgs;
             // Changes that only report command errors do not trigger a new analysis. Other changes
             // are ignored while updaters are globally disabled.
-            if (e2 == null && UpdaterEnabled)
+            if (errorArgs == null && UpdaterEnabled)
             {
                 Invalidate();
             }
