@@ -472,10 +472,10 @@ namespace MELMEREN.SourceCode.ReflectedData
 
 		public sealed class XmlDocFile
 		{
-			private const byte byte1=0x19;
-			private const byte byte2=0x1a;
-			private const byte byte3=0x1b;
-			private const byte byte4=0x1c;
+			private const byte markerByte1=0x19;
+			private const byte markerByte2=0x1a;
+			private const byte markerByte3=0x1b;
+			private const byte markerByte4=0x1c;
 
 			public string FileName;
 			public System.Globalization.CultureInfo CultureInfo;
@@ -530,10 +530,10 @@ namespace MELMEREN.SourceCode.ReflectedData
 				using(System.IO.FileStream fs=new System.IO.FileStream(fileName,System.IO.FileMode.Create,System.IO.FileAccess.Write))
 				{
 					System.IO.BinaryWriter writer=new System.IO.BinaryWriter(fs,System.Text.Encoding.UTF8);
-					writer.Write(byte1);
-					writer.Write(byte2);
-					writer.Write(byte3);
-					writer.Write(byte4);
+					writer.Write(markerByte1);
+					writer.Write(markerByte2);
+					writer.Write(markerByte3);
+					writer.Write(markerByte4);
 					WriteString(writer,FileName);
 					WriteInt32(writer,CultureInfo.LCID);
 					WriteInt64(writer,LastWriteTimeUtc.Ticks);
@@ -845,16 +845,16 @@ namespace MELMEREN.SourceCode.ReflectedData
 						
 						// Any wrong marker byte raises IOException. Callers catch it and fall back
 						// to the source XML.
-						if(reader.Read()!=byte1)
+						if(reader.Read()!=markerByte1)
 							throw new System.IO.IOException("File is corrupted.");
 
-						if(reader.Read()!=byte2)
+						if(reader.Read()!=markerByte2)
 							throw new System.IO.IOException("File is corrupted.");
 
-						if(reader.Read()!=byte3)
+						if(reader.Read()!=markerByte3)
 							throw new System.IO.IOException("File is corrupted.");
 
-						if(reader.Read()!=byte4)
+						if(reader.Read()!=markerByte4)
 							throw new System.IO.IOException("File is corrupted.");
 
 						int count=0;
