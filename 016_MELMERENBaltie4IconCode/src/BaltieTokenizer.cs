@@ -137,22 +137,22 @@ namespace MELMEREN.Baltie4.IconCode {
 			object token;
 			while (currentCommand != null) {
 				ParseLocation begin = currentLocation;
-				int begini = currentPosition;
+				int beginPosition = currentPosition;
 				IconCommand cmd = currentCommand;
 				token = cmd;
 				bool moveNext = true;
 
-				SymbolConstants skoInSI;
+				SymbolConstants symbolKind;
 
 				// The template check comes before every other test. An icon the template does not
 				// allow, even a comment or an end-of-line icon, becomes an ERROR symbol instead of
 				// being skipped.
 				if (template != null && !cmd.IsCommandSupported(template)) {
-					skoInSI = SymbolConstants.ERROR;
+					symbolKind = SymbolConstants.ERROR;
 				} else if (cmd is VariableCallCommand && ((VariableCallCommand)cmd).ConstantPrototype.Value != null && ((VariableCallCommand)cmd).ConstantPrototype.Value.PrototypeName == "True") {
-						skoInSI = SymbolConstants.TRUE;
+						symbolKind = SymbolConstants.TRUE;
 				} else if (cmd is VariableCallCommand && ((VariableCallCommand)cmd).ConstantPrototype.Value != null && ((VariableCallCommand)cmd).ConstantPrototype.Value.PrototypeName == "False") {
-						skoInSI = SymbolConstants.FALSE;
+						symbolKind = SymbolConstants.FALSE;
 				}
 				else if (cmd is IFunctionalCommand) {
 					IFunctionalCommand fc = (IFunctionalCommand)cmd;
@@ -160,20 +160,20 @@ namespace MELMEREN.Baltie4.IconCode {
 						case PrototypeType.StaticMethod:
 							// A static method with an inverse call gets its own symbol, so the
 							// grammar can accept it after an inverse icon.
-							skoInSI = fc.GetInverseMethodCall(-1) != null ? SymbolConstants.STATICMETHODINV : SymbolConstants.STATICMETHOD;
+							symbolKind = fc.GetInverseMethodCall(-1) != null ? SymbolConstants.STATICMETHODINV : SymbolConstants.STATICMETHOD;
 							break;
 						case PrototypeType.StringToken:
-							skoInSI = SymbolConstants.XMLATTRIBUTENAME;
+							symbolKind = SymbolConstants.XMLATTRIBUTENAME;
 							break;
 						case PrototypeType.ObjectMethod:
 						case PrototypeType.ObjectProperty:
-							skoInSI = SymbolConstants.OBJECTPROPERTY;
+							symbolKind = SymbolConstants.OBJECTPROPERTY;
 							break;
 						case PrototypeType.StaticProperty:
-							skoInSI = SymbolConstants.STATICPROPERTY;
+							symbolKind = SymbolConstants.STATICPROPERTY;
 							break;
 						case PrototypeType.Transformation:
-							skoInSI = SymbolConstants.FUNCTIONTRANSFORMATION;
+							symbolKind = SymbolConstants.FUNCTIONTRANSFORMATION;
 							break;
 						default:
 							throw new ArgumentOutOfRangeException("IFunctionalCommand.PrototypeType");
@@ -196,148 +196,148 @@ namespace MELMEREN.Baltie4.IconCode {
 					MoveToNextCommand();
 					continue;
 				} else if (cmd is DateTimeCommand) {
-					skoInSI = SymbolConstants.TKNDATETIME;
+					symbolKind = SymbolConstants.TKNDATETIME;
 				} else if (cmd is ConvertToDateTimeCommand) {
-					skoInSI = SymbolConstants.TKNCONVERTTODATETIME;
+					symbolKind = SymbolConstants.TKNCONVERTTODATETIME;
 				} else if (cmd is Xml.AbstractClosingXmlTagCommand) {
-					skoInSI = SymbolConstants.CLOSINGXMLTAG;
+					symbolKind = SymbolConstants.CLOSINGXMLTAG;
 
 				} else if (cmd is Xml.AbstractEmptyXmlTagCommand) {
-					skoInSI = ((Xml.AbstractEmptyXmlTagCommand)cmd).IsExtended.Value ? SymbolConstants.EMPTYEXTENDEDXMLTAG : SymbolConstants.EMPTYNORMALXMLTAG;
+					symbolKind = ((Xml.AbstractEmptyXmlTagCommand)cmd).IsExtended.Value ? SymbolConstants.EMPTYEXTENDEDXMLTAG : SymbolConstants.EMPTYNORMALXMLTAG;
 
 				} else if (cmd is Xml.AbstractOpeningXmlTagCommand) {
-					skoInSI = ((Xml.AbstractOpeningXmlTagCommand)cmd).IsExtended.Value ? SymbolConstants.OPENINGEXTENDEDXMLTAG : SymbolConstants.OPENINGNORMALXMLTAG;
+					symbolKind = ((Xml.AbstractOpeningXmlTagCommand)cmd).IsExtended.Value ? SymbolConstants.OPENINGEXTENDEDXMLTAG : SymbolConstants.OPENINGNORMALXMLTAG;
 
 				} else if (cmd is Xml.CloseOpeningXmlTagCommand) {
-					skoInSI = ((Xml.CloseOpeningXmlTagCommand)cmd).IsClosing.Value ? SymbolConstants.CLOSINGOPENINGXMLTAG : SymbolConstants.NORMALOPENINGXMLTAG;
+					symbolKind = ((Xml.CloseOpeningXmlTagCommand)cmd).IsClosing.Value ? SymbolConstants.CLOSINGOPENINGXMLTAG : SymbolConstants.NORMALOPENINGXMLTAG;
 
 				} else if (cmd is DrawTextFormatCommand) {
-					skoInSI = SymbolConstants.TKNDRAWTEXTFORMAT;
+					symbolKind = SymbolConstants.TKNDRAWTEXTFORMAT;
 
 				} else if (cmd is MacroCommand) {
 					if (cmd is BaltieDirectionCommand)
-						skoInSI = SymbolConstants.BALTIEDIRECTION;
+						symbolKind = SymbolConstants.BALTIEDIRECTION;
 					else if (cmd is LittleBaltieCommand)
-						skoInSI = SymbolConstants.LITTLEBALTIE;
+						symbolKind = SymbolConstants.LITTLEBALTIE;
 					else if (cmd is SetCharacterCommand)
-						skoInSI = ((SetCharacterCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESETCHARACTEREXT : SymbolConstants.BALTIESETCHARACTER;
+						symbolKind = ((SetCharacterCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESETCHARACTEREXT : SymbolConstants.BALTIESETCHARACTER;
 					else if (cmd is BaltieSpriteCommand)
-						skoInSI = SymbolConstants.BALTIESPRITE;
+						symbolKind = SymbolConstants.BALTIESPRITE;
 					else if (cmd is BaltieConjureCommand)
-						skoInSI = ((BaltieConjureCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIECONJUREEXT : SymbolConstants.BALTIECONJURE;
+						symbolKind = ((BaltieConjureCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIECONJUREEXT : SymbolConstants.BALTIECONJURE;
 					else if (cmd is BaltieRecognizeCommandCommand)
-						skoInSI = SymbolConstants.TKNRECOGNIZECMD;
+						symbolKind = SymbolConstants.TKNRECOGNIZECMD;
 					else if (cmd is BaltieDownCommand)
-						skoInSI = ((BaltieDownCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEDOWNEXT : SymbolConstants.BALTIEDOWN;
+						symbolKind = ((BaltieDownCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEDOWNEXT : SymbolConstants.BALTIEDOWN;
 					else if (cmd is PointCommand)
-						skoInSI = SymbolConstants.TKNPOINTEXT;
+						symbolKind = SymbolConstants.TKNPOINTEXT;
 					else if (cmd is Vector3Command)
-						skoInSI = SymbolConstants.TKNVECTORTHREEEXT;
+						symbolKind = SymbolConstants.TKNVECTORTHREEEXT;
 					else if (cmd is RectangleCommand)
-						skoInSI = SymbolConstants.TKNRECTANGLEEXT;
+						symbolKind = SymbolConstants.TKNRECTANGLEEXT;
 					else if (cmd is BoxCommand)
-						skoInSI = SymbolConstants.TKNBOXEXT;
+						symbolKind = SymbolConstants.TKNBOXEXT;
 					else if (cmd is IsVectorInBoxCommand)
-						skoInSI = SymbolConstants.TKNISVECTORINBOX;
+						symbolKind = SymbolConstants.TKNISVECTORINBOX;
 					else if (cmd is IsPointInRectangleCommand)
-						skoInSI = SymbolConstants.TKNISPOINTINRECTANGLE;
+						symbolKind = SymbolConstants.TKNISPOINTINRECTANGLE;
 					else if (cmd is TransparencyCommand)
-						skoInSI = SymbolConstants.TKNTRANSPARENCY;
+						symbolKind = SymbolConstants.TKNTRANSPARENCY;
 					else if (cmd is Baltie2DAreaClearBackgroundCommand)
-						skoInSI = SymbolConstants.TKNBALTIETWODAREACLEARBACKGROUNDEXT;
+						symbolKind = SymbolConstants.TKNBALTIETWODAREACLEARBACKGROUNDEXT;
 					else if (cmd is BaltieGoCommand)
-						skoInSI = ((BaltieGoCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEGOEXT : SymbolConstants.BALTIEGO;
+						symbolKind = ((BaltieGoCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEGOEXT : SymbolConstants.BALTIEGO;
 					else if (cmd is BaltieTurnLeftCommand)
-						skoInSI = ((BaltieTurnLeftCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETURNLEFTEXT : SymbolConstants.BALTIETURNLEFT;
+						symbolKind = ((BaltieTurnLeftCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETURNLEFTEXT : SymbolConstants.BALTIETURNLEFT;
 					else if (cmd is BaltieTurnRightCommand)
-						skoInSI = ((BaltieTurnRightCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETURNRIGHTEXT : SymbolConstants.BALTIETURNRIGHT;
+						symbolKind = ((BaltieTurnRightCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETURNRIGHTEXT : SymbolConstants.BALTIETURNRIGHT;
 					else if (cmd is BaltieWithCloudletCommand)
-						skoInSI = ((BaltieWithCloudletCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWITHCLOUDLETEXT : SymbolConstants.BALTIEWITHCLOUDLET;
+						symbolKind = ((BaltieWithCloudletCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWITHCLOUDLETEXT : SymbolConstants.BALTIEWITHCLOUDLET;
 					else if (cmd is BaltieModelInFrontOfCommand)
-						skoInSI = ((BaltieModelInFrontOfCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETHEREIS : SymbolConstants.BALTIETHEREISNOT;
+						symbolKind = ((BaltieModelInFrontOfCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIETHEREIS : SymbolConstants.BALTIETHEREISNOT;
 					else if (cmd is BaltieFrontPositionCommand)
-						skoInSI = SymbolConstants.TKNFRONTPOSITION;
+						symbolKind = SymbolConstants.TKNFRONTPOSITION;
 					else if (cmd is BaltieGetModelInFrontOfCommand)
-						skoInSI = ((BaltieGetModelInFrontOfCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEGETMODELINFRONTOFEXT : SymbolConstants.BALTIEGETMODELINFRONTOF;
+						symbolKind = ((BaltieGetModelInFrontOfCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEGETMODELINFRONTOFEXT : SymbolConstants.BALTIEGETMODELINFRONTOF;
 					else if (cmd is BaltieNearestTileDistanceCommand)
-						skoInSI = ((BaltieNearestTileDistanceCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIENEARESTTILEDISTANCEEXT : SymbolConstants.BALTIENEARESTTILEDISTANCE;
+						symbolKind = ((BaltieNearestTileDistanceCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIENEARESTTILEDISTANCEEXT : SymbolConstants.BALTIENEARESTTILEDISTANCE;
 					else if (cmd is BaltieWithoutCloudletCommand)
-						skoInSI = ((BaltieWithoutCloudletCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWITHOUTCLOUDLETEXT : SymbolConstants.BALTIEWITHOUTCLOUDLET;
+						symbolKind = ((BaltieWithoutCloudletCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWITHOUTCLOUDLETEXT : SymbolConstants.BALTIEWITHOUTCLOUDLET;
 					else if (cmd is BaltieSayCommand)
-						skoInSI = ((BaltieSayCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAYEXT : SymbolConstants.BALTIESAY;
+						symbolKind = ((BaltieSayCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAYEXT : SymbolConstants.BALTIESAY;
 					else if (cmd is RENSANIAWrite3DCommand)
-						skoInSI = ((RENSANIAWrite3DCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWRITEUPEXTSTRONCLOUDLET : SymbolConstants.BALTIEWRITEUPEXT;
+						symbolKind = ((RENSANIAWrite3DCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWRITEUPEXTSTRONCLOUDLET : SymbolConstants.BALTIEWRITEUPEXT;
 					else if (cmd is BaltieUpCommand)
-						skoInSI = ((BaltieUpCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEUPEXT : SymbolConstants.BALTIEUP;
+						symbolKind = ((BaltieUpCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEUPEXT : SymbolConstants.BALTIEUP;
 					else if (cmd is WaitCommand)
-						skoInSI = ((WaitCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWAITEXT : SymbolConstants.BALTIEWAIT;
+						symbolKind = ((WaitCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWAITEXT : SymbolConstants.BALTIEWAIT;
 					else if (cmd is NumberCommand)
-						skoInSI = SymbolConstants.TKNNUMBER;
+						symbolKind = SymbolConstants.TKNNUMBER;
 
 					else if (cmd is BaltieRecedeCommand)
-						skoInSI = ((BaltieRecedeCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIERECEDEEXT : SymbolConstants.BALTIERECEDE;
+						symbolKind = ((BaltieRecedeCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIERECEDEEXT : SymbolConstants.BALTIERECEDE;
 					else if (cmd is BaltieSpeedCommand)
-						skoInSI = ((BaltieSpeedCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESPEEDEXT : SymbolConstants.BALTIESPEED;
+						symbolKind = ((BaltieSpeedCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESPEEDEXT : SymbolConstants.BALTIESPEED;
 					else if (cmd is BaltieSendTextCommand)
-						skoInSI = ((BaltieSendTextCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESENDTEXTEXT : SymbolConstants.BALTIESENDTEXT;
+						symbolKind = ((BaltieSendTextCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESENDTEXTEXT : SymbolConstants.BALTIESENDTEXT;
 					else if (cmd is BaltieWaitForTextCommand)
-						skoInSI = ((BaltieWaitForTextCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWAITFORTEXTEXT : SymbolConstants.BALTIEWAITFORTEXT;
+						symbolKind = ((BaltieWaitForTextCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEWAITFORTEXTEXT : SymbolConstants.BALTIEWAITFORTEXT;
 					else if (cmd is LoadImageCommand)
-						skoInSI = ((LoadImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADIMAGEEXT : SymbolConstants.BALTIELOADIMAGE;
+						symbolKind = ((LoadImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADIMAGEEXT : SymbolConstants.BALTIELOADIMAGE;
 					else if (cmd is RENSANIASaveImageCommand)
-						skoInSI = ((RENSANIASaveImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVEIMAGEEXT : SymbolConstants.BALTIESAVEIMAGE;
+						symbolKind = ((RENSANIASaveImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVEIMAGEEXT : SymbolConstants.BALTIESAVEIMAGE;
 					else if (cmd is RENSANIADrawImageCommand)
-						skoInSI = ((RENSANIADrawImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEDRAWIMAGEEXT : SymbolConstants.BALTIEDRAWIMAGE;
+						symbolKind = ((RENSANIADrawImageCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEDRAWIMAGEEXT : SymbolConstants.BALTIEDRAWIMAGE;
 					else if (cmd is ReadAllLinesCommand)
-						skoInSI = ((ReadAllLinesCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEREADLINESEXT : SymbolConstants.BALTIEREADLINES;
+						symbolKind = ((ReadAllLinesCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEREADLINESEXT : SymbolConstants.BALTIEREADLINES;
 					else if (cmd is PlaySoundCommand)
-						skoInSI = ((PlaySoundCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEPLAYSOUNDEXT : SymbolConstants.BALTIEPLAYSOUND;
+						symbolKind = ((PlaySoundCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEPLAYSOUNDEXT : SymbolConstants.BALTIEPLAYSOUND;
 					else if (cmd is LoadSceneCommand)
-						skoInSI = ((LoadSceneCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADSCENEEXT : SymbolConstants.BALTIELOADSCENE;
+						symbolKind = ((LoadSceneCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADSCENEEXT : SymbolConstants.BALTIELOADSCENE;
 					else if (cmd is LoadBankCommand)
-						skoInSI = ((LoadBankCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADBANKEXT : SymbolConstants.BALTIELOADBANK;
+						symbolKind = ((LoadBankCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIELOADBANKEXT : SymbolConstants.BALTIELOADBANK;
 					else if (cmd is SaveSceneCommand)
-						skoInSI = ((SaveSceneCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVESCENEEXT : SymbolConstants.BALTIESAVESCENE;
+						symbolKind = ((SaveSceneCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVESCENEEXT : SymbolConstants.BALTIESAVESCENE;
 					else if (cmd is SaveBankCommand)
-						skoInSI = ((SaveBankCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVEBANKEXT : SymbolConstants.BALTIESAVEBANK;
+						symbolKind = ((SaveBankCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESAVEBANKEXT : SymbolConstants.BALTIESAVEBANK;
 					else if (cmd is BaltieHideCommand)
-						skoInSI = ((BaltieHideCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEHIDEEXT : SymbolConstants.BALTIEHIDE;
+						symbolKind = ((BaltieHideCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIEHIDEEXT : SymbolConstants.BALTIEHIDE;
 					else if (cmd is BaltieSetColorsCommand)
-						skoInSI = ((BaltieSetColorsCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESETCOLORSEXT : SymbolConstants.BALTIESETCOLORS;
+						symbolKind = ((BaltieSetColorsCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESETCOLORSEXT : SymbolConstants.BALTIESETCOLORS;
 					else if (cmd is BaltieShowCommand)
-						skoInSI = ((BaltieShowCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESHOWEXT : SymbolConstants.BALTIESHOW;
+						symbolKind = ((BaltieShowCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESHOWEXT : SymbolConstants.BALTIESHOW;
 					else if (cmd is SetCameraPositionCommand)
-						skoInSI = ((SetCameraPositionCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIECAMERAMOVEMENTEXT : SymbolConstants.BALTIECAMERAMOVEMENT;
+						symbolKind = ((SetCameraPositionCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIECAMERAMOVEMENTEXT : SymbolConstants.BALTIECAMERAMOVEMENT;
 					else if (cmd is BaltieUnconjureCubeCommand)
-						skoInSI = SymbolConstants.TKNUNCONJURECUBE;
+						symbolKind = SymbolConstants.TKNUNCONJURECUBE;
 					else if (cmd is BaltieUnconjureLastModelCommand)
-						skoInSI = SymbolConstants.TKNUNCONJURE;
+						symbolKind = SymbolConstants.TKNUNCONJURE;
 					else if (cmd is ClearSpaceCommand)
-						skoInSI = SymbolConstants.TKNCLEARSPACE;
+						symbolKind = SymbolConstants.TKNCLEARSPACE;
 					else if (cmd is SkyBoxCommand)
-						skoInSI = ((SkyBoxCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESKYEXT : SymbolConstants.BALTIESKY;
+						symbolKind = ((SkyBoxCommand)cmd).IsExtended.Value ? SymbolConstants.BALTIESKYEXT : SymbolConstants.BALTIESKY;
 					else if (cmd is ApplicationExitCommand)
-						skoInSI = SymbolConstants.TKNAPPEXIT;
+						symbolKind = SymbolConstants.TKNAPPEXIT;
 					else if (cmd is BreakKeywordCommand)
-						skoInSI = SymbolConstants.TKNBREAK;
+						symbolKind = SymbolConstants.TKNBREAK;
 					else if (cmd is MouseButtonsCommand)
-						skoInSI = SymbolConstants.TKNMOUSEBUTTONS;
+						symbolKind = SymbolConstants.TKNMOUSEBUTTONS;
 					else if (cmd is ContinueKeywordCommand)
-						skoInSI = SymbolConstants.TKNCONTINUE;
+						symbolKind = SymbolConstants.TKNCONTINUE;
 					else if (cmd is ReturnKeywordCommand)
-						skoInSI = SymbolConstants.TKNRETURN;
+						symbolKind = SymbolConstants.TKNRETURN;
 					else if (cmd is MousePositionCommand)
-						skoInSI = SymbolConstants.TKNMOUSEPOSITION;
+						symbolKind = SymbolConstants.TKNMOUSEPOSITION;
 					else if (cmd is TimerCommand)
-						skoInSI = SymbolConstants.TKNTIMER;
+						symbolKind = SymbolConstants.TKNTIMER;
 					else if (cmd is PressTimerCommand)
-						skoInSI = SymbolConstants.TKNPRESSTIMER;
+						symbolKind = SymbolConstants.TKNPRESSTIMER;
 					else if (cmd is StopAndResetTimerCommand)
-						skoInSI = SymbolConstants.TKNSTOPANDRESETTIMER;
+						symbolKind = SymbolConstants.TKNSTOPANDRESETTIMER;
 					else if (cmd is StopResetAndStartTimerCommand)
-						skoInSI = SymbolConstants.TKNSTOPRESETANDSTARTTIMER;
+						symbolKind = SymbolConstants.TKNSTOPRESETANDSTARTTIMER;
 					else if (cmd is IsKeyPressedCommand)
-						skoInSI = SymbolConstants.TKNISKEYPRESSED;
+						symbolKind = SymbolConstants.TKNISKEYPRESSED;
 					else if (cmd is ThrowKeywordCommand) {
 						// Throw followed directly by a literal becomes one TKNTHROWLITERAL symbol.
 						// Its data holds both icons, and the literal is consumed here, so the
@@ -346,30 +346,30 @@ namespace MELMEREN.Baltie4.IconCode {
 							token = new IconCommand[] { cmd, PeekNextCommand() };
 							MoveToNextCommand();
 							cmd = currentCommand;
-							skoInSI = SymbolConstants.TKNTHROWLITERAL;
+							symbolKind = SymbolConstants.TKNTHROWLITERAL;
 						} else
-							skoInSI = SymbolConstants.TKNTHROW;
+							symbolKind = SymbolConstants.TKNTHROW;
 					}
 
 					else if (cmd is SwitchKeywordCommand)
-						skoInSI = SymbolConstants.SWITCH;
+						symbolKind = SymbolConstants.SWITCH;
 					else if (cmd is SwitchCaseKeywordCommand)
-						skoInSI = SymbolConstants.CASE;
+						symbolKind = SymbolConstants.CASE;
 					else if (cmd is SwitchDefaultKeywordCommand)
-						skoInSI = SymbolConstants.DEFAULT;
+						symbolKind = SymbolConstants.DEFAULT;
 					else if (cmd is RandomNumberCommand)
-						skoInSI = SymbolConstants.RANDOM;
+						symbolKind = SymbolConstants.RANDOM;
 					else if (cmd is InverseFunctionCommand)
-						skoInSI = SymbolConstants.INV;
+						symbolKind = SymbolConstants.INV;
 					else if (cmd is TernaryCondCommand)
-						skoInSI = SymbolConstants.TERNARYCOND;
+						symbolKind = SymbolConstants.TERNARYCOND;
 					else if (cmd is TernarySepCommand)
-						skoInSI = SymbolConstants.TERNARYSEP;
+						symbolKind = SymbolConstants.TERNARYSEP;
 					else if (cmd is BaltieDeclarationCommand)
-						skoInSI = SymbolConstants.BALTIEDECL;
+						symbolKind = SymbolConstants.BALTIEDECL;
 
 					else
-						skoInSI = SymbolConstants.ERROR;
+						symbolKind = SymbolConstants.ERROR;
 				} else {
 
 					#region Other rects
@@ -378,11 +378,11 @@ namespace MELMEREN.Baltie4.IconCode {
 					// is a symbol of its own.
 					if (cmd is NumeralCommand) {
 						if (((NumeralCommand)cmd).Number.Value == Number.Dot)
-							skoInSI = SymbolConstants.DOT;
+							symbolKind = SymbolConstants.DOT;
 						else if (((NumeralCommand)cmd).Number.Value == Number.Infinity)
-							skoInSI = SymbolConstants.INFINITY;
+							symbolKind = SymbolConstants.INFINITY;
 						else if (((NumeralCommand)cmd).Number.Value == Number.Mantissa)
-							skoInSI = SymbolConstants.ERROR; // "Number not allowed there";
+							symbolKind = SymbolConstants.ERROR; // "Number not allowed there";
 						else {
 							// Builds C# number text from digit icons. The digits go into text, and
 							// gt is a chain of GenerationText nodes whose innermost node,
@@ -460,84 +460,84 @@ namespace MELMEREN.Baltie4.IconCode {
 							// advance must not skip the icon after the number.
 							moveNext = false;
 							if (gtBottom == null || gt == null) {
-								skoInSI = SymbolConstants.ERROR;
+								symbolKind = SymbolConstants.ERROR;
 							} else {
 								if (endsWith0)
 									text.Append("f");
 								gtBottom.Add(text.ToString());
-								skoInSI = SymbolConstants.NUMBER;
+								symbolKind = SymbolConstants.NUMBER;
 								token = gt;
 							}
 						}
 					} else if (cmd is LiteralCommand) {
-						skoInSI = SymbolConstants.LITERAL;
+						symbolKind = SymbolConstants.LITERAL;
 					} else if (cmd is OperatorSymbolCommand) {
 						switch (((OperatorSymbolCommand)cmd).OperatorSymbol.Value) {
 							case SourceCode.OperatorSymbol.BitwiseAnd:
-								skoInSI = SymbolConstants.AMP;
+								symbolKind = SymbolConstants.AMP;
 								break;
 							case SourceCode.OperatorSymbol.BitwiseOr:
-								skoInSI = SymbolConstants.PIPE;
+								symbolKind = SymbolConstants.PIPE;
 								break;
 							case SourceCode.OperatorSymbol.Division:
-								skoInSI = SymbolConstants.DIV;
+								symbolKind = SymbolConstants.DIV;
 								break;
 							case SourceCode.OperatorSymbol.Equality:
-								skoInSI = SymbolConstants.EQEQ;
+								symbolKind = SymbolConstants.EQEQ;
 								break;
 							case SourceCode.OperatorSymbol.Exclusive:
-								skoInSI = SymbolConstants.CARET;
+								symbolKind = SymbolConstants.CARET;
 								break;
 							case SourceCode.OperatorSymbol.GreaterThan:
-								skoInSI = SymbolConstants.GT;
+								symbolKind = SymbolConstants.GT;
 								break;
 							case SourceCode.OperatorSymbol.GreaterThanEqual:
-								skoInSI = SymbolConstants.GTEQ;
+								symbolKind = SymbolConstants.GTEQ;
 								break;
 							case SourceCode.OperatorSymbol.Inequality:
-								skoInSI = SymbolConstants.EXCLAMEQ;
+								symbolKind = SymbolConstants.EXCLAMEQ;
 								break;
 							case SourceCode.OperatorSymbol.LeftShift:
-								skoInSI = SymbolConstants.LTLT;
+								symbolKind = SymbolConstants.LTLT;
 								break;
 							case SourceCode.OperatorSymbol.LessThan:
-								skoInSI = SymbolConstants.LT;
+								symbolKind = SymbolConstants.LT;
 								break;
 							case SourceCode.OperatorSymbol.LessThanEqual:
-								skoInSI = SymbolConstants.LTEQ;
+								symbolKind = SymbolConstants.LTEQ;
 								break;
 							case SourceCode.OperatorSymbol.Modulo:
-								skoInSI = SymbolConstants.PERCENT;
+								symbolKind = SymbolConstants.PERCENT;
 								break;
 							case SourceCode.OperatorSymbol.Multiplication:
-								skoInSI = SymbolConstants.TIMES;
+								symbolKind = SymbolConstants.TIMES;
 								break;
 							case SourceCode.OperatorSymbol.RightShift:
-								skoInSI = SymbolConstants.GTGT;
+								symbolKind = SymbolConstants.GTGT;
 								break;
 							case SourceCode.OperatorSymbol.Decrement:
-								skoInSI = SymbolConstants.MINUSMINUS;
+								symbolKind = SymbolConstants.MINUSMINUS;
 								break;
 							case SourceCode.OperatorSymbol.Increment:
-								skoInSI = SymbolConstants.PLUSPLUS;
+								symbolKind = SymbolConstants.PLUSPLUS;
 								break;
 							case SourceCode.OperatorSymbol.LogicalNot:
-								skoInSI = SymbolConstants.EXCLAM;
+								symbolKind = SymbolConstants.EXCLAM;
 								break;
 							case SourceCode.OperatorSymbol.BitwiseNot:
-								skoInSI = SymbolConstants.TILDE;
+								symbolKind = SymbolConstants.TILDE;
 								break;
 							case SourceCode.OperatorSymbol.Minus:
-								skoInSI = SymbolConstants.MINUS;
+								symbolKind = SymbolConstants.MINUS;
 								break;
 							case SourceCode.OperatorSymbol.Plus:
-								skoInSI = SymbolConstants.PLUS;
+								symbolKind = SymbolConstants.PLUS;
 								break;
 							case SourceCode.OperatorSymbol.True:
-								skoInSI = SymbolConstants.TRUE;
+								symbolKind = SymbolConstants.TRUE;
 								break;
 							case SourceCode.OperatorSymbol.False:
-								skoInSI = SymbolConstants.FALSE;
+								symbolKind = SymbolConstants.FALSE;
 								break;
 							default:
 								throw new InvalidOperationException();
@@ -548,7 +548,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						// be read as a separate EQ.
 						if (PeekNextCommand() is EqualsCommand) {
 							SymbolConstants withEquals;
-							switch (skoInSI) {
+							switch (symbolKind) {
 								case SymbolConstants.MINUS: withEquals = SymbolConstants.MINUSEQ; break;
 								case SymbolConstants.TIMES: withEquals = SymbolConstants.TIMESEQ; break;
 								case SymbolConstants.DIV: withEquals = SymbolConstants.DIVEQ; break;
@@ -559,10 +559,10 @@ namespace MELMEREN.Baltie4.IconCode {
 								case SymbolConstants.CARET: withEquals = SymbolConstants.CARETEQ; break;
 								case SymbolConstants.LTLT: withEquals = SymbolConstants.LTLTEQ; break;
 								case SymbolConstants.GTGT: withEquals = SymbolConstants.GTGTEQ; break;
-								default: withEquals = skoInSI; break;
+								default: withEquals = symbolKind; break;
 							}
-							if (withEquals != skoInSI) {
-								skoInSI = withEquals;
+							if (withEquals != symbolKind) {
+								symbolKind = withEquals;
 								MoveToNextCommand();
 								token = new IconCommand[] { cmd, currentCommand };
 							}
@@ -570,30 +570,30 @@ namespace MELMEREN.Baltie4.IconCode {
 					} else if (cmd is LogicalOperatorCommand) {
 						switch (((LogicalOperatorCommand)cmd).LogicalOperator.Value) {
 							case LogicalOperator.LogicalAnd:
-								skoInSI = SymbolConstants.AMPAMP;
+								symbolKind = SymbolConstants.AMPAMP;
 								break;
 							case LogicalOperator.LogicalOr:
-								skoInSI = SymbolConstants.PIPEPIPE;
+								symbolKind = SymbolConstants.PIPEPIPE;
 								break;
 							default:
 								throw new InvalidOperationException();
 						}
 					} else if (cmd is FakeUnionCommand) {
-						skoInSI = SymbolConstants.ERROR;
+						symbolKind = SymbolConstants.ERROR;
 					} else if (cmd is BraceCommand) {
-						skoInSI = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LBRACE : SymbolConstants.RBRACE;
+						symbolKind = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LBRACE : SymbolConstants.RBRACE;
 					} else if (cmd is SquareBracketCommand) {
-						skoInSI = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LSQBRACKET : SymbolConstants.RSQBRACKET;
+						symbolKind = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LSQBRACKET : SymbolConstants.RSQBRACKET;
 					} else if (cmd is RoundBracketCommand) {
-						skoInSI = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LPAREN : SymbolConstants.RPAREN;
+						symbolKind = ((ParenthesisCommand)cmd).IconDirection.Value == IconDirection.Left ? SymbolConstants.LPAREN : SymbolConstants.RPAREN;
 					} else if (cmd is TypeCastKeywordCommand) {
-						skoInSI = SymbolConstants.TYPECAST;
+						symbolKind = SymbolConstants.TYPECAST;
 					} else if (cmd is ObjectCreateCommand) {
-						skoInSI = SymbolConstants.OBJECTCREATE;
+						symbolKind = SymbolConstants.OBJECTCREATE;
 					} else if (cmd is SafeTypeCastKeywordCommand) {
-						skoInSI = SymbolConstants.SAFETYPECAST;
+						symbolKind = SymbolConstants.SAFETYPECAST;
 					} else if (cmd is TypeIsSubclassOfKeywordCommand) {
-						skoInSI = SymbolConstants.TYPEISSUBCLASSOF;
+						symbolKind = SymbolConstants.TYPEISSUBCLASSOF;
 					} else if (cmd is InlineCodeCommand) {
 						// The snippet text is parsed by a nested C# parser, which is reused and
 						// reset for each inline code icon. The symbol depends on what the parser
@@ -613,77 +613,77 @@ namespace MELMEREN.Baltie4.IconCode {
 								case InlineCodeParseClassification.ExpressionInvocation:
 								case InlineCodeParseClassification.ExpressionIncrementDecrement:
 								case InlineCodeParseClassification.ExpressionNewObject:
-									skoInSI = icpr.MemberAccessSyntaxValid ? SymbolConstants.INLINEEXPRESSIONMEMBERACCESSVALID : SymbolConstants.INLINEEXPRESSIONMEMBERACCESSINVALID;
+									symbolKind = icpr.MemberAccessSyntaxValid ? SymbolConstants.INLINEEXPRESSIONMEMBERACCESSVALID : SymbolConstants.INLINEEXPRESSIONMEMBERACCESSINVALID;
 									break;
 								case InlineCodeParseClassification.Empty:
-									skoInSI = SymbolConstants.INLINEEMPTY;
+									symbolKind = SymbolConstants.INLINEEMPTY;
 									break;
 								case InlineCodeParseClassification.SingleStatement:
-									skoInSI = icpr.MemberAccessSyntaxValid ? SymbolConstants.INLINESINGLESTATEMENTMEMBERACCESSVALID : SymbolConstants.INLINEERROR;
+									symbolKind = icpr.MemberAccessSyntaxValid ? SymbolConstants.INLINESINGLESTATEMENTMEMBERACCESSVALID : SymbolConstants.INLINEERROR;
 									break;
 								case InlineCodeParseClassification.MultipleStatements:
-									skoInSI = SymbolConstants.INLINESTATEMENTS;
+									symbolKind = SymbolConstants.INLINESTATEMENTS;
 									break;
 								case InlineCodeParseClassification.Comment:
-									skoInSI = SymbolConstants.INLINECOMMENT;
+									symbolKind = SymbolConstants.INLINECOMMENT;
 									break;
 								case InlineCodeParseClassification.PartialWhile:
-									skoInSI = SymbolConstants.INLINEPARTIALWHILE;
+									symbolKind = SymbolConstants.INLINEPARTIALWHILE;
 									break;
 								case InlineCodeParseClassification.PartialDo:
 									// A partial do or else is passed to the grammar as a plain DO
 									// or ELSE keyword. Its data is then the icon itself, not the
 									// parse results.
-									skoInSI = SymbolConstants.DO;
+									symbolKind = SymbolConstants.DO;
 									token = icc;
 									break;
 								case InlineCodeParseClassification.PartialIf:
-									skoInSI = SymbolConstants.INLINEPARTIALIF;
+									symbolKind = SymbolConstants.INLINEPARTIALIF;
 									break;
 								case InlineCodeParseClassification.PartialElse:
-									skoInSI = SymbolConstants.ELSE;
+									symbolKind = SymbolConstants.ELSE;
 									token = icc;
 									break;
 								case InlineCodeParseClassification.PartialFor:
-									skoInSI = SymbolConstants.INLINEPARTIALFOR;
+									symbolKind = SymbolConstants.INLINEPARTIALFOR;
 									break;
 								case InlineCodeParseClassification.PartialForeach:
-									skoInSI = SymbolConstants.INLINEPARTIALFOREACH;
+									symbolKind = SymbolConstants.INLINEPARTIALFOREACH;
 									break;
 								case InlineCodeParseClassification.PartialLock:
-									skoInSI = SymbolConstants.INLINEPARTIALLOCK;
+									symbolKind = SymbolConstants.INLINEPARTIALLOCK;
 									break;
 								case InlineCodeParseClassification.PartialUsing:
-									skoInSI = SymbolConstants.INLINEPARTIALUSING;
+									symbolKind = SymbolConstants.INLINEPARTIALUSING;
 									break;
 								case InlineCodeParseClassification.PartialNewObject:
-									skoInSI = SymbolConstants.INLINEPARTIALNEWOBJECT;
+									symbolKind = SymbolConstants.INLINEPARTIALNEWOBJECT;
 									break;
 								default:
-									skoInSI = SymbolConstants.INLINEERROR;
+									symbolKind = SymbolConstants.INLINEERROR;
 									break;
 							}
 						} else {
 							// A parse that the nested parser rejects as a whole gives ERROR, not
 							// INLINEERROR.
-							skoInSI = SymbolConstants.ERROR;
+							symbolKind = SymbolConstants.ERROR;
 						}
 					} else if (cmd is IfKeywordCommand) {
-						skoInSI = SymbolConstants.IF;
+						symbolKind = SymbolConstants.IF;
 					} else if (cmd is ElseKeywordCommand) {
-						skoInSI = SymbolConstants.ELSE;
+						symbolKind = SymbolConstants.ELSE;
 					} else if (cmd is UsingKeywordCommand) {
-						skoInSI = SymbolConstants.USING;
+						symbolKind = SymbolConstants.USING;
 					} else if (cmd is VariableCallCommand) {
-						skoInSI = SymbolConstants.VARIABLE;
+						symbolKind = SymbolConstants.VARIABLE;
 					} else if (cmd is VariableHeaderCommand) {
-						skoInSI = SymbolConstants.VARIABLEDECL;
+						symbolKind = SymbolConstants.VARIABLEDECL;
 					} else if (cmd is DoKeywordCommand) {
-						skoInSI = SymbolConstants.DO;
+						symbolKind = SymbolConstants.DO;
 					} else if (cmd is WhileKeywordCommand) {
-						skoInSI = SymbolConstants.WHILE;
+						symbolKind = SymbolConstants.WHILE;
 					} else if (cmd is CountedCycleFinalValueCommand) {
-						skoInSI = SymbolConstants.COUNTEDCYCLECOUNTER;
+						symbolKind = SymbolConstants.COUNTEDCYCLECOUNTER;
 						// A run of adjacent counter icons becomes one COUNTEDCYCLECOUNTER symbol,
 						// with all the icons of the run as its data.
 						List<IconCommand> cmds = new List<IconCommand>();
@@ -698,7 +698,7 @@ namespace MELMEREN.Baltie4.IconCode {
 						token = cmds.ToArray();
 						cmds.Clear();
 					} else if (cmd is CountedCycleCounterCommand) {
-						skoInSI = SymbolConstants.COUNTEDCYCLECOUNTER;
+						symbolKind = SymbolConstants.COUNTEDCYCLECOUNTER;
 						List<IconCommand> cmds = new List<IconCommand>();
 						cmds.Add(cmd);
 						while (cmd.FollowingCommand is CountedCycleCounterCommand) {
@@ -709,50 +709,50 @@ namespace MELMEREN.Baltie4.IconCode {
 						token = cmds.ToArray();
 						cmds.Clear();
 					} else if (cmd is CountedCycleCommand) {
-						skoInSI = SymbolConstants.COUNTEDCYCLE;
+						symbolKind = SymbolConstants.COUNTEDCYCLE;
 					} else if (cmd is ForKeywordCommand) {
-						skoInSI = SymbolConstants.FOR;
+						symbolKind = SymbolConstants.FOR;
 					} else if (cmd is ForeachKeywordCommand) {
-						skoInSI = SymbolConstants.FOREACH;
+						symbolKind = SymbolConstants.FOREACH;
 					} else if (cmd is TryKeywordCommand) {
-						skoInSI = SymbolConstants.TRY;
+						symbolKind = SymbolConstants.TRY;
 					} else if (cmd is CatchKeywordCommand) {
-						skoInSI = SymbolConstants.CATCH;
+						symbolKind = SymbolConstants.CATCH;
 					} else if (cmd is FinallyKeywordCommand) {
-						skoInSI = SymbolConstants.FINALLY;
+						symbolKind = SymbolConstants.FINALLY;
 					} else if (cmd is CheckedKeywordCommand) {
-						skoInSI = SymbolConstants.CHECKED;
+						symbolKind = SymbolConstants.CHECKED;
 					} else if (cmd is UncheckedKeywordCommand) {
-						skoInSI = SymbolConstants.UNCHECKED;
+						symbolKind = SymbolConstants.UNCHECKED;
 					} else if (cmd is LockKeywordCommand) {
-						skoInSI = SymbolConstants.LOCK;
+						symbolKind = SymbolConstants.LOCK;
 
 					} else if (cmd is SourceCodeMethodCallCommand) {
-						skoInSI = SymbolConstants.METHODCALL;
+						symbolKind = SymbolConstants.METHODCALL;
 					} else if (cmd is CommaCommand) {
-						skoInSI = SymbolConstants.COMMA;
+						symbolKind = SymbolConstants.COMMA;
 					} else if (cmd is SemiCommaCommand) {
-						skoInSI = SymbolConstants.SEMI;
+						symbolKind = SymbolConstants.SEMI;
 					} else if (cmd is EqualsCommand) {
-						skoInSI = SymbolConstants.EQ;
+						symbolKind = SymbolConstants.EQ;
 					} else if (cmd is ThisReferenceCommand) {
-						skoInSI = SymbolConstants.THISREFERENCE;
+						symbolKind = SymbolConstants.THISREFERENCE;
 					} else if (cmd is OutKeywordCommand) {
-						skoInSI = SymbolConstants.OUT;
+						symbolKind = SymbolConstants.OUT;
 					} else if (cmd is InOutKeywordCommand) {
-						skoInSI = SymbolConstants.REF;
+						symbolKind = SymbolConstants.REF;
 					} else if (cmd is ThreadInitializationCommand) {
-						skoInSI = SymbolConstants.THREAD;
+						symbolKind = SymbolConstants.THREAD;
 					} else if (cmd is PenCommand) {
-						skoInSI = ((PenCommand)cmd).IsExtended.Value ? SymbolConstants.TKNPENEXT : SymbolConstants.TKNPEN;
+						symbolKind = ((PenCommand)cmd).IsExtended.Value ? SymbolConstants.TKNPENEXT : SymbolConstants.TKNPEN;
 					} else if (cmd is SolidBrushCommand) {
-						skoInSI = ((SolidBrushCommand)cmd).IsExtended.Value ? SymbolConstants.TKNSOLIDBRUSHEXT : SymbolConstants.TKNSOLIDBRUSH;
+						symbolKind = ((SolidBrushCommand)cmd).IsExtended.Value ? SymbolConstants.TKNSOLIDBRUSHEXT : SymbolConstants.TKNSOLIDBRUSH;
 					} else if (cmd is ColorCommand) {
-						skoInSI = ((ColorCommand)cmd).IsExtended.Value ? SymbolConstants.TKNCOLOR2CMDEXT : SymbolConstants.TKNCOLOR2CMD;
+						symbolKind = ((ColorCommand)cmd).IsExtended.Value ? SymbolConstants.TKNCOLOR2CMDEXT : SymbolConstants.TKNCOLOR2CMD;
 					} else if (cmd is FontCommand) {
-						skoInSI = ((FontCommand)cmd).IsExtended.Value ? SymbolConstants.TKNFONT5CMDEXT : SymbolConstants.TKNFONT5CMD;
+						symbolKind = ((FontCommand)cmd).IsExtended.Value ? SymbolConstants.TKNFONT5CMDEXT : SymbolConstants.TKNFONT5CMD;
 					} else
-						skoInSI = SymbolConstants.ERROR;
+						symbolKind = SymbolConstants.ERROR;
 				}
 				#endregion
 				// Branches that already consumed their icons set moveNext to false. The branches
@@ -763,9 +763,9 @@ namespace MELMEREN.Baltie4.IconCode {
 
 				// The region runs from the first icon to the place after the last consumed icon,
 				// and the positions are icon indexes in the same range.
-				ParseSymbol pr = new ParseSymbol(IconCodeParserBase.GetSymbol(skoInSI), new ParseRegion(begin, currentLocation), begini, currentPosition);
+				ParseSymbol pr = new ParseSymbol(IconCodeParserBase.GetSymbol(symbolKind), new ParseRegion(begin, currentLocation), beginPosition, currentPosition);
 				pr.Data = token;
-				if (skoInSI == SymbolConstants.OBJECTPROPERTY) { // create prepare for OBJECTPROPERTYHEAD
+				if (symbolKind == SymbolConstants.OBJECTPROPERTY) { // create prepare for OBJECTPROPERTYHEAD
 					prePrepared = pr;
 					// The head symbol is zero-width at the property's start and carries the same
 					// data. It is returned now, and the property itself is returned on the next
