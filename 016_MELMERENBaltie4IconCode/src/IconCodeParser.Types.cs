@@ -723,31 +723,31 @@ namespace MELMEREN.Baltie4.IconCode
 					throw new System.ArgumentNullException("callTemplate");
 				}
 				int pos = 0;
-				int deleim;
-				while ((deleim = callTemplate.IndexOf('{', pos)) >= 0)
+				int delim;
+				while ((delim = callTemplate.IndexOf('{', pos)) >= 0)
 				{
 					// A '{' as the last character ends processing. The text before it is output
 					// and the brace itself is dropped.
-					if (deleim + 1 >= callTemplate.Length)
+					if (delim + 1 >= callTemplate.Length)
 					{
-						OutputString(callTemplate.Substring(pos, deleim - pos));
+						OutputString(callTemplate.Substring(pos, delim - pos));
 						return;
 					}
-					++deleim;
+					++delim;
 					// A doubled "{{" is an escape. The substring runs up to and including the
 					// first brace, so one literal '{' is output and scanning resumes after the
 					// second brace.
-					if (callTemplate[deleim] == '{')
+					if (callTemplate[delim] == '{')
 					{
-						OutputString(callTemplate.Substring(pos, deleim - pos));
-						pos =  deleim + 1;
+						OutputString(callTemplate.Substring(pos, delim - pos));
+						pos =  delim + 1;
 					}
 					else
 					{
 						// The literal text ends before the opening brace, hence the extra minus
 						// one.
-						OutputString(callTemplate.Substring(pos, deleim - pos - 1));
-						int end = callTemplate.IndexOf('}', deleim);
+						OutputString(callTemplate.Substring(pos, delim - pos - 1));
+						int end = callTemplate.IndexOf('}', delim);
 						// An unclosed placeholder stops processing, and all text after the '{' is
 						// discarded without an error.
 						if (end < 0)
@@ -757,14 +757,14 @@ namespace MELMEREN.Baltie4.IconCode
 						pos = end + 1;
 						// An empty "{}" outputs nothing and is skipped, since pos has already
 						// moved past the '}'.
-						if (deleim < end)
+						if (delim < end)
 						{
 							// "{,n}" outputs every argument from index n onward, each preceded by
 							// a comma. A missing or unparsable n counts as 0. When n is count or
 							// more, nothing is output, so this form never reports an error.
-							if (callTemplate[deleim] == ',')
+							if (callTemplate[delim] == ',')
 							{
-								string remainArgNo = callTemplate.Substring(deleim + 1, end - deleim - 1);
+								string remainArgNo = callTemplate.Substring(delim + 1, end - delim - 1);
 								int i = 0;
 								if (remainArgNo.Length <= 0 || !int.TryParse(
 									remainArgNo, System.Globalization.NumberStyles.Integer,
@@ -787,7 +787,7 @@ namespace MELMEREN.Baltie4.IconCode
 								// number text.
 								bool argOnly = callTemplate[end - 1] == ',';
 								string argNoStr
-									= callTemplate.Substring(deleim, argOnly ? end - deleim - 1 : end - deleim);
+									= callTemplate.Substring(delim, argOnly ? end - delim - 1 : end - delim);
 								int argNo = 0;
 								// An empty number, as in "{,}" handled here or as the text of
 								// "{,...}" before the comma, and an unparsable number both fall

@@ -514,11 +514,11 @@ namespace MELMEREN.Baltie4.IconCode
                     sb.Append(this.ToolTipName);
                     sb.Append("\\style:Regular\\");
 
-                    string desr = ToolTipDescription;
-                    if (!string.IsNullOrEmpty(desr))
+                    string description = ToolTipDescription;
+                    if (!string.IsNullOrEmpty(description))
                     {
                         sb.Append(Environment.NewLine);
-                        sb.Append(desr);
+                        sb.Append(description);
                     }
 
                     return sb.ToString();

@@ -259,9 +259,9 @@ namespace MELMEREN.CSharpParser
 		private void SolveMemberName( ref ParseSymbol parserLASymbol )
 		{
 			Tokenizer tokenizer = this.tapSourceTokenizer.CreateLookaheadTokenizer();
-			CSharpParser tapTypeParser = new CSharpParser();
-			tapTypeParser.Error += AmbiguityResolverTokenizer.parser_Error;
-			Parser.ParseRun typeArgumentsParseRun = new Parser.ParseRun( tapTypeParser, new AmbiguityResolverTokenizer( tokenizer ), false, CSharpParser.TypeArgumentListOptInitState, AmbiguityResolverTokenizer.Symbol_TYPE_ARGUMENT_LIST_OPT_SEPARATED );
+			CSharpParser typeArgumentsParser = new CSharpParser();
+			typeArgumentsParser.Error += AmbiguityResolverTokenizer.parser_Error;
+			Parser.ParseRun typeArgumentsParseRun = new Parser.ParseRun( typeArgumentsParser, new AmbiguityResolverTokenizer( tokenizer ), false, CSharpParser.TypeArgumentListOptInitState, AmbiguityResolverTokenizer.Symbol_TYPE_ARGUMENT_LIST_OPT_SEPARATED );
 			ParseSymbol laSymbol;
 			if ( !typeArgumentsParseRun.Start( false, false, out laSymbol ) )
 			{

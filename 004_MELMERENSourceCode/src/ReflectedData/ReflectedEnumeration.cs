@@ -65,22 +65,22 @@ namespace MELMEREN.SourceCode.ReflectedData {
                 Array values = this.systemType.ContainsGenericParameters ? null : Enum.GetValues(this.systemType);
                 Type underlayingType = Enum.GetUnderlyingType(this.systemType);
                 for(int i = 0; i < names.Length; i++) {
-                  object valueH = values != null ? values.GetValue(i) : this.systemType.GetField(names[i]).GetRawConstantValue();
+                  object boxedValue = values != null ? values.GetValue(i) : this.systemType.GetField(names[i]).GetRawConstantValue();
                   // The boxed enumeration value is converted to its underlying integral type so
                   // the language formatter receives a plain number. The invariant culture keeps
                   // the conversion independent of the user's locale.
-                  object valueR = Convert.ChangeType(valueH, underlayingType, CultureInfo.InvariantCulture);
+                  object underlyingValue = Convert.ChangeType(boxedValue, underlayingType, CultureInfo.InvariantCulture);
                   string name = names[i];
                   // For [Flags] enumerations the formatter is called with true, and for others
                   // with false. Each member keeps both its boxed enumeration value and the
                   // formatted text.
                   if(this.IsFlags.Value) {
-                    this.members.Add(new EnumerationMember(this, name, valueH,
-                      LanguageManager.CurrentLanguage.CreateFormatter().FormatValue(valueR, true), this.Obfuscated));
+                    this.members.Add(new EnumerationMember(this, name, boxedValue,
+                      LanguageManager.CurrentLanguage.CreateFormatter().FormatValue(underlyingValue, true), this.Obfuscated));
                   }
                   else {
-                    this.members.Add(new EnumerationMember(this, name, valueH,
-                      LanguageManager.CurrentLanguage.CreateFormatter().FormatValue(valueR, false), this.Obfuscated));
+                    this.members.Add(new EnumerationMember(this, name, boxedValue,
+                      LanguageManager.CurrentLanguage.CreateFormatter().FormatValue(underlyingValue, false), this.Obfuscated));
                   }
                 }
               }
@@ -363,9 +363,9 @@ namespace MELMEREN.SourceCode.ReflectedData {
             bool excluded = false;
             for(int j = 0; j < implementedInterfaces.Count; j++) {
               if(implementedInterfaces[j] != implementedInterfaces[i]) {
-                Type[] subIs = implementedInterfaces[j].GetInterfaces();
-                for(int x = 0; x < subIs.Length; x++) {
-                  if(implementedInterfaces[i] == subIs[x]) {
+                Type[] inheritedInterfaces = implementedInterfaces[j].GetInterfaces();
+                for(int x = 0; x < inheritedInterfaces.Length; x++) {
+                  if(implementedInterfaces[i] == inheritedInterfaces[x]) {
                     excluded = true;
                     break;
                   }

@@ -225,9 +225,9 @@ namespace MELMEREN.SourceCode.UserData
 			int delta = newGabBeginOffset - index;
 			
 			// The old gap length cancels out, so this equals _count + delta.
-			int monimalCapacity = _count + oldGapLength + delta - oldGapLength;
-			if (monimalCapacity > Capacity)
-				Capacity = monimalCapacity;
+			int minimalCapacity = _count + oldGapLength + delta - oldGapLength;
+			if (minimalCapacity > Capacity)
+				Capacity = minimalCapacity;
 			
 			if (index < _gabBeginOffset)
 			{
