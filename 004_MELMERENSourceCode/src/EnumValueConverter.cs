@@ -269,7 +269,7 @@ namespace MELMEREN.SourceCode
 			if ( value == null ) throw new ArgumentNullException ( "value" ) ; 
 
 			Type t = value . GetType () ; 
-			System.Reflection.Assembly a = System.Reflection.Assembly.GetEntryAssembly () ; 
+			System.Reflection.Assembly resourceAssembly = System.Reflection.Assembly.GetEntryAssembly () ; 
 
 			// gets enum entry name: the first declared name of the value, since names declared
 			// later for the same value are other versions' spellings of it
@@ -279,15 +279,15 @@ namespace MELMEREN.SourceCode
 
 			// custom assembly else default assembly for localization
 			if ( t.Namespace != null && ! t.Namespace.StartsWith ( "System"  ) && t . Assembly != typeof ( LocalizedEnumConverter ) . Assembly  ) 
-				a = t . Assembly ; 
+				resourceAssembly = t . Assembly ; 
 
 			// Example key: the prefix plus "." plus the enum's full type name plus "." plus the
 			// entry name, such as "...Values.MyNs.Color.Red".
-			string es = global::MELMEREN.Localization.LocalizationManager.GetString ( a, "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName ); 
+			string localizedName = global::MELMEREN.Localization.LocalizationManager.GetString ( resourceAssembly, "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName ); 
 			// name must be translated, else we are clean default value.
-			System.Diagnostics.Debug.Assert ( es != null, "missing key: [" + "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName + "]" ); 
+			System.Diagnostics.Debug.Assert ( localizedName != null, "missing key: [" + "MELMEREN.SourceCode.LocalizedEnumConverter.Values." + t . FullName + "." +  enumEntryName + "]" ); 
 			// In release builds a missing key makes this return null without any warning.
-			return es; 
+			return localizedName; 
 		}
 	}
 
