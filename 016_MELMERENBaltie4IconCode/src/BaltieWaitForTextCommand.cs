@@ -49,15 +49,15 @@ namespace MELMEREN.Baltie4.IconCode
                 }
                 if (remap.Contains(ForCharacter, "WaitFor"))
                 {
-                    AbstractCharacter on = remap[ForCharacter, "WaitFor"];
+                    AbstractCharacter remapped = remap[ForCharacter, "WaitFor"];
 
-                    if (ForCharacter != on)
+                    if (ForCharacter != remapped)
                     {
                         if (notify != null && list != null)
                         {
-                            list.Add(new ChangeBaltieTextCommand(notify, this, Character, on));
+                            list.Add(new ChangeBaltieTextCommand(notify, this, Character, remapped));
                         }
-                        ForCharacter = on;
+                        ForCharacter = remapped;
                     }
                 }
                 base.RemapCharacters(remap, notify, list);

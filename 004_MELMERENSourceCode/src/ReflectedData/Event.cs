@@ -27,10 +27,10 @@ namespace MELMEREN.SourceCode.ReflectedData
             // The add accessor is the preferred source of access, scope and virtuality, and the
             // remove accessor is the fallback. The result is null when neither exists, so the
             // constructor requires the event to have at least one accessor.
-            System.Reflection.MethodInfo me = info.GetAddMethod(true);
-            if (me != null) return me;
-            me = info.GetRemoveMethod(true);
-            return me;
+            System.Reflection.MethodInfo accessor = info.GetAddMethod(true);
+            if (accessor != null) return accessor;
+            accessor = info.GetRemoveMethod(true);
+            return accessor;
         }
 
         // Inherit documentation.
