@@ -779,8 +779,7 @@ namespace MELMEREN.Baltie4.IconCode {
 			// This is a no-op here, because the loop above ends only when currentCommand is null.
 			MoveToNextCommand();
 
-			ParseSymbol r = new ParseSymbol(grammar.GetSymbol(SpecialSymbol.EndOfText), new ParseRegion(currentLocation), currentPosition, currentPosition);
-			return r;
+			return new ParseSymbol(grammar.GetSymbol(SpecialSymbol.EndOfText), new ParseRegion(currentLocation), currentPosition, currentPosition);
 		}
 
 		/// <summary>

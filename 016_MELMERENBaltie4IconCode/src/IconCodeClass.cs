@@ -392,8 +392,7 @@ namespace MELMEREN.Baltie4.IconCode
 			CodeCompletionAdditionals ICodeCompletionObject.Additionals
 			{
 				get {
-					CodeCompletionAdditionals additionals = CodeCompletionAdditionals.InstanceMember;
-					return additionals;
+					return CodeCompletionAdditionals.InstanceMember;
 				}
 			}
 

@@ -521,8 +521,7 @@ namespace MELMEREN.Baltie4.IconCode
 			/// </summary>
 			public SourceCode.Project.Project LoadTemplate()
 			{
-				Project project = Project.LoadProject(Stream);
-				return project;
+				return Project.LoadProject(Stream);
 			}
 
 			[XmlIgnore]

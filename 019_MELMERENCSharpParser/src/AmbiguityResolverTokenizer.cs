@@ -56,8 +56,7 @@ namespace MELMEREN.CSharpParser
 
 		public override ParseSymbol Get()
 		{
-			ParseSymbol result = this.injectTapSourceTokenizer.Get();
-			return result;
+			return this.injectTapSourceTokenizer.Get();
 		}
 
 		#endregion Public Methods and Operators

@@ -712,8 +712,7 @@ public class PreprocessorTokenizer : Tokenizer
 
 	ParseSymbol GetSourceToken()
 	{
-		ParseSymbol sym = sourceTokenizer.Get();
-		return sym;
+		return sourceTokenizer.Get();
 	}
 }
 }

@@ -194,8 +194,7 @@ namespace MELMEREN.SourceCode.ReflectedData
         {
             get
             {
-                CodeCompletionAdditionals result = base.CodeCompletionAdditionals;
-                return result;
+                return base.CodeCompletionAdditionals;
             }
         }
 

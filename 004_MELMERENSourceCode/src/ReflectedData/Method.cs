@@ -342,8 +342,7 @@ namespace MELMEREN.SourceCode.ReflectedData
         {
             get
             {
-                CodeCompletionAdditionals result = base.CodeCompletionAdditionals;
-                return result;
+                return base.CodeCompletionAdditionals;
             }
         }
 

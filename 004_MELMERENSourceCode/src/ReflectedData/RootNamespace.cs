@@ -340,8 +340,7 @@ namespace MELMEREN.SourceCode.ReflectedData
 			{
 				get
 				{
-					string directoryCache=System.IO.Path.Combine(XFilePathUtility.GetUserSettingsPath(),"XmlDocumentationCache");
-					return directoryCache;
+					return System.IO.Path.Combine(XFilePathUtility.GetUserSettingsPath(),"XmlDocumentationCache");
 				}
 			}
 

@@ -71,8 +71,7 @@ namespace MELMEREN.SourceCode.Tools {
                 throw new ArgumentNullException("options");
             }
 
-            CompilerResults results = RunTool(null, options);
-            return results;
+            return RunTool(null, options);
         }
     }
 

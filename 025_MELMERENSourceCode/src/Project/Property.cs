@@ -103,8 +103,7 @@ namespace MELMEREN.SourceCode.Project
 		{
 			// The clone has no owner; the value and the default are shared with the original, not
 			// copied.
-			Property p = new Property(null, name, value, defaultValue, exportable);
-			return p;
+			return new Property(null, name, value, defaultValue, exportable);
 		}
 	}
 }

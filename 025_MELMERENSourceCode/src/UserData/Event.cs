@@ -239,8 +239,7 @@ namespace MELMEREN.SourceCode.UserData {
 
         protected override CodeCompletionAdditionals CodeCompletionAdditionals {
             get {
-                CodeCompletionAdditionals result = base.CodeCompletionAdditionals;
-                return result;
+                return base.CodeCompletionAdditionals;
             }
         }
 

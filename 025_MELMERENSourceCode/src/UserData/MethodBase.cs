@@ -130,8 +130,7 @@ namespace MELMEREN.SourceCode.UserData {
 
         protected override CodeCompletionAdditionals CodeCompletionAdditionals {
             get {
-                CodeCompletionAdditionals result = base.CodeCompletionAdditionals;
-                return result;
+                return base.CodeCompletionAdditionals;
             }
         }
 

@@ -47,8 +47,7 @@ namespace MELMEREN.SourceCode.UserData
             {
                 throw new ArgumentNullException("parameter");
             }
-            NamedParameter param = new NamedParameter(null, parameter.MemberName.Value, parameter.Expression.Value, parameter.RawValue.Value);
-            return param;
+            return new NamedParameter(null, parameter.MemberName.Value, parameter.Expression.Value, parameter.RawValue.Value);
         }
 
         #endregion

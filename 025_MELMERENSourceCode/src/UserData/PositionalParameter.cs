@@ -65,8 +65,7 @@ namespace MELMEREN.SourceCode.UserData
             {
                 throw new ArgumentNullException("parameter");
             }
-            PositionalParameter param = new PositionalParameter(null, parameter.Expression.Value, parameter.RawValue.Value);
-            return param;
+            return new PositionalParameter(null, parameter.Expression.Value, parameter.RawValue.Value);
         }
 
         #endregion
