@@ -79,12 +79,12 @@ namespace MELMEREN.Baltie4.IconCode
 		{
 			// PrepareParser builds the instance through CreateParserInstance, so this cast holds
 			// only while that override returns a DeclarationAreaFinderParser.
-			DeclarationAreaFinderParser dummyParser = (DeclarationAreaFinderParser)this.PrepareParser();
+			DeclarationAreaFinderParser finderParser = (DeclarationAreaFinderParser)this.PrepareParser();
 			Tokenizer tokenizer = new BaltieTokenizer(IconCodeParserBase.IconCodeGrammar, iconCode.Icons, template);
 
 			Parser.Parser.ParseRun run = new IconCodeParseRun(
 				iconCode,
-				dummyParser,
+				finderParser,
 				IconCodeParserStage.DeclarationAreaLookup,
 				false,
 				tokenizer,
@@ -95,7 +95,7 @@ namespace MELMEREN.Baltie4.IconCode
 
 			// Read after the run ends, because the parser updates its context while parsing up to
 			// the stop point.
-			this.declarationArea = dummyParser.CurrentDeclarationArea;
+			this.declarationArea = finderParser.CurrentDeclarationArea;
 		}
 
 		#endregion
