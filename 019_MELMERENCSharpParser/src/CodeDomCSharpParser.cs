@@ -2680,12 +2680,12 @@ namespace MELMEREN.CSharpParser
 
         #region Operator processing
 
-        private ExprRec ProcessOperator(ExprRec rec1, CodeBinaryOperatorType operatorType, ExprRec rec2)
+        private ExprRec ProcessOperator(ExprRec leftRec, CodeBinaryOperatorType operatorType, ExprRec rightRec)
         {
-            if (rec1 == null || rec2 == null)
+            if (leftRec == null || rightRec == null)
                 return null;
 
-            return new ExprRec(DefaultResolutions.EmptyObjectResolution, new CodeBinaryOperatorExpression(rec1.CodeExpression, operatorType, rec2.CodeExpression));
+            return new ExprRec(DefaultResolutions.EmptyObjectResolution, new CodeBinaryOperatorExpression(leftRec.CodeExpression, operatorType, rightRec.CodeExpression));
         }
 
         #endregion
