@@ -231,10 +231,10 @@ namespace MELMEREN.Baltie4.IconCode
 
         private void sourceSourceChanged(object sender, ChangeEventArgs e)
         {
-            IconCommandErrorArgs e2 = e as IconCommandErrorArgs;
+            IconCommandErrorArgs errorArgs = e as IconCommandErrorArgs;
             // Changes that only report command errors do not trigger a new analysis. Other changes
             // are ignored while updaters are globally disabled.
-            if (e2 == null && UpdaterEnabled)
+            if (errorArgs == null && UpdaterEnabled)
             {
                 Invalidate();
             }
@@ -268,7 +268,7 @@ namespace MELMEREN.Baltie4.IconCode
                     Array.Sort(stickedRegions, StickedRegionsComparer.Instance);
 
                     //Current IconCommand
-                    IconCommand cur4;
+                    IconCommand outsideIcon;
 
                     //Block state
                     IEnumerator iter = iconCode.Icons.GetEnumerator();
@@ -290,8 +290,8 @@ namespace MELMEREN.Baltie4.IconCode
                                 {
                                     icnCounter++;
 
-                                    cur4 = (IconCommand)iter.Current;
-                                    cur4.ResetJoined();
+                                    outsideIcon = (IconCommand)iter.Current;
+                                    outsideIcon.ResetJoined();
                                 }
                                 else
                                     return;
@@ -397,8 +397,8 @@ namespace MELMEREN.Baltie4.IconCode
                     // Icons after the last region are reset.
                     while (iter.MoveNext())
                     {
-                        cur4 = (IconCommand)iter.Current;
-                        cur4.ResetJoined();
+                        outsideIcon = (IconCommand)iter.Current;
+                        outsideIcon.ResetJoined();
                     }
                 }
             }

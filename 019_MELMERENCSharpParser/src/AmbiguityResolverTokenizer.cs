@@ -56,8 +56,7 @@ namespace MELMEREN.CSharpParser
 
 		public override ParseSymbol Get()
 		{
-			ParseSymbol result = this.injectTapSourceTokenizer.Get();
-			return result;
+			return this.injectTapSourceTokenizer.Get();
 		}
 
 		#endregion Public Methods and Operators
@@ -259,9 +258,9 @@ namespace MELMEREN.CSharpParser
 		private void SolveMemberName( ref ParseSymbol parserLASymbol )
 		{
 			Tokenizer tokenizer = this.tapSourceTokenizer.CreateLookaheadTokenizer();
-			CSharpParser tapTypeParser = new CSharpParser();
-			tapTypeParser.Error += AmbiguityResolverTokenizer.parser_Error;
-			Parser.ParseRun typeArgumentsParseRun = new Parser.ParseRun( tapTypeParser, new AmbiguityResolverTokenizer( tokenizer ), false, CSharpParser.TypeArgumentListOptInitState, AmbiguityResolverTokenizer.Symbol_TYPE_ARGUMENT_LIST_OPT_SEPARATED );
+			CSharpParser typeArgumentsParser = new CSharpParser();
+			typeArgumentsParser.Error += AmbiguityResolverTokenizer.parser_Error;
+			Parser.ParseRun typeArgumentsParseRun = new Parser.ParseRun( typeArgumentsParser, new AmbiguityResolverTokenizer( tokenizer ), false, CSharpParser.TypeArgumentListOptInitState, AmbiguityResolverTokenizer.Symbol_TYPE_ARGUMENT_LIST_OPT_SEPARATED );
 			ParseSymbol laSymbol;
 			if ( !typeArgumentsParseRun.Start( false, false, out laSymbol ) )
 			{
