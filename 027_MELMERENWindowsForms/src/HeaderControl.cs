@@ -924,7 +924,7 @@ namespace MELMEREN.Windows.Forms
                 bool IMessageFilter.PreFilterMessage(ref Message m)
                 {
                     // Mouse-related events.
-                    if ((int)MELMEREN.Win32.WM.LBUTTONDOWN <= m.Msg && m.Msg <= 0x20D && m.Msg != (int)MELMEREN.Win32.WM.MOUSEWHEEL || 0xA1 <= m.Msg && m.Msg <= 0xAD && m.Msg != 170)
+                    if (0x201 <= m.Msg && m.Msg <= 0x20D && m.Msg != 522 || 0xA1 <= m.Msg && m.Msg <= 0xAD && m.Msg != 170)
                     {
                         MouseButtonActionHandler action = mouseButtonAction;
                         if (action != null)
