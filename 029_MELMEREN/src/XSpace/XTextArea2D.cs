@@ -335,8 +335,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultDXFont, DefaultFont, color, clip, format);
-				return sprite;
+				return AddText(text, DefaultDXFont, DefaultFont, color, clip, format);
 			}
 		}
 
@@ -355,8 +354,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultDXFont, DefaultFont, color, backColor, clip, format);
-				return sprite;
+				return AddText(text, DefaultDXFont, DefaultFont, color, backColor, clip, format);
 			}
 		}
 
@@ -374,8 +372,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultColor, DefaultBackColor, clip, format);
-				return sprite;
+				return AddText(text, DefaultColor, DefaultBackColor, clip, format);
 			}
 		}
 
@@ -717,8 +714,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, font, DefaultColor, x, y);
-				return sprite;
+				return AddText(text, font, DefaultColor, x, y);
 			}
 		}
 
@@ -733,8 +729,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, font, DefaultColor, point.X, point.Y);
-				return sprite;
+				return AddText(text, font, DefaultColor, point.X, point.Y);
 			}
 		}
 
@@ -753,8 +748,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, font, DefaultColor, x, y, relativePosition);
-				return sprite;
+				return AddText(text, font, DefaultColor, x, y, relativePosition);
 			}
 		}
 
@@ -770,8 +764,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, x, y);
-				return sprite;
+				return AddText(text, DefaultFont, color, x, y);
 			}
 		}
 
@@ -786,8 +779,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, point.X, point.Y);
-				return sprite;
+				return AddText(text, DefaultFont, color, point.X, point.Y);
 			}
 		}
 
@@ -806,8 +798,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, x, y, relativePosition);
-				return sprite;
+				return AddText(text, DefaultFont, color, x, y, relativePosition);
 			}
 		}
 
@@ -824,8 +815,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, backColor, x, y);
-				return sprite;
+				return AddText(text, DefaultFont, color, backColor, x, y);
 			}
 		}
 
@@ -841,8 +831,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, backColor, point.X, point.Y);
-				return sprite;
+				return AddText(text, DefaultFont, color, backColor, point.X, point.Y);
 			}
 		}
 
@@ -862,8 +851,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, backColor, x, y, relativePosition);
-				return sprite;
+				return AddText(text, DefaultFont, color, backColor, x, y, relativePosition);
 			}
 		}
 
@@ -878,8 +866,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultColor, x, y);
-				return sprite;
+				return AddText(text, DefaultColor, x, y);
 			}
 		}
 
@@ -893,8 +880,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultColor, point.X, point.Y);
-				return sprite;
+				return AddText(text, DefaultColor, point.X, point.Y);
 			}
 		}
 
@@ -912,8 +898,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultColor, x, y, relativePosition);
-				return sprite;
+				return AddText(text, DefaultColor, x, y, relativePosition);
 			}
 		}
 
@@ -1150,8 +1135,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, font, color, DefaultBackColor);
-				return sprite;
+				return AddText(text, font, color, DefaultBackColor);
 			}
 		}
 
@@ -1165,8 +1149,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, font, DefaultColor);
-				return sprite;
+				return AddText(text, font, DefaultColor);
 			}
 		}
 
@@ -1180,8 +1163,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color);
-				return sprite;
+				return AddText(text, DefaultFont, color);
 			}
 		}
 
@@ -1196,8 +1178,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultFont, color, backColor);
-				return sprite;
+				return AddText(text, DefaultFont, color, backColor);
 			}
 		}
 
@@ -1210,8 +1191,7 @@ namespace MELMEREN.XSpace
 		{
 			lock (SyncRoot)
 			{
-				XText2D sprite = AddText(text, DefaultColor);
-				return sprite;
+				return AddText(text, DefaultColor);
 			}
 		}
 
