@@ -23,8 +23,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			IconCode.IconCommand iconCommand = new IconCode.LiteralCommand(value, string.Empty);
 			
 			Glyph glyph = Data.GlyphFactory.CreateInstance(iconCommand);
-			Glyph[] glyphs = new Glyph[]{glyph};
-			return glyphs;
+			return new Glyph[]{glyph};
 		}
 
 		public static Glyph[] ExpandAsStringLiteral(string value, string subtype)
@@ -32,8 +31,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 			IconCode.IconCommand iconCommand = new IconCode.LiteralCommand(value, subtype);
 			
 			Glyph glyph = Data.GlyphFactory.CreateInstance(iconCommand);
-			Glyph[] glyphs = new Glyph[]{glyph};
-			return glyphs;
+			return new Glyph[]{glyph};
 		}
 
 		/// <summary>
@@ -46,8 +44,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				IconCode.LiteralType.Single, IconCode.LiteralType.Single);
 			
 			Glyph glyph = Data.GlyphFactory.CreateInstance(iconCommand);
-			Glyph[] glyphs = new Glyph[]{glyph};
-			return glyphs;
+			return new Glyph[]{glyph};
 		}
 
 		public static Glyph[] ExpandAsDoubleLiteral(string value)
@@ -56,8 +53,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				IconCode.LiteralType.Double, IconCode.LiteralType.Double);
 			
 			Glyph glyph = Data.GlyphFactory.CreateInstance(iconCommand);
-			Glyph[] glyphs = new Glyph[]{glyph};
-			return glyphs;
+			return new Glyph[]{glyph};
 		}
 
 		public static Glyph[] ExpandAsCharLiteral(string value)
@@ -66,8 +62,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				IconCode.LiteralType.Char, IconCode.LiteralType.Char);
 			
 			Glyph glyph = Data.GlyphFactory.CreateInstance(iconCommand);
-			Glyph[] glyphs = new Glyph[]{glyph};
-			return glyphs;
+			return new Glyph[]{glyph};
 		}
 
 		public static Glyph ExpandAsFont(string fontFamily, float size, int style)
@@ -203,8 +198,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs
 				IconCode.LiteralType.Integer, IconCode.LiteralType.Integer);
 			literalCommand.SubType.Value = subtype;
 			Glyph glyph = Data.GlyphFactory.CreateInstance(literalCommand);
-			Glyph[] glyphs = new Glyph[]{glyph};
-			return glyphs;
+			return new Glyph[]{glyph};
 		}
 
 		public static Glyph[] ExpandAsIntegerLiteral(string value)
