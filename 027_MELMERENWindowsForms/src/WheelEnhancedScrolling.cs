@@ -18,7 +18,8 @@ namespace MELMEREN.Windows.Forms {
 		}
 		Point InternalGetAutoScrollPosition();
 		/// <summary>
-		/// Sets the scroll position; the meaning of the two flags is left to the implementation.
+		/// Sets the scroll position; canChangeNewValue lets the changing handlers replace it, and force
+		/// updates the scroll bars even when the position is unchanged.
 		/// </summary>
 		void InternalSetAutoScrollPosition(Point point, bool canChangeNewValue, bool force);
 	}
