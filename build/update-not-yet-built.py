@@ -41,9 +41,18 @@ if "--count" in sys.argv:
     first = subprocess.run(["git", "-C", ROOT, "ls-tree", "-r", "--name-only", FIRST_COMMIT],
                            stdout=subprocess.PIPE, stderr=subprocess.DEVNULL, text=True).stdout.split()
     first_set = set(first)
+    # A file renamed since (a numbered piece named by what it holds) counts under its first name.
+    moved = subprocess.run(["git", "-C", ROOT, "log", "-M", "-C", "--name-status", "--format=",
+                            FIRST_COMMIT + "..HEAD"],
+                           stdout=subprocess.PIPE, stderr=subprocess.DEVNULL, text=True).stdout
+    renamed = {l.split("\t")[2]: l.split("\t")[1] for l in moved.splitlines()
+               if l.startswith("R") or l.startswith("C100")}
+    def first_name(rel):
+        while rel not in first_set and rel in renamed: rel = renamed[rel]
+        return rel
     for f in glob.glob(os.path.join(ROOT, "0*", "src", "**", "*.cs"), recursive=True):
         rel = os.path.relpath(f, ROOT)
-        if first and rel not in first_set:
+        if first and first_name(rel) not in first_set:
             continue
         part = rel.split("/")[0]
         if f"$(RepoRoot){part}/src/" in lib:
