@@ -391,8 +391,7 @@ namespace MELMEREN.SourceCode {
 					}
 				}
 				PropertyDescriptor[] propertyDescriptors = (PropertyDescriptor[])basePropertyDescriptors.ToArray(typeof(PropertyDescriptor));
-				PropertyDescriptorCollection collection = new PropertyDescriptorCollection(propertyDescriptors);
-				return collection;
+				return new PropertyDescriptorCollection(propertyDescriptors);
 			}
 			catch (Exception) {
 				throw;

@@ -17,8 +17,7 @@ namespace MELMEREN.SourceCode.ReflectedData {
 			MethodInfo getMethod = info.GetGetMethod(true);
 			if (getMethod != null)
 				return getMethod;
-			MethodInfo setMethod = info.GetSetMethod(true);
-			return setMethod;
+			return info.GetSetMethod(true);
 		}
 
 		#region LanguageEntity Members

@@ -539,8 +539,7 @@ namespace MELMEREN.IDE.TextEditor
 						context,
 						new CodeCompletion.FixedTextLocation(parentTextLocation, textCoords)
 					);
-					CodeCompletion.ICodeCompletionNameResolution baseResolution=EvaluateBase(baseTypeExpression, resolutionContext);
-					return baseResolution;
+					return EvaluateBase(baseTypeExpression, resolutionContext);
 				}
 				case CodeCompletion.TextEditor.CCActivePoint.IndexerParameters:
 				{
@@ -574,8 +573,7 @@ namespace MELMEREN.IDE.TextEditor
 						context,
 						new CodeCompletion.FixedTextLocation(parentTextLocation, textCoords)
 					);
-					CodeCompletion.ICodeCompletionNameResolution baseResolution=EvaluateBase(baseTypeExpression, resolutionContext);
-					return baseResolution;
+					return EvaluateBase(baseTypeExpression, resolutionContext);
 				}
 				default:
 					return CodeCompletion.DefaultResolutions.EmptyNameResolution;

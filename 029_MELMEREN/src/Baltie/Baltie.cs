@@ -573,9 +573,8 @@ namespace MELMEREN.Baltie
 				// second background load.
 				baltieMeshCreated = true;
 				// Creates animation mesh from the Direct3D animation resource X specification of Baltie.
-				XAnimationMesh xmesh = XSpace.XSpace.CreateAnimationMesh(typeof(Baltie), "RENSANIA.Models.Baltie.x",
+				return XSpace.XSpace.CreateAnimationMesh(typeof(Baltie), "RENSANIA.Models.Baltie.x",
                     XMaterialCullMode.CounterClockwise | XMaterialCullMode.None);
-				return xmesh;
 			}
 
 			static object baltieMeshLoad = new object();

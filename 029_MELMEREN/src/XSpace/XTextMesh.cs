@@ -236,9 +236,8 @@ namespace MELMEREN.XSpace
 				{ 
 					try
 					{
-						Mesh result = RescaleMesh( font, 
+						return RescaleMesh( font, 
 							Mesh.TextFromFont( device, font, text, deviation, extrusion ) );
-						return result;
 					}
 					catch (Exception e)
 					{

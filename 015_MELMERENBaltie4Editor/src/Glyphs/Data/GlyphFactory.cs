@@ -305,8 +305,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data {
 
             // The cast cannot fail for a registered entry, because RegisterCommandType accepted
             // only glyph types derived from Glyph.
-            Glyph g = (Glyph)ci.Delegate(command);
-            return g;
+            return (Glyph)ci.Delegate(command);
         }
 
         /// <summary>
