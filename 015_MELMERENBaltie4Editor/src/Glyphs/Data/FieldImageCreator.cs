@@ -88,11 +88,11 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 
 			switch(i)
 			{
-				case 192:	//TypeIntPrimer = 192;
+				case TypeIntPrimer:
 					return(false);
-				case 194:	//TypeFloatPrimer = 194;
+				case TypeFloatPrimer:
 					return(false);
-				case 193:	//TypeStringPrimer = 193;
+				case TypeStringPrimer:
 					return(false);
 				default:
 					return(true);
