@@ -161,29 +161,29 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				case VariableScope.Global:		// Globala
 					if(cmd.Modifier.Value == FieldModifier.Const)
 					{
-						return(130 + 5);
+						return(ConstantsImageIndex + 5);
 					}
 					else if(array)
 					{
-						return(131 + 5);
+						return(GlobalArrayImageIndex + 5);
 					}
 					else
 					{
-						return(129 + 5);
+						return(GlobalImageIndex + 5);
 					}
 				case VariableScope.Local:
 				case VariableScope.Class:
 					if(cmd.Modifier.Value == FieldModifier.Const)
 					{
-						return(795 + 5);
+						return(LocalConstantsImageIndex + 5);
 					}
 					else if(array)
 					{
-						return(128 + 5);
+						return(LocalArrayImageIndex + 5);
 					}
 					else
 					{
-						return(127 + 5);
+						return(LocalImageIndex + 5);
 					}
 				default:
 					throw new NotImplementedException();
@@ -203,33 +203,33 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 				}
 				else if(cmd.IsLocalVariable.Value)
 				{
-					return(795);
+					return(LocalConstantsImageIndex);
 				}
 				else
 				{
-					return(130);
+					return(ConstantsImageIndex);
 				}
 			}
 			else if(cmd.IsLocalVariable.Value)
 			{
 				if(cmd.IsArray)
 				{
-					return(128);
+					return(LocalArrayImageIndex);
 				}
 				else
 				{
-					return(127);
+					return(LocalImageIndex);
 				}
 			}
 			else
 			{
 				if(cmd.IsArray)
 				{
-					return(131);
+					return(GlobalArrayImageIndex);
 				}
 				else
 				{
-					return(129);
+					return(GlobalImageIndex);
 				}
 			}
 		}
