@@ -177,8 +177,8 @@ namespace MELMEREN.XSpace
 		#region Private fields
 
 		private int terrainScaleFactor = 10;
-		private int terrainLowLevel = 0;
-		private int terrainHighLevel = 255;
+		private int terrainLowLevel = DefaultTerrainLowLevel;
+		private int terrainHighLevel = DefaultTerrainHighLevel;
 		private int width;
 		private int length;
 		private float height;
