@@ -9,7 +9,6 @@ namespace MELMEREN.Windows.Forms {
 	using AxHost = System.Windows.Forms.AxHost;
     using System.Threading;
 	using Timer=System.Timers.Timer;
-	using MELMEREN.XUtility;
 
 	/// <summary>
 	/// Event-style variant of the drag-drop finish notification.
