@@ -4693,7 +4693,7 @@ namespace MELMEREN.Windows.Forms
             StructureDocument document = this.Document;
             if (controller != null && document != null)
             {
-                document.RootNode.Placement.AutoFormat(0, controller.UndoRedoBufferController.MoveRecorder);
+                document.RootNode.Placement.AutoFormat(0, controller.UndoRedoBufferController != null ? controller.UndoRedoBufferController.MoveRecorder : NullStructureNodeMoveRecorder.Instance);
             }
         }
 
@@ -4703,7 +4703,7 @@ namespace MELMEREN.Windows.Forms
             StructureDocument document = this.Document;
             if (controller != null && document != null)
             {
-                document.RootNode.Placement.AutoFormat(FormatSpacingUnit, controller.UndoRedoBufferController.MoveRecorder);
+                document.RootNode.Placement.AutoFormat(FormatSpacingUnit, controller.UndoRedoBufferController != null ? controller.UndoRedoBufferController.MoveRecorder : NullStructureNodeMoveRecorder.Instance);
             }
         }
 
@@ -4713,7 +4713,7 @@ namespace MELMEREN.Windows.Forms
             StructureDocument document = this.Document;
             if (controller != null && document != null)
             {
-                document.RootNode.Placement.AutoFormat(FormatSpacingUnit * 2, controller.UndoRedoBufferController.MoveRecorder);
+                document.RootNode.Placement.AutoFormat(FormatSpacingUnit * 2, controller.UndoRedoBufferController != null ? controller.UndoRedoBufferController.MoveRecorder : NullStructureNodeMoveRecorder.Instance);
             }
         }
 
@@ -4723,7 +4723,7 @@ namespace MELMEREN.Windows.Forms
             StructureDocument document = this.Document;
             if (controller != null && document != null)
             {
-                document.RootNode.Placement.AutoFormat(FormatSpacingUnit * 3, controller.UndoRedoBufferController.MoveRecorder);
+                document.RootNode.Placement.AutoFormat(FormatSpacingUnit * 3, controller.UndoRedoBufferController != null ? controller.UndoRedoBufferController.MoveRecorder : NullStructureNodeMoveRecorder.Instance);
             }
         }
 
