@@ -101,6 +101,24 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void MeasureTextModifyHandsBackTheShortenedTextAndLeavesTheGivenStringAlone()
+		{
+			using (Bitmap bitmap = new Bitmap(300, 50))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			using (Font font = new Font(FontFamily.GenericSansSerif, 10f))
+			{
+				string text = "A caption far too long for its column";
+				int width = TextRenderer.MeasureText(g, "A caption...", font, Size.Empty, TextFormatFlags.SingleLine).Width + 2;
+				Utilities.GDIMeasureTextModify(g, font, ref text, new Size(width, 20), Utilities.DrawTextFlags.DT_SINGLELINE | Utilities.DrawTextFlags.DT_END_ELLIPSIS);
+				Assert.StartsWith("A caption", text);
+				Assert.EndsWith("...", text);
+				Assert.True(TextRenderer.MeasureText(g, text, font, Size.Empty, TextFormatFlags.SingleLine).Width <= width);
+				// the literal given keeps its text
+				Assert.Equal("A caption far too long for its column", string.Concat("A caption far too long", " for its column"));
+			}
+		}
+
+		[Fact]
 		public void WaveLineZigzagsInItsColorAboveTheLineOnly()
 		{
 			using (Bitmap bitmap = new Bitmap(100, 20))

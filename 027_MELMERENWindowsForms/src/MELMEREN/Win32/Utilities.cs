@@ -402,15 +402,17 @@ namespace MELMEREN.Win32
 			NativeMethods.RECT r = new NativeMethods.RECT(0,0,size.Width,size.Height);
 			HandleRef handleRef;
 			// DT_MODIFYSTRING lets DrawTextEx rewrite the buffer to hold the ellipsized text, and
-			// DT_CALCRECT keeps it from drawing.
+			// DT_CALCRECT keeps it from drawing. The buffer is a copy with room for the four
+			// characters the ellipsized text may add and its ending NUL, not the caller's string.
 			const uint MODIFY_ADD_MASK = 
 				(uint)(DrawTextFlags.DT_CALCRECT|DrawTextFlags.DT_MODIFYSTRING);
+			string buffer = text + "\0\0\0\0\0";
             
 			if((lockState != null) && (lockState.Graphics == graphics))
 			{
 				handleRef = lockState.HdcHandle;
 				lockState.SelectFont(font);
-				NativeMethods.DrawTextEx(handleRef,text,text.Length,
+				NativeMethods.DrawTextEx(handleRef,buffer,text.Length,
 					ref r,
 					(uint)flags|MODIFY_ADD_MASK,
 					ref dtp);
@@ -424,7 +426,7 @@ namespace MELMEREN.Win32
 						handleRef,FontCache.GetFontHandleFromPool(font));
 					try
 					{
-						NativeMethods.DrawTextEx(handleRef,text,text.Length,
+						NativeMethods.DrawTextEx(handleRef,buffer,text.Length,
 							ref r,
 							(uint)flags|MODIFY_ADD_MASK,
 							ref dtp);
@@ -439,6 +441,7 @@ namespace MELMEREN.Win32
 					graphics.ReleaseHdc(handleRef.Handle);
 				}
 			}
+			text = buffer.Substring(0, buffer.IndexOf('\0'));
 			return r.Size;
 		}
 
