@@ -87,6 +87,11 @@ namespace MELMEREN.Windows.Forms
 		/// The cache is weak, so the joined string may be dropped and rebuilt on the next read.
 		/// </summary>
 		private readonly WeakReference val = new WeakReference(null);
+		/// <summary>
+		/// Whether the value was read since the last change; the weak cache cannot tell, as it may
+		/// have been dropped after the read.
+		/// </summary>
+		private bool valueRead;
 
         public ConcatMutableString(MutableString str1, MutableString str2) : base()
 		{
@@ -124,23 +129,24 @@ namespace MELMEREN.Windows.Forms
 						strVal = this.str1.Value + this.str2.Value;
 						this.val.Target = strVal;
 					}
+					this.valueRead = true;
 					return strVal;
 				}
 			}
 		}
 
 		/// <summary>
-		/// Only a cached value is cleared and reported; when nothing was cached, no one can have
-		/// read a stale value, so the event is skipped.
+		/// Only a value read since the last change is cleared and reported; when none was read, no
+		/// one can have read a stale value, so the event is skipped.
 		/// </summary>
 		private void str_Changed()
 		{
 			lock (this.val)
 			{
-				string strVal = (string) this.val.Target;
-				if (strVal != null)
+				if (this.valueRead)
 				{
 					this.val.Target = null;
+					this.valueRead = false;
 				}
 				else
 				{

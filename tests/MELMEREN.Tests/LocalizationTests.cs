@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -9,6 +11,7 @@ using MELMEREN.IDE;
 using MELMEREN.IDE.Controls;
 using MELMEREN.IDE.Services;
 using MELMEREN.Localization;
+using MELMEREN.Windows.Forms;
 using MELMEREN.Windows.Forms.UICommandManagement;
 using MELMEREN.XUtility;
 using Xunit;
@@ -32,6 +35,38 @@ namespace MELMEREN.Tests
 		{
 			Assert.Throws<LocalizationNotFoundException>(() => LocalizationManager.GetString(Library, "No.Such.Key"));
 			Assert.Null(LocalizationManager.GetString(Library, "No.Such.Key", false));
+		}
+
+		// A command whose caption joins a localized text to a fixed one (as the text editor's
+		// "Parameter info\tCtrl+Shift+Space") hears of a culture change after its caption was
+		// shown, also when the joined text it was given has been collected since.
+		[Fact]
+		public void JoinedCaptionReportsACultureChangeAfterItsShownTextWasCollected()
+		{
+			MutableString caption = new LocalizedString(Library, "MELMEREN.Baltie4.Editor.BaltieEditorControl.ContextMenu.Copy") + new ImmutableString("\tCtrl+C");
+			CultureInfo culture = LocalizationManager.CurrentUICulture;
+			using (LocalizedDefaultUICommand command = new LocalizedDefaultUICommand(caption, null))
+			{
+				int changes = 0;
+				command.CaptionChanged += delegate { changes++; };
+				string shown = null;
+				Thread menu = new Thread(() => shown = string.Copy(command.Caption));
+				menu.Start();
+				menu.Join();
+				Assert.Equal("Copy\tCtrl+C", shown);
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+				GC.Collect();
+				try
+				{
+					LocalizationManager.CurrentUICulture = new CultureInfo(culture.Name);
+					Assert.Equal(1, changes);
+				}
+				finally
+				{
+					LocalizationManager.CurrentUICulture = culture;
+				}
+			}
 		}
 
 		// The dialogs the IDE's jobs open read all their texts from the table: File → Open of a
