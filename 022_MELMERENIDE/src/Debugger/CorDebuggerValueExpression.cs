@@ -1373,7 +1373,7 @@ namespace MELMEREN.IDE.Debugger
             if (disposed)
                 throw new ObjectDisposedException("this");
 
-            return baseType.IsValueType;
+            return baseType != null && baseType.IsValueType;
         }
 
         /// <summary>
