@@ -1,14 +1,17 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Xml;
+using MELMEREN.CodeCompletion;
 using MELMEREN.IDE.TextEditor;
 using MELMEREN.Windows.Forms;
 using Xunit;
 
 namespace MELMEREN.Tests
 {
-	// The completion windows' text of a member's XML documentation, made by the embedded stylesheet.
+	// The completion windows' text of a member: its header, and its XML documentation, made by the
+	// embedded stylesheet.
 	public class CodeCompletionFormattingTests
 	{
 		private const string Doc =
@@ -20,6 +23,42 @@ namespace MELMEREN.Tests
 		private static XmlReader Reader()
 		{
 			return new XmlTextReader(new StringReader(Doc));
+		}
+
+		// A member of no declaring type whose parameter list is not known (null).
+		private sealed class MemberWithUnknownParameters : ICodeCompletionObject
+		{
+			private readonly CodeCompletionClassification classification;
+			public MemberWithUnknownParameters(CodeCompletionClassification classification) { this.classification = classification; }
+			public CodeCompletionClassification Classification { get { return this.classification; } }
+			public string Name { get { return "Jump"; } }
+			public ITypeLiteral Type { get { return DefaultTypeLiteralBuiltin.Void; } }
+			public ICodeCompletionParameters FormalParameters { get { return null; } }
+			public ICodeCompletionObject Parent { get { return null; } }
+			public CodeCompletionAdditionals Additionals { get { return CodeCompletionAdditionals.InstanceMember; } }
+			public ICompilationUnitSegmentRegion Location { get { throw new NotSupportedException(); } }
+			public GeneralName ExplicitlyImplementedInterface { get { throw new NotSupportedException(); } }
+			public ICodeCompletionParameters TypeParameters { get { throw new NotSupportedException(); } }
+			public ICodeCompletionBaseTypes BaseTypes { get { throw new NotSupportedException(); } }
+			public ICodeCompletionContainer Container { get { throw new NotSupportedException(); } }
+			public GeneralName NamespaceOrTypeName { get { throw new NotSupportedException(); } }
+			public ICodeCompletionConstraints Constraints { get { throw new NotSupportedException(); } }
+			public ICodeCompletionBoundary VisibleTo { get { throw new NotSupportedException(); } }
+			public ICodeCompletionAttributeSet Attributes { get { throw new NotSupportedException(); } }
+			public ICountedEnumerable<ICodeCompletionReference> References { get { throw new NotSupportedException(); } }
+			public XmlReader XmlDocumentation { get { throw new NotSupportedException(); } }
+			public object UnderlyingObject { get { throw new NotSupportedException(); } }
+		}
+
+		[Theory]
+		[InlineData(CodeCompletionClassification.Method, @"\style:Bold\Jump\style:Regular\\color:Black\ (?)")]
+		[InlineData(CodeCompletionClassification.OperatorSpecificTypesCombination, @"\style:Bold\?\style:Regular\\color:Black\ (?)")]
+		[InlineData(CodeCompletionClassification.Indexer, @"\style:Bold\?\style:Regular\ [?]")]
+		public void AHeaderWithAnUnknownParameterListShowsAQuestionMarkForItAndBoldsTheName(CodeCompletionClassification classification, string part)
+		{
+			StringBuilder sb = new StringBuilder();
+			CodeCompletionUIFormatting.FormatHeader(sb, new ObjectResolutionItem(new MemberWithUnknownParameters(classification), TypeSubstitutionMap.EmptyMap), 0, -1, 0, false, false);
+			Assert.Contains(part, sb.ToString());
 		}
 
 		[Fact]

@@ -356,11 +356,11 @@ namespace MELMEREN.IDE.TextEditor
             // A parameter index is "active" here when it is negative or past the end of the list;
             // only then is the method name bolded, so bold moves to the name when no real
             // parameter is highlighted. For example, with 2 parameters, index 1 bolds the second
-            // parameter, while index 2 or -1 bolds the name. This reads FormalParameters.Count
-            // before the null check further down.
+            // parameter, while index 2 or -1 bolds the name, as does any index when the parameter
+            // list is unknown (null).
             bool activeFormalParameter =
               formalParameterIndex < 0 || 
-              !(resolutionItem.Object.FormalParameters.Count > formalParameterIndex);
+              !(resolutionItem.Object.FormalParameters != null && resolutionItem.Object.FormalParameters.Count > formalParameterIndex);
 
             sb.AppendFormat(CultureInfo.InvariantCulture, "{0} ", 
               Utility.Format(
@@ -434,7 +434,7 @@ namespace MELMEREN.IDE.TextEditor
             // type's name.
             bool activeFormalParameter =
               formalParameterIndex < 0 || 
-              !(resolutionItem.Object.FormalParameters.Count > formalParameterIndex);
+              !(resolutionItem.Object.FormalParameters != null && resolutionItem.Object.FormalParameters.Count > formalParameterIndex);
 
             TypeSubstitutionMap declaringTypeMap;
 
@@ -502,7 +502,7 @@ namespace MELMEREN.IDE.TextEditor
           // name, or "?" when there is none, stands in for it.
           bool activeFormalParameter =
             formalParameterIndex < 0 || 
-            !(resolutionItem.Object.FormalParameters.Count > formalParameterIndex);
+            !(resolutionItem.Object.FormalParameters != null && resolutionItem.Object.FormalParameters.Count > formalParameterIndex);
 
           sb.AppendFormat(
             "{0} ", Utility.Format(
