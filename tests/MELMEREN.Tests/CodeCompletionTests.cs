@@ -453,5 +453,18 @@ namespace MELMEREN.Tests
 			Pump(() => list() != null);
 			return list();
 		}
+
+		// C# and Visual Basic keep their own keywords and types, whichever of them was asked first.
+		[Fact]
+		public void CSharpAndVisualBasicKeywordsResolveEachInTheirOwnLanguage()
+		{
+			var csharp = LanguageManager.CSharpLanguage.BuiltinTypes;
+			var basic = LanguageManager.VisualBasicLanguage.BuiltinTypes;
+			Assert.NotNull(csharp.ResolveTypeName("int"));
+			Assert.NotNull(basic.ResolveTypeName("Integer"));
+			Assert.Equal("int", csharp.GetBuiltinTypeFromSystemType(typeof(int)).Value.Keyword);
+			Assert.Equal("Integer", basic.GetBuiltinTypeFromSystemType(typeof(int)).Value.Keyword);
+			Assert.Equal("void", csharp.voidT.Value.Keyword);
+		}
 	}
 }

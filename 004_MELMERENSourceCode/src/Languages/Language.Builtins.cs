@@ -5,13 +5,13 @@ namespace MELMEREN.SourceCode.Languages
 	using MELMEREN.CodeCompletion;
 	
 	/// <summary>
-	/// Maps language type keywords to system types. The tables and type fields are static, so they
-	/// are shared by every subclass in the process.
+	/// Maps language type keywords to system types. Each instance keeps its own tables and type
+	/// fields, so the languages' singletons do not replace each other's.
 	/// </summary>
 	[Serializable]
 	public abstract class BuiltinTypes : IBuiltinTypes {
-		protected static Hashtable resolveTable;
-		protected static Hashtable builtinSystemTypenameTable;
+		protected Hashtable resolveTable;
+		protected Hashtable builtinSystemTypenameTable;
 		
 		/// <summary>
 		/// Nothing shown sets this flag to true, so every constructor call creates new tables and
@@ -21,23 +21,23 @@ namespace MELMEREN.SourceCode.Languages
 		
 		protected abstract void InitializeTypes ();
 
-		protected static ITypeReference __voidT;
-		protected static ITypeReference __byteT;
-		protected static ITypeReference __sbyteT;
-		protected static ITypeReference __shortT;
-		protected static ITypeReference __ushortT;
-		protected static ITypeReference __intT;
-		protected static ITypeReference __uintT;
-		protected static ITypeReference __longT;
-		protected static ITypeReference __ulongT;
-		protected static ITypeReference __boolT;
-		protected static ITypeReference __charT;
-		protected static ITypeReference __floatT;
-		protected static ITypeReference __doubleT;
-		protected static ITypeReference __decimalT;
-		protected static ITypeReference __objectT;
-		protected static ITypeReference __stringT;
-		protected static ITypeReference __dateT;
+		protected ITypeReference __voidT;
+		protected ITypeReference __byteT;
+		protected ITypeReference __sbyteT;
+		protected ITypeReference __shortT;
+		protected ITypeReference __ushortT;
+		protected ITypeReference __intT;
+		protected ITypeReference __uintT;
+		protected ITypeReference __longT;
+		protected ITypeReference __ulongT;
+		protected ITypeReference __boolT;
+		protected ITypeReference __charT;
+		protected ITypeReference __floatT;
+		protected ITypeReference __doubleT;
+		protected ITypeReference __decimalT;
+		protected ITypeReference __objectT;
+		protected ITypeReference __stringT;
+		protected ITypeReference __dateT;
 
 		protected BuiltinTypes ()
 		{
@@ -227,25 +227,25 @@ namespace MELMEREN.SourceCode.Languages
 		private static CSharpBuiltinTypes instance;
 		
 		protected override void InitializeTypes () {
-			CSharpBuiltinTypes.__voidT = this.AddBuiltinType ("void", typeof(void));
-			CSharpBuiltinTypes.__byteT = this.AddBuiltinType ("byte", typeof(byte));
-			CSharpBuiltinTypes.__sbyteT = this.AddBuiltinType ("sbyte", typeof(sbyte));
-			CSharpBuiltinTypes.__shortT = this.AddBuiltinType ("short", typeof(short));
-			CSharpBuiltinTypes.__ushortT = this.AddBuiltinType ("ushort", typeof(ushort));
-			CSharpBuiltinTypes.__intT = this.AddBuiltinType ("int", typeof(int));
-			CSharpBuiltinTypes.__uintT = this.AddBuiltinType ("uint", typeof(uint));
-			CSharpBuiltinTypes.__longT = this.AddBuiltinType ("long", typeof(long));
-			CSharpBuiltinTypes.__ulongT = this.AddBuiltinType ("ulong", typeof(ulong));
-			CSharpBuiltinTypes.__boolT = this.AddBuiltinType ("bool", typeof(bool));
-			CSharpBuiltinTypes.__charT = this.AddBuiltinType ("char", typeof(char));
-			CSharpBuiltinTypes.__floatT = this.AddBuiltinType ("float", typeof(float));
-			CSharpBuiltinTypes.__doubleT = this.AddBuiltinType ("double", typeof(double));
-			CSharpBuiltinTypes.__decimalT = this.AddBuiltinType ("decimal", typeof(decimal));
-			CSharpBuiltinTypes.__objectT = this.AddBuiltinType ("object", typeof(object));
-			CSharpBuiltinTypes.__stringT = this.AddBuiltinType ("string", typeof(string));
+			this.__voidT = this.AddBuiltinType ("void", typeof(void));
+			this.__byteT = this.AddBuiltinType ("byte", typeof(byte));
+			this.__sbyteT = this.AddBuiltinType ("sbyte", typeof(sbyte));
+			this.__shortT = this.AddBuiltinType ("short", typeof(short));
+			this.__ushortT = this.AddBuiltinType ("ushort", typeof(ushort));
+			this.__intT = this.AddBuiltinType ("int", typeof(int));
+			this.__uintT = this.AddBuiltinType ("uint", typeof(uint));
+			this.__longT = this.AddBuiltinType ("long", typeof(long));
+			this.__ulongT = this.AddBuiltinType ("ulong", typeof(ulong));
+			this.__boolT = this.AddBuiltinType ("bool", typeof(bool));
+			this.__charT = this.AddBuiltinType ("char", typeof(char));
+			this.__floatT = this.AddBuiltinType ("float", typeof(float));
+			this.__doubleT = this.AddBuiltinType ("double", typeof(double));
+			this.__decimalT = this.AddBuiltinType ("decimal", typeof(decimal));
+			this.__objectT = this.AddBuiltinType ("object", typeof(object));
+			this.__stringT = this.AddBuiltinType ("string", typeof(string));
 			// DateTime has no C# keyword, so the date type is a plain reflected reference. It is
 			// not registered, and reverse lookups for DateTime return null.
-			CSharpBuiltinTypes.__dateT = ReflectedData.TypeReference.FromSystemType (typeof(DateTime));
+			this.__dateT = ReflectedData.TypeReference.FromSystemType (typeof(DateTime));
 		}
 		
 		static CSharpBuiltinTypes () {
@@ -265,24 +265,24 @@ namespace MELMEREN.SourceCode.Languages
 		/// reverse lookups for those types find nothing.
 		/// </summary>
 		protected override void InitializeTypes () {
-			VisualBasicBuiltinTypes.__byteT = this.AddBuiltinType ("Byte", typeof(byte));
-            VisualBasicBuiltinTypes.__shortT = this.AddBuiltinType ("Short", typeof(short));
-            VisualBasicBuiltinTypes.__intT = this.AddBuiltinType ("Integer", typeof(int));
-            VisualBasicBuiltinTypes.__longT = this.AddBuiltinType ("Long", typeof(long));
-            VisualBasicBuiltinTypes.__boolT = this.AddBuiltinType ("Boolean", typeof(bool));
-            VisualBasicBuiltinTypes.__charT = this.AddBuiltinType ("Char", typeof(char));
-            VisualBasicBuiltinTypes.__floatT = this.AddBuiltinType ("Single", typeof(float));
-            VisualBasicBuiltinTypes.__doubleT = this.AddBuiltinType ("Double", typeof(double));
-            VisualBasicBuiltinTypes.__decimalT = this.AddBuiltinType ("Decimal", typeof(decimal));
-            VisualBasicBuiltinTypes.__stringT = this.AddBuiltinType ("String", typeof(string));
+			this.__byteT = this.AddBuiltinType ("Byte", typeof(byte));
+            this.__shortT = this.AddBuiltinType ("Short", typeof(short));
+            this.__intT = this.AddBuiltinType ("Integer", typeof(int));
+            this.__longT = this.AddBuiltinType ("Long", typeof(long));
+            this.__boolT = this.AddBuiltinType ("Boolean", typeof(bool));
+            this.__charT = this.AddBuiltinType ("Char", typeof(char));
+            this.__floatT = this.AddBuiltinType ("Single", typeof(float));
+            this.__doubleT = this.AddBuiltinType ("Double", typeof(double));
+            this.__decimalT = this.AddBuiltinType ("Decimal", typeof(decimal));
+            this.__stringT = this.AddBuiltinType ("String", typeof(string));
             // Date maps to DateTime here. In C#, by contrast, DateTime has no keyword.
-            VisualBasicBuiltinTypes.__dateT = this.AddBuiltinType ("Date", typeof(DateTime));
-            VisualBasicBuiltinTypes.__voidT = ReflectedData.TypeReference.FromSystemType (typeof(void));
-            VisualBasicBuiltinTypes.__sbyteT = ReflectedData.TypeReference.FromSystemType (typeof(sbyte));
-            VisualBasicBuiltinTypes.__ushortT = ReflectedData.TypeReference.FromSystemType (typeof(ushort));
-            VisualBasicBuiltinTypes.__uintT = ReflectedData.TypeReference.FromSystemType (typeof(uint));
-            VisualBasicBuiltinTypes.__ulongT = ReflectedData.TypeReference.FromSystemType (typeof(ulong));
-            VisualBasicBuiltinTypes.__objectT = ReflectedData.TypeReference.FromSystemType (typeof(object));
+            this.__dateT = this.AddBuiltinType ("Date", typeof(DateTime));
+            this.__voidT = ReflectedData.TypeReference.FromSystemType (typeof(void));
+            this.__sbyteT = ReflectedData.TypeReference.FromSystemType (typeof(sbyte));
+            this.__ushortT = ReflectedData.TypeReference.FromSystemType (typeof(ushort));
+            this.__uintT = ReflectedData.TypeReference.FromSystemType (typeof(uint));
+            this.__ulongT = ReflectedData.TypeReference.FromSystemType (typeof(ulong));
+            this.__objectT = ReflectedData.TypeReference.FromSystemType (typeof(object));
 		}
 		
 		static VisualBasicBuiltinTypes () {
