@@ -242,8 +242,8 @@ namespace MELMEREN.SourceCode {
 					return false;
 				}
 				// Reset is offered only when a DefaultValueAttribute exists and the current value
-				// already equals that default.
-				return defaultValue.Value.Equals(GetValue(component));
+				// differs from that default.
+				return !object.Equals(defaultValue.Value, GetValue(component));
 			}
 
 			public override bool IsReadOnly {

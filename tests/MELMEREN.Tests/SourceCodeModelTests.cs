@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Xsl;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Project;
+using MELMEREN.SourceCode.UserData;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -95,6 +96,28 @@ namespace MELMEREN.Tests
 			Assert.Equal(22, operators.Length);
 			Assert.Equal(operators.Length, operators.Distinct().Count());
 			Assert.Equal(OperatorSymbol.Plus, OperatorSymbol.Addition);
+		}
+
+		private sealed class Settings
+		{
+			[System.ComponentModel.DefaultValue(false)]
+			public BooleanValue Visible { get; } = new BooleanValue(null, true);
+			[System.ComponentModel.DefaultValue((string)null)]
+			public StringValue Title { get; } = new StringValue(null, "Game");
+		}
+
+		// A property grid offers Reset for a wrapped value while it differs from its default.
+		[Fact]
+		public void WrappedValueCanBeResetWhileItDiffersFromItsDefault()
+		{
+			Settings settings = new Settings();
+			System.ComponentModel.PropertyDescriptorCollection properties = new MetaDataConverter().GetProperties(null, settings, null);
+			System.ComponentModel.PropertyDescriptor visible = properties["Visible"];
+			Assert.True(visible.CanResetValue(settings));
+			visible.ResetValue(settings);
+			Assert.False(settings.Visible.Value);
+			Assert.False(visible.CanResetValue(settings));
+			Assert.True(properties["Title"].CanResetValue(settings));
 		}
 	}
 }
