@@ -165,5 +165,20 @@ namespace MELMEREN.Tests
 			CodeLocation text = item.LocateObjectInCompiledTable(((TextCode)main.Code.Value).Document);
 			Assert.Equal(1, text.ToLocal(error.Line, error.Column).Line);
 		}
+
+		private sealed class RegistrationArguments : MELMEREN.SourceCode.Tools.AssemblyRegistrationTool
+		{
+			public string For(MELMEREN.SourceCode.Tools.AssemblyRegistrationToolOptions options) { return CmdArgsFromParameters(null, options); }
+		}
+
+		// regasm's /codebase is a switch: the assembly is named once, before it.
+		[Fact]
+		public void AssemblyRegisteredWithItsCodebaseIsNamedOnce()
+		{
+			MELMEREN.SourceCode.Tools.AssemblyRegistrationToolOptions options = new MELMEREN.SourceCode.Tools.AssemblyRegistrationToolOptions();
+			options.AssemblyFile = "Game.dll";
+			options.Codebase = "Game.dll";
+			Assert.Equal(" /s /nologo \"Game.dll\"  /codebase ", new RegistrationArguments().For(options));
+		}
 	}
 }

@@ -27,10 +27,8 @@ namespace MELMEREN.SourceCode.Tools {
 
             if(arTool.Codebase != null && (arTool.Codebase.Length != 0)) {
                 args.Append(" /codebase ");
-                // Codebase only switches on /codebase; the path written after it is AssemblyFile,
-                // not Codebase.
-                args.Append(QuoteArgument(arTool.AssemblyFile));
-                args.Append(" ");
+                // Codebase only switches on /codebase, which takes no argument; the assembly is
+                // named once, above.
             }
 
             if(arTool.TypeLibFile != null && (arTool.TypeLibFile.Length != 0)) {
