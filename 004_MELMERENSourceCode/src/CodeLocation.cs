@@ -159,9 +159,8 @@ namespace MELMEREN.SourceCode
 
         private int ColumnToFile(int line, int fromColumn, Location origin)
         {
-            // Local line 0 is the only line treated as the first line here, while ToFile passes
-            // the local line unchanged.
-            return (line != 0
+            // The origin's line is the local line of the region's first line, as ToLocal gives it.
+            return (line != origin.Line
                 ? fromColumn + indentChars + 1
                 : startLocation.Column + fromColumn - origin.Column);
         }

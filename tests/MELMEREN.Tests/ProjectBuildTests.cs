@@ -166,6 +166,18 @@ namespace MELMEREN.Tests
 			Assert.Equal(1, text.ToLocal(error.Line, error.Column).Line);
 		}
 
+		// A text whose own coordinates start at an origin other than (0, 0): a place on its first
+		// line goes to the text and back to the same file column.
+		[Fact]
+		public void FirstLineOfATextWithAnOriginMapsBackToItsFileColumn()
+		{
+			CodeLocation text = new CodeLocation(new ResponsibleObjectExtender("text", 2, 1), null, 4);
+			text.StartLocation = new Location(10, 5);
+			Location local = text.ToLocal(5, 12);
+			Assert.Equal(new Location(4, 1), local);
+			Assert.Equal(new Location(12, 5), text.ToFile(local.Line, local.Column));
+		}
+
 		private sealed class RegistrationArguments : MELMEREN.SourceCode.Tools.AssemblyRegistrationTool
 		{
 			public string For(MELMEREN.SourceCode.Tools.AssemblyRegistrationToolOptions options) { return CmdArgsFromParameters(null, options); }
