@@ -128,9 +128,9 @@ namespace MELMEREN.ObjectBrowser
        MELMEREN.SourceCode.ReflectedData.RootNamespace rns = MELMEREN.SourceCode.ReflectedData.RootNamespaceCache.GetRootNamespace(fileName);
        if (rns != null)
        {
-        // Documentation files are located only when the cache already lists some, so assemblies
-        // without any are not searched for XML docs.
-        if (rns.DocumentationManager.FileNames.Length > 0)
+        // Documentation files are searched for when the cache lists none yet, so XML docs put
+        // beside the assembly since it was first read are found.
+        if (rns.DocumentationManager.FileNames.Length == 0)
         {
          rns.DocumentationManager.AutoLocate(true);
         }

@@ -336,6 +336,32 @@ namespace MELMEREN.Tests
 			});
 		}
 
+		// A library whose documentation file was put beside it after it was first read gets its
+		// documentation when it is added to the browser again.
+		[Fact]
+		public void DocumentationPutBesideALibraryLaterIsFoundWhenItIsAddedAgain()
+		{
+			string dll = Path.Combine(Path.GetTempPath(), "ob-docs-" + Guid.NewGuid().ToString("N") + ".dll");
+			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
+			parameters.OutputAssembly = dll;
+			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+				"namespace Lib { public class Shape { } }").Errors.HasErrors);
+			string xml = Path.ChangeExtension(dll, ".xml");
+			try
+			{
+				MELMEREN.SourceCode.ReflectedData.RootNamespace root = MELMEREN.SourceCode.ReflectedData.RootNamespaceCache.GetRootNamespace(dll);
+				Assert.Null(root.DocumentationManager.FindDocByCRef("T:Lib.Shape"));
+				File.WriteAllText(xml, "<?xml version=\"1.0\"?>\n<doc><members>\n<member name=\"T:Lib.Shape\"><summary>A shape.</summary></member>\n</members></doc>\n");
+
+				Assert.Same(root.CodeCompletionRoot, new CompilationUnitCollection().Add(dll));
+				Assert.Contains("A shape.", root.DocumentationManager.FindDocByCRef("T:Lib.Shape"));
+			}
+			finally
+			{
+				File.Delete(xml);
+			}
+		}
+
 		// The search dialog searches every assembly of the browser: a member name found in a small
 		// library added to it and in the framework (String's IndexOf), with Mono alive after the
 		// framework's abstract reflection classes (Type, MethodInfo) were read.
