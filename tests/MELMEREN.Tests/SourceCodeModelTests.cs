@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Xsl;
 using MELMEREN.SourceCode;
 using MELMEREN.SourceCode.Project;
+using MELMEREN.SourceCode.UserData;
 using Xunit;
 
 namespace MELMEREN.Tests
@@ -95,6 +96,26 @@ namespace MELMEREN.Tests
 			Assert.Equal(22, operators.Length);
 			Assert.Equal(operators.Length, operators.Distinct().Count());
 			Assert.Equal(OperatorSymbol.Plus, OperatorSymbol.Addition);
+		}
+
+		// A file's namespace tree is copied whole: its raw code, and a namespace nested in it with
+		// its own code.
+		[Fact]
+		public void ANamespaceIsDeepClonedWithItsCodeAndItsNestedNamespaces()
+		{
+			RootNamespace root = new RootNamespace(null);
+			root.Members.Add(new DirectNamespaceContent(root, "class Box { }"));
+			NestedNamespace shapes = new NestedNamespace(root, "Shapes");
+			root.Members.Add(shapes);
+			shapes.Members.Add(new DirectNamespaceContent(shapes, "class Ball { }"));
+
+			RootNamespace clone = RootNamespace.CreateDeepClone(root);
+			Assert.Equal(2, clone.Members.Count);
+			Assert.Equal("class Box { }", ((TextCode)((DirectNamespaceContent)clone.Members[0]).DirectCodeValue.Value).Text);
+			NestedNamespace shapesClone = (NestedNamespace)clone.Members[1];
+			Assert.NotSame(shapes, shapesClone);
+			Assert.Equal("Shapes", shapesClone.Name.Value);
+			Assert.Equal("class Ball { }", ((TextCode)((DirectNamespaceContent)shapesClone.Members[0]).DirectCodeValue.Value).Text);
 		}
 	}
 }

@@ -41,6 +41,20 @@ namespace MELMEREN.SourceCode.UserData
             textCode.Updater.Area = CodeCompletionArea.NamespaceGlobal;
             textCode.Text = code;
         }
+        /// <summary>
+        /// The copy has no owner and its own TextCode holding the source's text.
+        /// </summary>
+        public static DirectNamespaceContent CreateDeepClone(DirectNamespaceContent content)
+        {
+            if (content == null)
+            {
+                throw new ArgumentNullException("content");
+            }
+            TextCode textCode = content.code.Value as TextCode;
+            DirectNamespaceContent clone = new DirectNamespaceContent(null, textCode == null ? string.Empty : textCode.Text);
+            clone.OnCreateDeepClone(content);
+            return clone;
+        }
         #endregion initialization
 
         #region IDirectContent implementation

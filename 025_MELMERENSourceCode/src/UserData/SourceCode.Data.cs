@@ -689,8 +689,7 @@ namespace MELMEREN.SourceCode.UserData {
 		///</summary>
 		public static NamespaceMember CreateDeepClone(INamespaceMember member) {
 			NamespaceMember result = null;
-			// The first matching interface decides the kind; a member implementing none of them
-			// gives null.
+			// The first matching kind decides; a member of none of them gives null.
 			if(member is IClass)
 				result = Class.CreateDeepClone((IClass)member);
 			else if(member is INestedNamespace)
@@ -699,6 +698,8 @@ namespace MELMEREN.SourceCode.UserData {
 				result = Delegate.CreateDeepClone((IDelegate)member);
 			else if(member is IEnumeration)
 				result = Enumeration.CreateDeepClone((IEnumeration)member);
+			else if(member is DirectNamespaceContent)
+				result = DirectNamespaceContent.CreateDeepClone((DirectNamespaceContent)member);
 
 			return result;
 		}
@@ -1242,6 +1243,17 @@ namespace MELMEREN.SourceCode.UserData {
 			if (parent != null)
 				name = NameCreation.CreateName(parent, name);
 			return new NestedNamespace(parent, name);
+		}
+
+		///<summary>
+		///Creates an unowned copy of the namespace with copies of its members and imports.
+		///</summary>
+		public static NestedNamespace CreateDeepClone(INestedNamespace nestedNamespace) {
+			if(nestedNamespace == null)
+				throw new ArgumentNullException("nestedNamespace");
+			NestedNamespace clone = new NestedNamespace(null, string.Empty);
+			clone.OnCreateDeepClone(nestedNamespace);
+			return clone;
 		}
 		#endregion
 
