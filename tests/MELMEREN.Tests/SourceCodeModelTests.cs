@@ -117,5 +117,29 @@ namespace MELMEREN.Tests
 			Assert.Equal("Shapes", shapesClone.Name.Value);
 			Assert.Equal("class Ball { }", ((TextCode)((DirectNamespaceContent)shapesClone.Members[0]).DirectCodeValue.Value).Text);
 		}
+
+		// A generic delegate's copy declares the same type parameters, with their constraints, so
+		// the types that name them still have them to refer to.
+		[Fact]
+		public void AGenericDelegateIsDeepClonedWithItsTypeParameters()
+		{
+			Delegate maker = new Delegate(null, "Maker", MemberAccess.Public, false, new TypeReference(null, "T"));
+			GenericTypeParameter t = new GenericTypeParameter(maker, "T", MELMEREN.CodeCompletion.TypeConstraint.Reference, true);
+			t.ClassConstraintType.StringValue.Value = "System.Exception";
+			t.InterfaceConstraintTypes.Add(new TypeReference(null, "System.IDisposable"));
+			maker.TypeParameters.Add(t);
+
+			Delegate clone = Delegate.CreateDeepClone(maker);
+			Assert.Equal("T", clone.ReturnType.StringValue.Value);
+			Assert.Equal(1, clone.TypeParameters.Count);
+			IGenericTypeParameter copy = clone.TypeParameters[0];
+			Assert.NotSame(t, copy);
+			Assert.Same(clone, copy.Owner);
+			Assert.Equal("T", copy.Name.Value);
+			Assert.Equal(MELMEREN.CodeCompletion.TypeConstraint.Reference, copy.TypeConstraint.Value);
+			Assert.True(copy.ConstructorConstraint.Value);
+			Assert.Equal("System.Exception", copy.ClassConstraintType.StringValue.Value);
+			Assert.Equal("System.IDisposable", Assert.Single(copy.InterfaceConstraintTypes.Cast<ITypeReference>()).StringValue.Value);
+		}
 	}
 }

@@ -270,6 +270,17 @@ namespace MELMEREN.SourceCode.UserData
 
             LinkChildObject (returnType = TypeReference.CreateDeepClone (delegateSource.ReturnType));
 
+            for (int i = 0; i < delegateSource.TypeParameters.Count; i++)
+            {
+                IGenericTypeParameter sourceParameter = delegateSource.TypeParameters[i];
+                GenericTypeParameter typeParameter = new GenericTypeParameter (null, sourceParameter.Name.Value,
+                    sourceParameter.TypeConstraint.Value, sourceParameter.ConstructorConstraint.Value);
+                typeParameter.LinkChildObject (typeParameter.classConstraintType = TypeReference.CreateDeepClone (sourceParameter.ClassConstraintType));
+                for (int j = 0; j < sourceParameter.InterfaceConstraintTypes.Count; j++)
+                    typeParameter.InterfaceConstraintTypes.Add (TypeReference.CreateDeepClone (sourceParameter.InterfaceConstraintTypes[j]));
+                this.typeParameters.Add (typeParameter);
+            }
+
             if (delegateSource.FormalParameters != null)
             {
                 if (delegateSource.FormalParameters.ArrayParameter != null)
