@@ -753,6 +753,25 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// The program's method taken out of its class and put back gets its rows again: its header
+		// and the row of its code.
+		[Fact]
+		public void MethodPutBackIntoItsClassGetsItsRowsAgain()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				IconCodeClass program = ProjectItemUtility.GetIconCodeClass(project);
+				IconMethod method = program.Members.Cast<object>().OfType<IconMethod>().Single();
+				int index = program.Members.IndexOf(method);
+				program.Members.Remove(method);
+				program.Members.Insert(index, method);
+				Assert.Same(method, ide.Editor.Rows[0].RowRegion.Owner);
+				Assert.Same(method.Code.Value, ((IconCodeRowRegion)ide.Editor.Rows[1].RowRegion).IconCode);
+			}
+		}
+
 		// The palette's Brace and Round bracket each come as an opening and a closing one: with a
 		// condition between the brackets and a Go between the braces, after an If, the program
 		// builds.

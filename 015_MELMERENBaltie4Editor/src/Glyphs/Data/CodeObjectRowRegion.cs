@@ -67,7 +67,7 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Data
 						// made at the top first.
 						if(reg.StartRow == null)
 						{
-							CodeLoaderInfo.BaltieEditorControl.AddNewRow ( 0 , false , false ) ;
+							reg.StartRow = CodeLoaderInfo.BaltieEditorControl.AddNewRow ( 0 , false , false ) ;
 						}
 						int atRow = reg.StartRow.Row ;
 						RowCollection rc = CodeLoaderInfo.RowCollection ;
