@@ -1029,5 +1029,16 @@ namespace MELMEREN.Tests
 				Assert.Equal("1295", literal.Text.Value);
 			}
 		}
+
+		// A number is brought into the range given: 15 in 0 to 10 becomes 10, and -3 becomes 0.
+		[Fact]
+		public void NumberOutsideItsRangeIsBroughtIntoIt()
+		{
+			string above = "15", below = "-3";
+			NumericGlyphHelper.EnsureValidity(ref above, 0, 10);
+			NumericGlyphHelper.EnsureValidity(ref below, 0, 10);
+			Assert.Equal("10", above);
+			Assert.Equal("0", below);
+		}
 	}
 }

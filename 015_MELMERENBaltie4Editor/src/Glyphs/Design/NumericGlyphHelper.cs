@@ -26,9 +26,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		/// <param name="value">The value to ensure the validity of.</param>
 		/// <param name="rangeFrom">The minimum range of value.</param>
 		/// <param name="rangeTo">The maximum range of value.</param>
-		public static void EnsureValidity(string value, double rangeFrom, double rangeTo)
+		public static void EnsureValidity(ref string value, double rangeFrom, double rangeTo)
 		{
-			EnsureValidity(value, rangeFrom, rangeTo, NumberStyles.Integer);
+			EnsureValidity(ref value, rangeFrom, rangeTo, NumberStyles.Integer);
 		}
 		/// <summary>
 		/// Ensures the validity of value within the range specified.
@@ -37,10 +37,9 @@ namespace MELMEREN.Baltie4.Editor.Glyphs.Design
 		/// <param name="rangeFrom">The minimum range of value.</param>
 		/// <param name="rangeTo">The maximum range of value.</param>
 		/// <param name="style">Style to use when checking the value.</param>
-		public static void EnsureValidity(string value, double rangeFrom, double rangeTo, NumberStyles style)
+		public static void EnsureValidity(ref string value, double rangeFrom, double rangeTo, NumberStyles style)
 		{
-			// An empty string is accepted as it is. The value is only reassigned locally, so the
-			// caller's string never changes.
+			// An empty string is accepted as it is.
 			if (value.Length == 0)
 				return;
 
