@@ -519,7 +519,7 @@ namespace MELMEREN.Baltie4.IconCode
         }
 
 		/// <summary>
-		/// Collects only constant fields, properties and events reported by code completion; other
+		/// Collects only fields, properties and events reported by code completion; other
 		/// classifications are dropped.
 		/// </summary>
 		private class CollectUsedNamesResult : ICodeCompletionResult  {
@@ -530,10 +530,6 @@ namespace MELMEREN.Baltie4.IconCode
 			public void Add(ICodeCompletionObject ccObject) {
 				switch(ccObject.Classification) {
 					case CodeCompletionClassification.Field:
-						if((ccObject.Additionals & CodeCompletionAdditionals.Constant) != CodeCompletionAdditionals.None)  {
-							destination.Add(ccObject);
-						}
-						break;
 					case CodeCompletionClassification.Property:
 					case CodeCompletionClassification.Event:
 						destination.Add(ccObject);

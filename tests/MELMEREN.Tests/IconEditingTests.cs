@@ -753,6 +753,21 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// A field of the program's class named like a field the class has already (the template's
+		// RandomGenerator) is given a name of its own.
+		[Fact]
+		public void ClassFieldNamedLikeAFieldOfTheClassGetsANameOfItsOwn()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				VariableHeaderCommand field = new VariableHeaderCommand("RandomGenerator", "int");
+				ProjectItemUtility.GetIconCodeClass(project).IconContent.Icons.Add(field);
+				Assert.Equal("RandomGenerator2", field.GetUniqueName());
+			}
+		}
+
 		// The program's method taken out of its class and put back gets its rows again: its header
 		// and the row of its code.
 		[Fact]
