@@ -753,6 +753,40 @@ namespace MELMEREN.Tests
 			}
 		}
 
+		// A field of the program's class named like a field the class has already (the template's
+		// RandomGenerator) is given a name of its own.
+		[Fact]
+		public void ClassFieldNamedLikeAFieldOfTheClassGetsANameOfItsOwn()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				VariableHeaderCommand field = new VariableHeaderCommand("RandomGenerator", "int");
+				ProjectItemUtility.GetIconCodeClass(project).IconContent.Icons.Add(field);
+				Assert.Equal("RandomGenerator2", field.GetUniqueName());
+			}
+		}
+
+		// The program's method taken out of its class and put back gets its rows again: its header
+		// and the row of its code.
+		[Fact]
+		public void MethodPutBackIntoItsClassGetsItsRowsAgain()
+		{
+			IdeStartTests.RegisterOnce();
+			using (Ide ide = new Ide("Baltie 3D Application"))
+			{
+				Project project = ((IProjectService)XServiceManager.Services[typeof(IProjectService)]).CurrentProject;
+				IconCodeClass program = ProjectItemUtility.GetIconCodeClass(project);
+				IconMethod method = program.Members.Cast<object>().OfType<IconMethod>().Single();
+				int index = program.Members.IndexOf(method);
+				program.Members.Remove(method);
+				program.Members.Insert(index, method);
+				Assert.Same(method, ide.Editor.Rows[0].RowRegion.Owner);
+				Assert.Same(method.Code.Value, ((IconCodeRowRegion)ide.Editor.Rows[1].RowRegion).IconCode);
+			}
+		}
+
 		// The palette's Brace and Round bracket each come as an opening and a closing one: with a
 		// condition between the brackets and a Go between the braces, after an If, the program
 		// builds.
@@ -1009,6 +1043,17 @@ namespace MELMEREN.Tests
 				Click(pad, "btnOK");
 				Assert.Equal("1295", literal.Text.Value);
 			}
+		}
+
+		// A number is brought into the range given: 15 in 0 to 10 becomes 10, and -3 becomes 0.
+		[Fact]
+		public void NumberOutsideItsRangeIsBroughtIntoIt()
+		{
+			string above = "15", below = "-3";
+			NumericGlyphHelper.EnsureValidity(ref above, 0, 10);
+			NumericGlyphHelper.EnsureValidity(ref below, 0, 10);
+			Assert.Equal("10", above);
+			Assert.Equal("0", below);
 		}
 	}
 }
