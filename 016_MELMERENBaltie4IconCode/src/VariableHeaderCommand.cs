@@ -519,17 +519,23 @@ namespace MELMEREN.Baltie4.IconCode
         }
 
 		/// <summary>
-		/// Collects only fields, properties and events reported by code completion; other
-		/// classifications are dropped.
+		/// Collects only constant fields (every field when <c>allFields</c> is set), properties and
+		/// events reported by code completion; other classifications are dropped.
 		/// </summary>
 		private class CollectUsedNamesResult : ICodeCompletionResult  {
 			private readonly ArrayList destination;
-			public CollectUsedNamesResult(ArrayList destination) {
+			private readonly bool allFields;
+			public CollectUsedNamesResult(ArrayList destination, bool allFields) {
 				this.destination = destination;
+				this.allFields = allFields;
 			}
 			public void Add(ICodeCompletionObject ccObject) {
 				switch(ccObject.Classification) {
 					case CodeCompletionClassification.Field:
+						if(this.allFields || (ccObject.Additionals & CodeCompletionAdditionals.Constant) != CodeCompletionAdditionals.None)  {
+							destination.Add(ccObject);
+						}
+						break;
 					case CodeCompletionClassification.Property:
 					case CodeCompletionClassification.Event:
 						destination.Add(ccObject);
@@ -566,7 +572,8 @@ namespace MELMEREN.Baltie4.IconCode
                         Resolver resolver = new Resolver(new ResolutionContext(classCCObject));
 				        IEnumerable<ObjectResolutionItem> partials = resolver.GetAllPartials(classCCObject, TypeSubstitutionMap.EmptyMap);	
                         
-				        CollectUsedNamesResult collectResult = new CollectUsedNamesResult(collection);
+				        // A class field may not take the name of another field; a parameter may.
+				        CollectUsedNamesResult collectResult = new CollectUsedNamesResult(collection, code is IconCodeClassContent);
 
                         // (Method header) Variables defined in class
 				        foreach(ObjectResolutionItem objectItem in partials) {
@@ -609,7 +616,7 @@ namespace MELMEREN.Baltie4.IconCode
                     if (destination != null)  {
                         Resolver resolver = new Resolver(new ResolutionContext(destination, new FixedTextLocation(code.ParentTextLocation, icons)));
 
-                        CollectUsedNamesResult collectResult = new CollectUsedNamesResult(collection);
+                        CollectUsedNamesResult collectResult = new CollectUsedNamesResult(collection, false);
 
                         ICodeCompletionContainer container = destination.Container;
 
