@@ -164,6 +164,16 @@ namespace MELMEREN.Tests
 			return ChildrenOf(item).Single(child => child.Cells[0].ToReadableString() == caption);
 		}
 
+		// Compiles the source into a new library in the temporary folder and gives its path.
+		private static string CompileLibrary(string prefix, string source)
+		{
+			string dll = Path.Combine(Path.GetTempPath(), prefix + Guid.NewGuid().ToString("N") + ".dll");
+			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
+			parameters.OutputAssembly = dll;
+			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, source).Errors.HasErrors);
+			return dll;
+		}
+
 		// Opens the browser with the IDE's View > Object Browser command, runs the check on it with
 		// its tree and the mscorlib item, then closes it with the main window.
 		private static void WithBrowserFromTheViewMenu(Action<StandardWorkspace, ObjectBrowserForm, TreeItem> check)
@@ -266,15 +276,11 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void SearchReportsTheObjectsWhoseDottedNameMatches()
 		{
-			string dll = Path.Combine(Path.GetTempPath(), "ob-search-" + Guid.NewGuid().ToString("N") + ".dll");
-			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
-			parameters.OutputAssembly = dll;
-			System.CodeDom.Compiler.CompilerResults results = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+			string dll = CompileLibrary("ob-search-",
 				"namespace Lib.Shapes {\n" +
 				"  public class Holder { public Holder() {} public void Child() {} public int ChildrenOf() { return 0; } public void Other() {} }\n" +
 				"  public class GenericHolder<T> { public enum Kind { First, Second = 5 } }\n" +
 				"}\n");
-			Assert.False(results.Errors.HasErrors);
 			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
 			{
 				ICodeCompletionObject lib = browser.CompilationUnits.Add(dll);
@@ -341,11 +347,7 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void DocumentationPutBesideALibraryLaterIsFoundWhenItIsAddedAgain()
 		{
-			string dll = Path.Combine(Path.GetTempPath(), "ob-docs-" + Guid.NewGuid().ToString("N") + ".dll");
-			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
-			parameters.OutputAssembly = dll;
-			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
-				"namespace Lib { public class Shape { } }").Errors.HasErrors);
+			string dll = CompileLibrary("ob-docs-", "namespace Lib { public class Shape { } }");
 			string xml = Path.ChangeExtension(dll, ".xml");
 			try
 			{
@@ -368,11 +370,7 @@ namespace MELMEREN.Tests
 		[Fact]
 		public void TheSearchDialogListsTheHitsOfAMemberNameInEveryAssembly()
 		{
-			string dll = Path.Combine(Path.GetTempPath(), "ob-find-" + Guid.NewGuid().ToString("N") + ".dll");
-			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters();
-			parameters.OutputAssembly = dll;
-			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters,
-				"namespace Lib { public class Words { public int IndexOf(string word) { return 0; } } }").Errors.HasErrors);
+			string dll = CompileLibrary("ob-find-", "namespace Lib { public class Words { public int IndexOf(string word) { return 0; } } }");
 			WithBrowserFromTheViewMenu((main, browser, mscorlib) =>
 			{
 				browser.CompilationUnits.Add(dll);
