@@ -205,6 +205,7 @@ namespace MELMEREN.SourceCode
 		private void Run()
 		{
 			bool completed = false;
+			EventHandler handler = null;
 			try
 			{
 				ThreadProcess();
@@ -228,14 +229,14 @@ namespace MELMEREN.SourceCode
 						completed = false;
 						StartPending();
 					}
+					// Taken under the gate, so a handler added after a Suspend that found no run
+					// hears only of later runs.
+					if (completed && !RestartSignalled)
+						handler = this.Updated;
 				}
 			}
-			if (completed && !RestartSignalled)
-			{
-				EventHandler handler = this.Updated;
-				if (handler != null)
-					handler(this, EventArgs.Empty);
-			}
+			if (handler != null)
+				handler(this, EventArgs.Empty);
 		}
 		#endregion
 	}
