@@ -990,9 +990,10 @@ namespace MELMEREN.Windows.Forms
                     // fits, clientSize.Width - 1 keeps the maximum just under one page.
                     ScrollBars.SetHorz((end > clientSize.Width ? end : clientSize.Width - 1) + start, (uint)clientSize.Width, start);
 
-                    // A negative WindowBaseY means the tree is scrolled up. Its magnitude is the
-                    // hidden top part and becomes the vertical bar position.
-                    start = WindowBaseY < 0 ? -WindowBaseY : 0;
+                    // A negative WindowBaseY means the tree is scrolled up. As in the horizontal
+                    // case, start takes the top of the tree or of an editor above it, and then
+                    // becomes the number of pixels hidden above the client area, the bar position.
+                    start = WindowBaseY;
                     end = WindowBaseY + doc.RootNode.Placement.BranchHeight;
                     if (editorLocated)
                     {
@@ -1005,6 +1006,7 @@ namespace MELMEREN.Windows.Forms
                             end = editorBounds.Bottom;
                         }
                     }
+                    start = start < 0 ? -start : 0;
                     // This mirrors the horizontal case: the range is the visible bottom extent
                     // plus the hidden top part, and never less than one page.
                     ScrollBars.SetVert((end > clientSize.Height ? end : clientSize.Height - 1) + start, (uint)clientSize.Height, start);
