@@ -2498,17 +2498,17 @@ namespace MELMEREN.Windows.Forms
                 // Client coordinates are made relative to the root pin before hit testing.
                 StructureCursor touched = HitTest(mouseDoubleClickPosition.X - WindowBaseX, mouseDoubleClickPosition.Y - WindowBaseY, out relNodeX, out relNodeY);
                 StructureCursor oldSelection = doc.Selection;
-                // The hook runs only when the double-click changed the selection. A second click
-                // on an already-selected element does nothing here.
+                // The first press has already selected the touched element, so the hooks run when
+                // the touched element is the selection, or when the background was hit.
                 bool wasSelected = oldSelection == touched;
                 if (!touched.IsEmpty && !wasSelected)
                 {
                     doc.Selection = touched;
                 }
                 StructureCursor newSelection = doc.Selection;
-                if (oldSelection != newSelection)
+                if (newSelection == touched || touched.IsEmpty)
                 {
-                    if (newSelection.IsNode)
+                    if (touched.IsNode)
                     {
                         if (OnDoubleClickAtNode(newSelection.SelectedNode, mouseDoubleClickPosition.X, mouseDoubleClickPosition.Y, relNodeX, relNodeY, MouseButtons, mouseHandlingFlags))
                         {
