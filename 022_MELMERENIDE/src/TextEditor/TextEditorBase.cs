@@ -454,8 +454,9 @@ namespace MELMEREN.IDE.TextEditor
 						context,
 						new CodeCompletion.FixedTextLocation(parentTextLocation, textCoords)
 					);
+					CodeCompletion.ICodeCompletionObjectResolution baseResolution=EvaluateBaseForMembers(baseTypeExpression, resolutionContext);
 					CodeCompletion.Resolver resolver=new CodeCompletion.Resolver(resolutionContext);
-					return resolver.SimpleName(false);
+					return resolver.MemberAccess(baseResolution, true);
 				}
 				case CodeCompletion.TextEditor.CCActivePoint.PointerIndirectionAccessPublicOnly:
 				case CodeCompletion.TextEditor.CCActivePoint.PointerIndirectionAccess:
