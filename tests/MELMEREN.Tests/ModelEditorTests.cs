@@ -57,6 +57,24 @@ namespace MELMEREN.Tests
 					Assert.Null(added.Parent);
 					Assert.True(manager.Redo());
 					Assert.Same(root, added.Parent);
+
+					// Delete answered No keeps the model in the editor and its file on disk.
+					using (Timer timer = new Timer())
+					{
+						timer.Interval = 50;
+						timer.Tick += delegate
+						{
+							Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+							if (box == null)
+								return;
+							timer.Stop();
+							box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "No").PerformClick();
+						};
+						timer.Start();
+						typeof(GroupModelEditorPanel).GetMethod("DeleteModel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(panel, null);
+					}
+					Assert.Same(group, form.SelectedModel);
+					Assert.True(File.Exists(Path.Combine(folder, "Group.sgpg")));
 				}
 			}
 			finally

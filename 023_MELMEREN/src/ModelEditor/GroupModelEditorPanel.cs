@@ -1792,10 +1792,10 @@ namespace MELMEREN.ModelEditor
 				{
 					HandledExceptionForm.ShowHandledException(ex);
 				}
+				// A new empty model is started only once the user confirmed the deletion.
+				XModel.ClearPool();
+				this.NewModel();
 			}
-			// A new empty model is started whether or not the user confirmed the deletion.
-			XModel.ClearPool();
-			this.NewModel();
 		}
 		#endregion
 
