@@ -43,7 +43,7 @@ namespace MELMEREN.Baltie4.IconCode {
 					if( !ReferenceEquals(ForCharacter, newChar) ) {
 						// The undo entry is recorded only when both the notifier and the list are
 						// given.
-						if(notify!=null && list!=null) list.Add(new ChangeBaltieTextCommand(notify, this, Character, newChar));
+						if(notify!=null && list!=null) list.Add(new ChangeBaltieTextCommand(notify, this, ForCharacter, newChar));
 						ForCharacter = newChar;
 					}
 				}

@@ -55,7 +55,7 @@ namespace MELMEREN.Baltie4.IconCode
                     {
                         if (notify != null && list != null)
                         {
-                            list.Add(new ChangeBaltieTextCommand(notify, this, Character, remapped));
+                            list.Add(new ChangeBaltieTextCommand(notify, this, ForCharacter, remapped));
                         }
                         ForCharacter = remapped;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using MELMEREN.Baltie4.IconCode;
+using MELMEREN.IDE;
 using MELMEREN.Parser;
 using Xunit;
 
@@ -92,6 +93,25 @@ namespace MELMEREN.Tests
 			foreach (object item in ((ICommandsProvider)constant).Commands) second++;
 			Assert.NotEqual(0, first);
 			Assert.Equal(first, second);
+		}
+
+		[Fact]
+		public void UndoOfARemappedWaitOrSendTargetBringsTheOldTargetBack()
+		{
+			AbstractCharacter old = new Baltie2DCharacter(null, "a", "a"), remapped = new Baltie2DCharacter(null, "b", "b");
+			CharacterMap map = new CharacterMap();
+			map.Add(old, remapped, "WaitFor");
+			map.Add(old, remapped, "SendTo");
+			foreach (BaltieTextCommand command in new BaltieTextCommand[] { new BaltieWaitForTextCommand(), new BaltieSendTextCommand() })
+			{
+				command.ForCharacter = old;
+				CommandManager.CommandCollection undo = new CommandManager.CommandCollection();
+				command.RemapCharacters(map, new CommandManager(), undo);
+				Assert.Same(remapped, command.ForCharacter);
+				Assert.Single(undo);
+				undo[0].Reverse();
+				Assert.Same(old, command.ForCharacter);
+			}
 		}
 
 		[Fact]
