@@ -3345,7 +3345,7 @@ namespace MELMEREN.Baltie4.Editor {
 			if(ActiveGlyph != null) {
 				Point pt = new Point(e.X, e.Y);
 				pt = ViewportToLogical(pt);
-				ActiveGlyph.FireMouseDown(new MouseEventArgs(e.Button, e.Clicks, pt.X, pt.Y, e.Delta));
+				ActiveGlyph.FireMouseUp(new MouseEventArgs(e.Button, e.Clicks, pt.X, pt.Y, e.Delta));
 			}
 
 			if(this.mouseMoveState == MouseMoveState.Selection) {

@@ -178,6 +178,24 @@ namespace MELMEREN.Tests
 		}
 
 		[Fact]
+		public void GlyphPressedHearsTheButtonGoUpAsAMouseUp()
+		{
+			using (Host host = new Host(new BaltieGoCommand(), new EndOfLineCommand()))
+			{
+				Glyph glyph = host.Editor.Rows[0][0];
+				int downs = 0, ups = 0;
+				glyph.MouseDown += (sender, e) => downs++;
+				glyph.MouseUp += (sender, e) => ups++;
+				// The middle button starts no drag.
+				MouseEventArgs click = new MouseEventArgs(MouseButtons.Middle, 1, glyph.Bounds.X + 5, glyph.Bounds.Y + host.Editor.EditorGridHeight / 2, 0);
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(host.Editor, new object[] { click });
+				typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(host.Editor, new object[] { click });
+				Assert.Equal(1, downs);
+				Assert.Equal(1, ups);
+			}
+		}
+
+		[Fact]
 		public void RowsBelowANewRowTakeTheirNewIndices()
 		{
 			using (Host host = new Host(new BaltieGoCommand(), new EndOfLineCommand(), new BaltieGoCommand(),
