@@ -197,7 +197,7 @@ namespace MELMEREN.Baltie4.IconCode
 				case DateTimePropertyEnum.IsLeapYear:
 					return ImmediateTypeExpression.Instances.BoolInstance;
 				case DateTimePropertyEnum.DateTimeFormats:
-					return ImmediateTypeExpression.Instances.StringInstance;
+					return new ImmediateTypeExpression(new DefaultTypeLiteralArray(1, DefaultTypeLiteralBuiltin.String), false);
 
 				default:
 					return ImmediateTypeExpression.Instances.IntInstance;
