@@ -194,6 +194,8 @@ namespace MELMEREN.Baltie4.IconCode
 				case DateTimePropertyEnum.LongTime:
 				case DateTimePropertyEnum.LongDate:
 					return ImmediateTypeExpression.Instances.StringInstance;
+				case DateTimePropertyEnum.Ticks:
+					return ImmediateTypeExpression.Instances.LongInstance;
 				case DateTimePropertyEnum.IsLeapYear:
 					return ImmediateTypeExpression.Instances.BoolInstance;
 				case DateTimePropertyEnum.DateTimeFormats:
