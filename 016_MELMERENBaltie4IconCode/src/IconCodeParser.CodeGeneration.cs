@@ -194,10 +194,12 @@ namespace MELMEREN.Baltie4.IconCode
 				case DateTimePropertyEnum.LongTime:
 				case DateTimePropertyEnum.LongDate:
 					return ImmediateTypeExpression.Instances.StringInstance;
+				case DateTimePropertyEnum.Ticks:
+					return ImmediateTypeExpression.Instances.LongInstance;
 				case DateTimePropertyEnum.IsLeapYear:
 					return ImmediateTypeExpression.Instances.BoolInstance;
 				case DateTimePropertyEnum.DateTimeFormats:
-					return ImmediateTypeExpression.Instances.StringInstance;
+					return new ImmediateTypeExpression(new DefaultTypeLiteralArray(1, DefaultTypeLiteralBuiltin.String), false);
 
 				default:
 					return ImmediateTypeExpression.Instances.IntInstance;
