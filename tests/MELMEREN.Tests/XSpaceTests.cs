@@ -204,5 +204,32 @@ namespace MELMEREN.Tests
 			terrain.SetHeightAt(2, 2, 7f);
 			Assert.Equal(7f, terrain.GetHeightAt(2, 2), 3);
 		}
+
+		class BoxSprite : XSprite
+		{
+			protected override XAxisAlignedBox GetModelBoundingVolume()
+			{
+				return new XAxisAlignedBox(new Vector3(-0.5f, -0.5f, -0.5f), new Vector3(0.5f, 0.5f, 0.5f));
+			}
+		}
+
+		// Once the only sprite of a world is taken out, a sprite moved to where it stood meets
+		// nothing.
+		[Fact]
+		public void ASpriteMovedWhereTheOnlyRemovedSpriteStoodMeetsNothing()
+		{
+			XWorld world = new XWorld();
+			BoxSprite gone = new BoxSprite();
+			world.Add(gone);
+			gone.Remove();
+			BoxSprite moving = new BoxSprite();
+			moving.SetPosition(5, 5, 5);
+			world.Add(moving);
+			XSprite met = null;
+			moving.Collision += delegate(XSprite sender, XSprite collision, double time, XCollisionInfo info) { met = collision; };
+			moving.SetPosition(0, 0, 0);
+			world.Animate();
+			Assert.Null(met);
+		}
 	}
 }

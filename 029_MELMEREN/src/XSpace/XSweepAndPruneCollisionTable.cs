@@ -141,10 +141,9 @@ namespace MELMEREN.XSpace {
 			public void Remove(SpriteBoundingIntervalLimit value) {
 				lock (SyncRoot)
 				lock (value) {
-					// A limit with no neighbours is treated as not in the list. This also holds
-					// for the only element of a list, so that one is never unlinked and count is
-					// not decremented.
-					if (value.Prev != null || value.Next != null) {
+					// A limit with no neighbours is treated as not in the list, unless it is the
+					// only element of the list, its head.
+					if (value.Prev != null || value.Next != null || value == first) {
 						var value_Next = value.Next;
 						var value_Prev = value.Prev;
 						if (value == first) first = value_Next;
