@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using MELMEREN.XSpace;
 using Microsoft.DirectX;
@@ -203,6 +204,15 @@ namespace MELMEREN.Tests
 			terrain.GetHeightAt(3.5f, 2.5f);
 			terrain.SetHeightAt(2, 2, 7f);
 			Assert.Equal(7f, terrain.GetHeightAt(2, 2), 3);
+		}
+
+		// Text of two lines added at the cursor keeps its line break.
+		[Fact]
+		public void TextOfTwoLinesAddedAtTheCursorKeepsItsLines()
+		{
+			XTextArea2D area = new XTextArea2D(null);
+			area.TextAreaSize = new Size(400, 300);
+			Assert.Equal("one\ntwo", area.AddText("one\ntwo").Text);
 		}
 
 		class BoxSprite : XSprite

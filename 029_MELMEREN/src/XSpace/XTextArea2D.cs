@@ -150,10 +150,10 @@ namespace MELMEREN.XSpace
 				System.Text.StringBuilder updatedTextString = new System.Text.StringBuilder(textString.Length);
 				for (int i = 0; i < textString.Length; i++)
 				{
-					// Control characters such as carriage return are dropped here, but this
-					// applies only to the Rectangle overload; the RectangleF overload passes the
-					// text unchanged.
-					if (!char.IsControl(textString, i))
+					// Control characters such as carriage return are dropped here, but line feeds
+					// stay, so multi-line text keeps its lines. This applies only to the Rectangle
+					// overload; the RectangleF overload passes the text unchanged.
+					if (!char.IsControl(textString, i) || textString[i] == '\n')
 						updatedTextString.Append(textString[i]);
 				}
 				textString = updatedTextString.ToString();
