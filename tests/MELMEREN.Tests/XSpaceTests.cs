@@ -215,6 +215,20 @@ namespace MELMEREN.Tests
 			Assert.Equal("one\ntwo", area.AddText("one\ntwo").Text);
 		}
 
+		// A text area that rescales its texts ignores a zero size (a minimized window), and its
+		// texts follow the next real size.
+		[Fact]
+		public void RescaledTextsOutlastAZeroAreaSize()
+		{
+			XTextArea2D area = new XTextArea2D(null);
+			area.ResizeTextsOnSizeChanged = true;
+			area.TextAreaSize = new Size(400, 300);
+			XText2D text = area.AddText("one", 100, 50);
+			area.TextAreaSize = Size.Empty;
+			area.TextAreaSize = new Size(800, 600);
+			Assert.Equal(new Point(200, 100), text.PointPosition);
+		}
+
 		class BoxSprite : XSprite
 		{
 			protected override XAxisAlignedBox GetModelBoundingVolume()

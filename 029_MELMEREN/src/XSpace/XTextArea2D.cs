@@ -1599,11 +1599,12 @@ namespace MELMEREN.XSpace
 			set
 			{
 				// The change handler runs before the field is stored, so it receives the old size.
-				// It also runs for non-positive sizes that are then not stored.
-				this.OnTextAreaSizeChanged(this.textAreaSize, value);
-
+				// Non-positive sizes, such as that of a minimized window, are ignored.
 				if (value.Width > 0 && value.Height > 0)
+				{
+					this.OnTextAreaSizeChanged(this.textAreaSize, value);
 					this.textAreaSize = value;
+				}
 			}
 		}
 
