@@ -1080,7 +1080,7 @@ namespace MELMEREN.XSpace
 					return newText;
 
 				// если текст уже внутри области, то даже символ новой строки будет добавлен. Необходимо беспокоится только о «maxLineHeight»; иначе — установить его равным fontModifier — позволяет выводить текст в правильном порядке:
-				int newLineChar = textString.LastIndexOf(Environment.NewLine);
+				int newLineChar = textString.LastIndexOf('\n');
 
 				if (newLineChar > -1)
 				{
