@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using MELMEREN.XSpace;
 using Microsoft.DirectX;
@@ -203,6 +204,56 @@ namespace MELMEREN.Tests
 			terrain.GetHeightAt(3.5f, 2.5f);
 			terrain.SetHeightAt(2, 2, 7f);
 			Assert.Equal(7f, terrain.GetHeightAt(2, 2), 3);
+		}
+
+		// Text of two lines added at the cursor keeps its line break.
+		[Fact]
+		public void TextOfTwoLinesAddedAtTheCursorKeepsItsLines()
+		{
+			XTextArea2D area = new XTextArea2D(null);
+			area.TextAreaSize = new Size(400, 300);
+			Assert.Equal("one\ntwo", area.AddText("one\ntwo").Text);
+		}
+
+		// A text area that rescales its texts ignores a zero size (a minimized window), and its
+		// texts follow the next real size.
+		[Fact]
+		public void RescaledTextsOutlastAZeroAreaSize()
+		{
+			XTextArea2D area = new XTextArea2D(null);
+			area.ResizeTextsOnSizeChanged = true;
+			area.TextAreaSize = new Size(400, 300);
+			XText2D text = area.AddText("one", 100, 50);
+			area.TextAreaSize = Size.Empty;
+			area.TextAreaSize = new Size(800, 600);
+			Assert.Equal(new Point(200, 100), text.PointPosition);
+		}
+
+		class BoxSprite : XSprite
+		{
+			protected override XAxisAlignedBox GetModelBoundingVolume()
+			{
+				return new XAxisAlignedBox(new Vector3(-0.5f, -0.5f, -0.5f), new Vector3(0.5f, 0.5f, 0.5f));
+			}
+		}
+
+		// Once the only sprite of a world is taken out, a sprite moved to where it stood meets
+		// nothing.
+		[Fact]
+		public void ASpriteMovedWhereTheOnlyRemovedSpriteStoodMeetsNothing()
+		{
+			XWorld world = new XWorld();
+			BoxSprite gone = new BoxSprite();
+			world.Add(gone);
+			gone.Remove();
+			BoxSprite moving = new BoxSprite();
+			moving.SetPosition(5, 5, 5);
+			world.Add(moving);
+			XSprite met = null;
+			moving.Collision += delegate(XSprite sender, XSprite collision, double time, XCollisionInfo info) { met = collision; };
+			moving.SetPosition(0, 0, 0);
+			world.Animate();
+			Assert.Null(met);
 		}
 	}
 }

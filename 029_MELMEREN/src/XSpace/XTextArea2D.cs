@@ -150,10 +150,10 @@ namespace MELMEREN.XSpace
 				System.Text.StringBuilder updatedTextString = new System.Text.StringBuilder(textString.Length);
 				for (int i = 0; i < textString.Length; i++)
 				{
-					// Control characters such as carriage return are dropped here, but this
-					// applies only to the Rectangle overload; the RectangleF overload passes the
-					// text unchanged.
-					if (!char.IsControl(textString, i))
+					// Control characters such as carriage return are dropped here, but line feeds
+					// stay, so multi-line text keeps its lines. This applies only to the Rectangle
+					// overload; the RectangleF overload passes the text unchanged.
+					if (!char.IsControl(textString, i) || textString[i] == '\n')
 						updatedTextString.Append(textString[i]);
 				}
 				textString = updatedTextString.ToString();
@@ -1080,7 +1080,7 @@ namespace MELMEREN.XSpace
 					return newText;
 
 				// если текст уже внутри области, то даже символ новой строки будет добавлен. Необходимо беспокоится только о «maxLineHeight»; иначе — установить его равным fontModifier — позволяет выводить текст в правильном порядке:
-				int newLineChar = textString.LastIndexOf(Environment.NewLine);
+				int newLineChar = textString.LastIndexOf('\n');
 
 				if (newLineChar > -1)
 				{
@@ -1599,11 +1599,12 @@ namespace MELMEREN.XSpace
 			set
 			{
 				// The change handler runs before the field is stored, so it receives the old size.
-				// It also runs for non-positive sizes that are then not stored.
-				this.OnTextAreaSizeChanged(this.textAreaSize, value);
-
+				// Non-positive sizes, such as that of a minimized window, are ignored.
 				if (value.Width > 0 && value.Height > 0)
+				{
+					this.OnTextAreaSizeChanged(this.textAreaSize, value);
 					this.textAreaSize = value;
+				}
 			}
 		}
 
