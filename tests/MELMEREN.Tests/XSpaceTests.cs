@@ -215,6 +215,20 @@ namespace MELMEREN.Tests
 			Assert.Equal("one\ntwo", area.AddText("one\ntwo").Text);
 		}
 
+		// Text written at the cursor of a sized panel stays on it, one piece after the other.
+		[Fact]
+		public void TextWrittenAtAPanelsCursorStaysOnThePanel()
+		{
+			using (MELMEREN.Baltie.BaltiePanel panel = new MELMEREN.Baltie.BaltiePanel())
+			{
+				panel.Size = new Size(640, 480);
+				XText2D first = panel.TextArea2D.AddText("one"), second = panel.TextArea2D.AddText("two");
+				Assert.Equal(new Point(0, 0), first.PointPosition);
+				Assert.Equal(0, second.PointPosition.Y);
+				Assert.True(second.PointPosition.X > 0);
+			}
+		}
+
 		// A text area that rescales its texts ignores a zero size (a minimized window), and its
 		// texts follow the next real size.
 		[Fact]

@@ -124,6 +124,14 @@ namespace MELMEREN.Baltie
 			}
 		}
 
+		/// <summary>Gives the text area the panel's size, so text written at the cursor wraps and
+		/// scrolls within the panel.</summary>
+		protected override void OnSizeChanged(EventArgs e)
+		{
+			base.OnSizeChanged(e);
+			textArea2D.TextAreaSize = ClientSize;
+		}
+
 		/// <summary>Stops the world and disposes it.</summary>
 		protected override void Dispose(bool disposing)
 		{

@@ -83,6 +83,14 @@ namespace MELMEREN.Baltie2D
 			get { return textArea2D; }
 		}
 
+		/// <summary>Gives the text area the panel's size, so text written at the cursor wraps and
+		/// scrolls within the panel.</summary>
+		protected override void OnSizeChanged(EventArgs e)
+		{
+			base.OnSizeChanged(e);
+			textArea2D.TextAreaSize = ClientSize;
+		}
+
 		/// <summary>Stops the worlds and disposes them.</summary>
 		protected override void Dispose(bool disposing)
 		{
