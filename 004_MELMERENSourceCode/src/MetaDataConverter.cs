@@ -26,13 +26,17 @@ namespace MELMEREN.SourceCode {
 				} else {
 					System.Collections.IEnumerator enumerator;
 					enumerator = value as System.Collections.IEnumerator;
-					if (enumerator == null && value is System.Collections.IEnumerable) {
+					if (value is System.Collections.IEnumerable) {
 						enumerator = ((System.Collections.IEnumerable)value).GetEnumerator();
 					}
 					if (enumerator != null) {
 						// Reset is called before MoveNext so an enumerator already advanced by an
-						// earlier call is counted from its start again.
-						enumerator.Reset();
+						// earlier call is counted from its start again; one that cannot be reset,
+						// such as an iterator's, is read from where it stands.
+						try {
+							enumerator.Reset();
+						} catch (NotSupportedException) {
+						}
 						return enumerator.MoveNext();
 					}
 				}
@@ -337,13 +341,13 @@ namespace MELMEREN.SourceCode {
 						return null;
 					}
 					descriptors = new PropertyDescriptor[itemCount];
-					valueType.GetElementType();
+					Type elementType = valueType.GetElementType() ?? typeof(object);
 					for (int i = 0; i < itemCount; i++) {
 						object listValue = ((IList)value)[i];
 
-						// The entry type is taken from each item's runtime type, so a null item in
-						// the list throws here.
-						descriptors[i] = new ArrayPropertyDescriptor(valueType, listValue.GetType(), i);
+						// The entry type is taken from each item's runtime type; a null item takes
+						// the list's element type, or object when the list has none.
+						descriptors[i] = new ArrayPropertyDescriptor(valueType, listValue != null ? listValue.GetType() : elementType, i);
 					}
 					return new PropertyDescriptorCollection(descriptors);
 				}
@@ -353,11 +357,14 @@ namespace MELMEREN.SourceCode {
 				if (value is IEnumerable || value is IEnumerator) {
 					IEnumerator enumerator;
 					enumerator = value as IEnumerator;
-					if (enumerator == null && value is IEnumerable) {
+					if (value is IEnumerable) {
 						enumerator = ((IEnumerable)value).GetEnumerator();
 					}
 					if (enumerator != null) {
-						enumerator.Reset();
+						try {
+							enumerator.Reset();
+						} catch (NotSupportedException) {
+						}
 						int i = 0;
 						while (enumerator.MoveNext()) {
 							object enumerationValue = enumerator.Current;

@@ -120,6 +120,40 @@ namespace MELMEREN.Tests
 			Assert.True(properties["Title"].CanResetValue(settings));
 		}
 
+		private sealed class Shelf
+		{
+			public System.Collections.Generic.IEnumerable<string> Letters { get { yield return "a"; yield return "b"; } }
+		}
+
+		private sealed class GridContext : System.ComponentModel.ITypeDescriptorContext
+		{
+			public object Instance { get; set; }
+			public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get; set; }
+			public System.ComponentModel.IContainer Container { get { return null; } }
+			public bool OnComponentChanging() { return true; }
+			public void OnComponentChanged() { }
+			public object GetService(System.Type serviceType) { return null; }
+		}
+
+		// A property grid lists a list's null item under the list's element type, and expands a
+		// sequence made by an iterator, whose enumerator cannot be reset.
+		[Fact]
+		public void NullListItemsAndIteratorSequencesAreListed()
+		{
+			MetaDataConverter converter = new MetaDataConverter();
+			string[] names = { "a", null };
+			System.ComponentModel.PropertyDescriptorCollection items = converter.GetProperties(null, names, null);
+			Assert.Equal(typeof(string), items["[1]"].PropertyType);
+			Assert.Null(items["[1]"].GetValue(names));
+			Assert.NotNull(converter.GetProperties(null, new System.Collections.ArrayList { null }, null)["[0]"].Converter);
+
+			Shelf shelf = new Shelf();
+			GridContext context = new GridContext { Instance = shelf, PropertyDescriptor = System.ComponentModel.TypeDescriptor.GetProperties(shelf)["Letters"] };
+			Assert.True(converter.GetPropertiesSupported(context));
+			items = converter.GetProperties(context, shelf.Letters, null);
+			Assert.Equal(new object[] { "a", "b" }, items.Cast<System.ComponentModel.PropertyDescriptor>().Select(item => item.GetValue(shelf)));
+		}
+
 		// A file's namespace tree is copied whole: its raw code, and a namespace nested in it with
 		// its own code.
 		[Fact]
