@@ -150,6 +150,18 @@ namespace MELMEREN.Tests
 			File.Delete(file);
 		}
 
+		// Bytes written to an item's embedded content are kept once the writer is closed.
+		[Fact]
+		public void BytesWrittenToEmbeddedContentAreKeptWhenTheWriterIsClosed()
+		{
+			ProjectItemEmbeddedContent content = new ProjectItemEmbeddedContent(ProjectItemEmbeddedContentType.Base64);
+			using (Stream writer = content.Base64Writer)
+				writer.Write(new byte[] { 1, 2, 3 }, 0, 3);
+			MemoryStream read = new MemoryStream();
+			content.Base64Reader.CopyTo(read);
+			Assert.Equal(new byte[] { 1, 2, 3 }, read.ToArray());
+		}
+
 		[Fact]
 		public void CompileErrorComesBackAtItsLineOfTheMethodText()
 		{

@@ -119,8 +119,7 @@ namespace MELMEREN.SourceCode.Project
 					throw new InvalidOperationException();
 				}
 				
-				// The writer stream copies its bytes back only on Flush. Data written without a
-				// flush is never stored.
+				// The writer stream copies its bytes back on Flush and when it is closed.
 				return new PrivateMemoryStream(this);
 			}
 		}
@@ -168,6 +167,15 @@ namespace MELMEREN.SourceCode.Project
 				// ToArray copies the whole buffer, so every flush replaces the data instead of
 				// appending to it.
 				content.data = this.ToArray();
+			}
+
+			protected override void Dispose(bool disposing)
+			{
+				if (disposing)
+				{
+					Flush();
+				}
+				base.Dispose(disposing);
 			}
 		}
 
