@@ -163,5 +163,41 @@ namespace MELMEREN.Tests
 			Assert.Equal("System.Exception", copy.ClassConstraintType.StringValue.Value);
 			Assert.Equal("System.IDisposable", Assert.Single(copy.InterfaceConstraintTypes.Cast<ITypeReference>()).StringValue.Value);
 		}
+
+		// A generic class's copy keeps its type parameters and its generic method's, and its
+		// property's and indexer's accessors: their bodies, in code of their own, and which of
+		// them are declared.
+		[Fact]
+		public void AGenericClassIsDeepClonedWithItsTypeParametersAndItsAccessors()
+		{
+			Class box = new Class(null, "Box", ClassStereotype.Class, MemberAccess.Public, false, null, ClassInheritance.None);
+			box.TypeParameters.Add(new GenericTypeParameter(box, "T", MELMEREN.CodeCompletion.TypeConstraint.None, false));
+			Method make = new Method(box, "Make", new TypeReference(null, "U"), MemberAccess.Public, MemberScope.None, CodeLinkage.None, false, null);
+			make.TypeParameters.Add(new GenericTypeParameter(make, "U", MELMEREN.CodeCompletion.TypeConstraint.None, false));
+			box.Members.Add(make);
+			MELMEREN.SourceCode.UserData.Property size = new MELMEREN.SourceCode.UserData.Property(box, "Size", new TypeReference(null, "int"), MemberAccess.Public, MemberScope.None, CodeLinkage.None, false, Body("return 1;"), null);
+			size.SetAccessor.IsDeclared.Value = false;
+			box.Members.Add(size);
+			Indexer item = new Indexer(box, new TypeReference(null, "T"), MemberAccess.Public, CodeLinkage.None, false, Body("return default(T);"), Body("Keep(value);"));
+			box.Members.Add(item);
+
+			Class clone = Class.CreateDeepClone(box);
+			Assert.Equal("T", Assert.Single(clone.TypeParameters.Cast<IGenericTypeParameter>()).Name.Value);
+			Assert.Equal("U", Assert.Single(((Method)clone.Members[0]).TypeParameters.Cast<IGenericTypeParameter>()).Name.Value);
+			MELMEREN.SourceCode.UserData.Property sizeClone = (MELMEREN.SourceCode.UserData.Property)clone.Members[1];
+			Assert.NotSame(size.GetAccessor.Code.Value, sizeClone.GetAccessor.Code.Value);
+			Assert.Equal("return 1;", ((TextCode)sizeClone.GetAccessor.Code.Value).Text);
+			Assert.False(sizeClone.SetAccessor.IsDeclared.Value);
+			Indexer itemClone = (Indexer)clone.Members[2];
+			Assert.Equal("return default(T);", ((TextCode)itemClone.GetAccessor.Code.Value).Text);
+			Assert.Equal("Keep(value);", ((TextCode)itemClone.SetAccessor.Code.Value).Text);
+		}
+
+		private static TextCode Body(string text)
+		{
+			TextCode code = new TextCode(null, new MELMEREN.Threading.ReaderWriterLock());
+			code.Text = text;
+			return code;
+		}
 	}
 }

@@ -63,6 +63,28 @@ namespace MELMEREN.SourceCode.UserData
 		#endregion
 
 		/// <summary>
+		/// Copies the source's declared flag, attributes and text body into this accessor of a
+		/// member's deep clone; the body goes into a new TextCode under the given lock, so the two
+		/// bodies are edited apart.
+		/// </summary>
+		internal void CopyDeepClone(IAccessor accessor, MELMEREN.Threading.IReaderWriterLock syncLock)
+		{
+			this.isDeclared.Value = accessor.IsDeclared.Value;
+			for(int i = 0; i < accessor.Attributes.Count; i++)
+			{
+				this.Attributes.Add(Attribute.CreateDeepClone(accessor.Attributes[i]));
+			}
+
+			TextCode textCode = accessor.Code.Value as TextCode;
+			if(textCode != null)
+			{
+				TextCode copy = new TextCode(null, syncLock);
+				copy.Text = textCode.Text;
+				this.code.Value = copy;
+			}
+		}
+
+		/// <summary>
 		/// Checks the field directly so that asking never forces the lazy collection into
 		/// existence.
 		/// </summary>

@@ -164,10 +164,12 @@ namespace MELMEREN.SourceCode.UserData
 						indexer.FormalParameters.FixedParameters[i]));
 				}
 			}
-			// Linkage and hiding are copied by value into the existing value objects rather than
+			// Linkage, hiding and the accessors are copied into the existing objects rather than
 			// replaced, so their owner stays this indexer.
 			this.virtuality.Value = indexer.Linkage.Value;
 			this.hidingAllowed.Value = indexer.IsHiding.Value;
+			this.getAccessor.CopyDeepClone(indexer.GetAccessor, this.SyncLock);
+			this.setAccessor.CopyDeepClone(indexer.SetAccessor, this.SyncLock);
 			LinkChildObject(this.interfaceType = TypeReference.CreateDeepClone(indexer.ExplicitInterface));
 		}
 		ITypeReference IExplicitInterfaceImplementation.ExplicitInterface

@@ -32,9 +32,9 @@ namespace MELMEREN.SourceCode.UserData {
                       : base(owner, access, scope, hidingAllowed, virtuality) {}
 
         /// <summary>
-        /// Copies the source's interface, type, name, extern flag and parameters into this object.
-        /// Type parameters and the body are not copied here. Parameters are appended, so the target
-        /// is expected to start with an empty parameter list, as a fresh clone does.
+        /// Copies the source's interface, type, name, extern flag, type parameters and parameters
+        /// into this object. The body is not copied here. Parameters are appended, so the target
+        /// is expected to start with empty lists, as a fresh clone does.
         /// </summary>
         protected override void OnCreateDeepClone(ICodeObject codeObject) {
             base.OnCreateDeepClone(codeObject);
@@ -46,6 +46,15 @@ namespace MELMEREN.SourceCode.UserData {
             SetType(TypeReference.CreateDeepClone(source.Type));
             Name.Value = source.Name.Value;
             IsExtern.Value = source.IsExtern.Value;
+            for(int i = 0; i < source.TypeParameters.Count; i++) {
+                IGenericTypeParameter sourceParameter = source.TypeParameters[i];
+                GenericTypeParameter typeParameter = new GenericTypeParameter(null, sourceParameter.Name.Value,
+                    sourceParameter.TypeConstraint.Value, sourceParameter.ConstructorConstraint.Value);
+                typeParameter.LinkChildObject(typeParameter.classConstraintType = TypeReference.CreateDeepClone(sourceParameter.ClassConstraintType));
+                for(int j = 0; j < sourceParameter.InterfaceConstraintTypes.Count; j++)
+                    typeParameter.InterfaceConstraintTypes.Add(TypeReference.CreateDeepClone(sourceParameter.InterfaceConstraintTypes[j]));
+                TypeParameters.Add(typeParameter);
+            }
             if(source.FormalParameters != null) {
                 if(source.FormalParameters.ArrayParameter != null) 
                     FormalParameters.ArrayParameter = ArrayFormalParameter.CreateDeepClone(source.FormalParameters.ArrayParameter);

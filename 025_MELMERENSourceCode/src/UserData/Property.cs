@@ -118,8 +118,7 @@ namespace MELMEREN.SourceCode.UserData
 		}
 
 		/// <summary>
-		/// Copies name, type and interface; accessors are not copied here, so the clone keeps the
-		/// empty ones from the constructor.
+		/// Copies name, type, interface and the accessors, each accessor into the clone's own.
 		/// </summary>
 		protected override void OnCreateDeepClone(ICodeObject codeObject)
 		{
@@ -135,6 +134,8 @@ namespace MELMEREN.SourceCode.UserData
 			Name.Value = property.Name.Value;
 
 			LinkChildObject(type = TypeReference.CreateDeepClone(property.Type));
+			getAccessor.CopyDeepClone(property.GetAccessor, SyncLock);
+			setAccessor.CopyDeepClone(property.SetAccessor, SyncLock);
 			// The interface is cloned even when unassigned, keeping the clone's assigned state
 			// equal to the source.
 			LinkChildObject(interfaceType = TypeReference.CreateDeepClone(property.ExplicitInterface));
