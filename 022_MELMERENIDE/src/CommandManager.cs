@@ -539,7 +539,7 @@ namespace MELMEREN.IDE
 								}
 							}
 						}
-						else
+						else if (backup != null)
 						{
 							GlobalReverse ();
 							stateExecuted = false;

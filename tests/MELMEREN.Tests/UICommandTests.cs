@@ -1,9 +1,11 @@
+using MELMEREN.IDE;
 using MELMEREN.Windows.Forms.UICommandManagement;
 using Xunit;
 
 namespace MELMEREN.Tests
 {
-	// Menu and toolbar items take their state from actions whose flags follow predicates.
+	// Menu and toolbar items take their state from actions whose flags follow predicates; the IDE's
+	// command manager undoes and redoes the steps of its commands.
 	public class UICommandTests
 	{
 		[Fact]
@@ -44,6 +46,30 @@ namespace MELMEREN.Tests
 			not.Deactivate();
 			operand.Value = true;
 			Assert.Equal(2, changes);
+		}
+
+		private sealed class Count : CommandManager.Command
+		{
+			public int Value;
+			public Count(CommandManager manager) : base(manager) { }
+			public override string Name { get { return "Count"; } }
+			protected internal override void Perform() { Value++; }
+			protected internal override void Reverse() { Value--; }
+		}
+
+		// An undo step is reversed once: rolling back a command that is undone already changes
+		// nothing.
+		[Fact]
+		public void RollbackOfAnUndoneCommandReversesNothing()
+		{
+			var manager = new CommandManager();
+			var command = new Count(manager);
+			command.Execute();
+			Assert.True(manager.Undo());
+			command.Rollback();
+			Assert.Equal(0, command.Value);
+			Assert.True(manager.Redo());
+			Assert.Equal(1, command.Value);
 		}
 	}
 }
