@@ -103,8 +103,8 @@ namespace MELMEREN.Tests
 
 		// The debugger's windows open from the View menu on tabs of the main window; during a run
 		// of an icon program that loops and waits, the modules window lists the main module with
-		// its address range, process and symbols and the threads window the main thread, and
-		// Debugger → Stop ends the program.
+		// its address range, process and symbols while the program runs, the threads window the
+		// main thread once it is broken into, and Debugger → Stop ends the program.
 		[Fact]
 		public void ViewMenuOpensTheDebuggerWindowsAndStopEndsTheProgram()
 		{
@@ -136,6 +136,7 @@ namespace MELMEREN.Tests
 				Assert.Equal(exe, row.SubItems[2].Text);
 				Assert.Equal("[" + ((CorDebugger)ide.Debugger).CorDebuggerImpl.ProcessId + "] ConsoleProject", row.SubItems[5].Text);
 				Assert.Equal("No symbols loaded", row.SubItems[7].Text);
+				Assert.False(ide.Debugger.IsStopped);
 
 				// Broken into, the threads window lists the main thread once the threads without
 				// debugging information are shown (as a double-click on their row does).

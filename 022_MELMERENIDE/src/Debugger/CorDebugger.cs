@@ -877,7 +877,7 @@ namespace MELMEREN.IDE.Debugger
                 if (debugging == true)
                 {
                     // Starting is raised before the implementation is checked. If it is null, no
-                    // process is launched, but the state is still marked stopped.
+                    // process is launched. The state stays running until the target stops.
                     OnDebuggerStarting(System.EventArgs.Empty);
                     if (this.CorDebuggerImpl != null)
                     {
@@ -886,11 +886,6 @@ namespace MELMEREN.IDE.Debugger
                         this.CreateEnvironmentVariables(environmentVariables);
                         this.CorDebuggerImpl.DebugProcess(app, cmdLine, defaultDir);
                     }
-                    
-                    // This is set after DebugProcess returns, so step, go and frame changes are
-                    // accepted at once. OnDebuggerStarting cleared the flag first, and the
-                    // Starting handlers saw the debugger as running.
-                    this.stopped = true;
                 }
                 else
                 {
