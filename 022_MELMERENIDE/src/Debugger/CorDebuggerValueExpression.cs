@@ -1165,6 +1165,8 @@ namespace MELMEREN.IDE.Debugger
                 if (disposed)
                     throw new ObjectDisposedException("this");
 
+                if (debugProperty == null)
+                    return MemberAccess.Private;
                 // Access is taken from the getter's attributes, not the setter's, so it reflects
                 // how the value can be read.
                 return MELMEREN.SourceCode.ReflectedData.Method.GetAccessFor(debugProperty.GetterAttributes);

@@ -107,6 +107,8 @@ namespace MELMEREN.IDE.Debugger
                 if (disposed)
                     throw new ObjectDisposedException("this");
 
+                if (debugField == null)
+                    return MemberAccess.Private;
                 return SourceCode.ReflectedData.Field.GetAccessFor(debugField.Attributes);
             }
             set
