@@ -42,6 +42,20 @@ namespace MELMEREN.SourceCode.UserData
 			this.constructorConstraint = new BooleanValue(this, constructorConstraint);
 		}
 
+		/// <summary>
+		/// Copies a type parameter with its name and constraints, for the deep clone of its type or
+		/// method.
+		/// </summary>
+		public static GenericTypeParameter CreateDeepClone(IGenericTypeParameter parameter)
+		{
+			GenericTypeParameter typeParameter = new GenericTypeParameter(null, parameter.Name.Value,
+				parameter.TypeConstraint.Value, parameter.ConstructorConstraint.Value);
+			typeParameter.LinkChildObject(typeParameter.classConstraintType = TypeReference.CreateDeepClone(parameter.ClassConstraintType));
+			for (int i = 0; i < parameter.InterfaceConstraintTypes.Count; i++)
+				typeParameter.InterfaceConstraintTypes.Add(TypeReference.CreateDeepClone(parameter.InterfaceConstraintTypes[i]));
+			return typeParameter;
+		}
+
 		#region Properties
 
 		/// <summary>

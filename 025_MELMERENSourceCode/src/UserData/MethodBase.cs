@@ -47,13 +47,7 @@ namespace MELMEREN.SourceCode.UserData {
             Name.Value = source.Name.Value;
             IsExtern.Value = source.IsExtern.Value;
             for(int i = 0; i < source.TypeParameters.Count; i++) {
-                IGenericTypeParameter sourceParameter = source.TypeParameters[i];
-                GenericTypeParameter typeParameter = new GenericTypeParameter(null, sourceParameter.Name.Value,
-                    sourceParameter.TypeConstraint.Value, sourceParameter.ConstructorConstraint.Value);
-                typeParameter.LinkChildObject(typeParameter.classConstraintType = TypeReference.CreateDeepClone(sourceParameter.ClassConstraintType));
-                for(int j = 0; j < sourceParameter.InterfaceConstraintTypes.Count; j++)
-                    typeParameter.InterfaceConstraintTypes.Add(TypeReference.CreateDeepClone(sourceParameter.InterfaceConstraintTypes[j]));
-                TypeParameters.Add(typeParameter);
+                TypeParameters.Add(GenericTypeParameter.CreateDeepClone(source.TypeParameters[i]));
             }
             if(source.FormalParameters != null) {
                 if(source.FormalParameters.ArrayParameter != null) 

@@ -272,13 +272,7 @@ namespace MELMEREN.SourceCode.UserData
 
             for (int i = 0; i < delegateSource.TypeParameters.Count; i++)
             {
-                IGenericTypeParameter sourceParameter = delegateSource.TypeParameters[i];
-                GenericTypeParameter typeParameter = new GenericTypeParameter (null, sourceParameter.Name.Value,
-                    sourceParameter.TypeConstraint.Value, sourceParameter.ConstructorConstraint.Value);
-                typeParameter.LinkChildObject (typeParameter.classConstraintType = TypeReference.CreateDeepClone (sourceParameter.ClassConstraintType));
-                for (int j = 0; j < sourceParameter.InterfaceConstraintTypes.Count; j++)
-                    typeParameter.InterfaceConstraintTypes.Add (TypeReference.CreateDeepClone (sourceParameter.InterfaceConstraintTypes[j]));
-                this.typeParameters.Add (typeParameter);
+                this.typeParameters.Add (GenericTypeParameter.CreateDeepClone (delegateSource.TypeParameters[i]));
             }
 
             if (delegateSource.FormalParameters != null)

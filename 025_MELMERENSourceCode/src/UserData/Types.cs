@@ -106,13 +106,7 @@ namespace MELMEREN.SourceCode.UserData
       this.inheritance.Value = cls.Inheritance.Value;
       for (int i = 0; i < cls.TypeParameters.Count; i++)
       {
-        IGenericTypeParameter sourceParameter = cls.TypeParameters[i];
-        GenericTypeParameter typeParameter = new GenericTypeParameter(null, sourceParameter.Name.Value,
-          sourceParameter.TypeConstraint.Value, sourceParameter.ConstructorConstraint.Value);
-        typeParameter.LinkChildObject(typeParameter.classConstraintType = TypeReference.CreateDeepClone(sourceParameter.ClassConstraintType));
-        for (int j = 0; j < sourceParameter.InterfaceConstraintTypes.Count; j++)
-          typeParameter.InterfaceConstraintTypes.Add(TypeReference.CreateDeepClone(sourceParameter.InterfaceConstraintTypes[j]));
-        this.typeParameters.Add(typeParameter);
+        this.typeParameters.Add(GenericTypeParameter.CreateDeepClone(cls.TypeParameters[i]));
       }
       // The deep-copied base type replaces the reference built by the constructor, so it has to be
       // linked as a child here. Otherwise it would have no owner.
