@@ -495,6 +495,9 @@ namespace MELMEREN.Windows.Forms
                 // Pending edits are saved before disposal, while the document and editor still
                 // exist.
                 this.ProcessCommand(Command.ConfirmEditingIfModified);
+                // Clearing the document unsubscribes from its events, so a document that lives
+                // on neither keeps this control alive nor calls into it.
+                this.Document = null;
 
                 this.RecycleContextMenu();
                 if (uiActionsCascade != null)
