@@ -662,12 +662,14 @@ namespace MELMEREN.Baltie4.IconCode
 			public bool Contains(string name)
 			{
 				if (name == null) return false;
-				return FromName(name) != null;
+				// FromName falls back to the first placement, so its answer must carry the name.
+				CommandPlacementValue v = FromName(name);
+				return v != null && v.Identifier != null && v.Identifier.ToLower() == name.ToLower();
 			}
 
 			/// <summary>
 			/// The comparison ignores case. An unmatched name returns the first placement, not
-			/// null. Null comes back only when the name or the placement array is null.
+			/// null. Null comes back only when the name is null or there is no placement.
 			/// </summary>
 			public CommandPlacementValue FromName(string name)
 			{
@@ -679,7 +681,7 @@ namespace MELMEREN.Baltie4.IconCode
 					{
 						if (v.Identifier != null && v.Identifier.ToLower() == name) return v;
 					}
-					return CommandPlacement[0];
+					if (CommandPlacement.Length > 0) return CommandPlacement[0];
 				}
 				return null;
 			}

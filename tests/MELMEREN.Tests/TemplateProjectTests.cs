@@ -41,6 +41,21 @@ namespace MELMEREN.Tests
 			// file or the empty C# project.
 			Assert.Equal(13, built);
 		}
+
+		[Fact]
+		public void TablePanelContainsOnlyThePlacementsItNames()
+		{
+			// The 3D template's palette pages are Baltie, Control, Numbers, Operators and Values,
+			// matched whatever the case; FromName still falls back to the first.
+			Template._TablePanel panel = TemplateManager.TemplateFromName("Baltie 3D Application").ProjectTemplate.TablePanel;
+			Assert.True(panel.Contains("control"));
+			Assert.False(panel.Contains("Loops"));
+			Assert.Equal("Baltie", panel.FromName("Loops").Identifier);
+			// A template whose table panel has no placements contains none.
+			Template empty = Template.LoadTemplate(new MemoryStream(Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+				"<Template Name=\"Empty\" Language=\"Text\" Category=\"TextEditor\"><ProjectTemplate><TablePanel><CommandPlacement /></TablePanel></ProjectTemplate></Template>")));
+			Assert.False(empty.ProjectTemplate.TablePanel.Contains("Baltie"));
+		}
 	
 		static string Save(Project project)
 		{
