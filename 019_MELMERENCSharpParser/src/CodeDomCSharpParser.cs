@@ -241,6 +241,8 @@ namespace MELMEREN.CSharpParser
 
         private LocalVariableEntry localVariableEntries;
 
+        private readonly Stack<LocalVariableEntry> savedLocalVariableEntries = new Stack<LocalVariableEntry>();
+
         #endregion
 
         #region Stack helpers
@@ -655,6 +657,20 @@ namespace MELMEREN.CSharpParser
             set { currentContext = (ContextRecord)value; }
         }
 
+        /// <summary>
+        /// A saved context brackets a block, a method body or a statement header, so the locals
+        /// declared inside it go out of scope when it is restored.
+        /// </summary>
+        protected override void OnContextSaved(Parser.Parser.ParseRun run)
+        {
+            savedLocalVariableEntries.Push(localVariableEntries);
+        }
+
+        protected override void OnContextRestored(object previous, Parser.Parser.ParseRun run)
+        {
+            localVariableEntries = savedLocalVariableEntries.Pop();
+        }
+
         #region Stack helpers
 
         /// <summary>
@@ -690,8 +706,8 @@ namespace MELMEREN.CSharpParser
 
         /// <summary>
         /// Rejects a redeclaration of a name already on the list and returns false, so the
-        /// declarator produces no statement. The list is never popped here, so locals stay visible
-        /// for the rest of the parse.
+        /// declarator produces no statement. The list is put back when the enclosing saved context
+        /// is restored, so locals stay visible to the end of their block.
         /// </summary>
         private bool AddLocalVariableEntry(ITypeLiteral type, string localName)
         {

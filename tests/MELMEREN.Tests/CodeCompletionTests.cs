@@ -107,6 +107,27 @@ namespace MELMEREN.Tests
 			Assert.Equal("int", local.Type.Format());
 		}
 
+		// The CodeDom parser drops a local's declaration when the name is already declared, so a
+		// local must leave its scope at the end of its block or method body.
+		[Fact]
+		public void CodeDomKeepsALocalOfTheSameNameInTwoMethodsAndTwoSiblingBlocks()
+		{
+			const string text =
+				"class C\n" +
+				"{\n" +
+				"\tvoid A() { int i = 0; }\n" +
+				"\tvoid B() { { int i = 1; } { int i = 2; } int k = 3; int k = 4; }\n" +
+				"}\n";
+			CodeDomCSharpParser parser = new CodeDomCSharpParser(new CodeNodeResolutionContextProvider(Parse(text)));
+			Assert.True(CSharpParser.CSharpParser.Launcher.Default.ParseFile(parser, new CSharpTokenizer(new ScannerReader(new StringReader(text)))));
+			System.CodeDom.CodeTypeMemberCollection members = parser.ResultCompilationUnit.Namespaces[0].Types[0].Members;
+			System.Func<int, string[]> declared = m => ((System.CodeDom.CodeMemberMethod)members[m]).Statements.Cast<System.CodeDom.CodeStatement>()
+				.Select(s => ((System.CodeDom.CodeVariableDeclarationStatement)s).Name + "=" + ((System.CodeDom.CodePrimitiveExpression)((System.CodeDom.CodeVariableDeclarationStatement)s).InitExpression).Value).ToArray();
+			Assert.Equal(new[] { "i=0" }, declared(0));
+			// k declared twice in one scope keeps only its first declaration
+			Assert.Equal(new[] { "i=1", "i=2", "k=3" }, declared(1));
+		}
+
 		[Fact]
 		public void CrefOfAParsedMethodNamesItsTypeAndParameterTypes()
 		{
