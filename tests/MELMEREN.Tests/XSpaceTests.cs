@@ -269,5 +269,23 @@ namespace MELMEREN.Tests
 			world.Animate();
 			Assert.Null(met);
 		}
+
+		// A sprite that jumps in one step from one side of another to its far side meets nothing.
+		[Fact]
+		public void ASpriteThatJumpsPastAnotherMeetsNothing()
+		{
+			XWorld world = new XWorld();
+			BoxSprite standing = new BoxSprite();
+			standing.SetPosition(2, 0, 0);
+			world.Add(standing);
+			BoxSprite moving = new BoxSprite();
+			world.Add(moving);
+			world.Animate();
+			XSprite met = null;
+			moving.Collision += delegate(XSprite sender, XSprite collision, double time, XCollisionInfo info) { met = collision; };
+			moving.SetPosition(5, 0, 0);
+			world.Animate();
+			Assert.Null(met);
+		}
 	}
 }

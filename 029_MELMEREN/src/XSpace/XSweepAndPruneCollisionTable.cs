@@ -614,10 +614,11 @@ namespace MELMEREN.XSpace {
 							} else {
 								var limit = limit_Max.Next;
 								// The max moves right, so every foreign min it passes starts an
-								// overlap.
+								// overlap, unless the min has just passed that sprite's max: then
+								// the sprite jumped past it and the intervals stay apart.
 								while (limit != null && value_Max > limit.Value) {
 
-									if (limit.MinMax == 0 && limit.Sprite != limit_Max.Sprite) {
+									if (limit.MinMax == 0 && limit.Sprite != limit_Max.Sprite && !__removeCollisionPair.Contains(limit.Sprite)) {
 										__addCollisionPair.Add(limit.Sprite);
 										__removeCollisionPair.Remove(limit.Sprite);
 									}
