@@ -615,12 +615,12 @@ namespace MELMEREN.XSpace {
 								var limit = limit_Max.Next;
 								// The max moves right, so every foreign min it passes starts an
 								// overlap, unless the min has just passed that sprite's max: then
-								// the sprite jumped past it and the intervals stay apart.
+								// the sprite jumped past it, the two marks cancel and the intervals
+								// stay apart.
 								while (limit != null && value_Max > limit.Value) {
 
-									if (limit.MinMax == 0 && limit.Sprite != limit_Max.Sprite && !__removeCollisionPair.Contains(limit.Sprite)) {
+									if (limit.MinMax == 0 && limit.Sprite != limit_Max.Sprite && !__removeCollisionPair.Remove(limit.Sprite)) {
 										__addCollisionPair.Add(limit.Sprite);
-										__removeCollisionPair.Remove(limit.Sprite);
 									}
 
 									limit = limit.Next;
